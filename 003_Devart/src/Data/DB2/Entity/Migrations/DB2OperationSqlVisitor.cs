@@ -1,0 +1,125 @@
+using System;
+using System.Data.Entity.Migrations.Model;
+using Devart.Common.Entity;
+using Devart.Common.Entity.Migrations;
+
+namespace Devart.Data.DB2.Entity.Migrations
+{
+  internal class DB2OperationSqlVisitor : MigrationSqlGenerator2
+  {
+    internal DB2OperationSqlVisitor(ProviderInfo initializer, object providerState, object connectionState, object statementContext, DateTime lastCallUTC) :
+        base(initializer, providerState, connectionState, statementContext, lastCallUTC)
+    {
+    }
+
+    /// <summary>
+    /// The new name is emitted without a schema, because DB2 RENAME TABLE takes only an unqualified
+    /// target name.
+    /// </summary>
+    protected override MigrationCommand BuildRenameTable(RenameTableOperation operation)
+    {
+      var command = StatementFactory.g();
+      command.b(QuoteQualifiedName(operation.Name));
+      string schemaName;
+      string name;
+      SplitNameOmittingDefaultSchema(operation.NewName, out schemaName, out name);
+      command.c(QuoteIdentifier(name));
+      return command;
+    }
+
+    protected override string GetDefaultLiteral(dy context, PrimitiveTypeKind primitiveType, int maxLength)
+    {
+      // Geometry columns get no default literal.
+      if (primitiveType == PrimitiveTypeKind.Geometry)
+        return null;
+      else
+        return base.GetDefaultLiteral(context, primitiveType, maxLength);
+    }
+
+    protected override MigrationCommand BuildCreateIndex(CreateIndexOperation operation)
+    {
+      c4 command = (c4)base.BuildCreateIndex(operation);
+      IndexCommand index = (IndexCommand)command.b();
+      index.h(AddSchema(index.m(), index.j()));
+      return command;
+    }
+
+    protected override MigrationCommand BuildDropIndex(DropIndexOperation operation)
+    {
+      dj command = (dj)base.BuildDropIndex(operation);
+      command.e(AddSchema(command.i(), command.g()));
+      return command;
+    }
+
+    /// <summary>
+    /// Qualifies an unqualified index name with the table's schema. The table must contain exactly
+    /// one dot with text on both sides, e.g. table "S.T" and index "IX" give quoted S joined to
+    /// "IX"; a default schema adds nothing.
+    /// </summary>
+    private string AddSchema(string id, string table)
+    {
+      if (id.IndexOf(".") < 0)
+      {
+        int i = table.IndexOf(".");
+        if (i > 0 && i + 1 < table.Length && i == table.LastIndexOf("."))
+        {
+          string schema;
+          string name;
+          SplitNameOmittingDefaultSchema(table, out schema, out name);
+          if (!string.IsNullOrEmpty(schema))
+            return JoinNameParts(QuoteIdentifier(schema), id);
+        }
+      }
+      return id;
+    }
+
+    protected override ex CreateTypeNameBuilder()
+    {
+      return new DB2ProviderHelper(Manifest);
+    }
+
+    protected override e1 CreateLiteralGenerator()
+    {
+      return new DB2TypeMapper(Manifest);
+    }
+
+    protected override dw CreateOptions()
+    {
+      return new DB2SqlNameProvider(Manifest);
+    }
+
+    protected override d7 CreateNodeFactory()
+    {
+      return DB2DataTypeFormatter.a;
+    }
+
+    protected override c7 CreateStatementFactory()
+    {
+      return DB2FunctionFormatter.a;
+    }
+
+    protected override dv CreateContext()
+    {
+      return new DB2SqlFactory((DB2SqlNameProvider)Options);
+    }
+
+    protected override void OnGenerationCompleted()
+    {
+    }
+
+    protected override string QuoteIdentifier(string name)
+    {
+      return DB2SqlEscaper.e(name);
+    }
+
+    protected override string UnquoteIdentifier(string name)
+    {
+      return DB2SqlEscaper.d(name);
+    }
+
+    private DB2ProviderManifest Manifest
+    {
+      get { return (DB2ProviderManifest)Provider; }
+    }
+  }
+}

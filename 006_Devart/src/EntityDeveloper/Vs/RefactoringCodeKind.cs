@@ -1,0 +1,11 @@
+namespace Devart.EntityDeveloper.Vs
+{
+	internal enum RefactoringCodeKind
+	{
+		ClassName,
+		EnumName,
+		PropertyName,
+		EnumMemberName,
+		Namespace
+	}
+}

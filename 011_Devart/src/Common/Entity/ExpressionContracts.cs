@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using System.Linq.Expressions;
+
+namespace Devart.Common.Entity
+{
+  /// <summary>
+  /// A value carrying a primitive type kind, an ordinal position and a write-only database-specific
+  /// type code.
+  /// </summary>
+  internal interface IKindedValue
+  {
+    PrimitiveTypeKind PrimitiveKind { get; set; }
+
+    int Ordinal { get; }
+
+    /// <summary>
+    /// Setter only; implementers take the value but callers cannot read it back through this
+    /// interface.
+    /// </summary>
+    int DatabaseSpecificType2 { set; }
+  }
+
+  internal enum SlotKind
+  {
+    First = 0,
+    Second = 1,
+    Third = 2,
+    Fourth = 3,
+  }
+
+  internal enum LevelKind
+  {
+    Low = 0,
+    Medium = 1,
+    High = 2,
+  }
+
+  /// <summary>
+  /// Column settings; nullability, identity and uniqueness are read as properties but written
+  /// through Set methods.
+  /// </summary>
+  internal interface IColumnOptions : IAliasedSource, IKindedValue
+  {
+    string GetSchema();
+
+    void SetSchema(string value);
+
+    bool IsNullable { get; }
+
+    void SetIsNullable(bool value);
+
+    /// <summary>
+    /// Read only here; this interface offers no setter for uniqueness.
+    /// </summary>
+    bool IsUnique { get; }
+
+    void SetIsIdentity(bool value);
+
+    bool IsIdentity { get; }
+
+    void SetIsComputed(bool value);
+
+    void SetIsPrimary(bool value);
+  }
+
+  /// <summary>
+  /// A named source with an alias and the list of expressions it owns.
+  /// </summary>
+  internal interface IAliasedSource : IKindedValue
+  {
+    string Alias { get; }
+
+    void SetName(string value);
+
+    List<Expression> Expressions { get; }
+  }
+}

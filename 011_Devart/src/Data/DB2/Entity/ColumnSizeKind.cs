@@ -1,0 +1,12 @@
+namespace Devart.Data.DB2.Entity
+{
+  /// <summary>
+  /// Values start at 1, so default(ColumnSizeKind), which is 0, matches no member.
+  /// </summary>
+  internal enum ColumnSizeKind
+  {
+    Small = 1,
+    Medium = 2,
+    Large = 3,
+  }
+}

@@ -1,0 +1,158 @@
+namespace Devart.Data.DB2.Entity {
+	using System;
+	using System.Data.Common;
+	using System.Data;
+	using Devart.Common;
+	using Devart.Common.Entity;
+	using System.Linq;
+	
+	/// <summary>
+	/// Wraps a DB2 command so that parameters can be written into the SQL text as literals just
+	/// before execution and the rest converted to provider values.
+	/// </summary>
+	internal class DB2ParameterInliningCommand : DbCommandWrapper, ICloneable {
+		private ConnectionTransaction entityTransaction;
+		private Db2LiteralFormatter commandContext;
+		
+		public DB2ParameterInliningCommand(DbCommandBase command) : base(command) {
+		}
+		
+		protected override DataReaderWrapper CreateReader(CommandBehavior behavior) {
+			if (GetWrappedCommand().Parameters.Count > 0) {
+				BindParameters();
+			}
+			// The reader is always opened with CommandBehavior.Default, whatever behavior was
+			// asked for.
+			return new DB2EntityDataReader(GetWrappedCommand().ExecuteReader(CommandBehavior.Default), GetTypeMappings());
+		}
+		
+		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) {
+			DbDataReader result = base.ExecuteDbDataReader(behavior);
+			// Runs after the reader is created, so remaining parameters are converted back while
+			// the reader may still be open.
+			UnbindParameters();
+			return result;
+		}
+		
+		public DB2EntityDataReader ExecuteTypedReader() {
+            return (DB2EntityDataReader)this.ExecuteDbDataReader(CommandBehavior.Default);
+		}
+		
+		public override object ExecuteScalar() {
+			if (GetWrappedCommand().Parameters.Count > 0) {
+				BindParameters();
+			}
+			object result = base.ExecuteScalar();
+			UnbindParameters();
+			return result;
+		}
+		
+		public override int ExecuteNonQuery() {
+			if (GetWrappedCommand().Parameters.Count > 0) {
+				BindParameters();
+			}
+			int result = base.ExecuteNonQuery();
+			UnbindParameters();
+			return result;
+		}
+				
+		private void BindParameters() {
+			// Walks backwards because inlined parameters are removed from the collection during
+			// the loop.
+			for (int i = GetWrappedCommand().Parameters.Count - 1; i >= 0; i--) {
+				DB2EntityParameter parameter = (DB2EntityParameter)GetWrappedCommand().Parameters[i];
+				// A parameter is inlined when the global query option is set or the parameter
+				// itself is marked replaceable.
+				if (ProviderRegistry.GetQueryOptions().e() || parameter.IsReplaceable) {
+					string pattern = string.Format("@{0}", parameter.ParameterName);
+					
+					string representation = CommandContext().FormatPrimitiveValue(parameter.Value, parameter.PrimitiveTypeKind, (int)parameter.DB2EntityDbType);
+					
+					// Plain text replacement: every occurrence of "@name" is replaced, including
+					// one that is a prefix of a longer name such as "@p1" inside "@p10".
+					GetWrappedCommand().CommandText = GetWrappedCommand().CommandText.Replace(pattern, representation);
+					GetWrappedCommand().Parameters.Remove(parameter);
+				}
+			}
+			
+			if(GetWrappedCommand().Parameters.Count > 0) {
+				DB2ParameterBinder.Instance.ConvertToProviderValues(GetWrappedCommand().Parameters.Cast<DbParameter>(), qx);
+			}
+		}
+		
+		private void UnbindParameters() {
+			if (GetWrappedCommand().Parameters.Count > 0) {
+				DB2ParameterBinder.Instance.ConvertFromProviderValues(GetWrappedCommand().Parameters.Cast<DbParameter>(), qx);
+			}
+		}
+		
+		protected override DbTransaction DbTransaction {
+			get {
+				// Hands back the wrapping transaction only while it still wraps the command's
+				// current transaction; otherwise the stale wrapper is dropped.
+				DbTransaction tx = base.DbTransaction;
+	            if (this.entityTransaction != null)
+	            {
+	                if (this.entityTransaction.InternalTransaction() == tx)
+	                {
+						return entityTransaction;
+					}
+				    entityTransaction = null;
+				}
+				
+				return tx;
+			}
+		}
+		
+		protected override void SetWrappedTransaction(DbTransaction tx) {
+            if (this.entityTransaction != tx)
+            {
+				entityTransaction = (ConnectionTransaction)tx;
+				// The wrapped command gets the inner transaction, since it cannot accept the
+				// wrapper type.
+				base.DbTransaction = entityTransaction != null ? entityTransaction.InternalTransaction() : null;
+			}
+		}
+		
+		public override object Clone() {
+			ICloneable clonable = GetWrappedCommand() as ICloneable;
+			if (clonable == null) {
+				throw new InvalidOperationException("Clonable command waiting.");
+			}
+			
+            // Parameters are copied before cloning so the clone gets independent parameter objects
+            // instead of shared ones.
+            System.Collections.Generic.List<DB2EntityParameter> parameters = Parameters.Cast<DB2EntityParameter>().ToList();
+			DbCommandBase clonableClone = (DbCommandBase)clonable.Clone();
+            if (clonableClone is DB2Command)
+            {
+                DB2Command command = (DB2Command)clonableClone;
+                command.Parameters.Clear();
+                foreach (DB2EntityParameter parameter in parameters)
+                {
+                    ((DbParameterCollection)command.Parameters).Add(parameter.Clone());
+                }
+            }
+			DB2ParameterInliningCommand clone = new DB2ParameterInliningCommand(clonableClone);
+			// The literal formatter is shared with the clone, not copied.
+			clone.SetCommandContext(this.CommandContext());
+            return clone;
+		}
+		
+		object ICloneable.Clone() {
+			return (DbCommandWrapper)Clone();
+		}
+		
+		protected override System.Data.Common.DbParameter CreateDbParameter() {
+			return new DB2EntityParameter();
+		}
+		
+		internal Db2LiteralFormatter CommandContext() {
+			return this.commandContext;
+		}
+		
+		internal void SetCommandContext(Db2LiteralFormatter value) {
+			this.commandContext = value;
+		}
+	}
+}

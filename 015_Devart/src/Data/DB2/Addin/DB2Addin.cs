@@ -1,0 +1,107 @@
+using System;
+using Devart.Common.Addin;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.Windows.Forms;
+using System.Drawing.Design;
+using Microsoft.VisualStudio.Shell;
+
+namespace Devart.Data.DB2.Addin
+{
+    /// <summary>
+    /// Registers the DB2 provider in the IDE, with its toolbox components, migration wizard and
+    /// licence dialog.
+    /// </summary>
+    internal class DB2Addin : Devart.Common.Addin.d
+    {
+        public DB2Addin() : base(null)
+        {
+        }
+
+        internal override Devart.Common.Addin.b GetProviderInfo()
+        {
+            Devart.Common.Addin.b info = new Devart.Common.Addin.b();
+            info.g = "DB2";
+            info.h = "DB2";
+            info.i = "4.1.10.0";
+            info.d = "DB2 Data";
+            info.a = DB2Utils.ProductName;
+            info.abg = "Software\\Devart\\dotConnect\\DB2";
+            info.c = "&DB2";
+            info.j = "dotConnect for DB2 Documentation";
+            string product = DB2Utils.ProviderNamespace;
+            // Assembly-qualified names of the components placed on the toolbox.
+            info.f = new string[] {
+                "Devart.Data.DB2.DB2Connection, " + product,
+                "Devart.Data.DB2.DB2Command, " + product,
+                "Devart.Data.DB2.DB2DataAdapter, " + product,
+                "Devart.Data.DB2.DB2CommandBuilder, " + product,
+                "Devart.Data.DB2.DB2Script, " + product,
+                "Devart.Data.DB2.DB2DataTable," + product,
+                "Devart.Data.DB2.DB2DataSet," + product,
+                "Devart.Data.DB2.DB2Loader," + product,
+                "Devart.Data.DB2.DB2Monitor," + product,
+                "Devart.Data.DB2.Web.DB2DataSource, Devart.Data.DB2.Web",
+                "Devart.Data.DataLink, Devart.Data"};
+            info.e = DB2Utils.ProductFeedbackPage;
+
+            return info;
+        }
+
+        /// <summary>
+        /// Needs a selected project. Errors are shown in a message box instead of reaching the IDE.
+        /// </summary>
+        internal override void ShowMigrationWizard()
+        {
+            try
+            {
+                IDesignerHost currentDesignerHost;
+                Devart.Common.Design.IIdeProject currentProject;
+                string currentLanguage;
+                Devart.Common.Design.VsIdeProject.GetCurrentProject(
+                    a(), out currentDesignerHost, out currentProject, out currentLanguage);
+                if (currentProject == null)
+                {
+                    MessageBox.Show("Unable to start wizard. No project selected."
+                        , GetProviderInfo().a, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    return;
+                }
+
+                Devart.Data.DB2.Design.DB2MigrWizardLauncherService.ActivateMigrationWizard(
+                    a(), currentDesignerHost, currentProject, currentLanguage);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, GetProviderInfo().a, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            }
+        }
+
+        protected override Form CreateConfigForm()
+        {
+            return new a();
+        }
+
+        protected override ToolboxItem CreateToolboxItem(Type provider, Type component)
+        {
+            // DataLink gets its own toolbox item type. All other components use the default.
+            if (component == typeof(Devart.Data.DataLink))
+                return new Devart.Common.Addin.e();
+            return base.CreateToolboxItem(provider, component);
+        }
+
+        internal override bool IsMigrationDisabled()
+        {
+            return false;
+        }
+
+        internal override bool IsMigrationEnabled()
+        {
+            return true;
+        }     
+
+        internal override void ShowLicenseDialog()
+        {
+            Devart.Data.DB2.Design.DB2LicenseDialogLauncherService.ActivateLicenseDialog(a());
+        }
+    }
+}

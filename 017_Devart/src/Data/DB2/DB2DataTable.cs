@@ -1,0 +1,369 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Runtime.Serialization;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.ComponentModel.Design.Serialization;
+
+using Devart.Common;
+
+namespace Devart.Data.DB2
+{
+	[DesignerSerializer("Devart.Data.DB2.Design.DB2DataTableSerializer, Devart.Data.DB2.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
+	[LocalizedDescription("DbDataTable_Description")]
+	[ToolboxItem(true)]
+	[DesignTimeVisible(true)]
+	[Designer("Devart.Data.DB2.Design.DB2DataTableDesigner, Devart.Data.DB2.Design")]
+	[Serializable()]
+	internal class DB2DataTable : DbDataTable
+	{
+		#region Constructors
+
+		public DB2DataTable()
+			: base()
+		{
+			// Initialize runs before the other constructors set the command and connection.
+			this.Initialize(true);
+		}
+		public DB2DataTable(string tableName) : this()
+		{
+			TableName = tableName;
+		}
+
+		public DB2DataTable(Db2Command command) : this()
+		{
+			SelectCommand = command; 
+		}
+
+		public DB2DataTable(Db2Command command, Db2Connection connection) : this()
+		{
+			SelectCommand = command;	
+			Db2Connection = connection; 
+		}
+
+		public DB2DataTable(string text, Db2Connection connection) : this()
+		{
+			SelectCommand = new Db2Command(text, connection);
+			Db2Connection = connection; 
+		}
+
+		/// <summary>
+		/// The connection is created first so that the command can be bound to it.
+		/// </summary>
+		public DB2DataTable(string text, string connectionString) : this()
+		{
+			Db2Connection = new Db2Connection(connectionString);
+			SelectCommand = new Db2Command(text, Db2Connection); 
+		}
+		#endregion
+
+		protected override void CaptureReaderSource(IDataReader reader)
+		{
+			// Reads the schema first; a reader from a DB2DataReader also supplies the select
+			// command if none was set.
+			base.FillSchemaErrorHandled(reader);
+
+			if (iSelectCommand == null && reader is DB2DataReader)
+				iSelectCommand = ((DB2DataReader)reader).Command;
+		}
+
+		#region Properties
+
+		private bool _connectionSpecified = false;
+		private bool _selectCommandSpecified = false;
+		private bool _insertCommandSpecified = false;
+		private bool _updateCommandSpecified = false;
+		private bool _deleteCommandSpecified = false;
+
+		/// <summary>
+		/// These ShouldSerialize methods are found by the designer through their names.
+		/// </summary>
+		private bool ShouldSerializeConnection()
+		{
+			return _connectionSpecified || Db2Connection != null;
+		}
+		private bool ShouldSerializeSelectCommand()
+		{
+			return _selectCommandSpecified || SelectCommand != null;
+		}
+		private bool ShouldSerializeInsertCommand()
+		{
+			return _insertCommandSpecified || InsertCommand != null;
+		}
+		private bool ShouldSerializeUpdateCommand()
+		{
+			return _updateCommandSpecified || UpdateCommand != null;
+		}
+		private bool ShouldSerializeDeleteCommand()
+		{
+			return _deleteCommandSpecified || DeleteCommand != null;
+		}
+		#endregion
+
+		#region Overrided methods
+
+		/// <summary>
+		/// Tries to add the filter to the parsed WHERE clause, keeping the old clause in
+		/// parentheses so OR cannot widen it. If parsing fails, the query is wrapped as a subquery
+		/// and filtered instead.
+		/// </summary>
+		protected override string BuildFilteredQuery(string sql, string filter)
+		{
+			try
+			{
+				SelectParser parser = SelectParser.Parse(sql, SqlSource.Select);
+				parser.WhereClause = parser.WhereClause == string.Empty ? filter : "(" + parser.WhereClause + ") AND (" + filter + ")";
+				return parser.ToString();
+			}
+			catch
+			{
+				return "select * from (" + sql + ") a where " + filter;
+			}
+		}
+		protected override char ParameterPrefix()
+		{
+			return '@';
+		}
+
+		protected override string MakeParameterName(string name)
+		{
+			return '@' + name;
+		}
+		#endregion
+
+		#region Serialization
+
+		protected DB2DataTable(SerializationInfo info, StreamingContext context)
+			: base(info, context)
+		{
+		}
+		#endregion
+
+		/// <summary>
+		/// Any old adapter is cleared and disposed before being replaced. The handlers are attached
+		/// before base setup so the table's events see every update.
+		/// </summary>
+		protected override void InitializeAdapter()
+		{
+			if (iDataAdapter != null)
+			{
+				iDataAdapter.TableMappings.Clear();
+				iDataAdapter.Dispose();
+			}
+			iDataAdapter = new DB2DataAdapter();
+			iAdapter = new DB2CommandBuilder2((DB2DataAdapter)iDataAdapter);
+			((DB2DataAdapter)iDataAdapter).AddInternalRowUpdatedHandler(new DB2RowUpdatedEventHandler(OnDB2RowUpdated));
+			((DB2DataAdapter)iDataAdapter).AddInternalRowUpdatingHandler(new DB2RowUpdatingEventHandler(OnDB2RowUpdating));
+			base.InitializeAdapter();
+		}
+
+		protected override void NotifyChange(object reader)
+		{
+			base.CalculateTableInfo(reader);
+		}
+
+		/// <summary>
+		/// Gets the schema table of the query
+		/// </summary>
+		/// <returns>Schema of query</returns>
+		protected override DataTable ReadSchemaTable()
+		{
+			// The schema is read once from the current reader and kept; it stays null when there
+			// is no reader.
+			if (iSchema == null)
+			{
+				if (iReader != null)
+					iSchema = iReader.GetSchemaTable();
+			}
+			return iSchema;
+		}
+
+		/// <summary>
+		/// Key columns that the schema reports as nullable are kept nullable after the base sets up
+		/// the keys.
+		/// </summary>
+		protected override void UpdateKeyColumns(bool useSchema)
+		{
+			base.UpdateKeyColumns(useSchema);
+
+			foreach (DataRow row in ReadSchemaTable().Rows)
+			{
+				if (row[SchemaTableColumn.IsKey] is bool &&
+						(bool)row[SchemaTableColumn.IsKey] &&
+						row[SchemaTableColumn.AllowDBNull] is bool &&
+						(bool)row[SchemaTableColumn.AllowDBNull])
+				{
+
+					string strColumnName = row[SchemaTableColumn.ColumnName] as string;
+					if (strColumnName != null)
+					{
+						DataColumn dataColumn = MappedColumns[strColumnName] as DataColumn;
+						if (dataColumn != null)
+							dataColumn.AllowDBNull = true;
+					}
+				}
+			}
+		}
+
+
+
+		/// <summary>
+		/// Uses the catalog unless it is empty or ".", then the table name, and "Table" when both
+		/// are empty.
+		/// </summary>
+		private string GetMapString(TableSource table)
+		{
+			if (!CommonUtils.IsNullOrEmpty(table.Catalog) && table.Catalog != ".")
+				return table.Catalog;
+			if (!CommonUtils.IsNullOrEmpty(table.Name))
+				return table.Name;
+			return "Table";
+		}
+
+
+
+		#region Worked Events
+
+		private DB2RowUpdatedEventHandler _rowUpdated;
+		private DB2RowUpdatingEventHandler _rowUpdating;
+
+		private void OnDB2RowUpdating(object sender, DB2RowUpdatingArgs e)
+		{
+			if (_rowUpdating != null)
+				_rowUpdating(sender, e);
+		}
+
+		private void OnDB2RowUpdated(object sender, DB2RowUpdatedArgs e)
+		{
+			if (_rowUpdated != null)
+				_rowUpdated(sender, e);
+		}
+
+		#endregion
+
+
+
+		#region Properties
+
+		public Db2Connection Db2Connection
+		{
+			get { return (Db2Connection)base.Connection; }
+			set { base.Connection = value; }
+		}
+		public new Db2Command SelectCommand
+		{
+			get { return (Db2Command)base.SelectCommand; }
+			set { base.SelectCommand = value; }
+		}
+		public new Db2Command InsertCommand
+		{
+			get { return (Db2Command)base.InsertCommand; }
+			set { base.InsertCommand = value; }
+		}
+		public new Db2Command UpdateCommand
+		{
+			get { return (Db2Command)base.UpdateCommand; }
+			set { base.UpdateCommand = value; }
+		}
+		public new Db2Command DeleteCommand
+		{
+			get { return (Db2Command)base.DeleteCommand; }
+			set { base.DeleteCommand = value; }
+		}
+		#endregion
+
+		/// <summary>
+		/// Ignores the given command and uses the adapter's own select command.
+		/// </summary>
+		protected override int FillFromCommand(DbCommand command, int startRecord, int maxRecords)
+		{
+			return GetDataAdapter().FillTableFromCommand(this, startRecord, maxRecords);
+		}
+
+		internal static string[] ResolveTableColumnNames(ICollection<string> cols)
+		{
+			return DbDataTable.GetUniqueColumns(cols);
+		}
+
+		#region Events
+
+		/// <summary>
+		/// Handlers are kept in private delegates that the adapter handlers attached in
+		/// InitializeAdapter forward to.
+		/// </summary>
+		public event DB2RowUpdatingEventHandler RowUpdating
+		{
+			add { _rowUpdating = (DB2RowUpdatingEventHandler)System.Delegate.Combine(_rowUpdating, value); }
+			remove { _rowUpdating = (DB2RowUpdatingEventHandler)System.Delegate.Remove(_rowUpdating, value); }
+		}
+
+		public event DB2RowUpdatedEventHandler RowUpdated
+		{
+			add { _rowUpdated = (DB2RowUpdatedEventHandler)System.Delegate.Combine(_rowUpdated, value); }
+			remove { _rowUpdated = (DB2RowUpdatedEventHandler)System.Delegate.Remove(_rowUpdated, value); }
+		}
+		#endregion
+
+		#region Mapping
+
+		public new DataTableMapping TableMapping
+		{
+			get { return base.TableMapping; }
+		}
+		public new string DataSetTableName
+		{
+			get { return base.DataSetTableName; }
+			set { base.DataSetTableName = value; }
+		}
+		public new string SourceTableName
+		{
+			get { return base.SourceTableName; }
+			set { base.SourceTableName = value; }
+		}
+		public new string SourceColumnName
+		{
+			get { return base.SourceColumnName; }
+			set { base.SourceColumnName = value; }
+		}
+		public new string DataSetName
+		{
+			get { return base.DataSetName; }
+			set { base.DataSetName = value; }
+		}
+
+		/// <summary>
+		/// Mappings are written only when a table name or column mapping differs from empty.
+		/// </summary>
+		private bool ShouldSerializeMappings()
+		{
+			return TableMapping.DataSetTable != "" ||
+				TableMapping.SourceTable != "" ||
+				TableMapping.ColumnMappings.Count > 0;
+		}
+
+		private void ResetMappings()
+		{
+			TableMapping.DataSetTable = "";
+			TableMapping.SourceTable = "";
+			TableMapping.ColumnMappings.Clear();
+		}
+		#endregion
+
+		#region State
+		public override bool IsFillable
+		{
+			get
+			{
+				return base.IsFillable;
+			}
+		}
+
+		public override void Initialize(bool value)
+		{
+			base.Initialize(value);
+		}
+		#endregion
+	}
+}
