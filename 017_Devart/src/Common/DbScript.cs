@@ -412,7 +412,7 @@ namespace Devart.Common
 
 		/// <summary>
 		/// Commands that expose a Name property get the site name, or, when unsited, the short type
-		/// name followed by this instance's hash code, such as "DB2DbScript" plus its hash digits.
+		/// name followed by this instance's hash code, such as "DB2Script" plus its hash digits.
 		/// </summary>
 		private void PrepareCommand(object command) {
 			#region Set command name

@@ -13,7 +13,7 @@ namespace Devart.Data.DB2
     // class fields
     bool useIdentity;
 
-    public AutoCloseParser(Db2Command command) : base(command)
+    public AutoCloseParser(DB2Command command) : base(command)
     {
       // Read once here, so later changes on the command do not affect preparation.
       useIdentity = command.@as();
@@ -24,7 +24,7 @@ namespace Devart.Data.DB2
       try
       {
         if (useIdentity)
-          DB2CommandBuilder2.ResetCommand(this.Owner);
+          DB2CommandBuilder.ResetCommand(this.Owner);
       }
       catch (DB2Exception ex)
       {

@@ -24,7 +24,7 @@ namespace Devart.Data.DB2
     /// The driver connection owned by this session. It is closed or disposed on close, and disposed
     /// on release when enlistment is on.
     /// </summary>
-    private DB2Connection nativeConnection;
+    private IBM.Data.DB2.DB2Connection nativeConnection;
     /// <summary>
     /// Local transaction begun by the Guid overload of BeginTransaction. It is cleared after commit
     /// or rollback and disposed on close.
@@ -47,7 +47,7 @@ namespace Devart.Data.DB2
       trackedObjects = new ArrayList();
       pendingMessages = new ArrayList();
 
-      nativeConnection = new DB2Connection();
+      nativeConnection = new IBM.Data.DB2.DB2Connection();
       nativeConnection.InfoMessage += new DB2InfoMessageEventHandler(InfoMessageHandler);
 
       activeTransaction = null;
@@ -80,7 +80,7 @@ namespace Devart.Data.DB2
         return;
       }
 
-      Db2Connection connection = (Db2Connection)(object)owner;
+      DB2Connection connection = (DB2Connection)(object)owner;
       if (connection.GetCurrentTransaction() != null && this.GetEnlistedTransaction() != null)
       {
         connection.GetCurrentTransaction().Rollback();
@@ -287,14 +287,14 @@ namespace Devart.Data.DB2
       {
         // Trace events use a wrapper command bound to the owner, or to no connection when there is
         // none. The statement itself runs through a driver command on the native connection.
-        IBoxedValue.TraceNativeCall(MonitorTracePoint.BeforeEvent, new Db2Command(sqltext, (GetOwnerConnection() != null) ? GetProxyConnection() : null), sqltext, -1);
-        using (DB2Command cmd = new DB2Command(sqltext, nativeConnection))
+        IBoxedValue.TraceNativeCall(MonitorTracePoint.BeforeEvent, new DB2Command(sqltext, (GetOwnerConnection() != null) ? GetProxyConnection() : null), sqltext, -1);
+        using (IBM.Data.DB2.DB2Command cmd = new IBM.Data.DB2.DB2Command(sqltext, nativeConnection))
         {
 
           cmd.CommandType = cmdtype;
           cmd.ExecuteNonQuery();
         }
-        IBoxedValue.TraceNativeCall(MonitorTracePoint.AfterEvent, new Db2Command(sqltext, (GetOwnerConnection() != null) ? GetProxyConnection() : null), sqltext, -1);
+        IBoxedValue.TraceNativeCall(MonitorTracePoint.AfterEvent, new DB2Command(sqltext, (GetOwnerConnection() != null) ? GetProxyConnection() : null), sqltext, -1);
       }
       catch (Exception E)
       {
@@ -335,7 +335,7 @@ namespace Devart.Data.DB2
 
     protected override void OpenConnection()
     {
-      Db2Connection connection = null;
+      DB2Connection connection = null;
       // The owner is looked up first so that a failure in the Closed branch can be raised on it.
       // With no owner, the error is only traced.
       if (GetOwnerConnection() != null)
@@ -413,7 +413,7 @@ namespace Devart.Data.DB2
       object owner = GetOwnerConnection();
       if (owner != null)
       {
-        Db2Connection proxyConnection = (Db2Connection)owner;
+        DB2Connection proxyConnection = (DB2Connection)owner;
         proxyConnection.RaiseInfoMessage(proxyConnection, msg);
         return;
       }
@@ -459,11 +459,11 @@ namespace Devart.Data.DB2
         nativeConnection.StateChange -= stateChangeHandler;
     }
 
-    Db2Connection GetProxyConnection()
+    DB2Connection GetProxyConnection()
     {
       // The owner may be null only while a distributed transaction exists. With neither, this
       // throws InvalidOperationException.
-      Db2Connection connection = (Db2Connection)GetOwnerConnection();
+      DB2Connection connection = (DB2Connection)GetOwnerConnection();
       {
         if (connection == null && GetDistributedTransaction() == (System.Transactions.Transaction)null)
           throw new InvalidOperationException(ErrorMessages.GetString("InternalConnectionWithoutProxy"));
@@ -496,7 +496,7 @@ namespace Devart.Data.DB2
       return nativeConnection.Database;
     }
 
-    internal DB2Connection GetNativeConnection()
+    internal IBM.Data.DB2.DB2Connection GetNativeConnection()
     {
       return nativeConnection;
     }
@@ -506,11 +506,11 @@ namespace Devart.Data.DB2
       return trackedObjects;
     }
 
-    protected DB2ConnectionStringBuilder2 GetTypedOwner()
+    protected DB2ConnectionStringBuilder GetTypedOwner()
     {
       // The connection key is the option builder produced by the factory's parse step, which this
       // cast depends on.
-      return (DB2ConnectionStringBuilder2)(object)GetConnectionKey();
+      return (DB2ConnectionStringBuilder)(object)GetConnectionKey();
     }
   }
 }

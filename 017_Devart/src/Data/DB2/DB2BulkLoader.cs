@@ -23,7 +23,7 @@ namespace Devart.Data.DB2
   [ToolboxItem(true)]
   [LocalizedDescription("DbLoader_Description")]
   [Designer("Devart.Data.DB2.Design.DB2LoaderDesigner, Devart.Data.DB2.Design")]
-  internal sealed class DB2BulkLoader : DataLoader
+  public sealed class DB2Loader : DataLoader
   {
     /// <summary>
     /// Column schema of the destination table, read by FillDataTable. It is cleared when the table
@@ -40,7 +40,7 @@ namespace Devart.Data.DB2
     /// Transaction that writes use when useTransaction is on. GetTransaction replaces a missing or
     /// detached one.
     /// </summary>
-    private Db2Transaction loaderTransaction;
+    private DB2Transaction loaderTransaction;
     /// <summary>
     /// Row being filled by SetValue. Its DataTable is shared by every row queued after it.
     /// </summary>
@@ -58,13 +58,13 @@ namespace Devart.Data.DB2
     private int bulkCopyTimeout;
 
     /// <include file='doc/DB2Loader.xml' path='docs/item[@name="DB2Loader_Ctor"]/*' />
-    public DB2BulkLoader() : this(String.Empty) {}
+    public DB2Loader() : this(String.Empty) {}
 
     /// <include file='doc/DB2Loader.xml' path='docs/item[@name="DB2Loader_Ctor_String"]/*' />
-    public DB2BulkLoader(String tableName) : this(tableName, null) {}
+    public DB2Loader(String tableName) : this(tableName, null) {}
 
     /// <include file='doc/DB2Loader.xml' path='docs/item[@name="DB2Loader_Ctor_String_DB2Connection"]/*' />
-    public DB2BulkLoader(String tableName, Db2Connection connection)
+    public DB2Loader(String tableName, DB2Connection connection)
     {
       // Options stay unset here. Only the four-argument constructor assigns copyOptions.
       pendingRows = new ArrayList();
@@ -74,7 +74,7 @@ namespace Devart.Data.DB2
     }
 
     /// <include file='doc/DB2Loader.xml' path='docs/item[@name="DB2Loader_Ctor_String_DB2Connection_DB2BulkCopyOptions"]/*' />
-    public DB2BulkLoader(String tableName, Db2Connection connection, DB2BulkCopyOptions options)
+    public DB2Loader(String tableName, DB2Connection connection, DB2BulkCopyOptions options)
     {
       pendingRows = new ArrayList();
 
@@ -185,7 +185,7 @@ namespace Devart.Data.DB2
     protected override void WriteRows(DataRow[] rows, IDataReader reader, DataColumnCollection shemaColumns, IColumnMappingCollection mappings)
     {
       // Declared outside the try so that the catch can roll it back.
-      Db2Transaction transaction = null;
+      DB2Transaction transaction = null;
       try
       {
         DB2BulkCopy bulkCopy;
@@ -236,7 +236,7 @@ namespace Devart.Data.DB2
       // result stays cached until the table changes or DisableWrite runs.
       if (schemaTable == null)
       {
-        Db2Command epc = GetConnection().CreateDB2Command();
+        DB2Command epc = GetConnection().CreateDB2Command();
         epc.CommandType = CommandType.TableDirect;
         epc.SetCommandText(GetDestinationTable());
 
@@ -257,7 +257,7 @@ namespace Devart.Data.DB2
 
         if (size > 0)
         {
-          Db2Transaction transaction = null;
+          DB2Transaction transaction = null;
           try
           {
             DB2BulkCopy bulkCopy;
@@ -321,7 +321,7 @@ namespace Devart.Data.DB2
       }
     }
 
-    void FinishWrite(Db2Transaction transaction)
+    void FinishWrite(DB2Transaction transaction)
     {
       // Per-batch commit, only with useTransaction on and a nonzero batch size. With batch size 0,
       // CompleteTransaction commits once instead.
@@ -329,7 +329,7 @@ namespace Devart.Data.DB2
         transaction.Commit();
     }
 
-    Db2Transaction GetTransaction()
+    DB2Transaction GetTransaction()
     {
       // With useTransaction off, this returns whatever loaderTransaction holds, including one set
       // through LoaderTransaction, and starts nothing.
@@ -348,7 +348,7 @@ namespace Devart.Data.DB2
       return loaderTransaction;
     }
 
-    void BeginWrite(out DB2BulkCopy bulkCopy, out Db2Transaction transaction)
+    void BeginWrite(out DB2BulkCopy bulkCopy, out DB2Transaction transaction)
     {
       transaction = GetTransaction();
 
@@ -380,13 +380,13 @@ namespace Devart.Data.DB2
     }
 
     /// <include file='doc/DB2Loader.xml' path='docs/item[@name="DB2Loader_Connection"]/*' />
-    public Db2Connection GetConnection()
+    public DB2Connection GetConnection()
     {
-      return (Db2Connection)(object)GetDbConnection();
+      return (DB2Connection)(object)GetDbConnection();
     }
 
     /// <include file='doc/DB2Loader.xml' path='docs/item[@name="DB2Loader_Connection_Set"]/*' />
-    public void SetConnection(Db2Connection value)
+    public void SetConnection(DB2Connection value)
     {
       base.SetConnection(value);
     }
@@ -475,7 +475,7 @@ namespace Devart.Data.DB2
     }
 
     /// <include file='doc/DB2Loader.xml' path='docs/item[@name="DB2Loader_Transaction"]/*' />
-    public Db2Transaction LoaderTransaction
+    public DB2Transaction LoaderTransaction
     {
       get { return loaderTransaction; }
       set

@@ -18,11 +18,11 @@ namespace Devart.Data.DB2
   [Designer("Devart.Data.DB2.Design.DB2CommandDesigner, Devart.Data.DB2.Design")]
   [LocalizedDescription("DbCommand_Description")]
   [DesignerSerializer("Devart.Data.DB2.Design.DB2CommandSerializer, Devart.Data.DB2.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
-  internal class Db2Command : DbCommandBase, ICloneable
+  public class DB2Command : DbCommandBase, ICloneable
   {
     private DB2ParameterBinding parameters;
-    private Db2Connection connection;
-    private Db2Transaction transaction;
+    private DB2Connection connection;
+    private DB2Transaction transaction;
     private DB2Statement currentStatement;
     private bool registerPending;
     private bool commandTimeoutSpecified;
@@ -30,38 +30,38 @@ namespace Devart.Data.DB2
     #region Constructors
 
     /// <summary>
-    /// Initializes a new instance of the Db2Command class.
+    /// Initializes a new instance of the DB2Command class.
     /// </summary>
-    public Db2Command() : base()
+    public DB2Command() : base()
     {
       registerPending = true;
       CommandType = CommandType.Text;
     }
 
     /// <summary>
-    /// Initialized a new instance of the Db2Command class with the text of the query.
+    /// Initialized a new instance of the DB2Command class with the text of the query.
     /// </summary>
     /// <param name="cmdText">The text of the query.</param>
-    public Db2Command(string cmdText) : this(cmdText, null, null)
+    public DB2Command(string cmdText) : this(cmdText, null, null)
     {
     }
 
     /// <summary>
-    /// Initialized a new instance of the Db2Command class with the text of the query and connection.
+    /// Initialized a new instance of the DB2Command class with the text of the query and connection.
     /// </summary>
     /// <param name="cmdText">The text of the query.</param>
-    /// <param name="connection">A Db2Connection that represents the connection to a data source.</param>
-    public Db2Command(string cmdText, Db2Connection connection) : this(cmdText, connection, null)
+    /// <param name="connection">A DB2Connection that represents the connection to a data source.</param>
+    public DB2Command(string cmdText, DB2Connection connection) : this(cmdText, connection, null)
     {
     }
 
     /// <summary>
-    /// Initialized a new instance of the Db2Command class with the text of the query, a Db2Connection, and transaction.
+    /// Initialized a new instance of the DB2Command class with the text of the query, a DB2Connection, and transaction.
     /// </summary>
     /// <param name="cmdText">The text of the query.</param>
-    /// <param name="connection">A Db2Connection that represents the connection to a data source.</param>
-    /// <param name="transaction">The Db2Transaction in which the Db2Command executes. </param>
-    public Db2Command(string cmdText, Db2Connection connection, Db2Transaction transaction)
+    /// <param name="connection">A DB2Connection that represents the connection to a data source.</param>
+    /// <param name="transaction">The DB2Transaction in which the DB2Command executes. </param>
+    public DB2Command(string cmdText, DB2Connection connection, DB2Transaction transaction)
       : this()
     {
       SetCommandText(cmdText);
@@ -191,12 +191,12 @@ namespace Devart.Data.DB2
     }
 
     ///<summary>
-    ///Creates a new instance of a DB2Parameter2 object.
+    ///Creates a new instance of a DB2Parameter object.
     ///</summary>
-    ///<returns>A DB2Parameter2 object.</returns>
-    public DB2Parameter2 NewParameter()
+    ///<returns>A DB2Parameter object.</returns>
+    public DB2Parameter NewParameter()
     {
-      return new DB2Parameter2();
+      return new DB2Parameter();
     }
 
     /// <summary>
@@ -318,7 +318,7 @@ namespace Devart.Data.DB2
         bool hostVarParameters = false;
         if (connection != null)
         {
-          DB2ConnectionStringBuilder2 options = connection.GetConnectionOptions() as DB2ConnectionStringBuilder2;
+          DB2ConnectionStringBuilder options = connection.GetConnectionOptions() as DB2ConnectionStringBuilder;
           if (options != null)
             hostVarParameters = options.GetHostVarParameters();
         }
@@ -375,7 +375,7 @@ namespace Devart.Data.DB2
             else
               paramInd = newParams.IndexOf(parameterName);
 
-            DB2Parameter2 param = null;
+            DB2Parameter param = null;
             if (paramInd == -1)
             {
               param = NewParameter();
@@ -449,7 +449,7 @@ namespace Devart.Data.DB2
       {
         for (int i = 0; i < GetParameters().Count; i++)
         {
-          DB2Parameter2 param = GetParameters().GetParameter(i);
+          DB2Parameter param = GetParameters().GetParameter(i);
           // Named parameters already present are unbound from this command, and their removal from
           // the new list is requested.
           if (param.ParameterName != "?" && newParams.Contains(param.ParameterName))
@@ -724,7 +724,7 @@ namespace Devart.Data.DB2
     private void PrepareCommand(DB2Statement handler)
     {
       handler.ClearParameters();
-      foreach (DB2Parameter2 parameter in GetParameters())
+      foreach (DB2Parameter parameter in GetParameters())
         handler.Parameters().Add(parameter.ToNativeParameter());
     }
 
@@ -736,7 +736,7 @@ namespace Devart.Data.DB2
     {
       for (int i = 0; i < GetParameters().Count; i++)
       {
-        DB2Parameter2 param = GetParameters().GetParameter(i);
+        DB2Parameter param = GetParameters().GetParameter(i);
         if (param.Direction == ParameterDirection.Output ||
           param.Direction == ParameterDirection.InputOutput ||
           param.Direction == ParameterDirection.ReturnValue)
@@ -761,9 +761,9 @@ namespace Devart.Data.DB2
     }
 
     /// <summary>
-    /// Returns the index of the DB2Parameter2 object with the specified name. If the object does not exist, -1 is returned
+    /// Returns the index of the DB2Parameter object with the specified name. If the object does not exist, -1 is returned
     /// </summary>
-    /// <returns>The index of the DB2Parameter2 object with the specified name</returns>
+    /// <returns>The index of the DB2Parameter object with the specified name</returns>
     private int IndexOfParameter(DB2ParameterBinding paramCollection, string name)
     {
       if (paramCollection == null)
@@ -780,14 +780,14 @@ namespace Devart.Data.DB2
     /// <summary>
     /// Creates a copy of the command.
     /// </summary>
-    public Db2Command CloneCommand()
+    public DB2Command CloneCommand()
     {
       // The copy shares the connection and duplicates each parameter. The transaction is not
       // copied, so the clone uses the connection's active transaction.
-      Db2Command cmd = new Db2Command();
+      DB2Command cmd = new DB2Command();
       cmd.SetCommandText(GetCommandText());
       cmd.CommandType = CommandType;
-      foreach (DB2Parameter2 param in GetParameters())
+      foreach (DB2Parameter param in GetParameters())
         cmd.GetParameters().AddParameter(param.Duplicate());
       cmd.SetConnection(GetConnection());
       cmd.UpdatedRowSource = UpdatedRowSource;
@@ -817,7 +817,7 @@ namespace Devart.Data.DB2
       // The text is stored first, and the parameters are then read from the server through the IBM
       // provider's DeriveParameters.
       SetCommandText(rawCommandText);
-      List<DB2Parameter2> paramList = new List<DB2Parameter2>();
+      List<DB2Parameter> paramList = new List<DB2Parameter>();
       try
       {
         // Without a connection the derived list is empty, so the parameters end up empty too.
@@ -831,7 +831,7 @@ namespace Devart.Data.DB2
             // The return value is left out, so only the procedure's declared arguments become
             // parameters.
             if (parameter.Direction != ParameterDirection.ReturnValue)
-              paramList.Add(new DB2Parameter2(parameter));
+              paramList.Add(new DB2Parameter(parameter));
           }
         }
       }
@@ -844,14 +844,14 @@ namespace Devart.Data.DB2
       if (AddToStatement)
       {
         DB2ParameterBinding newParams = new DB2ParameterBinding(null);
-        foreach (DB2Parameter2 parameter in paramList)
+        foreach (DB2Parameter parameter in paramList)
           newParams.AddParameter(parameter);
         SetParameters(newParams);
       }
       else
       {
         GetParameters().Clear();
-        foreach (DB2Parameter2 parameter in paramList)
+        foreach (DB2Parameter parameter in paramList)
           GetParameters().AddParameter(parameter);
       }
     }
@@ -900,24 +900,24 @@ namespace Devart.Data.DB2
     }
 
     /// <summary>
-    /// Gets the Db2Connection that this Db2Command uses.
+    /// Gets the DB2Connection that this DB2Command uses.
     /// </summary>
-    public Db2Connection GetConnection()
+    public DB2Connection GetConnection()
     {
-      return (Db2Connection)Connection;
+      return (DB2Connection)Connection;
     }
 
     /// <summary>
-    /// Sets the Db2Connection that this Db2Command uses.
+    /// Sets the DB2Connection that this DB2Command uses.
     /// </summary>
-    public void SetConnection(Db2Connection value)
+    public void SetConnection(DB2Connection value)
     {
       // The default timeout from the connection options applies only while no timeout has been set
       // on the command itself.
       Connection = value;
       if (!commandTimeoutSpecified && connection != null)
       {
-        DB2ConnectionStringBuilder2 options = connection.GetConnectionOptions() as DB2ConnectionStringBuilder2;
+        DB2ConnectionStringBuilder options = connection.GetConnectionOptions() as DB2ConnectionStringBuilder;
         if (options != null)
         {
           // The CommandTimeout setter marks the timeout as specified, so the flag is reset
@@ -959,7 +959,7 @@ namespace Devart.Data.DB2
         // Registration happens once per command: after the first non-null connection,
         // registerPending is false and later connections do not register it again.
         if (value != connection)
-          connection = (Db2Connection)value;
+          connection = (DB2Connection)value;
         if (connection != null && registerPending)
         {
           CommandRegistry.Register(connection.GetCommandPool().GetCommands(), this);
@@ -969,7 +969,7 @@ namespace Devart.Data.DB2
     }
 
     /// <summary>
-    /// Gets or sets the Db2Transaction in which the Db2Command executes.
+    /// Gets or sets the DB2Transaction in which the DB2Command executes.
     /// </summary>
     protected override DbTransaction DbTransaction
     {
@@ -987,8 +987,8 @@ namespace Devart.Data.DB2
       }
       set
       {
-        Db2Transaction dbTrans = value as Db2Transaction;
-        // Null clears the transaction; any non-null object that is not a Db2Transaction is
+        DB2Transaction dbTrans = value as DB2Transaction;
+        // Null clears the transaction; any non-null object that is not a DB2Transaction is
         // rejected.
         if (dbTrans == null && value != null)
           throw new ArgumentException("value");
@@ -998,17 +998,17 @@ namespace Devart.Data.DB2
     }
 
     /// <summary>
-    /// Gets the Db2Transaction in which the Db2Command executes.
+    /// Gets the DB2Transaction in which the DB2Command executes.
     /// </summary>
-    public Db2Transaction GetTransaction()
+    public DB2Transaction GetTransaction()
     {
-      return (Db2Transaction)Transaction;
+      return (DB2Transaction)Transaction;
     }
 
     /// <summary>
-    /// Sets the Db2Transaction in which the Db2Command executes.
+    /// Sets the DB2Transaction in which the DB2Command executes.
     /// </summary>
-    public void SetTransaction(Db2Transaction value)
+    public void SetTransaction(DB2Transaction value)
     {
       Transaction = value;
     }

@@ -16,9 +16,9 @@ namespace Devart.Data.DB2
 	[DbResDescriptionAttribute("DbCommandBuilder_Description")]
 	[DesignerAttribute("Devart.Data.DB2.Design.DB2CommandBuilderDesigner, Devart.Data.DB2.Design")]
 	[ToolboxItem(true)]
-	internal sealed class DB2CommandBuilder2 : DbCommandBuilderBase
+	public sealed class DB2CommandBuilder : DbCommandBuilderBase
 	{
-		public DB2CommandBuilder2() : base()
+		public DB2CommandBuilder() : base()
 		{
 			// The base constructor may register a finalizer; suppressing it here means disposal
 			// relies on explicit Dispose only.
@@ -32,7 +32,7 @@ namespace Devart.Data.DB2
 			UseOutputClause = false;
 		}
 
-		public DB2CommandBuilder2(DB2DataAdapter adapter) : this()
+		public DB2CommandBuilder(DB2DataAdapter adapter) : this()
 		{
 			SetDataAdapter(adapter);
 		}
@@ -48,7 +48,7 @@ namespace Devart.Data.DB2
 		{
 			// The cast throws InvalidCastException if the base builder hands over a parameter
 			// created by another provider.
-			DB2Parameter2 param = (DB2Parameter2)parameter;
+			DB2Parameter param = (DB2Parameter)parameter;
 			// The row is a schema table row, so each column read here is a schema attribute of the
 			// source column, not data.
 			param.IsNullable = Convert.ToBoolean(row[SchemaTableColumn.AllowDBNull]);
@@ -81,7 +81,7 @@ namespace Devart.Data.DB2
 		/// Clears and refreshes the parameters of the command.
 		/// </summary>
 		/// <param name="command">The command.</param>
-		public static void ResetCommand(Db2Command command)
+		public static void ResetCommand(DB2Command command)
 		{
 			CommonUtils.CheckNotNull(command, "command");
 
@@ -100,9 +100,9 @@ namespace Devart.Data.DB2
 		/// Gets the automatically generated insert command.
 		/// </summary>
 		/// <returns>The insert command.</returns>
-		public Db2Command GetInsertCommand()
+		public DB2Command GetInsertCommand()
 		{
-			return (Db2Command)base.GetInsertCommand();
+			return (DB2Command)base.GetInsertCommand();
 		}
 
 		/// <summary>
@@ -110,18 +110,18 @@ namespace Devart.Data.DB2
 		/// </summary>
 		/// <param name="useColumnsForParameterNames">If set to <c>true</c> [use columns for parameter names].</param>
 		/// <returns>The insert command.</returns>
-		public Db2Command GetInsertCommand(bool useColumnsForParameterNames)
+		public DB2Command GetInsertCommand(bool useColumnsForParameterNames)
 		{
-			return (Db2Command)base.GetInsertCommand(useColumnsForParameterNames);
+			return (DB2Command)base.GetInsertCommand(useColumnsForParameterNames);
 		}
 
 		/// <summary>
 		/// Gets the automatically generated update command.
 		/// </summary>
 		/// <returns>The update command.</returns>
-		public Db2Command GetUpdateCommand()
+		public DB2Command GetUpdateCommand()
 		{
-			return (Db2Command)base.GetUpdateCommand();
+			return (DB2Command)base.GetUpdateCommand();
 		}
 
 		/// <summary>
@@ -129,9 +129,9 @@ namespace Devart.Data.DB2
 		/// </summary>
 		/// <param name="useColumnsForParameterNames">If set to <c>true</c> [use columns for parameter names].</param>
 		/// <returns>The update command.</returns>
-		public Db2Command GetUpdateCommand(bool useColumnsForParameterNames)
+		public DB2Command GetUpdateCommand(bool useColumnsForParameterNames)
 		{
-			return (Db2Command)base.GetUpdateCommand(useColumnsForParameterNames);
+			return (DB2Command)base.GetUpdateCommand(useColumnsForParameterNames);
 		}
 
 		/// <summary>
@@ -140,18 +140,18 @@ namespace Devart.Data.DB2
 		/// <param name="tableNames">The table names.</param>
 		/// <param name="useColumnsForParameterNames">If set to <c>true</c> [use columns for parameter names].</param>
 		/// <returns>The insert command.</returns>
-		public Db2Command GetInsertCommand(string[] tableNames, bool useColumnsForParameterNames)
+		public DB2Command GetInsertCommand(string[] tableNames, bool useColumnsForParameterNames)
 		{
-			return (Db2Command)base.GetInsertCommand(tableNames, useColumnsForParameterNames);
+			return (DB2Command)base.GetInsertCommand(tableNames, useColumnsForParameterNames);
 		}
 
 		/// <summary>
 		/// Gets the automatically generated delete command.
 		/// </summary>
 		/// <returns>The delete command.</returns>
-		public Db2Command GetDeleteCommand()
+		public DB2Command GetDeleteCommand()
 		{
-			return (Db2Command)base.GetDeleteCommand();
+			return (DB2Command)base.GetDeleteCommand();
 		}
 
 		/// <summary>
@@ -159,9 +159,9 @@ namespace Devart.Data.DB2
 		/// </summary>
 		/// <param name="useColumnsForParameterNames">If set to <c>true</c> [use columns for parameter names].</param>
 		/// <returns>The delete command.</returns>
-		public Db2Command GetDeleteCommand(bool useColumnsForParameterNames)
+		public DB2Command GetDeleteCommand(bool useColumnsForParameterNames)
 		{
-			return (Db2Command)base.GetDeleteCommand(useColumnsForParameterNames);
+			return (DB2Command)base.GetDeleteCommand(useColumnsForParameterNames);
 		}
 
 		/// <summary>
@@ -170,18 +170,18 @@ namespace Devart.Data.DB2
 		/// <param name="tableNames">The table names.</param>
 		/// <param name="useColumnsForParameterNames">If set to <c>true</c> [use columns for parameter names].</param>
 		/// <returns>The update command.</returns>
-		public Db2Command GetUpdateCommand(string[] tableNames, bool useColumnsForParameterNames)
+		public DB2Command GetUpdateCommand(string[] tableNames, bool useColumnsForParameterNames)
 		{
-			return (Db2Command)base.GetUpdateCommand(tableNames, useColumnsForParameterNames);
+			return (DB2Command)base.GetUpdateCommand(tableNames, useColumnsForParameterNames);
 		}
 
 		/// <summary>
 		/// Gets the automatically generated select command.
 		/// </summary>
 		/// <returns>The select command.</returns>
-		public Db2Command GetSelectCommand()
+		public DB2Command GetSelectCommand()
 		{
-			return (Db2Command)base.GetSelectCommand();
+			return (DB2Command)base.GetSelectCommand();
 		}
 
 		/// <summary>
@@ -189,9 +189,9 @@ namespace Devart.Data.DB2
 		/// </summary>
 		/// <param name="useColumnsForParameterNames">If set to <c>true</c> [use columns for parameter names].</param>
 		/// <returns>The select command.</returns>
-		public Db2Command GetSelectCommand(bool useColumnsForParameterNames)
+		public DB2Command GetSelectCommand(bool useColumnsForParameterNames)
 		{
-			return (Db2Command)base.GetSelectCommand(useColumnsForParameterNames);
+			return (DB2Command)base.GetSelectCommand(useColumnsForParameterNames);
 		}
 
 		/// <summary>
@@ -200,9 +200,9 @@ namespace Devart.Data.DB2
 		/// <param name="tableNames">The table names.</param>
 		/// <param name="useColumnsForParameterNames">If set to <c>true</c> [use columns for parameter names].</param>
 		/// <returns>The delete command.</returns>
-		public Db2Command GetDeleteCommand(string[] tableNames, bool useColumnsForParameterNames)
+		public DB2Command GetDeleteCommand(string[] tableNames, bool useColumnsForParameterNames)
 		{
-			return (Db2Command)base.GetDeleteCommand(tableNames, useColumnsForParameterNames);
+			return (DB2Command)base.GetDeleteCommand(tableNames, useColumnsForParameterNames);
 		}
 
 		/// <summary>

@@ -28,12 +28,12 @@ namespace Devart.Data.DB2
     protected override ConnectionKey CreateCommand(string connectionString, ConnectionKey defaults) {
       // The returned builder is what the pool-options method and the sessions cast the key back
       // to, so every key must come from this method.
-      return new DB2ConnectionStringBuilder2(connectionString);
+      return new DB2ConnectionStringBuilder(connectionString);
     }
 
     /// <include file='doc/DB2ProviderFactory.xml' path='docs/item[@name="DB2ProviderFactory_CreateConnectionPoolWatcher"]/*' />
     protected override ConnectionPoolOptions CreateCommandInfo(ConnectionKey options) {
-      DB2ConnectionStringBuilder2 opts = (DB2ConnectionStringBuilder2)options;
+      DB2ConnectionStringBuilder opts = (DB2ConnectionStringBuilder)options;
       // A null result means no pool is used for these options. With pooling on, the minimum and
       // maximum pool size, connect timeout and lifetime come from the parsed options, while the
       // boolean flags are fixed.

@@ -25,7 +25,7 @@ namespace Devart.Data.DB2
     /// constructor line, a getter and a clause in IsSameOptions; without that clause, two strings
     /// that differ only in the new option would count as equal.
     /// </summary>
-    internal class DB2ConnectionStringBuilder2 : ConnectionKey
+    public class DB2ConnectionStringBuilder : ConnectionKey
     {
         /// <summary>
         /// Kept between 0 and maxPoolSize by the constructor checks; the default is 0.
@@ -141,117 +141,117 @@ namespace Devart.Data.DB2
         /// on a key that is already present, so a spelling listed twice would make type
         /// initialization fail and leave the class unusable.
         /// </summary>
-        static DB2ConnectionStringBuilder2()
+        static DB2ConnectionStringBuilder()
         {
             // Three spellings reach Connect Timeout: ConnectTimeout, Connect Timeout and
             // Connection Timeout.
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "ConnectTimeout", (object) "Connect Timeout");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Connect Timeout", (object) "Connect Timeout");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Connection Timeout", (object) "Connect Timeout");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Server", (object) "Server");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "ConnectTimeout", (object) "Connect Timeout");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Connect Timeout", (object) "Connect Timeout");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Connection Timeout", (object) "Connect Timeout");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Server", (object) "Server");
             // Data Source and Host are alternates for Server, so Host=x and Server=x end up in the
             // same server field.
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Data Source", (object) "Server");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Host", (object) "Server");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Enlist", (object) "Enlist");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Database", (object) "Database");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Password", (object) "Password");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Pwd", (object) "Password");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Persist Security Info", (object) "Persist Security Info");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "PersistSecurityInfo", (object) "Persist Security Info");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "User ID", (object) "User ID");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "UserID", (object) "User ID");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Data Source", (object) "Server");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Host", (object) "Server");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Enlist", (object) "Enlist");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Database", (object) "Database");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Password", (object) "Password");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Pwd", (object) "Password");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Persist Security Info", (object) "Persist Security Info");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "PersistSecurityInfo", (object) "Persist Security Info");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "User ID", (object) "User ID");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "UserID", (object) "User ID");
             // User ID has four spellings in all: User ID, UserID, User and UID.
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "User", (object) "User ID");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "UID", (object) "User ID");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Connection Lifetime", (object) "Connection Lifetime");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Max Pool Size", (object) "Max Pool Size");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Min Pool Size", (object) "Min Pool Size");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Pooling", (object) "Pooling");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Transaction Scope Local", (object) "Transaction Scope Local");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "TransactionScopeLocal", (object) "Transaction Scope Local");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "User", (object) "User ID");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "UID", (object) "User ID");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Connection Lifetime", (object) "Connection Lifetime");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Max Pool Size", (object) "Max Pool Size");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Min Pool Size", (object) "Min Pool Size");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Pooling", (object) "Pooling");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Transaction Scope Local", (object) "Transaction Scope Local");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "TransactionScopeLocal", (object) "Transaction Scope Local");
             // These keys are written in lower case, while the canonical value is Validate
             // Connection, the name the constructor passes.
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "validateconnection", (object) "Validate Connection");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "validate connection", (object) "Validate Connection");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Default Command Timeout", (object) "Default Command Timeout");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "validateconnection", (object) "Validate Connection");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "validate connection", (object) "Validate Connection");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Default Command Timeout", (object) "Default Command Timeout");
             // QueryTimeout and Query Timeout feed Default Command Timeout rather than a separate
             // field.
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "QueryTimeout", (object) "Default Command Timeout");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Query Timeout", (object) "Default Command Timeout");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "GuidMapping", (object) "GuidMapping");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "QueryTimeout", (object) "Default Command Timeout");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Query Timeout", (object) "Default Command Timeout");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "GuidMapping", (object) "GuidMapping");
             // Both spellings lead to GuidMapping, whose text ParseGuidMapping converts later.
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Guid Mapping", (object) "GuidMapping");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "initialization command", (object) "initialization command");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "initializationcommand", (object) "initializationcommand");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "runoncecommand", (object) "run once command");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "run once command", (object) "run once command");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "ConnStrPwdEncrypt", (object) "ConnStrPwdEncrypt");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "EnsureDefaultDFRM", (object) "EnsureDefaultDFRM");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Guid Mapping", (object) "GuidMapping");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "initialization command", (object) "initialization command");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "initializationcommand", (object) "initializationcommand");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "runoncecommand", (object) "run once command");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "run once command", (object) "run once command");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "ConnStrPwdEncrypt", (object) "ConnStrPwdEncrypt");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "EnsureDefaultDFRM", (object) "EnsureDefaultDFRM");
             // The isolation level is kept as text in this class, not as an enum.
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "IsolationLevel", (object) "Isolation Level");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Isolation Level", (object) "Isolation Level");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "CurrentSchema", (object) "Current Schema");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Current Schema", (object) "Current Schema");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "CLISchema", (object) "CLISchema");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "SysSchema", (object) "SysSchema");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "DBName", (object) "DBName");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "TableType", (object) "TableType");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "SchemaList", (object) "SchemaList");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "MapDate", (object) "MapDate");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "MapTime", (object) "MapTime");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "MapTimestamp", (object) "MapTimestamp");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "StaticLatch", (object) "StaticLatch");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Graphic", (object) "Graphic");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "ConvertToLong", (object) "ConvertToLong");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Authentication", (object) "Authentication");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Instance", (object) "Instance");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Interrupt", (object) "Interrupt");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "ServerType", (object) "ServerType");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "HostVarParameters", (object) "HostVarParameters");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "ClientEncAlg", (object) "ClientEncAlg");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "DelimIdent", (object) "DelimIdent");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "IsolationLevel", (object) "Isolation Level");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Isolation Level", (object) "Isolation Level");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "CurrentSchema", (object) "Current Schema");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Current Schema", (object) "Current Schema");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "CLISchema", (object) "CLISchema");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "SysSchema", (object) "SysSchema");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "DBName", (object) "DBName");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "TableType", (object) "TableType");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "SchemaList", (object) "SchemaList");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "MapDate", (object) "MapDate");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "MapTime", (object) "MapTime");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "MapTimestamp", (object) "MapTimestamp");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "StaticLatch", (object) "StaticLatch");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Graphic", (object) "Graphic");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "ConvertToLong", (object) "ConvertToLong");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Authentication", (object) "Authentication");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Instance", (object) "Instance");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Interrupt", (object) "Interrupt");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "ServerType", (object) "ServerType");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "HostVarParameters", (object) "HostVarParameters");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "ClientEncAlg", (object) "ClientEncAlg");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "DelimIdent", (object) "DelimIdent");
             // The trusted context user ID and password each have three spellings, including the
             // short forms tcsuid and tcspwd.
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "TrustedContextSystemUserID", (object) "TrustedContextSystemUserID");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Trusted Context System User ID", (object) "TrustedContextSystemUserID");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "tcsuid", (object) "TrustedContextSystemUserID");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "TrustedContextSystemPassword", (object) "TrustedContextSystemPassword");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Trusted Context System Password", (object) "TrustedContextSystemPassword");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "tcspwd", (object) "TrustedContextSystemPassword");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "Security", (object) "Security");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "SSLClientKeystoredb", (object) "SSLClientKeystoredb");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "SSLClientKeystash", (object) "SSLClientKeystash");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "ConcurrentAccessResolution", (object) "ConcurrentAccessResolution");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "TrustedContextSystemUserID", (object) "TrustedContextSystemUserID");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Trusted Context System User ID", (object) "TrustedContextSystemUserID");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "tcsuid", (object) "TrustedContextSystemUserID");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "TrustedContextSystemPassword", (object) "TrustedContextSystemPassword");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Trusted Context System Password", (object) "TrustedContextSystemPassword");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "tcspwd", (object) "TrustedContextSystemPassword");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "Security", (object) "Security");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "SSLClientKeystoredb", (object) "SSLClientKeystoredb");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "SSLClientKeystash", (object) "SSLClientKeystash");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "ConcurrentAccessResolution", (object) "ConcurrentAccessResolution");
             // From here on several keys start in lower case while their canonical values start in
             // upper case; the constructor uses the upper-case form.
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "executionMode", (object) "ExecutionMode");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "captureMode", (object) "CaptureMode");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "pureQueryXML", (object) "PureQueryXML");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "traceFile", (object) "TraceFile");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "collection", (object) "Collection");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "rootPkgName", (object) "RootPkgName");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "CodePage", (object) "CodePage");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "WalletID", (object) "WalletID");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "WalletPwd", (object) "WalletPwd");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "StatementConcentrator", (object) "StatementConcentrator");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "DisableCursorHold", (object) "DisableCursorHold");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "RetrieveXmlInBinaryFormat", (object) "RetrieveXmlInBinaryFormat");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "DB2Explain", (object) "DB2Explain");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "ClientAccountingString", (object) "ClientAccountingString");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "ClientApplicationName", (object) "ClientApplicationName");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "ClientUserID", (object) "ClientUserID");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "ClientWorkstationName", (object) "ClientWorkstationName");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "ProgramId", (object) "ProgramId");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "ProgramName", (object) "ProgramName");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "SessionTimeZone", (object) "SessionTimeZone");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "executionMode", (object) "ExecutionMode");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "captureMode", (object) "CaptureMode");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "pureQueryXML", (object) "PureQueryXML");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "traceFile", (object) "TraceFile");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "collection", (object) "Collection");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "rootPkgName", (object) "RootPkgName");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "CodePage", (object) "CodePage");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "WalletID", (object) "WalletID");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "WalletPwd", (object) "WalletPwd");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "StatementConcentrator", (object) "StatementConcentrator");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "DisableCursorHold", (object) "DisableCursorHold");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "RetrieveXmlInBinaryFormat", (object) "RetrieveXmlInBinaryFormat");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "DB2Explain", (object) "DB2Explain");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "ClientAccountingString", (object) "ClientAccountingString");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "ClientApplicationName", (object) "ClientApplicationName");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "ClientUserID", (object) "ClientUserID");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "ClientWorkstationName", (object) "ClientWorkstationName");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "ProgramId", (object) "ProgramId");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "ProgramName", (object) "ProgramName");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "SessionTimeZone", (object) "SessionTimeZone");
             // This canonical name is the one the constructor passes when it calls
             // ParseFitHighPrecisionType.
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "FitHighPrecisionType", (object) "FitHighPrecisionType");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "TargetPrincipal", (object) "TargetPrincipal");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "RetryParameterBindingOnError", (object) "RetryParameterBindingOnError");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "ConnectNodeNumber", (object) "ConnectNodeNumber");
-            DB2ConnectionStringBuilder2.ConnectionKeywordMap.Add((object) "CurrentPackageSet", (object) "CurrentPackageSet");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "FitHighPrecisionType", (object) "FitHighPrecisionType");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "TargetPrincipal", (object) "TargetPrincipal");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "RetryParameterBindingOnError", (object) "RetryParameterBindingOnError");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "ConnectNodeNumber", (object) "ConnectNodeNumber");
+            DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "CurrentPackageSet", (object) "CurrentPackageSet");
         }
 
         /// <summary>
@@ -260,8 +260,8 @@ namespace Devart.Data.DB2
         /// constant. The range checks come last, so a failure in ParseGuidMapping or
         /// ParseFitHighPrecisionType throws before any of them.
         /// </summary>
-        public DB2ConnectionStringBuilder2(string connectionString)
-          : base(connectionString, DB2ConnectionStringBuilder2.ConnectionKeywordMap, false)
+        public DB2ConnectionStringBuilder(string connectionString)
+          : base(connectionString, DB2ConnectionStringBuilder.ConnectionKeywordMap, false)
         {
             // Each name passed below is one of the canonical values in ConnectionKeywordMap, never
             // an alternate spelling such as Pwd or UID.
@@ -286,12 +286,12 @@ namespace Devart.Data.DB2
             this.defaultCommandTimeout = this.a("Default Command Timeout", 30);
             // The default text binary16 goes through the same parser as user text, so it must stay
             // one of the accepted cases; binary16 and binary(16) give the same member.
-            this.guidMapping = DB2ConnectionStringBuilder2.ParseGuidMapping(this.b("GuidMapping", "binary16"));
+            this.guidMapping = DB2ConnectionStringBuilder.ParseGuidMapping(this.b("GuidMapping", "binary16"));
             // The default is built from the enum itself. FormatFitHighPrecisionType(UnInitialized)
             // gives UnInitialized through ToString, the parser lowers that to uninitialized, and
             // it maps back to UnInitialized. Renaming that member or dropping its case would break
             // the default.
-            this.fitHighPrecisionType = DB2ConnectionStringBuilder2.ParseFitHighPrecisionType(this.b("FitHighPrecisionType", DB2ConnectionStringBuilder2.FormatFitHighPrecisionType(DB2FitHighPrecisionType.UnInitialized)));
+            this.fitHighPrecisionType = DB2ConnectionStringBuilder.ParseFitHighPrecisionType(this.b("FitHighPrecisionType", DB2ConnectionStringBuilder.FormatFitHighPrecisionType(DB2FitHighPrecisionType.UnInitialized)));
             // ConnStrPwdEncrypt, DelimIdent and RetryParameterBindingOnError default to true; the
             // other flags in this block default to false.
             this.connStrPwdEncrypt = this.a("ConnStrPwdEncrypt", true);
@@ -375,7 +375,7 @@ namespace Devart.Data.DB2
         /// takes its fields from that text and runs every range check again. A null other throws
         /// NullReferenceException before any parsing.
         /// </summary>
-        public DB2ConnectionStringBuilder2(DB2ConnectionStringBuilder2 other)
+        public DB2ConnectionStringBuilder(DB2ConnectionStringBuilder other)
           : this(other.ToString())
         {
         }
@@ -389,7 +389,7 @@ namespace Devart.Data.DB2
         /// </summary>
         public override bool IsSameOptions(object obj)
         {
-            DB2ConnectionStringBuilder2 bx = obj as DB2ConnectionStringBuilder2;
+            DB2ConnectionStringBuilder bx = obj as DB2ConnectionStringBuilder;
             if (bx == null)
                 return false;
             // Password, trusted context password and wallet password are compared too, so two

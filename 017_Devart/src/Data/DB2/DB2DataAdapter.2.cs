@@ -7,9 +7,9 @@ using Devart.Common;
 namespace Devart.Data.DB2
 {
 	/// <summary>
-	/// Row-updating event data that exposes the command as a Db2Command.
+	/// Row-updating event data that exposes the command as a DB2Command.
 	/// </summary>
-	internal class DB2RowUpdatingArgs : RowUpdatingEventArgs
+	public class DB2RowUpdatingArgs : RowUpdatingEventArgs
 	{
 		public DB2RowUpdatingArgs(DataRow row, IDbCommand command, StatementType statementType, DataTableMapping tableMapping)
 			: base(row, command, statementType, tableMapping)
@@ -18,12 +18,12 @@ namespace Devart.Data.DB2
 		#region Properties
 
 		/// <summary>
-		/// The getter casts, so it throws if the base command is not a Db2Command.
+		/// The getter casts, so it throws if the base command is not a DB2Command.
 		/// </summary>
-		public Db2Command DB2Command
+		public DB2Command DB2Command
 		{
 			set { base.Command = value; }
-			get { return (Db2Command)base.Command; }
+			get { return (DB2Command)base.Command; }
 		}
 		#endregion
 	}
@@ -31,7 +31,7 @@ namespace Devart.Data.DB2
 	/// <summary>
 	/// Row-updated event data; the command is read-only here.
 	/// </summary>
-	internal class DB2RowUpdatedArgs : RowUpdatedEventArgs
+	public class DB2RowUpdatedArgs : RowUpdatedEventArgs
 	{
 		public DB2RowUpdatedArgs(DataRow row, IDbCommand command, StatementType statementType, DataTableMapping tableMapping)
 			: base(row, command, statementType, tableMapping)
@@ -40,9 +40,9 @@ namespace Devart.Data.DB2
 
 		#region Properties
 
-		public Db2Command DB2Command
+		public DB2Command DB2Command
 		{
-			get { return (Db2Command)base.Command; }
+			get { return (DB2Command)base.Command; }
 		}
 		#endregion
 	}

@@ -17,7 +17,7 @@ namespace Devart.Data.DB2
 	[DefaultEvent("RowUpdated")]
 	[DesignerSerializer("Devart.Data.DB2.Design.DB2DataAdapterSerializer, Devart.Data.DB2.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer")]
 	[DesignerAttribute("Devart.Data.DB2.Design.DB2DataAdapterDesigner, Devart.Data.DB2.Design")]
-	internal class DB2DataAdapter : BaseDataAdapter, IDbDataAdapter, IDataAdapter, ICloneable
+	public class DB2DataAdapter : BaseDataAdapter, IDbDataAdapter, IDataAdapter, ICloneable
 	{
 		#region Private vars
 
@@ -30,10 +30,10 @@ namespace Devart.Data.DB2
 		private static readonly object InternalRowUpdating = new object();
 		private static readonly object InternalRowUpdated = new object();
 
-		private Db2Command selectCommand;
-		private Db2Command insertCommand;
-		private Db2Command updateCommand;
-		private Db2Command deleteCommand;
+		private DB2Command selectCommand;
+		private DB2Command insertCommand;
+		private DB2Command updateCommand;
+		private DB2Command deleteCommand;
 
 		#endregion	
 
@@ -49,7 +49,7 @@ namespace Devart.Data.DB2
 		/// Initializes a new instance of the <see cref="DB2DataAdapter" /> class.
 		/// </summary>
 		/// <param name="selectCommand">The select command.</param>
-		public DB2DataAdapter(Db2Command selectCommand)
+		public DB2DataAdapter(DB2Command selectCommand)
 		{
 			this.SetSelectCommand(selectCommand);
 		}
@@ -61,7 +61,7 @@ namespace Devart.Data.DB2
 		/// <param name="connectionString">The connection string.</param>
 		public DB2DataAdapter(string selectCommandText, string connectionString)
 		{
-			this.SetSelectCommand(new Db2Command(selectCommandText, new Db2Connection(connectionString)));
+			this.SetSelectCommand(new DB2Command(selectCommandText, new DB2Connection(connectionString)));
 		}
 
 		/// <summary>
@@ -69,9 +69,9 @@ namespace Devart.Data.DB2
 		/// </summary>
 		/// <param name="selectCommandText">The select command text.</param>
 		/// <param name="selectConnection">The select connection.</param>
-		public DB2DataAdapter(string selectCommandText, Db2Connection selectConnection)
+		public DB2DataAdapter(string selectCommandText, DB2Connection selectConnection)
 		{
-			this.SetSelectCommand(new Db2Command(selectCommandText, selectConnection));
+			this.SetSelectCommand(new DB2Command(selectCommandText, selectConnection));
 		}
 		#endregion
 
@@ -145,7 +145,7 @@ namespace Devart.Data.DB2
 		{
 			DB2DataAdapter clone = new DB2DataAdapter();
 			if (this.GetSelectCommand() != null)
-				clone.SetSelectCommand((Db2Command)((ICloneable)this.GetSelectCommand()).Clone());
+				clone.SetSelectCommand((DB2Command)((ICloneable)this.GetSelectCommand()).Clone());
 			return clone;
 		}
 		#endregion
@@ -331,14 +331,14 @@ namespace Devart.Data.DB2
 			get { return GetSelectCommand(); }
 			// The cast throws if a command from another provider is assigned through the
 			// interface.
-			set { SetSelectCommand((Db2Command)value); }
+			set { SetSelectCommand((DB2Command)value); }
 		}
 
 		/// <summary>
 		/// Gets the command used to select records in the data source.
 		/// </summary>
 		/// <returns>The select command.</returns>
-		public Db2Command GetSelectCommand()
+		public DB2Command GetSelectCommand()
 		{
 			return selectCommand;
 		}
@@ -347,7 +347,7 @@ namespace Devart.Data.DB2
 		/// Sets the command used to select records in the data source.
 		/// </summary>
 		/// <param name="value">The select command.</param>
-		public void SetSelectCommand(Db2Command value)
+		public void SetSelectCommand(DB2Command value)
 		{
 			selectCommand = value;
 		}
@@ -355,14 +355,14 @@ namespace Devart.Data.DB2
 		IDbCommand IDbDataAdapter.InsertCommand
 		{
 			get { return GetInsertCommand(); }
-			set { SetInsertCommand((Db2Command)value); }
+			set { SetInsertCommand((DB2Command)value); }
 		}
 
 		/// <summary>
 		/// Gets the command used to insert new records into the data source.
 		/// </summary>
 		/// <returns>The insert command.</returns>
-		public Db2Command GetInsertCommand()
+		public DB2Command GetInsertCommand()
 		{
 			return insertCommand;
 		}
@@ -371,7 +371,7 @@ namespace Devart.Data.DB2
 		/// Sets the command used to insert new records into the data source.
 		/// </summary>
 		/// <param name="value">The insert command.</param>
-		public void SetInsertCommand(Db2Command value)
+		public void SetInsertCommand(DB2Command value)
 		{
 			insertCommand = value;
 		}
@@ -379,14 +379,14 @@ namespace Devart.Data.DB2
 		IDbCommand IDbDataAdapter.UpdateCommand
 		{
 			get { return GetUpdateCommand(); }
-			set { SetUpdateCommand((Db2Command)value); }
+			set { SetUpdateCommand((DB2Command)value); }
 		}
 
 		/// <summary>
 		/// Gets the command used to update records in the data source.
 		/// </summary>
 		/// <returns>The update command.</returns>
-		public Db2Command GetUpdateCommand()
+		public DB2Command GetUpdateCommand()
 		{
 			return updateCommand;
 		}
@@ -395,7 +395,7 @@ namespace Devart.Data.DB2
 		/// Sets the command used to update records in the data source.
 		/// </summary>
 		/// <param name="value">The update command.</param>
-		public void SetUpdateCommand(Db2Command value)
+		public void SetUpdateCommand(DB2Command value)
 		{
 			updateCommand = value;
 		}
@@ -403,14 +403,14 @@ namespace Devart.Data.DB2
 		IDbCommand IDbDataAdapter.DeleteCommand
 		{
 			get { return GetDeleteCommand(); }
-			set { SetDeleteCommand((Db2Command)value); }
+			set { SetDeleteCommand((DB2Command)value); }
 		}
 
 		/// <summary>
 		/// Gets the command used to delete records from the data source.
 		/// </summary>
 		/// <returns>The delete command.</returns>
-		public Db2Command GetDeleteCommand()
+		public DB2Command GetDeleteCommand()
 		{
 			return deleteCommand;
 		}
@@ -419,7 +419,7 @@ namespace Devart.Data.DB2
 		/// Sets the command used to delete records from the data source.
 		/// </summary>
 		/// <param name="value">The delete command.</param>
-		public void SetDeleteCommand(Db2Command value)
+		public void SetDeleteCommand(DB2Command value)
 		{
 			deleteCommand = value;
 		}

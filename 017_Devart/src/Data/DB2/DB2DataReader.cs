@@ -22,12 +22,12 @@ namespace Devart.Data.DB2
 	/// <summary>
 	/// Represents a way of reading a forward-only stream of rows from a DB2 database.
 	/// </summary>
-	internal partial class DB2DataReader : BaseDataReader, IDataReader
+	public partial class DB2DataReader : BaseDataReader, IDataReader
 	{
 		/* 
 		 Factory methods
 		*/
-		internal DB2DataReader(IBM.Data.DB2.DB2DataReader innerDataReader, DB2Statement statement, Db2Command command, bool internalConnection)
+		internal DB2DataReader(IBM.Data.DB2.DB2DataReader innerDataReader, DB2Statement statement, DB2Command command, bool internalConnection)
 			: base(CommandBehavior.Default)
 		{
 			// Every later call is delegated to this inner reader, and Close3 closes it.
@@ -173,11 +173,11 @@ namespace Devart.Data.DB2
 			}
 		}
 
-		internal Db2Connection GetContext() { return _connection; }
+		internal DB2Connection GetContext() { return _connection; }
 		/// <summary>
 		/// Returns null once Close3 has released the statement.
 		/// </summary>
-		internal Db2Command GetCommandAdapter() { return _statement != null ? _statement.Owner() : null; }
+		internal DB2Command GetCommandAdapter() { return _statement != null ? _statement.Owner() : null; }
 
 		protected override void PopulateSchemaTable(DataTable fillDataTable)
 		{

@@ -16,7 +16,7 @@ namespace Devart.Data.DB2
 	[ToolboxItem(typeof(DB2DataSetToolboxItem))]
 	[DesignerSerializer("Devart.Data.DB2.Design.DB2DataSetSerializer, Devart.Data.DB2.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
 	[DesignTimeVisible(true)]
-	internal class DB2DataSet : DbDataSet
+	public class DB2DataSet : DbDataSet
 	{
 		private bool _connectionsSpecified = false;
 
@@ -45,7 +45,7 @@ namespace Devart.Data.DB2
 		private bool ShouldSerializeConnections()
 		{
 			// The connection is written when it was set or when one exists.
-			return _connectionsSpecified || (Db2Connection != null);
+			return _connectionsSpecified || (DB2Connection != null);
 		}
 		#endregion
 
@@ -53,9 +53,9 @@ namespace Devart.Data.DB2
 		/// <summary>
 		/// The getter casts, so it throws if the stored connection is another type.
 		/// </summary>
-		public Db2Connection Db2Connection
+		public DB2Connection DB2Connection
 		{
-			get { return (Db2Connection)base.GetConnection(); }
+			get { return (DB2Connection)base.GetConnection(); }
 			set { base.SetConnection(value); }
 		}
 

@@ -15,7 +15,7 @@ namespace Devart.Data.DB2 {
 	[Serializable]
 	[ToolboxItemFilter("Devart.Data.DB2.DB2DataSet", ToolboxItemFilterType.Allow)]
 	[ToolboxItem(typeof(DB2DataSetComponent))]
-	internal class DB2DataSetComponent : DataSetComponentBase {
+	public class DB2DataSetComponent : DataSetComponentBase {
 		public DB2DataSetComponent() : base(typeof(DB2DataSet)) {}
 		/// <summary>
 		/// Serialization constructor; state is restored by Deserialize rather than by a base

@@ -17,7 +17,7 @@ namespace Devart.Data.DB2
 	[DesignTimeVisible(true)]
 	[Designer("Devart.Data.DB2.Design.DB2DataTableDesigner, Devart.Data.DB2.Design")]
 	[Serializable()]
-	internal class DB2DataTable : DbDataTable
+	public class DB2DataTable : DbDataTable
 	{
 		#region Constructors
 
@@ -32,21 +32,21 @@ namespace Devart.Data.DB2
 			TableName = tableName;
 		}
 
-		public DB2DataTable(Db2Command command) : this()
+		public DB2DataTable(DB2Command command) : this()
 		{
 			SelectCommand = command; 
 		}
 
-		public DB2DataTable(Db2Command command, Db2Connection connection) : this()
+		public DB2DataTable(DB2Command command, DB2Connection connection) : this()
 		{
 			SelectCommand = command;	
-			Db2Connection = connection; 
+			DB2Connection = connection; 
 		}
 
-		public DB2DataTable(string text, Db2Connection connection) : this()
+		public DB2DataTable(string text, DB2Connection connection) : this()
 		{
-			SelectCommand = new Db2Command(text, connection);
-			Db2Connection = connection; 
+			SelectCommand = new DB2Command(text, connection);
+			DB2Connection = connection; 
 		}
 
 		/// <summary>
@@ -54,8 +54,8 @@ namespace Devart.Data.DB2
 		/// </summary>
 		public DB2DataTable(string text, string connectionString) : this()
 		{
-			Db2Connection = new Db2Connection(connectionString);
-			SelectCommand = new Db2Command(text, Db2Connection); 
+			DB2Connection = new DB2Connection(connectionString);
+			SelectCommand = new DB2Command(text, DB2Connection); 
 		}
 		#endregion
 
@@ -82,7 +82,7 @@ namespace Devart.Data.DB2
 		/// </summary>
 		private bool ShouldSerializeConnection()
 		{
-			return _connectionSpecified || Db2Connection != null;
+			return _connectionSpecified || DB2Connection != null;
 		}
 		private bool ShouldSerializeSelectCommand()
 		{
@@ -153,7 +153,7 @@ namespace Devart.Data.DB2
 				iDataAdapter.Dispose();
 			}
 			iDataAdapter = new DB2DataAdapter();
-			iAdapter = new DB2CommandBuilder2((DB2DataAdapter)iDataAdapter);
+			iAdapter = new DB2CommandBuilder((DB2DataAdapter)iDataAdapter);
 			((DB2DataAdapter)iDataAdapter).AddInternalRowUpdatedHandler(new DB2RowUpdatedEventHandler(OnDB2RowUpdated));
 			((DB2DataAdapter)iDataAdapter).AddInternalRowUpdatingHandler(new DB2RowUpdatingEventHandler(OnDB2RowUpdating));
 			base.InitializeAdapter();
@@ -247,29 +247,29 @@ namespace Devart.Data.DB2
 
 		#region Properties
 
-		public Db2Connection Db2Connection
+		public DB2Connection DB2Connection
 		{
-			get { return (Db2Connection)base.Connection; }
+			get { return (DB2Connection)base.Connection; }
 			set { base.Connection = value; }
 		}
-		public new Db2Command SelectCommand
+		public new DB2Command SelectCommand
 		{
-			get { return (Db2Command)base.SelectCommand; }
+			get { return (DB2Command)base.SelectCommand; }
 			set { base.SelectCommand = value; }
 		}
-		public new Db2Command InsertCommand
+		public new DB2Command InsertCommand
 		{
-			get { return (Db2Command)base.InsertCommand; }
+			get { return (DB2Command)base.InsertCommand; }
 			set { base.InsertCommand = value; }
 		}
-		public new Db2Command UpdateCommand
+		public new DB2Command UpdateCommand
 		{
-			get { return (Db2Command)base.UpdateCommand; }
+			get { return (DB2Command)base.UpdateCommand; }
 			set { base.UpdateCommand = value; }
 		}
-		public new Db2Command DeleteCommand
+		public new DB2Command DeleteCommand
 		{
-			get { return (Db2Command)base.DeleteCommand; }
+			get { return (DB2Command)base.DeleteCommand; }
 			set { base.DeleteCommand = value; }
 		}
 		#endregion

@@ -9,36 +9,36 @@ namespace Devart.Data.DB2
   using global::Devart.Common;
   using global::Devart.Data.DB2.Devart.Data.Keywords;
 
-	#region DB2DbScript
+	#region DB2Script
 
   [global::Devart.Common.Devart.Data.InternalHelpers.LocalizedDescription("DbScript_Description")]
   [ToolboxItem(true)]
   [Designer("Devart.Data.DB2.Design.DB2ScriptDesigner, Devart.Data.DB2.Design")]
   [DesignerSerializer("Devart.Data.DB2.Design.DB2ScriptSerializer, Devart.Data.DB2.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
-  internal partial class DB2DbScript : DbScript
+  public partial class DB2Script : DbScript
   {
 		#region Initialization
-		public DB2DbScript() : this((string)null, null) { }
+		public DB2Script() : this((string)null, null) { }
 
-		public DB2DbScript(string scriptText) : this(scriptText, null) { }
+		public DB2Script(string scriptText) : this(scriptText, null) { }
 
-		public DB2DbScript(string scriptText, Db2Connection connection) :
+		public DB2Script(string scriptText, DB2Connection connection) :
 		  base(new Lexer(scriptText, KeywordTable.QuoteCharTable, KeywordTable.Keywords, LexerOptions.ReplaceComments | LexerOptions.ReplaceDelimitedIdentifiers)) {
 			SetDB2Connection(connection);
 			SetScriptText(scriptText);
 		}
 
-		public DB2DbScript(Stream scriptStream) : this(scriptStream, null) {}
+		public DB2Script(Stream scriptStream) : this(scriptStream, null) {}
 
-		public DB2DbScript(TextReader scriptReader) : this(scriptReader, null) {}
+		public DB2Script(TextReader scriptReader) : this(scriptReader, null) {}
 
-		public DB2DbScript(Stream scriptStream, Db2Connection connection) :
+		public DB2Script(Stream scriptStream, DB2Connection connection) :
 		  base(new Lexer(new StreamReader(scriptStream, System.Text.Encoding.Default), KeywordTable.QuoteCharTable,
 			KeywordTable.Keywords, LexerOptions.ReplaceComments | LexerOptions.ReplaceDelimitedIdentifiers)) {
 			SetDB2Connection(connection);
 		}
 
-		public DB2DbScript(TextReader scriptReader, Db2Connection connection) :
+		public DB2Script(TextReader scriptReader, DB2Connection connection) :
 		  base(new Lexer(scriptReader, KeywordTable.QuoteCharTable, KeywordTable.Keywords, LexerOptions.ReplaceComments | LexerOptions.ReplaceDelimitedIdentifiers)) {
 			SetDB2Connection(connection);
 		}
@@ -48,7 +48,7 @@ namespace Devart.Data.DB2
 
 		protected override void OnConnectionChanged() {
 			if (!timeoutOverridden && DB2Connection() != null) {
-				DB2ConnectionStringBuilder2 options = DB2Connection().GetConnectionOptions() as DB2ConnectionStringBuilder2;
+				DB2ConnectionStringBuilder options = DB2Connection().GetConnectionOptions() as DB2ConnectionStringBuilder;
 				if (options != null) {
 					SetCommandTimeout(options.GetDefaultCommandTimeout());
 					timeoutOverridden = false;
@@ -56,11 +56,11 @@ namespace Devart.Data.DB2
 			}
 		}
 
-		public Db2Connection DB2Connection() {
-			return (Db2Connection)Connection();
+		public DB2Connection DB2Connection() {
+			return (DB2Connection)Connection();
 		}
 
-		public void SetDB2Connection(Db2Connection connection) {
+		public void SetDB2Connection(DB2Connection connection) {
 			SetConnection(connection);
 		}
 
@@ -78,7 +78,7 @@ namespace Devart.Data.DB2
 
 		protected override int DefaultCommandTimeout() {
 			if (DB2Connection() != null && DB2Connection().GetConnectionOptions() != null)
-				return ((DB2ConnectionStringBuilder2)DB2Connection().GetConnectionOptions()).GetDefaultCommandTimeout();
+				return ((DB2ConnectionStringBuilder)DB2Connection().GetConnectionOptions()).GetDefaultCommandTimeout();
 			return base.DefaultCommandTimeout();
 		}
 

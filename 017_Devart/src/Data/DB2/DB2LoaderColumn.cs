@@ -15,7 +15,7 @@ namespace Devart.Data.DB2
 	/// The converter lets a designer save each column as a call to the (string, Type) constructor.
 	/// </summary>
 	[TypeConverter(typeof(DB2LoaderColumnConverter))]
-	internal class DB2LoaderColumn : LoaderColumn
+	public class DB2LoaderColumn : LoaderColumn
 	{
 
 		// Fields

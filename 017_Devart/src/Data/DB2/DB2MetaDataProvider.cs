@@ -166,7 +166,7 @@ namespace Devart.Data.DB2
       string[] strArray = new string[4];
       if (restrictions != null)
         restrictions.CopyTo((Array) strArray, 0);
-      using (Db2Command command = (Db2Command) connection.CreateCommand())
+      using (DB2Command command = (DB2Command) connection.CreateCommand())
       {
         // An empty schema or name becomes a database null, which the procedure reads as no filter.
         // Any other value is unquoted first.
@@ -201,7 +201,7 @@ namespace Devart.Data.DB2
       string[] strArray = new string[4];
       if (restrictions != null)
         restrictions.CopyTo((Array) strArray, 0);
-      using (Db2Command command = (Db2Command) connection.CreateCommand())
+      using (DB2Command command = (DB2Command) connection.CreateCommand())
       {
         command.SetCommandText("CALL SYSIBM.SQLFUNCTIONCOLS(@CATALOG, @SCHEMA, @FUNCTION, @PARAMETER, NULL)");
         command.GetParameters().a("@CATALOG", (object) DB2MetaDataProvider.GetCatalogName(connection, strArray[0]));
@@ -238,7 +238,7 @@ namespace Devart.Data.DB2
     /// </summary>
     private static string GetCatalogName(DbConnection connection, string catalog)
     {
-      return catalog == null || catalog == connection.Database && ((Db2Connection) connection).GetServerType() != "AS" ? (string) null : (!catalog.StartsWith("\"") ? catalog.ToUpper() : catalog);
+      return catalog == null || catalog == connection.Database && ((DB2Connection) connection).GetServerType() != "AS" ? (string) null : (!catalog.StartsWith("\"") ? catalog.ToUpper() : catalog);
     }
   }
 }

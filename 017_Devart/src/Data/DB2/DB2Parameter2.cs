@@ -12,7 +12,7 @@ namespace Devart.Data.DB2
 	/// Represents a parameter to a DB2 command and optionally its mapping to DataSet. 
 	/// </summary>
 	[TypeConverter(typeof(DB2ParameterConverter))]
-	internal class DB2Parameter2 : DbParameterBase, IDbDataParameter, IDataParameter, ICloneable
+	public class DB2Parameter : DbParameterBase, IDbDataParameter, IDataParameter, ICloneable
 	{
 		#region Internal properties
 		/// <summary>
@@ -29,9 +29,9 @@ namespace Devart.Data.DB2
 		#endregion
 		#region Constructors
 		/// <summary>
-		/// Initializes a new instance of the <see cref="DB2Parameter2"/> class.
+		/// Initializes a new instance of the <see cref="DB2Parameter"/> class.
 		/// </summary>
-		public DB2Parameter2()
+		public DB2Parameter()
 		{
 			adoParameter = new IBM.Data.DB2.DB2Parameter();
 			// New parameters start nullable and hold DBNull, not null, so an unset value is sent
@@ -41,34 +41,34 @@ namespace Devart.Data.DB2
 		}
 
 		/// <summary>
-		/// Initializes a new instance of the <see cref="DB2Parameter2"/> class.
+		/// Initializes a new instance of the <see cref="DB2Parameter"/> class.
 		/// </summary>
 		/// <param name="parameterName">Name of the parameter.</param>
 		/// <param name="type">The type.</param>
-		public DB2Parameter2(string parameterName, DB2Type type) : this()
+		public DB2Parameter(string parameterName, DB2Type type) : this()
 		{
 			ParameterName = parameterName;
 			SetDB2Type(type);
 		}
 
 		/// <summary>
-		/// Initializes a new instance of the <see cref="DB2Parameter2"/> class.
+		/// Initializes a new instance of the <see cref="DB2Parameter"/> class.
 		/// </summary>
 		/// <param name="parameterName">Name of the parameter.</param>
 		/// <param name="value">The value.</param>
-		public DB2Parameter2(string parameterName, object value) : this()
+		public DB2Parameter(string parameterName, object value) : this()
 		{
 			ParameterName = parameterName;
 			Value = value;
 		}
 
 		/// <summary>
-		/// Initializes a new instance of the <see cref="DB2Parameter2"/> class.
+		/// Initializes a new instance of the <see cref="DB2Parameter"/> class.
 		/// </summary>
 		/// <param name="parameterName">Name of the parameter.</param>
 		/// <param name="type">The type.</param>
 		/// <param name="size">The size.</param>
-		public DB2Parameter2(string parameterName, DB2Type type, int size) : this()
+		public DB2Parameter(string parameterName, DB2Type type, int size) : this()
 		{
 			ParameterName = parameterName;
 			SetDB2Type(type);
@@ -76,13 +76,13 @@ namespace Devart.Data.DB2
 		}
 
 		/// <summary>
-		/// Initializes a new instance of the <see cref="DB2Parameter2"/> class.
+		/// Initializes a new instance of the <see cref="DB2Parameter"/> class.
 		/// </summary>
 		/// <param name="parameterName">Name of the parameter.</param>
 		/// <param name="type">The type.</param>
 		/// <param name="size">The size.</param>
 		/// <param name="sourceColumn">The source column.</param>
-		public DB2Parameter2(string parameterName, DB2Type type, int size, string sourceColumn) : this()
+		public DB2Parameter(string parameterName, DB2Type type, int size, string sourceColumn) : this()
 		{
 			ParameterName = parameterName;
 			SetDB2Type(type);
@@ -91,7 +91,7 @@ namespace Devart.Data.DB2
 		}
 
 		/// <summary>
-		/// Initializes a new instance of the <see cref="DB2Parameter2"/> class.
+		/// Initializes a new instance of the <see cref="DB2Parameter"/> class.
 		/// </summary>
 		/// <param name="parameterName">Name of the parameter.</param>
 		/// <param name="type">The type.</param>
@@ -103,7 +103,7 @@ namespace Devart.Data.DB2
 		/// <param name="sourceColumn">The source column.</param>
 		/// <param name="sourceVersion">The source version.</param>
 		/// <param name="value">The value.</param>
-		public DB2Parameter2(string parameterName, DB2Type type, int size, ParameterDirection direction, bool isNullable, byte precision, byte scale, string sourceColumn, DataRowVersion sourceVersion, object value) : this()
+		public DB2Parameter(string parameterName, DB2Type type, int size, ParameterDirection direction, bool isNullable, byte precision, byte scale, string sourceColumn, DataRowVersion sourceVersion, object value) : this()
 		{
 			ParameterName = parameterName;
 			SetDB2Type(type);
@@ -118,7 +118,7 @@ namespace Devart.Data.DB2
 		}
 
 		/// <summary>
-		/// Initializes a new instance of the <see cref="DB2Parameter2"/> class.
+		/// Initializes a new instance of the <see cref="DB2Parameter"/> class.
 		/// </summary>
 		/// <param name="parameterName">Name of the parameter.</param>
 		/// <param name="type">The type.</param>
@@ -131,7 +131,7 @@ namespace Devart.Data.DB2
 		/// <param name="sourceVersion">The source version.</param>
 		/// <param name="sourceColumnNullMapping">if set to <c>true</c> [source column null mapping].</param>
 		/// <param name="value">The value.</param>
-		public DB2Parameter2(string parameterName, DB2Type type, int size, ParameterDirection direction, bool isNullable,
+		public DB2Parameter(string parameterName, DB2Type type, int size, ParameterDirection direction, bool isNullable,
 			byte precision, byte scale, string sourceColumn, DataRowVersion sourceVersion, bool sourceColumnNullMapping, object value) : this()
 		{
 			ParameterName = parameterName;
@@ -148,7 +148,7 @@ namespace Devart.Data.DB2
 			SourceColumnNullMapping = sourceColumnNullMapping;
 		}
 
-		internal DB2Parameter2(object adoParameter) : this()
+		internal DB2Parameter(object adoParameter) : this()
 		{
 			IBM.Data.DB2.DB2Parameter oledbParameter = (IBM.Data.DB2.DB2Parameter)adoParameter;
 
@@ -192,11 +192,11 @@ namespace Devart.Data.DB2
 		/// Creates a copy of this instance.
 		/// </summary>
 		/// <returns>The copy of the parameter.</returns>
-		public DB2Parameter2 Duplicate()
+		public DB2Parameter Duplicate()
 		{
 			// Makes a new wrapper with its own IBM parameter, so changing the copy's type or size
 			// does not affect the original; the value object is shared, not copied.
-			return new DB2Parameter2(ParameterName, GetDB2Type(), Size, Direction, IsNullable, Precision,
+			return new DB2Parameter(ParameterName, GetDB2Type(), Size, Direction, IsNullable, Precision,
 				Scale, SourceColumn, SourceVersion, SourceColumnNullMapping, Value);
 		}
 

@@ -5,12 +5,12 @@ using SR = Devart.Common.Devart.Data.DB2188717.d;
 namespace Devart.Data.DB2
 {
   /// <summary>
-  /// Wraps a native DB2 command built from a Db2Command and tracks whether it is prepared,
+  /// Wraps a native DB2 command built from a DB2Command and tracks whether it is prepared,
   /// registering it with the session while prepared if IsRegistered is true.
   /// </summary>
   internal class DB2Statement : IDisposable
   {
-    public DB2Statement(Db2Command cmd)
+    public DB2Statement(DB2Command cmd)
     {
       SetCommand(cmd);
     }
@@ -167,7 +167,7 @@ namespace Devart.Data.DB2
     }
     #region Helper methods
 
-    private void SetCommand(Db2Command cmd)
+    private void SetCommand(DB2Command cmd)
     {
       srccmd = cmd;
       byteStmt = CreateCommand(true);
@@ -261,7 +261,7 @@ namespace Devart.Data.DB2
       }
     }
 
-    protected internal Db2Command Owner
+    protected internal DB2Command Owner
     {
       get { return srccmd; }
     }
@@ -271,7 +271,7 @@ namespace Devart.Data.DB2
     private IBM.Data.DB2.DB2Command byteStmt;
     private bool isprepared = false;
     private ConnectionSession connection;
-    private Db2Command srccmd;
+    private DB2Command srccmd;
     #endregion
   }
 }

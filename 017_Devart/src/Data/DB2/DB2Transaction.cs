@@ -21,13 +21,13 @@ using Devart.Common.Devart.Data.InternalHelpers;
 namespace Devart.Data.DB2
 {
   /// <include file='doc/DB2Transaction.xml' path='docs/item[@name="DB2Transaction"]' />
-  internal class Db2Transaction : DbTransactionBase
+  public class DB2Transaction : DbTransactionBase
   {
     /// <summary>
     /// Owning wrapper connection. Null means detached, which is what IsDetached tests and what
     /// DoneTransaction sets.
     /// </summary>
-    private Db2Connection connection;
+    private DB2Connection connection;
     private IDbTransaction nativeTransaction;
     /// <summary>
     /// True from construction until Commit or Rollback completes without throwing. Dispose uses it
@@ -35,7 +35,7 @@ namespace Devart.Data.DB2
     /// </summary>
     private bool isActive;
 
-    internal Db2Transaction(Db2Connection connection, IDbTransaction nativeTransaction)
+    internal DB2Transaction(DB2Connection connection, IDbTransaction nativeTransaction)
     {
       // Only the native transaction is checked. A null connection argument produces a transaction
       // that reports IsDetached from the start.
@@ -309,14 +309,14 @@ namespace Devart.Data.DB2
     }
 
     /// <summary>
-    /// Specifies the <see cref="Db2Connection"/> object associated with the transaction.
+    /// Specifies the <see cref="DB2Connection"/> object associated with the transaction.
     /// </summary>
     /// <remarks>
     /// <para>
-    /// This is the same <see cref="Db2Connection"/> object used to create the <see cref="Db2Transaction"/>. 
+    /// This is the same <see cref="DB2Connection"/> object used to create the <see cref="DB2Transaction"/>. 
     /// </para>
     /// </remarks>
-    public Db2Connection GetProxyConnection()
+    public DB2Connection GetProxyConnection()
     {
       // Returns null once the transaction is detached.
       return connection;

@@ -397,7 +397,7 @@ namespace Devart.Data.DB2
     /// SYS* schemas; the zOS query lists every table creator. Trailing blanks from fixed-width
     /// catalog columns are trimmed.
     /// </summary>
-    internal static List<string> GetSchemaNames(Db2Connection connection)
+    internal static List<string> GetSchemaNames(DB2Connection connection)
     {
       List<string> schemaNames = new List<string>();
 
@@ -420,7 +420,7 @@ namespace Devart.Data.DB2
       return schemaNames;
     }
 
-    internal static string GetCurrentSchema(Db2Connection connection)
+    internal static string GetCurrentSchema(DB2Connection connection)
     {
       using (IDbCommand cmd = connection.CreateCommand())
       {
@@ -440,7 +440,7 @@ namespace Devart.Data.DB2
 
       if (connection != null)
       {
-        ServerKind variant = ParseServerType(((Db2Connection)connection).GetServerType());
+        ServerKind variant = ParseServerType(((DB2Connection)connection).GetServerType());
 
         string sql;
         if (variant == ServerKind.iSeries)
@@ -493,7 +493,7 @@ namespace Devart.Data.DB2
           ORDER BY TABNAME";
           }
         }
-        using (DB2DataReader reader = new Db2Command(sql, (Db2Connection)connection).ExecuteDb2Reader())
+        using (DB2DataReader reader = new DB2Command(sql, (DB2Connection)connection).ExecuteDb2Reader())
         {
           while (reader.Read())
           {
@@ -519,7 +519,7 @@ namespace Devart.Data.DB2
 
       if (connection != null)
       {
-        ServerKind variant = ParseServerType(((Db2Connection)connection).GetServerType());
+        ServerKind variant = ParseServerType(((DB2Connection)connection).GetServerType());
 
         string sql;
         if (variant == ServerKind.iSeries)
@@ -588,7 +588,7 @@ namespace Devart.Data.DB2
                   ORDER BY ROUTINENAME, ROUTINEID";
           }
         }
-        using (DB2DataReader reader = new Db2Command(sql, (Db2Connection)connection).ExecuteDb2Reader())
+        using (DB2DataReader reader = new DB2Command(sql, (DB2Connection)connection).ExecuteDb2Reader())
         {
           while (reader.Read())
           {

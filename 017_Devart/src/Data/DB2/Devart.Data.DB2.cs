@@ -29,21 +29,21 @@ using IBM.Data.DB2;
 	[ToolboxItem(true)]
 	[LocalizedDescription("DbConnection_Description")]
 	[Designer("Devart.Data.DB2.Design.DB2ConnectionDesigner, Devart.Data.DB2.Design")]
-internal partial class Db2Connection : ConnectionOptions, IDbConnection, IDisposable, ICloneable
+public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposable, ICloneable
 {
 		/// <summary>
 		/// The type's license is checked here only at design time; at run time the check happens in
 		/// OpenConnection instead.
 		/// </summary>
-		public Db2Connection() : base((ConnectionOptions2) DB2ConnectionFactory.Instance2)
+		public DB2Connection() : base((ConnectionOptions2) DB2ConnectionFactory.Instance2)
 		{
 			if (LicenseManager.UsageMode == LicenseUsageMode.Designtime)
 			{
-				LicenseManager.IsValid(typeof(Db2Connection));
+				LicenseManager.IsValid(typeof(DB2Connection));
 			}
 		}
 
-		public Db2Connection(string connectionString)
+		public DB2Connection(string connectionString)
 			: this()
 		{
 			ConnectionString = connectionString;
@@ -53,7 +53,7 @@ internal partial class Db2Connection : ConnectionOptions, IDbConnection, IDispos
 		/// Copy constructor used by CloneConnection; the source connection is handed to the base
 		/// constructor.
 		/// </summary>
-		internal Db2Connection(Db2Connection connection)
+		internal DB2Connection(DB2Connection connection)
 			: base(connection)
 		{
 		}
@@ -61,7 +61,7 @@ internal partial class Db2Connection : ConnectionOptions, IDbConnection, IDispos
 		public static void ClearPool()
 			=> DB2ConnectionFactory.Instance2.c();
 
-		public static void ReturnToPool(Db2Connection connection)
+		public static void ReturnToPool(DB2Connection connection)
 			=> DB2ConnectionFactory.Instance2.b(connection);
 
 		public override void OpenConnection()
@@ -90,13 +90,13 @@ internal partial class Db2Connection : ConnectionOptions, IDbConnection, IDispos
 		IDbCommand IDbConnection.CreateCommand()
 			=> CreateDbCommand();
 
-		public Db2Command CreateDB2Command()
-			=> (Db2Command)CreateDbCommand();
+		public DB2Command CreateDB2Command()
+			=> (DB2Command)CreateDbCommand();
 
 		protected override DbCommand CreateDbCommand()
 		{
-			Db2Command command = (Db2Command)base.CreateDbCommand();
-			DB2ConnectionStringBuilder2 builder = GetConnectionStringBuilder();
+			DB2Command command = (DB2Command)base.CreateDbCommand();
+			DB2ConnectionStringBuilder builder = GetConnectionStringBuilder();
 			// The builder can be null before a connection string is set, and the command then
 			// keeps its default timeout.
 			if (builder != null)
@@ -139,7 +139,7 @@ internal partial class Db2Connection : ConnectionOptions, IDbConnection, IDispos
 		protected override DbTransaction BeginDbTransaction(IsolationLevel il)
 			=> BeginTransactionCore(il);
 
-		private Db2Transaction BeginTransactionCore(IsolationLevel isolationLevel)
+		private DB2Transaction BeginTransactionCore(IsolationLevel isolationLevel)
 		{
 			try
 			{
@@ -154,7 +154,7 @@ internal partial class Db2Connection : ConnectionOptions, IDbConnection, IDispos
 				// The transaction is created between paired base.a and base.b calls with the same
 				// state-change value, and handlers a and b are attached to its start and end.
 				base.a(ConnectionStateChange.a);
-				currentTransaction = new Db2Transaction(this, nativeTransaction);
+				currentTransaction = new DB2Transaction(this, nativeTransaction);
 				base.b(ConnectionStateChange.a);
 				currentTransaction.a(new TransactionStartHandler(a));
 				currentTransaction.a(new TransactionEndHandler(b));
@@ -171,10 +171,10 @@ internal partial class Db2Connection : ConnectionOptions, IDbConnection, IDispos
 		/// <summary>
 		/// Defaults to ReadCommitted isolation.
 		/// </summary>
-		public Db2Transaction BeginDB2Transaction()
+		public DB2Transaction BeginDB2Transaction()
 			=> BeginDB2TransactionLevel(IsolationLevel.ReadCommitted);
 
-		public Db2Transaction BeginDB2TransactionLevel(IsolationLevel il)
+		public DB2Transaction BeginDB2TransactionLevel(IsolationLevel il)
 		{
 			using (ax().a(true))
 			{
@@ -186,7 +186,7 @@ internal partial class Db2Connection : ConnectionOptions, IDbConnection, IDispos
 				{
 					try
 					{
-						return (Db2Transaction)BeginTransaction(il);
+						return (DB2Transaction)BeginTransaction(il);
 					}
 					catch (Exception e)
 					{
@@ -230,7 +230,7 @@ internal partial class Db2Connection : ConnectionOptions, IDbConnection, IDispos
 			}
 		}
 
-		internal void ReleaseTransaction(Db2Transaction transaction)
+		internal void ReleaseTransaction(DB2Transaction transaction)
 		{
 			// Clears only when the given transaction is still current, so a stale transaction
 			// ending late cannot clear a newer one.
@@ -262,7 +262,7 @@ internal partial class Db2Connection : ConnectionOptions, IDbConnection, IDispos
 		{
 			// allowExceptions is false, so a failed lookup returns null and is turned into an
 			// ArgumentException here.
-			License license = ConnectionLicenseProvider.a().GetLicense(LicenseManager.CurrentContext, typeof(Db2Connection), this, false);
+			License license = ConnectionLicenseProvider.a().GetLicense(LicenseManager.CurrentContext, typeof(DB2Connection), this, false);
 			if (license == null)
 			{
 				throw new ArgumentException(ByteArrayDecoder.b(new byte[]
@@ -297,15 +297,15 @@ internal partial class Db2Connection : ConnectionOptions, IDbConnection, IDispos
 		object ICloneable.Clone()
 			=> CloneConnection();
 
-		public Db2Connection CloneConnection()
-			=> new Db2Connection(this);
+		public DB2Connection CloneConnection()
+			=> new DB2Connection(this);
 
 		protected override DbProviderFactory GetProviderFactory()
 			=> DB2Provider.sc;
 
 		public string GetUserId()
 		{
-			DB2ConnectionStringBuilder2 builder = GetConnectionStringBuilder();
+			DB2ConnectionStringBuilder builder = GetConnectionStringBuilder();
 			// An empty string, not null, is returned when no builder exists; GetPassword and
 			// GetServer follow the same rule.
 			if (builder == null)
@@ -328,7 +328,7 @@ internal partial class Db2Connection : ConnectionOptions, IDbConnection, IDispos
 
 		public string GetPassword()
 		{
-			DB2ConnectionStringBuilder2 builder = GetConnectionStringBuilder();
+			DB2ConnectionStringBuilder builder = GetConnectionStringBuilder();
 			if (builder == null)
 			{
 				return "";
@@ -361,7 +361,7 @@ internal partial class Db2Connection : ConnectionOptions, IDbConnection, IDispos
 
 		public string GetServer()
 		{
-			DB2ConnectionStringBuilder2 builder = GetConnectionStringBuilder();
+			DB2ConnectionStringBuilder builder = GetConnectionStringBuilder();
 			if (builder == null)
 			{
 				return "";
@@ -398,7 +398,7 @@ internal partial class Db2Connection : ConnectionOptions, IDbConnection, IDispos
 			{
 				return session.GetDatabaseName();
 			}
-			DB2ConnectionStringBuilder2 builder = GetConnectionStringBuilder();
+			DB2ConnectionStringBuilder builder = GetConnectionStringBuilder();
 			if (builder == null)
 			{
 				return "";
@@ -422,7 +422,7 @@ internal partial class Db2Connection : ConnectionOptions, IDbConnection, IDispos
 		{
 			// Connect Timeout falls back to 15 both when no builder exists and when the builder
 			// has no value.
-			DB2ConnectionStringBuilder2 builder = GetConnectionStringBuilder();
+			DB2ConnectionStringBuilder builder = GetConnectionStringBuilder();
 			if (builder != null)
 			{
 				return builder.a("Connect Timeout", 15);
@@ -549,11 +549,11 @@ internal partial class Db2Connection : ConnectionOptions, IDbConnection, IDispos
 		public void RemoveErrorHandler(ConnectionErrorHandler handler)
 			=> Events.RemoveHandler(ErrorEventKey, handler);
 
-		internal Db2Transaction GetCurrentTransaction()
+		internal DB2Transaction GetCurrentTransaction()
 			=> currentTransaction;
 
-		private DB2ConnectionStringBuilder2 GetConnectionStringBuilder()
-			=> (DB2ConnectionStringBuilder2)al();
+		private DB2ConnectionStringBuilder GetConnectionStringBuilder()
+			=> (DB2ConnectionStringBuilder)al();
 
 		internal ConnectionSession GetNativeConnection()
 		{
@@ -565,10 +565,10 @@ internal partial class Db2Connection : ConnectionOptions, IDbConnection, IDispos
 			return session;
 		}
 
-		internal Db2Command GetCurrentCommand()
+		internal DB2Command GetCurrentCommand()
 			=> currentCommand;
 
-		internal void SetCurrentCommand(Db2Command command)
+		internal void SetCurrentCommand(DB2Command command)
 		{
 			// Writes are serialized on the static CommandLock, which every connection instance
 			// shares.
@@ -609,7 +609,7 @@ internal partial class Db2Connection : ConnectionOptions, IDbConnection, IDispos
 		/// DB2Initializer.a runs once, before the first instance is created or a static member is
 		/// used.
 		/// </summary>
-		static Db2Connection()
+		static DB2Connection()
 		{
 			DB2Initializer.a();
 		}

@@ -173,7 +173,7 @@ public class DB2ConnectionManager : Common.CommonConnectionManager
     {
         // Uses the builder's full string, password included, not the stripped ConnectionString.
         // The connection is returned unopened.
-        return new Db2Connection(connStrBuilder.ConnectionString);
+        return new DB2Connection(connStrBuilder.ConnectionString);
     }
 
     /// <summary>

@@ -28,10 +28,10 @@ namespace Devart.SSIS.DB2
     public override void ProvideComponentProperties()
     {
       base.ProvideComponentProperties();
-      DB2BulkLoader defaultLoader = null;
+      DB2Loader defaultLoader = null;
       try
       {
-        defaultLoader = new DB2BulkLoader();
+        defaultLoader = new DB2Loader();
       }
       catch
       {
@@ -90,7 +90,7 @@ namespace Devart.SSIS.DB2
 
       // Table and column names are quoted as needed so that the loader's column names match the
       // names used in SetValue.
-      DB2BulkLoader ibmLoader = new DB2BulkLoader(DB2Utils.QuoteIfNeed(tableName), (Db2Connection)connection, loaderOptions);
+      DB2Loader ibmLoader = new DB2Loader(DB2Utils.QuoteIfNeed(tableName), (DB2Connection)connection, loaderOptions);
       ibmLoader.SetBatchSize((int)this.ComponentMetaData.CustomPropertyCollection["BatchSize"].Value);
       ibmLoader.SetTimeout((int)this.ComponentMetaData.CustomPropertyCollection["Timeout"].Value);
       for (int i = 0; i < columnsInfo.Length; i++)
@@ -131,7 +131,7 @@ namespace Devart.SSIS.DB2
                 i++;
                 // After every BatchSize rows the batch counter advances and the in-batch count
                 // restarts, e.g. with BatchSize 100, row 250 lies in batch 2 at position 50.
-                if (((DB2BulkLoader)loader).GetBatchSize() > 0 && i >= ((DB2BulkLoader)loader).GetBatchSize())
+                if (((DB2Loader)loader).GetBatchSize() > 0 && i >= ((DB2Loader)loader).GetBatchSize())
                 {
                   currentBridge++;
                   i = 0;
@@ -223,7 +223,7 @@ namespace Devart.SSIS.DB2
                 {
                   // An error matches a row when its in-batch number plus the rows in earlier
                   // batches equals the row's 1-based position.
-                  if (err.MajorVersion() + currentBridge * ((DB2BulkLoader)loader).GetBatchSize() == buffer.CurrentRow + 1)
+                  if (err.MajorVersion() + currentBridge * ((DB2Loader)loader).GetBatchSize() == buffer.CurrentRow + 1)
                   {
                     error = err;
                     break;

@@ -81,7 +81,7 @@ namespace Devart.SSIS.DB2
 		public override DataTable GetSchemaTable(string commandText, IDbConnection connection, bool isTable)
 		{
 			DataTable result = null;
-			Db2Command command = new Db2Command(commandText, (Db2Connection)connection);
+			DB2Command command = new DB2Command(commandText, (DB2Connection)connection);
 			command.CommandType = (isTable ? CommandType.TableDirect : CommandType.Text);
 			using (DB2DataReader reader = command.ExecuteReaderWithBehavior(CommandBehavior.KeyInfo | CommandBehavior.SchemaOnly))
 			{

@@ -32,9 +32,9 @@ internal class DB2SourceDesigner : Common.Design.ConnectionManagerEditor
     public override Devart.Common.BaseDataAdapter CreateConnection(IDbConnection connection)
     {
         // The editor's command text is first expanded against the current package variables by
-        // queryBuilder. The cast means only a Db2Connection is accepted; any other IDbConnection
+        // queryBuilder. The cast means only a DB2Connection is accepted; any other IDbConnection
         // throws InvalidCastException.
-        return new Data.DB2.DB2DataAdapter(queryBuilder.Build(commandText, GetVariables()), (Data.DB2.Db2Connection)connection);
+        return new Data.DB2.DB2DataAdapter(queryBuilder.Build(commandText, GetVariables()), (Data.DB2.DB2Connection)connection);
     }
 
     /// <summary>
@@ -50,7 +50,7 @@ internal class DB2SourceDesigner : Common.Design.ConnectionManagerEditor
             bool allSchemas = allSchemasCheckBox.Checked;
             // The server kind is read from the live connection, so the catalog used always matches
             // the server actually connected to.
-            Data.DB2.ServerKind serverKind = Data.DB2.DB2Utils.ParseServerType(((Data.DB2.Db2Connection)connection).GetServerType());
+            Data.DB2.ServerKind serverKind = Data.DB2.DB2Utils.ParseServerType(((Data.DB2.DB2Connection)connection).GetServerType());
             string query;
             // ISeries servers are read from QSYS2.SYSTABLES. In all-schemas mode it drops rows
             // flagged SYSTEM_TABLE = 'N' is not met and skips a fixed list of system schemas.
@@ -87,7 +87,7 @@ internal class DB2SourceDesigner : Common.Design.ConnectionManagerEditor
 
             // Every query above must return schema, name and type in that column order, because
             // the loop below reads them by ordinal 0, 1 and 2.
-            Data.DB2.Db2Command command = new Data.DB2.Db2Command(query, (Data.DB2.Db2Connection)connection);
+            Data.DB2.DB2Command command = new Data.DB2.DB2Command(query, (Data.DB2.DB2Connection)connection);
             using (Data.DB2.DB2DataReader reader = command.ExecuteDb2Reader())
             {
                 while (reader.Read())
@@ -131,7 +131,7 @@ internal class DB2SourceDesigner : Common.Design.ConnectionManagerEditor
         if (connection != null)
         {
             string schemaFilter = allSchemasCheckBox.Checked ? "%" : string.Empty;
-            foreach (DataRow row in ((Data.DB2.Db2Connection)connection).GetSchema("Columns", new[] { connection.Database, schemaFilter }).Rows)
+            foreach (DataRow row in ((Data.DB2.DB2Connection)connection).GetSchema("Columns", new[] { connection.Database, schemaFilter }).Rows)
             {
                 // The `as string` casts turn DBNull or non-string cells into null instead of
                 // throwing.

@@ -416,7 +416,7 @@ namespace Devart.Data.DB2.Devart.Data.Keywords
       }
     }
 
-    internal static List<string> GetSchemaNames(Db2Connection connection)
+    internal static List<string> GetSchemaNames(DB2Connection connection)
     {
       List<string> strs = new List<string>();
       List<string> result;
@@ -448,7 +448,7 @@ namespace Devart.Data.DB2.Devart.Data.Keywords
       return result;
     }
 
-    internal static string GetCurrentSchema(Db2Connection connection)
+    internal static string GetCurrentSchema(DB2Connection connection)
     {
       using (IDbCommand cmd = connection.CreateCommand())
       {
@@ -469,7 +469,7 @@ namespace Devart.Data.DB2.Devart.Data.Keywords
       list.Clear();
       if (connection != null)
       {
-        SQLDialectType dialectType = ParseServerType(((Db2Connection)connection).ServerType);
+        SQLDialectType dialectType = ParseServerType(((DB2Connection)connection).ServerType);
         string commandText;
         if (dialectType == SQLDialectType.AS)
         {
@@ -513,7 +513,7 @@ namespace Devart.Data.DB2.Devart.Data.Keywords
                           "          ORDER BY TABNAME";
         }
 
-        Db2Command cmd = new Db2Command(commandText, (Db2Connection)connection);
+        DB2Command cmd = new DB2Command(commandText, (DB2Connection)connection);
 
         using (DB2DataReader reader = cmd.ExecuteDb2Reader())
           while (reader.Read())
@@ -534,7 +534,7 @@ namespace Devart.Data.DB2.Devart.Data.Keywords
       list.Clear();
       if (connection != null)
       {
-        SQLDialectType dialectType = ParseServerType(((Db2Connection)connection).ServerType);
+        SQLDialectType dialectType = ParseServerType(((DB2Connection)connection).ServerType);
         string commandText;
         if (dialectType == SQLDialectType.AS)
         {
@@ -594,7 +594,7 @@ namespace Devart.Data.DB2.Devart.Data.Keywords
                   ORDER BY ROUTINENAME, ROUTINEID";
         }
 
-        Db2Command cmd = new Db2Command(commandText, (Db2Connection)connection);
+        DB2Command cmd = new DB2Command(commandText, (DB2Connection)connection);
 
         using (DB2DataReader reader = cmd.ExecuteDb2Reader())
           while (reader.Read())
