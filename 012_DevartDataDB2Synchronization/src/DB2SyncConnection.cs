@@ -224,9 +224,9 @@ namespace Devart.Data.DB2.Synchronization
         {
             type = columnDesc["type_name"].ToString();
             // Null catalog values become 0; the casts assume SQLCOLUMNS returns int and short for
-            // these columns.
+            // these columns. Precision is COLUMN_SIZE (NUM_PREC_RADIX is only the radix, 10 or 2).
             length = columnDesc.IsNull("char_octet_length") ? 0 : (int)columnDesc["char_octet_length"];
-            precision = columnDesc.IsNull("num_prec_radix") ? 0 : (short)columnDesc["num_prec_radix"];
+            precision = columnDesc.IsNull("column_size") ? 0 : (int)columnDesc["column_size"];
             scale = columnDesc.IsNull("decimal_digits") ? 0 : (short)columnDesc["decimal_digits"];
             // Only the exact text "YES" counts as nullable.
             nullable = columnDesc["is_nullable"].ToString() == "YES";

@@ -9,7 +9,7 @@ namespace Devart.Common
 	/// Base for database-specific adapters; fills tables from readers, one page at a time, and
 	/// strips length limits from filled schemas.
 	/// </summary>
-	internal abstract class BaseDataAdapter : DbDataAdapter, IDbDataAdapter, IDataAdapter
+	public abstract class BaseDataAdapter : DbDataAdapter, IDbDataAdapter, IDataAdapter
 	{
 
 		internal int FillTable(DataTable table, IDataReader reader)

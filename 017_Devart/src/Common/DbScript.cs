@@ -17,7 +17,7 @@ using System.Threading;
 
 namespace Devart.Common
 {
-	internal abstract class DbScript : Component
+	public abstract class DbScript : Component
 	{
 		// Links
 		protected readonly Lexer scriptSource;
@@ -97,7 +97,7 @@ namespace Devart.Common
 		}
 
 		public void LoadFromStream(Stream stream) {
-			scriptSource.Reader(new StreamReader(stream, System.Text.Encoding.Default));
+			scriptSource.Reader = new StreamReader(stream, System.Text.Encoding.Default);
 			Invalidate();
 		}
 
@@ -107,12 +107,12 @@ namespace Devart.Common
 				_reader = null;
 			}
 			_reader = new StreamReader(scriptFile, System.Text.Encoding.Default);
-			scriptSource.Reader(_reader);
+			scriptSource.Reader = _reader;
 			Invalidate();
 		}
 
 		public void LoadFromReader(TextReader scriptReader) {
-			scriptSource.Reader(scriptReader);
+			scriptSource.Reader = scriptReader;
 			Invalidate();
 		}
 
@@ -267,22 +267,23 @@ namespace Devart.Common
 		}
 
 		/// <summary>
-		/// Token codes not listed here map to USE.
+		/// Token codes not listed here map to USE; so do COMMIT and ROLLBACK. WITH starts a query,
+		/// so it maps to SELECT.
 		/// </summary>
 		protected virtual ErrorKind MapErrorKind(Token token) {
 			ErrorKind type = ErrorKind.USE;
 			switch (token.Code) {
-				case 2028: type = ErrorKind.ALTER; break;
-				case 2029: type = ErrorKind.CREATE; break;
-				case 2031: type = ErrorKind.DROP; break;
-				case 2030: type = ErrorKind.GRANT; break;
-				case 2025: type = ErrorKind.DECLARE; break;
-				case 2027: type = ErrorKind.DELETE; break;
-				case 2026: type = ErrorKind.INSERT; break;
-				case 2034: type = ErrorKind.UPDATE; break;
-				case 2035: type = ErrorKind.TRUNCATE; break;
+				case 2028: type = ErrorKind.SELECT; break;
+				case 2029: type = ErrorKind.INSERT; break;
+				case 2031: type = ErrorKind.UPDATE; break;
+				case 2030: type = ErrorKind.DELETE; break;
+				case 2025: type = ErrorKind.ALTER; break;
+				case 2027: type = ErrorKind.DROP; break;
+				case 2026: type = ErrorKind.CREATE; break;
+				case 2034: type = ErrorKind.USE; break;
+				case 2035: type = ErrorKind.USE; break;
 				case 2032: type = ErrorKind.SELECT; break;
-				case 2033: type = ErrorKind.SET; break;
+				case 2033: type = ErrorKind.TRUNCATE; break;
 			}
 			return type;
 		}
@@ -354,13 +355,13 @@ namespace Devart.Common
 		protected virtual void OnConnectionChanged() {}
 
 		public virtual string ScriptText() {
-			string text = scriptSource.Source();
+			string text = scriptSource.Source;
 			return text == null ? "" : text;
 		}
 
 		public virtual void SetScriptText(string value) {
-			if (scriptSource.Source() != value) {
-				scriptSource.Source(value);
+			if (scriptSource.Source != value) {
+				scriptSource.Source = value;
 				Invalidate();
 			}
 		}
@@ -370,7 +371,7 @@ namespace Devart.Common
 		/// Parses every statement once and caches the result until the next Invalidate.
 		/// </summary>
 		public SqlStatementCollection Statements() {
-			if (scriptSource.Reader() != null)
+			if (scriptSource.Reader != null)
 				throw new InvalidOperationException();
 			if (_statements != null)
 				return _statements;

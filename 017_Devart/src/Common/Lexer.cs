@@ -11,7 +11,7 @@ namespace Devart.Common
   /// Splits SQL text into tokens one call at a time, reading either a whole string or a TextReader
   /// in fixed blocks; callers move with NextToken and look ahead with PeekToken.
   /// </summary>
-  internal sealed class Lexer
+  public sealed class Lexer
   {
     public const int DefaultTokenLength = 3;
 

@@ -14,7 +14,7 @@ namespace Devart.Common
 	/// <summary>
 	/// This class represents single parsed statement in DbScript.
 	/// </summary>
-	internal class SqlStatement
+	public class SqlStatement
 	{
 		private readonly DbScript Script;
 		private readonly int Offset;

@@ -15,7 +15,7 @@ namespace Devart.Common
   #region SqlStatementCollection
 
   [DefaultMember("Item")]
-  internal class SqlStatementCollection : System.Collections.CollectionBase
+  public class SqlStatementCollection : System.Collections.CollectionBase
   {
     public SqlStatementCollection() { }
 
@@ -58,7 +58,7 @@ namespace Devart.Common
 
 	#region ScriptErrorEventArgs
 
-	internal sealed class ScriptErrorEventArgs : EventArgs
+	public sealed class ScriptErrorEventArgs : EventArgs
   {
 		private readonly Exception _exception;
 		/// <summary>
@@ -127,7 +127,7 @@ namespace Devart.Common
 
   #region ScriptEventArgs
 
-  internal sealed class ScriptEventArgs : EventArgs
+  public sealed class ScriptEventArgs : EventArgs
   {
     private readonly string _sql;
     private readonly long _endOffset;

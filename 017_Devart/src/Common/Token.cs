@@ -5,7 +5,7 @@ namespace Devart.Common
   /// <summary>
   /// Token element
   /// </summary>
-  internal class Token
+  public class Token
   {
     // class fields
     public readonly TokenKind Kind;

@@ -13,7 +13,7 @@ namespace Devart.Common.Design
   using System.Collections;
   using System.ComponentModel;
   using System.Windows.Forms;
-  using Devart.Common;
+  using global::Devart.Common;
   using System.Data;
 
   internal class DataTableEditorForm : ComponentEditorForm

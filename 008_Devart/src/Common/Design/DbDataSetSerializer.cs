@@ -18,7 +18,7 @@ namespace Devart.Common.Design
   using System.Data;
   using System.ComponentModel;
   using System.Windows.Forms;
-  using Devart.Common; 
+  using global::Devart.Common; 
 
   public abstract class DbDataSetSerializer : ReferenceSerializer
   {

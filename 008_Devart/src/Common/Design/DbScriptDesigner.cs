@@ -10,7 +10,7 @@ namespace Devart.Common.Design
   using System.ComponentModel;
   using System.ComponentModel.Design;
   using System.Windows.Forms;
-  using Devart.Common;
+  using global::Devart.Common;
 
   public abstract class DbScriptDesigner : CRComponentDesigner
   {

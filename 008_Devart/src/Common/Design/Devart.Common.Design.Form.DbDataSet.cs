@@ -443,7 +443,7 @@ namespace Devart.Common.Design
 
     protected abstract System.Type DataSetType { get; }
     
-    protected abstract System.Windows.Forms.Form CreateTableEditorForm(Devart.Common.DbDataTable table);
+    protected abstract System.Windows.Forms.Form CreateTableEditorForm(global::Devart.Common.DbDataTable table);
 
     protected abstract string ProviderPrefix { get; }
   }

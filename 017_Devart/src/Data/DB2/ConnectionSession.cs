@@ -336,14 +336,15 @@ namespace Devart.Data.DB2
     protected override void OpenConnection()
     {
       DB2Connection connection = null;
-      // The owner is looked up first so that a failure in the Closed branch can be raised on it.
+      // The owner is looked up first so that a failure in the Broken branch can be raised on it.
       // With no owner, the error is only traced.
       if (GetOwnerConnection() != null)
       {
         connection = GetProxyConnection();
       }
       
-      if (GetState() == ConnectionState.Closed)
+      // A broken driver connection is closed first, and a closed one is then opened.
+      if (GetState() == ConnectionState.Broken)
       {
         try
         {
@@ -362,9 +363,17 @@ namespace Devart.Data.DB2
           IBoxedValue.TraceException(E, this);
         }
       }
-      else if (nativeConnection.State == ConnectionState.Closed)
+      if (nativeConnection.State == ConnectionState.Closed)
       {
-        nativeConnection.Open();
+        try
+        {
+          nativeConnection.Open();
+        }
+        catch (DB2Exception E)
+        {
+          throw DB2BulkException.CreateException(E);
+        }
+        serverVersion = nativeConnection.ServerVersion;
       }
 
       base.OpenConnection();

@@ -16,6 +16,7 @@ using IBM.Data.DB2;
 using Devart.Common;
 using Devart.Common.Devart.Data.InternalHelpers;
 using Devart.Data.DB2.Devart.Data.Keywords;
+using DataTypeHelper = Devart.Data.DB2.Devart.Data.Keywords.DataHelpers;
 
 namespace Devart.Data.DB2
 {
@@ -389,6 +390,15 @@ namespace Devart.Data.DB2
     public void SetConnection(DB2Connection value)
     {
       base.SetConnection(value);
+    }
+
+    /// <summary>
+    /// The connection as a property, for the designer.
+    /// </summary>
+    public DB2Connection Connection
+    {
+      get { return GetConnection(); }
+      set { SetConnection(value); }
     }
 
     /// <include file='doc/DB2Loader.xml' path='docs/item[@name="DB2Loader_Columns"]/*' />

@@ -11,7 +11,7 @@ namespace Devart.Data.DB2
 {
   [DefaultMember("Item")]
   [ListBindable(false)]
-  internal class DB2ColumnCollection : LoaderColumnCollection
+  public class DB2ColumnCollection : LoaderColumnCollection
   {
     public new DB2LoaderColumn GetColumn(int index) {
       return (DB2LoaderColumn)base.GetColumn(index);

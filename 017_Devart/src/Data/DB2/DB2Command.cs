@@ -7,6 +7,7 @@ using System.Data.Common;
 using System.Text;
 using Devart.Common;
 using Devart.Common.Devart.Data.Localization;
+using Devart.Common.Devart.Data.InternalHelpers;
 using Devart.Data.DB2.Devart.Data.Keywords;
 
 namespace Devart.Data.DB2
@@ -509,7 +510,7 @@ namespace Devart.Data.DB2
         DB2Statement executer = CreateExecuteHandler(forExecuteScalar, rowset, bindSize);
         // Preparation is skipped for a statement that is already prepared, so a reused runner is
         // not prepared twice.
-        if (!executer.IsPrepared())
+        if (!executer.IsPrepared)
           executer.Prepare(session);
 
         IBoxedValue.Execute(MonitorTracePoint.AfterEvent, this, GetCommandText());
@@ -725,7 +726,7 @@ namespace Devart.Data.DB2
     {
       handler.ClearParameters();
       foreach (DB2Parameter parameter in GetParameters())
-        handler.Parameters().Add(parameter.ToNativeParameter());
+        handler.Parameters.Add(parameter.ToNativeParameter());
     }
 
     /// <summary>
@@ -743,7 +744,7 @@ namespace Devart.Data.DB2
         {
           // Only output, input/output and return-value parameters are copied back; input
           // parameters are left as they are.
-          IBM.Data.DB2.DB2Parameter src = handler.Parameters()[i];
+          IBM.Data.DB2.DB2Parameter src = handler.Parameters[i];
           param.SetNativeParameter(src);
         }
       }

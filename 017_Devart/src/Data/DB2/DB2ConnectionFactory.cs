@@ -9,6 +9,7 @@ using System;
 using System.Data.Common;
 
 using Devart.Common;
+using Devart.Common.Devart.Data.InternalHelpers;
 
 namespace Devart.Data.DB2 
 {

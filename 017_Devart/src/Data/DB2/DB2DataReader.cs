@@ -42,8 +42,8 @@ namespace Devart.Data.DB2
 
 			// The statement must already have a native command bound to a connection. These
 			// asserts enforce that precondition when the reader is built.
-			CommonUtils.AssertNotNull(statement.NativeCommand(), "InnerCommand");
-			CommonUtils.AssertNotNull(statement.NativeCommand().Connection, "Connection");
+			CommonUtils.AssertNotNull(statement.NativeCommand, "InnerCommand");
+			CommonUtils.AssertNotNull(statement.NativeCommand.Connection, "Connection");
 		}
 
 		~DB2DataReader()
@@ -152,7 +152,7 @@ namespace Devart.Data.DB2
 					// current command. The inner finally clears it even when NextResult throws,
 					// and the outer catch then converts the error.
 					if (_statement != null)
-						_connection.SetCurrentCommand(_statement.Owner());
+						_connection.SetCurrentCommand(_statement.Owner);
 					try
 					{
 						return _innerDataReader.NextResult();
@@ -177,7 +177,7 @@ namespace Devart.Data.DB2
 		/// <summary>
 		/// Returns null once Close3 has released the statement.
 		/// </summary>
-		internal DB2Command GetCommandAdapter() { return _statement != null ? _statement.Owner() : null; }
+		internal DB2Command GetCommandAdapter() { return _statement != null ? _statement.Owner : null; }
 
 		protected override void PopulateSchemaTable(DataTable fillDataTable)
 		{

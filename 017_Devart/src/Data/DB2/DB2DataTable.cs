@@ -252,6 +252,14 @@ namespace Devart.Data.DB2
 			get { return (DB2Connection)base.Connection; }
 			set { base.Connection = value; }
 		}
+		/// <summary>
+		/// The connection typed for DB2, so generated tables can pass it to a DB2Command.
+		/// </summary>
+		public new DB2Connection Connection
+		{
+			get { return DB2Connection; }
+			set { DB2Connection = value; }
+		}
 		public new DB2Command SelectCommand
 		{
 			get { return (DB2Command)base.SelectCommand; }

@@ -11,7 +11,7 @@ namespace Devart.Data.DB2
 
 	#region DB2Script
 
-  [global::Devart.Common.Devart.Data.InternalHelpers.LocalizedDescription("DbScript_Description")]
+  [global::Devart.Common.LocalizedDescription("DbScript_Description")]
   [ToolboxItem(true)]
   [Designer("Devart.Data.DB2.Design.DB2ScriptDesigner, Devart.Data.DB2.Design")]
   [DesignerSerializer("Devart.Data.DB2.Design.DB2ScriptSerializer, Devart.Data.DB2.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]

@@ -328,5 +328,13 @@ namespace Devart.Data.DB2
       // transaction type.
       return (IBM.Data.DB2.DB2Transaction)nativeTransaction;
     }
+
+    /// <summary>
+    /// The driver transaction that statements run in.
+    /// </summary>
+    internal IBM.Data.DB2.DB2Transaction MonoTransaction
+    {
+      get { return nativeTransaction as IBM.Data.DB2.DB2Transaction; }
+    }
   }
 }

@@ -184,7 +184,7 @@ namespace Devart.Data.DB2
       // Values that are not wrappers, including null and DBNull, are returned untouched, so this
       // is safe to call on values that were never wrapped.
       if (value is DB2Types.INativeWrapper)
-        return ((DB2Types.INativeWrapper)value).GetValue();
+        return ((DB2Types.INativeWrapper)value).GetWrappedValue();
       else
         return value;
     }

@@ -18,8 +18,8 @@ using System.Data.SqlTypes;
 using System.EnterpriseServices;
 using System.Runtime.CompilerServices;
 using System.Threading;
-using Devart.Common;
-using InternalHelpers;
+using global::Devart.Common;
+using IBoxedValue = global::Devart.Common.Devart.Data.InternalHelpers.IBoxedValue;
 using IBM.Data.DB2;
 
 	[DesignTimeVisible(true)]
@@ -513,7 +513,7 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 		{
 			// Without a current transaction nothing happens; with a zombied one the base gets the
 			// paired calls with value c.
-			if (GetCurrentTransaction() != null && GetCurrentTransaction().IsConnectionZombied())
+			if (GetCurrentTransaction() != null && GetCurrentTransaction().IsConnectionZombied)
 			{
 				base.a(ConnectionStateChange.c);
 				base.b(ConnectionStateChange.c);

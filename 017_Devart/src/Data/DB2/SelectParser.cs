@@ -57,7 +57,7 @@ namespace Devart.Data.DB2
       Lexer lexer = new Lexer(ahg, KeywordTable.QuoteCharTable, KeywordTable.Keywords, options);
       // The invariant separator makes numeric literals lex the same under any thread culture, so
       // 1.5 keeps its dot.
-      lexer.DecimalSeparator(NumberFormatInfo.InvariantInfo.NumberDecimalSeparator);
+      lexer.DecimalSeparator = NumberFormatInfo.InvariantInfo.NumberDecimalSeparator;
       return lexer;
     }
 
@@ -65,15 +65,15 @@ namespace Devart.Data.DB2
     {
       Lexer lexer = (Lexer)cursor;
       // One trailing semicolon is consumed before the end check.
-      if (lexer.CurrentToken().Kind == TokenKind.b && lexer.CurrentToken().ToString() == ";")
+      if (lexer.CurrentToken.Kind == TokenKind.b && lexer.CurrentToken.ToString() == ";")
       {
         lexer.NextToken();
       }
       // Empty token text means the input is exhausted. Otherwise only the listed clause codes may
       // follow the statement, and each is consumed once.
-      if (lexer.CurrentToken().ToString() != "")
+      if (lexer.CurrentToken.ToString() != "")
       {
-        int code = lexer.CurrentToken().Code;
+        int code = lexer.CurrentToken.Code;
         switch (code)
         {
           case 2006:
@@ -98,7 +98,7 @@ namespace Devart.Data.DB2
     protected override bool SkipCondition(object cursor, bool isWhere)
     {
       Lexer lexer = (Lexer)cursor;
-      Token token = lexer.CurrentToken();
+      Token token = lexer.CurrentToken;
       // Skipping starts only on code 2002 for a WHERE condition, or 2022 otherwise. Any other
       // token leaves the cursor where it is and still returns true.
       if (token.Code == (isWhere ? 2002 : 2022))

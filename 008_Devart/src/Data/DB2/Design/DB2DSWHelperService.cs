@@ -190,7 +190,7 @@ namespace Devart.Data.DB2.Design
 			return builder;
 		}
 
-		public override DataAdapterEditorForm CreateDataAdapterEditorForm(Devart.Common.Design.DataSetWizard.DataSetWizard wizard, string tableName, bool hideUpdate)
+		public override DataAdapterEditorForm CreateDataAdapterEditorForm(global::Devart.Common.Design.DataSetWizard.DataSetWizard wizard, string tableName, bool hideUpdate)
 		{
 			DB2DataAdapterEditorForm form = new DataAdapterWizardForm(wizard, tableName, hideUpdate);
 			form.DesignerHost = wizard.DesignerHost;
@@ -455,10 +455,10 @@ namespace Devart.Data.DB2.Design
 		/// </summary>
 		private class DataAdapterWizardForm : DB2DataAdapterEditorForm, IDswConnectionsProvider
 		{
-			Devart.Common.Design.DataSetWizard.DataSetWizard m_Wizard;
+			global::Devart.Common.Design.DataSetWizard.DataSetWizard m_Wizard;
 			string m_TableName;
 
-			public DataAdapterWizardForm(Devart.Common.Design.DataSetWizard.DataSetWizard wizard, string tableName, bool hideUpdate)
+			public DataAdapterWizardForm(global::Devart.Common.Design.DataSetWizard.DataSetWizard wizard, string tableName, bool hideUpdate)
 				: base(false)
 			{
 				if (hideUpdate)

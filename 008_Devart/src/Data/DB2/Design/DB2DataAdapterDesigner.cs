@@ -12,9 +12,9 @@ namespace Devart.Data.DB2.Design
 	/// Designer for DB2DataAdapter that supplies the DB2 editor form, command builder and command
 	/// types to the shared base.
 	/// </summary>
-	public class DB2DataAdapterDesigner : Devart.Common.Design.DataAdapterDesignerBase
+	public class DB2DataAdapterDesigner : global::Devart.Common.Design.DataAdapterDesignerBase
 	{
-    private Devart.Common.Design.ComponentEventMonitor eventMonitor = null;
+    private global::Devart.Common.Design.ComponentEventMonitor eventMonitor = null;
 
 		public DB2DataAdapterDesigner()
 			: base()
@@ -60,7 +60,7 @@ namespace Devart.Data.DB2.Design
 
       // Registered after base initialization; it watches the four command properties declared on
       // DB2DataAdapter.
-      eventMonitor = Devart.Common.Design.ComponentEventMonitor.RegisterEvent(ccs, typeof(DB2DataAdapter), false, new System.Reflection.PropertyInfo[] {
+      eventMonitor = global::Devart.Common.Design.ComponentEventMonitor.RegisterEvent(ccs, typeof(DB2DataAdapter), false, new System.Reflection.PropertyInfo[] {
         typeof(DB2DataAdapter).GetProperty("SelectCommand", BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public),
         typeof(DB2DataAdapter).GetProperty("InsertCommand", BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public),
         typeof(DB2DataAdapter).GetProperty("UpdateCommand", BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public),
@@ -68,7 +68,7 @@ namespace Devart.Data.DB2.Design
         });
 
       // Sets a process-wide flag, not one limited to this component.
-      Devart.Common.Utils.DesignMode = true;
+      global::Devart.Common.Utils.DesignMode = true;
 		}
     #endregion Initialize methods
 

@@ -10,7 +10,7 @@ namespace Devart.Data.DB2.Design
 	/// <summary>
 	/// Adapter editor form; every constructor wires a DB2 command builder to the local adapter.
 	/// </summary>
-	public class DB2DataAdapterEditorForm : Devart.Common.Design.DataAdapterEditorForm
+	public class DB2DataAdapterEditorForm : global::Devart.Common.Design.DataAdapterEditorForm
 	{
 
 		#region ctors

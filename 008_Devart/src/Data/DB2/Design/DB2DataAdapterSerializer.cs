@@ -8,7 +8,7 @@ namespace Devart.Data.DB2.Design
 	/// <summary>
 	/// Serializer bound to DB2DataAdapter.
 	/// </summary>
-	public class DB2DataAdapterSerializer : Devart.Common.Design.DbDataAdapterSerializer
+	public class DB2DataAdapterSerializer : global::Devart.Common.Design.DbDataAdapterSerializer
 	{
 
 		protected override Type GetSerializedType()

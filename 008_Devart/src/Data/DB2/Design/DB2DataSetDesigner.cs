@@ -13,9 +13,9 @@ namespace Devart.Data.DB2.Design
   /// <summary>
   /// DataSet designer for DB2DataSet; the "DB2" prefix is used for generated names.
   /// </summary>
-  public class DB2DataSetDesigner : Devart.Common.Design.DbDataSetDesigner
+  public class DB2DataSetDesigner : global::Devart.Common.Design.DbDataSetDesigner
   {
-    private Devart.Common.Design.ComponentEventMonitor eventMonitor = null;
+    private global::Devart.Common.Design.ComponentEventMonitor eventMonitor = null;
 
   	#region Initialize methods
     public override void Initialize(IComponent component)
@@ -23,10 +23,10 @@ namespace Devart.Data.DB2.Design
       base.Initialize(component);
 
       // Monitors only the Connection property declared on DB2DataSet.
-      eventMonitor = Devart.Common.Design.ComponentEventMonitor.RegisterEvent(ccs, typeof(DB2DataSet), true, new System.Reflection.PropertyInfo[] {
+      eventMonitor = global::Devart.Common.Design.ComponentEventMonitor.RegisterEvent(ccs, typeof(DB2DataSet), true, new System.Reflection.PropertyInfo[] {
         typeof(DB2DataSet).GetProperty("Connection", BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public),
         });
-      Devart.Common.Utils.DesignMode = true;
+      global::Devart.Common.Utils.DesignMode = true;
 
 			// The cast throws if the component is not a DataSet.
 			DataSet ds = (DataSet)component;

@@ -10,7 +10,7 @@ namespace Devart.Data.DB2.Design
   /// <summary>
   /// Serializer that pairs DB2DataSet with DB2DataTable for its tables.
   /// </summary>
-  public class DB2DataSetSerializer : Devart.Common.Design.DbDataSetSerializer
+  public class DB2DataSetSerializer : global::Devart.Common.Design.DbDataSetSerializer
   {
     protected override Type GetSerializedType()
 		{

@@ -9,7 +9,7 @@ namespace Devart.Data.DB2.Design
 	/// <summary>
 	/// All behaviour comes from the base tables editor.
 	/// </summary>
-	public class DB2DataSetTablesEditor : Devart.Common.Design.DbDataSetTablesEditor
+	public class DB2DataSetTablesEditor : global::Devart.Common.Design.DbDataSetTablesEditor
 	{
 	}
 }

@@ -62,7 +62,7 @@ namespace Devart.Data.DB2.Design
       return new DB2Connection();
     }
 
-    internal override Devart.Common.DbDataAdapter GetDataAdapter()
+    internal override global::Devart.Common.DbDataAdapter GetDataAdapter()
     {
       return new DB2DataAdapter();
     }

@@ -13,7 +13,7 @@ namespace Devart.Data.DB2.Design {
   /// Callers need unmanaged-code permission to use this designer.
   /// </summary>
   [SecurityPermissionAttribute(SecurityAction.Demand, Flags = SecurityPermissionFlag.UnmanagedCode)]
-  class DB2DataSourceDesigner : Devart.Common.Design.DbSqlDataSourceDesignerBase {
+  class DB2DataSourceDesigner : global::Devart.Common.Design.DbSqlDataSourceDesignerBase {
     internal override DbCommand CreateCommand() {
       return new DB2Command();
     }
@@ -26,12 +26,12 @@ namespace Devart.Data.DB2.Design {
       return new DB2Connection();
     }
 
-    internal override Devart.Common.DbDataAdapter CreateDataAdapter() {
+    internal override global::Devart.Common.DbDataAdapter CreateDataAdapter() {
       return new DB2DataAdapter();
     }
 
 
-    internal override Devart.Common.Design.CommandEditorForm CreateCommandEditorForm() {
+    internal override global::Devart.Common.Design.CommandEditorForm CreateCommandEditorForm() {
       return new DB2CommandEditorForm();
     }
 

@@ -24,7 +24,7 @@ namespace Devart.Data.DB2.Design {
 
       protected override string[] GetCheckedItems(object instance) {
         // Items are split on double quotes.
-        return Devart.Common.Utils.SplitItems((string)instance.GetType().GetProperty("SqlCacheDependency").GetValue(instance, null), new char[] { '"' });
+        return global::Devart.Common.Utils.SplitItems((string)instance.GetType().GetProperty("SqlCacheDependency").GetValue(instance, null), new char[] { '"' });
       }
 
       private static ArrayList GetSyncTables(DB2Connection connection, bool allSchemas) {

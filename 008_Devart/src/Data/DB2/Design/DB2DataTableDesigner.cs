@@ -37,21 +37,21 @@ namespace Devart.Data.DB2.Design
 
     #region Initialize methods
 
-    private Devart.Common.Design.ComponentEventMonitor eventMonitor = null;
+    private global::Devart.Common.Design.ComponentEventMonitor eventMonitor = null;
 
     public override void Initialize(IComponent component)
     {
       base.Initialize(component);
 
       // Watches the four commands and Connection so that changes to them are tracked.
-      eventMonitor = Devart.Common.Design.ComponentEventMonitor.RegisterEvent(ccs, typeof(DB2DataTable), true, new System.Reflection.PropertyInfo[] {
+      eventMonitor = global::Devart.Common.Design.ComponentEventMonitor.RegisterEvent(ccs, typeof(DB2DataTable), true, new System.Reflection.PropertyInfo[] {
         typeof(DB2DataTable).GetProperty("SelectCommand", BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public),
         typeof(DB2DataTable).GetProperty("UpdateCommand", BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public),
         typeof(DB2DataTable).GetProperty("InsertCommand", BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public),
         typeof(DB2DataTable).GetProperty("DeleteCommand", BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public),
         typeof(DB2DataTable).GetProperty("Connection", BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public),
         });
-      Devart.Common.Utils.DesignMode = true;
+      global::Devart.Common.Utils.DesignMode = true;
     }
     #endregion Initialize methods
 

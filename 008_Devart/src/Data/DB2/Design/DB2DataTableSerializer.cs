@@ -13,7 +13,7 @@ namespace Devart.Data.DB2.Design
   /// Serializes a DB2DataTable with Owner as its parent reference and its commands and Connection
   /// as children.
   /// </summary>
-  public class DB2DataTableSerializer : Devart.Common.Design.DbDataTableSerializer
+  public class DB2DataTableSerializer : global::Devart.Common.Design.DbDataTableSerializer
   {
     protected override Type GetSerializedType()
     {
@@ -47,15 +47,15 @@ namespace Devart.Data.DB2.Design
   {
     protected override System.Windows.Forms.Form CreateForm(object instance)
     {
-      Devart.Common.Design.TableMappingEditorForm frm = new Devart.Common.Design.TableMappingEditorForm(
-        (IDesignerHost)provider.GetService(typeof(IDesignerHost)), (Devart.Common.DbDataTable)(instance),
+      global::Devart.Common.Design.TableMappingEditorForm frm = new global::Devart.Common.Design.TableMappingEditorForm(
+        (IDesignerHost)provider.GetService(typeof(IDesignerHost)), (global::Devart.Common.DbDataTable)(instance),
         this );
       return frm;
     }
 
     protected override object GetValue()
     {
-      return ((Devart.Common.Design.TableMappingEditorForm)(form)).GetDataTable().TableMapping;
+      return ((global::Devart.Common.Design.TableMappingEditorForm)(form)).GetDataTable().TableMapping;
     }
   }
 

@@ -8,7 +8,7 @@ using Devart.Data.DB2;
 
 namespace Devart.Data.DB2.Design
 {
-  public class DB2LoaderDesigner : Devart.Common.Design.DbLoaderDesigner
+  public class DB2LoaderDesigner : global::Devart.Common.Design.DbLoaderDesigner
   {
     /// <summary>
     /// Opens the loader connection and asks for confirmation before replacing existing columns.

@@ -9,7 +9,7 @@ namespace Devart.Data.DB2.Design
   /// <summary>
   /// All behaviour comes from the base monitor designer.
   /// </summary>
-  public class DB2MonitorDesigner : Devart.Common.Design.DbMonitorDesigner
+  public class DB2MonitorDesigner : global::Devart.Common.Design.DbMonitorDesigner
   {
     public DB2MonitorDesigner()
     {

@@ -28,25 +28,25 @@ namespace Devart.Data.DB2.Design
 	/// <summary>
 	/// License dialog filled in with the provider's product name, prefix and assembly version.
 	/// </summary>
-	internal class DB2ProviderRegistration : Devart.Common.Design.LicenseInformationDialog
+	internal class DB2ProviderRegistration : global::Devart.Common.Design.LicenseInformationDialog
 	{
 		public DB2ProviderRegistration()
 		{
-			ProviderType = typeof(Devart.Data.DB2.DB2Connection);
+			ProviderType = typeof(global::Devart.Data.DB2.DB2Connection);
 			ProductName = "dotConnect for DB2";
 			ProviderName = "DB2";
 			ConnectionPrefix = "DB2";
 			// The version shown comes from the loaded provider assembly, not from this design
 			// assembly.
-			ProviderVersion = typeof(Devart.Data.DB2.DB2Connection).Assembly.GetName().Version.ToString();
+			ProviderVersion = typeof(global::Devart.Data.DB2.DB2Connection).Assembly.GetName().Version.ToString();
 			TitleLabel.Text = ProductName;
-			Devart.Common.LicenseChecker license = Devart.Data.DB2.DB2License.GetLicense();
+			global::Devart.Common.LicenseChecker license = global::Devart.Data.DB2.DB2License.GetLicense();
 		}
 
 		new public static void ShowLicenseInformation(EnvDTE._DTE dte)
 		{
 			DB2ProviderRegistration form = new DB2ProviderRegistration();
-			((Devart.Common.Design.LicenseInformationDialog)form).ShowLicenseInformation(dte);
+			((global::Devart.Common.Design.LicenseInformationDialog)form).ShowLicenseInformation(dte);
 		}
 
 		protected override string GetHelpUrl()

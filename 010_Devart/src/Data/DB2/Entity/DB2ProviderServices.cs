@@ -5,6 +5,7 @@ namespace Devart.Data.DB2.Entity
 	using System.Xml;
 	using Devart.Common.Entity;
 	using Devart.Data.DB2.Entity.Configuration;
+	using PrimitiveTypeKind = System.Data.Metadata.Edm.PrimitiveTypeKind;
 
 	internal partial class DB2ProviderServices : ProviderManifest
 	{

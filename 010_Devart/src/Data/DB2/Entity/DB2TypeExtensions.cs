@@ -1,6 +1,7 @@
 using System.Data.Metadata.Edm;
 using System;
 using Devart.Common.Entity;
+using PrimitiveTypeKind = System.Data.Metadata.Edm.PrimitiveTypeKind;
 
 namespace Devart.Data.DB2.Entity
 {

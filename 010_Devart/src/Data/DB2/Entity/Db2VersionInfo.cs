@@ -27,9 +27,13 @@ namespace Devart.Data.DB2.Entity
 
     public abstract int MaxSqlLength { get; }
 
-    public abstract int MaxLiteralLength { get; }
+    // An edition that gives only GetMaxGraphicLength uses it for the literal and varying binary
+    // limits it does not override.
+    public virtual int MaxLiteralLength { get { return GetMaxGraphicLength(); } }
 
-    public abstract int MaxBatchSize { get; }
+    public virtual int MaxBatchSize { get { return GetMaxGraphicLength(); } }
+
+    public virtual int GetMaxGraphicLength() { return MaxSqlLength; }
 
     public abstract bool IsCaseSensitive { get; }
 

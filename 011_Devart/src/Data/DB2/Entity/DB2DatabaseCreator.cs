@@ -1,6 +1,6 @@
 namespace Devart.Data.DB2.Entity
 {
-    using Devart.Common.Entity;
+    using global::Devart.Common.Entity;
     using System;
     using System.Collections.Generic;
     using System.Data;

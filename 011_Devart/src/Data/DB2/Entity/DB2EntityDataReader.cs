@@ -10,7 +10,7 @@ namespace Devart.Data.DB2.Entity {
   /// Wraps a provider reader and uses per-column type mappings to return values as the mapped CLR
   /// type rather than the raw provider type.
   /// </summary>
-  internal class DB2EntityDataReader : Devart.Common.Entity.DataReaderWrapper {
+  internal class DB2EntityDataReader : global::Devart.Common.Entity.DataReaderWrapper {
 
     public DB2EntityDataReader(System.Data.Common.DbDataReader reader, List<IKindedValue> typeMappings) : base(reader, typeMappings) {
     }

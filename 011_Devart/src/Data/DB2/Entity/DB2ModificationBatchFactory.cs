@@ -7,7 +7,7 @@ using Devart.Common.Entity;
 
 namespace Devart.Data.DB2.Entity
 {
-  internal class DB2ModificationBatchFactory : Devart.Common.Entity.ModificationBatchFactoryBase
+  internal class DB2ModificationBatchFactory : global::Devart.Common.Entity.ModificationBatchFactoryBase
   {
     public DB2ModificationBatchFactory(IRelationalCommandBuilderFactory commandBuilderFactory, ISqlGenerationHelper sqlGenerationHelper, IUpdateSqlGenerator updateSqlGenerator, IRelationalValueBufferFactoryFactory valueBufferFactoryFactory, IDbContextOptions options) : base(commandBuilderFactory, sqlGenerationHelper, updateSqlGenerator, valueBufferFactoryFactory, options)
     {

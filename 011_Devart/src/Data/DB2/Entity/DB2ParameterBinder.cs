@@ -14,11 +14,11 @@ namespace Devart.Data.DB2.Entity {
     public DB2ParameterBinder() : base() {
     }
 
-    protected override Devart.Common.DbParameterBase CreateParameter() {
+    protected override global::Devart.Common.DbParameterBase CreateParameter() {
       return new DB2EntityParameter();
     }
 
-    protected override System.Data.DbType ResolveGuidDbType(Devart.Common.DbParameterBase parameter, IKindedValue metadataType) {
+    protected override System.Data.DbType ResolveGuidDbType(global::Devart.Common.DbParameterBase parameter, IKindedValue metadataType) {
       return DbType.Guid;
     }
 
@@ -26,12 +26,12 @@ namespace Devart.Data.DB2.Entity {
     /// The parameter itself is set to Int16, while the returned Byte still tells
     /// ApplyParameterValue to bind it as SMALLINT.
     /// </summary>
-    protected override System.Data.DbType ResolveByteDbType(Devart.Common.DbParameterBase parameter, IKindedValue metadataType) {
+    protected override System.Data.DbType ResolveByteDbType(global::Devart.Common.DbParameterBase parameter, IKindedValue metadataType) {
       ((System.Data.Common.DbParameter)parameter).DbType = DbType.Int16;
       return DbType.Byte;
     }
 
-    protected override System.Data.DbType ResolveSByteDbType(Devart.Common.DbParameterBase parameter, IKindedValue metadataType) {
+    protected override System.Data.DbType ResolveSByteDbType(global::Devart.Common.DbParameterBase parameter, IKindedValue metadataType) {
       ((System.Data.Common.DbParameter)parameter).DbType = DbType.Int16;
       return DbType.SByte;
     }
@@ -40,7 +40,7 @@ namespace Devart.Data.DB2.Entity {
     /// The type code is recorded before the early returns, because ConvertToProviderValues later
     /// switches on DB2EntityDbType.
     /// </summary>
-    protected override void ApplyParameterValue(Devart.Common.DbParameterBase parameterBase, object correctedvalue, DbType dbType, IKindedValue dataType) {
+    protected override void ApplyParameterValue(global::Devart.Common.DbParameterBase parameterBase, object correctedvalue, DbType dbType, IKindedValue dataType) {
       var db2EntityDbType = (Db2TypeCode)dataType.Ordinal;
       var parameter = (DB2EntityParameter)parameterBase;
       parameter.PrimitiveTypeKind = dataType.PrimitiveKind;
@@ -89,7 +89,7 @@ namespace Devart.Data.DB2.Entity {
     /// A parameter is reused only if its type, direction, size and value all match, so equal values
     /// with a different size get separate parameters.
     /// </summary>
-    protected override Devart.Common.DbParameterBase FindMatchingParameter(System.Collections.Generic.List<Devart.Common.DbParameterBase> parameters, Devart.Common.DbParameterBase parameter) {
+    protected override global::Devart.Common.DbParameterBase FindMatchingParameter(System.Collections.Generic.List<global::Devart.Common.DbParameterBase> parameters, global::Devart.Common.DbParameterBase parameter) {
       var db2Parameter = (DB2EntityParameter)parameter;
       foreach (DB2EntityParameter p in parameters) {
         if (p.DB2Type == db2Parameter.DB2Type &&

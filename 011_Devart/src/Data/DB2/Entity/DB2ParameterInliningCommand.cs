@@ -2,8 +2,8 @@ namespace Devart.Data.DB2.Entity {
 	using System;
 	using System.Data.Common;
 	using System.Data;
-	using Devart.Common;
-	using Devart.Common.Entity;
+	using global::Devart.Common;
+	using global::Devart.Common.Entity;
 	using System.Linq;
 	
 	/// <summary>

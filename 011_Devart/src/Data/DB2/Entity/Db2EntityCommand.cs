@@ -1,7 +1,7 @@
 namespace Devart.Data.DB2.Entity
 {
-	using Devart.Common;
-	using Devart.Common.Entity;
+	using global::Devart.Common;
+	using global::Devart.Common.Entity;
 	using System.Collections.Generic;
 	using System.Data;
 	using System.Data.Common;

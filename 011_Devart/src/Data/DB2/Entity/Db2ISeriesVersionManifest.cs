@@ -1,6 +1,6 @@
 namespace Devart.Data.DB2.Entity
 {
-  using Devart.Common.Entity;
+  using global::Devart.Common.Entity;
 
   /// <summary>
   /// Capabilities and limits for DB2 for iSeries; the values are fixed and do not depend on the

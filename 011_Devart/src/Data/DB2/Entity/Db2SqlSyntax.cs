@@ -3,7 +3,7 @@ namespace Devart.Data.DB2.Entity
     /// <summary>
     /// DB2 existing schema name keywords
     /// </summary>
-    internal class Db2SqlSyntax : Devart.Common.Entity.ObjectFilter
+    internal class Db2SqlSyntax : global::Devart.Common.Entity.ObjectFilter
     {
 
         /// <summary>

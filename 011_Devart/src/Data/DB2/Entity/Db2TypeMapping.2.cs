@@ -1,7 +1,7 @@
 namespace Devart.Data.DB2.Entity
 {
-	using Devart.Common;
-	using Devart.Common.Entity;
+	using global::Devart.Common;
+	using global::Devart.Common.Entity;
 	using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 	using System;
 	using System.Data.Common;

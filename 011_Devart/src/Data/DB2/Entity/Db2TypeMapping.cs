@@ -2,7 +2,7 @@ namespace Devart.Data.DB2.Entity
 {
   using System;
   using System.Data.Common;
-  using Devart.Common.Entity;
+  using global::Devart.Common.Entity;
   using Microsoft.EntityFrameworkCore.Storage;
 
   /// <summary>

@@ -1,6 +1,6 @@
 namespace Devart.Data.DB2.Entity
 {
-  using Devart.Common.Entity;
+  using global::Devart.Common.Entity;
 
   internal static class Db2TypeResolver
   {

@@ -2,7 +2,7 @@ using System;
 
 namespace Devart.Data.DB2.Entity
 {
-  using Devart.Common.Entity;
+  using global::Devart.Common.Entity;
 
   /// <summary>
   /// Capabilities for DB2 for z/OS; most of them depend on the server's major version.

@@ -7,7 +7,7 @@ namespace Devart.Data.DB2.Design
 	using System.Drawing;
 	using System.Windows.Forms;
 
-	using Devart.Common.Design;
+	using global::Devart.Common.Design;
 
 	/// <summary>
 	/// Parameter editor used by the procedure-run dialog, mapping the generic frame onto

@@ -9,7 +9,7 @@ using Devart.Data.DB2;
 namespace Devart.Data.DB2.DB2Types
 {
   [Serializable]
-  internal partial struct DB2StringValue : IComparable, INullable, IXmlSerializable, INativeWrapper
+  public partial struct DB2StringValue : IComparable, INullable, IXmlSerializable, INativeWrapper
   {
     /// <summary>
     /// Wrapped provider value; every accessor reads through it, so the struct holds no other state.

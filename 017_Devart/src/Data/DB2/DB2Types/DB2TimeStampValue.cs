@@ -9,7 +9,7 @@ using Devart.Data.DB2;
 namespace Devart.Data.DB2.DB2Types
 {
   [Serializable]
-  internal partial struct DB2TimeStampValue : IComparable, INullable, IXmlSerializable, INativeWrapper
+  public partial struct DB2TimeStampValue : IComparable, INullable, IXmlSerializable, INativeWrapper
   {
     private IBM.Data.DB2Types.DB2TimeStamp wrappedValue;
 

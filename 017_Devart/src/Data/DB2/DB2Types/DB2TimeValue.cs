@@ -8,7 +8,7 @@ using Devart.Data.DB2;
 namespace Devart.Data.DB2.DB2Types
 {
   [Serializable]
-  internal partial struct DB2TimeValue : IComparable, INullable, IXmlSerializable, INativeWrapper
+  public partial struct DB2TimeValue : IComparable, INullable, IXmlSerializable, INativeWrapper
   {
     /// <summary>
     /// Wrapped provider time; every accessor reads through it.

@@ -7,7 +7,7 @@ using Devart.Data.DB2;
 
 namespace Devart.Data.DB2.DB2Types
 {
-  internal partial struct DB2XmlValue : INullable, INativeWrapper
+  public partial struct DB2XmlValue : INullable, INativeWrapper
   {
     /// <summary>
     /// Wrapped provider XML value; this struct adds no XML serialization of its own.

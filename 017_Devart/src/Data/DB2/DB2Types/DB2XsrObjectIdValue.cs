@@ -9,7 +9,7 @@ namespace Devart.Data.DB2.DB2Types
   /// Read-only wrapper: it has no public constructor and no null instance, and comes only from
   /// provider values.
   /// </summary>
-  internal struct DB2XsrObjectIdValue : INullable, INativeWrapper
+  public struct DB2XsrObjectIdValue : INullable, INativeWrapper
   {
     private IBM.Data.DB2Types.DB2XsrObjectId wrappedValue;
 

@@ -13,7 +13,7 @@ namespace Devart.Data.DB2.Web.Providers
     }
 
     //! <include path='Docs/DB2.Web.xml' path='Docs/DB2ExtendedRoleProvider/Constructor2/*'/>
-    public DB2ExtendedRoleProvider(Devart.Common.Web.Providers.DbExtendedRoleProvider previousProvider)
+    public DB2ExtendedRoleProvider(global::Devart.Common.Web.Providers.DbExtendedRoleProvider previousProvider)
       : base("DB2ExtendedRoleProvider", "dotConnect for DB2 Extended Role provider", previousProvider)
     {
 

@@ -1,6 +1,6 @@
 namespace Devart.Data.DB2.Entity.Configuration
 {
-  using Devart.Common.Entity;
+  using global::Devart.Common.Entity;
 
   /// <summary>
   /// Code-first settings; the naming options read and write the shared value-converter registry, so

@@ -1,6 +1,6 @@
 namespace Devart.Data.DB2.Entity.Configuration
 {
-  using Devart.Common.Entity;
+  using global::Devart.Common.Entity;
 
   /// <summary>
   /// Column settings for the DB2 provider.

@@ -6,7 +6,7 @@ namespace Devart.Data.DB2.Entity.Configuration
   /// Provides access to the Entity Provider customizations for DB2:
   /// SqlFormatting, QueryOptions, DmlOptions, DatabaseScript, Workarounds, CodeFirstOptions.
   /// </summary>
-  public class DB2EntityProviderConfig : Devart.Common.Entity.DbEntityProviderConfig
+  public class DB2EntityProviderConfig : global::Devart.Common.Entity.DbEntityProviderConfig
   {
     private static DB2EntityProviderConfig instance;
     private DB2EntityProviderSqlFormattingConfig sqlFormatting;

@@ -4,7 +4,7 @@ namespace Devart.Data.DB2.Entity.Configuration
   /// Provides access to the Entity Provider customizations for DB2 database script:
   /// Schema, ForeignKey, Table, Column.
   /// </summary>
-  public class DB2EntityProviderDatabaseScriptConfig : Devart.Common.Entity.DbEntityProviderConfig
+  public class DB2EntityProviderDatabaseScriptConfig : global::Devart.Common.Entity.DbEntityProviderConfig
   {
     /// <summary>
     /// Each field is set once in the constructor; callers change options through these objects

@@ -6,7 +6,7 @@ namespace Devart.Data.DB2.Entity.Configuration
   /// Provides access to the Entity Provider customizations for DB2 database script:
   /// DeleteDatabaseBehaviour, Authorization.
   /// </summary>
-  public class DB2EntityProviderSchemaConfig : Devart.Common.Entity.DbEntityProviderConfig
+  public class DB2EntityProviderSchemaConfig : global::Devart.Common.Entity.DbEntityProviderConfig
   {
     private string authorization;
 

@@ -4,7 +4,7 @@ namespace Devart.Data.DB2.Entity.Configuration
   /// Provides access to the Entity Provider customizations for DB2 database script:
   /// TableTablespace, IndexTablespace, LongTablespace.
   /// </summary>
-  public class DB2EntityProviderTableConfig : Devart.Common.Entity.DbEntityProviderConfig
+  public class DB2EntityProviderTableConfig : global::Devart.Common.Entity.DbEntityProviderConfig
   {
     private string tableTablespace;
     private string indexTablespace;
