@@ -90,8 +90,11 @@ namespace IBM.Data.DB2
       if (pe != null)
         return new DB2Exception("ERROR [" + pe.SqlState + "] " + pe.MessageText, pe.SqlState, SqlCode(pe.SqlState), pe);
       NpgsqlException ne = e as NpgsqlException;
-      if (ne != null)
+      if (ne != null && (ne.IsTransient || ne.InnerException is System.IO.IOException
+        || ne.InnerException is System.Net.Sockets.SocketException || ne.InnerException is TimeoutException))
         return new DB2Exception("ERROR [08001] " + ne.Message, "08001", -30081, ne);
+      if (ne != null)
+        return new DB2Exception("ERROR [HY010] " + ne.Message, "HY010", -1, ne);
       if (e is TimeoutException || e is System.Net.Sockets.SocketException)
         return new DB2Exception("ERROR [08001] " + e.Message, "08001", -30081, e);
       return e;

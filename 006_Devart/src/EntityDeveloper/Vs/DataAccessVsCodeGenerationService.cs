@@ -32,7 +32,7 @@ namespace Devart.EntityDeveloper.Vs
 				var startupProject = StartupProject.GetProject();
 				// The runtime settings go to the startup project's configuration file, not to the
 				// model's project, because that is the file read when the application runs.
-				Configuration cfg = startupProject.GetConfiguration();
+				System.Configuration.Configuration cfg = startupProject.GetConfiguration();
 				UpdateConfigurationFile(cfg.FilePath);
 			}
 		}

@@ -177,7 +177,7 @@ namespace Devart.EntityDeveloper.Vs {
 				ExecCore((int)nCmdID - cmdidScaffoldItemFirst);
 				return VSConstants.S_OK;
 			}
-			return VSConstants.OLECMDERR_E_NOTSUPPORTED;
+			return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED;
 		}
 
 		public int QueryStatus(ref Guid pguidCmdGroup, uint cCmds, OLECMD[] prgCmds, IntPtr pCmdText) {
@@ -214,7 +214,7 @@ namespace Devart.EntityDeveloper.Vs {
 					return VSConstants.S_OK;
 				}
 			}
-			return VSConstants.OLECMDERR_E_UNKNOWNGROUP;
+			return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_UNKNOWNGROUP;
 		}
 
 		#endregion
@@ -259,7 +259,7 @@ namespace Devart.EntityDeveloper.Vs {
 			}
 
 			uint pResult, pfEditVerdict;
-			int hr = QueryEditQuerySave.QueryEditFiles((uint)tagVSQueryEditFlags.QEF_DefaultOperation, paths.Length, paths, null, null, out pResult, out pfEditVerdict);
+			int hr = QueryEditQuerySave.QueryEditFiles((uint)tagVSQueryEditFlags.QEF_AllowInMemoryEdits /* 0, the default operation */, paths.Length, paths, null, null, out pResult, out pfEditVerdict);
 			// Only QER_EditOK allows the edit; a failing call or any other result refuses it.
 			if (ErrorHandler.Succeeded(hr) && pResult == (uint)tagVSQueryEditResult.QER_EditOK) {
 				return true;

@@ -13,7 +13,7 @@ using Devart.Shell;
 
 namespace Devart.EntityDeveloper.Vs
 {
-	internal static class EdUtils
+	internal static partial class EdUtils
 	{
 		public static void CheckArgumentNull(object argument, string argumentName)
 		{

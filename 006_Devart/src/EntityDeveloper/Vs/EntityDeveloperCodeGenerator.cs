@@ -137,7 +137,7 @@ namespace Devart.EntityDeveloper.Vs
         // Any failure while setting the build action is ignored so it never fails generation.
         if (!string.IsNullOrEmpty(this.BuildActionName) && !dteProject.IsUniversalApplication()) {
           try {
-            Property buildActionProperty = item.Properties.Item("ItemType");
+            EnvDTE.Property buildActionProperty = item.Properties.Item("ItemType");
             EdUtils.CheckArgumentNull(buildActionProperty, "ItemType property");
             object actionValue = buildActionProperty.Value;
             bool needUpdateToolName = actionValue == null || actionValue.ToString() != this.BuildActionName;

@@ -48,7 +48,7 @@ namespace Devart.EntityDeveloper.Vs
           if (StartupProject.Object == null)
             return;
           VsProject startup = VSUtils.GetProject(this.StartupProject);
-          Configuration currentConfig = startup.GetCurrentConfiguration();
+          System.Configuration.Configuration currentConfig = startup.GetCurrentConfiguration();
           UpdateConfig(currentConfig.FilePath);
         }
         else

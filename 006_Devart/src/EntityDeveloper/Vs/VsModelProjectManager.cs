@@ -12,7 +12,7 @@ using Devart.Shell;
 
 #endregion
 
-    internal sealed class VsModelProjectManager
+    internal sealed partial class VsModelProjectManager
     {
         private static VsModelProjectManager _Current;
 

@@ -78,7 +78,7 @@ namespace Devart.EntityDeveloper.Vs
       {
         // Only these owner types raise ChangingObject; a ModelDiagram rename only records its old
         // name.
-        if (e.Owner is ContextModel || e.Owner is BaseClass || e.Owner is EnumType || e.Owner is Property || e.Owner is RelationProperty || e.Owner is EnumTypeMember)
+        if (e.Owner is ContextModel || e.Owner is BaseClass || e.Owner is EnumType || e.Owner is global::EntityDeveloper.Property || e.Owner is RelationProperty || e.Owner is EnumTypeMember)
         {
           if (ChangingObject != null)
           {

@@ -14,7 +14,7 @@ using System.Windows.Forms;
 
 namespace Devart.Common.Design
 {
-  public abstract class CRComponentDesigner : ComponentDesigner
+  public abstract class CRComponentDesigner : ComponentDesigner, IServiceProvider
   {
     /// <summary>
     /// The host's change service, taken in Initialize; null when the component is not sited.
@@ -85,6 +85,11 @@ namespace Devart.Common.Design
         ccs.OnComponentChanging(Component, null);
         ccs.OnComponentChanged(Component, null, null, null);
       }
+    }
+
+    object IServiceProvider.GetService(Type serviceType)
+    {
+      return GetService(serviceType);
     }
 
     /// <summary>

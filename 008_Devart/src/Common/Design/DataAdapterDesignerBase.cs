@@ -50,7 +50,7 @@ namespace Devart.Common.Design
       DataPreviewForm form = new DataPreviewForm((IDesignerHost)GetService(typeof(IDesignerHost)), null, this);
       form.Component = Component;
 
-      global::Devart.Common.DbDataAdapter adapter = Component as global::Devart.Common.DbDataAdapter;
+      System.Data.Common.DbDataAdapter adapter = Component as System.Data.Common.DbDataAdapter;
       if (adapter != null && adapter.SelectCommand == null)
         throw new Exception("SelectCommand property is not specified.");
 

@@ -10,7 +10,7 @@ using Devart.Common;
 
 namespace Devart.Common.Design
 {
-  internal abstract class DbDataTableDesigner : CRComponentDesigner
+  internal abstract partial class DbDataTableDesigner : CRComponentDesigner
   {
     public override void Initialize(IComponent component)
     {

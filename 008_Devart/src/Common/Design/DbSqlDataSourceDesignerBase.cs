@@ -9,6 +9,7 @@ using System.Globalization;
 using System.Reflection;
 using System.Web.UI;
 using System.Web.UI.Design;
+using System.Web.UI.Design.WebControls;
 using System.Web.UI.WebControls;
 
 namespace Devart.Common.Design

@@ -128,9 +128,9 @@ namespace Devart.Common.Design
       return GetUniqueSiteName(host, SanitizeSiteName(baseName), false);
     }
 
-    public static string GetColumnName(string name)
+    public static string GetColumnName(IDesignerHost host, string name, bool allowBareName)
     {
-      return SanitizeSiteName(name);
+      return GetUniqueSiteName(host, SanitizeSiteName(name), allowBareName);
     }
 
     /// <summary>

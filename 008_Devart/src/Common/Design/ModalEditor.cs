@@ -146,6 +146,17 @@ namespace Devart.Common.Design
       return result;
     }
 
+    /// <summary>
+    /// The text of a list item: a component's site name, else the item's own text.
+    /// </summary>
+    protected virtual string GetDisplayText(object value)
+    {
+      IComponent component = value as IComponent;
+      if (component != null && component.Site != null)
+        return component.Site.Name;
+      return value == null ? string.Empty : value.ToString();
+    }
+
     private static bool IsVisible(IComponent component)
     {
       PropertyDescriptor visible = TypeDescriptor.GetProperties(component)["DesignTimeVisible"];
@@ -181,10 +192,9 @@ namespace Devart.Common.Design
       ListBox list = new ListBox();
       list.BorderStyle = BorderStyle.None;
       list.DisplayMember = "";
+      list.FormattingEnabled = true;
       list.Format += delegate(object sender, ListControlConvertEventArgs e) {
-        IComponent c = e.ListItem as IComponent;
-        if (c != null && c.Site != null)
-          e.Value = c.Site.Name;
+        e.Value = GetDisplayText(e.ListItem);
       };
       foreach (object item in GetValues(context != null ? context.Instance : null))
         list.Items.Add(item);
@@ -358,7 +368,7 @@ namespace Devart.Common.Design
   public class DataTableMappingCollectionEditor : CollectionEditor
   {
     public DataTableMappingCollectionEditor()
-      : base(typeof(DataTableMappingCollection))
+      : base(typeof(System.Data.Common.DataTableMappingCollection))
     {
     }
 

@@ -32,7 +32,7 @@ namespace Devart.Common.Entity
     /// Double-dispatch contract: each node's Accept calls exactly one Visit method here, so adding
     /// a node type means adding a Visit method and implementing it in every visitor.
     /// </summary>
-    abstract class ExpressionVisitor
+    abstract partial class ExpressionVisitor
     {
         public abstract void VisitAnd(AndExpression expression);
         public abstract void VisitLike(LikeExpression expression);

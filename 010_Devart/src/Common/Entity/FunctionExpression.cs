@@ -50,6 +50,10 @@ namespace Devart.Common.Entity
 
         public List<EntityExpression> Children { get; private set; }
 
+        string IChildExpressions.Label() { return Label; }
+
+        List<EntityExpression> IChildExpressions.Children() { return Children; }
+
         public NewInstanceExpression SchemaName
         {
             get { return schemaName; }

@@ -16,7 +16,6 @@ using IBM.Data.DB2;
 using Devart.Common;
 using Devart.Common.Devart.Data.InternalHelpers;
 using Devart.Data.DB2.Devart.Data.Keywords;
-using DataTypeHelper = Devart.Data.DB2.Devart.Data.Keywords.DataHelpers;
 
 namespace Devart.Data.DB2
 {

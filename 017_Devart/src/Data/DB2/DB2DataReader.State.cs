@@ -28,5 +28,13 @@ namespace Devart.Data.DB2
     {
       get { return GetCommandAdapter(); }
     }
+
+    /// <summary>
+    /// Reads the current row's value of the named column.
+    /// </summary>
+    internal object an(string name)
+    {
+      return GetValue(GetOrdinal(name));
+    }
   }
 }

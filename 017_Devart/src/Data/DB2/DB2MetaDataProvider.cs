@@ -14,7 +14,6 @@ using System.Reflection;
 using System.Resources;
 using Devart.Common;
 using Devart.Data.DB2.Devart.Data.Keywords;
-using DataTypeHelper = Devart.Data.DB2.Devart.Data.Keywords.DataHelpers;
 
 namespace Devart.Data.DB2
 {

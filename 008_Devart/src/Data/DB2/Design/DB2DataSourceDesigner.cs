@@ -26,7 +26,7 @@ namespace Devart.Data.DB2.Design {
       return new DB2Connection();
     }
 
-    internal override global::Devart.Common.DbDataAdapter CreateDataAdapter() {
+    internal override System.Data.Common.DbDataAdapter CreateDataAdapter() {
       return new DB2DataAdapter();
     }
 

@@ -14,7 +14,7 @@ namespace Devart.Data.DB2.Entity
     {
       // The server version info is read once here and passed to the literal formatter that DB2
       // creates.
-      versionInfo = CommandTreeExpression.Instance.GetVersionInfo((DB2Connection)dbConnection);
+      versionInfo = DB2Provider.Instance.GetVersion((DB2Connection)dbConnection);
     }
 
     /// <summary>

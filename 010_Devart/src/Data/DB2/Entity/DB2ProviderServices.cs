@@ -3,8 +3,8 @@ namespace Devart.Data.DB2.Entity
 	using System;
 	using System.Data.Metadata.Edm;
 	using System.Xml;
-	using Devart.Common.Entity;
-	using Devart.Data.DB2.Entity.Configuration;
+	using global::Devart.Common.Entity;
+	using global::Devart.Data.DB2.Entity.Configuration;
 	using PrimitiveTypeKind = System.Data.Metadata.Edm.PrimitiveTypeKind;
 
 	internal partial class DB2ProviderServices : ProviderManifest

@@ -1,7 +1,7 @@
 namespace Devart.Data.DB2.Entity
 {
 	using System;
-	using Devart.Common.Entity;
+	using global::Devart.Common.Entity;
 
 	/// <summary>
 	/// Capability profile for the LUW edition; several flags depend on the major and minor server

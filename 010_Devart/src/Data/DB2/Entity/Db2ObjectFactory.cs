@@ -1,10 +1,10 @@
 namespace Devart.Data.DB2.Entity
 {
-	using Devart.Data;
-	using Devart.Common;
-	using Devart.Data.DB2;
-	using Devart.Common.Entity;
-	using Devart.Data.DB2.Entity.Configuration;
+	using global::Devart.Data;
+	using global::Devart.Common;
+	using global::Devart.Data.DB2;
+	using global::Devart.Common.Entity;
+	using global::Devart.Data.DB2.Entity.Configuration;
 
 	internal class Db2ObjectFactory : DbObjectBase
 	{

@@ -1,8 +1,8 @@
 namespace Devart.Data.DB2.Entity
 {
 	using System.Text;
-	using Devart.Common.Entity;
-	using Devart.Data.DB2.Entity.Configuration;
+	using global::Devart.Common.Entity;
+	using global::Devart.Data.DB2.Entity.Configuration;
 
 	internal class Db2SqlGenerator2 : SqlGeneratorBase
 	{

@@ -5,7 +5,7 @@ namespace Devart.Common.Entity.Migrations
   using System.Linq;
   using System.Runtime.CompilerServices;
   using System.Text;
-  using Devart.Common;
+  using global::Devart.Common;
   using Microsoft.EntityFrameworkCore;
   using Microsoft.EntityFrameworkCore.Infrastructure;
   using Microsoft.EntityFrameworkCore.Metadata;

@@ -20,7 +20,7 @@ namespace Devart.Common.Entity.Migrations
   internal abstract class MigrationSqlBuilder
   {
     private Microsoft.EntityFrameworkCore.Storage.IRelationalTypeMapper typeMapper;
-    private Devart.Common.Entity.GuidNamedEntityType defaultEntityType;
+    private global::Devart.Common.Entity.GuidNamedEntityType defaultEntityType;
     private System.DateTime migrationTime;
     private bool suppressFlag;
     private bool qualifiedNames;

@@ -6,7 +6,7 @@ namespace Devart.Data.DB2.Entity {
   /// Adds entity metadata to a DB2 parameter: a DB2 type code, a primitive kind and a replaceable
   /// flag, exposed through IKindedValue.
   /// </summary>
-  internal class DB2EntityParameter : Devart.Data.DB2.DB2Parameter, ICloneable, IKindedValue {
+  internal class DB2EntityParameter : global::Devart.Data.DB2.DB2Parameter, ICloneable, IKindedValue {
 
     public DB2EntityParameter() {}
 

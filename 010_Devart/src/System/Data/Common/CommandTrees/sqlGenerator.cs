@@ -1020,6 +1020,7 @@ namespace Devart.Common.Entity
     PrimitiveTypeKind ColumnInfo.PrimitiveTypeKind
     {
       get { return GetPrimitiveKind(); }
+      set { SetPrimitiveKind(value); }
     }
 
     /// <summary>
@@ -1038,6 +1039,7 @@ namespace Devart.Common.Entity
     int ColumnInfo.DatabaseSpecificType
     {
       get { return GetDatabaseType(); }
+      set { SetDatabaseType(value); }
     }
 
     public void SetDatabaseType(int value)

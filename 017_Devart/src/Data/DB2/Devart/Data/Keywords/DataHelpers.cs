@@ -11,7 +11,7 @@ namespace Devart.Data.DB2.Devart.Data.Keywords
   /// Helpers for identifier quoting, name splitting, DataTable copying and catalog queries, with
   /// the query text picked by server dialect.
   /// </summary>
-  internal class DataHelpers
+  internal class DataTypeHelper
   {
     internal const string ShortProductName = "dotConnect for DB2";
     internal const string ProductName = "Devart dotConnect for DB2";

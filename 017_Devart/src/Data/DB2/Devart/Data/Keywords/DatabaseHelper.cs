@@ -1,5 +1,5 @@
 /*
- * The data source lists that DataHelpers reads: the client's data sources, all of them or those of
+ * The data source lists that DataTypeHelper reads: the client's data sources, all of them or those of
  * one server, as Db2DataSourceEnumerator gives them.
  */
 using System.Data;

@@ -1,5 +1,5 @@
 /*
- * The server dialects that DataHelpers picks its catalog queries by.
+ * The server dialects that DataTypeHelper picks its catalog queries by.
  */
 namespace Devart.Data.DB2.Devart.Data.Keywords
 {
