@@ -46,19 +46,21 @@ namespace CrmDemo.Tests
                 company.SetPrimaryContactNull();
                 dataSet.Person_Contact.AddPerson_ContactRow(201, "Ms", "Ann", null, "Lee", 201, null, null, null, null, null, null, null, null, null, null);
                 dataSet.Orders.AddOrdersRow(201, 201, 201, new DateTime(2024, 6, 1), 12.5m, new DateTime(2024, 6, 3), 201, 0m);
+                dataSet.Orders.AddOrdersRow(202, 201, 201, new DateTime(2024, 6, 2), 1m, new DateTime(2024, 6, 4), 201, 0m);
                 CrmDemoDataSet.Product_CategoriesRow category = dataSet.Product_Categories.AddProduct_CategoriesRow(201, "Paint", 0);
                 category.SetParentCategoryNull();
                 CrmDemoDataSet.ProductsRow product = dataSet.Products.AddProductsRow(201, "Blue paint", category, "l", 1, 10, 9.99m, 8m, 0);
                 CrmDemoDataSet.ProductsRow other = dataSet.Products.AddProductsRow(202, "Red paint", category, "l", 1, 5, 7.5m, 6m, 0);
                 dataSet.Order_Details.AddOrder_DetailsRow(201, product, 9.99m, 2);
                 dataSet.Order_Details.AddOrder_DetailsRow(201, other, 7.5m, 1);
-                Assert.Equal(8, Program.Update(dataSet));
+                Assert.Equal(9, Program.Update(dataSet));
 
                 company.CompanyName = "Renamed Co";
                 company.SetWebNull();
                 product.Price = 11m;
                 dataSet.Order_Details.FindByOrderIDProductID(201, 202).Delete();
-                Assert.Equal(3, Program.Update(dataSet));
+                dataSet.Orders.FindByOrderID(202).Delete();
+                Assert.Equal(4, Program.Update(dataSet));
             }
             finally
             {
@@ -80,13 +82,14 @@ namespace CrmDemo.Tests
                 Assert.Equal(2, read.Product_Categories.FindByCategoryID(201).GetProductsRows().Length);
                 Assert.Equal(2, Assert.Single(product.GetOrder_DetailsRows()).Quantity);
                 Assert.Null(read.Order_Details.FindByOrderIDProductID(201, 202));
+                Assert.Null(read.Orders.FindByOrderID(202));
             }
             finally
             {
                 CrmDemoDb.Close(read);
             }
         }
-    
+
         [Fact]
         public void UpdateOfARowChangedMeanwhileIsRefused()
         {

@@ -1,6 +1,6 @@
 /*
- * Test helpers for the identity stores: connections that open behind the licence check, a
- * DB2DataSource that hands them out, and a fixture that runs AspNetIdentity.sql in a schema of
+ * Test helpers for the identity stores: connections whose Open begins behind the licence check
+ * (through TestDb), a DB2DataSource that hands them out, and a fixture that runs AspNetIdentity.sql in a schema of
  * its own and drops it afterwards.
  */
 using System;
@@ -8,40 +8,18 @@ using System.Configuration;
 using System.Data.Common;
 using System.IO;
 using System.Linq;
-using Xunit;
+using Devart.Data.DB2.Tests;
 
 namespace Devart.Data.DB2.Web.Identity.Tests
 {
   internal static class IdentityDb
   {
-    public static string ConnectionString
-      => Environment.GetEnvironmentVariable("DB2_CONNECTION_STRING")
-         ?? "Server=127.0.0.1:55432;Database=db2test;UID=postgres;PWD=postgres";
-
     /// <summary>
-    /// An unopened connection whose Open starts behind the licence check, through the provider's
-    /// own path after it.
+    /// An unopened connection whose Open begins behind the licence check, as TestDb.Open does.
     /// </summary>
     public static DbConnection CreateConnection()
     {
       return new PostCheckConnection();
-    }
-
-    public static DbConnection OpenConnection()
-    {
-      DbConnection connection = CreateConnection();
-      connection.ConnectionString = ConnectionString;
-      connection.Open();
-      return connection;
-    }
-
-    public static void Execute(DbConnection connection, string sql)
-    {
-      using (DbCommand command = connection.CreateCommand())
-      {
-        command.CommandText = sql;
-        command.ExecuteNonQuery();
-      }
     }
 
     /// <summary>
@@ -53,9 +31,9 @@ namespace Devart.Data.DB2.Web.Identity.Tests
       var map = new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
       Configuration config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
       ConnectionStringSettings settings = config.ConnectionStrings.ConnectionStrings["DefaultConnection"];
-      if (settings.ConnectionString == ConnectionString)
+      if (settings.ConnectionString == TestDb.ConnectionString)
         return;
-      settings.ConnectionString = ConnectionString;
+      settings.ConnectionString = TestDb.ConnectionString;
       config.Save(ConfigurationSaveMode.Modified);
       ConfigurationManager.RefreshSection("connectionStrings");
     }
@@ -64,7 +42,7 @@ namespace Devart.Data.DB2.Web.Identity.Tests
     {
       public override void OpenConnection()
       {
-        Open();
+        TestDb.OpenBehindLicence(this);
       }
     }
   }
@@ -90,14 +68,14 @@ namespace Devart.Data.DB2.Web.Identity.Tests
     public IdentitySchema()
     {
       Name = "IDT_" + Guid.NewGuid().ToString("N").Substring(0, 12).ToUpperInvariant();
-      string script = File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(IdentitySchema).Assembly.Location), "AspNetIdentity.sql"));
+      string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AspNetIdentity.sql"));
       string text = string.Join("\n", script.Split('\n').Where(line => !line.TrimStart().StartsWith("--")));
-      using (DbConnection connection = IdentityDb.OpenConnection())
+      using (DB2Connection connection = TestDb.Open())
       {
-        IdentityDb.Execute(connection, "CREATE SCHEMA " + Name);
-        IdentityDb.Execute(connection, "SET CURRENT SCHEMA " + Name);
+        TestDb.Execute(connection, "CREATE SCHEMA " + Name);
+        TestDb.Execute(connection, "SET CURRENT SCHEMA " + Name);
         foreach (string statement in text.Split(';').Select(s => s.Trim()).Where(s => s.Length > 0))
-          IdentityDb.Execute(connection, statement);
+          TestDb.Execute(connection, statement);
       }
     }
 
@@ -105,11 +83,11 @@ namespace Devart.Data.DB2.Web.Identity.Tests
 
     public void Dispose()
     {
-      using (DbConnection connection = IdentityDb.OpenConnection())
+      using (DB2Connection connection = TestDb.Open())
       {
         foreach (string table in Tables)
-          IdentityDb.Execute(connection, "DROP TABLE " + Name + ".\"" + table + "\"");
-        IdentityDb.Execute(connection, "DROP SCHEMA " + Name + " RESTRICT");
+          TestDb.Execute(connection, "DROP TABLE " + Name + ".\"" + table + "\"");
+        TestDb.Execute(connection, "DROP SCHEMA " + Name + " RESTRICT");
       }
     }
   }

@@ -8,6 +8,7 @@ using System.Security.Claims;
 using System.Threading.Tasks;
 using Devart.Common.Web.Identity;
 using Microsoft.AspNet.Identity;
+using Devart.Data.DB2.Tests;
 using Xunit;
 
 namespace Devart.Data.DB2.Web.Identity.Tests
@@ -23,13 +24,13 @@ namespace Devart.Data.DB2.Web.Identity.Tests
 
     private UserManager<IdentityUser> CreateUserManager(string nameOrConnectionString = null)
     {
-      var source = new TestDataSource(nameOrConnectionString ?? IdentityDb.ConnectionString, schema.Name);
+      var source = new TestDataSource(nameOrConnectionString ?? TestDb.ConnectionString, schema.Name);
       return new UserManager<IdentityUser>(new DB2UserStore(source)) { MaxFailedAccessAttemptsBeforeLockout = 5 };
     }
 
     private RoleManager<IdentityRole> CreateRoleManager()
     {
-      return new RoleManager<IdentityRole>(new DB2RoleStore(new TestDataSource(IdentityDb.ConnectionString, schema.Name)));
+      return new RoleManager<IdentityRole>(new DB2RoleStore(new TestDataSource(TestDb.ConnectionString, schema.Name)));
     }
 
     private static string NewName(string prefix)

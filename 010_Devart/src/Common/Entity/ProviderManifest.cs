@@ -45,6 +45,14 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Opens an embedded resource of this assembly by its full name; a missing resource throws.
     /// </summary>
+    /// <summary>
+    /// The server version the manifest was made for (its connection parameters).
+    /// </summary>
+    internal VersionInfo GetVersionInfo()
+    {
+      return (VersionInfo)ConnectionParameters;
+    }
+
     protected static XmlReader GetReader(string resourceName)
     {
       Stream stream = typeof(ProviderManifest).Assembly.GetManifestResourceStream(resourceName);
@@ -89,7 +97,7 @@ namespace Devart.Common.Entity
       return CreateStoreTypeUsage(edmType, primitiveType.PrimitiveTypeKind, primitiveType.Name);
     }
 
-    internal abstract TypeUsage CreateStoreTypeUsage(TypeUsage typeUsage, PrimitiveTypeKind type, string typeName);
+    internal abstract TypeUsage CreateStoreTypeUsage(TypeUsage typeUsage, System.Data.Metadata.Edm.PrimitiveTypeKind type, string typeName);
 
     internal abstract int GetDb2TypeCode(string storeType);
 
@@ -149,7 +157,7 @@ namespace Devart.Common.Entity
     internal TypeUsage CreateTypeUsage(string storeTypeName, bool unicode, bool fixedLength, int? size, int dbType)
     {
       PrimitiveType primitiveType = StoreTypeNameToStorePrimitiveType[storeTypeName];
-      if (primitiveType.PrimitiveTypeKind == PrimitiveTypeKind.Binary)
+      if (primitiveType.PrimitiveTypeKind == System.Data.Metadata.Edm.PrimitiveTypeKind.Binary)
       {
         if (size == null)
           return TypeUsage.CreateBinaryTypeUsage(primitiveType, fixedLength);
@@ -165,7 +173,7 @@ namespace Devart.Common.Entity
       return new NotSupportedException(string.Format("The underlying provider does not support the type '{0}'.", typeName));
     }
 
-    internal static NotSupportedException NotSupportedType(TypeUsage typeUsage, PrimitiveTypeKind kind)
+    internal static NotSupportedException NotSupportedType(TypeUsage typeUsage, System.Data.Metadata.Edm.PrimitiveTypeKind kind)
     {
       return new NotSupportedException(string.Format("There is no store type corresponding to the EDM type '{0}' of primitive type '{1}'.", typeUsage, kind));
     }
@@ -177,12 +185,12 @@ namespace Devart.Common.Entity
   /// </summary>
   internal static class TypeUsageHelper
   {
-    internal static bool TryGetPrimitiveTypeKind(TypeUsage typeUsage, out PrimitiveTypeKind kind)
+    internal static bool TryGetPrimitiveTypeKind(TypeUsage typeUsage, out System.Data.Metadata.Edm.PrimitiveTypeKind kind)
     {
       PrimitiveType primitiveType = typeUsage == null ? null : typeUsage.EdmType as PrimitiveType;
       if (primitiveType == null)
       {
-        kind = default(PrimitiveTypeKind);
+        kind = default(System.Data.Metadata.Edm.PrimitiveTypeKind);
         return false;
       }
       kind = primitiveType.PrimitiveTypeKind;

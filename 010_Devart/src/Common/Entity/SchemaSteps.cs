@@ -243,7 +243,7 @@ namespace Devart.Common.Entity
     public string Name { get; set; }
     public string GetName() { return Name; }
     public void SetName(string value) { Name = value; }
-    public string ServerType { get; set; }
+    public virtual string ServerType { get; set; }
     public bool IsNullable { get; set; }
     public string DefaultValue { get; set; }
     public bool IsIdentity { get; set; }

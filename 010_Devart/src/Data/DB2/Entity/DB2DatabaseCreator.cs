@@ -308,7 +308,7 @@ namespace Devart.Data.DB2.Entity
 			return new Db2SqlGenerator2(GetServerContext());
 		}
 
-		protected override SchemaProviderBase CreateSchemaProvider()
+		protected override global::Devart.Common.Entity.SchemaProviderBase CreateSchemaProvider()
 		{
 			return new Db2IdentifierFormatter((Db2ProviderCapabilities)GetCapabilities());
 		}

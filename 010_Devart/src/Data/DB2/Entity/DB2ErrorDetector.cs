@@ -17,7 +17,7 @@ namespace Devart.Data.DB2.Entity
     /// </summary>
     protected override bool IsTransient(RetryPolicyConfig config, Exception exception)
     {
-      DB2Exception db2Exception = exception as DB2Exception;
+      DB2BulkException db2Exception = exception as DB2BulkException;
       if (db2Exception == null)
         return false;
       // With zero or several errors there is no single code to match, so the error is treated as

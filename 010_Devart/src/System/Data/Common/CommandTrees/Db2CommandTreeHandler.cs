@@ -17,7 +17,7 @@ namespace System.Data.Common.CommandTrees
 		/// <summary>
 		/// Each call returns a new translator bound to this handler's manifest.
 		/// </summary>
-		protected override CommandTreeTranslator GetTranslator()
+		protected override ExpressionTranslatorBase GetTranslator()
 		{
 			return new Db2ExpressionTranslator(Manifest);
 		}
