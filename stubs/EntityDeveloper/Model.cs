@@ -238,10 +238,17 @@ namespace EntityDeveloper
 	}
 
 	/// <summary>
-	/// Settings of how an ORM's configuration is saved with the generated code.
+	/// Settings of how an ORM's configuration is saved with the generated code; by default it is
+	/// saved, as XML.
 	/// </summary>
 	public class ConfigurationSettings
 	{
+		public ConfigurationSettings()
+		{
+			EnableSaveConfiguration = true;
+			GenerateXmlConfiguration = true;
+		}
+
 		public bool EnableSaveConfiguration { get; set; }
 		public bool GenerateXmlConfiguration { get; set; }
 	}

@@ -235,7 +235,7 @@ namespace EntityDeveloper.DataAccess
 
 	public enum DataAccessConcurrency { Optimistic, Pessimistic }
 
-	public enum DataAccessBackend { MsSql, Oracle, MySql, PostgreSql, SQLite, DB2, Firebird }
+	public enum DataAccessBackend { Mssql, Oracle, Mysql, Postgresql, Sqlite, Db2, Firebird }
 
 	public class DataAccessConfigurationSettings : ConfigurationSettings
 	{
@@ -346,18 +346,18 @@ namespace EntityDeveloper.DataAccess
 		public string ContextNamespace { get { return contextNamespace; } set { SetValue("ContextNamespace", ref contextNamespace, value); } }
 
 		/// <summary>
-		/// The backend named in the configuration, from the model's provider ("Devart.Data.DB2"
-		/// gives "DB2"); an unknown provider gives MsSql.
+		/// The backend named in the configuration, from the end of the model's provider name
+		/// ("Devart.Data.DB2" gives "Db2"); an unknown provider gives Mssql.
 		/// </summary>
 		public string GetBackend()
 		{
 			string provider = GetProviderName() ?? string.Empty;
 			foreach (DataAccessBackend backend in System.Enum.GetValues(typeof(DataAccessBackend)))
 			{
-				if (provider.EndsWith("." + backend, System.StringComparison.OrdinalIgnoreCase) || provider.EndsWith(backend.ToString(), System.StringComparison.OrdinalIgnoreCase))
+				if (provider.EndsWith(backend.ToString(), System.StringComparison.OrdinalIgnoreCase))
 					return backend.ToString();
 			}
-			return DataAccessBackend.MsSql.ToString();
+			return DataAccessBackend.Mssql.ToString();
 		}
 
 		public override string GetDefaultNamespace()

@@ -231,6 +231,9 @@ namespace IBM.Data.DB2
 
     public override void ChangeDatabase(string databaseName)
     {
+      // Npgsql reopens to change the database; DB2 switches in place, so the close and open it
+      // makes on the way are not reported as state changes.
+      changingDatabase = true;
       try
       {
         inner.ChangeDatabase(databaseName);
@@ -243,7 +246,13 @@ namespace IBM.Data.DB2
           throw;
         throw c;
       }
+      finally
+      {
+        changingDatabase = false;
+      }
     }
+
+    private bool changingDatabase;
 
     public new DB2Transaction BeginTransaction()
     {
@@ -380,6 +389,8 @@ namespace IBM.Data.DB2
 
     private void OnInnerStateChange(object sender, StateChangeEventArgs e)
     {
+      if (changingDatabase)
+        return;
       if (e.CurrentState == ConnectionState.Closed && transaction != null)
       {
         transaction.Zombie();

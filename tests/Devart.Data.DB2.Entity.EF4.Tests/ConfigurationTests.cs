@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Devart.Data.DB2.Entity.Tests
 {
+  [Collection(TestModel.Collection)]
   public class ConfigurationTests
   {
     [Fact]
@@ -14,7 +15,7 @@ namespace Devart.Data.DB2.Entity.Tests
     {
       DB2EntityProviderConfig config = DB2EntityProviderConfig.Instance;
       Assert.True(config.CodeFirstOptions.UseNonUnicodeStrings);
-      Assert.Equal("USERSPACE1", config.DatabaseScript.Table.TableTablespace);
+      Assert.Equal(NumericIdentityBehavior.GeneratedByDefaultAsIdentity, config.DatabaseScript.Column.NumericIdentityBehavior);
 
       config.DmlOptions.BatchUpdates.Enabled = false;
       Assert.False(config.DmlOptions.BatchUpdates.Enabled);

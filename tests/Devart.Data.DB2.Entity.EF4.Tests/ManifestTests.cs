@@ -2,6 +2,7 @@
  * Provider manifest tests: the manifest token from a server version, and the manifest of each server
  * kind (type mapping both ways, facets, store functions).
  */
+using System.Data.Common;
 using System.Data.Metadata.Edm;
 using System.Linq;
 using Devart.Data.DB2.Entity;
@@ -9,8 +10,24 @@ using Xunit;
 
 namespace Devart.Data.DB2.Entity.Tests
 {
+  [Collection(TestModel.Collection)]
   public class ManifestTests
   {
+    [Fact]
+    public void ProviderRegistrationAndTokenFromServer()
+    {
+      DbProviderFactory factory = DbProviderFactories.GetFactory("Devart.Data.DB2");
+      Assert.Same(DB2EntityProviderServices.Instance, ((System.IServiceProvider)factory).GetService(typeof(DbProviderServices)));
+      using (DB2Connection connection = new DB2Connection(TestModel.ConnectionString))
+      {
+        TestModel.OpenBehindLicence(connection);
+        DbProviderServices services = DbProviderServices.GetProviderServices(connection);
+        string token = services.GetProviderManifestToken(connection);
+        Assert.StartsWith("DB2 for LUW, ", token);
+        Assert.Equal("DB2 for LUW", ((DB2ProviderServices)services.GetProviderManifest(token)).GetServerVersion().ProductName);
+      }
+    }
+
     [Theory]
     [InlineData("DB2 for LUW, 9.7", "DB2 for LUW")]
     [InlineData("DB2 for iSeries, 7.1", "DB2 for iSeries")]

@@ -1,7 +1,7 @@
 /*
  * Test helpers for the identity stores: connections whose Open begins behind the licence check
- * (through TestDb), a DB2DataSource that hands them out, and a fixture that runs AspNetIdentity.sql in a schema of
- * its own and drops it afterwards.
+ * (through TestDb), a DB2DataSource that hands them out, and a fixture that runs
+ * AspNetIdentity.sql in a schema of its own and drops it afterwards.
  */
 using System;
 using System.Configuration;

@@ -7,8 +7,8 @@ using System.Linq;
 using System.Security.Claims;
 using System.Threading.Tasks;
 using Devart.Common.Web.Identity;
-using Microsoft.AspNet.Identity;
 using Devart.Data.DB2.Tests;
+using Microsoft.AspNet.Identity;
 using Xunit;
 
 namespace Devart.Data.DB2.Web.Identity.Tests
@@ -133,6 +133,58 @@ namespace Devart.Data.DB2.Web.Identity.Tests
       Assert.True((await manager.RemoveLoginAsync(user.Id, login)).Succeeded);
       Assert.Empty(await manager.GetLoginsAsync(user.Id));
       Assert.Null(await manager.FindAsync(login));
+    }
+
+    [Fact]
+    public async Task Taken_user_names_emails_role_names_and_logins_are_refused()
+    {
+      UserManager<IdentityUser> manager = CreateUserManager();
+      manager.UserValidator = new UserValidator<IdentityUser>(manager) { RequireUniqueEmail = true };
+      RoleManager<IdentityRole> roles = CreateRoleManager();
+      var first = new IdentityUser(NewName("user")) { Email = NewName("mail") + "@example.com" };
+      Assert.True((await manager.CreateAsync(first)).Succeeded);
+
+      Assert.False((await manager.CreateAsync(new IdentityUser(first.UserName) { Email = "other@example.com" })).Succeeded);
+      var second = new IdentityUser(NewName("user")) { Email = first.Email };
+      Assert.False((await manager.CreateAsync(second)).Succeeded);
+      Assert.Null(await manager.FindByIdAsync(second.Id));
+
+      var role = new IdentityRole(NewName("role"));
+      Assert.True((await roles.CreateAsync(role)).Succeeded);
+      var sameName = new IdentityRole(role.Name);
+      Assert.False((await roles.CreateAsync(sameName)).Succeeded);
+      Assert.Null(await roles.FindByIdAsync(sameName.Id));
+
+      second.Email = NewName("mail") + "@example.com";
+      Assert.True((await manager.CreateAsync(second)).Succeeded);
+      var login = new UserLoginInfo("Provider", NewName("key"));
+      Assert.True((await manager.AddLoginAsync(first.Id, login)).Succeeded);
+      Assert.False((await manager.AddLoginAsync(second.Id, login)).Succeeded);
+      Assert.Empty(await manager.GetLoginsAsync(second.Id));
+    }
+
+    [Fact]
+    public async Task Removing_a_claim_or_login_leaves_other_users_alone()
+    {
+      UserManager<IdentityUser> manager = CreateUserManager();
+      var one = new IdentityUser(NewName("user"));
+      var two = new IdentityUser(NewName("user"));
+      Assert.True((await manager.CreateAsync(one)).Succeeded);
+      Assert.True((await manager.CreateAsync(two)).Succeeded);
+      var claim = new Claim("level", "7");
+      var login = new UserLoginInfo("Provider", NewName("key"));
+      foreach (IdentityUser user in new[] { one, two })
+      {
+        Assert.True((await manager.AddClaimAsync(user.Id, claim)).Succeeded);
+        Assert.True((await manager.AddLoginAsync(user.Id, new UserLoginInfo(login.LoginProvider, login.ProviderKey + user.UserName))).Succeeded);
+      }
+
+      Assert.True((await manager.RemoveClaimAsync(one.Id, claim)).Succeeded);
+      Assert.True((await manager.RemoveLoginAsync(two.Id, new UserLoginInfo(login.LoginProvider, login.ProviderKey + one.UserName))).Succeeded);
+      Assert.Empty(await manager.GetClaimsAsync(one.Id));
+      Assert.Equal("7", Assert.Single(await manager.GetClaimsAsync(two.Id)).Value);
+      Assert.Single(await manager.GetLoginsAsync(one.Id));
+      Assert.Single(await manager.GetLoginsAsync(two.Id));
     }
 
     [Fact]

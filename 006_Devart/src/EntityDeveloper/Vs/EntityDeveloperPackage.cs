@@ -148,7 +148,7 @@ namespace Devart.EntityDeveloper.Vs
 		}
 
 		/// <summary>
-		/// Wires the designer to the IDE's services, once: the IDE's windows and documents, the
+		/// Wires the designer to the IDE's services: the IDE's windows and documents, the
 		/// source-control gate, the template and query documents, the theme colours, the options
 		/// module and the model projects. Tool window visibility follows the IDE's selection when the
 		/// IDE offers selection monitoring.
@@ -157,10 +157,11 @@ namespace Devart.EntityDeveloper.Vs
 		{
 			if (serviceProvider == null)
 				throw new ArgumentNullException("serviceProvider");
-			DefaultServiceProvider = serviceProvider;
-			if (initialized)
+			if (serviceProvider == DefaultServiceProvider)
 				return;
-			initialized = true;
+			// Connecting to another IDE first lets go of the one connected before.
+			Disconnect();
+			DefaultServiceProvider = serviceProvider;
 
 			int ideVersion = GetIdeVersion(serviceProvider);
 			UseThemes = ideVersion > 10;
@@ -168,14 +169,20 @@ namespace Devart.EntityDeveloper.Vs
 
 			ServiceManager.Windows = new VsWindowsService();
 			ServiceManager.Documents.Factory = OpenModelDocument;
-			ServiceManager.ErrorHandlers.Add(VsOperationAbortedErrorHandler.Instance);
+			if (!ServiceManager.ErrorHandlers.Contains(VsOperationAbortedErrorHandler.Instance))
+				ServiceManager.ErrorHandlers.Add(VsOperationAbortedErrorHandler.Instance);
 			ServiceManager.Modules.Register(OptionsModuleId, new OptionsModule());
 			RequestManager.SetHandler(new VsRequestHandler(serviceProvider));
 			TemplateDocumentFactory.Instance.Service = new VsTemplateDocumentFactoryService(serviceProvider);
 			QueryDocumentFactory.Instance.Service = new VsQueryDocumentFactoryService(serviceProvider);
 			themeService = new VsThemeService(serviceProvider, ideVersion);
 			scaffoldingService = new VsScaffoldingService();
-			VsModelProjectManager.Current.Init();
+			if (!initialized)
+			{
+				// The model project events are attached once per process.
+				VsModelProjectManager.Current.Init();
+				initialized = true;
+			}
 
 			if (serviceProvider.GetService(typeof(SVsShellMonitorSelection)) != null && serviceProvider.GetService(typeof(IVsDebugger)) != null)
 				visibilityHelper = new ToolWindowsVisibilityHelper(serviceProvider);
@@ -197,6 +204,7 @@ namespace Devart.EntityDeveloper.Vs
 				themeService = null;
 			}
 			RequestManager.SetHandler(null);
+			DefaultServiceProvider = null;
 		}
 
 		/// <summary>

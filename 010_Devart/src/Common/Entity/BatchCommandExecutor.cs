@@ -26,6 +26,14 @@ namespace Devart.Common.Entity
     protected VersionInfo commandOptions;
     private bool prepared;
     private int rowsAffected;
+
+    /// <summary>
+    /// Rows the batch affected.
+    /// </summary>
+    internal int RowsAffected
+    {
+      get { return rowsAffected; }
+    }
     protected List<BatchCommand> deleteCommands = new List<BatchCommand>();
 
     public BatchCommandExecutor(DbConnectionBase dbConnection, List<BatchCommand> commands)
@@ -60,7 +68,7 @@ namespace Devart.Common.Entity
         return true;
       return commandTree.Kind == DbCommandTreeKind.Function &&
         EntityProviderConfig.GetDmlOptions().GetBatchUpdates().BatchStoredProcedures() &&
-        string.IsNullOrEmpty(((FunctionCommandTree)commandTree).Command.TableName);
+        string.IsNullOrEmpty(((FunctionCommandTree)commandTree).Command.TableName());
     }
 
     /// <summary>
@@ -374,7 +382,7 @@ namespace Devart.Common.Entity
       JoinedSetExpression function = ((FunctionCommandTree)item.GetCommandTree()).Command;
       List<ColumnInfo> functionParams = null;
       if (EntityProviderConfig.GetDmlOptions().IsNativeMode())
-        functionParams = function.ProjectedColumns.OfType<ColumnInfo>().ToList();
+        functionParams = function.ProjectedColumns().OfType<ColumnInfo>().ToList();
       DbCommand storeCommand = (DbCommand)item.GetDbCommand();
       List<string> funcParamsText = commandBuilder.AddParams(storeCommand, functionParams);
       storeCommand.CommandText = AppendFunctionParams(storeCommand.CommandText, storeCommand.Parameters, funcParamsText, functionParams);

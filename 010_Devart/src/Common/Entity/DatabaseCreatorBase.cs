@@ -16,7 +16,7 @@ namespace Devart.Common.Entity
 {
   internal abstract class DatabaseCreatorBase
   {
-    private const string StoreGeneratedPatternName = "http://schemas.microsoft.com/ado/2009/02/edm/annotation:StoreGeneratedPattern";
+    private const string StoreGeneratedPatternName = "StoreGeneratedPattern";
 
     private readonly StoreItemCollection storeItemCollection;
     private readonly DbConnection connection;
@@ -106,9 +106,12 @@ namespace Devart.Common.Entity
       executionList.Clear();
       tables.Clear();
       List<EntitySet> sets = GetModelSets();
-      if (ShouldCreateSchemas())
+      List<string> modelSchemas = GetModelSchemaNames(sets).ToList();
+      if (ShouldCreateSchemas() && modelSchemas.Count > 0)
       {
-        foreach (string schemaName in GetModelSchemaNames(sets))
+        // On a connection only the schemas the server lacks are created; a script creates them all.
+        List<string> existing = connection == null ? new List<string>() : ListSchemaNames();
+        foreach (string schemaName in modelSchemas.Where(n => !existing.Contains(n, StringComparer.OrdinalIgnoreCase)))
         {
           DbColumnNode step = GetTypeMapper().CreateTypeNode();
           step.SetSchemaName(NormalizeName(schemaName));
@@ -285,9 +288,12 @@ namespace Devart.Common.Entity
       }
     }
 
+    /// <summary>
+    /// True when the model's schemas are created with the tables.
+    /// </summary>
     protected virtual bool ShouldCreateSchemas()
     {
-      return false;
+      return true;
     }
 
     #endregion
@@ -328,9 +334,15 @@ namespace Devart.Common.Entity
       return GetMetadataValue(entitySet, "DefiningQuery");
     }
 
+    /// <summary>
+    /// The StoreGeneratedPattern facet of a store column (Identity, Computed or None).
+    /// </summary>
     private static string GetStoreGeneratedPattern(EdmProperty property)
     {
-      return GetMetadataValue(property, StoreGeneratedPatternName);
+      Facet facet;
+      if (property.TypeUsage.Facets.TryGetValue(StoreGeneratedPatternName, false, out facet) && facet.Value != null)
+        return facet.Value.ToString();
+      return null;
     }
 
     /// <summary>

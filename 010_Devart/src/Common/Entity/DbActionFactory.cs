@@ -54,7 +54,7 @@ namespace Devart.Common.Entity
     /// </summary>
     public virtual DbTableNode CreateDomainNode()
     {
-      return DbTableNode.DatabaseName();
+      return DbTableNode.Create();
     }
 
     public virtual SequenceNode CreateSequenceNode()
@@ -77,7 +77,7 @@ namespace Devart.Common.Entity
     /// </summary>
     public virtual DbViewNode CreateAssemblyNode()
     {
-      return DbViewNode.DatabaseName();
+      return DbViewNode.Create();
     }
 
     public virtual ForeignKeyNode CreateForeignKeyNode()
@@ -90,7 +90,7 @@ namespace Devart.Common.Entity
     /// </summary>
     public virtual DbProcedureNode CreateCheckConstraintNode()
     {
-      return DbProcedureNode.DatabaseName();
+      return DbProcedureNode.Create();
     }
 
     public virtual UniqueKeyNode CreateUniqueKeyNode()
@@ -103,7 +103,7 @@ namespace Devart.Common.Entity
     /// </summary>
     public virtual DbFunctionNode CreateColumnDefinitionNode()
     {
-      return DbFunctionNode.DatabaseName();
+      return DbFunctionNode.Create();
     }
 
     public virtual ExtendedPropertyNode CreateExtendedPropertyNode()

@@ -77,7 +77,7 @@ namespace Devart.Common.Entity
 		/// throws InvalidCastException when the sequence is enumerated.
 		/// </summary>
 		public IEnumerable<ParameterReferenceExpression> ProjectedColumns() {
-			return this.Children.Select(child => (ParameterReferenceExpression)child);
+			return this.Children().Select(child => (ParameterReferenceExpression)child);
 		}
 
 		public override void Accept(ExpressionVisitor visitor) {

@@ -78,6 +78,11 @@ namespace Devart.Common.Entity
       return Array.IndexOf(kinds, expressionKind) >= 0;
     }
 
+    public bool IsKind(DbExpressionKind kind)
+    {
+      return expressionKind == kind;
+    }
+
     public virtual TResult Accept<TResult>(IResultVisitor<TResult> visitor)
     {
       return AcceptResultVisitor(visitor);
@@ -232,6 +237,16 @@ namespace Devart.Common.Entity
     {
       get { return right; }
       set { right = value; }
+    }
+
+    public EntityExpression GetLeft()
+    {
+      return left;
+    }
+
+    public EntityExpression GetRight()
+    {
+      return right;
     }
 
     public override TResult Accept<TResult>(IResultVisitor<TResult> visitor)

@@ -12,7 +12,7 @@ namespace Devart.Common.Entity
   /// <summary>
   /// A literal value with its type (a constant, or a parameter value inlined by the batch executor).
   /// </summary>
-  internal class ArgumentExpression : TypedExpression
+  internal class ArgumentExpression : TypedExpression, LiteralValue
   {
     private object value;
 
@@ -26,6 +26,21 @@ namespace Devart.Common.Entity
     {
       get { return value; }
       set { this.value = value; }
+    }
+
+    int LiteralValue.StoreType
+    {
+      get { return DatabaseSpecificType; }
+    }
+
+    public PrimitiveTypeKind GetPrimitiveKind()
+    {
+      return PrimitiveTypeKind;
+    }
+
+    public int GetDatabaseType()
+    {
+      return DatabaseSpecificType;
     }
 
     public override TResult Accept<TResult>(IResultVisitor<TResult> visitor)

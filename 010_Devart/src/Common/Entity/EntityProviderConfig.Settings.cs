@@ -93,6 +93,68 @@ namespace Devart.Common.Entity
     {
       return current;
     }
+
+    /// <summary>
+    /// Operators and separators of the generated SQL.
+    /// </summary>
+    public static SqlSyntax Syntax()
+    {
+      return SqlSyntax.Instance;
+    }
+
+    /// <summary>
+    /// The SQL formatting group (short form used by the DML generator).
+    /// </summary>
+    public static SqlFormatSettings f()
+    {
+      return sqlFormatting;
+    }
+
+    /// <summary>
+    /// The workarounds group (short form used by the DML generator).
+    /// </summary>
+    public static WorkaroundConfigOptions b()
+    {
+      return workarounds;
+    }
+  }
+
+  /// <summary>
+  /// Operators and separators of the generated SQL, taken from the SQL formatting group.
+  /// </summary>
+  internal sealed class SqlSyntax
+  {
+    internal static readonly SqlSyntax Instance = new SqlSyntax();
+
+    private SqlSyntax()
+    {
+    }
+
+    private static SqlFormatSettings Settings
+    {
+      get { return EntityProviderConfig.GetSqlFormatting(); }
+    }
+
+    public string Separator() { return Settings.ListSeparator; }
+    public string ConcatOperator() { return Settings.ConcatOperator; }
+    public string PlusOperator() { return Settings.PlusOperator; }
+    public string MinusOperator() { return Settings.MinusOperator; }
+    public string MultiplyOperator() { return Settings.MultiplyOperator; }
+    public string DivideOperator() { return Settings.DivideOperator; }
+    public string EqualsOperator() { return Settings.EqualsOperator; }
+  }
+
+  /// <summary>
+  /// Short forms of the formatting and workaround options used by the DML generator: a() = line
+  /// breaks between clauses, f() = list separator, g() = equality operator, c() = write an alias
+  /// for a returned column whose quoted name differs from the model's name.
+  /// </summary>
+  internal static class ShortOptionExtensions
+  {
+    public static bool a(this SqlFormatSettings settings) { return settings.UseLineBreaks; }
+    public static string f(this SqlFormatSettings settings) { return settings.ListSeparator; }
+    public static string g(this SqlFormatSettings settings) { return settings.EqualsOperator; }
+    public static bool c(this WorkaroundConfigOptions options) { return !options.GetDisableQuoting(); }
   }
 
   /// <summary>
@@ -223,21 +285,17 @@ namespace Devart.Common.Entity
   /// </summary>
   internal static class ModificationSettingsExtensions
   {
-    public static GenerationSettings Settings(this ModificationSettings options) { return options.Settings; }
     public static GenerationSettings GetBatchUpdates(this ModificationSettings options) { return options.Settings; }
-    public static bool UseBatching(this ModificationSettings options) { return options.UseBatching; }
     public static void SetEmptyUpdates(this ModificationSettings options, bool value) { options.UseBatching = value; }
-    public static InsertNullBehaviour NullBehaviour(this ModificationSettings options) { return options.NullBehaviour; }
     public static void SetInsertNullBehaviour(this ModificationSettings options, InsertNullBehaviour value) { options.NullBehaviour = value; }
     public static bool GetParametersAsLiterals(this ModificationSettings options) { return options.Enabled; }
     public static void SetParametersAsLiterals(this ModificationSettings options, bool value) { options.Enabled = value; }
-    public static bool ReturnGeneratedValues(this ModificationSettings options) { return options.ReturnGeneratedValues; }
     public static void SetReuseParameters(this ModificationSettings options, bool value) { options.ReturnGeneratedValues = value; }
 
     /// <summary>
     /// Native mode sends the commands one by one; it is on while batch updates are switched off.
     /// </summary>
-    public static bool IsNativeMode(this ModificationSettings options) { return !options.Settings.AllowNullValues; }
+    public static bool IsNativeMode(this ModificationSettings options) { return options.Enabled; }
   }
 
   /// <summary>
@@ -256,15 +314,10 @@ namespace Devart.Common.Entity
   /// </summary>
   internal static class GenerationSettingsExtensions
   {
-    public static bool AllowNullValues(this GenerationSettings settings) { return settings.AllowNullValues; }
     public static void SetEnabled(this GenerationSettings settings, bool value) { settings.AllowNullValues = value; }
-    public static int Timeout(this GenerationSettings settings) { return settings.Timeout; }
     public static void SetBatchSize(this GenerationSettings settings, int value) { settings.Timeout = value; }
-    public static bool CaseSensitive(this GenerationSettings settings) { return settings.CaseSensitive; }
     public static void SetAsynchronousBatch(this GenerationSettings settings, bool value) { settings.CaseSensitive = value; }
-    public static bool UseDefaultSchema(this GenerationSettings settings) { return settings.UseDefaultSchema; }
     public static void SetConcurrencyCheck(this GenerationSettings settings, bool value) { settings.UseDefaultSchema = value; }
-    public static bool IncludeMetadata(this GenerationSettings settings) { return settings.IncludeMetadata; }
     public static void SetBatchStoredProcedures(this GenerationSettings settings, bool value) { settings.IncludeMetadata = value; }
     public static bool BatchStoredProcedures(this GenerationSettings settings) { return settings.IncludeMetadata; }
     public static bool ValidateRowsAffected(this GenerationSettings settings) { return settings.UseDefaultSchema; }
@@ -296,16 +349,6 @@ namespace Devart.Common.Entity
   /// </summary>
   internal static class ProviderOptionsExtensions
   {
-    public static bool UseLegacyNaming(this ProviderOptions options) { return options.UseLegacyNaming; }
-    public static void UseLegacyNaming(this ProviderOptions options, bool value) { options.UseLegacyNaming = value; }
-    public static bool RemoveSchemaFromDefaultConstraintName(this ProviderOptions options) { return options.RemoveSchemaFromDefaultConstraintName; }
-    public static void RemoveSchemaFromDefaultConstraintName(this ProviderOptions options, bool value) { options.RemoveSchemaFromDefaultConstraintName = value; }
-    public static bool TruncateLongDefaultNames(this ProviderOptions options) { return options.TruncateLongDefaultNames; }
-    public static void TruncateLongDefaultNames(this ProviderOptions options, bool value) { options.TruncateLongDefaultNames = value; }
-    public static bool UseDateTimeAsDate(this ProviderOptions options) { return options.UseDateTimeAsDate; }
-    public static void UseDateTimeAsDate(this ProviderOptions options, bool value) { options.UseDateTimeAsDate = value; }
-    public static ColumnFlags Features(this ProviderOptions options) { return options.Features; }
-    public static void Features(this ProviderOptions options, ColumnFlags value) { options.Features = value; }
   }
 
   /// <summary>
@@ -389,7 +432,7 @@ namespace Devart.Common.Entity
   {
     public EntityProviderCommonBatchUpdateConfigurationSection()
     {
-      GenerationSettings config = EntityProviderConfig.GetDmlOptions().Settings();
+      GenerationSettings config = EntityProviderConfig.GetDmlOptions().Settings;
       Enabled = config.AllowNullValues;
       BatchSize = config.Timeout;
       AsynchronousBatch = config.CaseSensitive;
@@ -397,7 +440,7 @@ namespace Devart.Common.Entity
 
     protected override void PostDeserialize()
     {
-      GenerationSettings config = EntityProviderConfig.GetDmlOptions().Settings();
+      GenerationSettings config = EntityProviderConfig.GetDmlOptions().Settings;
       config.SetEnabled(Enabled);
       config.SetBatchSize(BatchSize);
       config.SetAsynchronousBatch(AsynchronousBatch);

@@ -296,10 +296,10 @@ namespace Devart.Common.Entity
 
 		private static void SetDmlConfig(ModificationSettings config, EntityProviderDmlConfigurationSection element)
 		{
-			element.EmptyUpdates = config.UseBatching();
-			element.InsertNullBehaviour = config.NullBehaviour();
+			element.EmptyUpdates = config.UseBatching;
+			element.InsertNullBehaviour = config.NullBehaviour;
 			element.ParametersAsLiterals = config.GetParametersAsLiterals();
-			element.ReuseParameters = config.ReturnGeneratedValues();
+			element.ReuseParameters = config.ReturnGeneratedValues;
 		}
 
 		[ConfigurationProperty("ParametersAsLiterals")]
@@ -339,19 +339,19 @@ namespace Devart.Common.Entity
 		{
 			// Only ConcurrencyCheck is handled here. The remaining batch options are copied by the
 			// common batch update base.
-			SetConcurentBatchUpdateConfig(EntityProviderConfig.GetDmlOptions().Settings(), this);
+			SetConcurentBatchUpdateConfig(EntityProviderConfig.GetDmlOptions().Settings, this);
 		}
 
 		protected override void PostDeserialize()
 		{
 			// The base applies the shared batch options before ConcurrencyCheck is set.
 			base.PostDeserialize();
-			SetConcurentBatchUpdateConfig(this, EntityProviderConfig.GetDmlOptions().Settings());
+			SetConcurentBatchUpdateConfig(this, EntityProviderConfig.GetDmlOptions().Settings);
 		}
 
 		private static void SetConcurentBatchUpdateConfig(GenerationSettings config, EntityProviderConcurentBatchUpdateConfigurationSection element)
 		{
-			element.ConcurrencyCheck = config.UseDefaultSchema();
+			element.ConcurrencyCheck = config.UseDefaultSchema;
 		}
 
 		private static void SetConcurentBatchUpdateConfig(EntityProviderConcurentBatchUpdateConfigurationSection element, GenerationSettings config)
@@ -391,12 +391,12 @@ namespace Devart.Common.Entity
 
 		private static void SetCaseInsensitiveQueryConfig(EntityProviderCaseInsensitiveQueryConfigurationSection element, ProviderOptions config)
 		{
-			config.RemoveSchemaFromDefaultConstraintName(element.CaseInsensitiveLike);
+			config.RemoveSchemaFromDefaultConstraintName = element.CaseInsensitiveLike;
 		}
 
 		private static void SetCaseInsensitiveQueryConfig(ProviderOptions config, EntityProviderCaseInsensitiveQueryConfigurationSection element)
 		{
-			element.CaseInsensitiveLike = config.RemoveSchemaFromDefaultConstraintName();
+			element.CaseInsensitiveLike = config.RemoveSchemaFromDefaultConstraintName;
 		}
 
 		[ConfigurationProperty("CaseInsensitiveLike")]

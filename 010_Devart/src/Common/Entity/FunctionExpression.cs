@@ -26,12 +26,12 @@ namespace Devart.Common.Entity
         protected FunctionExpression(string name, List<EntityExpression> args, PrimitiveTypeKind kind, int type) : base(DbExpressionKind.Function, kind, type)
         {
             this.SetTableName(name);
-            this.Children = args;
+            this.children = args;
         }
 
-        public string Label
+        public string Label()
         {
-            get { return label; }
+            return label;
         }
 
         public void SetTableName(string value)
@@ -48,11 +48,12 @@ namespace Devart.Common.Entity
             SetTableName(value);
         }
 
-        public List<EntityExpression> Children { get; private set; }
+        private List<EntityExpression> children;
 
-        string IChildExpressions.Label() { return Label; }
-
-        List<EntityExpression> IChildExpressions.Children() { return Children; }
+        public List<EntityExpression> Children()
+        {
+            return children;
+        }
 
         public NewInstanceExpression SchemaName
         {

@@ -300,7 +300,7 @@ namespace Devart.Data.DB2.Entity
     {
       // This function is emitted only when the server info reports HasMerge. Otherwise translation
       // fails with a NotSupportedException before any SQL is written.
-      if (!((Db2VersionInfo) context.ServerInfo()).HasMerge())
+      if (!((Db2VersionInfo) context.ServerInfo).HasMerge)
         throw Db2CanonicalFunctionTranslator.CreateUnsupportedException(function);
       SqlBuilder result = FunctionTranslatorBase.CreateSqlBuilder(context);
       result.Append("CURRENT TIMESTAMP WITH TIME ZONE");
@@ -311,7 +311,7 @@ namespace Devart.Data.DB2.Entity
     {
       // The HasMerge guard is the same one used for CurrentDateTimeOffset, because the
       // TIMESTAMP_TZ functions below need it.
-      if (!((Db2VersionInfo) context.ServerInfo()).HasMerge())
+      if (!((Db2VersionInfo) context.ServerInfo).HasMerge)
         throw Db2CanonicalFunctionTranslator.CreateUnsupportedException(function);
       SqlBuilder result = FunctionTranslatorBase.CreateSqlBuilder(context);
       // TIMESTAMPDIFF with interval code 4 returns minutes. Its argument is the character form of
@@ -370,7 +370,7 @@ namespace Devart.Data.DB2.Entity
 
     private static IStatementWriter TranslateCreateDateTime(ExpressionContext context, FunctionExpression function)
     {
-      Db2VersionInfo versionInfo = (Db2VersionInfo) context.ServerInfo();
+      Db2VersionInfo versionInfo = (Db2VersionInfo) context.ServerInfo;
       SqlBuilder result = FunctionTranslatorBase.CreateSqlBuilder(context);
       // The timestamp is built as the text 'yyyy-mm-dd hh:mm:ss.ffffff' and parsed with TIMESTAMP.
       // The year is left unpadded because RTRIM(CHAR(...)) only drops trailing blanks.
@@ -417,9 +417,9 @@ namespace Devart.Data.DB2.Entity
       // Seconds arrive as a number with a fraction, and each server kind and version formats it
       // differently. STRIP removes the padding blanks that CHAR or VARCHAR_FORMAT can leave.
       result.Append("STRIP(");
-      if (versionInfo.ServerType() == Db2TargetKind.Sequence)
+      if (versionInfo.ServerType == Db2TargetKind.Sequence)
       {
-        if (versionInfo.Version().Major >= 10)
+        if (versionInfo.Version.Major >= 10)
         {
           // On Sequence servers at major version 10 or later, the '00.000000' format pattern
           // yields two integer digits and six fraction digits, for example 5.25 becomes
@@ -443,7 +443,7 @@ namespace Devart.Data.DB2.Entity
           result.Append("6))");
         }
       }
-      else if (versionInfo.ServerType() == Db2TargetKind.Default && (versionInfo.Version().Major >= 10 || versionInfo.Version().Major == 9 && versionInfo.Version().Minor >= 6))
+      else if (versionInfo.ServerType == Db2TargetKind.Default && (versionInfo.Version.Major >= 10 || versionInfo.Version.Major == 9 && versionInfo.Version.Minor >= 6))
       {
         result.Append("VARCHAR_FORMAT(");
         FunctionTranslatorBase.AppendExpression(function.Children()[5], context, result);
@@ -483,7 +483,7 @@ namespace Devart.Data.DB2.Entity
     {
       // TIMESTAMP_TZ is emitted only when HasMerge is reported, so this method has only the
       // VARCHAR_FORMAT seconds path.
-      if (!((Db2VersionInfo) context.ServerInfo()).HasMerge())
+      if (!((Db2VersionInfo) context.ServerInfo).HasMerge)
         throw Db2CanonicalFunctionTranslator.CreateUnsupportedException(function);
       SqlBuilder result = FunctionTranslatorBase.CreateSqlBuilder(context);
       result.Append("TIMESTAMP_TZ(TIMESTAMP(RTRIM(CHAR(");
@@ -556,7 +556,7 @@ namespace Devart.Data.DB2.Entity
 
     private static IStatementWriter TranslateCreateTime(ExpressionContext context, FunctionExpression function)
     {
-      Db2VersionInfo versionInfo = (Db2VersionInfo) context.ServerInfo();
+      Db2VersionInfo versionInfo = (Db2VersionInfo) context.ServerInfo;
       SqlBuilder result = FunctionTranslatorBase.CreateSqlBuilder(context);
       // TIME takes only the time part of the result, so the fixed date '0001-01-01' serves just to
       // make a parseable timestamp.
@@ -581,9 +581,9 @@ namespace Devart.Data.DB2.Entity
       // The seconds formatting here mirrors TranslateCreateDateTime, with Children()[2] as the
       // seconds value.
       result.Append("STRIP(");
-      if (versionInfo.ServerType() == Db2TargetKind.Sequence)
+      if (versionInfo.ServerType == Db2TargetKind.Sequence)
       {
-        if (versionInfo.Version().Major >= 10)
+        if (versionInfo.Version.Major >= 10)
         {
           result.Append("VARCHAR_FORMAT(");
           FunctionTranslatorBase.AppendExpression(function.Children()[2], context, result);
@@ -602,7 +602,7 @@ namespace Devart.Data.DB2.Entity
           result.Append("6))");
         }
       }
-      else if (versionInfo.ServerType() == Db2TargetKind.Default && (versionInfo.Version().Major >= 10 || versionInfo.Version().Major == 9 && versionInfo.Version().Minor >= 6))
+      else if (versionInfo.ServerType == Db2TargetKind.Default && (versionInfo.Version.Major >= 10 || versionInfo.Version.Major == 9 && versionInfo.Version.Minor >= 6))
       {
         result.Append("VARCHAR_FORMAT(");
         FunctionTranslatorBase.AppendExpression(function.Children()[2], context, result);
@@ -845,7 +845,7 @@ namespace Devart.Data.DB2.Entity
 
     private static IStatementWriter TranslateNewGuid(ExpressionContext context, FunctionExpression function)
     {
-      Db2VersionInfo versionInfo = (Db2VersionInfo) context.ServerInfo();
+      Db2VersionInfo versionInfo = (Db2VersionInfo) context.ServerInfo;
       SqlBuilder result = FunctionTranslatorBase.CreateSqlBuilder(context);
       // The GUID is formed from GENERATE_UNIQUE's hex text plus three random bytes in hex, then
       // cast to a 16-byte binary type. BINARY(16) is used on servers that report sequences, and
@@ -861,7 +861,7 @@ namespace Devart.Data.DB2.Entity
         result.Append("255 AS SMALLINT)))");
       }
       result.Append(" AS ");
-      if (versionInfo.HasSequences())
+      if (versionInfo.HasSequences)
         result.Append("BINARY(16)");
       else
         result.Append("CHAR(16) FOR BIT DATA");
@@ -871,7 +871,7 @@ namespace Devart.Data.DB2.Entity
 
     private static IStatementWriter TranslateBigCount(ExpressionContext context, AggregateCall aggregate)
     {
-      Db2VersionInfo versionInfo = (Db2VersionInfo) context.ServerInfo();
+      Db2VersionInfo versionInfo = (Db2VersionInfo) context.ServerInfo;
       return FunctionTranslatorBase.TranslateAggregate(context, aggregate, (object) "COUNT_BIG");
     }
 
@@ -879,7 +879,7 @@ namespace Devart.Data.DB2.Entity
     {
       // On Default-kind servers the sample standard deviation is computed as the square root of
       // the sample variance from TranslateVar. Other server kinds call STDDEV_SAMP directly.
-      if (((Db2VersionInfo) context.ServerInfo()).ServerType() == Db2TargetKind.Default)
+      if (((Db2VersionInfo) context.ServerInfo).ServerType == Db2TargetKind.Default)
       {
         SqlBuilder fromExpression = FunctionTranslatorBase.CreateSqlBuilder(context);
         fromExpression.Append("SQRT(");
@@ -900,7 +900,7 @@ namespace Devart.Data.DB2.Entity
       // On Default-kind servers, VARIANCE is treated as the population variance and scaled by n /
       // (n - 1) to give the sample variance. Example: a population variance of 2 over 5 rows gives
       // 2 * 5 / 4 = 2.5. A single row makes the divisor 0.
-      if (((Db2VersionInfo) context.ServerInfo()).ServerType() == Db2TargetKind.Default)
+      if (((Db2VersionInfo) context.ServerInfo).ServerType == Db2TargetKind.Default)
       {
         SqlBuilder fromExpression = FunctionTranslatorBase.CreateSqlBuilder(context);
         fromExpression.Append(FunctionTranslatorBase.TranslateAggregate(context, aggregate, (object) "VARIANCE"));

@@ -121,7 +121,7 @@ namespace Devart.Data.DB2.Entity
             // Identity targets below major version 6 cannot wrap the statement. Instead a second
             // SELECT is appended that finds the row by IDENTITY_VAL_LOCAL(). This works only for
             // INSERT and needs exactly one primary-key identity column to match on.
-            if (this.Provider.ServerType() == Db2TargetKind.Identity && this.Provider.Version().Major < 6)
+            if (this.Provider.ServerType == Db2TargetKind.Identity && this.Provider.Version.Major < 6)
             {
                 if (commandKind == DbCommandTreeKind.Update)
                 {
@@ -145,7 +145,7 @@ namespace Devart.Data.DB2.Entity
                 this.c(sql);
                 sql.Append("SELECT ");
                 this.AppendColumnList(str, sql);
-                string defaultTableName = Db2SqlGenerator.Instance().a((ScanExpression)dbDmlScanExpression);
+                string defaultTableName = Db2SqlGenerator.Instance.a((ScanExpression)dbDmlScanExpression);
                 sql.Append(" FROM ");
                 sql.Append(defaultTableName);
                 sql.Append(" WHERE ");
@@ -162,7 +162,7 @@ namespace Devart.Data.DB2.Entity
             defaultStringBuilder.Append("SELECT ");
             this.AppendColumnList(str, defaultStringBuilder);
             defaultStringBuilder.AppendLine();
-            if (this.Provider.ServerType() == Db2TargetKind.Sequence)
+            if (this.Provider.ServerType == Db2TargetKind.Sequence)
             {
                 defaultStringBuilder.Append("FROM FINAL TABLE (");
             }

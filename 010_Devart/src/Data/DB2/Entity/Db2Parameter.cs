@@ -34,6 +34,15 @@ namespace Devart.Data.DB2.Entity
             set { primitiveTypeKind = value; }
         }
 
+        /// <summary>
+        /// The DB2 type of the parameter (the core parameter keeps it behind GetDB2Type/SetDB2Type).
+        /// </summary>
+        internal DB2Type DB2Type
+        {
+            get { return GetDB2Type(); }
+            set { SetDB2Type(value); }
+        }
+
         internal bool IsReplaceable
         {
             get { return isReplaceable; }

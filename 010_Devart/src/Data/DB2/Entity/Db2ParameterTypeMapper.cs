@@ -149,7 +149,7 @@ namespace Devart.Data.DB2.Entity
     {
       List<DbParameterBase> ret = new List<DbParameterBase>();
 
-      foreach (ParameterReferenceExpression pr in expression.ProjectedColumns)
+      foreach (ParameterReferenceExpression pr in expression.ProjectedColumns())
       {
         Db2Parameter parameter = (Db2Parameter)CreateParameter();
 

@@ -289,7 +289,7 @@ namespace Devart.Data.DB2.Entity
 		}
 
 		protected override TypeMappingBase GetTypeMapping() {
-			return Devart.Data.DB2.Db2EntityTypeMappings.Default;
+			return global::Devart.Data.DB2.Db2EntityTypeMappings.Default;
 		}
 
 		public override int MaxNameLength {

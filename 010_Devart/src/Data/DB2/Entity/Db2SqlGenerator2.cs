@@ -114,7 +114,7 @@ namespace Devart.Data.DB2.Entity
 		/// </summary>
 		private void ReorgTable(string tableName)
 		{
-			if (GetVersionInfo().ServerType() != Db2TargetKind.Default)
+			if (GetVersionInfo().ServerType != Db2TargetKind.Default)
 			{
 				return;
 			}

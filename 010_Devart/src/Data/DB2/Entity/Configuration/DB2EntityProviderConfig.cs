@@ -4,6 +4,7 @@ using System.Data.Common;
 using Devart.Data.DB2.Entity.Configuration;
 using T = Devart.Data.DB2.Entity.Configuration;
 
+using Devart.Common.Entity;
 using cfg = Devart.Common.Entity;
 
 namespace Devart.Data.DB2.Entity.Configuration
@@ -76,14 +77,14 @@ namespace Devart.Data.DB2.Entity.Configuration
 
 		public bool NoEscapeLike
 		{
-			get { return cfg.EntityProviderConfig.GetQueryOptions().UseLegacyNaming(); }
-			set { cfg.EntityProviderConfig.GetQueryOptions().UseLegacyNaming(value); }
+			get { return cfg.EntityProviderConfig.GetQueryOptions().UseLegacyNaming; }
+			set { cfg.EntityProviderConfig.GetQueryOptions().UseLegacyNaming = value; }
 		}
 
 		public bool CaseInsensitiveLike
 		{
-			get { return cfg.EntityProviderConfig.GetQueryOptions().RemoveSchemaFromDefaultConstraintName(); }
-			set { cfg.EntityProviderConfig.GetQueryOptions().RemoveSchemaFromDefaultConstraintName(value); }
+			get { return cfg.EntityProviderConfig.GetQueryOptions().RemoveSchemaFromDefaultConstraintName; }
+			set { cfg.EntityProviderConfig.GetQueryOptions().RemoveSchemaFromDefaultConstraintName = value; }
 		}
 
 		public bool CaseInsensitiveComparison
@@ -94,22 +95,22 @@ namespace Devart.Data.DB2.Entity.Configuration
 
 		public bool UseCSharpNullComparisonBehavior
 		{
-			get { return cfg.EntityProviderConfig.GetQueryOptions().TruncateLongDefaultNames(); }
-			set { cfg.EntityProviderConfig.GetQueryOptions().TruncateLongDefaultNames(value); }
+			get { return cfg.EntityProviderConfig.GetQueryOptions().TruncateLongDefaultNames; }
+			set { cfg.EntityProviderConfig.GetQueryOptions().TruncateLongDefaultNames = value; }
 		}
 
 		public bool ParametersAsLiterals
 		{
-			get { return cfg.EntityProviderConfig.GetQueryOptions().UseDateTimeAsDate(); }
-			set { cfg.EntityProviderConfig.GetQueryOptions().UseDateTimeAsDate(value); }
+			get { return cfg.EntityProviderConfig.GetQueryOptions().UseDateTimeAsDate; }
+			set { cfg.EntityProviderConfig.GetQueryOptions().UseDateTimeAsDate = value; }
 		}
 
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public QueryOptimizations Optimizations
 		{
-			get { return (QueryOptimizations)cfg.EntityProviderConfig.GetQueryOptions().Features(); }
+			get { return (QueryOptimizations)cfg.EntityProviderConfig.GetQueryOptions().Features; }
 			// The numeric value is passed through as is, so flag combinations are preserved.
-			set { cfg.EntityProviderConfig.GetQueryOptions().Features((cfg.ColumnFlags)value); }
+			set { cfg.EntityProviderConfig.GetQueryOptions().Features = (cfg.ColumnFlags)value; }
 		}
 	}
 	#endregion
@@ -137,19 +138,19 @@ namespace Devart.Data.DB2.Entity.Configuration
 
 		public InsertNullBehaviour InsertNullBehaviour
 		{
-			get { return (InsertNullBehaviour)cfg.EntityProviderConfig.GetDmlOptions().NullBehaviour(); }
+			get { return (InsertNullBehaviour)cfg.EntityProviderConfig.GetDmlOptions().NullBehaviour; }
 			set { cfg.EntityProviderConfig.GetDmlOptions().SetInsertNullBehaviour((cfg.InsertNullBehaviour)value); }
 		}
 
 		public bool ReuseParameters
 		{
-			get { return cfg.EntityProviderConfig.GetDmlOptions().ReturnGeneratedValues(); }
+			get { return cfg.EntityProviderConfig.GetDmlOptions().ReturnGeneratedValues; }
 			set { cfg.EntityProviderConfig.GetDmlOptions().SetReuseParameters(value); }
 		}
 
 		public bool EmptyUpdates
 		{
-			get { return cfg.EntityProviderConfig.GetDmlOptions().UseBatching(); }
+			get { return cfg.EntityProviderConfig.GetDmlOptions().UseBatching; }
 			set { cfg.EntityProviderConfig.GetDmlOptions().SetEmptyUpdates(value); }
 		}
 
@@ -266,32 +267,32 @@ namespace Devart.Data.DB2.Entity.Configuration
 
 		public bool Enabled
 		{
-			get { return cfg.EntityProviderConfig.GetDmlOptions().Settings().AllowNullValues(); }
-			set { cfg.EntityProviderConfig.GetDmlOptions().Settings().SetEnabled(value); }
+			get { return cfg.EntityProviderConfig.GetDmlOptions().Settings.AllowNullValues; }
+			set { cfg.EntityProviderConfig.GetDmlOptions().Settings.SetEnabled(value); }
 		}
 
 		public int BatchSize
 		{
-			get { return cfg.EntityProviderConfig.GetDmlOptions().Settings().Timeout(); }
-			set { cfg.EntityProviderConfig.GetDmlOptions().Settings().SetBatchSize(value); }
+			get { return cfg.EntityProviderConfig.GetDmlOptions().Settings.Timeout; }
+			set { cfg.EntityProviderConfig.GetDmlOptions().Settings.SetBatchSize(value); }
 		}
 
 		public bool AsynchronousBatch
 		{
-			get { return cfg.EntityProviderConfig.GetDmlOptions().Settings().CaseSensitive(); }
-			set { cfg.EntityProviderConfig.GetDmlOptions().Settings().SetAsynchronousBatch(value); }
+			get { return cfg.EntityProviderConfig.GetDmlOptions().Settings.CaseSensitive; }
+			set { cfg.EntityProviderConfig.GetDmlOptions().Settings.SetAsynchronousBatch(value); }
 		}
 
 		public bool ConcurrencyCheck
 		{
-			get { return cfg.EntityProviderConfig.GetDmlOptions().Settings().UseDefaultSchema(); }
-			set { cfg.EntityProviderConfig.GetDmlOptions().Settings().SetConcurrencyCheck(value); }
+			get { return cfg.EntityProviderConfig.GetDmlOptions().Settings.UseDefaultSchema; }
+			set { cfg.EntityProviderConfig.GetDmlOptions().Settings.SetConcurrencyCheck(value); }
 		}
 
 		public bool BatchStoredProcedures
 		{
-			get { return cfg.EntityProviderConfig.GetDmlOptions().Settings().IncludeMetadata(); }
-			set { cfg.EntityProviderConfig.GetDmlOptions().Settings().SetBatchStoredProcedures(value); }
+			get { return cfg.EntityProviderConfig.GetDmlOptions().Settings.IncludeMetadata; }
+			set { cfg.EntityProviderConfig.GetDmlOptions().Settings.SetBatchStoredProcedures(value); }
 		}
 	}
 

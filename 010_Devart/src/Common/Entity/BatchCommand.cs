@@ -1,0 +1,384 @@
+/*
+ * The command the provider hands to EF (BatchCommand): it wraps the native provider command that
+ * holds the generated SQL and parameters, reads results through the dialect's typed reader, and
+ * keeps the translated tree and the writer so that the batch executor can write the statement
+ * again into a batch. NullCommand is the native command of a statement that only runs inside a
+ * batch; PrimitiveTypeProvider maps the model's primitive kinds to parameter types.
+ */
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Linq;
+using System.Text.RegularExpressions;
+
+namespace Devart.Common.Entity
+{
+  internal abstract class BatchCommand : DbCommand
+  {
+    private readonly DbCommandBase nativeCommand;
+    private readonly CommandTree commandTree;
+    private readonly List<ColumnInfo> columns;
+    private CommandResult commandResult;
+    private CommandResult attachedWriter;
+    private BatchParameterSession session;
+    private PrimitiveTypeProvider dialect;
+    private object result;
+    protected VersionInfo options;
+
+    protected BatchCommand(DbCommandBase sourceCommand, CommandTree context, List<ColumnInfo> columns)
+    {
+      if (sourceCommand == null)
+        throw new ArgumentNullException("sourceCommand");
+      nativeCommand = sourceCommand;
+      commandTree = context;
+      this.columns = columns;
+    }
+
+    protected abstract TypedDataReaderBase CreateReader(CommandBehavior behavior);
+    protected abstract PrimitiveTypeProvider CreateDialect();
+    public abstract object Clone();
+
+    #region State
+
+    internal DbCommandBase GetNativeCommand()
+    {
+      return nativeCommand;
+    }
+
+    internal object GetDbCommand()
+    {
+      return nativeCommand;
+    }
+
+    internal CommandTree GetCommandTree()
+    {
+      return commandTree;
+    }
+
+    internal List<ColumnInfo> GetColumns()
+    {
+      return columns;
+    }
+
+    internal CommandResult GetCommandResult()
+    {
+      return commandResult;
+    }
+
+    internal void SetCommandResult(CommandResult value)
+    {
+      commandResult = value;
+      if (value != null)
+        options = value.GetProvider();
+      // A copy of a batched statement keeps the writer that writes it into the batch.
+      if (value != null && nativeCommand is NullCommand)
+        AttachWriter(value);
+    }
+
+    public virtual VersionInfo GetOptions()
+    {
+      return options;
+    }
+
+    internal VersionInfo GetVersionInfo()
+    {
+      return GetOptions();
+    }
+
+    internal PrimitiveTypeProvider GetDialect()
+    {
+      if (dialect == null)
+        dialect = CreateDialect();
+      return dialect;
+    }
+
+    internal DbCommandTreeKind GetCommandTreeKind()
+    {
+      return commandTree == null ? DbCommandTreeKind.Query : commandTree.Kind;
+    }
+
+    /// <summary>
+    /// Keeps the writer of a statement written for a batch; the batch writes it again through it.
+    /// </summary>
+    internal void AttachWriter(CommandResult writer)
+    {
+      attachedWriter = writer;
+      session = new BatchParameterSession(writer);
+    }
+
+    internal bool IsPrepared()
+    {
+      return attachedWriter != null;
+    }
+
+    internal bool IsCommandCreated()
+    {
+      return nativeCommand != null;
+    }
+
+    internal BatchParameterSession GetBatchParSession()
+    {
+      return session;
+    }
+
+    internal void SetResult(object value)
+    {
+      result = value;
+    }
+
+    internal object GetResult()
+    {
+      return result;
+    }
+
+    #endregion
+
+    #region DbCommand
+
+    protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
+    {
+      return CreateReader(behavior);
+    }
+
+    /// <summary>
+    /// A statement written for a batch runs through the batch executor (as a batch of its own when
+    /// EF executes it directly); any other runs on its native command.
+    /// </summary>
+    public override int ExecuteNonQuery()
+    {
+      if (nativeCommand is NullCommand)
+      {
+        BatchCommandExecutor executor = CreateBatchExecutor((DbConnectionBase)nativeCommand.Connection, new List<BatchCommand> { this });
+        executor.ExecuteBatch();
+        return executor.RowsAffected;
+      }
+      return nativeCommand.ExecuteNonQuery();
+    }
+
+    /// <summary>
+    /// The dialect's executor of batched statements.
+    /// </summary>
+    protected abstract BatchCommandExecutor CreateBatchExecutor(DbConnectionBase connection, List<BatchCommand> commands);
+
+    public override object ExecuteScalar()
+    {
+      return nativeCommand.ExecuteScalar();
+    }
+
+    public override string CommandText
+    {
+      get { return nativeCommand.CommandText; }
+      set { nativeCommand.CommandText = value; }
+    }
+
+    public override int CommandTimeout
+    {
+      get { return nativeCommand.CommandTimeout; }
+      set { nativeCommand.CommandTimeout = value; }
+    }
+
+    public override CommandType CommandType
+    {
+      get { return nativeCommand.CommandType; }
+      set { nativeCommand.CommandType = value; }
+    }
+
+    protected override DbConnection DbConnection
+    {
+      get { return nativeCommand.Connection; }
+      set { nativeCommand.Connection = value; }
+    }
+
+    protected override DbParameterCollection DbParameterCollection
+    {
+      get { return nativeCommand.Parameters; }
+    }
+
+    protected override DbTransaction DbTransaction
+    {
+      get { return nativeCommand.Transaction; }
+      set { nativeCommand.Transaction = value; }
+    }
+
+    public override bool DesignTimeVisible
+    {
+      get { return nativeCommand.DesignTimeVisible; }
+      set { nativeCommand.DesignTimeVisible = value; }
+    }
+
+    public override UpdateRowSource UpdatedRowSource
+    {
+      get { return nativeCommand.UpdatedRowSource; }
+      set { nativeCommand.UpdatedRowSource = value; }
+    }
+
+    public override void Cancel()
+    {
+      nativeCommand.Cancel();
+    }
+
+    public override void Prepare()
+    {
+      nativeCommand.Prepare();
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing)
+        nativeCommand.Dispose();
+      base.Dispose(disposing);
+    }
+
+    #endregion
+  }
+
+  /// <summary>
+  /// Writes a batched statement again (the batch may have changed its tree, e.g. merged deletes)
+  /// and moves its parameters into the batch under names unique in the batch.
+  /// </summary>
+  internal class BatchParameterSession
+  {
+    private readonly CommandResult writer;
+    private CommandBuilder builder;
+
+    public BatchParameterSession(CommandResult writer)
+    {
+      this.writer = writer;
+    }
+
+    public void AddParams(CommandBuilder builder)
+    {
+      this.builder = builder;
+    }
+
+    public void Reset(ModificationCommandTree tree, DbCommand command)
+    {
+      command.Parameters.Clear();
+      writer.WriteBatch(tree, command);
+      if (builder == null)
+        return;
+      List<DbParameterBase> moved = command.Parameters.Cast<DbParameterBase>().ToList();
+      command.Parameters.Clear();
+      string text = command.CommandText;
+      foreach (DbParameterBase parameter in moved)
+      {
+        string newName = "b" + builder.Parameters.Count.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        text = Regex.Replace(text, Regex.Escape(builder.ParameterPrefix + parameter.ParameterName) + @"(?![\w])", builder.ParameterPrefix + newName);
+        parameter.ParameterName = newName;
+        builder.Parameters.Add(parameter);
+      }
+      command.CommandText = text;
+    }
+  }
+
+  /// <summary>
+  /// The native command of a statement written for a batch: it holds text and parameters and is
+  /// never run on its own.
+  /// </summary>
+  internal class NullCommand : DbCommandBase, ICloneable
+  {
+    private readonly NullParameterCollection parameters = new NullParameterCollection();
+    private DbConnection connection;
+    private DbTransaction transaction;
+
+    /// <summary>
+    /// The parameters of the batched statement.
+    /// </summary>
+    private class NullParameterCollection : DbParameterBaseCollection
+    {
+      protected override Type ItemType
+      {
+        get { return typeof(DbParameter); }
+      }
+    }
+
+    protected override DbParameterCollection DbParameterCollection
+    {
+      get { return parameters; }
+    }
+
+    protected override DbConnection DbConnection
+    {
+      get { return connection; }
+      set { connection = value; }
+    }
+
+    protected override DbTransaction DbTransaction
+    {
+      get { return transaction; }
+      set { transaction = value; }
+    }
+
+    protected override DbParameter CreateDbParameter()
+    {
+      throw NotExecutable();
+    }
+
+    /// <summary>
+    /// A copy with the text and connection; the parameters are written again when the batch runs.
+    /// </summary>
+    object ICloneable.Clone()
+    {
+      NullCommand clone = new NullCommand();
+      clone.CommandText = CommandText;
+      clone.connection = connection;
+      return clone;
+    }
+
+    public override void Cancel()
+    {
+    }
+
+    public override int ExecuteNonQuery()
+    {
+      throw NotExecutable();
+    }
+
+    private static InvalidOperationException NotExecutable()
+    {
+      return new InvalidOperationException("A batched statement is executed only as part of its batch.");
+    }
+
+    protected override DbDataReader ExecuteRangeReader(CommandBehavior behavior, int startRecord, int maxRecords)
+    {
+      throw NotExecutable();
+    }
+
+    protected override IDisposable BeginExecution(bool forExecuteScalar, int rowset, int bindSize)
+    {
+      throw NotExecutable();
+    }
+
+    protected override DbDataReader RunReader(CommandBehavior behavior, IDisposable executer, int startRecord, int maxRecords)
+    {
+      throw NotExecutable();
+    }
+
+    protected override void ParseParameters(string value)
+    {
+    }
+
+    protected override void ClearParameterList()
+    {
+    }
+
+    protected override void DeriveStoredProcParameters(string rawCommandText)
+    {
+      throw NotExecutable();
+    }
+
+    protected override IProvider GetSessionHandle()
+    {
+      throw NotExecutable();
+    }
+  }
+
+  /// <summary>
+  /// The parameter type a dialect uses for a primitive kind of the model.
+  /// </summary>
+  internal abstract class PrimitiveTypeProvider
+  {
+    public abstract DbType GetDbType(PrimitiveTypeKind kind);
+  }
+}

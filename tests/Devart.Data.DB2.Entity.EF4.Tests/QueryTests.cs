@@ -1,0 +1,111 @@
+/*
+ * Query SQL: LINQ to Entities and Entity SQL queries over the test model become DB2 SQL
+ * (ToTraceString) and return the right rows; canonical functions the server cannot run are refused.
+ */
+using System;
+using System.Data.Common;
+using System.Data.Objects;
+using System.Linq;
+using Xunit;
+
+namespace Devart.Data.DB2.Entity.Tests
+{
+  /// <summary>
+  /// The model's tables, created once and filled with three employees of two departments.
+  /// </summary>
+  public sealed class QueryData : IDisposable
+  {
+    public QueryData()
+    {
+      Suffix = TestModel.NewSuffix();
+      using (ObjectContext context = TestModel.CreateContext(Suffix))
+      {
+        context.CreateDatabase();
+        context.ExecuteStoreCommand("INSERT INTO \"EF4_DEPT_" + Suffix + "\" VALUES (1, 'sales'), (2, 'research')");
+        context.ExecuteStoreCommand("INSERT INTO \"EF4_EMP_" + Suffix + "\" VALUES (1, 'ann', 1200, 1, '2020-01-02 00:00:00'), (2, 'bob', 900, 1, '2021-03-04 00:00:00'), (3, 'cid', 1500, 2, '2019-05-06 00:00:00')");
+      }
+    }
+
+    public string Suffix { get; }
+
+    public void Dispose()
+    {
+      using (ObjectContext context = TestModel.CreateContext(Suffix))
+        context.DeleteDatabase();
+    }
+  }
+
+  [Collection(TestModel.Collection)]
+  public class QueryTests : IClassFixture<QueryData>
+  {
+    private readonly QueryData data;
+
+    public QueryTests(QueryData data)
+    {
+      this.data = data;
+    }
+
+    [Fact]
+    public void LinqQueriesBecomeDb2Sql()
+    {
+      using (ObjectContext context = TestModel.CreateContext(data.Suffix))
+      {
+        ObjectSet<Emp> emps = context.CreateObjectSet<Emp>("Emps");
+        ObjectSet<Dept> depts = context.CreateObjectSet<Dept>("Depts");
+
+        var page = emps.Where(e => e.Salary > 1000).OrderBy(e => e.Name).Skip(1).Take(1).Select(e => new { e.Name, e.Salary });
+        string sql = ((ObjectQuery)page).ToTraceString();
+        Assert.Contains("WHERE (\"Extent1\".\"SALARY\" > ", sql);
+        Assert.Contains("OFFSET 1 ROWS", sql);
+        Assert.Contains("FETCH FIRST 1 ROWS ONLY", sql);
+        Assert.Equal("cid", page.Single().Name);
+
+        var joined = from e in emps join d in depts on e.DeptId equals d.Id where d.Name == "research" select new { e.Name, Dept = d.Name };
+        Assert.Contains("INNER JOIN", ((ObjectQuery)joined).ToTraceString());
+        Assert.Equal("cid", joined.Single().Name);
+
+        var totals = (from e in emps group e by e.DeptId into g orderby g.Key select new { g.Key, Count = g.Count(), Top = g.Max(x => x.Salary) }).ToList();
+        Assert.Equal(new[] { 2, 1 }, totals.Select(t => t.Count));
+        Assert.Equal(new[] { 1200, 1500 }, totals.Select(t => t.Top));
+
+        var functions = emps.Where(e => e.Name.ToUpper() == "BOB").Select(e => new { Length = e.Name.Length, Capital = DB2Functions.Initcap(e.Name) });
+        string functionSql = ((ObjectQuery)functions).ToTraceString();
+        Assert.Contains("UPPER(", functionSql);
+        Assert.Contains("INITCAP(", functionSql);
+        var bob = functions.Single();
+        Assert.Equal(3, bob.Length);
+        Assert.Equal("Bob", bob.Capital);
+      }
+    }
+
+    [Fact]
+    public void EntitySqlQueryBecomesDb2Sql()
+    {
+      using (ObjectContext context = TestModel.CreateContext(data.Suffix))
+      {
+        ObjectQuery<DbDataRecord> query = context.CreateQuery<DbDataRecord>(
+          "SELECT e.Name, e.Salary FROM TestEntities.Emps AS e WHERE e.Salary BETWEEN @low AND 2000 ORDER BY e.Salary DESC",
+          new ObjectParameter("low", 1000));
+        string sql = query.ToTraceString();
+        Assert.Contains("@low", sql);
+        Assert.Contains("ORDER BY", sql);
+        Assert.Equal(new[] { "cid", "ann" }, query.Select(r => (string)r[0]).ToArray());
+      }
+    }
+
+    [Fact]
+    public void UnsupportedQueriesAreRefused()
+    {
+      using (ObjectContext context = TestModel.CreateContext(data.Suffix))
+      {
+        ObjectSet<Emp> emps = context.CreateObjectSet<Emp>("Emps");
+        // DB2 has no REVERSE, and no APPLY for a correlated sub-query in FROM.
+        Exception reverse = Assert.ThrowsAny<Exception>(() => ((ObjectQuery)emps.Select(e => e.Name.Reverse())).ToTraceString());
+        Assert.IsType<NotSupportedException>(reverse.GetBaseException());
+        var apply = emps.Select(e => new { e.Name, First = emps.Where(x => x.DeptId == e.DeptId).OrderBy(x => x.Name).Take(1) });
+        Exception applyError = Assert.ThrowsAny<Exception>(() => ((ObjectQuery)apply).ToTraceString());
+        Assert.IsType<NotSupportedException>(applyError.GetBaseException());
+      }
+    }
+  }
+}
