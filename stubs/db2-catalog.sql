@@ -277,3 +277,28 @@ $$;
 
 GRANT USAGE ON SCHEMA sysibm, syscat TO PUBLIC;
 GRANT SELECT ON ALL TABLES IN SCHEMA sysibm, syscat TO PUBLIC;
+
+-- DB2's large-object type names, for scripts that create tables with BLOB and CLOB columns.
+DO $$ BEGIN
+  IF NOT EXISTS (SELECT 1 FROM pg_catalog.pg_type WHERE typname = 'blob') THEN CREATE DOMAIN public.blob AS bytea; END IF;
+  IF NOT EXISTS (SELECT 1 FROM pg_catalog.pg_type WHERE typname = 'clob') THEN CREATE DOMAIN public.clob AS text; END IF;
+END $$;
+
+-- CALL SYSIBM.SQLCOLUMNS(catalog, schema pattern, table pattern, column pattern, options): the
+-- columns of tables, in column order.
+CREATE OR REPLACE FUNCTION sysibm.sqlcolumns(catalog varchar, schema_pattern varchar, table_pattern varchar,
+                                             column_pattern varchar, options varchar)
+RETURNS TABLE ("TABLE_CAT" varchar, "TABLE_SCHEM" varchar, "TABLE_NAME" varchar, "COLUMN_NAME" varchar,
+               "TYPE_NAME" varchar, "COLUMN_SIZE" integer, "DECIMAL_DIGITS" smallint, "CHAR_OCTET_LENGTH" integer,
+               "ORDINAL_POSITION" integer, "IS_NULLABLE" varchar)
+LANGUAGE sql STABLE AS $$
+  SELECT current_database()::varchar, c.tabschema, c.tabname, c.colname, c.typename, c.length::integer,
+         c.scale::smallint, (CASE WHEN c.typename IN ('CHARACTER', 'VARCHAR', 'CLOB') THEN c.length END)::integer,
+         (c.colno + 1)::integer, (CASE c.nulls WHEN 'Y' THEN 'YES' ELSE 'NO' END)::varchar
+    FROM syscat.columns c
+   WHERE c.tabschema LIKE COALESCE(schema_pattern, '%')
+     AND c.tabname LIKE COALESCE(table_pattern, '%')
+     AND c.colname LIKE COALESCE(column_pattern, '%')
+     AND (catalog IS NULL OR catalog = current_database())
+   ORDER BY 2, 3, 9
+$$;

@@ -13,7 +13,7 @@ if ! su postgres -c "$BIN/pg_ctl -D $DIR/data status" >/dev/null 2>&1; then
   su postgres -c "$BIN/initdb -D $DIR/data -U postgres -A md5 --pwfile=$DIR/pw" >/dev/null
   su postgres -c "$BIN/pg_ctl -D $DIR/data -l $DIR/log -w -o '-p $PORT -k $DIR -c listen_addresses=127.0.0.1' start" >/dev/null
 fi
-export PGPASSWORD=postgres
+export PGPASSWORD=postgres PGOPTIONS="-c client_min_messages=warning"
 psql -h 127.0.0.1 -p $PORT -U postgres -tAc "SELECT 1 FROM pg_database WHERE datname='db2test'" | grep -q 1 \
   || psql -h 127.0.0.1 -p $PORT -U postgres -qc "CREATE DATABASE db2test" >/dev/null
 psql -h 127.0.0.1 -p $PORT -U postgres -d db2test -q -v ON_ERROR_STOP=1 -f "$HERE/db2-catalog.sql" >/dev/null

@@ -94,13 +94,14 @@ namespace IBM.Data.DB2
           index = positional++;
           length = 1;
         }
-        else if ((c == '@' || c == ':') && i + 1 < n && IsIdentStart(sql[i + 1])
+        else if ((c == '@' || c == ':') && i + 1 < n && (IsIdentStart(sql[i + 1]) || IsDoubledAt(sql, i))
           && (i == 0 || (sql[i - 1] != ':' && !IsIdentChar(sql[i - 1]))))
         {
-          int j = i + 1;
+          // "@@name" is the marker of the parameter named "@name".
+          int j = IsDoubledAt(sql, i) ? i + 2 : i + 1;
           while (j < n && IsIdentChar(sql[j]))
             j++;
-          string name = sql.Substring(i + 1, j - i - 1);
+          string name = sql.Substring(i + 1, j - i - 1).TrimStart('@');
           index = FindByName(parameters, name);
           if (index < 0)
             index = markers;
@@ -165,6 +166,11 @@ namespace IBM.Data.DB2
           return k;
       }
       return -1;
+    }
+
+    private static bool IsDoubledAt(string sql, int i)
+    {
+      return sql[i] == '@' && i + 2 < sql.Length && sql[i + 1] == '@' && IsIdentStart(sql[i + 2]);
     }
 
     private static bool IsIdentStart(char c)

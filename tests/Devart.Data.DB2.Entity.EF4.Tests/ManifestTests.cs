@@ -41,7 +41,8 @@ namespace Devart.Data.DB2.Entity.Tests
       DB2ProviderServices manifest = new DB2ProviderServices(version);
       TypeUsage edmString = TypeUsage.CreateStringTypeUsage(PrimitiveType.GetEdmPrimitiveType(PrimitiveTypeKind.String), true, false, 100);
       TypeUsage store = manifest.GetStoreType(edmString);
-      Assert.Equal("vargraphic", store.EdmType.Name);
+      // The test configuration sets UseNonUnicodeStrings, so a Unicode model string still maps to varchar.
+      Assert.Equal("varchar", store.EdmType.Name);
       Assert.Equal(100, (int)store.Facets["MaxLength"].Value);
       Assert.Equal(PrimitiveTypeKind.String, ((PrimitiveType)manifest.GetEdmType(store).EdmType).PrimitiveTypeKind);
       Assert.Contains(manifest.GetStoreFunctions(), f => f.Name == "DAYOFWEEK");

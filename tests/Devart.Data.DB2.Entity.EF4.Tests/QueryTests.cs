@@ -89,7 +89,7 @@ namespace Devart.Data.DB2.Entity.Tests
         string sql = query.ToTraceString();
         Assert.Contains("@low", sql);
         Assert.Contains("ORDER BY", sql);
-        Assert.Equal(new[] { "cid", "ann" }, query.Select(r => (string)r[0]).ToArray());
+        Assert.Equal(new[] { "cid", "ann" }, query.AsEnumerable().Select(r => (string)r[0]).ToArray());
       }
     }
 

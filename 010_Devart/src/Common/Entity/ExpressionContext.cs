@@ -750,12 +750,20 @@ namespace Devart.Common.Entity
     public virtual IStatementWriter Visit(ScanExpression e)
     {
       SqlBuilder result = CreateResultExpression();
-      if (!string.IsNullOrEmpty(e.SchemaName))
+      DefiningQueryTable query = e as DefiningQueryTable;
+      if (query != null)
+      {
+        result.Append("(");
+        result.Append(query.Sql);
+        result.Append(")");
+      }
+      else if (!string.IsNullOrEmpty(e.SchemaName))
       {
         result.Append(QuoteIdentifier(e.SchemaName));
         result.Append(".");
       }
-      result.Append(QuoteIdentifier(e.TableName));
+      if (query == null)
+        result.Append(QuoteIdentifier(e.TableName));
       fragmentColumns[result] = e.Columns.Select(c => c.PropertyName).ToList();
       return result;
     }

@@ -458,9 +458,8 @@ namespace Devart.Common.Entity
     private TableDefinition TranslateTable(DbScanExpression expression)
     {
       EntitySetBase set = expression.Target;
-      if (!string.IsNullOrEmpty(GetMetadataValue(set, "DefiningQuery")))
-        throw new NotSupportedException("Entity sets with a defining query are not supported.");
-      TableDefinition table = new TableDefinition();
+      string definingQuery = GetMetadataValue(set, "DefiningQuery");
+      TableDefinition table = string.IsNullOrEmpty(definingQuery) ? new TableDefinition() : new DefiningQueryTable(definingQuery);
       string schema = GetMetadataValue(set, "Schema");
       string name = GetMetadataValue(set, "Table");
       table.SchemaName = string.IsNullOrEmpty(schema) ? null : schema;
@@ -737,6 +736,19 @@ namespace Devart.Common.Entity
         throw new ArgumentNullException("commandTree");
       return GetTranslator().Translate(commandTree).Tree;
     }
+  }
+
+  /// <summary>
+  /// An entity set read through the SQL query the store model defines for it (a DefiningQuery).
+  /// </summary>
+  internal class DefiningQueryTable : TableDefinition
+  {
+    public DefiningQueryTable(string sql)
+    {
+      Sql = sql;
+    }
+
+    public string Sql { get; private set; }
   }
 
   /// <summary>

@@ -219,11 +219,11 @@ namespace Devart.SSIS.DB2
               for (int i = 0; i < buffer.RowCount; i++)
               {
                 ProviderInfo error = null;
-                foreach (ProviderInfo err in e.GetErrors())
+                foreach (ProviderInfo err in e.Errors)
                 {
                   // An error matches a row when its in-batch number plus the rows in earlier
                   // batches equals the row's 1-based position.
-                  if (err.MajorVersion() + currentBridge * ((DB2Loader)loader).GetBatchSize() == buffer.CurrentRow + 1)
+                  if (err.MajorVersion + currentBridge * ((DB2Loader)loader).GetBatchSize() == buffer.CurrentRow + 1)
                   {
                     error = err;
                     break;
@@ -232,10 +232,10 @@ namespace Devart.SSIS.DB2
                 if (errorDescIdx != -1)
                 {
                   // Rows without a matching error get an empty description and error code 1.
-                  buffer[errorDescIdx] = error != null ? error.Name() : "";
+                  buffer[errorDescIdx] = error != null ? error.Name : "";
                 }
                 buffer.DirectErrorRow(errorOutput.ID,
-                  (error != null) ? error.MinorVersion() : 1, -1);
+                  (error != null) ? error.MinorVersion : 1, -1);
                 buffer.NextRow();
               }
               break;

@@ -24,6 +24,17 @@ namespace Devart.SSIS.DB2
 	{
 		internal static readonly ConnectionEditorHost Instance;
 
+		/// <summary>
+		/// The name the DB2 components and connection manager reach the single instance by.
+		/// </summary>
+		internal static ConnectionEditorHost Helper
+		{
+			get
+			{
+				return Instance;
+			}
+		}
+
 		static ConnectionEditorHost()
 		{
 			Instance = new ConnectionEditorHost();
