@@ -204,7 +204,7 @@ namespace Devart.Data.DB2.Synchronization
                 if (parameter.ParameterName == "sync_initialize")
                 {
                     // The derived parameter is replaced by one that turns bool values into 1 or 0.
-                    command.Parameters[i] = new DB2SyncParameter("sync_initialize", DB2Type.Boolean);
+                    command.Parameters[i] = new DB2SyncParameter("sync_initialize", DB2Type.SmallInt);
                 }
             }
         }
@@ -272,12 +272,11 @@ namespace Devart.Data.DB2.Synchronization
             // Only the character, graphic and binary types get a size, for example "name
             // VarChar(20)"; other types give the name and type only.
             if (p.DB2Type == DB2Type.VarChar ||
-                    p.DB2Type == DB2Type.Character ||
+                    p.DB2Type == DB2Type.Char ||
                     p.DB2Type == DB2Type.VarGraphic ||
                     p.DB2Type == DB2Type.Graphic ||
                     p.DB2Type == DB2Type.Binary ||
-                    p.DB2Type == DB2Type.VarBinary ||
-                    p.DB2Type == DB2Type.NVarChar)
+                    p.DB2Type == DB2Type.VarBinary)
                 return string.Format("{0} {1}({2})", filterParameter.ParameterName, p.DB2Type.ToString(), p.Size);
 
             return string.Format("{0} {1}", p.ParameterName, p.DB2Type.ToString());

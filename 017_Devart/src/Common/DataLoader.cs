@@ -104,6 +104,19 @@ namespace Devart.Common
 				CompleteTransaction(write);
 		}
 
+		/// <summary>
+		/// Open and Close under the names of a load that is begun and ended.
+		/// </summary>
+		public void BeginLoad()
+		{
+			Open();
+		}
+
+		public void EndLoad()
+		{
+			Close();
+		}
+
 		protected void Finish()
 		{
 			Close(true);

@@ -59,6 +59,7 @@ namespace Devart.Common
 		private string updatingTable = string.Empty;
 		private string sourceColumnName = string.Empty;
 		private string dataSetName = string.Empty;
+		private bool designTimeVisible = true;
 		#endregion
 
 		#region Constructors
@@ -190,6 +191,15 @@ namespace Devart.Common
 				throw new InvalidOperationException(ErrorMessages.GetString("DbDataTable_NotFillable"));
 			PrepareCommands();
 			return FillRows();
+		}
+
+		/// <summary>
+		/// Stops a fetch in progress by cancelling the SELECT command; the rows read so far stay.
+		/// </summary>
+		public void CancelFetch()
+		{
+			if (filling && iSelectCommand != null)
+				iSelectCommand.Cancel();
 		}
 
 		public void Close()
@@ -635,6 +645,26 @@ namespace Devart.Common
 		{
 			get { return updatingTable; }
 			set { updatingTable = value ?? string.Empty; }
+		}
+
+		/// <summary>
+		/// False hides the table's designer verbs, as for a table nested in a data set.
+		/// </summary>
+		[Browsable(false)]
+		[DefaultValue(true)]
+		public bool DesignTimeVisible
+		{
+			get { return designTimeVisible; }
+			set { designTimeVisible = value; }
+		}
+
+		/// <summary>
+		/// The name the designers give the table's component: its TableName.
+		/// </summary>
+		[Browsable(false)]
+		public string Name
+		{
+			get { return TableName; }
 		}
 
 		#endregion

@@ -258,7 +258,7 @@ namespace Devart.Common
 		}
 
 		protected virtual IDbCommand CreateCommand2() {
-			return Connection().CreateCommand();
+			return Connection.CreateCommand();
 		}
 
 		protected virtual StatementAction ResolveAction(SqlStatement stmt, out IDataReader result) {
@@ -329,8 +329,9 @@ namespace Devart.Common
 
 		#region Scripting Routines
 
-		public IDbConnection Connection() {
-			return _connection;
+		public IDbConnection Connection {
+			get { return _connection; }
+			set { SetConnection(value); }
 		}
 
 		public void SetConnection(IDbConnection value) {
@@ -348,15 +349,18 @@ namespace Devart.Common
 
 		protected virtual string ExtractStatementText(SqlStatement stmt) {
 			if (stmt != null)
-				return ScriptText().Substring(stmt.StartOffset(), stmt.Length());
+				return ScriptText.Substring(stmt.StartOffset(), stmt.Length());
 			return string.Empty;
 		}
 
 		protected virtual void OnConnectionChanged() {}
 
-		public virtual string ScriptText() {
-			string text = scriptSource.Source;
-			return text == null ? "" : text;
+		public virtual string ScriptText {
+			get {
+				string text = scriptSource.Source;
+				return text == null ? "" : text;
+			}
+			set { SetScriptText(value); }
 		}
 
 		public virtual void SetScriptText(string value) {
@@ -392,7 +396,7 @@ namespace Devart.Common
 		/// DefaultCommandTimeout decides.
 		/// </summary>
 		public int CommandTimeout() {
-			if (!timeoutOverridden && Connection() != null)
+			if (!timeoutOverridden && Connection != null)
 				return DefaultCommandTimeout();
 			return _commandTimeout;
 		}

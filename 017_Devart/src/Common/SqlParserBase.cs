@@ -23,6 +23,14 @@ namespace Devart.Common
   }
 
   /// <summary>
+  /// How a public statement parser reads its text.
+  /// </summary>
+  public enum ParserBehavior
+  {
+    Default = 0
+  }
+
+  /// <summary>
   /// A span of the parsed text; Start is -1 when the part was not found in it.
   /// </summary>
   internal sealed class TextRange
@@ -500,6 +508,8 @@ namespace Devart.Common
           return false;
       }
 
+      // With no ORDER BY in the text, its end marks where an added ORDER BY goes.
+      orderBy.b().Range.End = ahm;
       if (IsKeyword(lexer.CurrentToken, SqlTokenCodes.OrderKeyword))
       {
         if (!IsKeyword(Next(lexer), SqlTokenCodes.ByKeyword))
@@ -755,12 +765,14 @@ namespace Devart.Common
 
     /// <summary>
     /// Writes a changed list clause anew in sb. offset is the length added so far by earlier
-    /// patches and position the end of the last part patched, both in parsed text terms.
+    /// patches and position the end of the last part patched, both in parsed text terms. A list
+    /// that the text lacks is added with its keyword at the end of its range, when one is given.
     /// </summary>
-    protected void b(SqlClause clause, StringBuilder sb, ref int position, ref int offset, string aliasOperator)
+    protected void b(SqlClause clause, StringBuilder sb, ref int position, ref int offset, string aliasOperator, string keyword = null)
     {
       TextRange range = clause.b();
-      if (!range.n())
+      bool missing = !range.n() && keyword != null && range.End >= 0 && clause.Items.Count > 0;
+      if (!range.n() && !missing)
         return;
       if (clause.Items.Changed)
       {
@@ -771,7 +783,10 @@ namespace Devart.Common
             text.Append(", ");
           text.Append(item.h(aliasOperator));
         }
-        Replace(sb, range.Start, range.End, text.ToString(), ref offset);
+        if (missing)
+          Replace(sb, range.End, range.End, " " + keyword + " " + text, ref offset);
+        else
+          Replace(sb, range.Start, range.End, text.ToString(), ref offset);
       }
       position = Math.Max(position, range.End);
     }

@@ -9,7 +9,6 @@ namespace Devart.Common.Design
   using System.Windows.Forms;
   using System.Data.Common;
   using System.Collections.Generic;
-  using global::Devart.Data;  
   using H = System.Windows.Forms.DialogResult;
   using O = System.EventArgs;
   using R = System.ComponentModel.PropertyDescriptor;

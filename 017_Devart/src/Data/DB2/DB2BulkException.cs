@@ -110,5 +110,10 @@ namespace Devart.Data.DB2
     {
       return (ProviderInfo)List[index];
     }
+
+    internal ProviderInfo this[int index]
+    {
+      get { return GetError(index); }
+    }
   }
 }

@@ -406,6 +406,14 @@ namespace Devart.Data.DB2
       get { return (DB2ColumnCollection)(object)GetColumns(); } 
     }
 
+    /// <summary>
+    /// The columns typed for DB2, as Columns gives them.
+    /// </summary>
+    public new DB2ColumnCollection GetColumns()
+    {
+      return Columns;
+    }
+
     /// <include file='doc/DB2Loader.xml' path='docs/item[@name="DB2Loader_ShouldSerializeColumns"]/*' />
     private Boolean ShouldSerializeColumns()
     {
@@ -431,6 +439,16 @@ namespace Devart.Data.DB2
       return (BatchSize != 0);
     }
 
+    public Int32 GetBatchSize()
+    {
+      return BatchSize;
+    }
+
+    public void SetBatchSize(Int32 value)
+    {
+      BatchSize = value;
+    }
+
     /// <include file='doc/DB2Loader.xml' path='docs/item[@name="DB2Loader_Timeout"]/*' />
     public Int32 Timeout
     {
@@ -449,6 +467,16 @@ namespace Devart.Data.DB2
     private Boolean ShouldSerializeTimeout()
     {
       return Timeout != 0;
+    }
+
+    public Int32 GetTimeout()
+    {
+      return Timeout;
+    }
+
+    public void SetTimeout(Int32 value)
+    {
+      Timeout = value;
     }
 
     /// <include file='doc/DB2Loader.xml' path='docs/item[@name="DB2Loader_BufferSize"]' />

@@ -40,6 +40,10 @@ namespace Devart.Data.DB2
       return base.AddColumn(column);
     }
 
+    public int Add(string name, Type dataType) {
+      return AddColumn(name, dataType);
+    }
+
     public DB2ColumnCollection() { }
   }
 }

@@ -138,6 +138,14 @@ namespace Devart.Data.DB2
     }
 
     /// <summary>
+    /// Lets a derived command read a range of records; the same as ExecuteReaderRange.
+    /// </summary>
+    protected DB2DataReader ExecutePageReader(CommandBehavior behavior, int startRecord, int maxRecords)
+    {
+      return ExecuteReaderRange(behavior, startRecord, maxRecords);
+    }
+
+    /// <summary>
     /// Returns a reader over the specified range of records.
     /// </summary>
     protected override DbDataReader ExecuteRangeReader(CommandBehavior behavior, int startRecord, int maxRecords)

@@ -4,8 +4,9 @@
  * straight to ConnectionKey along with the raw text. The constructor then calls b or a with each
  * canonical name and its default, converts the GUID mapping and high-precision texts into enums,
  * and runs the range checks only after every field is set, so a bad enum text is reported before a
- * bad number. Values are fixed at construction: apart from SetDatabase and SetPooling, which
- * update both the field and the base, changing a setting means building a new instance, which the
+ * bad number. Values are fixed at construction: apart from SetDatabase, SetPooling and the
+ * Server, UserID, Password and PersistSecurityInfo setters, which update both the field and the
+ * base, changing a setting means building a new instance, which the
  * copy constructor does by re-parsing. IsSameOptions adds a field-by-field comparison to the base
  * check, while ComputeHashCode adds nothing to the base hash, and the nested constant classes
  * repeat the canonical names and defaults that the constructor writes as its own literals.
@@ -40,8 +41,8 @@ namespace Devart.Data.DB2
         /// </summary>
         private int connectionLifetime;
         /// <summary>
-        /// Along with database, the only field that a setter in this class can change after
-        /// construction.
+        /// Along with database, server, userId, password and persistSecurityInfo, one of the fields
+        /// that a setter in this class can change after construction.
         /// </summary>
         private bool pooling;
         private bool transactionScopeLocal;
@@ -252,6 +253,11 @@ namespace Devart.Data.DB2
             DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "RetryParameterBindingOnError", (object) "RetryParameterBindingOnError");
             DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "ConnectNodeNumber", (object) "ConnectNodeNumber");
             DB2ConnectionStringBuilder.ConnectionKeywordMap.Add((object) "CurrentPackageSet", (object) "CurrentPackageSet");
+        }
+
+        public DB2ConnectionStringBuilder()
+          : this("")
+        {
         }
 
         /// <summary>
@@ -539,6 +545,35 @@ namespace Devart.Data.DB2
             return this.password;
         }
         /// <summary>
+        /// The setters below change the field and the text under the canonical keyword, as
+        /// SetDatabase does.
+        /// </summary>
+        public string Database
+        {
+            get { return this.GetDatabase(); }
+            set { this.SetDatabase(value); }
+        }
+        public string Server
+        {
+            get { return this.GetServer(); }
+            set { this.server = value; this.d("Server", value); }
+        }
+        public string UserID
+        {
+            get { return this.GetUserId(); }
+            set { this.userId = value; this.d("User ID", value); }
+        }
+        public string Password
+        {
+            get { return this.GetPassword(); }
+            set { this.password = value; this.d("Password", value); }
+        }
+        public bool PersistSecurityInfo
+        {
+            get { return this.GetPersistSecurityInfo(); }
+            set { this.persistSecurityInfo = value; this.d("Persist Security Info", value ? "true" : "false"); }
+        }
+        /// <summary>
         /// Always between 0 and GetMaxPoolSize for a constructed instance.
         /// </summary>
         public int GetMinPoolSize()
@@ -611,6 +646,10 @@ namespace Devart.Data.DB2
         public int GetDefaultCommandTimeout()
         {
             return this.defaultCommandTimeout;
+        }
+        public int DefaultCommandTimeout
+        {
+            get { return this.GetDefaultCommandTimeout(); }
         }
         private GuidMappingMode GetGuidMapping()
         {

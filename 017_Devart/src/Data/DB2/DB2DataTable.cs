@@ -280,6 +280,31 @@ namespace Devart.Data.DB2
 			get { return (DB2Command)base.DeleteCommand; }
 			set { base.DeleteCommand = value; }
 		}
+		/// <summary>
+		/// Field lists separated by ';' or ',' that the designer edits; like UpdatingTable they are
+		/// kept with the table.
+		/// </summary>
+		[DefaultValue("")]
+		public string UpdatingFields
+		{
+			get { return updatingFields; }
+			set { updatingFields = value ?? string.Empty; }
+		}
+		[DefaultValue("")]
+		public string UpdatingKeyFields
+		{
+			get { return updatingKeyFields; }
+			set { updatingKeyFields = value ?? string.Empty; }
+		}
+		[DefaultValue("")]
+		public string RefreshingFields
+		{
+			get { return refreshingFields; }
+			set { refreshingFields = value ?? string.Empty; }
+		}
+		private string updatingFields = string.Empty;
+		private string updatingKeyFields = string.Empty;
+		private string refreshingFields = string.Empty;
 		#endregion
 
 		/// <summary>

@@ -57,7 +57,7 @@ namespace Devart.Data.DB2
 		}
 
 		public DB2Connection DB2Connection() {
-			return (DB2Connection)Connection();
+			return (DB2Connection)Connection;
 		}
 
 		public void SetDB2Connection(DB2Connection connection) {
@@ -68,8 +68,8 @@ namespace Devart.Data.DB2
 
 		#region DB2 Scripting
 
-		public override string ScriptText() {
-			return base.ScriptText();
+		public override string ScriptText {
+			get { return base.ScriptText; }
 		}
 
 		public override void SetScriptText(string value) {

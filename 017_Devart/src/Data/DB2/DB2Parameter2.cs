@@ -273,6 +273,15 @@ namespace Devart.Data.DB2
 		}
 
 		/// <summary>
+		/// Gets or sets the DB2 type of the parameter through GetDB2Type and SetDB2Type.
+		/// </summary>
+		public DB2Type DB2Type
+		{
+			get { return GetDB2Type(); }
+			set { SetDB2Type(value); }
+		}
+
+		/// <summary>
 		/// Sets or gets the Value of the parameter.
 		/// </summary>
 		/// <value></value>

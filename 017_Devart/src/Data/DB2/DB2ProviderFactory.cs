@@ -4,17 +4,33 @@
  * adapter. DB2Provider is the name the connection classes use for the same single instance.
  * DB2Initializer runs the provider's one-time initialization.
  */
+using System;
 using System.Data.Common;
+using System.Reflection;
 using Devart.Common;
 
 namespace Devart.Data.DB2
 {
-  public sealed class DB2ProviderFactory : DbProviderFactory
+  public class DB2ProviderFactory : DbProviderFactory, IServiceProvider
   {
     public static readonly DB2ProviderFactory Instance = new DB2ProviderFactory();
 
-    private DB2ProviderFactory()
+    protected DB2ProviderFactory()
     {
+    }
+
+    /// <summary>
+    /// Answers Entity Framework's request for its provider services with the EF provider's
+    /// instance, found by name so that this assembly does not depend on it.
+    /// </summary>
+    object IServiceProvider.GetService(Type serviceType)
+    {
+      if (serviceType == null || serviceType.FullName != "System.Data.Common.DbProviderServices")
+        return null;
+      Type services = Type.GetType("Devart.Data.DB2.Entity.DB2EntityProviderServices, Devart.Data.DB2.Entity.EF4", false);
+      if (services == null)
+        return null;
+      return services.GetField("Instance", BindingFlags.Public | BindingFlags.Static).GetValue(null);
     }
 
     public override DbConnection CreateConnection()

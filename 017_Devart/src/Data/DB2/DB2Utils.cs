@@ -393,6 +393,15 @@ namespace Devart.Data.DB2
     internal static bool DataSourcesObtained => FDataSourcesObtained;
 
     /// <summary>
+    /// The names the design-time code gives GetServerNames, SortDataTable and CreateNameTable.
+    /// </summary>
+    internal static ArrayList GetDataSourceNames() => GetServerNames();
+
+    internal static DataTable SortedCopy(DataTable table, string sort) => SortDataTable(table, sort);
+
+    internal static Hashtable CreateCaseInsensitiveTable() => CreateNameTable();
+
+    /// <summary>
     /// Each server edition keeps schemas in a different catalog. The iSeries and LUW queries skip
     /// SYS* schemas; the zOS query lists every table creator. Trailing blanks from fixed-width
     /// catalog columns are trimmed.

@@ -378,6 +378,24 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 			}
 		}
 
+		public string UserId
+		{
+			get { return GetUserId(); }
+			set { SetUserId(value); }
+		}
+
+		public string Password
+		{
+			get { return GetPassword(); }
+			set { SetPassword(value); }
+		}
+
+		public string Server
+		{
+			get { return GetServer(); }
+			set { SetServer(value); }
+		}
+
 		public string Database
 		{
 			get

@@ -40,6 +40,14 @@ namespace Devart.Data.DB2
       get { return columnsFilter; }
     }
 
+    /// <summary>
+    /// The SQLSTATE of an error, which an error entry keeps as its description.
+    /// </summary>
+    internal string State
+    {
+      get { return columnsFilter; }
+    }
+
     public string ProductName
     {
       get { return "Devart dotConnect for DB2"; }

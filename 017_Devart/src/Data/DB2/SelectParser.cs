@@ -252,7 +252,7 @@ namespace Devart.Data.DB2
       a(ahj, ahk, ahh, sb, ref position, ref offset, "WHERE");
       b(p().b(), sb, ref position, ref offset, (string)null);
       a(ahl, ahm, ahi, sb, ref position, ref offset, "HAVING");
-      b(o().b(), sb, ref position, ref offset, (string)null);
+      b(o().b(), sb, ref position, ref offset, (string)null, "ORDER BY");
       ahg = sb.ToString();
     }
 

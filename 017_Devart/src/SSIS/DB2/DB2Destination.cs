@@ -2,6 +2,7 @@ namespace Devart.SSIS.DB2
 {
   using Devart.Common;
   using Devart.Data.DB2;
+  using DB2BulkCopyOptions = IBM.Data.DB2.DB2BulkCopyOptions;
   using Devart.SSIS.Common;
   using System;
   using System.Data.Common;

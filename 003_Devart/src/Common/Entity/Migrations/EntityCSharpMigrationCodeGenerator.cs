@@ -145,7 +145,7 @@ namespace Devart.Common.Entity.Migrations
       if (!NeedToProcess(operation.Name))
         return operation;
 
-      CreateTableOperation newOperation = new CreateTableOperation(RemoveOwner(operation.Name), operation.AnonymousArguments);
+      CreateTableOperation newOperation = CopyArguments(new CreateTableOperation(RemoveOwner(operation.Name), null), operation);
       foreach (ColumnModel column in operation.Columns)
       {
         newOperation.Columns.Add(column);
@@ -163,7 +163,7 @@ namespace Devart.Common.Entity.Migrations
 
       // The inverse is kept as the original create operation, so its name still carries the owner
       // prefix.
-      return new DropTableOperation(RemoveOwner(operation.Name), (CreateTableOperation)operation.Inverse, operation.AnonymousArguments);
+      return CopyArguments(new DropTableOperation(RemoveOwner(operation.Name), (CreateTableOperation)operation.Inverse, null), operation);
     }
 
     protected MigrationOperation RewriteMoveTable(MoveTableOperation operation)
@@ -179,7 +179,7 @@ namespace Devart.Common.Entity.Migrations
           !NeedToProcess(operation.NewName))
         return operation;
 
-      return new RenameTableOperation(RemoveOwner(operation.Name), RemoveOwner(operation.NewName), operation.AnonymousArguments);
+      return CopyArguments(new RenameTableOperation(RemoveOwner(operation.Name), RemoveOwner(operation.NewName), null), operation);
     }
 
     private MigrationOperation CheckAddColumnOperation(AddColumnOperation operation)
@@ -187,7 +187,7 @@ namespace Devart.Common.Entity.Migrations
       if (!NeedToProcess(operation.Table))
         return operation;
 
-      return new AddColumnOperation(RemoveOwner(operation.Table), operation.Column, operation.AnonymousArguments);
+      return CopyArguments(new AddColumnOperation(RemoveOwner(operation.Table), operation.Column, null), operation);
     }
 
     private MigrationOperation CheckAlterColumnOperation(AlterColumnOperation operation)
@@ -195,7 +195,7 @@ namespace Devart.Common.Entity.Migrations
       if (!NeedToProcess(operation.Table))
         return operation;
 
-      return new AlterColumnOperation(RemoveOwner(operation.Table), operation.Column, operation.IsDestructiveChange, operation.AnonymousArguments);
+      return CopyArguments(new AlterColumnOperation(RemoveOwner(operation.Table), operation.Column, operation.IsDestructiveChange, null), operation);
     }
 
     private MigrationOperation CheckDropColumnOperation(DropColumnOperation operation)
@@ -203,7 +203,7 @@ namespace Devart.Common.Entity.Migrations
       if (!NeedToProcess(operation.Table))
         return operation;
 
-      return new DropColumnOperation(RemoveOwner(operation.Table), operation.Name, (AddColumnOperation)operation.Inverse, operation.AnonymousArguments);
+      return CopyArguments(new DropColumnOperation(RemoveOwner(operation.Table), operation.Name, (AddColumnOperation)operation.Inverse, null), operation);
     }
 
     private MigrationOperation CheckRenameColumnOperation(RenameColumnOperation operation)
@@ -211,7 +211,7 @@ namespace Devart.Common.Entity.Migrations
       if (!NeedToProcess(operation.Table))
         return operation;
 
-      return new RenameColumnOperation(RemoveOwner(operation.Table), operation.Name, operation.NewName, operation.AnonymousArguments);
+      return CopyArguments(new RenameColumnOperation(RemoveOwner(operation.Table), operation.Name, operation.NewName, null), operation);
     }
 
     private MigrationOperation CheckCreateIndexOperation(CreateIndexOperation operation)
@@ -267,6 +267,17 @@ namespace Devart.Common.Entity.Migrations
     private MigrationOperation CheckSqlOperation(SqlOperation operation)
     {
       return operation;
+    }
+
+    /// <summary>
+    /// The anonymous arguments go over as dictionary entries: EF 5 reads the object given to an
+    /// operation's constructor by its properties, and the dictionary's indexer makes that throw.
+    /// </summary>
+    private static T CopyArguments<T>(T target, MigrationOperation source) where T : MigrationOperation
+    {
+      foreach (KeyValuePair<string, object> argument in source.AnonymousArguments)
+        target.AnonymousArguments[argument.Key] = argument.Value;
+      return target;
     }
 
     /// <summary>

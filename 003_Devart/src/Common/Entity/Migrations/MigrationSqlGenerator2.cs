@@ -1035,6 +1035,10 @@ namespace Devart.Common.Entity.Migrations
                 HistoryConstants.IsHistoryTableRenamed() &&
                 tableName == HistoryConstants.HistoryTableName)
                 return HistoryConstants.ReplacementHistoryTableName;
+            // The history rows name the table without a schema while the table is created in the
+            // default schema, so the default schema is put back (and left out again when omitted).
+            else if (tableName == HistoryConstants.HistoryTableName)
+                return QuoteQualifiedName(HistoryConstants.DefaultSchemaPrefix + tableName);
             else
                 return QuoteQualifiedName(tableName);
         }

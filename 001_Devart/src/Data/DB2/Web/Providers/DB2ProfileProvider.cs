@@ -69,7 +69,7 @@ namespace Devart.Data.DB2.Web.Providers
                     par.Value = ((bool)value) ? 1 : 0;
                     break;
                 case DbType.Binary:
-                    par.DB2Type = DB2Type.Image;
+                    par.DB2Type = DB2Type.Blob;
                     par.Value = value;
                     break;
                 case DbType.Guid:

@@ -61,7 +61,7 @@ namespace Devart.Data.DB2.Web.Providers
                     par.DB2Type = DB2Type.SmallInt;
                     break;
                 case DbType.Binary:
-                    par.DB2Type = DB2Type.Image;
+                    par.DB2Type = DB2Type.Blob;
                     break;
                 case DbType.Guid:
                     par.DB2Type = DB2Type.Char;

@@ -11,6 +11,12 @@ namespace Devart.Data.DB2.Entity.Migrations
   /// </summary>
   public class DB2CSharpMigrationCodeGenerator : EntityCSharpMigrationCodeGenerator
   {
+    // The provider's configuration (app.config section) is read before the first generation.
+    static DB2CSharpMigrationCodeGenerator()
+    {
+      Configuration.DB2EntityProviderConfig config = Configuration.DB2EntityProviderConfig.Instance;
+    }
+
     public DB2CSharpMigrationCodeGenerator() : base()
     {
     }

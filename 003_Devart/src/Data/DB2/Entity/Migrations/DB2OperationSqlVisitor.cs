@@ -2,6 +2,15 @@ using System;
 using System.Data.Entity.Migrations.Model;
 using Devart.Common.Entity;
 using Devart.Common.Entity.Migrations;
+using dy = Devart.Common.Entity.Migrations.ColumnNode;
+using c4 = Devart.Common.Entity.Migrations.CreateIndexNode;
+using dj = Devart.Common.Entity.Migrations.DropIndexCommand;
+using ex = Devart.Common.Entity.Migrations.ProviderHelper;
+using e1 = Devart.Common.Entity.Migrations.TypeMapper;
+using dw = Devart.Common.Entity.Migrations.MigrationOptions;
+using d7 = Devart.Common.Entity.Migrations.DataTypeFormatter;
+using c7 = Devart.Common.Entity.Migrations.DdlStatementFactory;
+using dv = Devart.Common.Entity.Migrations.ProviderContext;
 
 namespace Devart.Data.DB2.Entity.Migrations
 {

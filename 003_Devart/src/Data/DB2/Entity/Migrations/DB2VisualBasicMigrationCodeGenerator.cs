@@ -7,6 +7,12 @@ namespace Devart.Data.DB2.Entity.Migrations
 {
   public class DB2VisualBasicMigrationCodeGenerator : EntityVisualBasicMigrationCodeGenerator
   {
+    // The provider's configuration (app.config section) is read before the first generation.
+    static DB2VisualBasicMigrationCodeGenerator()
+    {
+      Configuration.DB2EntityProviderConfig config = Configuration.DB2EntityProviderConfig.Instance;
+    }
+
     public DB2VisualBasicMigrationCodeGenerator(): base()
     {
     }
