@@ -18,6 +18,7 @@ LANGUAGE sql STABLE AS $$
     WHEN 'time' THEN 'TIME' WHEN 'timestamp' THEN 'TIMESTAMP'
     WHEN 'timestamptz' THEN 'TIMESTAMP WITH TIME ZONE' WHEN 'xml' THEN 'XML'
     WHEN 'json' THEN 'CLOB' WHEN 'jsonb' THEN 'CLOB' WHEN 'bool' THEN 'BOOLEAN'
+    WHEN 'blob' THEN 'BLOB' WHEN 'clob' THEN 'CLOB' WHEN 'dbclob' THEN 'DBCLOB'
     ELSE upper(format_type(ty.oid, NULL)) END::varchar
   FROM pg_catalog.pg_type ty WHERE ty.oid = t
 $$;
@@ -278,11 +279,83 @@ $$;
 GRANT USAGE ON SCHEMA sysibm, syscat TO PUBLIC;
 GRANT SELECT ON ALL TABLES IN SCHEMA sysibm, syscat TO PUBLIC;
 
--- DB2's large-object type names, for scripts that create tables with BLOB and CLOB columns.
+-- DB2's large-object type names, for scripts that create tables with BLOB, CLOB and DBCLOB
+-- columns (the stand-in drops their lengths). They live in pg_catalog, which is searched whatever
+-- SET CURRENT SCHEMA puts on the search path, as DB2's built-in types are found in any schema.
+-- (Databases set up by an earlier script also keep public.blob and public.clob.)
 DO $$ BEGIN
-  IF NOT EXISTS (SELECT 1 FROM pg_catalog.pg_type WHERE typname = 'blob') THEN CREATE DOMAIN public.blob AS bytea; END IF;
-  IF NOT EXISTS (SELECT 1 FROM pg_catalog.pg_type WHERE typname = 'clob') THEN CREATE DOMAIN public.clob AS text; END IF;
+  IF NOT EXISTS (SELECT 1 FROM pg_catalog.pg_type WHERE typname = 'blob' AND typnamespace = 'pg_catalog'::regnamespace)
+    THEN CREATE DOMAIN pg_catalog.blob AS bytea; END IF;
+  IF NOT EXISTS (SELECT 1 FROM pg_catalog.pg_type WHERE typname = 'clob' AND typnamespace = 'pg_catalog'::regnamespace)
+    THEN CREATE DOMAIN pg_catalog.clob AS text; END IF;
+  IF NOT EXISTS (SELECT 1 FROM pg_catalog.pg_type WHERE typname = 'dbclob' AND typnamespace = 'pg_catalog'::regnamespace)
+    THEN CREATE DOMAIN pg_catalog.dbclob AS text; END IF;
 END $$;
+
+-- DB2 scalar functions that the EF providers write, in pg_catalog for the same reason.
+-- LOCATE(search, source[, start]): the 1-based position of search in source from start, 0 if none.
+CREATE OR REPLACE FUNCTION pg_catalog.locate(search text, source text) RETURNS integer
+LANGUAGE sql IMMUTABLE AS $$ SELECT pg_catalog.strpos(source, search) $$;
+
+CREATE OR REPLACE FUNCTION pg_catalog.locate(search text, source text, start integer) RETURNS integer
+LANGUAGE sql IMMUTABLE AS $$
+  SELECT CASE WHEN p = 0 THEN 0 ELSE p + start - 1 END
+    FROM (SELECT pg_catalog.strpos(pg_catalog.substr(source, start), search) AS p) AS x
+$$;
+
+-- YEAR, MONTH, DAY of a date or timestamp; HOUR, MINUTE, SECOND also of a time. SECOND is whole
+-- seconds.
+CREATE OR REPLACE FUNCTION pg_catalog.year(v date) RETURNS integer LANGUAGE sql IMMUTABLE AS $$ SELECT EXTRACT(YEAR FROM v)::integer $$;
+CREATE OR REPLACE FUNCTION pg_catalog.year(v timestamp) RETURNS integer LANGUAGE sql IMMUTABLE AS $$ SELECT EXTRACT(YEAR FROM v)::integer $$;
+CREATE OR REPLACE FUNCTION pg_catalog.year(v timestamptz) RETURNS integer LANGUAGE sql STABLE AS $$ SELECT EXTRACT(YEAR FROM v)::integer $$;
+CREATE OR REPLACE FUNCTION pg_catalog.month(v date) RETURNS integer LANGUAGE sql IMMUTABLE AS $$ SELECT EXTRACT(MONTH FROM v)::integer $$;
+CREATE OR REPLACE FUNCTION pg_catalog.month(v timestamp) RETURNS integer LANGUAGE sql IMMUTABLE AS $$ SELECT EXTRACT(MONTH FROM v)::integer $$;
+CREATE OR REPLACE FUNCTION pg_catalog.month(v timestamptz) RETURNS integer LANGUAGE sql STABLE AS $$ SELECT EXTRACT(MONTH FROM v)::integer $$;
+CREATE OR REPLACE FUNCTION pg_catalog.day(v date) RETURNS integer LANGUAGE sql IMMUTABLE AS $$ SELECT EXTRACT(DAY FROM v)::integer $$;
+CREATE OR REPLACE FUNCTION pg_catalog.day(v timestamp) RETURNS integer LANGUAGE sql IMMUTABLE AS $$ SELECT EXTRACT(DAY FROM v)::integer $$;
+CREATE OR REPLACE FUNCTION pg_catalog.day(v timestamptz) RETURNS integer LANGUAGE sql STABLE AS $$ SELECT EXTRACT(DAY FROM v)::integer $$;
+CREATE OR REPLACE FUNCTION pg_catalog.hour(v time) RETURNS integer LANGUAGE sql IMMUTABLE AS $$ SELECT EXTRACT(HOUR FROM v)::integer $$;
+CREATE OR REPLACE FUNCTION pg_catalog.hour(v timestamp) RETURNS integer LANGUAGE sql IMMUTABLE AS $$ SELECT EXTRACT(HOUR FROM v)::integer $$;
+CREATE OR REPLACE FUNCTION pg_catalog.hour(v timestamptz) RETURNS integer LANGUAGE sql STABLE AS $$ SELECT EXTRACT(HOUR FROM v)::integer $$;
+CREATE OR REPLACE FUNCTION pg_catalog.minute(v time) RETURNS integer LANGUAGE sql IMMUTABLE AS $$ SELECT EXTRACT(MINUTE FROM v)::integer $$;
+CREATE OR REPLACE FUNCTION pg_catalog.minute(v timestamp) RETURNS integer LANGUAGE sql IMMUTABLE AS $$ SELECT EXTRACT(MINUTE FROM v)::integer $$;
+CREATE OR REPLACE FUNCTION pg_catalog.minute(v timestamptz) RETURNS integer LANGUAGE sql STABLE AS $$ SELECT EXTRACT(MINUTE FROM v)::integer $$;
+CREATE OR REPLACE FUNCTION pg_catalog.second(v time) RETURNS integer LANGUAGE sql IMMUTABLE AS $$ SELECT pg_catalog.floor(EXTRACT(SECOND FROM v))::integer $$;
+CREATE OR REPLACE FUNCTION pg_catalog.second(v timestamp) RETURNS integer LANGUAGE sql IMMUTABLE AS $$ SELECT pg_catalog.floor(EXTRACT(SECOND FROM v))::integer $$;
+CREATE OR REPLACE FUNCTION pg_catalog.second(v timestamptz) RETURNS integer LANGUAGE sql STABLE AS $$ SELECT pg_catalog.floor(EXTRACT(SECOND FROM v))::integer $$;
+
+-- Table constraints: TYPE P primary key, U unique, F foreign key, K check.
+CREATE OR REPLACE VIEW syscat.tabconst AS
+  SELECT k.conname::varchar AS constname,
+         n.nspname::varchar AS tabschema,
+         c.relname::varchar AS tabname,
+         pg_catalog.pg_get_userbyid(c.relowner)::varchar AS owner,
+         'U'::char(1) AS ownertype,
+         (CASE k.contype WHEN 'p' THEN 'P' WHEN 'u' THEN 'U' WHEN 'f' THEN 'F' ELSE 'K' END)::char(1) AS type,
+         (CASE WHEN k.convalidated THEN 'Y' ELSE 'N' END)::char(1) AS enforced,
+         'Y'::char(1) AS enablequeryopt,
+         pg_catalog.obj_description(k.oid, 'pg_constraint')::varchar AS remarks
+    FROM pg_catalog.pg_constraint k
+    JOIN pg_catalog.pg_class c ON c.oid = k.conrelid
+    JOIN pg_catalog.pg_namespace n ON n.oid = c.relnamespace
+   WHERE k.contype IN ('p', 'u', 'f', 'c');
+
+-- Check constraints; TEXT is the condition alone.
+CREATE OR REPLACE VIEW syscat.checks AS
+  SELECT k.conname::varchar AS constname,
+         pg_catalog.pg_get_userbyid(c.relowner)::varchar AS owner,
+         'U'::char(1) AS ownertype,
+         n.nspname::varchar AS tabschema,
+         c.relname::varchar AS tabname,
+         'C'::char(1) AS type,
+         n.nspname::varchar AS qualifier,
+         pg_catalog.pg_get_expr(k.conbin, k.conrelid)::text AS text
+    FROM pg_catalog.pg_constraint k
+    JOIN pg_catalog.pg_class c ON c.oid = k.conrelid
+    JOIN pg_catalog.pg_namespace n ON n.oid = c.relnamespace
+   WHERE k.contype = 'c';
+
+GRANT SELECT ON syscat.tabconst, syscat.checks TO PUBLIC;
 
 -- CALL SYSIBM.SQLCOLUMNS(catalog, schema pattern, table pattern, column pattern, options): the
 -- columns of tables, in column order.

@@ -149,9 +149,8 @@ namespace Blogging
       Migrate("AddPosts", new Step<BlogsAndPostsContext>());
 
       Console.WriteLine("== Back to an empty database");
-      DbMigrator migrator = new DbMigrator(new Step<BlogsAndPostsContext>());
-      Console.WriteLine(new MigratorScriptingDecorator(migrator).ScriptUpdate(null, "0"));
-      migrator.Update("0");
+      Console.WriteLine(new MigratorScriptingDecorator(new DbMigrator(new Step<BlogsAndPostsContext>())).ScriptUpdate(null, "0"));
+      new DbMigrator(new Step<BlogsAndPostsContext>()).Update("0");
     }
 
     private static void Migrate(string name, DbMigrationsConfiguration configuration)

@@ -333,7 +333,13 @@ namespace IBM.Data.DB2
       NpgsqlParameter np = new NpgsqlParameter();
       np.ParameterName = name;
       object value = TypeMap.Unwrap(p.Value);
-      if (p.TypeSet)
+      if (value is byte[])
+      {
+        // Bytes are sent as bytea whatever the type (LONG VARCHAR, CHAR FOR BIT DATA, BLOB...).
+        np.NpgsqlDbType = NpgsqlTypes.NpgsqlDbType.Bytea;
+        np.Value = value;
+      }
+      else if (p.TypeSet)
       {
         DB2Type type = p.DB2Type;
         NpgsqlTypes.NpgsqlDbType? t = TypeMap.ToNpgsql(type);

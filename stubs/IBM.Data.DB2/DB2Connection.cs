@@ -337,7 +337,7 @@ namespace IBM.Data.DB2
     }
 
     /// <summary>
-    /// Npgsql's schema collections; DataTypes gains the driver's columns (SQL_TYPE_NAME,
+    /// Npgsql's schema collections; Schemas is Npgsql's Schemata with a TABLE_SCHEMA column; DataTypes gains the driver's columns (SQL_TYPE_NAME,
     /// PROVIDER_TYPE, FRAMEWORK_TYPE, COLUMN_SIZE, CREATE_PARAMS) derived from Npgsql's rows.
     /// </summary>
     public override DataTable GetSchema(string collectionName, string[] restrictionValues)
@@ -346,7 +346,15 @@ namespace IBM.Data.DB2
       DataTable table;
       try
       {
-        table = inner.GetSchema(collectionName, restrictionValues);
+        // The driver's Schemas collection is Npgsql's Schemata.
+        bool schemas = string.Equals(collectionName, "Schemas", StringComparison.OrdinalIgnoreCase);
+        table = inner.GetSchema(schemas ? "Schemata" : collectionName, restrictionValues);
+        if (schemas)
+        {
+          table.Columns.Add("TABLE_SCHEMA", typeof(string));
+          foreach (DataRow row in table.Rows)
+            row["TABLE_SCHEMA"] = row["schema_name"];
+        }
       }
       catch (Exception e)
       {

@@ -1,8 +1,9 @@
 // Stand-in for IBM's DB2 .NET driver that hands the work to PostgreSQL through Npgsql.
 // Rewrites DB2 SQL for PostgreSQL: parameter markers (?, @name, :name) become Npgsql
 // placeholders @p1..@pn, and DB2 special registers, SET [CURRENT] SCHEMA/PATH and
-// IDENTITY_VAL_LOCAL() take their PostgreSQL forms. String literals, quoted identifiers,
-// dollar-quoted bodies and comments pass through untouched.
+// IDENTITY_VAL_LOCAL() take their PostgreSQL forms; other DB2 syntax is rewritten first by
+// SqlRewriter. String literals, quoted identifiers, dollar-quoted bodies and comments pass
+// through untouched.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -48,6 +49,7 @@ namespace IBM.Data.DB2
     /// </summary>
     internal static string Translate(string sql, IList<DB2Parameter> parameters, List<int> used)
     {
+      sql = SqlRewriter.Rewrite(sql);
       StringBuilder result = new StringBuilder(sql.Length + 16);
       StringBuilder code = new StringBuilder();
       int positional = 0;
@@ -185,7 +187,7 @@ namespace IBM.Data.DB2
 
     /// <summary>
     /// Splits a routine name "schema.name" (parts may be quoted) into PostgreSQL catalog names:
-    /// unquoted parts are folded to lower case as the server does.
+    /// unquoted parts are folded to lower case as the server does; blanks outside quotes are skipped.
     /// </summary>
     internal static void SplitName(string text, out string schema, out string name)
     {
@@ -210,6 +212,8 @@ namespace IBM.Data.DB2
             wasQuoted = true;
           }
         }
+        else if (!quoted && char.IsWhiteSpace(c))
+          continue;
         else if (c == '.' && !quoted)
         {
           parts.Add(wasQuoted ? sb.ToString() : sb.ToString().Trim().ToLowerInvariant());

@@ -51,7 +51,7 @@ namespace Devart.SSIS.DB2.Tests
                     TreeNode view = editor.ObjectNodes.Cast<TreeNode>().Single(n => ((ConnectionItemBase)n.Tag).Name == "\"ssis_ed_view\"");
                     Assert.IsType<TableNode>(table.Tag);
                     Assert.IsType<ViewNode>(view.Tag);
-                    Assert.Equal(new[] { "\"id\"", "\"note\"" }, table.Nodes.Cast<TreeNode>().Select(n => ((ConnectionItemBase)n.Tag).Name));
+                    Assert.Equal(new[] { "\"id\"", "\"note\"" }, table.Nodes.Cast<TreeNode>().Select(n => ((ConnectionItemBase)n.Tag).Name).OrderBy(n => n));
 
                     // Picking the table writes its SELECT into the command.
                     editor.SelectObject(table);

@@ -77,7 +77,7 @@ namespace Devart.Data.DB2.Vs
     {
       // Created once on first request and then reused.
       if (driverHelper == null)
-        driverHelper = new Db2Addin();
+        driverHelper = new DB2Addin();
 
       return driverHelper;
     }
@@ -87,7 +87,7 @@ namespace Devart.Data.DB2.Vs
     }
     protected override string GetProductMajorVersion()
     {
-      return Devart.Common.Utils.TruncateVersion(GetProductVersion(), 2);
+      return global::Devart.Common.Utils.TruncateVersion(GetProductVersion(), 2);
     }
     protected override string GetEditionName()
     {

@@ -12,15 +12,15 @@ namespace Devart.Data.DB2.Addin
     /// Registers the DB2 provider in the IDE, with its toolbox components, migration wizard and
     /// licence dialog.
     /// </summary>
-    internal class DB2Addin : Devart.Common.Addin.d
+    internal class DB2Addin : global::Devart.Common.Addin.d
     {
         public DB2Addin() : base(null)
         {
         }
 
-        internal override Devart.Common.Addin.b GetProviderInfo()
+        internal override global::Devart.Common.Addin.b GetProviderInfo()
         {
-            Devart.Common.Addin.b info = new Devart.Common.Addin.b();
+            global::Devart.Common.Addin.b info = new global::Devart.Common.Addin.b();
             info.g = "DB2";
             info.h = "DB2";
             info.i = "4.1.10.0";
@@ -56,9 +56,9 @@ namespace Devart.Data.DB2.Addin
             try
             {
                 IDesignerHost currentDesignerHost;
-                Devart.Common.Design.IIdeProject currentProject;
+                global::Devart.Common.Design.IIdeProject currentProject;
                 string currentLanguage;
-                Devart.Common.Design.VsIdeProject.GetCurrentProject(
+                global::Devart.Common.Design.VsIdeProject.GetCurrentProject(
                     a(), out currentDesignerHost, out currentProject, out currentLanguage);
                 if (currentProject == null)
                 {
@@ -67,7 +67,7 @@ namespace Devart.Data.DB2.Addin
                     return;
                 }
 
-                Devart.Data.DB2.Design.DB2MigrWizardLauncherService.ActivateMigrationWizard(
+                global::Devart.Data.DB2.Design.DB2MigrWizardLauncherService.ActivateMigrationWizard(
                     a(), currentDesignerHost, currentProject, currentLanguage);
             }
             catch (Exception ex)
@@ -84,8 +84,8 @@ namespace Devart.Data.DB2.Addin
         protected override ToolboxItem CreateToolboxItem(Type provider, Type component)
         {
             // DataLink gets its own toolbox item type. All other components use the default.
-            if (component == typeof(Devart.Data.DataLink))
-                return new Devart.Common.Addin.e();
+            if (component == typeof(global::Devart.Data.DataLink))
+                return new global::Devart.Common.Addin.e();
             return base.CreateToolboxItem(provider, component);
         }
 
@@ -101,7 +101,7 @@ namespace Devart.Data.DB2.Addin
 
         internal override void ShowLicenseDialog()
         {
-            Devart.Data.DB2.Design.DB2LicenseDialogLauncherService.ActivateLicenseDialog(a());
+            global::Devart.Data.DB2.Design.DB2LicenseDialogLauncherService.ActivateLicenseDialog(a());
         }
     }
 }

@@ -9,6 +9,7 @@
 using System;
 using Microsoft.VisualStudio.Data;
 using Devart.Common.Vs.DDEX;
+using DataObjectSupport = Microsoft.VisualStudio.Data.DataObjectSupport;
 
 namespace Devart.Data.DB2.Vs.DDEX
 {

@@ -167,19 +167,19 @@ namespace Devart.Data.DB2.Vs.DDEX
 
 							if (isParamRequest)
 							{
-								DB2Utils.FilterTable(ref table, "PARAMETER_TYPE = 1 OR PARAMETER_TYPE = 2 OR PARAMETER_TYPE = 4");
+								DB2Utils.FilterTable(ref table, "COLUMN_TYPE = 1 OR COLUMN_TYPE = 2 OR COLUMN_TYPE = 4");
 
 								table.Columns.Add("Direction", typeof(string));
 								foreach (DataRow row in table.Rows)
 								{
-									Int32 val = Convert.ToInt32(row["PARAMETER_TYPE"]);
+									Int32 val = Convert.ToInt32(row["COLUMN_TYPE"]);
 									row["Direction"] = val == 4 ? "OUT" : val == 2 ? "INOUT" : "IN";
 								}
 							}
 							else if (typeName.Equals("FunctionColumn",
 							StringComparison.InvariantCultureIgnoreCase))
 								DB2Utils.FilterTable(ref table,
-								"PARAMETER_TYPE = 0");
+								"COLUMN_TYPE = 0");
 						}
 						break;
 					case "PrimaryKeys":

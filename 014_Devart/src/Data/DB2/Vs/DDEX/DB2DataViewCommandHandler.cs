@@ -6,7 +6,7 @@ namespace Devart.Data.DB2.Vs.DDEX
 	using Microsoft.VisualStudio.Data;
 	using System.Windows.Forms.Design;
 	using System.Windows.Forms;
-	using Devart.Common.Vs.DDEX;
+	using global::Devart.Common.Vs.DDEX;
 
 	/// <summary>
 	/// Handles the data-view command group for query, browse and procedure execution, and passes

@@ -1,0 +1,109 @@
+/* Server Explorer's object listing of a schema of the database: tables, views, columns, stored
+   procedures and functions with their parameters, primary and foreign keys; and the order of
+   identifier parts. */
+using System;
+using System.Collections.Generic;
+using Devart.Data.DB2.Tests;
+using Devart.Data.DB2.Vs.DDEX;
+using Microsoft.VisualStudio.Data;
+using Xunit;
+
+namespace Devart.Data.DB2.Vs.Tests
+{
+  public sealed class VsSchema : IDisposable
+  {
+    /// <summary>
+    /// Unquoted names, which PostgreSQL keeps in lower case.
+    /// </summary>
+    public readonly string Name = "vs_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+
+    public VsSchema()
+    {
+      using (DB2Connection connection = TestDb.Open())
+      {
+        TestDb.Execute(connection, "CREATE SCHEMA " + Name);
+        TestDb.Execute(connection, "CREATE TABLE " + Name + ".CUSTOMERS (ID INT PRIMARY KEY, NAME VARCHAR(40))");
+        TestDb.Execute(connection, "CREATE TABLE " + Name + ".ORDERS (ID INT PRIMARY KEY, CUSTOMER_ID INT CONSTRAINT FK_ORDERS_CUSTOMERS REFERENCES " + Name + ".CUSTOMERS (ID))");
+        TestDb.Execute(connection, "CREATE VIEW " + Name + ".CUSTOMER_NAMES AS SELECT NAME FROM " + Name + ".CUSTOMERS");
+        TestDb.Execute(connection, "CREATE PROCEDURE " + Name + ".ADD_CUSTOMER (IN P_ID INT, IN P_NAME VARCHAR(40)) LANGUAGE SQL AS 'INSERT INTO " + Name + ".CUSTOMERS VALUES (P_ID, P_NAME)'");
+        TestDb.Execute(connection, "CREATE FUNCTION " + Name + ".TWICE (P_VALUE INT) RETURNS INT LANGUAGE SQL AS 'SELECT P_VALUE * 2'");
+      }
+    }
+
+    public void Dispose()
+    {
+      using (DB2Connection connection = TestDb.Open())
+        TestDb.Execute(connection, "DROP SCHEMA " + Name + " CASCADE");
+    }
+  }
+
+  public class ObjectTests : IClassFixture<VsSchema>
+  {
+    private readonly VsSchema schema;
+
+    public ObjectTests(VsSchema schema)
+    {
+      this.schema = schema;
+    }
+
+    private static List<string> List(DB2DataObjectEnumerator enumerator, string typeName, string column, params object[] restrictions)
+    {
+      List<string> names = new List<string>();
+      using (DataReader reader = enumerator.EnumerateObjects(typeName, null, restrictions, null, null))
+        while (reader.Read())
+          names.Add(Convert.ToString(reader.GetItem(column)));
+      names.Sort(StringComparer.Ordinal);
+      return names;
+    }
+
+    private static DB2DataObjectEnumerator CreateEnumerator(out DataConnection connection)
+    {
+      DataConnectionSupport support = (DataConnectionSupport)new DB2ProviderObjectFactory().CreateObject(typeof(DataConnectionSupport));
+      connection = new DataConnection(support);
+      support.ConnectionString = TestDb.ConnectionString;
+      return new DB2DataObjectEnumerator { Site = connection };
+    }
+
+    [Fact]
+    public void EnumeratorListsTheRootAndTheFunctionsAndTheComparerOrdersNames()
+    {
+      DataConnection connection;
+      DB2DataObjectEnumerator enumerator = CreateEnumerator(out connection);
+      DB2ConnectionStringBuilder builder = new DB2ConnectionStringBuilder(TestDb.ConnectionString);
+      using (DataReader root = enumerator.EnumerateObjects("", null, new object[0], null, null))
+      {
+        Assert.True(root.Read());
+        Assert.Equal(builder.Server, root.GetItem("Server"));
+        Assert.Equal(builder.Database.ToUpperInvariant(), root.GetItem("Database"));
+        Assert.Equal(builder.UserID.ToUpperInvariant(), root.GetItem("Schema"));
+      }
+      Assert.Equal(new[] { "twice" }, List(enumerator, "StoredFunction", "FUNCTION_NAME", schema.Name));
+      Assert.Equal(new[] { "IN" }, List(enumerator, "StoredFunctionParameter", "Direction", schema.Name, "twice"));
+      Assert.Throws<Exception>(() => enumerator.EnumerateObjects("Trigger", null, new object[] { schema.Name }, null, null));
+
+      DB2DataObjectItemComparer comparer = new DB2DataObjectItemComparer(connection);
+      Assert.True(comparer.Compare("Table", new object[] { schema.Name, "customers" }, 1, "orders") < 0);
+      Assert.Equal(0, comparer.Compare("Table", new object[] { schema.Name, "orders" }, 1, "orders"));
+      connection.ConnectionSupport.Close();
+    }
+
+    /// <summary>
+    /// These collections come from the DB2 driver: the IBM.Data.DB2 stand-in does not serve them
+    /// in DB2's form yet (it hands PostgreSQL's collections through).
+    /// </summary>
+    [Fact(Skip = "needs the IBM.Data.DB2 stand-in's DB2 schema collections Tables, Columns, Procedures, ProcedureParameters, PrimaryKeys and ForeignKeys")]
+    public void EnumeratorListsTheTablesViewsProceduresAndKeysOfASchema()
+    {
+      DataConnection connection;
+      DB2DataObjectEnumerator enumerator = CreateEnumerator(out connection);
+      Assert.Equal(new[] { "customers", "orders" }, List(enumerator, "Table", "TABLE_NAME", schema.Name));
+      Assert.Equal(new[] { "customer_names" }, List(enumerator, "View", "TABLE_NAME", schema.Name));
+      Assert.Equal(new[] { "id", "name" }, List(enumerator, "Column", "COLUMN_NAME", schema.Name, "customers"));
+      Assert.Equal(new[] { "add_customer" }, List(enumerator, "StoredProcedure", "PROCEDURE_NAME", schema.Name));
+      Assert.Equal(new[] { "IN", "IN" }, List(enumerator, "StoredProcedureParameter", "Direction", schema.Name, "add_customer"));
+      Assert.Equal(new[] { "True" }, List(enumerator, "Index", "IsPrimary", schema.Name, "orders"));
+      Assert.Equal(new[] { "customers" }, List(enumerator, "ForeignKey", "PKTABLE_NAME", schema.Name, "orders"));
+      connection.ConnectionSupport.Close();
+    }
+  }
+}
