@@ -97,7 +97,8 @@ CREATE OR REPLACE VIEW syscat.columns AS
          (CASE WHEN a.attidentity = 'a' OR a.attgenerated = 's' THEN 'A' WHEN a.attidentity = 'd' THEN 'D' ELSE ' ' END)::char(1) AS generated,
          (SELECT array_position(k.conkey, a.attnum)::smallint
             FROM pg_catalog.pg_constraint k WHERE k.conrelid = c.oid AND k.contype = 'p') AS keyseq,
-         pg_catalog.col_description(c.oid, a.attnum)::varchar AS remarks
+         pg_catalog.col_description(c.oid, a.attnum)::varchar AS remarks,
+         (CASE WHEN a.atttypid IN (25, 1042, 1043) THEN 1208 ELSE 0 END)::smallint AS codepage
     FROM pg_catalog.pg_attribute a
     JOIN pg_catalog.pg_class c ON c.oid = a.attrelid
     JOIN pg_catalog.pg_namespace n ON n.oid = c.relnamespace

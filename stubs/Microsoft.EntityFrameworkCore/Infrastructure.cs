@@ -253,6 +253,7 @@ namespace Microsoft.EntityFrameworkCore.Infrastructure
       s.TryAddSingleton<Diagnostics.IDiagnosticsLogger<DbLoggerCategory.Database.Connection>, Diagnostics.DiagnosticsLogger<DbLoggerCategory.Database.Connection>>();
       s.TryAddSingleton<Diagnostics.IDiagnosticsLogger<DbLoggerCategory.Model.Validation>, Diagnostics.DiagnosticsLogger<DbLoggerCategory.Model.Validation>>();
       s.TryAddSingleton<Diagnostics.IDiagnosticsLogger<DbLoggerCategory.Migrations>, Diagnostics.DiagnosticsLogger<DbLoggerCategory.Migrations>>();
+      s.TryAddSingleton<Diagnostics.IDiagnosticsLogger<DbLoggerCategory.Model>, Diagnostics.DiagnosticsLogger<DbLoggerCategory.Model>>();
       s.TryAddSingleton<Microsoft.Extensions.Logging.ILoggerFactory, Microsoft.Extensions.Logging.LoggerFactory>();
       s.TryAddSingleton<TypeMapperDependencies>();
       s.TryAddSingleton<RelationalTypeMapperDependencies>();
@@ -273,6 +274,7 @@ namespace Microsoft.EntityFrameworkCore.Infrastructure
       s.TryAddScoped<Migrations.HistoryRepositoryDependencies>();
       s.TryAddScoped<ValueGeneration.ValueGeneratorSelectorDependencies>();
       s.TryAddScoped<Migrations.IMigrationsModelDiffer, Migrations.Internal.MigrationsModelDiffer>();
+      s.TryAddScoped<Migrations.IMigrationCommandExecutor, Migrations.MigrationCommandExecutor>();
       s.TryAddScoped<ICurrentDbContext, CurrentDbContext>();
       s.TryAddScoped<Metadata.IModel>(p => p.GetRequiredService<IModelSource>().GetModel(p.GetRequiredService<ICurrentDbContext>().Context, null, null));
       return this;

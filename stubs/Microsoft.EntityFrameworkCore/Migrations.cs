@@ -452,7 +452,46 @@ namespace Microsoft.EntityFrameworkCore.Migrations
       "FROM " + SqlGenerationHelper.DelimitIdentifier(TableName, TableSchema) + Environment.NewLine +
       "ORDER BY " + SqlGenerationHelper.DelimitIdentifier(MigrationIdColumnName) + SqlGenerationHelper.StatementTerminator;
 
-    public abstract string GetCreateScript();
+    private IModel model;
+
+    /* The history table: MigrationId (key, up to 150 characters) and ProductVersion (up to 32). */
+    protected virtual void ConfigureTable(Metadata.Builders.EntityTypeBuilder<HistoryRow> history)
+    {
+      var migrationId = history.Metadata.FindProperty("MigrationId") as Metadata.Internal.Property ?? ((Metadata.Internal.EntityType)history.Metadata).AddProperty("MigrationId", typeof(string));
+      migrationId.IsNullable = false;
+      migrationId["MaxLength"] = 150;
+      migrationId.Relational().ColumnName = MigrationIdColumnName;
+      var productVersion = history.Metadata.FindProperty("ProductVersion") as Metadata.Internal.Property ?? ((Metadata.Internal.EntityType)history.Metadata).AddProperty("ProductVersion", typeof(string));
+      productVersion.IsNullable = false;
+      productVersion["MaxLength"] = 32;
+      productVersion.Relational().ColumnName = ProductVersionColumnName;
+      var key = ((Metadata.Internal.EntityType)history.Metadata).SetPrimaryKey(new[] { migrationId });
+      key.Relational().Name = "PK_" + TableName;
+    }
+
+    private IModel EnsureModel()
+    {
+      if (model == null)
+      {
+        var modelBuilder = new ModelBuilder(new Metadata.Conventions.ConventionSet());
+        modelBuilder.Entity<HistoryRow>(history =>
+        {
+          ConfigureTable(history);
+          history.ToTable(TableName, TableSchema);
+        });
+        model = modelBuilder.Model;
+      }
+      return model;
+    }
+
+    /* CREATE TABLE of the history table, written by the migrations SQL generator. */
+    public virtual string GetCreateScript()
+    {
+      var operations = Dependencies.ModelDiffer.GetDifferences(null, EnsureModel());
+      var commands = Dependencies.MigrationsSqlGenerator.Generate(operations, EnsureModel());
+      return string.Concat(commands.Select(c => c.CommandText));
+    }
+
     public abstract string GetCreateIfNotExistsScript();
     public abstract string GetInsertScript(HistoryRow row);
     public abstract string GetDeleteScript(string migrationId);

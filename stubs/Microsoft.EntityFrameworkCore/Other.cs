@@ -18,12 +18,28 @@ namespace Microsoft.EntityFrameworkCore.Metadata.Conventions
   public interface IIndexAddedConvention { }
   public interface IForeignKeyAddedConvention { }
   public interface IModelBuiltConvention { }
+  public interface IModelInitializedConvention { }
+  public interface IForeignKeyRemovedConvention { }
+  public interface IForeignKeyUniquenessChangedConvention { }
+  public interface IIndexRemovedConvention { }
+  public interface IIndexUniquenessChangedConvention { }
+  public interface IKeyAddedConvention { }
+  public interface IKeyRemovedConvention { }
+  public interface IBaseTypeChangedConvention { }
 
   public class ConventionSet
   {
     public virtual IList<IForeignKeyAddedConvention> ForeignKeyAddedConventions { get; } = new List<IForeignKeyAddedConvention>();
     public virtual IList<IIndexAddedConvention> IndexAddedConventions { get; } = new List<IIndexAddedConvention>();
     public virtual IList<IModelBuiltConvention> ModelBuiltConventions { get; } = new List<IModelBuiltConvention>();
+    public virtual IList<IModelInitializedConvention> ModelInitializedConventions { get; } = new List<IModelInitializedConvention>();
+    public virtual IList<IForeignKeyRemovedConvention> ForeignKeyRemovedConventions { get; } = new List<IForeignKeyRemovedConvention>();
+    public virtual IList<IForeignKeyUniquenessChangedConvention> ForeignKeyUniquenessChangedConventions { get; } = new List<IForeignKeyUniquenessChangedConvention>();
+    public virtual IList<IIndexRemovedConvention> IndexRemovedConventions { get; } = new List<IIndexRemovedConvention>();
+    public virtual IList<IIndexUniquenessChangedConvention> IndexUniquenessChangedConventions { get; } = new List<IIndexUniquenessChangedConvention>();
+    public virtual IList<IKeyAddedConvention> KeyAddedConventions { get; } = new List<IKeyAddedConvention>();
+    public virtual IList<IKeyRemovedConvention> KeyRemovedConventions { get; } = new List<IKeyRemovedConvention>();
+    public virtual IList<IBaseTypeChangedConvention> BaseEntityTypeChangedConventions { get; } = new List<IBaseTypeChangedConvention>();
   }
 }
 
@@ -36,7 +52,14 @@ namespace Microsoft.EntityFrameworkCore.Metadata.Conventions.Internal
 
   public sealed class RelationalConventionSetBuilderDependencies
   {
-    public RelationalConventionSetBuilderDependencies() { }
+    public RelationalConventionSetBuilderDependencies(Storage.IRelationalTypeMapper typeMapper, Diagnostics.IDiagnosticsLogger<DbLoggerCategory.Model> logger)
+    {
+      TypeMapper = typeMapper;
+      Logger = logger;
+    }
+
+    public Storage.IRelationalTypeMapper TypeMapper { get; }
+    public Diagnostics.IDiagnosticsLogger<DbLoggerCategory.Model> Logger { get; }
   }
 
   public abstract class RelationalConventionSetBuilder : IConventionSetBuilder
@@ -47,11 +70,39 @@ namespace Microsoft.EntityFrameworkCore.Metadata.Conventions.Internal
     }
 
     protected virtual RelationalConventionSetBuilderDependencies Dependencies { get; }
-    public virtual ConventionSet AddConventions(ConventionSet conventionSet) => conventionSet;
+
+    /* The set starts with the core foreign key index convention, one instance in each list it
+       listens to, as the core convention set builder puts it there. */
+    public virtual ConventionSet AddConventions(ConventionSet conventionSet)
+    {
+      var foreignKeyIndexConvention = new ForeignKeyIndexConvention(Dependencies.Logger);
+      conventionSet.ForeignKeyAddedConventions.Add(foreignKeyIndexConvention);
+      conventionSet.ForeignKeyRemovedConventions.Add(foreignKeyIndexConvention);
+      conventionSet.ForeignKeyUniquenessChangedConventions.Add(foreignKeyIndexConvention);
+      conventionSet.IndexAddedConventions.Add(foreignKeyIndexConvention);
+      conventionSet.IndexRemovedConventions.Add(foreignKeyIndexConvention);
+      conventionSet.IndexUniquenessChangedConventions.Add(foreignKeyIndexConvention);
+      conventionSet.KeyAddedConventions.Add(foreignKeyIndexConvention);
+      conventionSet.KeyRemovedConventions.Add(foreignKeyIndexConvention);
+      conventionSet.BaseEntityTypeChangedConventions.Add(foreignKeyIndexConvention);
+      conventionSet.ModelBuiltConventions.Add(foreignKeyIndexConvention);
+      return conventionSet;
+    }
+
+    /* Puts the new convention in the place of the list's convention of its type. */
+    protected virtual void ReplaceConvention<T1, T2>(IList<T1> conventionsList, T2 newConvention) where T2 : T1
+    {
+      var oldConvention = conventionsList.OfType<T2>().FirstOrDefault();
+      if (oldConvention == null)
+        return;
+      var index = conventionsList.IndexOf(oldConvention);
+      conventionsList.RemoveAt(index);
+      conventionsList.Insert(index, newConvention);
+    }
   }
 
   /* Cuts names longer than the maximum identifier length. */
-  public class RelationalMaxIdentifierLengthConvention : IModelBuiltConvention
+  public class RelationalMaxIdentifierLengthConvention : IModelBuiltConvention, IModelInitializedConvention
   {
     public RelationalMaxIdentifierLengthConvention(int maxIdentifierLength)
     {
@@ -62,8 +113,21 @@ namespace Microsoft.EntityFrameworkCore.Metadata.Conventions.Internal
   }
 
   /* Adds an index over the properties of each foreign key that no key or index covers yet. */
-  public class ForeignKeyIndexConvention : IForeignKeyAddedConvention, IIndexAddedConvention
+  public class ForeignKeyIndexConvention : IForeignKeyAddedConvention, IForeignKeyRemovedConvention, IForeignKeyUniquenessChangedConvention,
+    IIndexAddedConvention, IIndexRemovedConvention, IIndexUniquenessChangedConvention, IKeyAddedConvention, IKeyRemovedConvention,
+    IBaseTypeChangedConvention, IModelBuiltConvention
   {
+    public ForeignKeyIndexConvention()
+    {
+    }
+
+    public ForeignKeyIndexConvention(Diagnostics.IDiagnosticsLogger<DbLoggerCategory.Model> logger)
+    {
+      Logger = logger;
+    }
+
+    protected virtual Diagnostics.IDiagnosticsLogger<DbLoggerCategory.Model> Logger { get; }
+
     public virtual InternalRelationshipBuilder Apply(InternalRelationshipBuilder relationshipBuilder)
     {
       var foreignKey = relationshipBuilder.Metadata;

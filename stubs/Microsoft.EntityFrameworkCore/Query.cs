@@ -130,6 +130,7 @@ namespace Microsoft.EntityFrameworkCore.Query
 
     public virtual RelationalQueryModelVisitor ParentQueryModelVisitor { get; }
     public virtual ICollection<SelectExpression> Queries { get; } = new List<SelectExpression>();
+    protected virtual Dictionary<Remotion.Linq.Clauses.IQuerySource, SelectExpression> QueriesBySource { get; } = new Dictionary<Remotion.Linq.Clauses.IQuerySource, SelectExpression>();
     public virtual bool RequiresClientEval { get; set; }
     public virtual bool RequiresClientFilter { get; set; }
     public virtual bool RequiresClientProjection { get; set; }

@@ -21,9 +21,11 @@ namespace Microsoft.EntityFrameworkCore.Query.Expressions
     public override ExpressionType NodeType => ExpressionType.Extension;
 
     protected override Expression Accept(ExpressionVisitor visitor) =>
-      visitor is ISqlExpressionVisitor sql ? AcceptSql(sql) : base.Accept(visitor);
+      visitor is ISqlExpressionVisitor sql ? AcceptSql(sql) ?? base.Accept(visitor) : base.Accept(visitor);
 
-    protected abstract Expression AcceptSql(ISqlExpressionVisitor visitor);
+    // A node that dispatches in its own Accept (a provider's node) has no SQL visit here: null
+    // sends it to the plain extension visit.
+    protected virtual Expression AcceptSql(ISqlExpressionVisitor visitor) => null;
 
     protected override Expression VisitChildren(ExpressionVisitor visitor) => this;
   }
@@ -245,12 +247,12 @@ namespace Microsoft.EntityFrameworkCore.Query.Expressions
 
   public class ExistsExpression : SqlNodeExpression
   {
-    public ExistsExpression(Expression subquery)
+    public ExistsExpression(SelectExpression subquery)
     {
       Subquery = subquery;
     }
 
-    public virtual Expression Subquery { get; }
+    public virtual SelectExpression Subquery { get; }
     public override Type Type => typeof(bool);
     protected override Expression AcceptSql(ISqlExpressionVisitor visitor) => visitor.VisitExists(this);
   }
@@ -432,6 +434,7 @@ namespace Microsoft.EntityFrameworkCore.Query.Expressions
     private readonly List<TableExpressionBase> tables = new List<TableExpressionBase>();
     private readonly List<Ordering> orderBy = new List<Ordering>();
     private readonly List<Expression> groupBy = new List<Expression>();
+    private readonly Dictionary<System.Reflection.MemberInfo, Expression> memberInfoProjection = new Dictionary<System.Reflection.MemberInfo, Expression>();
 
     public SelectExpression(SelectExpressionDependencies dependencies, RelationalQueryCompilationContext queryCompilationContext)
       : base(null, null)
@@ -464,10 +467,85 @@ namespace Microsoft.EntityFrameworkCore.Query.Expressions
 
     public virtual void AddTable(TableExpressionBase tableExpression) => tables.Add(tableExpression);
     public virtual void ClearTables() => tables.Clear();
-    public virtual int AddToProjection(Expression expression)
+    public virtual int AddToProjection(Expression expression, bool resetProjectStar = true)
     {
+      if (resetProjectStar)
+        IsProjectStar = false;
       projection.Add(expression);
       return projection.Count - 1;
+    }
+
+    // The property's column of the table that the query source reads (the first table when none
+    // is bound to it).
+    public virtual int AddToProjection(IProperty property, IQuerySource querySource)
+    {
+      TableExpressionBase table = tables.FirstOrDefault(t => t.QuerySource == querySource) ?? tables.FirstOrDefault();
+      return AddToProjection(new ColumnExpression(property.Relational().ColumnName, property, table));
+    }
+
+    public virtual void SetProjectionExpression(Expression expression)
+    {
+      projection.Clear();
+      AddToProjection(expression);
+    }
+
+    public virtual void SetProjectionForMemberInfo(System.Reflection.MemberInfo memberInfo, Expression projection)
+    {
+      memberInfoProjection[memberInfo] = projection;
+    }
+
+    public virtual Expression GetProjectionForMemberInfo(System.Reflection.MemberInfo memberInfo) =>
+      memberInfoProjection.TryGetValue(memberInfo, out var expression) ? expression : null;
+
+    // SELECT * of a subquery becomes its own projection list.
+    public virtual void ExplodeStarProjection()
+    {
+      if (IsProjectStar && ProjectStarTable is SelectExpression subquery)
+      {
+        foreach (var expression in subquery.Projection)
+          projection.Add(expression);
+      }
+      IsProjectStar = false;
+    }
+
+    public virtual void RemoveRangeFromProjection(int index)
+    {
+      if (index < projection.Count)
+        projection.RemoveRange(index, projection.Count - index);
+    }
+
+    // Moves this select into a subquery "t" and makes the subquery the only table of this one.
+    public virtual SelectExpression PushDownSubquery()
+    {
+      var subquery = new SelectExpression(Dependencies, QueryCompilationContext, "t");
+      foreach (var table in tables)
+        subquery.AddTable(table);
+      foreach (var expression in projection)
+        subquery.AddToProjection(expression);
+      foreach (var ordering in orderBy)
+        subquery.AddToOrderBy(ordering);
+      foreach (var expression in groupBy)
+        subquery.AddToGroupBy(new[] { expression });
+      subquery.Predicate = Predicate;
+      subquery.Having = Having;
+      subquery.Limit = Limit;
+      subquery.Offset = Offset;
+      subquery.IsDistinct = IsDistinct;
+      subquery.IsProjectStar = IsProjectStar || projection.Count == 0;
+      subquery.ProjectStarTable = ProjectStarTable;
+      tables.Clear();
+      projection.Clear();
+      orderBy.Clear();
+      groupBy.Clear();
+      Predicate = null;
+      Having = null;
+      Limit = null;
+      Offset = null;
+      IsDistinct = false;
+      tables.Add(subquery);
+      IsProjectStar = true;
+      ProjectStarTable = subquery;
+      return subquery;
     }
 
     public virtual void ReplaceProjection(IEnumerable<Expression> expressions)
@@ -477,9 +555,34 @@ namespace Microsoft.EntityFrameworkCore.Query.Expressions
     }
 
     public virtual void ClearProjection() => projection.Clear();
-    public virtual void AddToOrderBy(Ordering ordering) => orderBy.Add(ordering);
+    public virtual Ordering AddToOrderBy(Ordering ordering)
+    {
+      orderBy.Add(ordering);
+      return ordering;
+    }
+
+    public virtual void PrependToOrderBy(IEnumerable<Ordering> orderings) => orderBy.InsertRange(0, orderings.ToList());
+
+    [Obsolete]
+    public virtual void ReplaceOrderBy(IEnumerable<Ordering> orderings)
+    {
+      var list = orderings.ToList();
+      orderBy.Clear();
+      orderBy.AddRange(list);
+    }
+
+    // The orderings of a single subquery table move to this select.
+    public virtual void LiftOrderBy()
+    {
+      if (tables.Count == 1 && tables[0] is SelectExpression subquery && subquery.OrderBy.Count > 0)
+      {
+        orderBy.AddRange(subquery.OrderBy);
+        subquery.ClearOrderBy();
+      }
+    }
+
     public virtual void ClearOrderBy() => orderBy.Clear();
-    public virtual void AddToGroupBy(Expression expression) => groupBy.Add(expression);
+    public virtual void AddToGroupBy(Expression[] groupingExpressions) => groupBy.AddRange(groupingExpressions);
 
     public virtual void AddToPredicate(Expression predicate) =>
       Predicate = Predicate == null ? predicate : Expression.AndAlso(Predicate, predicate);
@@ -503,6 +606,27 @@ namespace Microsoft.EntityFrameworkCore.Query.Expressions
       var join = new CrossJoinExpression(tableExpression);
       tables.Add(join);
       return join;
+    }
+
+    // A copy of this select under another alias, sharing its parts' expressions.
+    public virtual SelectExpression Clone(string alias)
+    {
+      var clone = new SelectExpression(Dependencies, QueryCompilationContext, alias);
+      foreach (var table in tables)
+        clone.AddTable(table);
+      foreach (var expression in projection)
+        clone.AddToProjection(expression, false);
+      foreach (var ordering in orderBy)
+        clone.AddToOrderBy(ordering);
+      clone.AddToGroupBy(groupBy.ToArray());
+      clone.Predicate = Predicate;
+      clone.Having = Having;
+      clone.Limit = Limit;
+      clone.Offset = Offset;
+      clone.IsDistinct = IsDistinct;
+      clone.IsProjectStar = IsProjectStar;
+      clone.ProjectStarTable = ProjectStarTable;
+      return clone;
     }
 
     public virtual IQuerySqlGenerator CreateDefaultQuerySqlGenerator() => Dependencies.QuerySqlGeneratorFactory.CreateDefault(this);

@@ -147,6 +147,8 @@ namespace Microsoft.EntityFrameworkCore.Query.Sql
         Sql.AppendLine().Append("FROM ");
         GenerateList(selectExpression.Tables, sql => sql.AppendLine());
       }
+      else
+        GeneratePseudoFromClause();
       if (selectExpression.Predicate != null)
         GeneratePredicate(selectExpression.Predicate);
       if (selectExpression.GroupBy.Count > 0)
@@ -155,10 +157,7 @@ namespace Microsoft.EntityFrameworkCore.Query.Sql
         GenerateList(selectExpression.GroupBy);
       }
       if (selectExpression.Having != null)
-      {
-        Sql.AppendLine().Append("HAVING ");
-        Visit(selectExpression.Having);
-      }
+        GenerateHaving(selectExpression.Having);
       if (selectExpression.OrderBy.Count > 0)
       {
         Sql.AppendLine();
@@ -176,6 +175,17 @@ namespace Microsoft.EntityFrameworkCore.Query.Sql
     }
 
     protected virtual void GenerateProjection(Expression projection) => Visit(projection);
+
+    // FROM of a select with no table; none by default.
+    protected virtual void GeneratePseudoFromClause()
+    {
+    }
+
+    protected virtual void GenerateHaving(Expression having)
+    {
+      Sql.AppendLine().Append("HAVING ");
+      Visit(having);
+    }
 
     private void GenerateProjection(IReadOnlyList<Expression> projections) => GenerateList(projections, e => GenerateProjection(e));
 
@@ -494,6 +504,9 @@ namespace Microsoft.EntityFrameworkCore.Query.Sql
         Sql.Append(")");
       return binaryExpression;
     }
+
+    protected virtual string GenerateOperator(Expression expression) =>
+      expression is BinaryExpression binary ? GenerateOperator(binary.NodeType, binary.Left, binary.Right) : GenerateOperator(expression.NodeType, expression, expression);
 
     protected virtual string GenerateOperator(ExpressionType op, Expression left, Expression right)
     {

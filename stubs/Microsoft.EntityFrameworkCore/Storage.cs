@@ -136,6 +136,8 @@ namespace Microsoft.EntityFrameworkCore.Storage
     {
     }
 
+    public virtual string GenerateProviderValueSqlLiteral(object value) => GenerateSqlLiteral(value);
+
     public virtual string GenerateSqlLiteral(object value)
     {
       if (Converter != null)
@@ -941,6 +943,9 @@ namespace Microsoft.EntityFrameworkCore.Storage
     public Migrations.IMigrationsSqlGenerator MigrationsSqlGenerator { get; }
     public Migrations.IMigrationCommandExecutor MigrationCommandExecutor { get; }
     public Diagnostics.IDiagnosticsLogger<DbLoggerCategory.Database.Command> CommandLogger { get; }
+
+    public RelationalDatabaseCreatorDependencies With(IModel model) =>
+      new RelationalDatabaseCreatorDependencies(model, Connection, ModelDiffer, MigrationsSqlGenerator, MigrationCommandExecutor, CommandLogger);
   }
 
   /* Creates the tables from the differ's operations through the migrations SQL generator. */

@@ -126,7 +126,10 @@ namespace Microsoft.EntityFrameworkCore.Update
     {
       var i = 0;
       foreach (var c in columnModifications.Where(c => c.IsRead))
-        c.Value = reader.IsDBNull(i) ? null : reader.GetValue(i++);
+      {
+        c.Value = reader.IsDBNull(i) ? null : reader.GetValue(i);
+        i++;
+      }
     }
   }
 
@@ -252,10 +255,20 @@ namespace Microsoft.EntityFrameworkCore.Update
         if (i > 0)
           commandStringBuilder.Append(", ");
         commandStringBuilder.Append(SqlGenerationHelper.DelimitIdentifier(operations[i].ColumnName)).Append(" = ");
-        AppendColumnValue(commandStringBuilder, operations[i]);
+        WriteValue(commandStringBuilder, operations[i]);
       }
     }
 
+    /* The value of a written column: its parameter, or DEFAULT. */
+    private void WriteValue(StringBuilder commandStringBuilder, ColumnModification columnModification)
+    {
+      if (columnModification.UseCurrentValueParameter)
+        SqlGenerationHelper.GenerateParameterNamePlaceholder(commandStringBuilder, columnModification.ParameterName);
+      else
+        commandStringBuilder.Append("DEFAULT");
+    }
+
+    /* A hook for providers that write values themselves; the statements above do not call it. */
     protected virtual void AppendColumnValue(StringBuilder commandStringBuilder, ColumnModification columnModification)
     {
       if (columnModification.UseCurrentValueParameter)
@@ -279,7 +292,7 @@ namespace Microsoft.EntityFrameworkCore.Update
       {
         if (i > 0)
           commandStringBuilder.Append(", ");
-        AppendColumnValue(commandStringBuilder, operations[i]);
+        WriteValue(commandStringBuilder, operations[i]);
       }
       commandStringBuilder.Append(")");
     }

@@ -37,29 +37,54 @@ namespace Devart.Common.Entity
 
 		public bool IsEnabled { get; set; }
 
+		/// <summary>
+		/// The table that DROP TABLE removes; e() sets it.
+		/// </summary>
+		public string Name { get; set; }
+
+		public void e(string value)
+		{
+			this.Name = value;
+		}
+
 		public string Label { get; set; }
 
 		/// <summary>
-		/// IDescribedAction exposes Label, Description and Value through these explicit members, so
+		/// IDescribedAction reads and sets Label, Description and Value through these explicit members, so
 		/// callers through the interface never see IsEnabled.
 		/// </summary>
-		string IDescribedAction.GetLabel()
+		string IDescribedAction.a()
 		{
 			return this.Label;
 		}
 
+		void IDescribedAction.a(string value)
+		{
+			this.Label = value;
+		}
+
 		public string Description { get; set; }
 
-		string IDescribedAction.GetDescription()
+		string IDescribedAction.b()
 		{
 			return this.Description;
 		}
 
+		void IDescribedAction.b(string value)
+		{
+			this.Description = value;
+		}
+
 		public string Value { get; set; }
 
-		string IDescribedAction.GetValue()
+		string IDescribedAction.c()
 		{
 			return this.Value;
+		}
+
+		void IDescribedAction.c(string value)
+		{
+			this.Value = value;
 		}
 	}
 
@@ -96,26 +121,66 @@ namespace Devart.Common.Entity
 		public string Name { get; set; }
 
 		/// <summary>
+		/// The table whose primary key is dropped (d), the key's name (e), and whether that name is
+		/// the generated one (b).
+		/// </summary>
+		public string Table { get; set; }
+
+		public string KeyName { get; set; }
+
+		public bool IsDefaultName { get; set; }
+
+		public void b(bool value)
+		{
+			this.IsDefaultName = value;
+		}
+
+		public void d(string value)
+		{
+			this.Table = value;
+		}
+
+		public void e(string value)
+		{
+			this.KeyName = value;
+		}
+
+		/// <summary>
 		/// In this class the interface's label, description and value map to Name, Title and Tag,
 		/// not to Label, Description and Value.
 		/// </summary>
-		string IDescribedAction.GetLabel()
+		string IDescribedAction.a()
 		{
 			return this.Name;
 		}
 
+		void IDescribedAction.a(string value)
+		{
+			this.Name = value;
+		}
+
 		public string Title { get; set; }
 
-		string IDescribedAction.GetDescription()
+		string IDescribedAction.b()
 		{
 			return this.Title;
 		}
 
+		void IDescribedAction.b(string value)
+		{
+			this.Title = value;
+		}
+
 		public string Tag { get; set; }
 
-		string IDescribedAction.GetValue()
+		string IDescribedAction.c()
 		{
 			return this.Tag;
+		}
+
+		void IDescribedAction.c(string value)
+		{
+			this.Tag = value;
 		}
 	}
 
@@ -152,25 +217,65 @@ namespace Devart.Common.Entity
 		/// </summary>
 		public List<string> Items { get; set; }
 
+		/// <summary>
+		/// The foreign key that is dropped (e, Name), its table (d, TableName), and whether its name
+		/// is the generated one (b).
+		/// </summary>
+		public string Name { get; set; }
+
+		public string TableName { get; set; }
+
+		public bool IsDefaultName { get; set; }
+
+		public void b(bool value)
+		{
+			this.IsDefaultName = value;
+		}
+
+		public void d(string value)
+		{
+			this.TableName = value;
+		}
+
+		public void e(string value)
+		{
+			this.Name = value;
+		}
+
 		public string Label { get; set; }
 
-		string IDescribedAction.GetLabel()
+		string IDescribedAction.a()
 		{
 			return this.Label;
 		}
 
+		void IDescribedAction.a(string value)
+		{
+			this.Label = value;
+		}
+
 		public string Description { get; set; }
 
-		string IDescribedAction.GetDescription()
+		string IDescribedAction.b()
 		{
 			return this.Description;
 		}
 
+		void IDescribedAction.b(string value)
+		{
+			this.Description = value;
+		}
+
 		public string Value { get; set; }
 
-		string IDescribedAction.GetValue()
+		string IDescribedAction.c()
 		{
 			return this.Value;
+		}
+
+		void IDescribedAction.c(string value)
+		{
+			this.Value = value;
 		}
 	}
 
@@ -209,25 +314,67 @@ namespace Devart.Common.Entity
 		/// </summary>
 		public List<string> Options { get; set; }
 
+		/// <summary>
+		/// The index that is dropped (e sets, i reads) and its table (d sets, g reads).
+		/// </summary>
+		public string TableName { get; set; }
+
+		public string IndexName { get; set; }
+
+		public void d(string value)
+		{
+			this.TableName = value;
+		}
+
+		public string g()
+		{
+			return this.TableName;
+		}
+
+		public void e(string value)
+		{
+			this.IndexName = value;
+		}
+
+		public string i()
+		{
+			return this.IndexName;
+		}
+
 		public string Label { get; set; }
 
-		string IDescribedAction.GetLabel()
+		string IDescribedAction.a()
 		{
 			return this.Label;
 		}
 
+		void IDescribedAction.a(string value)
+		{
+			this.Label = value;
+		}
+
 		public string Description { get; set; }
 
-		string IDescribedAction.GetDescription()
+		string IDescribedAction.b()
 		{
 			return this.Description;
 		}
 
+		void IDescribedAction.b(string value)
+		{
+			this.Description = value;
+		}
+
 		public string Value { get; set; }
 
-		string IDescribedAction.GetValue()
+		string IDescribedAction.c()
 		{
 			return this.Value;
+		}
+
+		void IDescribedAction.c(string value)
+		{
+			this.Value = value;
 		}
 	}
 
@@ -266,6 +413,15 @@ namespace Devart.Common.Entity
 		public bool IsRequired { get; set; }
 
 		public string Text { get; set; }
+
+		/// <summary>
+		/// The schema that CREATE SCHEMA makes; the same value as Text.
+		/// </summary>
+		public string Name
+		{
+			get { return this.Text; }
+			set { this.Text = value; }
+		}
 	}
 
 	/// <summary>

@@ -301,7 +301,7 @@ namespace Devart.Common.Entity
 				IKindedValue mapping = typeMappings[ordinal];
 				if (mapping != null)
 				{
-					return ClrTypeHelpers.GetClrType(mapping.PrimitiveKind);
+					return ClrTypeHelpers.GetClrType(mapping.PrimitiveKind());
 				}
 			}
 			return innerReader.GetFieldType(ordinal);
@@ -340,7 +340,7 @@ namespace Devart.Common.Entity
 				{
 					throw new InvalidOperationException("Undefined column mapping.");
 				}
-				column.DataType = ClrTypeHelpers.GetClrType(mapping.PrimitiveKind);
+				column.DataType = ClrTypeHelpers.GetClrType(mapping.PrimitiveKind());
 			}
 		}
 

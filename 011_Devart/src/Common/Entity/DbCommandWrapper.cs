@@ -142,8 +142,17 @@ namespace Devart.Common.Entity
 			}
 			set
 			{
-				GetTargetCommand().Transaction = value;
+				SetWrappedTransaction(value);
 			}
+		}
+
+		/// <summary>
+		/// Hands a transaction to the wrapped command; a subclass that wraps transactions unwraps
+		/// it here.
+		/// </summary>
+		protected virtual void SetWrappedTransaction(DbTransaction tx)
+		{
+			GetTargetCommand().Transaction = tx;
 		}
 
 		public override bool DesignTimeVisible

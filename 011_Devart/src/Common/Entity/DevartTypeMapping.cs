@@ -77,9 +77,51 @@ namespace Devart.Common.Entity
       }
     }
 
+    /// <summary>
+    /// A constant written into SQL by its kind: text quoted with inner quotes doubled, booleans
+    /// as 1 and 0, dates and times in their typed literal form, binary and GUID values as hex
+    /// strings, numbers in invariant form.
+    /// </summary>
+    protected override string GenerateNonNullSqlLiteral(object value)
+    {
+      switch (this.PrimitiveTypeKind)
+      {
+        case PrimitiveTypeKind.String:
+        case PrimitiveTypeKind.EnumAsString:
+          return "'" + value.ToString().Replace("'", "''") + "'";
+        case PrimitiveTypeKind.Boolean:
+          return (bool)value ? "1" : "0";
+        case PrimitiveTypeKind.DateTime:
+          return "TIMESTAMP '" + ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss.FFFFFFF", System.Globalization.CultureInfo.InvariantCulture).TrimEnd('.') + "'";
+        case PrimitiveTypeKind.Time:
+          return "TIME '" + ((TimeSpan)value).ToString("hh\\:mm\\:ss", System.Globalization.CultureInfo.InvariantCulture) + "'";
+        case PrimitiveTypeKind.Guid:
+          return "X'" + BitConverter.ToString(((Guid)value).ToByteArray()).Replace("-", string.Empty) + "'";
+        case PrimitiveTypeKind.Binary:
+          return "X'" + BitConverter.ToString((byte[])value).Replace("-", string.Empty) + "'";
+        default:
+          return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+      }
+    }
+
     PrimitiveTypeKind IKindedValue.PrimitiveKind()
     {
       return this.PrimitiveTypeKind;
+    }
+
+    void IKindedValue.PrimitiveKind(PrimitiveTypeKind value)
+    {
+      this.PrimitiveTypeKind = value;
+    }
+
+    int IKindedValue.Ordinal()
+    {
+      return this.DatabaseSpecificType;
+    }
+
+    void IKindedValue.DatabaseSpecificType2(int value)
+    {
+      this.DatabaseSpecificType = value;
     }
   }
 }

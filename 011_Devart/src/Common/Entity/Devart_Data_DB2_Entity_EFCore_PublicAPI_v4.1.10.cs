@@ -384,7 +384,7 @@ namespace Devart.Data.DB2.Entity.Migrations
 
 		protected override ProviderObjectBase GenerateRenameTable(RenameTableOperation operation)
 		{
-			b4 rename = GetCommandFactory().g();
+			RenameTableSqlOperation rename = GetCommandFactory().g();
 			rename.b(NormalizeName(operation.Name));
 			// Only the unqualified part of the new name is used; the schema part is ignored, so
 			// the table keeps its schema.
@@ -393,14 +393,14 @@ namespace Devart.Data.DB2.Entity.Migrations
 			return rename;
 		}
 
-		protected override ch CreateColumnDefinition(ColumnSpec column, bool flag1, bool flag2, bool flag3, bool flag4)
+		protected override ColumnDefinition CreateColumnDefinition(ColumnSpec column, bool flag1, bool flag2, bool flag3, bool flag4)
 		{
-			Db2ColumnDefinition definition = (Db2ColumnDefinition)base.CreateColumnDefinition(column, flag1, flag2, flag3, flag4);
+			DB2ColumnDefinition definition = (DB2ColumnDefinition)base.CreateColumnDefinition(column, flag1, flag2, flag3, flag4);
 			definition.a(column.k());
 			return definition;
 		}
 
-		protected override string GetDefaultLiteral(ch definition, PrimitiveTypeKind kind, int size)
+		protected override string GetDefaultLiteral(ColumnDefinition definition, PrimitiveTypeKind kind, int size)
 		{
 			// Guid columns get no default literal, so no DEFAULT clause is generated for them.
 			if (kind == PrimitiveTypeKind.Guid)
@@ -420,7 +420,7 @@ namespace Devart.Data.DB2.Entity.Migrations
 
 		protected override ProviderObjectBase GenerateCreateIndex(CreateIndexOperation operation)
 		{
-			bn create = (bn)base.GenerateCreateIndex(operation);
+			CreateIndexSqlOperation create = (CreateIndexSqlOperation)base.GenerateCreateIndex(operation);
 			ServerSetting index = (ServerSetting)create.b();
 			index.h(QualifyIndexName(index.m(), index.j()));
 			return create;
@@ -428,7 +428,7 @@ namespace Devart.Data.DB2.Entity.Migrations
 
 		protected override ProviderObjectBase GenerateRenameIndex(RenameIndexOperation operation)
 		{
-			b6 rename = (b6)base.GenerateRenameIndex(operation);
+			RenameIndexSqlOperation rename = (RenameIndexSqlOperation)base.GenerateRenameIndex(operation);
 			// Both the old and the new index names are qualified with the table's schema so the
 			// rename refers to the same schema on each side.
 			rename.b(QualifyIndexName(rename.c(), rename.b()));

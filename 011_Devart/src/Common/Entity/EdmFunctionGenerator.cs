@@ -136,12 +136,12 @@ namespace Devart.Common.Entity {
           {
             if (!ProviderRegistry.GetMappingSource().IgnoreSystemSchema() || !(paramExpression.GetTypeKind() == Db2ServerInfo.SystemSchema))
             {
-              commandBuilder.Append(SqlGenerator.GetMemberMapper().FormatName(paramExpression.GetTypeKind()));
+              commandBuilder.Append(SqlGenerator.GetMemberMapper.FormatName(paramExpression.GetTypeKind()));
               commandBuilder.Append(".");
             }
           }
         }
-        commandBuilder.Append(SqlGenerator.GetMemberMapper().FormatAlias(paramExpression.Alias()));
+        commandBuilder.Append(SqlGenerator.GetMemberMapper.FormatAlias(paramExpression.Alias()));
       }
       else {
         string name = string.Empty;
@@ -162,7 +162,7 @@ namespace Devart.Common.Entity {
           else name = expression.Alias();
         }
         else
-          name = SqlGenerator.GetMemberMapper().FormatName(expression.Alias());
+          name = SqlGenerator.GetMemberMapper.FormatName(expression.Alias());
         commandBuilder.Append(name);
       }
     }

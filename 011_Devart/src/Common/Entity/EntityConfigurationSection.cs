@@ -96,16 +96,16 @@ namespace Devart.Common.Entity
       // The pairings here (AsynchronousBatch to TrackChanges, BatchSize to CommandTimeout, Enabled
       // to Buffered) must be the exact inverse of CopyFromOptions, or a load followed by a save
       // changes values.
-      options.TrackChanges(section.AsynchronousBatch);
-      options.CommandTimeout(section.BatchSize);
-      options.Buffered(section.Enabled);
+      options.TrackChanges = section.AsynchronousBatch;
+      options.CommandTimeout = section.BatchSize;
+      options.Buffered = section.Enabled;
     }
     
     private static void CopyFromOptions(QueryOptions2 options, EntityProviderCommonBatchUpdateConfigurationSection section)
     {
-      section.AsynchronousBatch = options.TrackChanges();
-      section.BatchSize = options.CommandTimeout();
-      section.Enabled = options.Buffered();
+      section.AsynchronousBatch = options.TrackChanges;
+      section.BatchSize = options.CommandTimeout;
+      section.Enabled = options.Buffered;
     }
 
     [ConfigurationPropertyAttribute("Enabled")]

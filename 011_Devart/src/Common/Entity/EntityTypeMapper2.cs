@@ -496,9 +496,9 @@ namespace Devart.Common.Entity
 			return new NotSupportedException(string.Format("The underlying provider does not support the type '{0}'.", typeName));
 		}
 
-		internal ProviderVersionBase Storage()
+		internal ProviderVersionBase Storage
 		{
-			return this.storage;
+			get { return this.storage; }
 		}
 		private void SetStorage(ProviderVersionBase value)
 		{
@@ -506,7 +506,7 @@ namespace Devart.Common.Entity
 		}
 		internal string StorageVersion()
 		{
-			return this.Storage().ProviderName();
+			return this.Storage.ProviderName;
 		}
 		private ProviderVersionBase storage;
 		internal abstract string BuildColumnType(ColumnSpec column, bool preserveStoreTypeCase, string defaultDatabaseTypeName);

@@ -31,9 +31,28 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Reports both the primitive kind and the ordinal so the failing mapping can be told apart.
     /// </summary>
+    /// <summary>
+    /// A primitive kind with no CLR type (a), and a kind or typed value that a switch does not
+    /// know (ExprNotSupportedUnknownEnum).
+    /// </summary>
+    internal static Exception a(PrimitiveTypeKind kind)
+    {
+      return UnexpectedPrimitiveTypeKind(kind);
+    }
+
+    internal static Exception ExprNotSupportedUnknownEnum(PrimitiveTypeKind kind)
+    {
+      return UnexpectedPrimitiveTypeKind(kind);
+    }
+
+    internal static Exception ExprNotSupportedUnknownEnum(IKindedValue value)
+    {
+      return UnexpectedTypeUsage(value);
+    }
+
     internal static Exception UnexpectedTypeUsage(IKindedValue value)
     {
-      return new InvalidOperationException(string.Format("Unexpected type usage: PrimitiveTypeKind '{0}', DatabaseSpecificType: '{1}'.", (object) value.PrimitiveKind, (object) value.Ordinal));
+      return new InvalidOperationException(string.Format("Unexpected type usage: PrimitiveTypeKind '{0}', DatabaseSpecificType: '{1}'.", (object) value.PrimitiveKind(), (object) value.Ordinal()));
     }
   }
 }

@@ -9,15 +9,17 @@ namespace Devart.Common.Entity
   /// </summary>
   internal interface IKindedValue
   {
-    PrimitiveTypeKind PrimitiveKind { get; set; }
+    PrimitiveTypeKind PrimitiveKind();
 
-    int Ordinal { get; }
+    void PrimitiveKind(PrimitiveTypeKind value);
+
+    int Ordinal();
 
     /// <summary>
     /// Setter only; implementers take the value but callers cannot read it back through this
     /// interface.
     /// </summary>
-    int DatabaseSpecificType2 { set; }
+    void DatabaseSpecificType2(int value);
   }
 
   internal enum SlotKind
@@ -43,20 +45,22 @@ namespace Devart.Common.Entity
   {
     string GetSchema();
 
+    string GetQualifiedName();
+
     void SetSchema(string value);
 
-    bool IsNullable { get; }
+    bool IsNullable();
 
     void SetIsNullable(bool value);
 
     /// <summary>
     /// Read only here; this interface offers no setter for uniqueness.
     /// </summary>
-    bool IsUnique { get; }
+    bool IsUnique();
 
     void SetIsIdentity(bool value);
 
-    bool IsIdentity { get; }
+    bool IsIdentity();
 
     void SetIsComputed(bool value);
 
@@ -68,10 +72,10 @@ namespace Devart.Common.Entity
   /// </summary>
   internal interface IAliasedSource : IKindedValue
   {
-    string Alias { get; }
+    string Alias();
 
     void SetName(string value);
 
-    List<Expression> Expressions { get; }
+    List<Expression> Expressions();
   }
 }

@@ -21,6 +21,71 @@ namespace Devart.Common.Entity
         public IgnoreOptions IgnoreOptions { get; private set; }
 
         public ColumnOptions TypeOptions { get; private set; }
+
+        private readonly ForeignKeyOptions foreignKeys = new ForeignKeyOptions();
+        private readonly IndexNameOptions indexNames = new IndexNameOptions();
+
+        /// <summary>
+        /// The same delete settings under the names the database creator and the configuration
+        /// read (a(), DatabaseDropping).
+        /// </summary>
+        public DeleteBehaviourOptions DatabaseDropping
+        {
+            get { return this.DeleteOptions; }
+        }
+
+        internal DeleteBehaviourOptions a()
+        {
+            return this.DeleteOptions;
+        }
+
+        /// <summary>
+        /// Foreign key settings (c() and GetForeignKey() give the same object).
+        /// </summary>
+        internal ForeignKeyOptions c()
+        {
+            return this.foreignKeys;
+        }
+
+        public ForeignKeyOptions GetForeignKey()
+        {
+            return this.foreignKeys;
+        }
+
+        /// <summary>
+        /// Index name settings.
+        /// </summary>
+        internal IndexNameOptions d()
+        {
+            return this.indexNames;
+        }
+    }
+
+    /// <summary>
+    /// Whether foreign keys are created (a, Enabled) and whether each gets an index (b,
+    /// IndexCreation); both on by default.
+    /// </summary>
+    internal class ForeignKeyOptions
+    {
+        private bool enabled = true;
+        private bool indexCreation = true;
+
+        public bool GetEnabled() { return this.enabled; }
+        public void SetEnabled(bool value) { this.enabled = value; }
+        public bool GetIndexCreation() { return this.indexCreation; }
+        public void SetIndexCreation(bool value) { this.indexCreation = value; }
+        internal bool a() { return this.enabled; }
+        internal bool b() { return this.indexCreation; }
+    }
+
+    /// <summary>
+    /// Whether index names are written without the schema of their table (a); off by default.
+    /// </summary>
+    internal class IndexNameOptions
+    {
+        public bool WithoutSchema { get; set; }
+
+        internal bool a() { return this.WithoutSchema; }
     }
 
     internal class DeleteBehaviourOptions
@@ -33,5 +98,14 @@ namespace Devart.Common.Entity
         }
 
         public DeleteDatabaseBehaviour DeleteBehaviour { get; set; }
+
+        public DeleteDatabaseBehaviour DeleteDatabaseBehaviour
+        {
+            get { return this.DeleteBehaviour; }
+            set { this.DeleteBehaviour = value; }
+        }
+
+        internal DeleteDatabaseBehaviour a() { return this.DeleteBehaviour; }
+        internal void a(DeleteDatabaseBehaviour value) { this.DeleteBehaviour = value; }
     }
 }

@@ -86,7 +86,7 @@ namespace Devart.Common.Entity {
       // DateTime2 is used as a marker for an unhandled kind, because no case below assigns it. A
       // kind with no case therefore throws after the switch.
       var dbType = DbType.DateTime2;
-      switch (dataType.PrimitiveKind) {
+      switch (dataType.PrimitiveKind()) {
         case PrimitiveTypeKind.String:
           dbType = DbType.String;
           parameter.DbType = dbType;
@@ -188,7 +188,7 @@ namespace Devart.Common.Entity {
     protected static void PrepareSpatialParameter(System.Data.Common.DbParameter dbParameter) {
       var value = SpatialValueHelpers.IdentityValue(dbParameter.Value);
       if (value == null) {
-        ((IKindedValue)dbParameter).DatabaseSpecificType2 = NullGeometrySrid;
+        ((IKindedValue)dbParameter).DatabaseSpecificType2(NullGeometrySrid);
       } else {
         dbParameter.Value = EntitySpatialServices.Default.ConvertToDbValue(value);
         dbParameter.DbType = EntitySpatialServices.Default.DbType;
@@ -198,7 +198,7 @@ namespace Devart.Common.Entity {
     protected static void PrepareGeographyParameter(System.Data.Common.DbParameter dbParameter) {
       var value = SpatialValueHelpers.IdentityValue(dbParameter.Value);
       if (value == null || value == DBNull.Value) {
-        ((IKindedValue)dbParameter).DatabaseSpecificType2 = NullGeographySrid;
+        ((IKindedValue)dbParameter).DatabaseSpecificType2(NullGeographySrid);
       } else {
         dbParameter.Value = SpatialValueHelpers.GetSpatialReferenceId(dbParameter.Value);
       }

@@ -442,7 +442,7 @@ namespace Devart.Common.Entity
         return (Expression) propertyParameterExpression;
       }
 
-      public Expression VisitTable(TableExpression tableExpression)
+      public Expression VisitTable(Microsoft.EntityFrameworkCore.Query.Expressions.TableExpression tableExpression)
       {
         return (Expression) tableExpression;
       }
@@ -596,7 +596,7 @@ namespace Devart.Common.Entity
         return (Expression) isNullExpression;
       }
 
-      public Expression VisitLike(LikeExpression likeExpression)
+      public Expression VisitLike(Microsoft.EntityFrameworkCore.Query.Expressions.LikeExpression likeExpression)
       {
         return (Expression) likeExpression;
       }

@@ -48,5 +48,85 @@ namespace Devart.Common.Entity
       get { return _useLegacyNames; }
       set { _useLegacyNames = value; }
     }
+  
+
+    /// <summary>
+    /// Objects are written without their schema.
+    /// </summary>
+    public bool IgnoreSchemaName { get; set; }
+
+    /// <summary>
+    /// Objects of the default schema are written without it.
+    /// </summary>
+    public bool UseDefaultSchemaName { get; set; }
+
+    /// <summary>
+    /// The history table's EF Core name is replaced by its DB2 name.
+    /// </summary>
+    public bool UseDefaultTableName { get; set; }
+
+    /// <summary>
+    /// Functions of the system schema are written without it.
+    /// </summary>
+    public bool IgnoreSystemSchemaName { get; set; }
+
+    /// <summary>
+    /// A dot inside an identifier is replaced, so the name is not read as schema and name.
+    /// </summary>
+    public bool DotReplacementEnabled { get; set; }
+
+    public bool Enabled
+    {
+      get { return this.UseDefaultTableName; }
+    }
+
+    public void SetSupportsParameters(bool value)
+    {
+      this.SupportsParameters = value;
+    }
+
+    public bool IgnoreSchema()
+    {
+      return this.IgnoreSchemaName;
+    }
+
+    public bool IsSchemaIgnored()
+    {
+      return this.IgnoreSchemaName;
+    }
+
+    public bool IgnoreSystemSchema()
+    {
+      return this.IgnoreSystemSchemaName;
+    }
+
+    public bool IsDefaultSchemaIgnored()
+    {
+      return this.UseDefaultSchemaName;
+    }
+
+    public bool IsDotReplacementEnabled()
+    {
+      return this.DotReplacementEnabled;
+    }
+
+    /// <summary>
+    /// Short names read by the migrations builder: a() IgnoreSchemaName, b() UseDefaultSchemaName,
+    /// c() UseDefaultTableName.
+    /// </summary>
+    internal bool a()
+    {
+      return this.IgnoreSchemaName;
+    }
+
+    internal bool b()
+    {
+      return this.UseDefaultSchemaName;
+    }
+
+    internal bool c()
+    {
+      return this.UseDefaultTableName;
+    }
   }
 }

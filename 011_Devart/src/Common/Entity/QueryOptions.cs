@@ -119,5 +119,53 @@ namespace Devart.Common.Entity
     {
       return (this.GetFlags() & context) == context;
     }
+  
+
+    public bool IsSet(QueryFlag context)
+    {
+      return this.HasFlag(context);
+    }
+
+    /// <summary>
+    /// Comparisons with null are rewritten to IS [NOT] NULL while the options are enabled.
+    /// </summary>
+    public bool OptimizeNullComparisons()
+    {
+      return this.GetIsEnabled();
+    }
+
+    /// <summary>
+    /// LIKE is written without its ESCAPE clause.
+    /// </summary>
+    public bool RemoveLikeEscape { get; set; }
+
+    /// <summary>
+    /// Parameter values are written into the command text instead of being sent as parameters.
+    /// </summary>
+    public bool InlineParameters { get; set; }
+
+    /// <summary>
+    /// The short names the SQL rewriter reads: a() RemoveLikeEscape, b() case-insensitive LIKE,
+    /// c() case-insensitive equality (both when CaseSensitive is false), e() InlineParameters.
+    /// </summary>
+    internal bool a()
+    {
+      return this.RemoveLikeEscape;
+    }
+
+    internal bool b()
+    {
+      return this.GetCaseSensitive() == false;
+    }
+
+    internal bool c()
+    {
+      return this.GetCaseSensitive() == false;
+    }
+
+    internal bool e()
+    {
+      return this.InlineParameters;
+    }
   }
 }

@@ -271,7 +271,7 @@ namespace Devart.Common.Entity
         if (aliasExpression != null && parameterExpr != null)
         {
           TypedColumnExpression columnExpression = aliasExpression.Expression as TypedColumnExpression;
-          if (columnExpression != null && columnExpression.IsNullable)
+          if (columnExpression != null && columnExpression.IsNullable())
           {
             object paramValue;
             // Only a nullable column compared with a parameter whose value is null at generation
@@ -453,13 +453,13 @@ namespace Devart.Common.Entity
 
     protected override string FalseLiteral { get { return "0"; } }
 
-    Expression IEntityExpressionVisitor.VisitExpression (CastExpression expression)
+    Expression IEntityExpressionVisitor.a(CastExpression expression)
     {
-      this.AppendNode(this.Sql, expression.PrimitiveKind, (IKindedValue) expression);
+      this.AppendNode(this.Sql, expression.PrimitiveKind(), (IKindedValue) expression);
       return expression;
     }
 
-    Expression IEntityExpressionVisitor.VisitExpressionConstantValue (ValueExpression constantExpr)
+    Expression IEntityExpressionVisitor.a(ValueExpression constantExpr)
     {
       ArgumentValidator.ThrowIfNull(constantExpr, "constantExpr");
       // A constant without a value cannot be typed, so it is rejected rather than written as NULL.
@@ -469,20 +469,20 @@ namespace Devart.Common.Entity
       return constantExpr;
     }
 
-    Expression IEntityExpressionVisitor.VisitFunction (FunctionExpression function)
+    Expression IEntityExpressionVisitor.Visit(FunctionExpression function)
     {
       Collector.GenerateFunction(function);
       return function;
     }
 
-    Expression IEntityExpressionVisitor.VisitUnary (LikeExpression expression)
+    Expression IEntityExpressionVisitor.Visit(LikeExpression expression)
     {
       ArgumentValidator.ThrowIfNull(expression, "expression");
       BuildLike(expression);
       return expression;
     }
 
-    Expression IEntityExpressionVisitor.VisitUnknown (NullExpression expression)
+    Expression IEntityExpressionVisitor.Visit(NullExpression expression)
     {
       return GenerateNull(expression);
     }
@@ -494,7 +494,7 @@ namespace Devart.Common.Entity
       return expression;
     }
 
-    Expression IEntityExpressionVisitor.VisitParameter (ParameterExpression2 expression)
+    Expression IEntityExpressionVisitor.Visit(ParameterExpression2 expression)
     {
       ArgumentValidator.ThrowIfNull(expression, "expression");
       object arg;
@@ -516,7 +516,7 @@ namespace Devart.Common.Entity
       return expression;
     }
 
-    Expression IEntityExpressionVisitor.VisitColumn (TableExpression expression)
+    Expression IEntityExpressionVisitor.Visit(TableExpression expression)
     {
       this.Sql.Append(SqlGenerator.DelimitIdentifier(expression.GetTableName(), expression.GetAlias()));
       return expression;
@@ -603,10 +603,10 @@ namespace Devart.Common.Entity
 
     protected virtual void AppendLikeKind (IRelationalCommandBuilder commandBuilder, LikeExpression likeExpression)
     {
-      LikeKind likeKind = likeExpression.GetComparison();
+      LevelKind likeKind = likeExpression.GetComparison();
       switch (likeKind)
       {
-        case LikeKind.Default:
+        case LevelKind.Low:
           commandBuilder.Append(" LIKE ");
           break;
         // Only the default LIKE form is supported. Any other kind in the tree is an error.

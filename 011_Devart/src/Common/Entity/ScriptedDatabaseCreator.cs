@@ -27,10 +27,10 @@ namespace Devart.Common.Entity
         protected List<ProviderObjectBase> Commands = new List<ProviderObjectBase>();
         internal abstract bool UsesSchemaNames();
         protected abstract string BuildTableListSql(IEnumerable<IEntityType> tables, bool databaseIsEmpty);
-        protected abstract string TableDropComment { get; }
-        public abstract string AllObjectsDropComment { get; }
+        protected abstract string TableDropComment();
+        public abstract string AllObjectsDropComment();
         protected abstract void DropTables(List<string> schemaSet);
-        protected abstract string SchemaDropComment { get; }
+        protected abstract string SchemaDropComment();
         protected abstract List<string> GetIgnoredTableNames();
         protected abstract string QuoteIdentifier(string name);
         protected abstract string QuoteObjectName(string name);
@@ -275,7 +275,7 @@ namespace Devart.Common.Entity
             }
 
             if (IsVerbose)
-                AddComment(TableDropComment);
+                AddComment(TableDropComment());
             foreach (string schemaName in schemaCollection)
             {
                 AddDropCommand(schemaName);
@@ -413,14 +413,14 @@ namespace Devart.Common.Entity
         protected virtual void DropAllObjects(List<string> schemaSet)
         {
             if (IsVerbose)
-                AddComment(AllObjectsDropComment);
+                AddComment(AllObjectsDropComment());
             DropTables(schemaSet);
         }
 
         protected virtual void DropSchemas(List<string> schemaSet)
         {
             if (IsVerbose)
-                AddComment(SchemaDropComment);
+                AddComment(SchemaDropComment());
             DropSchemaNames(schemaSet);
         }
 
@@ -685,9 +685,9 @@ namespace Devart.Common.Entity
             string tableSchema;
             string tableName;
             var name = ResolveTableName(entityType, out quotedSchema, out tableSchema, out tableName);
-            tableInfo.SetQualifiedSchema(quotedSchema);
-            tableInfo.SetSchema(tableSchema);
-            tableInfo.SetTableName(tableName);
+            tableInfo.a(quotedSchema);
+            tableInfo.b(tableSchema);
+            tableInfo.c(tableName);
             return name;
         }
 
@@ -820,6 +820,11 @@ namespace Devart.Common.Entity
             }
 
             return longName;
+        }
+
+        internal List<string> b(List<IEntityType> entitySetCollection)
+        {
+            return this.BuildSchemasCollection(entitySetCollection);
         }
 
         protected List<string> BuildSchemasCollection(List<IEntityType> entitySetCollection)

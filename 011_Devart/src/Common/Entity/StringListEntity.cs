@@ -23,5 +23,34 @@ namespace Devart.Common.Entity
     {
       this.items = value;
     }
+  
+
+    private string table;
+
+    /// <summary>
+    /// The table the key or foreign key belongs to (e sets it).
+    /// </summary>
+    public string GetTable()
+    {
+      return this.table;
+    }
+
+    public void e(string value)
+    {
+      this.table = value;
+    }
+
+    /// <summary>
+    /// The key columns: b sets the list, i() gives it to add to.
+    /// </summary>
+    public void b(List<string> value)
+    {
+      this.SetItems(value);
+    }
+
+    public List<string> i()
+    {
+      return this.GetItems();
+    }
   }
 }

@@ -25,9 +25,46 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Always reports one affected row without running anything.
     /// </summary>
-    public override int c()
+    public override int ExecuteNonQuery()
     {
       return 1;
+    }
+
+    /// <summary>
+    /// The stub holds parameters that callers add; it makes none of its own.
+    /// </summary>
+    protected override DbParameter CreateDbParameter()
+    {
+      throw new NotSupportedException("The command is not bound to a connection.");
+    }
+
+    protected override IDisposable BeginExecution(bool forExecuteScalar, int rowset, int bindSize)
+    {
+      throw new NotSupportedException("The command is not bound to a connection.");
+    }
+
+    protected override DbDataReader RunReader(System.Data.CommandBehavior behavior, IDisposable executer, int startRecord, int maxRecords)
+    {
+      throw new NotSupportedException("The command is not bound to a connection.");
+    }
+
+    protected override void ParseParameters(string value)
+    {
+    }
+
+    protected override void ClearParameterList()
+    {
+      this.parameters.Clear();
+    }
+
+    protected override void DeriveStoredProcParameters(string rawCommandText)
+    {
+      throw new NotSupportedException("The command is not bound to a connection.");
+    }
+
+    protected override IProvider GetSessionHandle()
+    {
+      return null;
     }
 
     public override void Cancel()

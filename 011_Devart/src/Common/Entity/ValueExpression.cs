@@ -58,19 +58,22 @@ namespace Devart.Common.Entity
 		/// The declared type is preferred. Without it, the runtime type of the value is used, and
 		/// object is returned for a null value.
 		/// </summary>
-		public override Type GetClrType2()
+		public override Type Type
 		{
-			if (GetClrType() != null)
+			get
 			{
-				return GetClrType();
-			}
+				if (GetClrType() != null)
+				{
+					return GetClrType();
+				}
 
-			if (Value == null)
-			{
-				return typeof(object);
-			}
+				if (Value == null)
+				{
+					return typeof(object);
+				}
 
-			return Value.GetType();
+				return Value.GetType();
+			}
 		}
 	}
 }

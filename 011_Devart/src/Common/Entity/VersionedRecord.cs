@@ -77,5 +77,22 @@ namespace Devart.Common.Entity
     {
       this.modifiedId = value;
     }
+  
+
+    private string name;
+
+    /// <summary>
+    /// The sequence name: h sets it, GetName reads it. Version is the start value, Depth the
+    /// increment, IsDeleted the cycle flag, ParentId and ModifiedId the minimum and maximum.
+    /// </summary>
+    public string GetName()
+    {
+      return this.name;
+    }
+
+    public void h(string value)
+    {
+      this.name = value;
+    }
   }
 }

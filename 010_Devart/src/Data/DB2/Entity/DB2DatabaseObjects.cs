@@ -121,7 +121,7 @@ namespace Devart.Data.DB2.Entity
   /// <summary>
   /// Metadata collection names used by the database creator.
   /// </summary>
-  internal static class DB2MetaDataCollectionNames
+  public static class DB2MetaDataCollectionNames
   {
     public const string Schemas = "Schemas";
   }

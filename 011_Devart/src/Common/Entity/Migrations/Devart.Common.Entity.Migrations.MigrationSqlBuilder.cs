@@ -31,7 +31,7 @@ namespace Devart.Common.Entity.Migrations
     private EntityTypeMapper2 storeTypeFormatter;
     private EntityMetadataReader options;
     private EntitySqlGenerator tableBuilderFactory;
-    private QuoteHelper commandFactory;
+    private EntityProviderInfo commandFactory;
     private EntityScriptBuilder batchCollection;
     private Microsoft.EntityFrameworkCore.Metadata.IModel model;
     protected abstract string QuoteIdentifier(string identifier);
@@ -39,7 +39,7 @@ namespace Devart.Common.Entity.Migrations
     protected abstract ValueLiteralFormatter CreateLiteralFormatter();
     protected abstract EntityMetadataReader CreateOptions();
     protected abstract EntitySqlGenerator CreateTableBuilderFactory();
-    protected abstract QuoteHelper CreateCommandFactory();
+    protected abstract EntityProviderInfo CreateCommandFactory();
     protected abstract EntityScriptBuilder CreateBatchCollection();
     
     /// <summary>
@@ -567,7 +567,7 @@ namespace Devart.Common.Entity.Migrations
       {
         if (defaultEntityType == null)
         {
-          defaultEntityType = new Devart.Common.Entity.GuidNamedEntityType(GetModel());
+          defaultEntityType = new global::Devart.Common.Entity.GuidNamedEntityType(GetModel());
         }
         property = new Db2ScaffoldingCodeGenerator(column, defaultEntityType);
       }
@@ -1360,12 +1360,12 @@ namespace Devart.Common.Entity.Migrations
       this.tableBuilderFactory = value;
     }
     
-    protected QuoteHelper GetCommandFactory()
+    protected EntityProviderInfo GetCommandFactory()
     {
       return this.commandFactory;
     }
     
-    private void SetCommandFactory(QuoteHelper value)
+    private void SetCommandFactory(EntityProviderInfo value)
     {
       this.commandFactory = value;
     }

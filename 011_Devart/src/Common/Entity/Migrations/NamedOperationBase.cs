@@ -27,5 +27,20 @@ namespace Devart.Common.Entity.Migrations
 			// changes it.
 			private set { this.isEnabled = value; }
 		}
+	
+
+		/// <summary>
+		/// Short names read by the migrations builder: d() the name, e() whether the name is the
+		/// generated one.
+		/// </summary>
+		public string d()
+		{
+			return this.Name;
+		}
+
+		public bool e()
+		{
+			return this.IsEnabled;
+		}
 	}
 }

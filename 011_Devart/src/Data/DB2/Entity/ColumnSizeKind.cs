@@ -8,5 +8,9 @@ namespace Devart.Data.DB2.Entity
     Small = 1,
     Medium = 2,
     Large = 3,
+    // The catalog flavours the database creator names: Modern (LUW, SYSCAT) is Small and
+    // Legacy (z/OS, SYSIBM) is Large.
+    Modern = Small,
+    Legacy = Large,
   }
 }

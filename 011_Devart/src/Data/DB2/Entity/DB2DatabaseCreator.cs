@@ -27,9 +27,9 @@ namespace Devart.Data.DB2.Entity
             return this.SchemaExists();
         }
 
-        protected override bool IsDatabaseEmpty()
+        protected override bool HasTables()
         {
-            return HasNoTables();
+            return !HasNoTables();
         }
 
         public override void Create()
@@ -113,7 +113,7 @@ namespace Devart.Data.DB2.Entity
             sql.AppendLine("SELECT COUNT(*)");
 
             sql.Append("  FROM ");
-            switch (Context().Dialect())
+            switch (Context().Dialect)
             {
                 case ColumnSizeKind.Modern:
                     sql.AppendLine("SYSCAT.TABLES"); break;
@@ -125,7 +125,7 @@ namespace Devart.Data.DB2.Entity
                     throw new InvalidOperationException("Unexpected DB2ServerType value.");
             }
             sql.Append(" WHERE ");
-            switch (Context().Dialect())
+            switch (Context().Dialect)
             {
                 case ColumnSizeKind.Modern:
                     //condition schemas
@@ -180,7 +180,7 @@ namespace Devart.Data.DB2.Entity
             sql.AppendLine("SELECT COUNT(*)");
 
             sql.Append("  FROM ");
-            switch (Context().Dialect())
+            switch (Context().Dialect)
             {
                 case ColumnSizeKind.Modern:
                     sql.AppendLine("SYSCAT.SCHEMATA"); break;
@@ -192,7 +192,7 @@ namespace Devart.Data.DB2.Entity
                     throw new InvalidOperationException("Unexpected DB2ServerType value.");
             }
             sql.Append(" WHERE ");
-            switch (Context().Dialect())
+            switch (Context().Dialect)
             {
                 case ColumnSizeKind.Modern:
                     //schema condition
@@ -242,7 +242,7 @@ namespace Devart.Data.DB2.Entity
             return "Deleting all schema objects";
         }
 
-        protected override void AddSchemaObjects(List<string> schemas)
+        protected override void DropTables(List<string> schemas)
         {
             // Without an open DB2 connection nothing is queued and no catalog query runs.
             if (Connection() == null) return;
@@ -253,7 +253,7 @@ namespace Devart.Data.DB2.Entity
             List<string> tables = new List<string>();
 
             string GET_ALL_USER_TABLES_SQL;
-            switch (Context().Dialect())
+            switch (Context().Dialect)
             {
                 case ColumnSizeKind.Modern:
                     GET_ALL_USER_TABLES_SQL = "SELECT T.TABSCHEMA, T.TABNAME FROM SYSCAT.TABLES T WHERE T.TYPE = 'T' AND " + schemaCondition.a("T.TABSCHEMA"); break;
@@ -283,7 +283,7 @@ namespace Devart.Data.DB2.Entity
                 foreach (string t in tables)
                 {
                     // One drop command is queued per table, in the order the catalog returns them.
-                    ThreeLabelBoolAction command = CommandFactory().f();
+                    ThreeLabelBoolAction command = CommandFactory.f();
                     command.e(t);
                     Commands.Add(command);
                 }
@@ -318,7 +318,7 @@ namespace Devart.Data.DB2.Entity
 
         protected override EntityScriptBuilder CreateCommandSink()
         {
-            return new DB2ScriptGenerator((DB2SqlProvider)this.Settings());
+            return new DB2ScriptGenerator((DB2SqlProvider)this.Settings);
         }
 
         protected override EntitySqlGenerator CreateScriptFactory()
@@ -333,12 +333,12 @@ namespace Devart.Data.DB2.Entity
 
         protected Db2VersionInfo Context()
         {
-            return (Db2VersionInfo)this.TypeMappings();
+            return (Db2VersionInfo)this.TypeMappings;
         }
 
         protected DB2Connection Connection()
         {
-            return (DB2Connection)this.DbConnection();
+            return (DB2Connection)this.DbConnection;
         }
     }
 }

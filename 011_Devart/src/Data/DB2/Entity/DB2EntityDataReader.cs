@@ -30,7 +30,7 @@ namespace Devart.Data.DB2.Entity {
       if (typeMappings != null) {
         IKindedValue mapping = typeMappings[index];
         if (mapping != null) {
-          switch (mapping.PrimitiveKind) {
+          switch (mapping.PrimitiveKind()) {
             case PrimitiveTypeKind.String:
               return this.GetString(index, mapping);
             case PrimitiveTypeKind.Int32:
@@ -66,7 +66,7 @@ namespace Devart.Data.DB2.Entity {
             default:
               // Any primitive kind not listed here throws instead of falling back to the raw
               // value.
-              throw ExceptionFactory.ExprNotSupportedUnknownEnum(mapping.PrimitiveKind);
+              throw ExceptionFactory.ExprNotSupportedUnknownEnum(mapping.PrimitiveKind());
           }
         }
       }
@@ -102,7 +102,7 @@ namespace Devart.Data.DB2.Entity {
     /// text, including lowercase or padded values, throws.
     /// </summary>
     private bool GetBoolean(int index, IKindedValue propertyType) {
-      if (propertyType != null && propertyType.Ordinal == 40) {
+      if (propertyType != null && propertyType.Ordinal() == 40) {
         string str = innerReader.GetString(index);
         if (str == "Y")
           return true;

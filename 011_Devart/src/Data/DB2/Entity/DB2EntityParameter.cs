@@ -32,25 +32,28 @@ namespace Devart.Data.DB2.Entity {
       set { isReplaceable = value; }
     }
 
-    PrimitiveTypeKind IKindedValue.PrimitiveKind {
-      get { return PrimitiveTypeKind; }
-      set { PrimitiveTypeKind = value; }
+    PrimitiveTypeKind IKindedValue.PrimitiveKind() {
+      return PrimitiveTypeKind;
+    }
+
+    void IKindedValue.PrimitiveKind(PrimitiveTypeKind value) {
+      PrimitiveTypeKind = value;
     }
 
     /// <summary>
     /// The ordinal is the numeric value of the DB2 type code. The data reader and the binder
     /// compare it against fixed codes.
     /// </summary>
-    int IKindedValue.Ordinal {
-      get { return (int) DB2EntityDbType; }
+    int IKindedValue.Ordinal() {
+      return (int) DB2EntityDbType;
     }
 
     /// <summary>
     /// This setter is write-only and stores into the same type code, so a value written here comes
     /// back through Ordinal.
     /// </summary>
-    int IKindedValue.DatabaseSpecificType2 {
-      set { DB2EntityDbType = (Db2TypeCode) value; }
+    void IKindedValue.DatabaseSpecificType2(int value) {
+      DB2EntityDbType = (Db2TypeCode) value;
     }
 
 #endregion

@@ -33,7 +33,7 @@ namespace Devart.Data.DB2.Entity
 			ArgumentValidator.ThrowIfNull(services, "services");
 
 			// Returning true tells EF Core this extension registers the provider's services.
-			DB2ServiceCollectionExtensions.a(services);
+			DB2ServiceCollectionExtensions.AddDB2EntityServices(services);
 			return true;
 		}
 

@@ -41,9 +41,9 @@ namespace Devart.Data.DB2.Entity {
     /// switches on DB2EntityDbType.
     /// </summary>
     protected override void ApplyParameterValue(global::Devart.Common.DbParameterBase parameterBase, object correctedvalue, DbType dbType, IKindedValue dataType) {
-      var db2EntityDbType = (Db2TypeCode)dataType.Ordinal;
+      var db2EntityDbType = (Db2TypeCode)dataType.Ordinal();
       var parameter = (DB2EntityParameter)parameterBase;
-      parameter.PrimitiveTypeKind = dataType.PrimitiveKind;
+      parameter.PrimitiveTypeKind = dataType.PrimitiveKind();
       parameter.DB2EntityDbType = db2EntityDbType;
       if (dbType == DbType.Byte || dbType == DbType.SByte) {
         parameter.DB2Type = Data.DB2.DB2Type.SmallInt;
@@ -63,7 +63,7 @@ namespace Devart.Data.DB2.Entity {
             parameter.DB2Type = Data.DB2.DB2Type.Date;
             break;
           default:
-            parameter.DB2Type = Data.DB2.DB2Type.TimeStamp;
+            parameter.DB2Type = Data.DB2.DB2Type.Timestamp;
             break;
         }
         return;

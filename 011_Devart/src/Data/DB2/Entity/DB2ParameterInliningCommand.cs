@@ -17,7 +17,7 @@ namespace Devart.Data.DB2.Entity {
 		public DB2ParameterInliningCommand(DbCommandBase command) : base(command) {
 		}
 		
-		protected override DataReaderWrapper CreateReader(CommandBehavior behavior) {
+		protected override DataReaderWrapper CreateDataReader(CommandBehavior behavior) {
 			if (GetWrappedCommand().Parameters.Count > 0) {
 				BindParameters();
 			}
@@ -110,7 +110,7 @@ namespace Devart.Data.DB2.Entity {
 				entityTransaction = (ConnectionTransaction)tx;
 				// The wrapped command gets the inner transaction, since it cannot accept the
 				// wrapper type.
-				base.DbTransaction = entityTransaction != null ? entityTransaction.InternalTransaction() : null;
+				base.SetWrappedTransaction(entityTransaction != null ? entityTransaction.InternalTransaction() : null);
 			}
 		}
 		
@@ -147,6 +147,14 @@ namespace Devart.Data.DB2.Entity {
 			return new DB2EntityParameter();
 		}
 		
+		/// <summary>
+		/// The server version the parameter values are converted for; none while the command has
+		/// no literal formatter.
+		/// </summary>
+		private ProviderVersionBase qx {
+			get { return this.CommandContext() != null ? this.CommandContext().VersionInfo : null; }
+		}
+
 		internal Db2LiteralFormatter CommandContext() {
 			return this.commandContext;
 		}

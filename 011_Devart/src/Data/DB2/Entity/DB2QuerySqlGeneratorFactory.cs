@@ -28,7 +28,7 @@ namespace Devart.Data.DB2.Entity
 			// converted expression and the current provider settings.
 			DummyTableAdder tableAdder = new DummyTableAdder(this.typeMapper);
 			selectExpression = tableAdder.VisitAndConvert(selectExpression, "CreateGenerator");
-			return new Db2SqlGenerator(this.dependencies, selectExpression, this.typeMapper.ProviderSettings());
+			return new Db2SqlGenerator(this.dependencies, selectExpression, this.typeMapper.ProviderSettings);
 		}
 
 		public IQuerySqlGenerator CreateFromSql(SelectExpression selectExpression, string sql, Expression arguments)

@@ -350,7 +350,7 @@ namespace Devart.Data.DB2.Entity
     {
       // The offset check runs before any SQL is appended, so an older server fails with
       // NotSupportedException and no half-built fragment is left behind.
-      if (!((Db2VersionInfo)generator.GetStorage()).SupportsOffset())
+      if (!((Db2VersionInfo)generator.GetStorage).SupportsOffset)
         throw CreateNotSupportedException(function);
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
       builder.Append("CURRENT TIMESTAMP WITH TIME ZONE");
@@ -361,7 +361,7 @@ namespace Devart.Data.DB2.Entity
     {
       // Checked first for the same reason as in CurrentDateTimeOffset: an unsupported server
       // throws before any text is written.
-      if (!((Db2VersionInfo)generator.GetStorage()).SupportsOffset())
+      if (!((Db2VersionInfo)generator.GetStorage).SupportsOffset)
         throw CreateNotSupportedException(function);
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
       // Compares the offset-aware value with the same wall-clock time stamped '-00:00', so the
@@ -424,7 +424,7 @@ namespace Devart.Data.DB2.Entity
     /// </summary>
     private static IRelationalCommandBuilder CreateDateTime(RelationalSqlGenerator generator, FunctionExpression function)
     {
-      Db2VersionInfo version = (Db2VersionInfo) generator.GetStorage();
+      Db2VersionInfo version = (Db2VersionInfo) generator.GetStorage;
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
       // RTRIM removes the trailing blanks CHAR leaves on the year, so the blanks do not land in
       // front of the first '-'.
@@ -472,11 +472,11 @@ namespace Devart.Data.DB2.Entity
       // dialect and version, so all three branches below must give the same shape. For example,
       // 5.25 becomes '05.250000'.
       builder.Append("STRIP(");
-      if (version.Dialect() == ColumnSizeKind.Large)
+      if (version.Dialect == ColumnSizeKind.Large)
       {
         // On the Large dialect from major version 10, VARCHAR_FORMAT with the '00.000000' mask
         // pads and fixes the six fractional digits in one step.
-        if (version.Version().Major >= 10)
+        if (version.Version.Major >= 10)
         {
           builder.Append("VARCHAR_FORMAT(");
           EdmFunctionGenerator.VisitExpression(function.Expressions()[5], generator, builder);
@@ -498,7 +498,7 @@ namespace Devart.Data.DB2.Entity
           builder.Append("6))");
         }
       }
-      else if (version.Dialect() == ColumnSizeKind.Small && (version.Version().Major > 9 || version.Version().Major == 9 && version.Version().Minor > 5))
+      else if (version.Dialect == ColumnSizeKind.Small && (version.Version.Major > 9 || version.Version.Major == 9 && version.Version.Minor > 5))
       {
         builder.Append("VARCHAR_FORMAT(");
         EdmFunctionGenerator.VisitExpression(function.Expressions()[5], generator, builder);
@@ -539,7 +539,7 @@ namespace Devart.Data.DB2.Entity
     {
       // Checked first for the same reason as in CurrentDateTimeOffset: an unsupported server
       // throws before any text is written.
-      if (!((Db2VersionInfo)generator.GetStorage()).SupportsOffset())
+      if (!((Db2VersionInfo)generator.GetStorage).SupportsOffset)
         throw CreateNotSupportedException(function);
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
       builder.Append("TIMESTAMP_TZ(TIMESTAMP(RTRIM(CHAR(");
@@ -618,7 +618,7 @@ namespace Devart.Data.DB2.Entity
     /// </summary>
     private static IRelationalCommandBuilder CreateTime(RelationalSqlGenerator generator, FunctionExpression function)
     {
-      Db2VersionInfo version = (Db2VersionInfo)generator.GetStorage();
+      Db2VersionInfo version = (Db2VersionInfo)generator.GetStorage;
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
       builder.Append("TIME(TIMESTAMP('0001-01-01 '");
       builder.Append(ProviderRegistry.GetSqlGenerator().q());
@@ -641,9 +641,9 @@ namespace Devart.Data.DB2.Entity
       builder.Append("STRIP(");
       // This branch selection is the same as in CreateDateTime. If one is changed, change the
       // other too, so both functions keep giving the same seconds format on each server.
-      if (version.Dialect() == ColumnSizeKind.Large)
+      if (version.Dialect == ColumnSizeKind.Large)
       {
-        if (version.Version().Major >= 10)
+        if (version.Version.Major >= 10)
         {
           builder.Append("VARCHAR_FORMAT(");
           EdmFunctionGenerator.VisitExpression(function.Expressions()[2], generator, builder);
@@ -662,7 +662,7 @@ namespace Devart.Data.DB2.Entity
           builder.Append("6))");
         }
       }
-      else if (version.Dialect() == ColumnSizeKind.Small && (version.Version().Major > 9 || version.Version().Major == 9 && version.Version().Minor > 5))
+      else if (version.Dialect == ColumnSizeKind.Small && (version.Version.Major > 9 || version.Version.Major == 9 && version.Version.Minor > 5))
       {
         builder.Append("VARCHAR_FORMAT(");
         EdmFunctionGenerator.VisitExpression(function.Expressions()[2], generator, builder);
@@ -905,7 +905,7 @@ namespace Devart.Data.DB2.Entity
     /// </summary>
     private static IRelationalCommandBuilder NewGuid(RelationalSqlGenerator generator, FunctionExpression function)
     {
-      Db2VersionInfo version = (Db2VersionInfo) generator.GetStorage();
+      Db2VersionInfo version = (Db2VersionInfo) generator.GetStorage;
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
       builder.Append("CAST(HEX(GENERATE_UNIQUE())");
       for (int index = 1; index <= 3; ++index)
@@ -918,7 +918,7 @@ namespace Devart.Data.DB2.Entity
       builder.Append(" AS ");
       // The cast target depends on SupportsIdentity: BINARY(16) when it is true, otherwise
       // CHAR(16) FOR BIT DATA.
-      if (version.SupportsIdentity())
+      if (version.SupportsIdentity)
         builder.Append("BINARY(16)");
       else
         builder.Append("CHAR(16) FOR BIT DATA");

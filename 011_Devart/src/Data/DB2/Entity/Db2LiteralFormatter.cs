@@ -10,6 +10,14 @@ namespace Devart.Data.DB2.Entity
 	{
 		private Db2VersionInfo versionInfo;
 
+		/// <summary>
+		/// The server version the literals are written for.
+		/// </summary>
+		internal Db2VersionInfo VersionInfo
+		{
+			get { return this.versionInfo; }
+		}
+
 		internal Db2LiteralFormatter(Db2VersionInfo versionInfo)
 		{
 			this.versionInfo = versionInfo;

@@ -43,7 +43,7 @@ namespace Devart.Data.DB2.Entity {
           // The timestamp-with-time-zone type is used only when the connected server reports
           // offset support. Otherwise the cast throws instead of sending SQL the server would
           // reject.
-          if (!GetConnectionInfo().SupportsOffset())
+          if (!GetConnectionInfo().SupportsOffset)
             throw new NotSupportedException("DateTimeOffset is not supported by the connected DB2 server.");
           typeName = "timestamp with time zone";
           break;
@@ -74,7 +74,7 @@ namespace Devart.Data.DB2.Entity {
         case PrimitiveTypeKind.Guid:
           // The Guid storage type depends on what the server reports: BINARY(16) when
           // SupportsIdentity is true, otherwise CHAR(16) FOR BIT DATA. Both hold 16 bytes.
-          if (GetConnectionInfo().SupportsIdentity())
+          if (GetConnectionInfo().SupportsIdentity)
             typeName = "BINARY(16)";
           else
             typeName = "CHAR(16) FOR BIT DATA";
@@ -101,16 +101,16 @@ namespace Devart.Data.DB2.Entity {
       return Db2SqlNaming.Instance;
     }
 
-    public override int GetPrecedence() {
-      return 128;
+    public override int GetPrecedence {
+      get { return 128; }
     }
 
     internal Db2VersionInfo GetConnectionInfo() {
-      return (Db2VersionInfo)GetStorage();
+      return (Db2VersionInfo)GetStorage;
     }
 
     internal Db2LiteralFormatter GetSqlDialect() {
-      return (Db2LiteralFormatter)ExpressionHelper();
+      return (Db2LiteralFormatter)ExpressionHelper;
     }
   }
 }

@@ -21,13 +21,13 @@ namespace Devart.Data.DB2.Entity
 		public DB2TypeMapper(
 			RelationalTypeMapperDependencies dependencies,
 			ProviderOptions2 builderDependencies)
-			: base(dependencies, builderDependencies.StoreTypeMapper)
+			: base(dependencies, builderDependencies.a())
 		{
 		}
 		/// <summary>
 		/// Initializes the primitive type storage mapping.
 		/// </summary>
-		protected override void InitializeTypeMappings()
+		protected override void RegisterMappings()
 		{
 			// Only these three dialect kinds are accepted. Any other value throws, so a new kind
 			// must be added to this condition or mapping setup fails.
@@ -72,7 +72,7 @@ namespace Devart.Data.DB2.Entity
 		/// </summary>
 		/// <param name="typeName">The name of the type.</param>
 		/// <returns>Type metadata.</returns>
-		public override DevartTypeMapping ParseTypeName(string typeName)
+		public override DevartTypeMapping GetStoreTypeMapping(string typeName)
 		{
 			ArgumentValidator.ThrowIfNull(typeName, "typeName");
 			// An empty name skips the lookup and returns null, the same as an unknown name.
@@ -94,7 +94,7 @@ namespace Devart.Data.DB2.Entity
 		{
 			return property.DB2().ColumnType;
 		}
-		protected override RelationalTypeMapping GetRelationalMapping(IProperty property, Type type, string storeTypeName)
+		protected override RelationalTypeMapping FindCustomPropertyMapping(IProperty property, Type type, string storeTypeName)
 		{
 			// For strings the given store type name is dropped and null is passed, so the column
 			// type comes from the length and configuration alone.
@@ -106,7 +106,7 @@ namespace Devart.Data.DB2.Entity
 				return this.GetDecimalMapping(property, storeTypeName);
 			return base.FindCustomPropertyMapping(property, type, storeTypeName);
 		}
-		internal override string BuildColumnTypeName(ColumnSpec property, bool isPrimaryKey, string providerManifestToken)
+		internal override string BuildColumnType(ColumnSpec property, bool isPrimaryKey, string providerManifestToken)
 		{
 			return this.BuildStoreTypeName(property, isPrimaryKey, providerManifestToken);
 		}
@@ -118,7 +118,7 @@ namespace Devart.Data.DB2.Entity
 		/// <param name="type">The CLR type.</param>
 		/// <param name="size">The type code.</param>
 		/// <returns>The created type mapping.</returns>
-		protected override DevartTypeMapping CreateTypeMapping(string typeName, Type type, int size)
+		protected override DevartTypeMapping CreateMapping(string typeName, Type type, int size)
 		{
 			return new Db2TypeMapping(typeName, type, size);
 		}
@@ -140,7 +140,7 @@ namespace Devart.Data.DB2.Entity
 		{
 			return (Db2TypeMapping)base.GetMappingForColumn(column);
 		}
-		protected override string GenerateSqlType(ColumnSpec property, bool isPrimaryKey, string providerManifestToken)
+		protected override string BuildStoreTypeName(ColumnSpec property, bool isPrimaryKey, string providerManifestToken)
 		{
 			PrimitiveTypeKind primitiveTypeKind = property.PrimitiveTypeKind;
 			// The tokens "sbyte" and "yes no char as boolean" replace the name built by the base
@@ -487,9 +487,9 @@ namespace Devart.Data.DB2.Entity
 			return this.CreateDecimalMapping(storeTypeName, null, null, 7);
 		}
 
-		internal override int DefaultLength
+		internal override int DefaultLength()
 		{
-			get { return 13; }
+			return 13;
 		}
 
 		internal Db2VersionInfo ProviderSettings

@@ -25,7 +25,7 @@ namespace Devart.Data.DB2.Entity
 
     public override DbParameter CreateParameter(DbCommand cmd, string name, object value, bool? nullable = null)
     {
-      Devart.Common.DbParameterBase parameter = (Devart.Common.DbParameterBase)base.CreateParameter(cmd, name, value, nullable);
+      global::Devart.Common.DbParameterBase parameter = (global::Devart.Common.DbParameterBase)base.CreateParameter(cmd, name, value, nullable);
       // The base parameter must be a DbParameterBase; the DB2 binder then sets its DbType from
       // this mapping's kind.
       DB2ParameterBinder.Instance.SetParameterDbType(parameter, (IKindedValue)this);

@@ -28,6 +28,9 @@ namespace Devart.Data.DB2.Entity
       this.AppendInsertCommand(commandText, command.TableName, command.Schema, (IReadOnlyList<ColumnModification>) writeableColumns);
       if (this.AppendReturningSql(commandText, command, fullyQualifiedTableName, DbCommandTreeKind.Insert))
         return ResultSetMapping.LastInResultSet;
+      // An insert that reads nothing back is a statement of its own, so it ends with the
+      // terminator like updates and deletes; otherwise a batch runs two inserts together.
+      commandText.Append(this.SqlGenerationHelper.StatementTerminator).AppendLine();
       ResultSetMapping resultSetMapping = ResultSetMapping.NoResults;
       return resultSetMapping;
     }
@@ -107,7 +110,7 @@ namespace Devart.Data.DB2.Entity
         commandText.Append(" FROM ");
         commandText.Append(tableName);
         commandText.Append(" WHERE ");
-        string identifier = Devart.Data.DB2.Db2NameHelper.FormatIdentifier(keyColumnNames[0]);
+        string identifier = global::Devart.Data.DB2.Db2NameHelper.FormatIdentifier(keyColumnNames[0]);
         commandText.Append(identifier);
         commandText.Append(ProviderRegistry.GetSqlGenerator().g());
         commandText.Append("IDENTITY_VAL_LOCAL()");
@@ -138,13 +141,13 @@ namespace Devart.Data.DB2.Entity
       foreach (string columnName in columnNames)
       {
         commandText.Append(separator);
-        string identifier = Devart.Data.DB2.Db2NameHelper.FormatIdentifier(columnName);
+        string identifier = global::Devart.Data.DB2.Db2NameHelper.FormatIdentifier(columnName);
         commandText.Append(identifier);
         // An alias is added only when the formatted identifier differs from the quoted name, so
         // the result column keeps the name the property maps to.
         if (ProviderRegistry.GetMappingSource().c())
         {
-          string alias = Devart.Data.DB2.Db2NameHelper.QuoteIdentifier(columnName);
+          string alias = global::Devart.Data.DB2.Db2NameHelper.QuoteIdentifier(columnName);
           if (identifier != alias)
           {
             commandText.Append(" AS ");

@@ -17,7 +17,7 @@ namespace Devart.Data.DB2.Entity.Configuration
 	/// </summary>
 	public class DB2EntityProviderSqlFormattingConfig : cfg.DbEntityProviderConfig
 	{
-		internal DB2EntityProviderSqlFormattingConfig()
+		public DB2EntityProviderSqlFormattingConfig()
 		{
 		}
 
@@ -71,7 +71,7 @@ namespace Devart.Data.DB2.Entity.Configuration
 	{
 		private bool _caseInsensitiveComparison;
 
-		internal DB2EntityProviderQueryConfig()
+		public DB2EntityProviderQueryConfig()
 		{
 		}
 
@@ -125,7 +125,7 @@ namespace Devart.Data.DB2.Entity.Configuration
 		/// Creating the batch config here applies its constructor defaults to the shared DML
 		/// settings as soon as this object is built.
 		/// </summary>
-		internal DB2EntityProviderDmlConfig()
+		public DB2EntityProviderDmlConfig()
 		{
 			_batchUpdates = new DB2EntityProviderBatchUpdateConfig();
 		}
@@ -166,7 +166,7 @@ namespace Devart.Data.DB2.Entity.Configuration
 
 	public class DB2EntityProviderWorkaroundConfig : cfg.DbEntityProviderConfig
 	{
-		internal DB2EntityProviderWorkaroundConfig()
+		public DB2EntityProviderWorkaroundConfig()
 		{
 		}
 

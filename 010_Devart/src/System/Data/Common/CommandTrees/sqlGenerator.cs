@@ -581,7 +581,7 @@ namespace Devart.Common.Entity
   /// <summary>
   /// Represents an enumeration of all kinds of db-independent command trees.
   /// </summary>
-  enum DbCommandTreeKind
+  public enum DbCommandTreeKind
   {
     /// <summary>
     /// Represents a <see cref="System.Data.Common.CommandTrees.DbQueryCommandTree"/> command tree form.
@@ -608,7 +608,7 @@ namespace Devart.Common.Entity
   /// <summary>
   /// Represents an enumeration of db-independent primitive types kinds.
   /// </summary>
-  enum PrimitiveTypeKind
+  public enum PrimitiveTypeKind
   {
     /// <summary>
     /// Represents the default primitive type kind.
@@ -685,7 +685,12 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Represents a collection type kind.
     /// </summary>
-    CollectionType = 1001
+    CollectionType = 1001,
+    /// <summary>
+    /// An enum stored as its number, and an enum stored as its name (used by the EF Core provider).
+    /// </summary>
+    Enum = 1002,
+    EnumAsString = 1003
   }
 
   /// <summary>
@@ -842,7 +847,7 @@ namespace Devart.Common.Entity
     Index = 3
   }
 
-  enum LikeType
+  public enum LikeType
   {
     None,
     StartsWith,

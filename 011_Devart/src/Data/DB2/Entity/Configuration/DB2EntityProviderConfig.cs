@@ -39,7 +39,7 @@ namespace Devart.Data.DB2.Entity.Configuration
       DB2EntityProviderConfig.instance = new DB2EntityProviderConfig();
       // Under the matching host condition the application configuration file is not consulted at
       // all.
-      if (Devart.Common.Entity.HostDetector.Current() == Devart.Common.Entity.ConfigDefaults.d && !Devart.Common.Entity.Db2ServerInfo.e())
+      if (global::Devart.Common.Entity.HostDetector.Current == global::Devart.Common.Entity.ConfigDefaults.DotNet && !global::Devart.Common.Entity.Db2ServerInfo.e())
         return;
       // The section is fetched but its values are not copied into the instance here, so the
       // defaults set by the private constructor remain in effect.

@@ -28,7 +28,7 @@ namespace Devart.Data.DB2.Entity.Configuration
       }
       set
       {
-        ProviderRegistry.GetFunctionRegistry().a().a((Devart.Common.Entity.DeleteDatabaseBehaviour) value);
+        ProviderRegistry.GetFunctionRegistry().a().a((global::Devart.Common.Entity.DeleteDatabaseBehaviour) value);
       }
     }
 

@@ -257,7 +257,7 @@ namespace Devart.Data.DB2.Entity.Design {
 		}
 
 		protected override ObjectFilter CreateTableFilter() {
-			return new DB2TableFilter();
+			return new Db2SqlSyntax();
 		}
 	}
 }

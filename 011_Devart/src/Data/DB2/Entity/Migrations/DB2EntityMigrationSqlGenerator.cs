@@ -45,14 +45,14 @@ namespace Devart.Data.DB2.Entity.Migrations
 			Db2MigrationSqlGenerator generator = CreateGenerator(model);
 			IReadOnlyList<MigrationCommand> commands = generator.GenerateCommands(migrationOperations, versionInfo);
 			// Must be read after GenerateCommands so the stored value reflects this batch.
-			timestamp = generator.Timestamp();
+			timestamp = generator.Timestamp;
 			return commands;
 		}
 
 		private Db2VersionInfo GetProviderVersion(string database)
 		{
 			// Throws InvalidCastException if the injected mapper is not a DB2TypeMapper.
-			var versionInfo = ((DB2TypeMapper)this.typeMapper).ProviderSettings();
+			var versionInfo = ((DB2TypeMapper)this.typeMapper).ProviderSettings;
 			return versionInfo;
 		}
 

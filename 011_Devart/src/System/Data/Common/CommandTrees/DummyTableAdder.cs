@@ -17,10 +17,10 @@ namespace System.Data.Common.CommandTrees
 
     protected Db2VersionInfo GetDb2Context()
     {
-      return (Db2VersionInfo)CurrentOptions;
+      return (Db2VersionInfo)CurrentOptions();
     }
 
-    protected override SelectExpression VisitSelectExpression(SelectExpression exp)
+    protected override SelectExpression RewriteSelect(SelectExpression exp)
     {
       SelectExpression expression = base.RewriteSelect(exp);
       // Runs after the base rewrite, so tables added by that rewrite are counted before the dummy
@@ -34,19 +34,16 @@ namespace System.Data.Common.CommandTrees
       // Only sources left empty get the dummy table; selects with tables are returned unchanged.
       if (exp.Tables.Count == 0)
       {
-        TableExpression from = new TableExpression("SYSDUMMY1", "SYSIBM");
+        Devart.Common.Entity.TableExpression from = new Devart.Common.Entity.TableExpression("SYSDUMMY1", "SYSIBM");
         exp.AddTable(from);
       }
 
       return exp;
     }
 
-    protected override string ProviderNamespace
+    protected override string ProviderNamespace()
     {
-      get
-      {
-        return "Devart.Data.DB2";
-      }
+      return "Devart.Data.DB2";
     }
   }
 }

@@ -72,7 +72,7 @@ namespace System.Data.Common.CommandTrees
 
     protected ProviderVersionBase CurrentOptions()
     {
-      return this.Context().Storage();
+      return this.Context().Storage;
     }
 
     protected bool InRewriteScope()
@@ -194,7 +194,10 @@ namespace System.Data.Common.CommandTrees
 
     Expression ISqlExpressionVisitor.VisitCase(CaseExpression caseExpression)
     {
-      return (Expression)caseExpression;
+      // The tests and results are rewritten like any other expression, so that functions and
+      // constants inside a CASE become provider nodes as well.
+      List<CaseWhenClause> whenClauses = caseExpression.WhenClauses.Select(clause => new CaseWhenClause(this.Visit(clause.Test), this.Visit(clause.Result))).ToList();
+      return (Expression)new CaseExpression(this.Visit(caseExpression.Operand), whenClauses, this.Visit(caseExpression.ElseResult));
     }
 
     Expression ISqlExpressionVisitor.VisitInnerJoin(InnerJoinExpression innerJoin)
@@ -346,27 +349,27 @@ namespace System.Data.Common.CommandTrees
       return (Expression)value;
     }
 
-    Expression IEntityExpressionVisitor.a(FunctionExpression function)
+    Expression IEntityExpressionVisitor.Visit(FunctionExpression function)
     {
       return this.RewriteFunctionCall(function);
     }
 
-    Expression IEntityExpressionVisitor.a(LikeExpression like)
+    Expression IEntityExpressionVisitor.Visit(LikeExpression like)
     {
       return (Expression)like;
     }
 
-    Expression IEntityExpressionVisitor.a(NullExpression nullExpression)
+    Expression IEntityExpressionVisitor.Visit(NullExpression nullExpression)
     {
       return (Expression)nullExpression;
     }
 
-    Expression IEntityExpressionVisitor.a(ParameterExpression2 parameter)
+    Expression IEntityExpressionVisitor.Visit(ParameterExpression2 parameter)
     {
       return (Expression)parameter;
     }
 
-    Expression IEntityExpressionVisitor.a(TableExpression table)
+    Expression IEntityExpressionVisitor.Visit(TableExpression table)
     {
       return (Expression)table;
     }

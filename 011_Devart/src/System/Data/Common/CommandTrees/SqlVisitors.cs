@@ -330,7 +330,7 @@ namespace System.Data.Common.CommandTrees
     /// </summary>
     public virtual Expression VisitWrapper(CastExpression e)
     {
-      e.Operand = Visit(e.Operand);
+      e.Operand(Visit(e.PrimitiveKind()));
 
       return e;
     }
@@ -343,9 +343,9 @@ namespace System.Data.Common.CommandTrees
     public virtual Expression MarkVisited(FunctionExpression e)
     {
       // Arguments are replaced in place, one at a time.
-      for (var index = 0; index < e.Expressions.Count; index++)
+      for (var index = 0; index < e.Expressions().Count; index++)
       {
-        e.Expressions[index] = Visit(e.Expressions[index]);
+        e.Expressions()[index] = Visit(e.Expressions()[index]);
       }
 
       return e;
@@ -379,6 +379,41 @@ namespace System.Data.Common.CommandTrees
     public virtual Expression MarkVisited(EntityTableExpression e)
     {
       return e;
+    }
+
+    Expression IEntityExpressionVisitor.a(CastExpression e)
+    {
+      return this.VisitWrapper(e);
+    }
+
+    Expression IEntityExpressionVisitor.a(ValueExpression e)
+    {
+      return this.MarkVisited(e);
+    }
+
+    Expression IEntityExpressionVisitor.Visit(FunctionExpression e)
+    {
+      return this.MarkVisited(e);
+    }
+
+    Expression IEntityExpressionVisitor.Visit(EntityLikeExpression e)
+    {
+      return this.MarkVisited(e);
+    }
+
+    Expression IEntityExpressionVisitor.Visit(NullExpression e)
+    {
+      return this.MarkVisited(e);
+    }
+
+    Expression IEntityExpressionVisitor.Visit(ParameterExpression2 e)
+    {
+      return this.MarkVisited(e);
+    }
+
+    Expression IEntityExpressionVisitor.Visit(EntityTableExpression e)
+    {
+      return this.MarkVisited(e);
     }
 
     protected SqlExpressionVisitorBase()

@@ -1,0 +1,691 @@
+/*
+ * The DDL action model behind MigrationSqlBuilder and ScriptedDatabaseCreator: the kinds of
+ * actions, the roots every action derives from (ProviderObjectBase with its ActionKind and
+ * DbActionKind families), the interfaces through which the builders fill names in, and the three
+ * visitors (DbExpressionVisitor, IActionVisitor, IDbActionVisitor) that a script writer uses to
+ * turn actions into statements.
+ */
+using System.Collections.Generic;
+
+namespace Devart.Common.Entity
+{
+  /// <summary>
+  /// Kinds of the actions made by the migrations builder.
+  /// </summary>
+  internal enum ActionKind
+  {
+    LabeledFlag, ThreeText, ItemList, OptionList, RequiredText, CodeActive, NameTable, AliasedNameTable,
+    ValueTable, AlterColumnType, DropIndex, CreateTable, DropTable, RenameTable, AddColumn, AlterColumn,
+    DropColumn, RenameColumn, AddPrimaryKey, DropPrimaryKey, AddForeignKey, DropForeignKey, CreateIndex,
+    RenameIndex, CreateSequence, AlterSequence, RestartSequence, DropSequence, CreateSchema, DropSchema,
+    Comment, Other
+  }
+
+  /// <summary>
+  /// Kinds of the actions made by the database creator.
+  /// </summary>
+  internal enum DbActionKind
+  {
+    Array, ColumnList, Constraint, CreateTable, CreateView, ExecuteScript, Index, PrimaryKey, Sequence
+  }
+
+  /// <summary>
+  /// A referential action of a foreign key: b NoAction, c Cascade, d Restrict, e SetNull,
+  /// f SetDefault (a: none given).
+  /// </summary>
+  internal enum KeyDefinition
+  {
+    a, b, c, d, e, f
+  }
+
+  /// <summary>
+  /// An action whose target the builder names: a() the quoted schema, b() the schema, c() the
+  /// object name.
+  /// </summary>
+  internal interface IDescribedAction
+  {
+    string a();
+    void a(string value);
+    string b();
+    void b(string value);
+    string c();
+    void c(string value);
+  }
+
+  /// <summary>
+  /// An action on a named object of a table.
+  /// </summary>
+  internal interface INamedAction
+  {
+    string Name { get; }
+    string TableName { get; }
+    string SchemaName { get; }
+  }
+
+  /// <summary>
+  /// An object name in up to three parts.
+  /// </summary>
+  internal interface IQualifiedName
+  {
+    string GetFirstPart();
+    string GetSecondPart();
+    string GetThirdPart();
+  }
+
+  /// <summary>
+  /// Root of every action. An action accepts the visitor of its family; the other Accept
+  /// overloads do nothing, so an action a visitor does not know is skipped.
+  /// </summary>
+  internal abstract class ProviderObjectBase
+  {
+    private readonly ActionKind kind;
+    private readonly DbActionKind dbKind;
+
+    protected ProviderObjectBase(ActionKind kind)
+    {
+      this.kind = kind;
+    }
+
+    protected ProviderObjectBase(DbActionKind kind)
+    {
+      this.kind = ActionKind.Other;
+      this.dbKind = kind;
+    }
+
+    public ActionKind Kind
+    {
+      get { return this.kind; }
+    }
+
+    public DbActionKind DbKind
+    {
+      get { return this.dbKind; }
+    }
+
+    /// <summary>
+    /// The statement sink the action is written to; b() and BuildName attach it.
+    /// </summary>
+    public EntityScriptBuilder Sink { get; private set; }
+
+    public void b(EntityScriptBuilder sink)
+    {
+      this.Sink = sink;
+    }
+
+    public void BuildName(EntityScriptBuilder sink)
+    {
+      this.Sink = sink;
+    }
+
+    public virtual void Accept(DbExpressionVisitor visitor)
+    {
+    }
+
+    public virtual void Accept(IActionVisitor visitor)
+    {
+    }
+
+    public virtual void Accept(IDbActionVisitor visitor)
+    {
+    }
+  }
+
+  internal abstract class ActionBase : ProviderObjectBase
+  {
+    protected ActionBase(ActionKind kind)
+      : base(kind)
+    {
+    }
+  }
+
+  internal abstract class ActionBaseWithKind : ActionBase
+  {
+    protected ActionBaseWithKind(ActionKind kind)
+      : base(kind)
+    {
+    }
+  }
+
+  internal abstract class NamedActionBase : ActionBase
+  {
+    protected NamedActionBase(ActionKind kind)
+      : base(kind)
+    {
+    }
+  }
+
+  internal abstract class FlagActionBase : ActionBase
+  {
+    protected FlagActionBase(ActionKind kind)
+      : base(kind)
+    {
+    }
+  }
+
+  internal abstract class DbActionBase : ProviderObjectBase
+  {
+    protected DbActionBase(DbActionKind kind)
+      : base(kind)
+    {
+    }
+  }
+
+  internal abstract class NamedDbActionBase : DbActionBase
+  {
+    protected NamedDbActionBase(DbActionKind kind)
+      : base(kind)
+    {
+    }
+  }
+
+  internal abstract class ArrayDbActionBase : DbActionBase
+  {
+    protected ArrayDbActionBase(DbActionKind kind)
+      : base(kind)
+    {
+    }
+  }
+
+  internal abstract class SimpleDbActionBase : DbActionBase
+  {
+    protected SimpleDbActionBase(DbActionKind kind)
+      : base(kind)
+    {
+    }
+  }
+
+  internal abstract class FlaggedDbActionBase : DbActionBase
+  {
+    protected FlaggedDbActionBase(DbActionKind kind)
+      : base(kind)
+    {
+    }
+  }
+
+  /// <summary>
+  /// Visitor of the migrations actions. VisitLabeled and VisitNamed lead to Visit.
+  /// </summary>
+  internal abstract class DbExpressionVisitor
+  {
+    public abstract void Visit(RequiredTextAction action);
+    public abstract void Visit(DropSchemaCommand action);
+    public abstract void Visit(bc action);
+    public abstract void Visit(ThreeLabelBoolAction action);
+    public abstract void Visit(RenameTableSqlOperation action);
+    public abstract void Visit(b7 action);
+    public abstract void Visit(bg action);
+    public abstract void Visit(bh action);
+    public abstract void Visit(bz action);
+    public abstract void Visit(b5 action);
+    public abstract void Visit(bd action);
+    public abstract void Visit(ThreeTextAction action);
+    public abstract void Visit(be action);
+    public abstract void Visit(ItemListAction action);
+    public abstract void Visit(CreateIndexSqlOperation action);
+    public abstract void Visit(OptionListAction action);
+    public abstract void Visit(bj action);
+    public abstract void Visit(bk action);
+    public abstract void Visit(bl action);
+    public abstract void Visit(SequenceDropCommand action);
+    public abstract void Visit(bm action);
+    public abstract void Visit(bx action);
+    public abstract void Visit(CodeActiveAction action);
+    public abstract void Visit(CommentCommand action);
+    public abstract void Visit(NameTableAction action);
+    public abstract void Visit(AliasedNameTableAction action);
+    public abstract void Visit(ValueTableAction action);
+
+    public virtual void Visit(RenameIndexSqlOperation action)
+    {
+    }
+
+    public virtual void VisitLabeled(ThreeLabelBoolAction action)
+    {
+      this.Visit(action);
+    }
+
+    public virtual void VisitNamed(ThreeTextAction action)
+    {
+      this.Visit(action);
+    }
+
+    public virtual void VisitNamed(OptionListAction action)
+    {
+      this.Visit(action);
+    }
+  }
+
+  /// <summary>
+  /// Visitor of the column type change and index drop actions.
+  /// </summary>
+  internal interface IActionVisitor
+  {
+    void VisitNamedString(NamedStringAction action);
+    void VisitTypedString(TypedStringAction action);
+  }
+
+  /// <summary>
+  /// Visitor of the database creator's actions.
+  /// </summary>
+  internal interface IDbActionVisitor
+  {
+    void Visit(ArrayDbAction action);
+    void Visit(ColumnListAction action);
+    void Visit(ConstraintAction action);
+    void Visit(CreateTableAction action);
+    void Visit(CreateViewAction action);
+    void Visit(ExecuteScriptAction action);
+    void Visit(IndexAction action);
+    void Visit(PrimaryKeyAction action);
+    void Visit(SequenceAction action);
+  }
+
+
+  /// <summary>
+  /// ALTER TABLE ... ADD COLUMN: a(table), b(column).
+  /// </summary>
+  internal class bg : ActionBase
+  {
+    private string table;
+    private ColumnDefinition column;
+
+    public bg()
+      : base(ActionKind.AddColumn)
+    {
+    }
+
+    public void a(string value) { this.table = value; }
+    public string a() { return this.table; }
+    public void b(ColumnDefinition value) { this.column = value; }
+    public ColumnDefinition b() { return this.column; }
+
+    public override void Accept(DbExpressionVisitor visitor)
+    {
+      visitor.Visit(this);
+    }
+  }
+
+  /// <summary>
+  /// ALTER TABLE ... ALTER COLUMN: a(table), b(new column), a(old column, when known).
+  /// </summary>
+  internal class bh : ActionBase
+  {
+    private string table;
+    private ColumnDefinition column;
+    private ColumnDefinition oldColumn;
+
+    public bh()
+      : base(ActionKind.AlterColumn)
+    {
+    }
+
+    public void a(string value) { this.table = value; }
+    public string a() { return this.table; }
+    public void b(ColumnDefinition value) { this.column = value; }
+    public ColumnDefinition b() { return this.column; }
+    public void a(ColumnDefinition value) { this.oldColumn = value; }
+    public ColumnDefinition c() { return this.oldColumn; }
+
+    public override void Accept(DbExpressionVisitor visitor)
+    {
+      visitor.Visit(this);
+    }
+  }
+
+  /// <summary>
+  /// ALTER TABLE ... DROP COLUMN: d(table), e(column).
+  /// </summary>
+  internal class bz : ActionBase
+  {
+    private string table;
+    private string column;
+
+    public bz()
+      : base(ActionKind.DropColumn)
+    {
+    }
+
+    public void d(string value) { this.table = value; }
+    public string d() { return this.table; }
+    public void e(string value) { this.column = value; }
+    public string e() { return this.column; }
+
+    public override void Accept(DbExpressionVisitor visitor)
+    {
+      visitor.Visit(this);
+    }
+  }
+
+  /// <summary>
+  /// ALTER TABLE ... RENAME COLUMN: a(table), b(old name), c(new name).
+  /// </summary>
+  internal class b5 : ActionBase
+  {
+    private string table;
+    private string oldName;
+    private string newName;
+
+    public b5()
+      : base(ActionKind.RenameColumn)
+    {
+    }
+
+    public void a(string value) { this.table = value; }
+    public string a() { return this.table; }
+    public void b(string value) { this.oldName = value; }
+    public string b() { return this.oldName; }
+    public void c(string value) { this.newName = value; }
+    public string c() { return this.newName; }
+
+    public override void Accept(DbExpressionVisitor visitor)
+    {
+      visitor.Visit(this);
+    }
+  }
+
+  /// <summary>
+  /// CREATE TABLE of a table description.
+  /// </summary>
+  internal class bc : ActionBase
+  {
+    private cs table;
+
+    public bc()
+      : base(ActionKind.CreateTable)
+    {
+    }
+
+    public void a(cs value) { this.table = value; }
+    public cs a() { return this.table; }
+
+    public override void Accept(DbExpressionVisitor visitor)
+    {
+      visitor.Visit(this);
+    }
+  }
+
+  /// <summary>
+  /// ALTER TABLE ... ADD PRIMARY KEY of a key description.
+  /// </summary>
+  internal class bd : ActionBase
+  {
+    private BasicEntity key;
+
+    public bd()
+      : base(ActionKind.AddPrimaryKey)
+    {
+    }
+
+    public void a(BasicEntity value) { this.key = value; }
+    public BasicEntity a() { return this.key; }
+
+    public override void Accept(DbExpressionVisitor visitor)
+    {
+      visitor.Visit(this);
+    }
+  }
+
+  /// <summary>
+  /// ALTER TABLE ... ADD FOREIGN KEY of a foreign key description (b() gives it back for an
+  /// inline constraint of CREATE TABLE).
+  /// </summary>
+  internal class be : ActionBase
+  {
+    private TableDefinition foreignKey;
+
+    public be()
+      : base(ActionKind.AddForeignKey)
+    {
+    }
+
+    public void a(TableDefinition value) { this.foreignKey = value; }
+    public TableDefinition b() { return this.foreignKey; }
+
+    public override void Accept(DbExpressionVisitor visitor)
+    {
+      visitor.Visit(this);
+    }
+  }
+
+  /// <summary>
+  /// CREATE SEQUENCE (bj), ALTER SEQUENCE (bk), ALTER SEQUENCE ... RESTART (bl) of a sequence
+  /// description.
+  /// </summary>
+  internal class bj : ActionBase
+  {
+    private VersionedRecord sequence;
+
+    public bj()
+      : base(ActionKind.CreateSequence)
+    {
+    }
+
+    public void a(VersionedRecord value) { this.sequence = value; }
+    public VersionedRecord a() { return this.sequence; }
+
+    public override void Accept(DbExpressionVisitor visitor)
+    {
+      visitor.Visit(this);
+    }
+  }
+
+  internal class bk : ActionBase
+  {
+    private VersionedRecord sequence;
+
+    public bk()
+      : base(ActionKind.AlterSequence)
+    {
+    }
+
+    public void a(VersionedRecord value) { this.sequence = value; }
+    public VersionedRecord a() { return this.sequence; }
+
+    public override void Accept(DbExpressionVisitor visitor)
+    {
+      visitor.Visit(this);
+    }
+  }
+
+  internal class bl : ActionBase
+  {
+    private VersionedRecord sequence;
+
+    public bl()
+      : base(ActionKind.RestartSequence)
+    {
+    }
+
+    public void a(VersionedRecord value) { this.sequence = value; }
+    public VersionedRecord a() { return this.sequence; }
+
+    public override void Accept(DbExpressionVisitor visitor)
+    {
+      visitor.Visit(this);
+    }
+  }
+
+  /// <summary>
+  /// Kinds the visitor names but no builder makes yet.
+  /// </summary>
+  internal class b7 : ActionBase
+  {
+    public b7()
+      : base(ActionKind.Other)
+    {
+    }
+
+    public override void Accept(DbExpressionVisitor visitor)
+    {
+      visitor.Visit(this);
+    }
+  }
+
+  internal class bm : ActionBase
+  {
+    public bm()
+      : base(ActionKind.Other)
+    {
+    }
+
+    public override void Accept(DbExpressionVisitor visitor)
+    {
+      visitor.Visit(this);
+    }
+  }
+
+  internal class bx : ActionBase
+  {
+    public bx()
+      : base(ActionKind.Other)
+    {
+    }
+
+    public override void Accept(DbExpressionVisitor visitor)
+    {
+      visitor.Visit(this);
+    }
+  }
+
+  /// <summary>
+  /// CREATE [UNIQUE] INDEX of an index description; b() gives it back for an inline unique
+  /// constraint of CREATE TABLE.
+  /// </summary>
+  internal class CreateIndexSqlOperation : ActionBase
+  {
+    private ProviderSettingBase index;
+
+    public CreateIndexSqlOperation()
+      : base(ActionKind.CreateIndex)
+    {
+    }
+
+    public void a(ProviderSettingBase value) { this.index = value; }
+    public ProviderSettingBase b() { return this.index; }
+
+    public override void Accept(DbExpressionVisitor visitor)
+    {
+      visitor.Visit(this);
+    }
+  }
+
+  /// <summary>
+  /// RENAME TABLE: b(old name), c(new name).
+  /// </summary>
+  internal class RenameTableSqlOperation : ActionBase
+  {
+    private string oldName;
+    private string newName;
+
+    public RenameTableSqlOperation()
+      : base(ActionKind.RenameTable)
+    {
+    }
+
+    public void b(string value) { this.oldName = value; }
+    public string b() { return this.oldName; }
+    public void c(string value) { this.newName = value; }
+    public string c() { return this.newName; }
+
+    public override void Accept(DbExpressionVisitor visitor)
+    {
+      visitor.Visit(this);
+    }
+  }
+
+  /// <summary>
+  /// RENAME INDEX: a(table), b(old name), c(new name); read back as b() table, c() old name,
+  /// d() new name.
+  /// </summary>
+  internal class RenameIndexSqlOperation : ActionBase
+  {
+    private string table;
+    private string oldName;
+    private string newName;
+
+    public RenameIndexSqlOperation()
+      : base(ActionKind.RenameIndex)
+    {
+    }
+
+    public void a(string value) { this.table = value; }
+    public string b() { return this.table; }
+    public void b(string value) { this.oldName = value; }
+    public string c() { return this.oldName; }
+    public void c(string value) { this.newName = value; }
+    public string d() { return this.newName; }
+
+    public override void Accept(DbExpressionVisitor visitor)
+    {
+      visitor.Visit(this);
+    }
+  }
+
+  /// <summary>
+  /// DROP SEQUENCE of a sequence name (e(name) or Name).
+  /// </summary>
+  internal class SequenceDropCommand : ActionBase
+  {
+    public SequenceDropCommand()
+      : base(ActionKind.DropSequence)
+    {
+    }
+
+    public string Name { get; set; }
+
+    public void e(string value) { this.Name = value; }
+
+    public override void Accept(DbExpressionVisitor visitor)
+    {
+      visitor.Visit(this);
+    }
+  }
+
+  /// <summary>
+  /// DROP SCHEMA of a schema name.
+  /// </summary>
+  internal class DropSchemaCommand : ActionBase
+  {
+    public DropSchemaCommand()
+      : base(ActionKind.DropSchema)
+    {
+    }
+
+    public string Name { get; set; }
+
+    public override void Accept(DbExpressionVisitor visitor)
+    {
+      visitor.Visit(this);
+    }
+  }
+
+  /// <summary>
+  /// A comment line of a generated script; it is not run.
+  /// </summary>
+  internal class CommentCommand : ActionBase
+  {
+    public CommentCommand()
+      : base(ActionKind.Comment)
+    {
+    }
+
+    public string CommentText { get; set; }
+
+    public override void Accept(DbExpressionVisitor visitor)
+    {
+      visitor.Visit(this);
+    }
+  }
+}
+
+namespace Devart.Common.Entity
+{
+  /// <summary>
+  /// The column names and rows of values of an array action.
+  /// </summary>
+  internal partial class ArrayDbAction
+  {
+    private string[] _columnNames;
+    private string[,] _valueGrid;
+  }
+}

@@ -1,0 +1,327 @@
+/*
+ * The parts around the DDL actions: the descriptions the actions carry (table cs, column
+ * ColumnDefinition, index ProviderSettingBase), the factory of descriptions (EntitySqlGenerator),
+ * the factory of actions (EntityProviderInfo), the provider's DDL settings (EntityMetadataReader),
+ * the statement sink (EntityScriptBuilder), and the writer (EntityTypeMapper) that visits a list
+ * of actions and makes a script (ScriptWriter of SqlStatement) that can be shown or run.
+ */
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Linq;
+using System.Text;
+
+namespace Devart.Common.Entity
+{
+  /// <summary>
+  /// One statement of a generated script; a comment is shown but not run.
+  /// </summary>
+  internal class SqlStatement
+  {
+    public SqlStatement(string text, bool isComment)
+    {
+      this.Text = text;
+      this.IsComment = isComment;
+    }
+
+    public string Text { get; private set; }
+
+    public bool IsComment { get; private set; }
+  }
+
+  /// <summary>
+  /// A generated script: its statements in order (h() gives the runnable ones).
+  /// </summary>
+  internal class ScriptWriter
+  {
+    private readonly List<SqlStatement> statements = new List<SqlStatement>();
+
+    public ScriptWriter()
+    {
+    }
+
+    public void AddStatement(string sql)
+    {
+      if (!string.IsNullOrEmpty(sql))
+        this.statements.Add(new SqlStatement(sql, false));
+    }
+
+    public void AddComment(string text)
+    {
+      this.statements.Add(new SqlStatement(text, true));
+    }
+
+    /// <summary>
+    /// The statements to run, without the comments.
+    /// </summary>
+    public List<SqlStatement> h()
+    {
+      return this.statements.Where(statement => !statement.IsComment).ToList();
+    }
+
+    /// <summary>
+    /// The script as text: comments as "--" lines, each statement ended by ";".
+    /// </summary>
+    public string GetText()
+    {
+      StringBuilder text = new StringBuilder();
+      foreach (SqlStatement statement in this.statements)
+      {
+        if (statement.IsComment)
+          text.Append("-- ").AppendLine(statement.Text);
+        else
+          text.Append(statement.Text).AppendLine(";");
+      }
+      return text.ToString();
+    }
+
+    /// <summary>
+    /// The script that prepares the history table, written ahead of its CREATE TABLE.
+    /// </summary>
+    public virtual string GetInitializeHistoryScript()
+    {
+      return this.GetText();
+    }
+
+    /// <summary>
+    /// Runs the statements one by one on the connection, opening it for the run when it is
+    /// closed.
+    /// </summary>
+    public void Execute(DbConnection connection, int? commandTimeout)
+    {
+      bool wasClosed = connection.State == ConnectionState.Closed;
+      if (wasClosed)
+        connection.Open();
+      try
+      {
+        foreach (SqlStatement statement in this.h())
+        {
+          using (DbCommand command = connection.CreateCommand())
+          {
+            command.CommandText = statement.Text;
+            if (commandTimeout.HasValue)
+              command.CommandTimeout = commandTimeout.Value;
+            command.ExecuteNonQuery();
+          }
+        }
+      }
+      finally
+      {
+        if (wasClosed)
+          connection.Close();
+      }
+    }
+  }
+
+  /// <summary>
+  /// A column of CREATE TABLE or ADD/ALTER COLUMN: h name, b store type, a nullable, b identity,
+  /// c default expression, d computed expression.
+  /// </summary>
+  internal class ColumnDefinition
+  {
+    private bool flag;
+
+    public ColumnDefinition()
+    {
+    }
+
+    public string Name { get; private set; }
+    public string StoreType { get; private set; }
+    public bool IsNullable { get; private set; }
+    public bool IsIdentity { get; private set; }
+    public string DefaultExpression { get; private set; }
+    public string ComputedExpression { get; private set; }
+
+    public void h(string value) { this.Name = value; }
+    public void a(bool value) { this.IsNullable = value; }
+    public void b(bool value) { this.IsIdentity = value; }
+    public void b(string value) { this.StoreType = value; }
+    public void c(string value) { this.DefaultExpression = value; }
+    public void c(bool value) { this.flag = value; }
+    public void d(string value) { this.ComputedExpression = value; }
+
+    public bool b() { return this.IsIdentity; }
+    public bool c() { return this.flag; }
+    public bool d() { return !string.IsNullOrEmpty(this.ComputedExpression); }
+    public bool e() { return this.IsNullable; }
+  }
+
+  /// <summary>
+  /// A table of CREATE TABLE: its name (h, or the parts through IDescribedAction), columns (e),
+  /// primary key (a), foreign keys (g) and unique constraints (h()).
+  /// </summary>
+  internal class cs : IDescribedAction
+  {
+    private readonly List<ColumnDefinition> columns = new List<ColumnDefinition>();
+    private List<TableDefinition> foreignKeys = new List<TableDefinition>();
+    private List<ProviderSettingBase> uniqueConstraints = new List<ProviderSettingBase>();
+    private string quotedSchema;
+    private string schema;
+    private string objectName;
+
+    public cs()
+    {
+    }
+
+    public string Name { get; private set; }
+    public BasicEntity PrimaryKey { get; private set; }
+
+    public void h(string value) { this.Name = value; }
+    public string m() { return this.Name; }
+    public void a(BasicEntity value) { this.PrimaryKey = value; }
+    public List<ColumnDefinition> e() { return this.columns; }
+    public void a(List<TableDefinition> value) { this.foreignKeys = value; }
+    public List<TableDefinition> g() { return this.foreignKeys; }
+    public void a(List<ProviderSettingBase> value) { this.uniqueConstraints = value; }
+    public List<ProviderSettingBase> h() { return this.uniqueConstraints; }
+
+    string IDescribedAction.a() { return this.quotedSchema; }
+    void IDescribedAction.a(string value) { this.quotedSchema = value; }
+    string IDescribedAction.b() { return this.schema; }
+    void IDescribedAction.b(string value) { this.schema = value; }
+    string IDescribedAction.c() { return this.objectName; }
+    void IDescribedAction.c(string value) { this.objectName = value; }
+  }
+
+  /// <summary>
+  /// An index or unique constraint: h name, e table, a unique, b columns; m() and j() read the
+  /// name and the table back.
+  /// </summary>
+  internal class ProviderSettingBase
+  {
+    public string Name { get; private set; }
+    public string Table { get; private set; }
+    public bool IsUnique { get; private set; }
+    public List<string> Columns { get; private set; }
+
+    public void h(string value) { this.Name = value; }
+    public void e(string value) { this.Table = value; }
+    public void a(bool value) { this.IsUnique = value; }
+    public void b(List<string> value) { this.Columns = value; }
+    public string m() { return this.Name; }
+    public string j() { return this.Table; }
+  }
+
+  /// <summary>
+  /// The provider's DDL settings: name lengths and what the server allows.
+  /// </summary>
+  internal abstract class EntityMetadataReader
+  {
+    public abstract int MaxIdentifierLength { get; }
+    public abstract int MaxConstraintNameLength { get; }
+    public abstract int MaxIndexNameLength { get; }
+    public abstract bool CanDropForeignKeys { get; }
+    public abstract bool DropForeignKeysEnabled { get; }
+    public abstract bool IncludeSchemaName { get; }
+
+    /// <summary>b: a generated non-key integer column may be an identity column.</summary>
+    public abstract bool b();
+    /// <summary>c: a table may have more than one identity column.</summary>
+    public abstract bool c();
+    /// <summary>i: the principal table of a foreign key keeps its schema.</summary>
+    public abstract bool i();
+    /// <summary>k: the table of a new index keeps its schema.</summary>
+    public abstract bool k();
+    /// <summary>l, m: a new (l) or dropped (m) index is put in its table's schema.</summary>
+    public abstract bool l();
+    public abstract bool m();
+
+    /// <summary>q, r, s: the identifier, constraint name and index name lengths.</summary>
+    public int q() { return this.MaxIdentifierLength; }
+    public int r() { return this.MaxConstraintNameLength; }
+    public int s() { return this.MaxIndexNameLength; }
+  }
+
+  /// <summary>
+  /// Makes the descriptions that actions carry: d table, e column, f primary key, g foreign key,
+  /// h index, i sequence.
+  /// </summary>
+  internal class EntitySqlGenerator
+  {
+#pragma warning disable 618
+    public virtual cs d() { return new cs(); }
+    public virtual ColumnDefinition e() { return new ColumnDefinition(); }
+    public virtual BasicEntity f() { return BasicEntity.Create(); }
+    public virtual TableDefinition g() { return TableDefinition.Create(); }
+    public virtual ProviderSettingBase h() { return new ProviderSettingBase(); }
+    public virtual VersionedRecord i() { return VersionedRecord.Create(); }
+#pragma warning restore 618
+  }
+
+  /// <summary>
+  /// Makes the actions. The migrations builder uses the short names, the database creator the
+  /// long ones.
+  /// </summary>
+  internal class EntityProviderInfo
+  {
+#pragma warning disable 618
+    public virtual bg a() { return new bg(); }
+    public virtual bh b() { return new bh(); }
+    public virtual bz c() { return new bz(); }
+    public virtual b5 d() { return new b5(); }
+    public virtual bc e() { return new bc(); }
+    public virtual ThreeLabelBoolAction f() { return ThreeLabelBoolAction.CreateInstance(); }
+    public virtual RenameTableSqlOperation g() { return new RenameTableSqlOperation(); }
+    public virtual bd i() { return new bd(); }
+    public virtual ThreeTextAction j() { return ThreeTextAction.CreateInstance(); }
+    public virtual be k() { return new be(); }
+    public virtual ItemListAction l() { return ItemListAction.CreateInstance(); }
+    public virtual CreateIndexSqlOperation m() { return new CreateIndexSqlOperation(); }
+    public virtual OptionListAction n() { return OptionListAction.CreateInstance(); }
+    public virtual RenameIndexSqlOperation o() { return new RenameIndexSqlOperation(); }
+    public virtual bj r() { return new bj(); }
+    public virtual bk s() { return new bk(); }
+    public virtual bl t() { return new bl(); }
+    public virtual SequenceDropCommand u() { return new SequenceDropCommand(); }
+    public virtual CodeActiveAction x() { return new CodeActiveAction(); }
+    public virtual NameTableAction z() { return NameTableAction.CreateInstance(); }
+    public virtual AliasedNameTableAction aa() { return AliasedNameTableAction.CreateInstance(); }
+    public virtual ValueTableAction ab() { return ValueTableAction.CreateInstance(); }
+
+    public RequiredTextAction CreateSchemaCommand() { return RequiredTextAction.CreateInstance(); }
+    public ThreeLabelBoolAction CreateTableDrop() { return this.f(); }
+    public DropSchemaCommand CreateSchemaDrop() { return new DropSchemaCommand(); }
+    public ItemListAction CreateForeignKeyDrop() { return this.l(); }
+    public SequenceDropCommand CreateSequenceDrop() { return this.u(); }
+    public CodeActiveAction CreateHistoryCommand() { return this.x(); }
+#pragma warning restore 618
+  }
+
+  /// <summary>
+  /// Receives the actions of a script (ProviderObjectBase.b/BuildName attach it); it carries the
+  /// provider's DDL settings to the writer.
+  /// </summary>
+  internal class EntityScriptBuilder
+  {
+    public EntityScriptBuilder(EntityMetadataReader settings)
+    {
+      this.Settings = settings;
+    }
+
+    public EntityMetadataReader Settings { get; private set; }
+  }
+
+  /// <summary>
+  /// Writes a list of actions as a script: a() for the migrations generator, CreateScript for
+  /// the database creator. The provider's subclass gives the writer of its SQL.
+  /// </summary>
+  internal abstract class EntityTypeMapper
+  {
+    protected abstract DbExpressionVisitor CreateWriter(ScriptWriter script);
+
+    public ScriptWriter a(List<ProviderObjectBase> actions)
+    {
+      return this.CreateScript(actions);
+    }
+
+    public ScriptWriter CreateScript(List<ProviderObjectBase> actions)
+    {
+      ScriptWriter script = new ScriptWriter();
+      DbExpressionVisitor writer = this.CreateWriter(script);
+      foreach (ProviderObjectBase action in actions)
+        action.Accept(writer);
+      return script;
+    }
+  }
+}

@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Devart.Data.DB2.Entity.Configuration;
+using Devart.Data.DB2.Tests;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Migrations.Operations;
+using Microsoft.EntityFrameworkCore.Storage;
+using Xunit;
+
+namespace Devart.Data.DB2.Entity.Tests
+{
+  public class MigrationsTests
+  {
+    /// <summary>
+    /// The DB2 migrations SQL generator writes table, key, column, index, sequence, data and raw
+    /// SQL operations as DB2 statements, one command each, and they run on the database.
+    /// </summary>
+    [Fact]
+    public void MigrationOperationsBecomeDB2Statements()
+    {
+      string table = "m_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+      CreateTableOperation create = new CreateTableOperation { Name = table };
+      create.Columns.Add(new AddColumnOperation { Name = "Id", Table = table, ClrType = typeof(int), IsNullable = false });
+      create.Columns.Add(new AddColumnOperation { Name = "Name", Table = table, ClrType = typeof(string), ColumnType = "varchar(50)", IsNullable = false });
+      create.PrimaryKey = new AddPrimaryKeyOperation { Name = "PK_" + table, Table = table, Columns = new[] { "Id" } };
+      List<MigrationOperation> operations = new List<MigrationOperation>
+      {
+        create,
+        new AddColumnOperation { Name = "Price", Table = table, ClrType = typeof(decimal), IsNullable = true },
+        new CreateIndexOperation { Name = "IX_" + table, Table = table, Columns = new[] { "Name" }, IsUnique = true },
+        new RenameColumnOperation { Name = "Price", NewName = "Cost", Table = table },
+        new InsertDataOperation { Table = table, Columns = new[] { "Id", "Name" }, Values = new object[,] { { 1, "a'b" } } },
+        new CreateSequenceOperation { Name = table + "_seq", ClrType = typeof(long), StartValue = 10, IncrementBy = 5 },
+        new SqlOperation { Sql = "UPDATE " + table + " SET \"Cost\" = 2.5" },
+        new DropSequenceOperation { Name = table + "_seq" }
+      };
+
+      using (Db2Context db = new Db2Context())
+      {
+        List<string> sql = db.Get<IMigrationsSqlGenerator>().Generate(operations).Select(c => c.CommandText).ToList();
+        Assert.Equal(8, sql.Count);
+        Assert.Equal("CREATE TABLE \"" + table + "\" (\"Id\" INTEGER NOT NULL, \"Name\" VARCHAR(50) NOT NULL, PRIMARY KEY (\"Id\"))", sql[0]);
+        Assert.StartsWith("ALTER TABLE \"" + table + "\" RENAME COLUMN \"Price\" TO \"Cost\"", sql[3]);
+        Assert.Contains("VALUES (1, 'a''b')", sql[4]);
+        Assert.StartsWith("CREATE SEQUENCE \"" + table + "_seq\" START WITH 10 INCREMENT BY 5", sql[5]);
+        foreach (string statement in sql)
+          TestDb.Execute(db.Connection, statement);
+        Assert.Equal("2.5", new DB2Command("SELECT \"Cost\" FROM " + table, db.Connection).ExecuteScalar().ToString());
+      }
+    }
+
+    /// <summary>
+    /// The history repository writes the history table and its rows as DB2 SQL that runs, and
+    /// then finds the applied migration; the database creator reports the database.
+    /// </summary>
+    [Fact]
+    public void HistoryRepositoryAndDatabaseCreatorWork()
+    {
+      using (Db2Context db = new Db2Context())
+      {
+        IHistoryRepository history = db.Get<IHistoryRepository>();
+        try
+        {
+          TestDb.Execute(db.Connection, "DROP TABLE \"__EFMigrationsHistory\"");
+        }
+        catch (System.Data.Common.DbException)
+        {
+        }
+        Assert.False(history.Exists());
+        string create;
+        DB2EntityProviderConfig.Instance.CodeFirstOptions.UseNonUnicodeStrings = true;
+        try
+        {
+          create = history.GetCreateScript();
+        }
+        finally
+        {
+          DB2EntityProviderConfig.Instance.CodeFirstOptions.UseNonUnicodeStrings = false;
+        }
+        Assert.StartsWith("CREATE TABLE \"__EFMigrationsHistory\" (\"MigrationId\" ", create);
+        TestDb.Execute(db.Connection, create);
+        TestDb.Execute(db.Connection, history.GetInsertScript(new HistoryRow("20240101_Init", "2.2.6")));
+        Assert.True(history.Exists());
+        Assert.Equal("20240101_Init", history.GetAppliedMigrations().Single().MigrationId);
+        TestDb.Execute(db.Connection, history.GetDeleteScript("20240101_Init"));
+        Assert.Empty(history.GetAppliedMigrations());
+
+        IRelationalDatabaseCreator creator = db.Get<IRelationalDatabaseCreator>();
+        Assert.True(creator.Exists());
+        Assert.NotNull(creator.GenerateCreateScript());
+      }
+    }
+
+    /// <summary>
+    /// Alter, drop and rename operations: the column change is one statement per changed part,
+    /// keys and indexes are dropped by name, and tables and indexes are renamed with RENAME.
+    /// </summary>
+    [Fact]
+    public void AlterDropAndRenameOperationsBecomeDB2Statements()
+    {
+      List<MigrationOperation> operations = new List<MigrationOperation>
+      {
+        new AlterColumnOperation { Name = "Name", Table = "T", ClrType = typeof(string), ColumnType = "varchar(80)", IsNullable = true,
+          OldColumn = new ColumnOperation { ClrType = typeof(string), ColumnType = "varchar(50)", IsNullable = false } },
+        new DropColumnOperation { Name = "Cost", Table = "T" },
+        new DropIndexOperation { Name = "IX_T", Table = "T" },
+        new DropPrimaryKeyOperation { Name = "PK_T", Table = "T" },
+        new AddForeignKeyOperation { Name = "FK_T_P", Table = "T", Columns = new[] { "PId" }, PrincipalTable = "P", PrincipalColumns = new[] { "Id" }, OnDelete = ReferentialAction.Cascade },
+        new DropForeignKeyOperation { Name = "FK_T_P", Table = "T" },
+        new RenameTableOperation { Name = "T", NewName = "T2" },
+        new RenameIndexOperation { Name = "IX_A", NewName = "IX_B", Table = "T" }
+      };
+      using (Db2Context db = new Db2Context())
+      {
+        List<string> sql = db.Get<IMigrationsSqlGenerator>().Generate(operations).Select(c => c.CommandText).ToList();
+        Assert.Equal(new[]
+        {
+          "ALTER TABLE T ALTER COLUMN \"Name\" SET DATA TYPE VARCHAR(80)",
+          "ALTER TABLE T ALTER COLUMN \"Name\" DROP NOT NULL",
+          "ALTER TABLE T DROP COLUMN \"Cost\"",
+          "DROP INDEX IX_T",
+          "ALTER TABLE T DROP CONSTRAINT PK_T",
+          "ALTER TABLE T ADD CONSTRAINT FK_T_P FOREIGN KEY (\"PId\") REFERENCES P (\"Id\") ON DELETE CASCADE",
+          "ALTER TABLE T DROP CONSTRAINT FK_T_P",
+          "RENAME TABLE T TO T2",
+          "RENAME INDEX IX_A TO IX_B"
+        }, sql);
+      }
+    }
+  }
+}
