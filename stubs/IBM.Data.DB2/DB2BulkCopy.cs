@@ -20,7 +20,9 @@ namespace IBM.Data.DB2
     /// <summary>Source values are written to identity columns (OVERRIDING SYSTEM VALUE).</summary>
     KeepIdentity = 1,
     /// <summary>The destination table is locked (LOCK TABLE ... IN EXCLUSIVE MODE) for the copy.</summary>
-    TableLock = 2
+    TableLock = 2,
+    /// <summary>The destination table is emptied (TRUNCATE TABLE) before the copy's first write.</summary>
+    Truncate = 4
   }
 
   public sealed class DB2BulkCopyColumnMapping
@@ -100,6 +102,8 @@ namespace IBM.Data.DB2
     public string DestinationTableName { get; set; }
 
     public int BulkCopyTimeout { get; set; }
+
+    private bool truncated;
 
     public void WriteToServer(DataRow[] rows)
     {
@@ -211,6 +215,13 @@ namespace IBM.Data.DB2
         for (int i = 0; i < targets.Count; i++)
           sql.Append(i > 0 ? ", " : "").Append("@p").Append(i + 1);
         sql.Append(')');
+
+        if ((options & DB2BulkCopyOptions.Truncate) != 0 && !truncated)
+        {
+          using (NpgsqlCommand truncate = new NpgsqlCommand("TRUNCATE TABLE " + DestinationTableName, cn))
+            truncate.ExecuteNonQuery();
+          truncated = true;
+        }
 
         if ((options & DB2BulkCopyOptions.TableLock) != 0)
         {

@@ -363,6 +363,15 @@ namespace IBM.Data.DB2
           throw;
         throw c;
       }
+      if (string.Equals(collectionName, "Columns", StringComparison.OrdinalIgnoreCase))
+      {
+        table.Columns.Add("DATA_TYPE_NAME", typeof(string));
+        foreach (DataRow row in table.Rows)
+        {
+          string pgName = Convert.ToString(row["data_type"], CultureInfo.InvariantCulture);
+          row["DATA_TYPE_NAME"] = TypeMap.DB2Name(TypeMap.FromPgName(pgName), pgName);
+        }
+      }
       if (string.Equals(collectionName, "DataTypes", StringComparison.OrdinalIgnoreCase))
       {
         table.Columns.Add("SQL_TYPE_NAME", typeof(string));

@@ -14,16 +14,15 @@ namespace Devart.Data.DB2.Design.Tests
 {
   public class DesignerTests
   {
-    private static IDesignerHost NewHost(DesignSurface surface)
+    private static IDesignerHost NewHost(TestSurface surface)
     {
-      surface.BeginLoad(typeof(Component));
-      return (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+      return surface.Load();
     }
 
     [Fact]
     public void ComponentDesignersResolveAndOfferTheirVerbs()
     {
-      using (DesignSurface surface = new DesignSurface()) {
+      using (TestSurface surface = new TestSurface()) {
         IDesignerHost host = NewHost(surface);
         DB2Connection connection = (DB2Connection)host.CreateComponent(typeof(DB2Connection), "db2Connection1");
         DB2Command command = (DB2Command)host.CreateComponent(typeof(DB2Command), "db2Command1");
@@ -40,7 +39,7 @@ namespace Devart.Data.DB2.Design.Tests
     [Fact]
     public void CommandSerializesToCodeAndBack()
     {
-      using (DesignSurface surface = new DesignSurface()) {
+      using (TestSurface surface = new TestSurface()) {
         IDesignerHost host = NewHost(surface);
         DB2Command command = (DB2Command)host.CreateComponent(typeof(DB2Command), "db2Command1");
         command.CommandText = "SELECT 1 FROM SYSIBM.SYSDUMMY1";
@@ -48,6 +47,7 @@ namespace Devart.Data.DB2.Design.Tests
         DesignerSerializationManager manager = new DesignerSerializationManager(host);
         CodeStatementCollection code;
         using (manager.CreateSession()) {
+          System.Console.WriteLine("SER " + ((IDesignerSerializationManager)manager).GetSerializer(typeof(Component), typeof(CodeDomSerializer)) + " " + TypeDescriptor.GetAttributes(typeof(Component)).OfType<DesignerSerializerAttribute>().Select(a => a.SerializerTypeName + "|" + a.SerializerBaseTypeName).FirstOrDefault());
           CodeDomSerializer serializer = (CodeDomSerializer)((IDesignerSerializationManager)manager).GetSerializer(typeof(DB2Command), typeof(CodeDomSerializer));
           Assert.IsType<DB2CommandSerializer>(serializer);
           code = (CodeStatementCollection)serializer.Serialize(manager, command);
@@ -59,7 +59,7 @@ namespace Devart.Data.DB2.Design.Tests
     [Fact]
     public void ComponentEventMonitorClearsReferencesToARemovedConnection()
     {
-      using (DesignSurface surface = new DesignSurface()) {
+      using (TestSurface surface = new TestSurface()) {
         IDesignerHost host = NewHost(surface);
         DB2Connection connection = (DB2Connection)host.CreateComponent(typeof(DB2Connection), "db2Connection1");
         DB2Command command = (DB2Command)host.CreateComponent(typeof(DB2Command), "db2Command1");

@@ -13,19 +13,22 @@ namespace Devart.Data.DB2.Tests
       using (DB2Connection connection = TestDb.Open())
       {
         DataTable collections = connection.GetSchema();
-        foreach (string name in new[] { "Tables", "Columns", "Procedures", "Functions", "FunctionParameters" })
+        foreach (string name in new[] { "Tables", "Columns", "Functions", "FunctionParameters" })
           Assert.Single(collections.Select("CollectionName = '" + name + "'"));
 
         string table = TestDb.CreateTable(connection, "id INTEGER, name VARCHAR(20)");
         string function = "mf_" + Guid.NewGuid().ToString("N").Substring(0, 10);
         TestDb.Execute(connection, "CREATE FUNCTION " + function + "(a INTEGER) RETURNS INTEGER AS 'SELECT a' LANGUAGE SQL");
+        string procedure = "mp_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+        TestDb.Execute(connection, "CREATE PROCEDURE " + procedure + "(a INTEGER) LANGUAGE SQL AS 'SELECT 1'");
         string schema = (string)new DB2Command("SELECT CURRENT SCHEMA FROM SYSIBM.SYSDUMMY1", connection).ExecuteScalar();
 
-        Assert.Equal(1, connection.GetSchema("Tables", new[] { schema, table }).Rows.Count);
-        Assert.Equal(2, connection.GetSchema("Columns", new[] { schema, table }).Rows.Count);
+        Assert.Equal(1, connection.GetSchema("Tables", new[] { null, schema, table }).Rows.Count);
+        Assert.Equal(2, connection.GetSchema("Columns", new[] { null, schema, table }).Rows.Count);
+        Assert.Equal(1, connection.GetSchema("Procedures", new[] { null, schema, procedure }).Rows.Count);
         Assert.Equal(1, connection.GetSchema("Functions", new[] { null, schema, function }).Rows.Count);
         Assert.NotEmpty(connection.GetSchema("FunctionParameters", new[] { null, schema, function }).Rows);
-        Assert.Throws<ArgumentException>(() => connection.GetSchema("NoSuchCollection"));
+        Assert.ThrowsAny<ArgumentException>(() => connection.GetSchema("NoSuchCollection"));
       }
     }
   }

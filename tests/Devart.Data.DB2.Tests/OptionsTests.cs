@@ -38,7 +38,7 @@ namespace Devart.Data.DB2.Tests
         string table = TestDb.CreateTable(connection, "id INTEGER");
         System.Collections.ArrayList names = new System.Collections.ArrayList();
         DB2Utils.FillTableNames(connection, names, false);
-        Assert.Contains(table, names.ToArray());
+        Assert.Contains(DB2Utils.QuoteIfNeed(table), names.ToArray());
         Assert.Contains(DB2Utils.GetCurrentSchema(connection), DB2Utils.GetSchemaNames(connection));
       }
     }

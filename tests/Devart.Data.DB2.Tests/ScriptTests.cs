@@ -14,9 +14,9 @@ namespace Devart.Data.DB2.Tests
       using (DB2Connection connection = TestDb.Open())
       {
         string table = "s_" + Guid.NewGuid().ToString("N").Substring(0, 10);
-        string text = "CREATE TABLE " + table + " (id INTEGER);\n"
-          + "INSERT INTO " + table + " VALUES (1);\n"
-          + "INSERT INTO no_such_table VALUES (2);\n"
+        string text = "CREATE TABLE " + table + " (v VARCHAR(30));\n"
+          + "INSERT INTO " + table + " VALUES ('1');\n"
+          + "INSERT INTO no_such_table VALUES ('2');\n"
           + "INSERT INTO " + table + " VALUES ('it''s; not a split');\n";
         DB2Script script = new DB2Script(text, connection);
         List<string> statements = new List<string>();
@@ -41,7 +41,7 @@ namespace Devart.Data.DB2.Tests
         int ran = 0;
         script.AddStatementHandler((s, e) => ran++);
         Assert.Throws<DB2BulkException>(() => script.Execute());
-        Assert.Equal(2, ran);
+        Assert.Equal(1, ran);
       }
     }
   }

@@ -13,6 +13,7 @@ using System.ComponentModel.Design;
 using System.Data;
 using System.Data.Common;
 using System.Reflection;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace Devart.Common.Design
@@ -210,6 +211,54 @@ namespace Devart.Common.Design
       }
     }
 
+    /// <summary>
+    /// Sets the command's connection to one the user picks from the owner's wizard connections
+    /// (when the owner is an IDswConnectionsProvider) or from the design surface; with always
+    /// false a command that has a connection keeps it.
+    /// </summary>
+    public static bool PickConnection(IDbCommand command, bool always, Form owner)
+    {
+      if (command == null)
+        return false;
+      if (!always && command.Connection != null)
+        return true;
+      ArrayList choices = new ArrayList();
+      DataSetWizard.IDswConnectionsProvider provider = owner as DataSetWizard.IDswConnectionsProvider;
+      if (provider != null)
+        foreach (DesignConnection c in provider.GetConnections())
+          if (c.ConnectionComponent != null)
+            choices.Add(c.ConnectionComponent);
+      ComponentEditorForm editor = owner as ComponentEditorForm;
+      if (choices.Count == 0 && editor != null && editor.DesignerHost != null)
+        foreach (IComponent component in editor.DesignerHost.Container.Components)
+          if (component is IDbConnection)
+            choices.Add(component);
+      if (choices.Count == 0)
+        return false;
+      using (Form form = new Form()) {
+        form.Text = "Select Connection";
+        form.ClientSize = new Size(300, 200);
+        form.StartPosition = FormStartPosition.CenterParent;
+        ListBox list = new ListBox();
+        list.Dock = DockStyle.Fill;
+        foreach (IComponent c in choices)
+          list.Items.Add(c.Site != null ? c.Site.Name : c.ToString());
+        list.SelectedIndex = 0;
+        list.DoubleClick += delegate { form.DialogResult = DialogResult.OK; };
+        Button ok = new Button();
+        ok.Text = "OK";
+        ok.Dock = DockStyle.Bottom;
+        ok.DialogResult = DialogResult.OK;
+        form.Controls.Add(list);
+        form.Controls.Add(ok);
+        form.AcceptButton = ok;
+        if (choices.Count > 1 && form.ShowDialog(owner) != DialogResult.OK)
+          return false;
+        command.Connection = (IDbConnection)choices[list.SelectedIndex];
+      }
+      return true;
+    }
+
     protected void OnGenerateDataSet(object sender, EventArgs e)
     {
       OnDataSetWizard(sender, e);
@@ -221,6 +270,10 @@ namespace Devart.Common.Design
     protected void OnDataSetWizard(object sender, EventArgs e)
     {
       Type serviceType = Type.GetType(DswHelperServiceFullName, false);
+      // The name may carry the assembly's file name rather than its name; then the designer's
+      // own assembly is asked for the type.
+      if (serviceType == null)
+        serviceType = GetType().Assembly.GetType(DswHelperServiceFullName.Split(',')[0].Trim(), false);
       if (serviceType == null)
         throw new TypeLoadException("DataSet Wizard is not available.");
       object service = Activator.CreateInstance(serviceType, true);

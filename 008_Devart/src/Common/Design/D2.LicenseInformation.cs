@@ -1272,7 +1272,7 @@ namespace Devart.Common.Design
       // Help is shown only when a non-empty URL exists and the IDE's Help object is available.
       if (GetHelpUrl() != null && GetHelpUrl() != String.Empty && this.dte != null)
       {
-        Microsoft.VisualStudio.Help.Interop.IHelp help = ((_DTE)dte).GetObject("Help") as Microsoft.VisualStudio.Help.Interop.IHelp;
+        Microsoft.VisualStudio.VSHelp.Help help = ((_DTE)dte).GetObject("Help") as Microsoft.VisualStudio.VSHelp.Help;
         if (help != null)
           help.DisplayTopicFromURL(GetHelpUrl());
       }

@@ -148,6 +148,7 @@ namespace Devart.Common.Design
   public abstract class DataAdapterEditorForm : ComponentEditorForm
   {
     protected IDbDataAdapter localDataAdapter;
+    private IIdeProject project;
     protected object commandBuilder;
     protected CommandTextFrame selectCommandTextFrame;
     protected ParametersFrame selectParametersFrame;
@@ -237,6 +238,22 @@ namespace Devart.Common.Design
 
     protected abstract IDbDataAdapter CreateDataAdapter();
 
+    /// <summary>
+    /// Lets the user choose the select command's connection; true when one was set.
+    /// </summary>
+    protected virtual bool PickConnection()
+    {
+      return DataAdapterDesigner.PickConnection(localDataAdapter.SelectCommand, true, this);
+    }
+
+    /// <summary>
+    /// Removes the tab that generates the insert, update and delete commands.
+    /// </summary>
+    protected void HideUpdateTabs()
+    {
+      tabControl.TabPages.Remove(tpGenerator);
+    }
+
     protected abstract IDbCommand CreateCommandComponent(string commandNameSuffix);
 
     protected abstract CommandEditorForm CreateCommandEditorForm();
@@ -299,6 +316,15 @@ namespace Devart.Common.Design
     public IDbDataAdapter LocalDataAdapter
     {
       get { return localDataAdapter; }
+    }
+
+    /// <summary>
+    /// The IDE project the form was opened for, when there is one.
+    /// </summary>
+    public IIdeProject Project
+    {
+      get { return project; }
+      set { project = value; }
     }
 
     /// <summary>
@@ -453,9 +479,27 @@ namespace Devart.Common.Design
 
     private void btPreview_Click(object sender, EventArgs e)
     {
+      Preview();
+    }
+
+    /// <summary>
+    /// Shows the rows of the local adapter's select command.
+    /// </summary>
+    protected virtual void Preview()
+    {
+      PreviewDataAdapter(null);
+    }
+
+    /// <summary>
+    /// Shows the select command's rows; with no connection set the user picks one first.
+    /// </summary>
+    protected void PreviewDataAdapter(IIdeProject project)
+    {
       try {
         selectCommandTextFrame.GetFromControls();
         selectParametersFrame.GetFromControls();
+        if (localDataAdapter.SelectCommand.Connection == null && !PickConnection())
+          return;
         IDbConnection connection = localDataAdapter.SelectCommand.Connection;
         if (connection == null)
           throw new InvalidOperationException("Connection property has not been initialized");

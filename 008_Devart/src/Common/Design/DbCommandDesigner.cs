@@ -9,6 +9,7 @@ namespace Devart.Common.Design
   using System.Windows.Forms;
   using System.Data.Common;
   using System.Collections.Generic;
+  using Devart.Data;  
   using H = System.Windows.Forms.DialogResult;
   using O = System.EventArgs;
   using R = System.ComponentModel.PropertyDescriptor;

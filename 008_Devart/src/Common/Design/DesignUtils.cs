@@ -123,6 +123,21 @@ namespace Devart.Common.Design
       return name + i.ToString();
     }
 
+    /// <summary>
+    /// The base of a component's design-time name: its class name with the leading capitals
+    /// lowered as the IDE does, e.g. DB2Command gives db2Command and DataSet gives dataSet.
+    /// </summary>
+    public static string GenerateName(object component)
+    {
+      char[] name = component.GetType().Name.ToCharArray();
+      for (int i = 0; i < name.Length && (char.IsUpper(name[i]) || char.IsDigit(name[i])); i++) {
+        if (i > 0 && char.IsUpper(name[i]) && i + 1 < name.Length && char.IsLower(name[i + 1]))
+          break;
+        name[i] = char.ToLowerInvariant(name[i]);
+      }
+      return new string(name);
+    }
+
     public static string GenerateName(IDesignerHost host, string baseName)
     {
       return GetUniqueSiteName(host, SanitizeSiteName(baseName), false);
@@ -147,11 +162,24 @@ namespace Devart.Common.Design
     {
       return type.Assembly.GetManifestResourceStream(type, name);
     }
+
+    /// <summary>
+    /// A resource of this assembly, named after the assembly plus the given name.
+    /// </summary>
+    public static Stream GetResourceStream(string name)
+    {
+      System.Reflection.Assembly assembly = typeof(DesignUtils).Assembly;
+      return assembly.GetManifestResourceStream(assembly.GetName().Name + "." + name);
+    }
   }
 
   public interface IIdeProject
   {
     string Name { get; }
+    /// <summary>
+    /// The folder of the project file.
+    /// </summary>
+    string Path { get; }
     object GetService(Type serviceType);
   }
 
@@ -217,6 +245,64 @@ namespace Devart.Common.Design
       public string Name
       {
         get { return project.Name; }
+      }
+
+      public string Path
+      {
+        get { return System.IO.Path.GetDirectoryName(project.FullName); }
+      }
+
+      public object GetService(Type serviceType)
+      {
+        return serviceType.IsInstanceOfType(project) ? project : null;
+      }
+    }
+  }
+
+  /// <summary>
+  /// The project of the IDE's active document.
+  /// </summary>
+  public static class VsIdeProject
+  {
+    /// <summary>
+    /// Gives the project and the file of the active document; designer is the document's designer
+    /// host when the IDE hands one out, and all three are null with no active document.
+    /// </summary>
+    public static void GetCurrentProject(EnvDTE._DTE dte, out IDesignerHost designer, out IIdeProject project, out string fileName)
+    {
+      designer = null;
+      project = null;
+      fileName = null;
+      EnvDTE.Document document = dte == null ? null : dte.ActiveDocument;
+      if (document == null)
+        return;
+      fileName = document.FullName;
+      EnvDTE.ProjectItem item = document.ProjectItem;
+      if (item != null && item.ContainingProject != null)
+        project = new DteProjectRef(item.ContainingProject);
+      EnvDTE.Window window = document.ActiveWindow;
+      IServiceProvider services = window == null ? null : window.Object as IServiceProvider;
+      if (services != null)
+        designer = services.GetService(typeof(IDesignerHost)) as IDesignerHost;
+    }
+
+    private sealed class DteProjectRef : IIdeProject
+    {
+      private readonly EnvDTE.Project project;
+
+      public DteProjectRef(EnvDTE.Project project)
+      {
+        this.project = project;
+      }
+
+      public string Name
+      {
+        get { return project.Name; }
+      }
+
+      public string Path
+      {
+        get { return System.IO.Path.GetDirectoryName(project.FullName); }
       }
 
       public object GetService(Type serviceType)

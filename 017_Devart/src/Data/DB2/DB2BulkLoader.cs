@@ -411,7 +411,7 @@ namespace Devart.Data.DB2
     /// </summary>
     public new DB2ColumnCollection GetColumns()
     {
-      return Columns;
+      return (DB2ColumnCollection)(object)base.GetColumns();
     }
 
     /// <include file='doc/DB2Loader.xml' path='docs/item[@name="DB2Loader_ShouldSerializeColumns"]/*' />

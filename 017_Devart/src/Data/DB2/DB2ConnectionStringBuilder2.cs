@@ -546,7 +546,8 @@ namespace Devart.Data.DB2
         }
         /// <summary>
         /// The setters below change the field and the text under the canonical keyword, as
-        /// SetDatabase does.
+        /// SetDatabase does; the getters other than Database read the text, so they follow a
+        /// ConnectionString assigned after construction.
         /// </summary>
         public string Database
         {
@@ -555,22 +556,22 @@ namespace Devart.Data.DB2
         }
         public string Server
         {
-            get { return this.GetServer(); }
+            get { return this.b("Server", ""); }
             set { this.server = value; this.d("Server", value); }
         }
         public string UserID
         {
-            get { return this.GetUserId(); }
+            get { return this.b("User ID", ""); }
             set { this.userId = value; this.d("User ID", value); }
         }
         public string Password
         {
-            get { return this.GetPassword(); }
+            get { return this.b("Password", ""); }
             set { this.password = value; this.d("Password", value); }
         }
         public bool PersistSecurityInfo
         {
-            get { return this.GetPersistSecurityInfo(); }
+            get { return this.a("Persist Security Info", false); }
             set { this.persistSecurityInfo = value; this.d("Persist Security Info", value ? "true" : "false"); }
         }
         /// <summary>

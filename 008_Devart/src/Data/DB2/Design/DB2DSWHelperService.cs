@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.Common;
 using System.ComponentModel;
 using Devart.Common;
 using Devart.Common.Design;

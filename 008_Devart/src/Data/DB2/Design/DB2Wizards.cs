@@ -5,7 +5,6 @@ using EnvDTE;
 using Devart.Common.Design;
 using Devart.Data.DB2.Design;
 using Devart.Data.DB2.Wizards;
-using Devart.Data.Design;
 using Devart.Common;
 
 namespace Devart.Data.DB2.Design

@@ -1,0 +1,174 @@
+/*
+ * Test helpers that do the IDE's part: Modal runs code that opens a modal window and drives the
+ * window from a timer tick (a watchdog closes whatever is still open and reports the texts it
+ * shows); Find looks up a control by name or text; Fake makes EnvDTE objects (interfaces) whose
+ * members answer from a table of values or delegates.
+ */
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Windows.Forms;
+using System.Windows.Forms.Design;
+
+namespace Devart.Data.DB2.Design.Tests
+{
+  internal static class Ui
+  {
+    /// <summary>
+    /// Calls open (which shows a modal window) and, once the window is up, drive(window). Fails
+    /// when drive throws or the window is still open after 20 seconds.
+    /// </summary>
+    public static void Modal(Action open, Action<Form> drive)
+    {
+      Exception failure = null;
+      string leftOpen = null;
+      HashSet<Form> before = new HashSet<Form>(Application.OpenForms.Cast<Form>());
+      Timer driver = new Timer { Interval = 300 };
+      Timer watchdog = new Timer { Interval = 20000 };
+      driver.Tick += delegate {
+        // The licence notice of the connection designer opens on a thread of its own; only this
+        // thread's windows are driven.
+        Form window = Application.OpenForms.Cast<Form>().LastOrDefault(f => !before.Contains(f) && !f.InvokeRequired);
+        if (window == null)
+          return;
+        driver.Stop();
+        try { drive(window); }
+        catch (Exception ex) { failure = ex; }
+        finally { if (!window.IsDisposed && window.Visible) window.Close(); }
+      };
+      watchdog.Tick += delegate {
+        watchdog.Stop();
+        System.Console.WriteLine("WATCHDOG " + string.Join(" | ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + ":" + f.Text + ":" + f.InvokeRequired)));
+        List<Form> open = Application.OpenForms.Cast<Form>().Where(f => !before.Contains(f) && !f.InvokeRequired).Reverse().ToList();
+        leftOpen = string.Join(" | ", open.Select(f => f.Text + ": " + string.Join(" ", All(f).OfType<Label>().Select(l => l.Text))));
+        foreach (Form f in open)
+          f.Close();
+      };
+      driver.Start();
+      watchdog.Start();
+      try { open(); }
+      finally { driver.Stop(); watchdog.Stop(); driver.Dispose(); watchdog.Dispose(); }
+      if (leftOpen != null)
+        throw new Exception("Window left open: " + leftOpen, failure);
+      if (failure != null)
+        throw new Exception(failure.Message, failure);
+    }
+
+    public static IEnumerable<Control> All(Control parent)
+    {
+      foreach (Control c in parent.Controls) {
+        yield return c;
+        foreach (Control inner in All(c))
+          yield return inner;
+      }
+    }
+
+    public static T Find<T>(Control parent, string nameOrText) where T : Control
+    {
+      return All(parent).OfType<T>().First(c => c.Visible && (c.Name == nameOrText || c.Text == nameOrText));
+    }
+
+    public static void Click(Form window, string text)
+    {
+      Find<Button>(window, text).PerformClick();
+    }
+  }
+
+  /// <summary>
+  /// A design surface as the IDE gives one: a root component with a root designer (Mono's
+  /// designer of a plain Component root is not implemented) and the IDE's UI service.
+  /// </summary>
+  public class TestSurface : DesignSurface
+  {
+    public TestSurface()
+    {
+      ServiceContainer.AddService(typeof(IUIService), Fake.Of<IUIService>());
+    }
+
+    public IDesignerHost Load()
+    {
+      BeginLoad(typeof(TestRoot));
+      return (IDesignerHost)GetService(typeof(IDesignerHost));
+    }
+  }
+
+  [Designer(typeof(TestRootDesigner), typeof(IRootDesigner))]
+  public class TestRoot : Component
+  {
+  }
+
+  public class TestRootDesigner : ComponentDesigner, IRootDesigner
+  {
+    public ViewTechnology[] SupportedTechnologies
+    {
+      get { return new[] { ViewTechnology.Default }; }
+    }
+
+    public object GetView(ViewTechnology technology)
+    {
+      return null;
+    }
+  }
+
+  /// <summary>
+  /// An interface whose property gets and methods answer from a table: a value is returned as
+  /// it is, a delegate is called with the call's arguments; anything else gives the default.
+  /// </summary>
+  internal class Fake : RealProxy
+  {
+    private readonly Dictionary<string, object> members;
+
+    private Fake(Type type, Dictionary<string, object> members) : base(type)
+    {
+      this.members = members;
+    }
+
+    public static T Of<T>(params object[] namesAndValues)
+    {
+      Dictionary<string, object> members = new Dictionary<string, object>();
+      for (int i = 0; i < namesAndValues.Length; i += 2)
+        members[(string)namesAndValues[i]] = namesAndValues[i + 1];
+      return (T)new Fake(typeof(T), members).GetTransparentProxy();
+    }
+
+    /// <summary>A 1-based EnvDTE-style collection: Count, Item(i) and enumeration.</summary>
+    public static T Collection<T>(IList items, params object[] more)
+    {
+      List<object> members = new List<object> {
+        "Count", (Func<int>)(() => items.Count),
+        "Item", (Func<object, object>)(index => index is int ? items[(int)index - 1] : items.Cast<object>().First(x => Name(x) == (string)index)),
+        "GetEnumerator", (Func<IEnumerator>)(() => items.GetEnumerator())
+      };
+      members.AddRange(more);
+      return Of<T>(members.ToArray());
+    }
+
+    private static string Name(object item)
+    {
+      PropertyInfo property = item.GetType().GetProperty("Name");
+      return property == null ? null : property.GetValue(item, null) as string;
+    }
+
+    public override IMessage Invoke(IMessage message)
+    {
+      IMethodCallMessage call = (IMethodCallMessage)message;
+      MethodInfo method = (MethodInfo)call.MethodBase;
+      string name = method.Name.StartsWith("get_") ? method.Name.Substring(4) : method.Name;
+      object result;
+      if (members.TryGetValue(name, out result)) {
+        Delegate function = result as Delegate;
+        if (function != null)
+          result = function.DynamicInvoke(function.Method.GetParameters().Length == 0 ? new object[0] : call.Args);
+      }
+      else if (method.ReturnType.IsValueType && method.ReturnType != typeof(void))
+        result = Activator.CreateInstance(method.ReturnType);
+      return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+    }
+  }
+}
