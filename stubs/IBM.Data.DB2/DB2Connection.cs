@@ -337,8 +337,10 @@ namespace IBM.Data.DB2
     }
 
     /// <summary>
-    /// Npgsql's schema collections; Schemas is Npgsql's Schemata with a TABLE_SCHEMA column; DataTypes gains the driver's columns (SQL_TYPE_NAME,
-    /// PROVIDER_TYPE, FRAMEWORK_TYPE, COLUMN_SIZE, CREATE_PARAMS) derived from Npgsql's rows.
+    /// The driver's collections (SchemaCollections) from the SYSCAT views; DataSourceInformation, DataTypes and
+    /// ReservedWords are Npgsql's, and DataTypes gains the driver's columns (SQL_TYPE_NAME, PROVIDER_TYPE,
+    /// FRAMEWORK_TYPE, COLUMN_SIZE, CREATE_PARAMS) derived from Npgsql's rows. An unknown collection throws
+    /// ArgumentException.
     /// </summary>
     public override DataTable GetSchema(string collectionName, string[] restrictionValues)
     {
@@ -346,15 +348,9 @@ namespace IBM.Data.DB2
       DataTable table;
       try
       {
-        // The driver's Schemas collection is Npgsql's Schemata.
-        bool schemas = string.Equals(collectionName, "Schemas", StringComparison.OrdinalIgnoreCase);
-        table = inner.GetSchema(schemas ? "Schemata" : collectionName, restrictionValues);
-        if (schemas)
-        {
-          table.Columns.Add("TABLE_SCHEMA", typeof(string));
-          foreach (DataRow row in table.Rows)
-            row["TABLE_SCHEMA"] = row["schema_name"];
-        }
+        if (!SchemaCollections.IsNative(collectionName))
+          return SchemaCollections.Get(inner, collectionName, restrictionValues);
+        table = inner.GetSchema(collectionName, restrictionValues);
       }
       catch (Exception e)
       {
@@ -362,15 +358,6 @@ namespace IBM.Data.DB2
         if (c == e)
           throw;
         throw c;
-      }
-      if (string.Equals(collectionName, "Columns", StringComparison.OrdinalIgnoreCase))
-      {
-        table.Columns.Add("DATA_TYPE_NAME", typeof(string));
-        foreach (DataRow row in table.Rows)
-        {
-          string pgName = Convert.ToString(row["data_type"], CultureInfo.InvariantCulture);
-          row["DATA_TYPE_NAME"] = TypeMap.DB2Name(TypeMap.FromPgName(pgName), pgName);
-        }
       }
       if (string.Equals(collectionName, "DataTypes", StringComparison.OrdinalIgnoreCase))
       {

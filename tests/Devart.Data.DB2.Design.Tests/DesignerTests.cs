@@ -44,10 +44,9 @@ namespace Devart.Data.DB2.Design.Tests
         DB2Command command = (DB2Command)host.CreateComponent(typeof(DB2Command), "db2Command1");
         command.CommandText = "SELECT 1 FROM SYSIBM.SYSDUMMY1";
 
-        DesignerSerializationManager manager = new DesignerSerializationManager(host);
+        DesignerSerializationManager manager = surface.CreateSerializationManager();
         CodeStatementCollection code;
         using (manager.CreateSession()) {
-          System.Console.WriteLine("SER " + ((IDesignerSerializationManager)manager).GetSerializer(typeof(Component), typeof(CodeDomSerializer)) + " " + TypeDescriptor.GetAttributes(typeof(Component)).OfType<DesignerSerializerAttribute>().Select(a => a.SerializerTypeName + "|" + a.SerializerBaseTypeName).FirstOrDefault());
           CodeDomSerializer serializer = (CodeDomSerializer)((IDesignerSerializationManager)manager).GetSerializer(typeof(DB2Command), typeof(CodeDomSerializer));
           Assert.IsType<DB2CommandSerializer>(serializer);
           code = (CodeStatementCollection)serializer.Serialize(manager, command);

@@ -9,6 +9,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.Design;
+using System.ComponentModel.Design.Serialization;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
@@ -89,6 +90,27 @@ namespace Devart.Data.DB2.Design.Tests
     public TestSurface()
     {
       ServiceContainer.AddService(typeof(IUIService), Fake.Of<IUIService>());
+    }
+
+    /// <summary>
+    /// A serialization manager that also knows the framework's serializer of plain components,
+    /// which Mono's Component does not name through an attribute.
+    /// </summary>
+    public DesignerSerializationManager CreateSerializationManager()
+    {
+      DesignerSerializationManager manager = new DesignerSerializationManager(this);
+      ((IDesignerSerializationManager)manager).AddSerializationProvider(new ComponentSerializerProvider());
+      return manager;
+    }
+
+    private class ComponentSerializerProvider : IDesignerSerializationProvider
+    {
+      public object GetSerializer(IDesignerSerializationManager manager, object currentSerializer, Type objectType, Type serializerType)
+      {
+        if (objectType != typeof(Component) || serializerType != typeof(CodeDomSerializer) || currentSerializer != null)
+          return currentSerializer;
+        return Activator.CreateInstance(typeof(CodeDomSerializer).Assembly.GetType("System.ComponentModel.Design.Serialization.ComponentCodeDomSerializer"), true);
+      }
     }
 
     public IDesignerHost Load()

@@ -36,5 +36,20 @@ namespace Devart.Data.DB2
     {
       return GetValue(GetOrdinal(name));
     }
+
+    public string GetString(string name)
+    {
+      return GetString(GetOrdinal(name));
+    }
+
+    public int GetInt32(string name)
+    {
+      return GetInt32(GetOrdinal(name));
+    }
+
+    public bool IsDBNull(string name)
+    {
+      return IsDBNull(GetOrdinal(name));
+    }
   }
 }
