@@ -21,7 +21,7 @@ namespace Devart.Common.Web.Providers
       this.connectionString = connectionString;
       stringBuilder = providerFactory.CreateConnectionStringBuilder() ?? new KeywordsBuilder();
       stringBuilder.ConnectionString = connectionString;
-      commands = new DbProviderCommands(providerFactory, GetParameterPlaceHolder, FormatParameterName, ApplyParameterInfo, ReadField);
+      commands = new DbProviderCommands(providerFactory.CreateConnection, GetParameterPlaceHolder, FormatParameterName, ApplyParameterInfo, ReadField);
     }
 
     /// <summary>

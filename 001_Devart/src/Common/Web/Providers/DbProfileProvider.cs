@@ -22,6 +22,7 @@ namespace Devart.Common.Web.Providers
   {
     private readonly string defaultName;
     private readonly string defaultDescription;
+    private readonly DbProviderFactory factory;
     private readonly DbProviderCommands commands;
     private DbUsersProvider usersProvider;
     private string connectionString;
@@ -31,7 +32,17 @@ namespace Devart.Common.Web.Providers
     {
       defaultName = name;
       defaultDescription = description;
-      commands = new DbProviderCommands(factory, GetParameterPlaceHolder, FormatParameterName, ApplyParameterInfo, ReadField);
+      this.factory = factory;
+      commands = new DbProviderCommands(CreateConnection, GetParameterPlaceHolder, FormatParameterName, ApplyParameterInfo, ReadField);
+    }
+
+    /// <summary>
+    /// Creates the connections the provider opens: a connection of the factory given to the
+    /// constructor.
+    /// </summary>
+    protected virtual DbConnection CreateConnection()
+    {
+      return factory.CreateConnection();
     }
 
     public abstract DbUsersProvider GetUsersProvider();

@@ -31,16 +31,16 @@ namespace Devart.Common.Web.Providers
 
   internal sealed class DbProviderCommands
   {
-    private readonly DbProviderFactory factory;
+    private readonly Func<DbConnection> createConnection;
     private readonly Func<string> getPlaceHolder;
     private readonly Func<string, string> formatParameterName;
     private readonly ApplyParameterInfoHandler applyParameterInfo;
     private readonly ReadFieldHandler readField;
 
-    public DbProviderCommands(DbProviderFactory factory, Func<string> getPlaceHolder, Func<string, string> formatParameterName,
+    public DbProviderCommands(Func<DbConnection> createConnection, Func<string> getPlaceHolder, Func<string, string> formatParameterName,
       ApplyParameterInfoHandler applyParameterInfo, ReadFieldHandler readField)
     {
-      this.factory = factory;
+      this.createConnection = createConnection;
       this.getPlaceHolder = getPlaceHolder;
       this.formatParameterName = formatParameterName;
       this.applyParameterInfo = applyParameterInfo;
@@ -53,11 +53,11 @@ namespace Devart.Common.Web.Providers
     }
 
     /// <summary>
-    /// Opens a new connection from the factory; the caller closes it.
+    /// Opens a new connection from the provider's CreateConnection; the caller closes it.
     /// </summary>
     public DbConnection OpenConnection(string connectionString)
     {
-      DbConnection connection = factory.CreateConnection();
+      DbConnection connection = createConnection();
       connection.ConnectionString = connectionString;
       connection.Open();
       return connection;

@@ -20,7 +20,7 @@ namespace Devart.Common.Web.Providers
     {
       this.owner = owner;
       this.applicationName = applicationName;
-      Commands = new DbProviderCommands(provider, GetParameterPlaceHolder, FormatParameterName, ApplyParameterInfo, ReadField);
+      Commands = new DbProviderCommands(provider.CreateConnection, GetParameterPlaceHolder, FormatParameterName, ApplyParameterInfo, ReadField);
     }
 
     public ProviderBase Owner
