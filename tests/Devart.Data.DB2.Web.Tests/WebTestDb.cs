@@ -29,13 +29,11 @@ namespace Devart.Data.DB2.Web.Tests
     private static bool ready;
 
     /// <summary>
-    /// Opens a connection for the tests' own statements.
+    /// Opens a connection for the tests' own statements, behind the licence check.
     /// </summary>
     public static DB2Connection OpenConnection()
     {
-      DB2Connection connection = new DB2Connection(ConnectionString);
-      connection.Open();
-      return connection;
+      return Devart.Data.DB2.Tests.TestDb.Open(ConnectionString);
     }
 
     public static void EnsureReady()

@@ -46,6 +46,12 @@ namespace Devart.Common
     {
       return Split(value, separators);
     }
+
+    public static void CheckArgumentNull(object value, string name)
+    {
+      if (value == null)
+        throw new ArgumentNullException(name);
+    }
   }
 
   /// <summary>

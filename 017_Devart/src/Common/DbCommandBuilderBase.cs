@@ -31,6 +31,11 @@ namespace Devart.Common
   /// <summary>
   /// Base class of the provider's command builders.
   /// </summary>
+  public enum RefreshRowMode
+  {
+    None
+  }
+
   public abstract class DbCommandBuilderBase : DbCommandBuilder
   {
     private bool useOutputClause;
@@ -120,6 +125,21 @@ namespace Devart.Common
     {
       return !string.IsNullOrEmpty(QuotePrefix) && !string.IsNullOrEmpty(QuoteSuffix);
     }
+
+    /// <summary>
+    /// Whether generated commands quote identifiers: true sets double quotes as the identifier
+    /// quotes, false clears them.
+    /// </summary>
+    public bool Quoted
+    {
+      get { return ShouldQuoteIdentifier(); }
+      set { SetQuotedIdentifierChars(value ? "\"\"" : null); }
+    }
+
+    /// <summary>
+    /// Which rows the generated commands read back after they run.
+    /// </summary>
+    public RefreshRowMode RefreshMode { get; set; }
 
     public virtual string GetQuotedIdentifierChars()
     {

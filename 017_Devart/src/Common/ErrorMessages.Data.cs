@@ -24,6 +24,7 @@ namespace Devart.Common
       { "DB2Loader_BufferSizeNotSupported", "BufferSize is not supported." },
       { "DB2Loader_CanNotChangeLoaderProperyOpened", "The property cannot change while the loader is open." },
       { "Schema_UndefinedCollection", "The requested collection ({0}) is not defined." },
+      { "ConvertFailed", "A value of type {0} cannot be converted to {1}." },
       { "Schema_TooManyRestrictions", "More restrictions were given than the collection {0} takes ({1})." },
     };
 
@@ -60,6 +61,11 @@ namespace Devart.Common
     public static string GetString(string key)
     {
       return ErrorMessages.GetString(key);
+    }
+
+    public static string GetString(string key, params object[] args)
+    {
+      return string.Format(System.Globalization.CultureInfo.CurrentCulture, ErrorMessages.GetString(key), args);
     }
   }
 }

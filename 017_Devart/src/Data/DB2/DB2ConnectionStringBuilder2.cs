@@ -660,6 +660,11 @@ namespace Devart.Data.DB2
         {
             return this.currentSchema;
         }
+        public string CurrentSchema
+        {
+            get { return this.b("Current Schema", ""); }
+            set { this.currentSchema = value; this.d("Current Schema", value); }
+        }
         public string GetAuthentication()
         {
             return this.authentication;

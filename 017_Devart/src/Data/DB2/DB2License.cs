@@ -15,5 +15,10 @@ namespace Devart.Data.DB2
     {
       return LicenseChecker.GetInstance();
     }
+
+    internal static LicenseChecker GetLicense()
+    {
+      return GetInstance();
+    }
   }
 }

@@ -62,6 +62,16 @@ namespace Devart.Data.DB2
     {
       return new DB2DataAdapter();
     }
+
+    public override bool CanCreateDataSourceEnumerator
+    {
+      get { return true; }
+    }
+
+    public override DbDataSourceEnumerator CreateDataSourceEnumerator()
+    {
+      return Db2DataSourceEnumerator.Instance;
+    }
   }
 
   internal static class DB2Provider
