@@ -7,9 +7,9 @@ namespace Devart.Data.DB2.Web.Tests
 {
   public class MembershipTests
   {
-    private static DB2MembershipProvider Create(string format)
+    private static TestMembershipProvider Create(string format)
     {
-      DB2MembershipProvider provider = new DB2MembershipProvider();
+      TestMembershipProvider provider = new TestMembershipProvider();
       provider.Initialize("db2", WebTestDb.Config("passwordFormat", format, "enablePasswordRetrieval", (format != "Hashed").ToString(),
         "maxInvalidPasswordAttempts", "2", "minRequiredPasswordLength", "6", "minRequiredNonalphanumericCharacters", "1"));
       return provider;
@@ -18,7 +18,7 @@ namespace Devart.Data.DB2.Web.Tests
     [Fact]
     public void UsersAreCreatedFoundChangedLockedPagedAndDeleted()
     {
-      DB2MembershipProvider p = Create("Clear");
+      TestMembershipProvider p = Create("Clear");
       MembershipCreateStatus status;
       p.CreateUser("alice", "secret#1", "alice@example.org", "pet?", "cat", true, null, out status);
       Assert.Equal(MembershipCreateStatus.Success, status);
@@ -62,7 +62,7 @@ namespace Devart.Data.DB2.Web.Tests
     [InlineData("Hashed")]
     public void PasswordFormatsValidateAndReset(string format)
     {
-      DB2MembershipProvider p = Create(format);
+      TestMembershipProvider p = Create(format);
       MembershipCreateStatus status;
       p.CreateUser("erin", "secret#1", "erin@example.org", "q", "answer", true, null, out status);
       Assert.Equal(MembershipCreateStatus.Success, status);
@@ -77,10 +77,10 @@ namespace Devart.Data.DB2.Web.Tests
     [Fact]
     public void InvalidConfigurationIsRejected()
     {
-      Assert.Throws<ProviderException>(() => new DB2MembershipProvider().Initialize("db2",
+      Assert.Throws<ProviderException>(() => new TestMembershipProvider().Initialize("db2",
         WebTestDb.Config("passwordFormat", "Hashed", "enablePasswordRetrieval", "true")));
-      Assert.Throws<ProviderException>(() => new DB2MembershipProvider().Initialize("db2", WebTestDb.Config("passwordFormats", "Clear")));
-      Assert.Throws<ProviderException>(() => new DB2RoleProvider().Initialize("db2", WebTestDb.Config("connectionStringName", "NoSuchName")));
+      Assert.Throws<ProviderException>(() => new TestMembershipProvider().Initialize("db2", WebTestDb.Config("passwordFormats", "Clear")));
+      Assert.Throws<ProviderException>(() => new TestRoleProvider().Initialize("db2", WebTestDb.Config("connectionStringName", "NoSuchName")));
     }
 
     private static string[] Names(MembershipUserCollection users)
@@ -97,7 +97,7 @@ namespace Devart.Data.DB2.Web.Tests
     [Fact]
     public void UsersAreAddedToRolesFoundAndRemoved()
     {
-      DB2RoleProvider p = new DB2RoleProvider();
+      TestRoleProvider p = new TestRoleProvider();
       p.Initialize("db2roles", WebTestDb.Config());
       p.CreateRole("Admins");
       p.CreateRole("Editors");

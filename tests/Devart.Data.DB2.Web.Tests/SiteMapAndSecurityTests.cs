@@ -32,7 +32,7 @@ namespace Devart.Data.DB2.Web.Tests
         Insert(connection, app, 1, "Home", "/default.aspx", null, null);
         Insert(connection, app, 2, "About", "/about.aspx", "Admins; Editors", 1);
       }
-      DB2SiteMapProvider p = new DB2SiteMapProvider();
+      TestSiteMapProvider p = new TestSiteMapProvider();
       p.Initialize("db2sitemap", config);
       // Mono's SiteMapProvider checks node access against the current request, as a host has one.
       HttpContext.Current = new HttpContext(new HttpRequest("default.aspx", "http://localhost/default.aspx", ""), new HttpResponse(new System.IO.StringWriter()));
@@ -70,16 +70,19 @@ namespace Devart.Data.DB2.Web.Tests
         foreach (string table in new[] { "webpages_UsersInRoles", "webpages_Roles", "webpages_OAuthMembership", "webpages_Membership", "WebUsers" })
           WebTestDb.TryExecute(connection, "DROP TABLE " + table);
 
-      DB2ExtendedMembershipProvider m = new DB2ExtendedMembershipProvider();
+      TestExtendedMembershipProvider m = new TestExtendedMembershipProvider();
       m.Initialize("db2ext", WebTestDb.Config());
-      DB2ExtendedRoleProvider r = new DB2ExtendedRoleProvider();
+      TestExtendedRoleProvider r = new TestExtendedRoleProvider();
       r.Initialize("db2extroles", WebTestDb.Config());
       Assert.Throws<InvalidOperationException>(() => m.GetUserId("fay"));
 
-      WebSecurity.InitializeMembershipProvider(WebTestDb.ConnectionName, m, "WebUsers", "UserId", "UserName", true);
-      WebSecurity.InitializeRoleProvider(WebTestDb.ConnectionName, r, "WebUsers", "UserId", "UserName", true);
+      // The tables are looked up in Current Schema (else the user id's schema, which the server
+      // here does not have); unqualified tables are created in "public".
+      string connectionString = WebTestDb.ConnectionString + ";Current Schema=public";
+      WebSecurity.InitializeMembershipProvider(connectionString, m, "WebUsers", "UserId", "UserName", true);
+      WebSecurity.InitializeRoleProvider(connectionString, r, "WebUsers", "UserId", "UserName", true);
       Assert.Throws<InvalidOperationException>(() =>
-        WebSecurity.InitializeMembershipProvider(WebTestDb.ConnectionName, m, "WebUsers", "UserId", "UserName", true));
+        WebSecurity.InitializeMembershipProvider(connectionString, m, "WebUsers", "UserId", "UserName", true));
 
       string confirmation = m.CreateUserAndAccount("fay", "pw-1", true, null);
       Assert.False(m.ValidateUser("fay", "pw-1"));
@@ -124,7 +127,7 @@ namespace Devart.Data.DB2.Web.Tests
           WebTestDb.Execute(connection, "INSERT INTO web_items (id, name) VALUES (@p0, @p1)", i, "item" + i);
       }
 
-      DB2DataSource source = new DB2DataSource(WebTestDb.ConnectionString, "SELECT id, name FROM web_items ORDER BY name");
+      DB2DataSource source = new TestDataSource(WebTestDb.ConnectionString, "SELECT id, name FROM web_items ORDER BY name");
       source.DataPagingMode = DataPagingMode.Auto;
       DataSourceSelectArguments arguments = new DataSourceSelectArguments("id DESC");
       arguments.RetrieveTotalRowCount = true;

@@ -17,7 +17,7 @@ namespace Devart.Data.DB2.Web.Tests
     [Fact]
     public void ProfileValuesAreStoredReadAndDeleted()
     {
-      DB2ProfileProvider p = new DB2ProfileProvider();
+      TestProfileProvider p = new TestProfileProvider();
       p.Initialize("db2profile", WebTestDb.Config());
       SettingsPropertyCollection properties = new SettingsPropertyCollection();
       properties.Add(Property("Nick", typeof(string), SettingsSerializeAs.String, ""));
@@ -51,7 +51,7 @@ namespace Devart.Data.DB2.Web.Tests
     [Fact]
     public void SessionsAreStoredLockedReadReleasedAndExpired()
     {
-      DB2SessionStateStore s = new DB2SessionStateStore();
+      TestSessionStateStore s = new TestSessionStateStore();
       s.Initialize("db2session", WebTestDb.Config());
       string id = Guid.NewGuid().ToString("N");
       bool locked;

@@ -10,6 +10,7 @@ using System.IO;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Devart.Data.DB2;
+using Devart.Data.DB2.Tests;
 using Xunit;
 
 // The registered connection string lives in the process-wide configuration, which Mono may load
@@ -33,7 +34,7 @@ namespace Devart.Data.DB2.Web.Tests
     /// </summary>
     public static DB2Connection OpenConnection()
     {
-      return Devart.Data.DB2.Tests.TestDb.Open(ConnectionString);
+      return TestDb.Open(ConnectionString);
     }
 
     public static void EnsureReady()
