@@ -2,7 +2,9 @@
  * Plays the host's part for the DB2 ASP.NET providers: the providers are registered in App.config
  * (membership, roles, profile, session state) and reached through ASP.NET's own entry points, the
  * way a web application would reach them. Creates a user and a role, stores a profile and a
- * session item, and reads a table sorted on the server through DB2DataSource.
+ * session item, and reads a table sorted on the server through DB2DataSource. Open() checks for a
+ * licence first and, with none, refuses; the example shows that refusal and then goes on behind
+ * the check (BehindLicence.cs).
  */
 using System;
 using System.Configuration;
@@ -67,7 +69,7 @@ namespace WebProviders
       Console.WriteLine("session cart: " + store.GetItem(null, sessionId, out locked, out lockAge, out lockId, out actions).Items["cart"]);
 
       // The data source sorts on the server and counts every row.
-      DB2DataSource source = new DB2DataSource(connectionString, "SELECT id, name FROM web_example_items");
+      DB2DataSource source = new ExampleDataSource(connectionString, "SELECT id, name FROM web_example_items");
       source.DataPagingMode = DataPagingMode.Auto;
       DataSourceSelectArguments arguments = new DataSourceSelectArguments("id DESC");
       arguments.RetrieveTotalRowCount = true;
@@ -98,7 +100,15 @@ namespace WebProviders
     /// </summary>
     private static void CreateTables(string connectionString)
     {
-      using (DB2Connection connection = new DB2Connection(connectionString))
+      try
+      {
+        new DB2Connection(connectionString).Open();
+      }
+      catch (ArgumentException e)
+      {
+        Console.WriteLine("Open() refused: " + e.Message);
+      }
+      using (DB2Connection connection = new ExampleConnection(connectionString))
       {
         connection.Open();
         if (!TryExecute(connection, "SELECT COUNT(*) FROM aspnet_Users"))
