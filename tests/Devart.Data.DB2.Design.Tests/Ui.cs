@@ -93,24 +93,15 @@ namespace Devart.Data.DB2.Design.Tests
     }
 
     /// <summary>
-    /// A serialization manager that also knows the framework's serializer of plain components,
-    /// which Mono's Component does not name through an attribute.
+    /// A serialization manager with the framework's CodeDom serializers of components, properties
+    /// and values, which the IDE's CodeDom loader adds and Mono's manager does not find alone.
     /// </summary>
     public DesignerSerializationManager CreateSerializationManager()
     {
       DesignerSerializationManager manager = new DesignerSerializationManager(this);
-      ((IDesignerSerializationManager)manager).AddSerializationProvider(new ComponentSerializerProvider());
+      ((IDesignerSerializationManager)manager).AddSerializationProvider((IDesignerSerializationProvider)Activator.CreateInstance(
+        typeof(CodeDomSerializer).Assembly.GetType("System.ComponentModel.Design.Serialization.CodeDomSerializationProvider"), true));
       return manager;
-    }
-
-    private class ComponentSerializerProvider : IDesignerSerializationProvider
-    {
-      public object GetSerializer(IDesignerSerializationManager manager, object currentSerializer, Type objectType, Type serializerType)
-      {
-        if (objectType != typeof(Component) || serializerType != typeof(CodeDomSerializer) || currentSerializer != null)
-          return currentSerializer;
-        return Activator.CreateInstance(typeof(CodeDomSerializer).Assembly.GetType("System.ComponentModel.Design.Serialization.ComponentCodeDomSerializer"), true);
-      }
     }
 
     public IDesignerHost Load()

@@ -35,38 +35,44 @@ namespace Devart.Data.DB2.Design.Tests
       return surface.Load();
     }
 
-    [Fact(Skip = "Needs the stand-in's Tables collection to take DB2's table types (TABLE, VIEW), '%' and quoted names; with that it passes its checks, but the test run does not end afterwards under Mono (see the report of issue 5).")]
+    [Fact]
     public void DataSetWizardVerbBuildsADataSetFromACheckedTable()
     {
-      // The surface is not disposed: removing the designed DB2DataSet from it does not return
-      // under Mono yet (see the report of issue 5).
       TestSurface surface = new TestSurface();
-      using (DB2Connection connection = TestDb.Open()) {
-        string table = TestDb.CreateTable(connection, "id INTEGER NOT NULL PRIMARY KEY, name VARCHAR(20)");
-        IDesignerHost host = NewHost(surface);
-        host.Container.Add(connection, "db2Connection1");
-        DB2DataAdapter adapter = (DB2DataAdapter)host.CreateComponent(typeof(DB2DataAdapter), "db2DataAdapter1");
-        // The verb is offered inside Visual Studio only; this host stands for it.
-        FieldInfo designOption = typeof(DesignUtils).GetField("designOption", BindingFlags.NonPublic | BindingFlags.Static);
-        designOption.SetValue(null, DesignOption.Basic);
-        DesignerVerb verb = host.GetDesigner(adapter).Verbs.Cast<DesignerVerb>().Single(v => v.Text == "DataSet Wizard...");
+      try {
+        using (DB2Connection connection = TestDb.Open()) {
+          string table = TestDb.CreateTable(connection, "id INTEGER NOT NULL PRIMARY KEY, name VARCHAR(20)");
+          IDesignerHost host = NewHost(surface);
+          host.Container.Add(connection, "db2Connection1");
+          DB2DataAdapter adapter = (DB2DataAdapter)host.CreateComponent(typeof(DB2DataAdapter), "db2DataAdapter1");
+          // The verb is offered inside Visual Studio only; this host stands for it.
+          FieldInfo designOption = typeof(DesignUtils).GetField("designOption", BindingFlags.NonPublic | BindingFlags.Static);
+          designOption.SetValue(null, DesignOption.Basic);
+          DesignerVerb verb = host.GetDesigner(adapter).Verbs.Cast<DesignerVerb>().Single(v => v.Text == "DataSet Wizard...");
 
-        Ui.Modal(() => verb.Invoke(), wizard => {
-          Assert.Equal("db2Connection1", Ui.Find<ComboBox>(wizard, "cbConnection").Text);
-          Ui.Click(wizard, "Next >");
-          TreeView objects = Ui.Find<TreeView>(wizard, "tvObjects");
-          objects.Nodes.Cast<TreeNode>().SelectMany(s => s.Nodes.Cast<TreeNode>()).SelectMany(k => k.Nodes.Cast<TreeNode>())
-            .Single(n => string.Equals(n.Text, table, StringComparison.OrdinalIgnoreCase)).Checked = true;
-          Ui.Click(wizard, "Next >");
-          Ui.Click(wizard, "Finish");
-        });
+          Ui.Modal(() => verb.Invoke(), wizard => {
+            Assert.Equal("db2Connection1", Ui.Find<ComboBox>(wizard, "cbConnection").Text);
+            Ui.Click(wizard, "Next >");
+            TreeView objects = Ui.Find<TreeView>(wizard, "tvObjects");
+            objects.Nodes.Cast<TreeNode>().SelectMany(s => s.Nodes.Cast<TreeNode>()).SelectMany(k => k.Nodes.Cast<TreeNode>())
+              .Single(n => string.Equals(n.Text, table, StringComparison.OrdinalIgnoreCase)).Checked = true;
+            Ui.Click(wizard, "Next >");
+            Ui.Click(wizard, "Finish");
+          });
 
-        designOption.SetValue(null, null);
-        DB2DataSet dataSet = host.Container.Components.OfType<DB2DataSet>().Single();
-        DB2DataTable result = (DB2DataTable)dataSet.Tables[0];
-        Assert.Equal(new[] { "id", "name" }, result.Columns.Cast<DataColumn>().Select(c => c.ColumnName.ToLowerInvariant()));
-        Assert.NotNull(result.InsertCommand);
-        Assert.Same(connection, result.Connection);
+          designOption.SetValue(null, null);
+          DB2DataSet dataSet = host.Container.Components.OfType<DB2DataSet>().Single();
+          DB2DataTable result = (DB2DataTable)dataSet.Tables[0];
+          Assert.Equal(new[] { "id", "name" }, result.Columns.Cast<DataColumn>().Select(c => c.ColumnName.ToLowerInvariant()));
+          Assert.NotNull(result.InsertCommand);
+          Assert.Same(connection, result.Connection);
+        }
+      }
+      finally {
+        // Removing the DB2DataSet disposes its designer, which loads the data table's bitmap from
+        // the core assembly; a core build without that resource reports it in a message box,
+        // which is closed here so the surface is disposed in any case.
+        Ui.Modal(() => surface.Dispose(), box => { });
       }
     }
 

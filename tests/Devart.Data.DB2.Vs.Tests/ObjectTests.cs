@@ -87,11 +87,7 @@ namespace Devart.Data.DB2.Vs.Tests
       connection.ConnectionSupport.Close();
     }
 
-    /// <summary>
-    /// These collections come from the DB2 driver: the IBM.Data.DB2 stand-in does not serve them
-    /// in DB2's form yet (it hands PostgreSQL's collections through).
-    /// </summary>
-    [Fact(Skip = "needs the IBM.Data.DB2 stand-in's DB2 schema collections Tables, Columns, Procedures, ProcedureParameters, PrimaryKeys and ForeignKeys")]
+    [Fact]
     public void EnumeratorListsTheTablesViewsProceduresAndKeysOfASchema()
     {
       DataConnection connection;

@@ -917,6 +917,15 @@ namespace Devart.Data.DB2
     }
 
     /// <summary>
+    /// The connection as the provider's type, which the designers look up by name.
+    /// </summary>
+    public new DB2Connection Connection
+    {
+      get { return (DB2Connection)base.Connection; }
+      set { base.Connection = value; }
+    }
+
+    /// <summary>
     /// Sets the DB2Connection that this DB2Command uses.
     /// </summary>
     public void SetConnection(DB2Connection value)
