@@ -42,7 +42,8 @@ namespace Devart.Data.DB2.Tests
         table = TestDb.CreateTable(connection, "id INTEGER");
       using (new TransactionScope())
       {
-        using (DB2Connection connection = TestDb.Open())
+        // Unpooled, so no other test picks the session up while the scope still holds it.
+        using (DB2Connection connection = TestDb.Open(TestDb.ConnectionString + ";Pooling=false"))
         {
           connection.EnlistTransaction(Transaction.Current);
           TestDb.Execute(connection, "INSERT INTO " + table + " VALUES (1)");
