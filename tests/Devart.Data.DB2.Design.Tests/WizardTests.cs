@@ -28,6 +28,7 @@ using Xunit;
 
 namespace Devart.Data.DB2.Design.Tests
 {
+  [Collection("Modal windows")]
   public class WizardTests
   {
     private static IDesignerHost NewHost(TestSurface surface)

@@ -1,0 +1,124 @@
+/*
+ * The component jobs run through their designers' verbs on a DesignSurface: the connection's
+ * Connect verb and its connect form, the loader's column creation, and a designed connection and
+ * data table written to CodeDom code that compiles back to the same settings. The connection component opens behind the licence check (TestDb).
+ */
+using System.CodeDom;
+using System.CodeDom.Compiler;
+using System.ComponentModel.Design;
+using System.ComponentModel.Design.Serialization;
+using System.Data.Common;
+using System.Linq;
+using System.Windows.Forms;
+using Devart.Data.DB2.Tests;
+using Microsoft.CSharp;
+using Xunit;
+
+namespace Devart.Data.DB2.Design.Tests
+{
+  /// <summary>A connection component that opens behind the licence check.</summary>
+  public class TestConnection : DB2Connection
+  {
+    public override void OpenConnection()
+    {
+      TestDb.OpenBehindLicence(this);
+    }
+  }
+
+  // Modal windows are found among all open forms, so the classes that show them run one at a time.
+  [Collection("Modal windows")]
+  public class ComponentJobTests
+  {
+    private static DesignerVerb Verb(IDesignerHost host, object component, string text)
+    {
+      return host.GetDesigner((System.ComponentModel.IComponent)component).Verbs.Cast<DesignerVerb>().Single(v => v.Text == text);
+    }
+
+    [Fact]
+    public void ConnectVerbWritesTheSettingsOfTheConnectForm()
+    {
+      DbConnectionStringBuilder full = new DbConnectionStringBuilder { ConnectionString = TestDb.ConnectionString };
+      using (TestSurface surface = new TestSurface()) {
+        IDesignerHost host = surface.Load();
+        TestConnection connection = (TestConnection)host.CreateComponent(typeof(TestConnection), "db2Connection1");
+        connection.ConnectionString = TestDb.ConnectionString.Replace("UID=postgres;", "UID=nobody;");
+
+        Ui.Modal(() => Verb(host, connection, "Connect...").Invoke(), form => {
+          Ui.Find<TextBox>(form, "edUserId").Text = (string)full["UID"];
+          Ui.Click(form, "Connect");
+        });
+
+        Assert.Equal("postgres", connection.UserId);
+        Assert.Equal(System.Data.ConnectionState.Open, connection.State);
+        connection.Close();
+      }
+    }
+
+    [Fact]
+    public void LoaderCreatesColumnsOfItsTable()
+    {
+      using (TestSurface surface = new TestSurface())
+      using (DB2Connection setup = TestDb.Open()) {
+        string table = TestDb.CreateTable(setup, "id INTEGER NOT NULL, name VARCHAR(20)");
+        IDesignerHost host = surface.Load();
+        TestConnection connection = (TestConnection)host.CreateComponent(typeof(TestConnection), "db2Connection1");
+        connection.ConnectionString = TestDb.ConnectionString;
+        DB2Loader loader = (DB2Loader)host.CreateComponent(typeof(DB2Loader), "db2Loader1");
+        loader.Connection = connection;
+        loader.SetDestinationTable(table);
+
+        Verb(host, loader, "Create columns").Invoke();
+
+        // The loader stores its column names quoted.
+        Assert.Equal(new[] { "\"id\"", "\"name\"" }, loader.Columns.Cast<global::Devart.Common.LoaderColumn>().Select(c => c.GetName().ToLowerInvariant()));
+        connection.Close();
+      }
+    }
+
+    [Fact]
+    public void DesignedConnectionAndTableSerializeToCode()
+    {
+      using (TestSurface surface = new TestSurface()) {
+        IDesignerHost host = surface.Load();
+        DB2Connection connection = (DB2Connection)host.CreateComponent(typeof(DB2Connection), "db2Connection1");
+        connection.ConnectionString = TestDb.ConnectionString;
+        DB2DataTable table = (DB2DataTable)host.CreateComponent(typeof(DB2DataTable), "db2DataTable1");
+        table.Connection = connection;
+
+        DesignerSerializationManager manager = surface.CreateSerializationManager();
+        string connectionText, tableText;
+        using (manager.CreateSession()) {
+          IDesignerSerializationManager m = manager;
+          CodeStatementCollection connectionCode = (CodeStatementCollection)((CodeDomSerializer)m.GetSerializer(typeof(DB2Connection), typeof(CodeDomSerializer))).Serialize(manager, connection);
+          CodeStatementCollection tableCode = (CodeStatementCollection)((CodeDomSerializer)m.GetSerializer(typeof(DB2DataTable), typeof(CodeDomSerializer))).Serialize(manager, table);
+          connectionText = Code(connectionCode);
+          tableText = Code(tableCode);
+        }
+
+        // The code compiles back, as the IDE's InitializeComponent, to the same settings.
+        string source = "public class Form1 { public Devart.Data.DB2.DB2Connection db2Connection1; public Devart.Data.DB2.DB2DataTable db2DataTable1;\n"
+          + "public void InitializeComponent() {\n" + connectionText + tableText + "} }";
+        CompilerParameters parameters = new CompilerParameters { GenerateInMemory = true };
+        parameters.ReferencedAssemblies.AddRange(new[] { "System.dll", "System.Data.dll", "System.Xml.dll",
+          typeof(DB2Connection).Assembly.Location, typeof(global::Devart.Common.DbDataTable).Assembly.Location });
+        CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, source);
+        Assert.Empty(results.Errors.Cast<CompilerError>().Where(e => !e.IsWarning).Select(e => e.ToString()));
+        System.Type type = results.CompiledAssembly.GetType("Form1");
+        object form = System.Activator.CreateInstance(type);
+        type.GetMethod("InitializeComponent").Invoke(form, null);
+        DB2Connection readConnection = (DB2Connection)type.GetField("db2Connection1").GetValue(form);
+        Assert.Equal(connection.ConnectionString, readConnection.ConnectionString);
+        Assert.Same(readConnection, ((DB2DataTable)type.GetField("db2DataTable1").GetValue(form)).Connection);
+      }
+    }
+
+    private static string Code(CodeStatementCollection code)
+    {
+      System.IO.StringWriter writer = new System.IO.StringWriter();
+      CSharpCodeProvider provider = new CSharpCodeProvider();
+      foreach (CodeStatement statement in code)
+        provider.GenerateCodeFromStatement(statement, writer, new CodeGeneratorOptions());
+      return writer.ToString();
+    }
+  }
+}
