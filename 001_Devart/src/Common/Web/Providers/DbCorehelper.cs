@@ -49,6 +49,25 @@ namespace Devart.Common.Web.Providers
     /// Every provider removes the attributes it reads, so anything left over is unknown and
     /// throws. The first remaining key is named in the message.
     /// </summary>
+    /// <summary>
+    /// The start of every provider's Initialize: a null config throws, an empty name becomes the
+    /// provider's default name, and an empty description is replaced by its default description.
+    /// Returns the name to hand to the base Initialize.
+    /// </summary>
+    public static string InitializeNameAndDescription(string name, NameValueCollection config, string defaultName, string defaultDescription)
+    {
+      if (config == null)
+        throw new ArgumentNullException("config");
+      if (string.IsNullOrEmpty(name))
+        name = defaultName;
+      if (string.IsNullOrEmpty(config["description"]))
+      {
+        config.Remove("description");
+        config.Add("description", defaultDescription);
+      }
+      return name;
+    }
+
     public static void ProcessUnrecognizedAttribute(NameValueCollection config)
     {
       if (config.Count > 0)
