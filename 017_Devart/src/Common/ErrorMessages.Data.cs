@@ -65,7 +65,7 @@ namespace Devart.Common
 
     public static string GetString(string key, params object[] args)
     {
-      return string.Format(System.Globalization.CultureInfo.CurrentCulture, ErrorMessages.GetString(key), args);
+      return GetValue(key, args);
     }
   }
 }

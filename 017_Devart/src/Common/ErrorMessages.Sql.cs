@@ -4,7 +4,6 @@
  */
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 
 namespace Devart.Common
 {
@@ -32,7 +31,7 @@ namespace Devart.Common
     /// </summary>
     public static string GetValue(string key, params object[] args)
     {
-      return string.Format(CultureInfo.CurrentCulture, ErrorMessages.GetString(key), args);
+      return ErrorMessages.a(key, args);
     }
   }
 }
