@@ -112,6 +112,41 @@ namespace Devart.Data.DB2.Design.Tests
       }
     }
 
+    [Fact]
+    public void CommandEditorWritesTextAndParametersAndExecutePreviewsTheRows()
+    {
+      using (TestSurface surface = new TestSurface())
+      using (DB2Connection setup = TestDb.Open()) {
+        string table = TestDb.CreateTable(setup, "id INTEGER NOT NULL, name VARCHAR(20)");
+        TestDb.Execute(setup, "INSERT INTO " + table + " VALUES (1, 'one'), (2, 'two')");
+        IDesignerHost host = surface.Load();
+        TestConnection connection = (TestConnection)host.CreateComponent(typeof(TestConnection), "db2Connection1");
+        connection.ConnectionString = TestDb.ConnectionString;
+        DB2Command command = (DB2Command)host.CreateComponent(typeof(DB2Command), "db2Command1");
+        command.Connection = connection;
+        command.ParameterCheck = true;
+        string text = "SELECT name FROM " + table + " WHERE id = @id";
+        string[] shown = null;
+
+        Ui.Modal(() => Verb(host, command, "CommandText...").Invoke(), form => {
+          Ui.All(form).OfType<TextBox>().First(t => t.Multiline && t.Visible).Text = text;
+          Ui.All(form).OfType<TabControl>().Single().SelectedIndex = 1;
+          shown = ((global::Devart.Common.Design.CommandEditorForm)form).ParametersFrame.ParametersList.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+          Ui.Click(form, "OK");
+        });
+        Assert.Equal(text, command.CommandText);
+        Assert.Equal(new[] { "@id" }, shown);
+
+        command.Parameters[0].Value = 2;
+        object[] row = null;
+        Ui.Modal(() => Verb(host, command, "Execute").Invoke(), form => {
+          row = ((System.Data.DataTable)Ui.All(form).OfType<DataGridView>().Single().DataSource).Rows.Cast<System.Data.DataRow>().Single().ItemArray;
+        });
+        Assert.Equal(new object[] { "two" }, row);
+        connection.Close();
+      }
+    }
+
     private static string Code(CodeStatementCollection code)
     {
       System.IO.StringWriter writer = new System.IO.StringWriter();
