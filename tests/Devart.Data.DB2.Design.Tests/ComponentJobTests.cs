@@ -147,6 +147,78 @@ namespace Devart.Data.DB2.Design.Tests
       }
     }
 
+    [Fact]
+    public void AdapterEditorGeneratesCommandsAndFillAndPreviewShowTheRows()
+    {
+      using (TestSurface surface = new TestSurface())
+      using (DB2Connection setup = TestDb.Open()) {
+        string table = TestDb.CreateTable(setup, "id INTEGER NOT NULL PRIMARY KEY, name VARCHAR(20)");
+        TestDb.Execute(setup, "INSERT INTO " + table + " VALUES (1, 'one'), (2, 'two')");
+        IDesignerHost host = surface.Load();
+        TestConnection connection = (TestConnection)host.CreateComponent(typeof(TestConnection), "db2Connection1");
+        connection.ConnectionString = TestDb.ConnectionString;
+        DB2DataAdapter adapter = (DB2DataAdapter)host.CreateComponent(typeof(DB2DataAdapter), "db2DataAdapter1");
+        adapter.SetSelectCommand(new DB2Command("SELECT id, name FROM " + table, connection));
+
+        Ui.Modal(() => Verb(host, adapter, "Configure Data Adapter...").Invoke(), form => {
+          Ui.All(form).OfType<TabControl>().Single().SelectedIndex = 2;
+          Ui.Click(form, "Generate");
+          Ui.Click(form, "OK");
+        });
+        Assert.StartsWith("INSERT INTO", adapter.GetInsertCommand().CommandText.TrimStart());
+        Assert.StartsWith("UPDATE", adapter.GetUpdateCommand().CommandText.TrimStart());
+        Assert.StartsWith("DELETE", adapter.GetDeleteCommand().CommandText.TrimStart());
+
+        // With no DataSet on the surface, Fill DataSet shows the rows it read, as Preview Data does.
+        foreach (string verb in new[] { "Fill DataSet...", "Preview Data..." }) {
+          int rows = 0;
+          Ui.Modal(() => Verb(host, adapter, verb).Invoke(), form => {
+            rows = ((System.Data.DataTable)Ui.All(form).OfType<DataGridView>().Single().DataSource).Rows.Count;
+          });
+          Assert.Equal(2, rows);
+        }
+        connection.Close();
+      }
+    }
+
+    [Fact]
+    public void DataTableEditorWritesItsCommandsAndPreviewOpensAndUpdatesTheRows()
+    {
+      using (TestSurface surface = new TestSurface())
+      using (DB2Connection setup = TestDb.Open()) {
+        string table = TestDb.CreateTable(setup, "id INTEGER NOT NULL PRIMARY KEY, name VARCHAR(20)");
+        TestDb.Execute(setup, "INSERT INTO " + table + " VALUES (1, 'one'), (2, 'two')");
+        IDesignerHost host = surface.Load();
+        TestConnection connection = (TestConnection)host.CreateComponent(typeof(TestConnection), "db2Connection1");
+        connection.ConnectionString = TestDb.ConnectionString;
+        DB2DataTable dataTable = (DB2DataTable)host.CreateComponent(typeof(DB2DataTable), "db2DataTable1");
+        dataTable.Connection = connection;
+        string select = "SELECT id, name FROM " + table;
+
+        Ui.Modal(() => Verb(host, dataTable, "Configure Data Table...").Invoke(), form => {
+          Ui.All(form).OfType<TextBox>().First(t => t.Multiline && t.Visible).Text = select;
+          Ui.All(form).OfType<TabControl>().Single().SelectedIndex = 2;
+          Ui.Click(form, "Generate");
+          Ui.Click(form, "OK");
+        });
+        Assert.Equal(select, dataTable.SelectCommand.CommandText);
+        Assert.StartsWith("UPDATE", dataTable.UpdateCommand.CommandText.TrimStart());
+
+        int rows = 0;
+        Ui.Modal(() => Verb(host, dataTable, "Preview Data...").Invoke(), form => {
+          Ui.Click(form, "Open");
+          System.Data.DataTable shown = (System.Data.DataTable)Ui.All(form).OfType<DataGridView>().Single().DataSource;
+          rows = shown.Rows.Count;
+          shown.Select("id = 1")[0]["name"] = "uno";
+          Ui.Click(form, "Update");
+        });
+        Assert.Equal(2, rows);
+        using (DB2Command check = new DB2Command("SELECT name FROM " + table + " WHERE id = 1", setup))
+          Assert.Equal("uno", check.ExecuteScalar());
+        connection.Close();
+      }
+    }
+
     private static string Code(CodeStatementCollection code)
     {
       System.IO.StringWriter writer = new System.IO.StringWriter();

@@ -522,6 +522,27 @@ namespace Devart.Common
 		}
 		#endregion
 
+		/// <summary>
+		/// Copies the schema with the table's own connection and copies of its commands, so that a
+		/// copy opened for a preview fills without touching this table's rows.
+		/// </summary>
+		public override DataTable Clone()
+		{
+			DbDataTable clone = (DbDataTable)base.Clone();
+			clone.connection = connection;
+			clone.iSelectCommand = CloneCommand(iSelectCommand);
+			clone.insertCommand = CloneCommand(insertCommand);
+			clone.updateCommand = CloneCommand(updateCommand);
+			clone.deleteCommand = CloneCommand(deleteCommand);
+			return clone;
+		}
+
+		private static DbCommand CloneCommand(DbCommand command)
+		{
+			ICloneable cloneable = command as ICloneable;
+			return cloneable == null ? command : (DbCommand)cloneable.Clone();
+		}
+
 		#region Properties
 
 		/// <summary>

@@ -361,13 +361,14 @@ namespace Devart.Common.Design
       }
       else if (sourceTable != null) {
         localDataAdapter.SelectCommand = CloneCommand(sourceTable.SelectCommand);
-        if (localDataAdapter.SelectCommand != null && localDataAdapter.SelectCommand.Connection == null)
-          localDataAdapter.SelectCommand.Connection = sourceTable.Connection;
         localDataAdapter.InsertCommand = CloneCommand(sourceTable.InsertCommand);
         localDataAdapter.UpdateCommand = CloneCommand(sourceTable.UpdateCommand);
         localDataAdapter.DeleteCommand = CloneCommand(sourceTable.DeleteCommand);
       }
       InitDataAdapter();
+      // A table's select command, new or copied, runs on the table's connection when it has none.
+      if (sourceTable != null && source == null && localDataAdapter.SelectCommand.Connection == null)
+        localDataAdapter.SelectCommand.Connection = sourceTable.Connection;
       selectCommandTextFrame.Command = localDataAdapter.SelectCommand;
       selectCommandTextFrame.FillControls();
       selectParametersFrame.Command = localDataAdapter.SelectCommand;
