@@ -219,6 +219,31 @@ namespace Devart.Data.DB2.Design.Tests
       }
     }
 
+    [Fact]
+    public void DataSetPreviewShowsTheRowsOfItsTables()
+    {
+      using (TestSurface surface = new TestSurface())
+      using (DB2Connection setup = TestDb.Open()) {
+        string table = TestDb.CreateTable(setup, "id INTEGER NOT NULL PRIMARY KEY, name VARCHAR(20)");
+        TestDb.Execute(setup, "INSERT INTO " + table + " VALUES (1, 'one'), (2, 'two')");
+        IDesignerHost host = surface.Load();
+        TestConnection connection = (TestConnection)host.CreateComponent(typeof(TestConnection), "db2Connection1");
+        connection.ConnectionString = TestDb.ConnectionString;
+        DB2DataSet dataSet = (DB2DataSet)host.CreateComponent(typeof(DB2DataSet), "db2DataSet1");
+        dataSet.Connection = connection;
+        DB2DataTable dataTable = new DB2DataTable(new DB2Command("SELECT id, name FROM " + table));
+        dataSet.Tables.Add(dataTable);
+
+        int rows = 0;
+        Ui.Modal(() => Verb(host, dataSet, "Preview Data...").Invoke(), form => {
+          rows = ((System.Data.DataTable)Ui.All(form).OfType<DataGridView>().Single().DataSource).Rows.Count;
+        });
+        Assert.Equal(2, rows);
+        Assert.Empty(dataTable.Rows);
+        connection.Close();
+      }
+    }
+
     private static string Code(CodeStatementCollection code)
     {
       System.IO.StringWriter writer = new System.IO.StringWriter();

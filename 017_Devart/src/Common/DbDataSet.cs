@@ -44,5 +44,19 @@ namespace Devart.Common
 			get { return GetConnection(); }
 			set { SetConnection(value); }
 		}
+
+		/// <summary>
+		/// Copies the schema, the connection that the tables use when they have none of their own, and
+		/// the tables' commands.
+		/// </summary>
+		public override DataSet Clone()
+		{
+			DbDataSet clone = (DbDataSet)base.Clone();
+			clone.connection = connection;
+			for (int i = 0; i < Tables.Count; i++)
+				if (Tables[i] is DbDataTable && clone.Tables[i] is DbDataTable)
+					((DbDataTable)Tables[i]).CopyCommandsTo((DbDataTable)clone.Tables[i]);
+			return clone;
+		}
 	}
 }

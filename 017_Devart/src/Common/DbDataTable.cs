@@ -529,12 +529,21 @@ namespace Devart.Common
 		public override DataTable Clone()
 		{
 			DbDataTable clone = (DbDataTable)base.Clone();
+			CopyCommandsTo(clone);
+			return clone;
+		}
+
+		/// <summary>
+		/// Gives a copy of this table (DataSet.Clone copies tables without Clone) the connection and
+		/// copies of the commands.
+		/// </summary>
+		internal void CopyCommandsTo(DbDataTable clone)
+		{
 			clone.connection = connection;
 			clone.iSelectCommand = CloneCommand(iSelectCommand);
 			clone.insertCommand = CloneCommand(insertCommand);
 			clone.updateCommand = CloneCommand(updateCommand);
 			clone.deleteCommand = CloneCommand(deleteCommand);
-			return clone;
 		}
 
 		private static DbCommand CloneCommand(DbCommand command)

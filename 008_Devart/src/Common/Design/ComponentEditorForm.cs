@@ -611,6 +611,10 @@ namespace Devart.Common.Design
     private void cbTables_SelectedIndexChanged(object sender, EventArgs e)
     {
       DataTable table = dataSet.Tables[(string)cbTables.SelectedItem];
+      // A provider's table of a previewed data set opens here, so that its rows are shown.
+      DbDataTable dbTable = table as DbDataTable;
+      if (dbTable != null && !dbTable.Active && dbTable.SelectCommand != null)
+        dbTable.Active = true;
       grid.DataSource = table;
       lbRows.Text = table == null ? string.Empty : string.Format("{0} row(s)", table.Rows.Count);
     }
