@@ -76,28 +76,34 @@ namespace Devart.Data.DB2.Design.Tests
     }
 
     [Fact]
-    public void DesignedConnectionAndTableSerializeToCode()
+    public void DesignedConnectionTableAndAdapterSerializeToCode()
     {
+      const string select = "SELECT 1 FROM SYSIBM.SYSDUMMY1";
       using (TestSurface surface = new TestSurface()) {
         IDesignerHost host = surface.Load();
         DB2Connection connection = (DB2Connection)host.CreateComponent(typeof(DB2Connection), "db2Connection1");
         connection.ConnectionString = TestDb.ConnectionString;
+        // Commands stand on the surface as the editors leave them (ComponentJobTests' adapter test).
+        DB2Command command = (DB2Command)host.CreateComponent(typeof(DB2Command), "db2Command1");
+        command.CommandText = select;
+        command.Connection = connection;
         DB2DataTable table = (DB2DataTable)host.CreateComponent(typeof(DB2DataTable), "db2DataTable1");
         table.Connection = connection;
+        table.SelectCommand = command;
+        DB2DataAdapter adapter = (DB2DataAdapter)host.CreateComponent(typeof(DB2DataAdapter), "db2DataAdapter1");
+        adapter.SelectCommand = command;
 
         DesignerSerializationManager manager = surface.CreateSerializationManager();
-        string connectionText, tableText;
+        string code = "";
         using (manager.CreateSession()) {
           IDesignerSerializationManager m = manager;
-          CodeStatementCollection connectionCode = (CodeStatementCollection)((CodeDomSerializer)m.GetSerializer(typeof(DB2Connection), typeof(CodeDomSerializer))).Serialize(manager, connection);
-          CodeStatementCollection tableCode = (CodeStatementCollection)((CodeDomSerializer)m.GetSerializer(typeof(DB2DataTable), typeof(CodeDomSerializer))).Serialize(manager, table);
-          connectionText = Code(connectionCode);
-          tableText = Code(tableCode);
+          foreach (System.ComponentModel.IComponent component in new System.ComponentModel.IComponent[] { connection, command, table, adapter })
+            code += Code((CodeStatementCollection)((CodeDomSerializer)m.GetSerializer(component.GetType(), typeof(CodeDomSerializer))).Serialize(manager, component));
         }
 
         // The code compiles back, as the IDE's InitializeComponent, to the same settings.
         string source = "public class Form1 { public Devart.Data.DB2.DB2Connection db2Connection1; public Devart.Data.DB2.DB2DataTable db2DataTable1;\n"
-          + "public void InitializeComponent() {\n" + connectionText + tableText + "} }";
+          + "public Devart.Data.DB2.DB2DataAdapter db2DataAdapter1; public Devart.Data.DB2.DB2Command db2Command1;\npublic void InitializeComponent() {\n" + code + "} }";
         CompilerParameters parameters = new CompilerParameters { GenerateInMemory = true };
         parameters.ReferencedAssemblies.AddRange(new[] { "System.dll", "System.Data.dll", "System.Xml.dll",
           typeof(DB2Connection).Assembly.Location, typeof(global::Devart.Common.DbDataTable).Assembly.Location });
@@ -108,7 +114,12 @@ namespace Devart.Data.DB2.Design.Tests
         type.GetMethod("InitializeComponent").Invoke(form, null);
         DB2Connection readConnection = (DB2Connection)type.GetField("db2Connection1").GetValue(form);
         Assert.Equal(connection.ConnectionString, readConnection.ConnectionString);
-        Assert.Same(readConnection, ((DB2DataTable)type.GetField("db2DataTable1").GetValue(form)).Connection);
+        DB2DataTable readTable = (DB2DataTable)type.GetField("db2DataTable1").GetValue(form);
+        Assert.Same(readConnection, readTable.Connection);
+        Assert.Equal(select, readTable.SelectCommand.CommandText);
+        DB2DataAdapter readAdapter = (DB2DataAdapter)type.GetField("db2DataAdapter1").GetValue(form);
+        Assert.Equal(select, readAdapter.GetSelectCommand().CommandText);
+        Assert.Same(readConnection, readAdapter.GetSelectCommand().Connection);
       }
     }
 
@@ -166,6 +177,7 @@ namespace Devart.Data.DB2.Design.Tests
           Ui.Click(form, "OK");
         });
         Assert.StartsWith("INSERT INTO", adapter.GetInsertCommand().CommandText.TrimStart());
+        Assert.Equal("db2DataAdapter1InsertCommand", adapter.GetInsertCommand().Site.Name);
         Assert.StartsWith("UPDATE", adapter.GetUpdateCommand().CommandText.TrimStart());
         Assert.StartsWith("DELETE", adapter.GetDeleteCommand().CommandText.TrimStart());
 

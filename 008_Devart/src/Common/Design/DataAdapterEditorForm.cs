@@ -534,14 +534,27 @@ namespace Devart.Common.Design
       return base.AcceptChanges();
     }
 
-    private static void SetCommand(object target, string name, IDbCommand command)
+    /// <summary>
+    /// A new command goes on the design surface as a hidden component named after the edited
+    /// component and the property, so the form's code creates it; the hidden one it replaces goes.
+    /// </summary>
+    private void SetCommand(object target, string name, IDbCommand command)
     {
       PropertyDescriptor property = TypeDescriptor.GetProperties(target)[name];
       if (property == null || property.IsReadOnly)
         return;
       if (command != null && !property.PropertyType.IsInstanceOfType(command))
         return;
+      IComponent old = property.GetValue(target) as IComponent;
+      IComponent component = command as IComponent;
+      if (component != null && component.Site == null && Form != null) {
+        TypeDescriptor.GetProperties(component)["DesignTimeVisible"].SetValue(component, false);
+        IComponent owner = target as IComponent;
+        Form.Add(component, DesignUtils.GetUniqueSiteName(DesignerHost, (owner != null && owner.Site != null ? owner.Site.Name : string.Empty) + name, true));
+      }
       property.SetValue(target, command);
+      if (old != null && old != component && old.Site != null && !(bool)TypeDescriptor.GetProperties(old)["DesignTimeVisible"].GetValue(old))
+        old.Site.Container.Remove(old);
     }
   }
 }

@@ -423,6 +423,50 @@ namespace Devart.Data.DB2
 		{
 			deleteCommand = value;
 		}
+
+		/// <summary>
+		/// The command used to select records in the data source, as the designer and its serializer see it.
+		/// </summary>
+		[DefaultValue(null)]
+		[Editor("Devart.Data.DB2.Design.DB2DataAdapterDB2CommandEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
+		public new DB2Command SelectCommand
+		{
+			get { return GetSelectCommand(); }
+			set { SetSelectCommand(value); }
+		}
+
+		/// <summary>
+		/// The command used to insert new records into the data source, as the designer and its serializer see it.
+		/// </summary>
+		[DefaultValue(null)]
+		[Editor("Devart.Data.DB2.Design.DB2DataAdapterDB2CommandEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
+		public new DB2Command InsertCommand
+		{
+			get { return GetInsertCommand(); }
+			set { SetInsertCommand(value); }
+		}
+
+		/// <summary>
+		/// The command used to update records in the data source, as the designer and its serializer see it.
+		/// </summary>
+		[DefaultValue(null)]
+		[Editor("Devart.Data.DB2.Design.DB2DataAdapterDB2CommandEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
+		public new DB2Command UpdateCommand
+		{
+			get { return GetUpdateCommand(); }
+			set { SetUpdateCommand(value); }
+		}
+
+		/// <summary>
+		/// The command used to delete records from the data source, as the designer and its serializer see it.
+		/// </summary>
+		[DefaultValue(null)]
+		[Editor("Devart.Data.DB2.Design.DB2DataAdapterDB2CommandEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
+		public new DB2Command DeleteCommand
+		{
+			get { return GetDeleteCommand(); }
+			set { SetDeleteCommand(value); }
+		}
 		#endregion
 
 		/// <summary>
