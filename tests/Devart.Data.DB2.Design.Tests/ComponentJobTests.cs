@@ -10,6 +10,7 @@ using System.ComponentModel.Design.Serialization;
 using System.Data.Common;
 using System.Linq;
 using System.Windows.Forms;
+using System.Windows.Forms.Design;
 using Devart.Data.DB2.Tests;
 using Microsoft.CSharp;
 using Xunit;
@@ -252,6 +253,49 @@ namespace Devart.Data.DB2.Design.Tests
         });
         Assert.Equal(2, rows);
         Assert.Empty(dataTable.Rows);
+        connection.Close();
+      }
+    }
+
+    /// <summary>
+    /// The field and mapping editors of a table, called as the property grid calls them.
+    /// </summary>
+    [Fact]
+    public void DataTableFieldAndMappingEditorsApplyTheirChoice()
+    {
+      using (TestSurface surface = new TestSurface())
+      using (DB2Connection setup = TestDb.Open()) {
+        string table = TestDb.CreateTable(setup, "id INTEGER NOT NULL PRIMARY KEY, name VARCHAR(20)");
+        IDesignerHost host = surface.Load();
+        TestConnection connection = (TestConnection)host.CreateComponent(typeof(TestConnection), "db2Connection1");
+        connection.ConnectionString = TestDb.ConnectionString;
+        DB2DataTable dataTable = (DB2DataTable)host.CreateComponent(typeof(DB2DataTable), "db2DataTable1");
+        dataTable.Connection = connection;
+        dataTable.SelectCommand = new DB2Command("SELECT id, name FROM " + table, connection);
+        dataTable.Active = true;
+        dataTable.RefreshingFields = "id";
+
+        System.ComponentModel.PropertyDescriptorCollection properties = System.ComponentModel.TypeDescriptor.GetProperties(dataTable);
+        System.ComponentModel.ITypeDescriptorContext context = Fake.Of<System.ComponentModel.ITypeDescriptorContext>("Instance", dataTable);
+        IWindowsFormsEditorService dropDown = Fake.Of<IWindowsFormsEditorService>(
+          "DropDownControl", (System.Action<Control>)(list => ((CheckedListBox)list).SetItemChecked(1, true)));
+        System.IServiceProvider provider = Fake.Of<System.IServiceProvider>("GetService", (System.Func<System.Type, object>)(t => t == typeof(IWindowsFormsEditorService) ? dropDown : null));
+        System.Drawing.Design.UITypeEditor fields = (System.Drawing.Design.UITypeEditor)properties["RefreshingFields"].GetEditor(typeof(System.Drawing.Design.UITypeEditor));
+        Assert.Equal("id;name", fields.EditValue(context, provider, dataTable.RefreshingFields));
+        // The mapping editor opens the connection to read the schema.
+        connection.Close();
+
+        dataTable.TableMapping.DataSetTable = "items";
+        dataTable.TableMapping.ColumnMappings.Add("id", "id");
+        dataTable.TableMapping.ColumnMappings.Add("name", "name");
+        System.Drawing.Design.UITypeEditor mapping = (System.Drawing.Design.UITypeEditor)properties["TableMapping"].GetEditor(typeof(System.Drawing.Design.UITypeEditor));
+        Ui.Modal(() => mapping.EditValue(context, Fake.Of<System.IServiceProvider>(), dataTable.TableMapping), form => {
+          System.Data.DataTable rows = (System.Data.DataTable)Ui.All(form).OfType<DataGrid>().Single().DataSource;
+          rows.Select("[Source Columns] = 'name'")[0][1] = "title";
+          Ui.Answer("No");
+          Ui.Click(form, "OK");
+        });
+        Assert.Equal("title", dataTable.TableMapping.ColumnMappings["name"].DataSetColumn);
         connection.Close();
       }
     }

@@ -61,6 +61,23 @@ namespace Devart.Data.DB2.Design.Tests
         throw new Exception(failure.Message, failure);
     }
 
+    /// <summary>
+    /// Answers the next message box of this thread with the button of that text.
+    /// </summary>
+    public static void Answer(string button)
+    {
+      Timer timer = new Timer { Interval = 300 };
+      timer.Tick += delegate {
+        Form box = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "MessageBoxForm" && !f.InvokeRequired);
+        if (box == null)
+          return;
+        timer.Stop();
+        timer.Dispose();
+        Click(box, button);
+      };
+      timer.Start();
+    }
+
     public static IEnumerable<Control> All(Control parent)
     {
       foreach (Control c in parent.Controls) {

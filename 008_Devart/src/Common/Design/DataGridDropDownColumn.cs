@@ -1,6 +1,7 @@
 /*
- * A DataGrid text column whose editing box completes from a list of names (the column mapping grid
- * offers the table's column names this way).
+ * A DataGrid text column whose editing box offers a list of names in its menu (the column mapping
+ * grid offers the table's column names this way). The box does not complete as it is typed in:
+ * Mono's text box completion stops the grid's window.
  */
 using System.Collections;
 using System.Windows.Forms;
@@ -9,20 +10,14 @@ namespace Devart.Common.Design
 {
   public class DataGridDropDownColumn : DataGridTextBoxColumn
   {
-    private readonly AutoCompleteStringCollection items = new AutoCompleteStringCollection();
-
-    public DataGridDropDownColumn()
-    {
-      TextBox.AutoCompleteMode = AutoCompleteMode.SuggestAppend;
-      TextBox.AutoCompleteSource = AutoCompleteSource.CustomSource;
-      TextBox.AutoCompleteCustomSource = items;
-    }
-
     public void SetItems(ICollection names)
     {
-      items.Clear();
-      foreach (object name in names)
-        items.Add(name == null ? string.Empty : name.ToString());
+      ContextMenu menu = new ContextMenu();
+      foreach (object name in names) {
+        string text = name == null ? string.Empty : name.ToString();
+        menu.MenuItems.Add(text, delegate { TextBox.Text = text; });
+      }
+      TextBox.ContextMenu = menu;
     }
   }
 }

@@ -260,21 +260,25 @@ namespace Devart.Data.DB2
 			get { return DB2Connection; }
 			set { DB2Connection = value; }
 		}
+		[Editor("Devart.Data.DB2.Design.DB2DataTableDB2CommandEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
 		public new DB2Command SelectCommand
 		{
 			get { return (DB2Command)base.SelectCommand; }
 			set { base.SelectCommand = value; }
 		}
+		[Editor("Devart.Data.DB2.Design.DB2DataTableDB2CommandEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
 		public new DB2Command InsertCommand
 		{
 			get { return (DB2Command)base.InsertCommand; }
 			set { base.InsertCommand = value; }
 		}
+		[Editor("Devart.Data.DB2.Design.DB2DataTableDB2CommandEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
 		public new DB2Command UpdateCommand
 		{
 			get { return (DB2Command)base.UpdateCommand; }
 			set { base.UpdateCommand = value; }
 		}
+		[Editor("Devart.Data.DB2.Design.DB2DataTableDB2CommandEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
 		public new DB2Command DeleteCommand
 		{
 			get { return (DB2Command)base.DeleteCommand; }
@@ -285,18 +289,21 @@ namespace Devart.Data.DB2
 		/// kept with the table.
 		/// </summary>
 		[DefaultValue("")]
+		[Editor("Devart.Data.DB2.Design.DB2DataTableUpdatingFieldsEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
 		public string UpdatingFields
 		{
 			get { return updatingFields; }
 			set { updatingFields = value ?? string.Empty; }
 		}
 		[DefaultValue("")]
+		[Editor("Devart.Data.DB2.Design.DB2DataTableUpdatingKeyFieldsEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
 		public string UpdatingKeyFields
 		{
 			get { return updatingKeyFields; }
 			set { updatingKeyFields = value ?? string.Empty; }
 		}
 		[DefaultValue("")]
+		[Editor("Devart.Data.DB2.Design.DB2DataTableReturningFieldsEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
 		public string RefreshingFields
 		{
 			get { return refreshingFields; }
@@ -341,6 +348,7 @@ namespace Devart.Data.DB2
 
 		#region Mapping
 
+		[Editor("Devart.Data.DB2.Design.DB2DataTableMapppingEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
 		public new DataTableMapping TableMapping
 		{
 			get { return base.TableMapping; }
