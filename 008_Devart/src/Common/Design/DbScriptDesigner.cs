@@ -56,7 +56,8 @@ namespace Devart.Common.Design
           // A null or whitespace-only script is reported rather than run.
           if ((script.ScriptText != null) && (script.ScriptText.Trim() != string.Empty))
           {
-            script.Connection.Open();
+            if (script.Connection.State != System.Data.ConnectionState.Open)
+              script.Connection.Open();
             script.Execute();
             MessageBox.Show(continueMessage, Component.Site.Name, MessageBoxButtons.OK, MessageBoxIcon.Information);
           }

@@ -263,9 +263,10 @@ namespace Devart.Common.Design
             if ((ScriptEditor.Text == null) || (ScriptEditor.Text == ""))
               throw new InvalidOperationException("ScriptText property has not been initialized.");
             Script.ScriptText = ScriptEditor.Text;
-            // The connection is opened here and not closed afterwards, so it stays open once the
-            // dialog is done.
-            Script.Connection.Open();
+            // A closed connection is opened here and not closed afterwards, so it stays open once
+            // the dialog is done.
+            if (Script.Connection.State != System.Data.ConnectionState.Open)
+              Script.Connection.Open();
             Script.Execute();
             MessageBox.Show("Script execution complete.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
           }
