@@ -106,9 +106,9 @@ namespace Devart.Common.Design
     }
 
     /// <summary>
-    /// The name itself when the host's container has no component of that name, else the name
-    /// followed by the first free number (from 1, or from 2 when the bare name is never to be
-    /// used).
+    /// The name itself when the bare name is allowed and no component of the host's container has
+    /// it, else the name followed by the first free number from 1 (db2Connection1, as the IDE
+    /// names components).
     /// </summary>
     public static string GetUniqueSiteName(IDesignerHost host, string name, bool allowBareName)
     {
@@ -117,7 +117,7 @@ namespace Devart.Common.Design
       ComponentCollection components = host.Container.Components;
       if (allowBareName && components[name] == null)
         return name;
-      int i = allowBareName ? 1 : 2;
+      int i = 1;
       while (components[name + i.ToString()] != null)
         i++;
       return name + i.ToString();

@@ -30,9 +30,13 @@ namespace Devart.Data.DB2.Design {
       private static ArrayList GetSyncTables(DB2Connection connection, bool allSchemas) {
         ArrayList list = new ArrayList();
         if (connection != null) {
-          // Open failures are not caught here, and the connection is left open.
+          // Open failures are not caught here.
           connection.Open();
-          DB2Utils.FillTableNames(connection, list, allSchemas);
+          try {
+            DB2Utils.FillTableNames(connection, list, allSchemas);
+          } finally {
+            connection.Close();
+          }
         }
         return list;
       }
