@@ -56,7 +56,7 @@ namespace Devart.Data.DB2.Design.Tests
     }
 
     [Fact]
-    public void LoaderCreatesColumnsOfItsTable()
+    public void LoaderCreatesColumnsAndListsTablesOfItsConnection()
     {
       using (TestSurface surface = new TestSurface())
       using (DB2Connection setup = TestDb.Open()) {
@@ -72,6 +72,15 @@ namespace Devart.Data.DB2.Design.Tests
 
         // The loader stores its column names quoted.
         Assert.Equal(new[] { "\"id\"", "\"name\"" }, loader.Columns.Cast<global::Devart.Common.LoaderColumn>().Select(c => c.GetName().ToLowerInvariant()));
+
+        // The table drop-down lists the tables of the connection, quoted; the one picked is returned.
+        IWindowsFormsEditorService dropDown = Fake.Of<IWindowsFormsEditorService>("DropDownControl", (System.Action<Control>)(panel => {
+          ListBox list = panel.Controls.OfType<ListBox>().Single();
+          list.SelectedItem = list.Items.Cast<object>().First(i => i.ToString() == "\"" + table + "\"");
+        }));
+        object picked = new DB2LoaderTableNameEditor().EditValue(Fake.Of<System.ComponentModel.ITypeDescriptorContext>("Instance", loader),
+          Fake.Of<System.IServiceProvider>("GetService", (System.Func<System.Type, object>)(t => dropDown)), null);
+        Assert.Equal("\"" + table + "\"", picked);
         connection.Close();
       }
     }
