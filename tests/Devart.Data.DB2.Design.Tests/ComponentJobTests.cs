@@ -20,6 +20,14 @@ namespace Devart.Data.DB2.Design.Tests
   /// <summary>A connection component that opens behind the licence check.</summary>
   public class TestConnection : DB2Connection
   {
+    /// <summary>A connection component on the surface, set to the test database.</summary>
+    public static TestConnection Create(IDesignerHost host)
+    {
+      TestConnection connection = (TestConnection)host.CreateComponent(typeof(TestConnection), "db2Connection1");
+      connection.ConnectionString = TestDb.ConnectionString;
+      return connection;
+    }
+
     public override void OpenConnection()
     {
       TestDb.OpenBehindLicence(this);
@@ -62,8 +70,7 @@ namespace Devart.Data.DB2.Design.Tests
       using (DB2Connection setup = TestDb.Open()) {
         string table = TestDb.CreateTable(setup, "id INTEGER NOT NULL, name VARCHAR(20)");
         IDesignerHost host = surface.Load();
-        TestConnection connection = (TestConnection)host.CreateComponent(typeof(TestConnection), "db2Connection1");
-        connection.ConnectionString = TestDb.ConnectionString;
+        TestConnection connection = TestConnection.Create(host);
         DB2Loader loader = (DB2Loader)host.CreateComponent(typeof(DB2Loader), "db2Loader1");
         loader.Connection = connection;
         loader.SetDestinationTable(table);
@@ -141,8 +148,7 @@ namespace Devart.Data.DB2.Design.Tests
         string table = TestDb.CreateTable(setup, "id INTEGER NOT NULL, name VARCHAR(20)");
         TestDb.Execute(setup, "INSERT INTO " + table + " VALUES (1, 'one'), (2, 'two')");
         IDesignerHost host = surface.Load();
-        TestConnection connection = (TestConnection)host.CreateComponent(typeof(TestConnection), "db2Connection1");
-        connection.ConnectionString = TestDb.ConnectionString;
+        TestConnection connection = TestConnection.Create(host);
         DB2Command command = (DB2Command)host.CreateComponent(typeof(DB2Command), "db2Command1");
         command.Connection = connection;
         command.ParameterCheck = true;
@@ -176,8 +182,7 @@ namespace Devart.Data.DB2.Design.Tests
         string table = TestDb.CreateTable(setup, "id INTEGER NOT NULL PRIMARY KEY, name VARCHAR(20)");
         TestDb.Execute(setup, "INSERT INTO " + table + " VALUES (1, 'one'), (2, 'two')");
         IDesignerHost host = surface.Load();
-        TestConnection connection = (TestConnection)host.CreateComponent(typeof(TestConnection), "db2Connection1");
-        connection.ConnectionString = TestDb.ConnectionString;
+        TestConnection connection = TestConnection.Create(host);
         DB2DataAdapter adapter = (DB2DataAdapter)host.CreateComponent(typeof(DB2DataAdapter), "db2DataAdapter1");
         adapter.SetSelectCommand(new DB2Command("SELECT id, name FROM " + table, connection));
 
@@ -211,8 +216,7 @@ namespace Devart.Data.DB2.Design.Tests
         string table = TestDb.CreateTable(setup, "id INTEGER NOT NULL PRIMARY KEY, name VARCHAR(20)");
         TestDb.Execute(setup, "INSERT INTO " + table + " VALUES (1, 'one'), (2, 'two')");
         IDesignerHost host = surface.Load();
-        TestConnection connection = (TestConnection)host.CreateComponent(typeof(TestConnection), "db2Connection1");
-        connection.ConnectionString = TestDb.ConnectionString;
+        TestConnection connection = TestConnection.Create(host);
         DB2DataTable dataTable = (DB2DataTable)host.CreateComponent(typeof(DB2DataTable), "db2DataTable1");
         dataTable.Connection = connection;
         string select = "SELECT id, name FROM " + table;
@@ -249,8 +253,7 @@ namespace Devart.Data.DB2.Design.Tests
         string table = TestDb.CreateTable(setup, "id INTEGER NOT NULL PRIMARY KEY, name VARCHAR(20)");
         TestDb.Execute(setup, "INSERT INTO " + table + " VALUES (1, 'one'), (2, 'two')");
         IDesignerHost host = surface.Load();
-        TestConnection connection = (TestConnection)host.CreateComponent(typeof(TestConnection), "db2Connection1");
-        connection.ConnectionString = TestDb.ConnectionString;
+        TestConnection connection = TestConnection.Create(host);
         DB2DataSet dataSet = (DB2DataSet)host.CreateComponent(typeof(DB2DataSet), "db2DataSet1");
         dataSet.Connection = connection;
         DB2DataTable dataTable = new DB2DataTable(new DB2Command("SELECT id, name FROM " + table));
@@ -276,8 +279,7 @@ namespace Devart.Data.DB2.Design.Tests
       using (DB2Connection setup = TestDb.Open()) {
         string table = TestDb.CreateTable(setup, "id INTEGER NOT NULL PRIMARY KEY, name VARCHAR(20)");
         IDesignerHost host = surface.Load();
-        TestConnection connection = (TestConnection)host.CreateComponent(typeof(TestConnection), "db2Connection1");
-        connection.ConnectionString = TestDb.ConnectionString;
+        TestConnection connection = TestConnection.Create(host);
         DB2DataTable dataTable = (DB2DataTable)host.CreateComponent(typeof(DB2DataTable), "db2DataTable1");
         dataTable.Connection = connection;
         dataTable.SelectCommand = new DB2Command("SELECT id, name FROM " + table, connection);

@@ -37,8 +37,7 @@ namespace Devart.Data.DB2.Design.Tests
       using (DB2Connection setup = TestDb.Open()) {
         string table = TestDb.CreateTable(setup, "id INTEGER NOT NULL");
         IDesignerHost host = surface.Load();
-        TestConnection connection = (TestConnection)host.CreateComponent(typeof(TestConnection), "db2Connection1");
-        connection.ConnectionString = TestDb.ConnectionString;
+        TestConnection connection = TestConnection.Create(host);
         DB2Script script = (DB2Script)host.CreateComponent(typeof(DB2Script), "db2Script1");
         script.Connection = connection;
         string text = "INSERT INTO " + table + " VALUES (1);\nINSERT INTO " + table + " VALUES (2)";
