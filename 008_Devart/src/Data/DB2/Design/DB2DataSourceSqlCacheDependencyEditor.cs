@@ -30,13 +30,9 @@ namespace Devart.Data.DB2.Design {
       private static ArrayList GetSyncTables(DB2Connection connection, bool allSchemas) {
         ArrayList list = new ArrayList();
         if (connection != null) {
-          // Open failures are not caught here.
+          // Open failures are not caught here, and the connection is left open.
           connection.Open();
-          try {
-            DB2Utils.FillTableNames(connection, list, allSchemas);
-          } finally {
-            connection.Close();
-          }
+          DB2Utils.FillTableNames(connection, list, allSchemas);
         }
         return list;
       }
