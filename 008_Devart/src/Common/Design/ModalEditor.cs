@@ -409,31 +409,40 @@ namespace Devart.Common.Design
       if (service == null || context == null)
         return value;
       object instance = context.Instance;
-      Panel panel = new Panel();
-      CheckBox all = new CheckBox();
-      all.Text = CheckText;
-      all.Dock = DockStyle.Top;
       ListBox list = new ListBox();
-      list.Dock = DockStyle.Fill;
       list.BorderStyle = BorderStyle.None;
-      panel.Controls.Add(list);
-      panel.Controls.Add(all);
-      panel.Height = 200;
-      EventHandler fill = delegate {
+      Panel panel = CreatePanel(CheckText, list, delegate(bool allSchemas) {
         list.Items.Clear();
         try {
-          foreach (object item in GetItems(all.Checked, instance))
+          foreach (object item in GetItems(allSchemas, instance))
             list.Items.Add(item);
         }
         catch (Exception ex) {
           MessageBox.Show(ex.Message, "Devart", MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
-      };
-      fill(null, EventArgs.Empty);
-      all.CheckedChanged += fill;
+      });
       list.Click += delegate { service.CloseDropDown(); };
       service.DropDownControl(panel);
       return list.SelectedItem != null ? list.SelectedItem.ToString() : value;
+    }
+
+    /// <summary>
+    /// The drop-down of the object editors: the list under a check box for all schemas; fill
+    /// fills the list now and again whenever the box changes.
+    /// </summary>
+    internal static Panel CreatePanel(string checkText, ListBox list, Action<bool> fill)
+    {
+      Panel panel = new Panel();
+      CheckBox all = new CheckBox();
+      all.Text = checkText;
+      all.Dock = DockStyle.Top;
+      list.Dock = DockStyle.Fill;
+      panel.Controls.Add(list);
+      panel.Controls.Add(all);
+      panel.Height = 200;
+      fill(false);
+      all.CheckedChanged += delegate { fill(all.Checked); };
+      return panel;
     }
   }
 
@@ -472,23 +481,13 @@ namespace Devart.Common.Design
         return value;
       object instance = context.Instance;
       string[] checkedItems = GetCheckedItems(instance) ?? new string[0];
-      Panel panel = new Panel();
-      CheckBox all = new CheckBox();
-      all.Text = CheckText;
-      all.Dock = DockStyle.Top;
       CheckedListBox list = new CheckedListBox();
       list.CheckOnClick = true;
-      list.Dock = DockStyle.Fill;
-      panel.Controls.Add(list);
-      panel.Controls.Add(all);
-      panel.Height = 200;
-      EventHandler fill = delegate {
+      Panel panel = DropDownDatadaseObjectEditor.CreatePanel(CheckText, list, delegate(bool allSchemas) {
         list.Items.Clear();
-        foreach (object item in GetItems(all.Checked, instance))
+        foreach (object item in GetItems(allSchemas, instance))
           list.Items.Add(item, Array.IndexOf(checkedItems, item.ToString()) >= 0);
-      };
-      fill(null, EventArgs.Empty);
-      all.CheckedChanged += fill;
+      });
       service.DropDownControl(panel);
       string[] names = new string[list.CheckedItems.Count];
       for (int i = 0; i < names.Length; i++)
