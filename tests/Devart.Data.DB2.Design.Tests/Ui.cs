@@ -17,6 +17,10 @@ using System.Runtime.Remoting.Proxies;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 
+// Mono's Windows Forms are not safe with windows on two test threads at once (a run could hang),
+// so the test classes run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Devart.Data.DB2.Design.Tests
 {
   internal static class Ui
@@ -59,6 +63,16 @@ namespace Devart.Data.DB2.Design.Tests
         throw new Exception("Window left open: " + leftOpen, failure);
       if (failure != null)
         throw new Exception(failure.Message, failure);
+    }
+
+    /// <summary>
+    /// Closes the windows of other threads (the connection designer's licence notice), as the
+    /// user does: while one is open, Mono's DataGrid can wait forever on the display.
+    /// </summary>
+    public static void CloseOtherThreadsWindows()
+    {
+      foreach (Form window in Application.OpenForms.Cast<Form>().Where(f => f.InvokeRequired).ToList())
+        window.Invoke((Action)window.Close);
     }
 
     /// <summary>
