@@ -267,6 +267,10 @@ namespace Devart.Common.Design
 		
 		public override void GetFromControls()
 		{
+			// A typed value is written on the value box's Leave; a dialog confirmed with Enter
+			// closes without leaving the box, so the value is written here.
+			if (ValueTextBox.Focused)
+				edValue_Leave(ValueTextBox, EventArgs.Empty);
 		}
 
 		protected virtual void ParameterDbTypeChanged(Enum dbType)

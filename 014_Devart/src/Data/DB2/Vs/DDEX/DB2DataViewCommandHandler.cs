@@ -102,28 +102,36 @@ namespace Devart.Data.DB2.Vs.DDEX
 			else
 				procedureName = DB2Utils.QuoteIfNeed(procedure);
 
-			// The provider object is locked here but never unlocked in this method.
+			// The provider object stays locked while the procedure runs and is unlocked in the finally
+			// block, also when Cancel returns early.
 			DB2Connection conn = hierarchyAccessor.Connection.GetLockedProviderObject() as DB2Connection;
-			using (DB2Command cmd = new DB2Command(procedureName, conn))
+			try
 			{
-				cmd.CommandType = CommandType.StoredProcedure;
-
-				// DeriveParameters fills cmd.Parameters from the catalog; the dialog below edits
-				// these same parameter objects.
-				DB2CommandBuilder.DeriveParameters(cmd);
-				if (cmd.Parameters.Count != 0)
+				using (DB2Command cmd = new DB2Command(procedureName, conn))
 				{
-					ProcedureParametersDialog frame = new ProcedureParametersDialog(new Design.DB2ParametersFrame()
-					{
-						Command = cmd
-					});
-					frame.Text = DB2DataObjectEnumerator.MessageTitle;
-					// Cancel returns without running the procedure or showing the success message.
-					if (frame.ShowDialog() == DialogResult.Cancel)
-						return;
-				}
+					cmd.CommandType = CommandType.StoredProcedure;
 
-				cmd.ExecuteNonQuery();
+					// DeriveParameters fills cmd.Parameters from the catalog; the dialog below edits
+					// these same parameter objects.
+					DB2CommandBuilder.DeriveParameters(cmd);
+					if (cmd.Parameters.Count != 0)
+					{
+						ProcedureParametersDialog frame = new ProcedureParametersDialog(new Design.DB2ParametersFrame()
+						{
+							Command = cmd
+						});
+						frame.Text = DB2DataObjectEnumerator.MessageTitle;
+						// Cancel returns without running the procedure or showing the success message.
+						if (frame.ShowDialog() == DialogResult.Cancel)
+							return;
+					}
+
+					cmd.ExecuteNonQuery();
+				}
+			}
+			finally
+			{
+				hierarchyAccessor.Connection.UnlockProviderObject();
 			}
 
 			MessageBox.Show((string.Format("Procedure '{0}' executed successfully.", procedure)), "Successfully executed.", MessageBoxButtons.OK, MessageBoxIcon.Information);
