@@ -70,11 +70,12 @@ namespace IBM.Data.DB2
         "SELECT current_database()::varchar AS \"PROCEDURE_CATALOG\", p.procschema AS \"PROCEDURE_SCHEMA\", p.procname AS \"PROCEDURE_NAME\", " +
         "p.specificname AS \"SPECIFIC_NAME\", p.remarks AS \"REMARKS\" FROM syscat.procedures p",
         "\"PROCEDURE_SCHEMA\", \"PROCEDURE_NAME\", \"SPECIFIC_NAME\""),
-      // COLUMN_TYPE: 1 input, 2 input/output, 4 output, 0 a result column.
+      // COLUMN_NAME is the parameter's name, as IBM's driver names it; COLUMN_TYPE: 1 input, 2
+      // input/output, 4 output, 0 a result column.
       new Collection("ProcedureParameters", 3,
-        new[] { "PROCEDURE_CATALOG", "PROCEDURE_SCHEMA", "PROCEDURE_NAME", "PARAMETER_NAME" },
+        new[] { "PROCEDURE_CATALOG", "PROCEDURE_SCHEMA", "PROCEDURE_NAME", "COLUMN_NAME" },
         "SELECT current_database()::varchar AS \"PROCEDURE_CATALOG\", p.routineschema AS \"PROCEDURE_SCHEMA\", p.routinename AS \"PROCEDURE_NAME\", " +
-        "p.parmname AS \"PARAMETER_NAME\", p.ordinal::integer AS \"ORDINAL_POSITION\", " +
+        "p.parmname AS \"COLUMN_NAME\", p.ordinal::integer AS \"ORDINAL_POSITION\", " +
         "(CASE p.rowtype WHEN 'P' THEN 1 WHEN 'B' THEN 2 WHEN 'O' THEN 4 ELSE 0 END)::integer AS \"COLUMN_TYPE\", " +
         "p.typename AS \"DATA_TYPE_NAME\", p.length AS \"COLUMN_SIZE\", p.scale::integer AS \"DECIMAL_DIGITS\", " +
         "p.specificname AS \"SPECIFIC_NAME\" FROM syscat.routineparms p " +

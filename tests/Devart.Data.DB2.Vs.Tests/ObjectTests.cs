@@ -1,8 +1,9 @@
 /* Server Explorer's object listing of a schema of the database: tables, views, columns, stored
-   procedures and functions with their parameters, primary and foreign keys; and the order of
-   identifier parts. */
+   procedures and functions with their parameters, primary and foreign keys; the items that the
+   object support reads are served; and the order of identifier parts. */
 using System;
 using System.Collections.Generic;
+using System.Xml.Linq;
 using Devart.Data.DB2.Tests;
 using Devart.Data.DB2.Vs.DDEX;
 using Microsoft.VisualStudio.Data;
@@ -99,6 +100,30 @@ namespace Devart.Data.DB2.Vs.Tests
       Assert.Equal(new[] { "IN", "IN" }, List(enumerator, "StoredProcedureParameter", "Direction", schema.Name, "add_customer"));
       Assert.Equal(new[] { "True" }, List(enumerator, "Index", "IsPrimary", schema.Name, "orders"));
       Assert.Equal(new[] { "customers" }, List(enumerator, "ForeignKey", "PKTABLE_NAME", schema.Name, "orders"));
+      connection.ConnectionSupport.Close();
+    }
+
+    [Fact]
+    public void EnumeratorServesEveryItemThatTheObjectSupportReads()
+    {
+      // The parent object of each type's listing; null lists the schema's objects.
+      Dictionary<string, string> parents = new Dictionary<string, string>
+      {
+        { "Table", null }, { "View", null }, { "Column", "customers" }, { "ViewColumn", "customer_names" },
+        { "StoredProcedure", null }, { "StoredProcedureParameter", "add_customer" }, { "StoredFunction", null },
+        { "StoredFunctionParameter", "twice" }, { "Index", "orders" }, { "ForeignKey", "orders" }
+      };
+      DataConnection connection;
+      DB2DataObjectEnumerator enumerator = CreateEnumerator(out connection);
+      XDocument support = SupportTests.Load(new DB2DataObjectSupport().GetSupportStream(null));
+      foreach (XElement type in support.Descendants(SupportTests.ObjectNs + "Type"))
+        using (DataReader reader = enumerator.EnumerateObjects((string)type.Attribute("name"), null,
+          new object[] { schema.Name, parents[(string)type.Attribute("name")] }, null, null))
+        {
+          Assert.True(reader.Read());
+          foreach (XAttribute item in type.Descendants().Attributes("itemName"))
+            Assert.NotNull(reader.GetItem(item.Value));
+        }
       connection.ConnectionSupport.Close();
     }
   }
