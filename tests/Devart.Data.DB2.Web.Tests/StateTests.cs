@@ -44,6 +44,34 @@ namespace Devart.Data.DB2.Web.Tests
       Assert.Equal(1, p.DeleteProfiles(new[] { "zoe" }));
       Assert.Equal("", p.GetPropertyValues(context, properties)["Nick"].PropertyValue);
     }
+
+    [Fact]
+    public void ValuesNeverReadAreSavedAsStored()
+    {
+      TestProfileProvider p = new TestProfileProvider();
+      p.Initialize("db2profile", WebTestDb.Config());
+      SettingsPropertyCollection properties = new SettingsPropertyCollection();
+      properties.Add(Property("Nick", typeof(string), SettingsSerializeAs.String, ""));
+      properties.Add(Property("Photo", typeof(byte[]), SettingsSerializeAs.Binary, ""));
+      SettingsContext context = new SettingsContext();
+      context["UserName"] = "amy";
+      context["IsAuthenticated"] = true;
+
+      SettingsPropertyValueCollection values = p.GetPropertyValues(context, properties);
+      values["Nick"].PropertyValue = "A";
+      p.SetPropertyValues(context, values);
+      values = p.GetPropertyValues(context, properties);
+      values["Photo"].PropertyValue = new byte[] { 1, 2 };
+      p.SetPropertyValues(context, values);
+      values = p.GetPropertyValues(context, properties);
+      values["Nick"].PropertyValue = "B";
+      p.SetPropertyValues(context, values);
+
+      SettingsPropertyValueCollection read = p.GetPropertyValues(context, properties);
+      Assert.Equal("B", read["Nick"].PropertyValue);
+      Assert.Equal(new byte[] { 1, 2 }, read["Photo"].PropertyValue);
+      p.DeleteProfiles(new[] { "amy" });
+    }
   }
 
   public class SessionStateTests

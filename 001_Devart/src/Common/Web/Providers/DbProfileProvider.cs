@@ -184,7 +184,9 @@ namespace Devart.Common.Web.Providers
         if (!value.IsDirty && value.UsingDefaultValue)
           continue;
 
-        object serialized = value.PropertyValue == null ? null : value.SerializedValue;
+        // A value never deserialized nor set is written as it was read, without building it.
+        object serialized = !value.Deserialized && !value.IsDirty ? value.SerializedValue
+          : value.PropertyValue == null ? null : value.SerializedValue;
         if (serialized == null)
           names.Append(value.Name).Append(":S:0:-1:");
         else if (serialized is byte[])
