@@ -235,11 +235,12 @@ namespace Devart.Data.DB2.Synchronization
         protected override string GetColumnTypeDefinition(DbSyncColumnDescription column)
         {
             string length = string.Empty;
-            switch (column.Type)
+            switch (column.Type.ToLowerInvariant())
             {
                 case "numeric":
-                    // Only numeric gets precision and scale, for example "numeric(10,2)"; types
-                    // other than the ones listed get no length.
+                case "decimal":
+                    // Only numeric and decimal get precision and scale, for example "DECIMAL(10,2)";
+                    // types other than the ones listed get no length.
                     length = string.Format("({0},{1})", column.Precision, column.Scale);
                     break;
                 case "character varying":
@@ -259,8 +260,12 @@ namespace Devart.Data.DB2.Synchronization
 
         protected override string GetColumnTypeParameterDefinition(DbSyncColumnDescription column)
         {
-            // A size that is empty or "0" gives the bare type, for example "integer"; otherwise
+            // Numeric and decimal take precision and scale, for example "DECIMAL(10,2)"; else a
+            // size that is empty or "0" gives the bare type, for example "integer"; otherwise
             // "varchar(50)".
+            string type = column.Type.ToLowerInvariant();
+            if (type == "numeric" || type == "decimal")
+                return string.Format("{0}({1},{2})", column.Type, column.Precision, column.Scale);
             if (string.IsNullOrEmpty(column.Size) || column.Size == "0")
                 return column.Type;
             return string.Format("{0}({1})", column.Type, column.Size);

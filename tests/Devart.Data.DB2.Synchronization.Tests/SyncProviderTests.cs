@@ -103,6 +103,22 @@ namespace Devart.Data.DB2.Synchronization.Tests
         }
 
         [Fact]
+        public void ProvisionScope_KeepsLengthsPrecisionAndScale()
+        {
+            using (DB2Connection connection = SyncTestDb.OpenConnection())
+            {
+                SyncTestDb.CreateTables(connection, "sync12e");
+                SyncTestDb.Execute(connection, "CREATE TABLE sync12e.stock (sku VARCHAR(20) NOT NULL, site CHAR(3) NOT NULL, batch DECIMAL(9,2) NOT NULL, PRIMARY KEY (sku, site, batch))");
+                DB2SyncScopeProvisioning provisioning = new DB2SyncScopeProvisioning(connection, Describe(connection, "stock_scope", "sync12e.stock"));
+                provisioning.ObjectSchema = "sync12e";
+
+                string script = provisioning.Script();
+                Assert.Contains("\"sku\" VARCHAR(20) NOT NULL,\n  \"site\" CHARACTER(3) NOT NULL,\n  \"batch\" DECIMAL(9,2) NOT NULL", script.Replace("\r", ""));
+                Assert.Contains("(IN P_SKU VARCHAR(20), IN P_SITE CHARACTER(3), IN P_BATCH DECIMAL(9,2)", script);
+            }
+        }
+
+        [Fact]
         public void DeprovisionScope_KeepsWhatAnotherScopeShares()
         {
             using (DB2Connection connection = SyncTestDb.OpenConnection())
