@@ -7,6 +7,10 @@
 CREATE SCHEMA IF NOT EXISTS sysibm;
 CREATE SCHEMA IF NOT EXISTS syscat;
 
+-- DB2's default schema is the user's: the user gets a schema of its own name, which PostgreSQL's
+-- default search path ("$user", public) puts first, so unqualified objects are made there.
+CREATE SCHEMA IF NOT EXISTS AUTHORIZATION CURRENT_USER;
+
 -- DB2 type name of a PostgreSQL type.
 CREATE OR REPLACE FUNCTION sysibm.db2_typename(t oid) RETURNS varchar
 LANGUAGE sql STABLE AS $$

@@ -76,9 +76,8 @@ namespace Devart.Data.DB2.Web.Tests
       r.Initialize("db2extroles", WebTestDb.Config());
       Assert.Throws<InvalidOperationException>(() => m.GetUserId("fay"));
 
-      // The tables are looked up in Current Schema (else the user id's schema, which the server
-      // here does not have); unqualified tables are created in "public".
-      string connectionString = WebTestDb.ConnectionString + ";Current Schema=public";
+      // No Current Schema: the tables are looked up in the user id's schema, where they are made.
+      string connectionString = WebTestDb.ConnectionString;
       WebSecurity.InitializeMembershipProvider(connectionString, m, "WebUsers", "UserId", "UserName", true);
       WebSecurity.InitializeRoleProvider(connectionString, r, "WebUsers", "UserId", "UserName", true);
       Assert.Throws<InvalidOperationException>(() =>
