@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using Devart.Common;
 using Devart.Data.DB2;
 using Xunit;
 
@@ -57,6 +58,26 @@ namespace Devart.Data.DB2.Tests
         TestDb.Execute(connection, "UPDATE " + table + " SET name = 'other' WHERE id = 1");
         rows.Rows[0]["name"] = "mine";
         Assert.Throws<DBConcurrencyException>(() => adapter.Update(rows));
+      }
+    }
+
+    [Fact]
+    public void InsertReadsNewIdentityBack()
+    {
+      using (DB2Connection connection = TestDb.Open())
+      {
+        string table = TestDb.CreateTable(connection, "id INTEGER GENERATED ALWAYS AS IDENTITY PRIMARY KEY, name VARCHAR(20)");
+        TestDb.Execute(connection, "INSERT INTO " + table + " (name) VALUES ('a'), ('b')");
+        DB2DataAdapter adapter = new DB2DataAdapter("SELECT id, name FROM " + table, connection);
+        DB2CommandBuilder builder = new DB2CommandBuilder(adapter);
+        builder.Return = ReturnType.AutoIncrementKeyMask;
+        DataTable rows = new DataTable();
+        adapter.Fill(rows);
+        DataRow added = rows.NewRow();
+        added["name"] = "new";
+        rows.Rows.Add(added);
+        Assert.Equal(1, adapter.Update(rows));
+        Assert.Equal(3, Convert.ToInt32(added["id"]));
       }
     }
   }

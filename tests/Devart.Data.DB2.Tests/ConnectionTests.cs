@@ -42,10 +42,10 @@ namespace Devart.Data.DB2.Tests
     {
       using (DB2Connection connection = TestDb.Open())
       {
-        string message = null;
-        connection.AddInfoMessageHandler((s, e) => message = e.Message);
-        TestDb.Execute(connection, "DO $$ BEGIN RAISE NOTICE 'hello from the server'; END $$");
-        Assert.Contains("hello from the server", message);
+        List<string> messages = new List<string>();
+        connection.AddInfoMessageHandler((s, e) => messages.Add(e.Message));
+        TestDb.Execute(connection, "DO $$ BEGIN RAISE NOTICE 'first note %', 42; RAISE NOTICE 'second note'; END $$");
+        Assert.Equal(new[] { "first note 42", "second note" }, messages.ToArray());
       }
     }
 

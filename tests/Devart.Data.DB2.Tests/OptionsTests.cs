@@ -15,6 +15,8 @@ namespace Devart.Data.DB2.Tests
       Assert.Equal("db:50000", builder.GetServer());
       Assert.Equal("SAMPLE", builder.GetDatabase());
       Assert.Equal(45, builder.GetDefaultCommandTimeout());
+      builder["Query Timeout"] = 60;
+      Assert.Equal(60, builder.DefaultCommandTimeout);
       builder.SetDatabase("OTHER");
       DB2ConnectionStringBuilder rebuilt = new DB2ConnectionStringBuilder(builder.ConnectionString);
       Assert.Equal("OTHER", rebuilt.GetDatabase());

@@ -65,7 +65,9 @@ namespace Devart.Common
           {
             if (text.Length > 0)
               text.Append(Environment.NewLine);
-            text.Append(error);
+            // A provider's error entry keeps the server's text in Name; its ToString adds the type.
+            System.ComponentModel.PropertyDescriptor name = System.ComponentModel.TypeDescriptor.GetProperties(error)["Name"];
+            text.Append(name != null ? name.GetValue(error) : error);
           }
         }
         return text.ToString();

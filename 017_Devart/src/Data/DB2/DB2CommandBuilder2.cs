@@ -407,6 +407,8 @@ namespace Devart.Data.DB2
 				// The identity query is appended as a second statement after ";", so the command
 				// text becomes a batch that runs on the same connection as the insert.
 				command.CommandText = command.CommandText + ";" + additionalCommand;
+				// The adapter maps the identity row that the query returns back into the new row.
+				command.UpdatedRowSource = UpdateRowSource.FirstReturnedRecord;
 				// The cached insert command is dropped so the next insert is built again rather
 				// than reusing text that already has the suffix.
 				lastInsertCommand = null;

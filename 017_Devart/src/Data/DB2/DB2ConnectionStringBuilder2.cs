@@ -650,7 +650,7 @@ namespace Devart.Data.DB2
         }
         public int DefaultCommandTimeout
         {
-            get { return this.GetDefaultCommandTimeout(); }
+            get { return this.a("Default Command Timeout", 30); }
         }
         private GuidMappingMode GetGuidMapping()
         {
