@@ -47,5 +47,25 @@ namespace Devart.Data.DB2.Tests
       adapter.Fill(data);
       Assert.IsType<DB2DataTable>(data.Tables[0]);
     }
+
+    [Fact]
+    public void UpdateOfJoinWritesTheUpdatingTableAndFields()
+    {
+      using (DB2Connection connection = TestDb.Open())
+      {
+        string orders = TestDb.CreateTable(connection, "id INTEGER PRIMARY KEY, name VARCHAR(20)");
+        string notes = TestDb.CreateTable(connection, "order_id INTEGER, note VARCHAR(20)");
+        TestDb.Execute(connection, "INSERT INTO " + orders + " VALUES (1, 'a'), (2, 'b')");
+        TestDb.Execute(connection, "INSERT INTO " + notes + " VALUES (1, 'x'), (2, 'y')");
+        DB2DataTable data = new DB2DataTable("SELECT o.id, o.name, n.note FROM " + orders + " o JOIN " + notes + " n ON n.order_id = o.id ORDER BY o.id", connection);
+        data.UpdatingTable = orders;
+        data.UpdatingKeyFields = "id";
+        data.UpdatingFields = "name";
+        data.Open();
+        data.Rows[1]["name"] = "changed";
+        Assert.Equal(1, data.Update());
+        Assert.Equal("changed", new DB2Command("SELECT name FROM " + orders + " WHERE id = 2", connection).ExecuteScalar());
+      }
+    }
   }
 }

@@ -231,6 +231,16 @@ namespace Devart.Data.DB2
 
 		private void OnDB2RowUpdating(object sender, DB2RowUpdatingArgs e)
 		{
+			// With UpdatingTable set, the command builder (whose handler runs next) reads the
+			// updating table's key fields and fields instead of the SELECT, which may join tables.
+			if (UpdatingTable.Length > 0 && iDataAdapter.SelectCommand == iSelectCommand)
+			{
+				string fields = string.Join(", ", (UpdatingKeyFields + ";" + UpdatingFields).Split(new char[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries));
+				DB2Command source = new DB2Command("SELECT " + (fields.Length > 0 ? fields : "*") + " FROM " + UpdatingTable, SelectCommand.Connection);
+				source.Transaction = SelectCommand.Transaction;
+				iDataAdapter.SelectCommand = source;
+				iAdapter.RefreshSchema();
+			}
 			if (_rowUpdating != null)
 				_rowUpdating(sender, e);
 		}
@@ -285,8 +295,8 @@ namespace Devart.Data.DB2
 			set { base.DeleteCommand = value; }
 		}
 		/// <summary>
-		/// Field lists separated by ';' or ',' that the designer edits; like UpdatingTable they are
-		/// kept with the table.
+		/// Field lists separated by ';' or ',' that the designer edits; with UpdatingTable they name
+		/// the key and the columns that the generated update commands write.
 		/// </summary>
 		[DefaultValue("")]
 		[Editor("Devart.Data.DB2.Design.DB2DataTableUpdatingFieldsEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
