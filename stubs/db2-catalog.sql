@@ -237,7 +237,8 @@ CREATE OR REPLACE VIEW sysibm.systriggers AS
     JOIN pg_catalog.pg_namespace n ON n.oid = c.relnamespace
    WHERE NOT t.tgisinternal;
 
--- CALL SYSIBM.SQLFUNCTIONS(catalog, schema pattern, name pattern, options): user functions.
+-- CALL SYSIBM.SQLFUNCTIONS(catalog, schema pattern, name pattern, options): user functions. Schema
+-- and name patterns match whatever the case, as for the Tables and Procedures collections.
 CREATE OR REPLACE FUNCTION sysibm.sqlfunctions(catalog varchar, schema_pattern varchar, name_pattern varchar, options varchar)
 RETURNS TABLE ("FUNCTION_CAT" varchar, "FUNCTION_SCHEM" varchar, "FUNCTION_NAME" varchar, "REMARKS" varchar,
                "FUNCTION_TYPE" smallint, "SPECIFIC_NAME" varchar)
@@ -247,8 +248,8 @@ LANGUAGE sql STABLE AS $$
     FROM syscat.routines r
     JOIN syscat.schemata s ON s.schemaname = r.routineschema
    WHERE r.routinetype = 'F' AND s.definertype = 'U'
-     AND r.routineschema LIKE COALESCE(schema_pattern, '%')
-     AND r.routinename LIKE COALESCE(name_pattern, '%')
+     AND upper(r.routineschema) LIKE upper(COALESCE(schema_pattern, '%'))
+     AND upper(r.routinename) LIKE upper(COALESCE(name_pattern, '%'))
      AND (catalog IS NULL OR catalog = current_database())
    ORDER BY 2, 3, 6
 $$;
@@ -270,8 +271,8 @@ LANGUAGE sql STABLE AS $$
     JOIN syscat.routines r ON r.specificname = p.specificname AND r.routineschema = p.routineschema
     JOIN syscat.schemata s ON s.schemaname = r.routineschema
    WHERE r.routinetype = 'F' AND s.definertype = 'U'
-     AND p.routineschema LIKE COALESCE(schema_pattern, '%')
-     AND p.routinename LIKE COALESCE(function_pattern, '%')
+     AND upper(p.routineschema) LIKE upper(COALESCE(schema_pattern, '%'))
+     AND upper(p.routinename) LIKE upper(COALESCE(function_pattern, '%'))
      AND COALESCE(p.parmname, '') LIKE COALESCE(parameter_pattern, '%')
      AND (catalog IS NULL OR catalog = current_database())
    ORDER BY 2, 3, 14, 12

@@ -232,7 +232,8 @@ namespace IBM.Data.DB2
     public override void ChangeDatabase(string databaseName)
     {
       // Npgsql reopens to change the database; DB2 switches in place, so the close and open it
-      // makes on the way are not reported as state changes.
+      // makes on the way are not reported as state changes, unless the reopen fails and the
+      // connection stays closed.
       changingDatabase = true;
       try
       {
@@ -241,6 +242,9 @@ namespace IBM.Data.DB2
       }
       catch (Exception e)
       {
+        changingDatabase = false;
+        if (inner.State == ConnectionState.Closed)
+          OnInnerStateChange(inner, new StateChangeEventArgs(ConnectionState.Open, ConnectionState.Closed));
         Exception c = DB2Exception.From(e);
         if (c == e)
           throw;

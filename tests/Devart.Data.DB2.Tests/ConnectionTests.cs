@@ -38,6 +38,16 @@ namespace Devart.Data.DB2.Tests
     }
 
     [Fact]
+    public void FailedChangeDatabaseReportsTheClose()
+    {
+      using (DB2Connection connection = TestDb.Open())
+      {
+        Assert.Throws<DB2BulkException>(() => connection.ChangeDatabase("no_such_db"));
+        Assert.Equal(ConnectionState.Closed, connection.State);
+      }
+    }
+
+    [Fact]
     public void InfoMessageReachesHandler()
     {
       using (DB2Connection connection = TestDb.Open())

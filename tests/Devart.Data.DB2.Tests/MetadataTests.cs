@@ -28,6 +28,8 @@ namespace Devart.Data.DB2.Tests
         Assert.Equal(1, connection.GetSchema("Procedures", new[] { null, schema, procedure }).Rows.Count);
         Assert.Equal(1, connection.GetSchema("Functions", new[] { null, schema, function }).Rows.Count);
         Assert.NotEmpty(connection.GetSchema("FunctionParameters", new[] { null, schema, function }).Rows);
+        Assert.Equal(1, connection.GetSchema("Functions", new[] { null, schema.ToUpperInvariant(), function.ToUpperInvariant() }).Rows.Count);
+        Assert.NotEmpty(connection.GetSchema("FunctionParameters", new[] { null, schema.ToUpperInvariant(), function.ToUpperInvariant() }).Rows);
         Assert.ThrowsAny<ArgumentException>(() => connection.GetSchema("NoSuchCollection"));
       }
     }
