@@ -341,8 +341,8 @@ namespace IBM.Data.DB2
     }
 
     /// <summary>
-    /// The driver's collections (SchemaCollections) from the SYSCAT views; DataSourceInformation, DataTypes and
-    /// ReservedWords are Npgsql's, and DataTypes gains the driver's columns (SQL_TYPE_NAME, PROVIDER_TYPE,
+    /// The driver's collections (SchemaCollections) from the SYSCAT views; DataSourceInformation and
+    /// ReservedWords are Npgsql's, and DataTypes has the driver's columns (SQL_TYPE_NAME, PROVIDER_TYPE,
     /// FRAMEWORK_TYPE, COLUMN_SIZE, CREATE_PARAMS) derived from Npgsql's rows. An unknown collection throws
     /// ArgumentException.
     /// </summary>
@@ -365,21 +365,24 @@ namespace IBM.Data.DB2
       }
       if (string.Equals(collectionName, "DataTypes", StringComparison.OrdinalIgnoreCase))
       {
-        table.Columns.Add("SQL_TYPE_NAME", typeof(string));
-        table.Columns.Add("PROVIDER_TYPE", typeof(int));
-        table.Columns.Add("FRAMEWORK_TYPE", typeof(string));
-        table.Columns.Add("COLUMN_SIZE", typeof(long));
-        table.Columns.Add("CREATE_PARAMS", typeof(string));
+        // The driver's shape: its own columns and one row for each DB2 type that a type of the
+        // server stands for (Npgsql's rows in server order, the first for each DB2 name).
+        DataTable types = new DataTable("DataTypes");
+        types.Columns.Add("SQL_TYPE_NAME", typeof(string));
+        types.Columns.Add("PROVIDER_TYPE", typeof(int));
+        types.Columns.Add("FRAMEWORK_TYPE", typeof(string));
+        types.Columns.Add("COLUMN_SIZE", typeof(long));
+        types.Columns.Add("CREATE_PARAMS", typeof(string));
+        types.PrimaryKey = new[] { types.Columns["SQL_TYPE_NAME"] };
         foreach (DataRow row in table.Rows)
         {
           string pgName = Convert.ToString(row["TypeName"], CultureInfo.InvariantCulture);
           DB2Type type = TypeMap.FromPgName(pgName);
-          row["SQL_TYPE_NAME"] = TypeMap.DB2Name(type, pgName);
-          row["PROVIDER_TYPE"] = (int)type;
-          row["FRAMEWORK_TYPE"] = row["DataType"];
-          row["COLUMN_SIZE"] = row["ColumnSize"];
-          row["CREATE_PARAMS"] = row["CreateParameters"];
+          string name = TypeMap.DB2Name(type, pgName);
+          if (type != DB2Type.Invalid && types.Rows.Find(name) == null)
+            types.Rows.Add(name, (int)type, TypeMap.ClrType(type).FullName, row["ColumnSize"], row["CreateParameters"]);
         }
+        return types;
       }
       return table;
     }
