@@ -14,7 +14,8 @@ namespace Devart.Data.DB2.Entity.Migrations.Tests
   {
     /// <summary>
     /// With the "dbo" schema left out (IgnoreDboSchemaName) the scaffolded code names the tables
-    /// without it; a time column without a precision takes its type's.
+    /// without it; a time column without a precision takes its type's. Each generator writes its
+    /// own language.
     /// </summary>
     [Fact]
     public void GeneratorsScaffoldWithoutDboPrefix()
@@ -32,7 +33,8 @@ namespace Devart.Data.DB2.Entity.Migrations.Tests
 
     private static void Scaffold()
     {
-      foreach (MigrationCodeGenerator generator in new MigrationCodeGenerator[] { new DB2CSharpMigrationCodeGenerator(), new DB2VisualBasicMigrationCodeGenerator() })
+      foreach ((MigrationCodeGenerator generator, string precision) in new (MigrationCodeGenerator, string)[] {
+        (new DB2CSharpMigrationCodeGenerator(), "precision: 3"), (new DB2VisualBasicMigrationCodeGenerator(), "precision := 3") })
       {
         CreateTableOperation create = new CreateTableOperation("dbo.Blogs");
         create.Columns.Add(new ColumnModel(PrimitiveTypeKind.Int32) { Name = "Id", IsNullable = false });
@@ -49,7 +51,7 @@ namespace Devart.Data.DB2.Entity.Migrations.Tests
 
         Assert.Contains("CreateTable(", migration.UserCode);
         Assert.Contains("\"Blogs\",", migration.UserCode);
-        Assert.Contains("Created = c.DateTime(precision: 3)", migration.UserCode);
+        Assert.Contains("Created = c.DateTime(" + precision + ")", migration.UserCode);
         Assert.Contains("AddColumn(\"Posts\", \"At\"", migration.UserCode);
         Assert.Contains("AddForeignKey(\"Posts\", \"BlogId\", \"Blogs\", \"Id\")", migration.UserCode);
         Assert.DoesNotContain("dbo.", migration.UserCode);

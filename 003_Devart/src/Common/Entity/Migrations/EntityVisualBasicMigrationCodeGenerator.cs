@@ -6,10 +6,10 @@ using System.Data.Entity.Migrations.Utilities;
 namespace Devart.Common.Entity.Migrations
 {
   /// <summary>
-  /// Derives from the C# generator rather than a Visual Basic one, so its output follows C#
-  /// generation.
+  /// Rewrites operations and column models before the Entity Framework Visual Basic generator turns
+  /// them into migration source.
   /// </summary>
-  public abstract class EntityVisualBasicMigrationCodeGenerator : CSharpMigrationCodeGenerator
+  public abstract class EntityVisualBasicMigrationCodeGenerator : VisualBasicMigrationCodeGenerator
   {
     private DboSchemaRewriter _helper;
 
