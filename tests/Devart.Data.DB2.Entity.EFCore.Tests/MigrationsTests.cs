@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Devart.Data.DB2.Entity.Configuration;
 using Devart.Data.DB2.Tests;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Metadata;
+using Microsoft.EntityFrameworkCore.Metadata.Internal;
 using Microsoft.EntityFrameworkCore.Migrations;
 using Microsoft.EntityFrameworkCore.Migrations.Operations;
 using Microsoft.EntityFrameworkCore.Storage;
@@ -14,7 +17,8 @@ namespace Devart.Data.DB2.Entity.Tests
   {
     /// <summary>
     /// The DB2 migrations SQL generator writes table, key, column, index, sequence, data and raw
-    /// SQL operations as DB2 statements, one command each, and they run on the database.
+    /// SQL operations as DB2 statements, one command each, and they run on the database; the
+    /// table's key keeps its name.
     /// </summary>
     [Fact]
     public void MigrationOperationsBecomeDB2Statements()
@@ -40,13 +44,45 @@ namespace Devart.Data.DB2.Entity.Tests
       {
         List<string> sql = db.Get<IMigrationsSqlGenerator>().Generate(operations).Select(c => c.CommandText).ToList();
         Assert.Equal(8, sql.Count);
-        Assert.Equal("CREATE TABLE \"" + table + "\" (\"Id\" INTEGER NOT NULL, \"Name\" VARCHAR(50) NOT NULL, PRIMARY KEY (\"Id\"))", sql[0]);
+        Assert.Equal("CREATE TABLE \"" + table + "\" (\"Id\" INTEGER NOT NULL, \"Name\" VARCHAR(50) NOT NULL, CONSTRAINT \"PK_" + table + "\" PRIMARY KEY (\"Id\"))", sql[0]);
         Assert.StartsWith("ALTER TABLE \"" + table + "\" RENAME COLUMN \"Price\" TO \"Cost\"", sql[3]);
         Assert.Contains("VALUES (1, 'a''b')", sql[4]);
         Assert.StartsWith("CREATE SEQUENCE \"" + table + "_seq\" START WITH 10 INCREMENT BY 5", sql[5]);
         foreach (string statement in sql)
           TestDb.Execute(db.Connection, statement);
         Assert.Equal("2.5", new DB2Command("SELECT \"Cost\" FROM " + table, db.Connection).ExecuteScalar().ToString());
+      }
+    }
+
+    /// <summary>
+    /// CREATE TABLE of a model with a generated key and a timestamp with default SQL runs: one
+    /// identity clause, and the timestamp's DEFAULT.
+    /// </summary>
+    [Fact]
+    public void CreateTableOfGeneratedColumnsRuns()
+    {
+      string table = "m_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+      Model model = new Model();
+      EntityType course = model.AddEntityType("Course");
+      Property id = course.AddProperty("Id", typeof(int));
+      id.ValueGenerated = ValueGenerated.OnAdd;
+      Property created = course.AddProperty("Created", typeof(DateTime));
+      created.ValueGenerated = ValueGenerated.OnAdd;
+      created.Relational().DefaultValueSql = "CURRENT TIMESTAMP";
+      course.Relational().TableName = table;
+      CreateTableOperation create = new CreateTableOperation { Name = table };
+      create.Columns.Add(new AddColumnOperation { Name = "Id", Table = table, ClrType = typeof(int), IsNullable = false });
+      create.Columns.Add(new AddColumnOperation { Name = "Created", Table = table, ClrType = typeof(DateTime), IsNullable = false, DefaultValueSql = "CURRENT TIMESTAMP" });
+      create.PrimaryKey = new AddPrimaryKeyOperation { Name = "PK_" + table, Table = table, Columns = new[] { "Id" } };
+
+      using (Db2Context db = new Db2Context())
+      {
+        string sql = db.Get<IMigrationsSqlGenerator>().Generate(new MigrationOperation[] { create }, model).Single().CommandText;
+        Assert.Contains("NOT NULL DEFAULT CURRENT TIMESTAMP", sql);
+        TestDb.Execute(db.Connection, sql);
+        TestDb.Execute(db.Connection, "INSERT INTO " + table + " (\"Created\") VALUES (DEFAULT)");
+        Assert.Equal("1", new DB2Command("SELECT \"Id\" FROM " + table + " WHERE \"Created\" IS NOT NULL", db.Connection).ExecuteScalar().ToString());
+        TestDb.Execute(db.Connection, "DROP TABLE " + table);
       }
     }
 

@@ -244,9 +244,8 @@ namespace Devart.Common.Entity.Migrations
       if (operation.PrimaryKey != null && operation.PrimaryKey.Columns.Count() > 0)
       {
         BasicEntity primaryKey = this.GetTableBuilderFactory().f();
-        // The key name is set only when the definition reports false from e(). When it reports
-        // true, the name is left unset on the key.
-        if (!OperationDefinitionMapper.ToPrimaryKeyDefinition(operation.PrimaryKey).e())
+        // The key name is set when the operation names the key.
+        if (!string.IsNullOrEmpty(operation.PrimaryKey.Name))
         {
           primaryKey.h(this.GetPrimaryKeyName(OperationDefinitionMapper.ToPrimaryKeyDefinition(operation.PrimaryKey)));
         }
