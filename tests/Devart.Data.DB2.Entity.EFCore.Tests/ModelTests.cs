@@ -37,7 +37,7 @@ namespace Devart.Data.DB2.Entity.Tests
       Assert.Equal("ORDERS", order.DB2().TableName);
       Assert.Equal("CUST_ID", customerId.DB2().ColumnName);
       Assert.Equal("integer", customerId.DB2().ColumnType);
-      Assert.Equal("0", customerId.DB2().DefaultValue);
+      Assert.Equal("0", customerId.DB2().DefaultValueSql);
       Assert.Equal(ValueGenerated.OnAdd, customerId.ValueGenerated);
       Assert.Equal("IX_ORDERS_CUST", index.DB2().Name);
       Assert.Equal("PK_CUSTOMER", customerKey.DB2().Name);

@@ -91,8 +91,7 @@ namespace Microsoft.EntityFrameworkCore
 			// database supply the value when none is given.
 			builder.ValueGeneratedOnAdd();
 
-			// Stored as the relational default value, not as the default value SQL annotation.
-			builder.Metadata.DB2().DefaultValue = sql;
+			builder.Metadata.DB2().DefaultValueSql = sql;
 
 			return builder;
 		}
