@@ -325,6 +325,40 @@ CREATE OR REPLACE FUNCTION pg_catalog.second(v time) RETURNS integer LANGUAGE sq
 CREATE OR REPLACE FUNCTION pg_catalog.second(v timestamp) RETURNS integer LANGUAGE sql IMMUTABLE AS $$ SELECT pg_catalog.floor(EXTRACT(SECOND FROM v))::integer $$;
 CREATE OR REPLACE FUNCTION pg_catalog.second(v timestamptz) RETURNS integer LANGUAGE sql STABLE AS $$ SELECT pg_catalog.floor(EXTRACT(SECOND FROM v))::integer $$;
 
+-- CHAR(integer), as the stand-in writes it (db2_char): the number left-aligned in DB2's fixed
+-- width, 6 for SMALLINT, 11 for INTEGER, 20 for BIGINT.
+CREATE OR REPLACE FUNCTION pg_catalog.db2_char(v smallint) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT pg_catalog.rpad(v::text, 6) $$;
+CREATE OR REPLACE FUNCTION pg_catalog.db2_char(v integer) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT pg_catalog.rpad(v::text, 11) $$;
+CREATE OR REPLACE FUNCTION pg_catalog.db2_char(v bigint) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT pg_catalog.rpad(v::text, 20) $$;
+
+-- ALTER TABLE t DROP PRIMARY KEY, as the stand-in writes it: drops the table's primary key by the
+-- name PostgreSQL gave it; SQLSTATE 42888 when the table has none.
+CREATE OR REPLACE PROCEDURE sysibm.drop_primary_key(t regclass) LANGUAGE plpgsql AS $$
+DECLARE
+  k name;
+BEGIN
+  SELECT conname INTO k FROM pg_catalog.pg_constraint WHERE conrelid = t AND contype = 'p';
+  IF k IS NULL THEN
+    RAISE EXCEPTION 'The table % does not have a primary key.', t USING ERRCODE = '42888';
+  END IF;
+  EXECUTE pg_catalog.format('ALTER TABLE %s DROP CONSTRAINT %I', t, k);
+END $$;
+
+-- CALL SYSPROC.ADMIN_CMD('REORG TABLE name ...'): DB2 reorganises a table that ALTER TABLE left
+-- in reorg-pending state; PostgreSQL leaves no such state, so the table is only looked up (an
+-- error if it does not exist). Other commands are refused.
+CREATE SCHEMA IF NOT EXISTS sysproc;
+GRANT USAGE ON SCHEMA sysproc TO PUBLIC;
+CREATE OR REPLACE PROCEDURE sysproc.admin_cmd(command varchar) LANGUAGE plpgsql AS $$
+DECLARE
+  m text[] := pg_catalog.regexp_match(command, '^\s*REORG\s+TABLE\s+((?:"(?:[^"]|"")+"|[^\s."]+)(?:\s*\.\s*(?:"(?:[^"]|"")+"|[^\s."]+))?)', 'i');
+BEGIN
+  IF m IS NULL THEN
+    RAISE EXCEPTION 'ADMIN_CMD command not supported: %', command USING ERRCODE = '42601';
+  END IF;
+  PERFORM m[1]::regclass;
+END $$;
+
 -- Table constraints: TYPE P primary key, U unique, F foreign key, K check.
 CREATE OR REPLACE VIEW syscat.tabconst AS
   SELECT k.conname::varchar AS constname,

@@ -9,6 +9,11 @@
 //   MIN(a, b, ...), MAX(a, b, ...)           -> LEAST(...), GREATEST(...)
 //   CREATE [UNIQUE] INDEX s.i ON ...         -> CREATE [UNIQUE] INDEX i ON ... (the table's schema)
 //   SELECT cols FROM NEW|FINAL TABLE (dml)   -> dml RETURNING cols
+//   CHAR(n) FOR BIT DATA (also VARCHAR, LONG VARCHAR) -> bytea
+//   GRAPHIC(n), VARGRAPHIC(n) (as types)     -> char(n), varchar(n)
+//   CHAR(expression) (the function)          -> db2_char(expression) (db2-catalog.sql)
+//   RENAME TABLE a TO b                      -> ALTER TABLE a RENAME TO b
+//   ALTER TABLE t DROP PRIMARY KEY           -> CALL sysibm.drop_primary_key('t') (db2-catalog.sql)
 // LOCATE, YEAR .. SECOND are functions created by db2-catalog.sql.
 using System;
 using System.Collections.Generic;
@@ -111,6 +116,16 @@ namespace IBM.Data.DB2
             s.RemoveRange(n1, close - n1 + 1);
           t.Text = "numeric";
         }
+        else if (t.Is("FOR"))
+        {
+          int type = BitData(s, i);
+          if (type >= 0)
+            i = type;
+        }
+        else if ((t.Is("GRAPHIC") || t.Is("VARGRAPHIC")) && IsTypePosition(s, i, ddl))
+          t.Text = t.Is("GRAPHIC") ? "char" : "varchar";
+        else if (t.Is("CHAR") && n1 >= 0 && s[n1].IsSymbol('(') && !IsTypePosition(s, i, ddl) && !AfterDot(s, i))
+          t.Text = "db2_char";
         else if (t.Is("DOUBLE") && IsTypePosition(s, i, ddl) && !(n1 >= 0 && (s[n1].Is("PRECISION") || s[n1].IsSymbol('('))))
           t.Text = "double precision";
         else if ((t.Is("NEXT") || t.Is("PREVIOUS")) && n1 >= 0 && s[n1].Is("VALUE") && Next(s, n1) >= 0 && s[Next(s, n1)].Is("FOR"))
@@ -141,6 +156,76 @@ namespace IBM.Data.DB2
         }
       }
       DataChangeTable(s);
+      RenameTableOrDropKey(s);
+    }
+
+    /// <summary>
+    /// At the FOR of "CHAR|VARCHAR|LONG VARCHAR[(n)] FOR BIT DATA": makes the type bytea and
+    /// returns its index; else -1 (nothing changed).
+    /// </summary>
+    private static int BitData(List<Token> s, int i)
+    {
+      int bit = Next(s, i);
+      int data = bit < 0 ? -1 : Next(s, bit);
+      if (data < 0 || !s[bit].Is("BIT") || !s[data].Is("DATA"))
+        return -1;
+      int type = Previous(s, i);
+      if (type >= 0 && s[type].IsSymbol(')'))
+      {
+        while (type >= 0 && !s[type].IsSymbol('('))
+          type--;
+        type = Previous(s, type);
+      }
+      if (type < 0 || !(s[type].Is("CHAR") || s[type].Is("CHARACTER") || s[type].Is("VARCHAR")))
+        return -1;
+      if (Previous(s, type) >= 0 && s[Previous(s, type)].Is("LONG"))
+        type = Previous(s, type);
+      s[type].Text = "bytea";
+      s.RemoveRange(type + 1, data - type);
+      return type;
+    }
+
+    /// <summary>
+    /// "RENAME TABLE a TO b" becomes "ALTER TABLE a RENAME TO b"; "ALTER TABLE t DROP PRIMARY KEY",
+    /// as the whole statement, a call of the catalog's procedure that drops the key by the name
+    /// PostgreSQL gave it.
+    /// </summary>
+    private static void RenameTableOrDropKey(List<Token> s)
+    {
+      int first = Next(s, -1);
+      int table = first < 0 ? -1 : Next(s, first);
+      if (table < 0 || !s[table].Is("TABLE"))
+        return;
+      if (s[first].Is("RENAME"))
+      {
+        for (int k = Next(s, table); k >= 0; k = Next(s, k))
+          if (s[k].Is("TO"))
+          {
+            s[first].Text = "ALTER";
+            s[k].Text = "RENAME TO";
+            return;
+          }
+        return;
+      }
+      if (!s[first].Is("ALTER"))
+        return;
+      StringBuilder name = new StringBuilder();
+      int drop = Next(s, table);
+      while (drop >= 0 && (s[drop].IsName || s[drop].IsSymbol('.')) && !s[drop].Is("DROP"))
+      {
+        name.Append(s[drop].Text);
+        drop = Next(s, drop);
+      }
+      int primary = drop < 0 ? -1 : Next(s, drop);
+      int key = primary < 0 ? -1 : Next(s, primary);
+      if (key < 0 || !s[drop].Is("DROP") || !s[primary].Is("PRIMARY") || !s[key].Is("KEY"))
+        return;
+      int rest = Next(s, key);
+      if (rest >= 0 && !(s[rest].IsSymbol(';') && Next(s, rest) < 0))
+        return;
+      s[first].Kind = Kind.Text;
+      s[first].Text = "CALL sysibm.drop_primary_key('" + name.ToString().Replace("'", "''") + "')";
+      s.RemoveRange(first + 1, key - first);
     }
 
     /// <summary>
