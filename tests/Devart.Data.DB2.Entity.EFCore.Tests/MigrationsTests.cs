@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Devart.Data.DB2.Entity.Configuration;
 using Devart.Data.DB2.Tests;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata;
@@ -104,16 +103,7 @@ namespace Devart.Data.DB2.Entity.Tests
         {
         }
         Assert.False(history.Exists());
-        string create;
-        DB2EntityProviderConfig.Instance.CodeFirstOptions.UseNonUnicodeStrings = true;
-        try
-        {
-          create = history.GetCreateScript();
-        }
-        finally
-        {
-          DB2EntityProviderConfig.Instance.CodeFirstOptions.UseNonUnicodeStrings = false;
-        }
+        string create = history.GetCreateScript();
         Assert.StartsWith("CREATE TABLE \"__EFMigrationsHistory\" (\"MigrationId\" ", create);
         TestDb.Execute(db.Connection, create);
         TestDb.Execute(db.Connection, history.GetInsertScript(new HistoryRow("20240101_Init", "2.2.6")));

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
-using Devart.Common.Entity;
+using Devart.Data.DB2.Entity.Configuration;
 using Devart.Data.DB2.Tests;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata;
@@ -34,7 +34,6 @@ namespace Devart.Data.DB2.Entity.Tests
     [Fact]
     public void ModificationCommandsRunInBatches()
     {
-      QueryOptions2 batching = ProviderRegistry.GetTypeRegistry().a();
       using (Db2Context db = new Db2Context())
       {
         string table = TestDb.CreateTable(db.Connection, "\"Id\" integer NOT NULL PRIMARY KEY, \"Name\" varchar(20)");
@@ -45,7 +44,7 @@ namespace Devart.Data.DB2.Entity.Tests
         IRelationalConnection connection = db.Get<IRelationalConnection>();
         try
         {
-          batching.Buffered = true;
+          DB2EntityProviderConfig.Instance.DmlOptions.BatchUpdates.Enabled = true;
           ModificationCommandBatch inserts = factory.Create();
           Assert.True(inserts.AddCommand(Command(table, EntityState.Added, id, name, 1, "one")));
           Assert.True(inserts.AddCommand(Command(table, EntityState.Added, id, name, 2, "two")));
@@ -57,7 +56,7 @@ namespace Devart.Data.DB2.Entity.Tests
         }
         finally
         {
-          batching.Buffered = false;
+          DB2EntityProviderConfig.Instance.DmlOptions.BatchUpdates.Enabled = false;
         }
         Assert.Equal("1:uno", new DB2Command("SELECT CAST(\"Id\" AS varchar(5)) || ':' || \"Name\" FROM " + table, db.Connection).ExecuteScalar());
 

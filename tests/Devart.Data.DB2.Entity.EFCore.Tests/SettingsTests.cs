@@ -9,7 +9,7 @@ namespace Devart.Data.DB2.Entity.Tests
   {
     /// <summary>
     /// DB2EntityProviderConfig.Instance is one object whose code-first switches are the provider's
-    /// naming settings; the application's configuration section loads.
+    /// naming settings; the application's configuration section loads into it.
     /// </summary>
     [Fact]
     public void ProviderConfigInstanceDrivesTheNamingSettings()
@@ -28,6 +28,7 @@ namespace Devart.Data.DB2.Entity.Tests
         config.CodeFirstOptions.RemoveSchemaFromDefaultConstraintName = false;
       }
       Assert.NotNull(ConfigurationManager.GetSection("Devart.Data.DB2.Entity"));
+      Assert.True(config.CodeFirstOptions.UseNonUnicodeStrings);
     }
   }
 }

@@ -41,8 +41,8 @@ namespace Devart.Data.DB2.Entity.Configuration
       // all.
       if (global::Devart.Common.Entity.HostDetector.Current == global::Devart.Common.Entity.ConfigDefaults.DotNet && !global::Devart.Common.Entity.Db2ServerInfo.e())
         return;
-      // The section is fetched but its values are not copied into the instance here, so the
-      // defaults set by the private constructor remain in effect.
+      // Reading the section copies the values of its elements into the instance (each element's
+      // PostDeserialize); attributes that the file leaves out keep the instance's values.
       DB2EntityProviderConfigurationSection configurationSection = (DB2EntityProviderConfigurationSection) ConfigurationManager.GetSection("Devart.Data.DB2.Entity");
     }
 
