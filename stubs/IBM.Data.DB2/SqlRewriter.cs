@@ -9,6 +9,7 @@
 //   MIN(a, b, ...), MAX(a, b, ...)           -> LEAST(...), GREATEST(...)
 //   CREATE [UNIQUE] INDEX s.i ON ...         -> CREATE [UNIQUE] INDEX i ON ... (the table's schema)
 //   SELECT cols FROM NEW|FINAL TABLE (dml)   -> dml RETURNING cols
+//   ... WHERE c AND ROWNUM <= n [ORDER BY k] -> ... WHERE c [ORDER BY k] LIMIT n; other ROWNUM -> row_number() OVER ()
 // LOCATE, YEAR .. SECOND are functions created by db2-catalog.sql.
 using System;
 using System.Collections.Generic;
@@ -128,6 +129,8 @@ namespace IBM.Data.DB2
           else if (commas.Count > 0)
             t.Text = t.Is("MIN") ? "LEAST" : "GREATEST";
         }
+        else if (t.Is("ROWNUM") && !AfterDot(s, i))
+          i = RowNumber(s, i);
         else if (t.Is("INDEX") && i == IndexOfCreateIndex(s))
         {
           // CREATE [UNIQUE] INDEX schema.name: PostgreSQL puts an index in its table's schema.
@@ -141,6 +144,47 @@ namespace IBM.Data.DB2
         }
       }
       DataChangeTable(s);
+    }
+
+    /// <summary>
+    /// "AND ROWNUM <= n" ends the rows of its select after n: LIMIT n at the end of that select.
+    /// Returns the index the scan goes on from.
+    /// </summary>
+    private static int RowNumber(List<Token> s, int i)
+    {
+      int and = Previous(s, i);
+      int lt = Next(s, i);
+      int eq = lt < 0 ? -1 : Next(s, lt);
+      if (and < 0 || !s[and].Is("AND") || eq != lt + 1 || !s[lt].IsSymbol('<') || !s[eq].IsSymbol('='))
+      {
+        s[i].Text = "row_number() OVER ()";
+        return i;
+      }
+      int depth = 0;
+      int end = eq + 1;
+      for (; end < s.Count; end++)
+      {
+        Token t = s[end];
+        if (t.IsSymbol('('))
+          depth++;
+        else if (t.IsSymbol(')') && --depth < 0)
+          break;
+        else if (depth == 0 && (t.IsSymbol(';') || t.Is("ORDER") || t.Is("FETCH") || t.Is("GROUP") || t.Is("UNION")))
+          break;
+      }
+      int close = end;
+      for (depth = 0; close < s.Count; close++)
+      {
+        if (s[close].IsSymbol('('))
+          depth++;
+        else if ((s[close].IsSymbol(')') && --depth < 0) || (depth == 0 && s[close].IsSymbol(';')))
+          break;
+      }
+      List<Token> limit = new List<Token> { new Token(Kind.Space, " "), new Token(Kind.Word, "LIMIT") };
+      limit.AddRange(s.GetRange(eq + 1, end - eq - 1));
+      s.InsertRange(close, limit);
+      s.RemoveRange(and, end - and);
+      return and - 1;
     }
 
     /// <summary>

@@ -56,9 +56,10 @@ namespace Devart.Data.DB2.Entity.Tests
         var page = emps.Where(e => e.Salary > 1000).OrderBy(e => e.Name).Skip(1).Take(1).Select(e => new { e.Name, e.Salary });
         string sql = ((ObjectQuery)page).ToTraceString();
         Assert.Contains("WHERE (\"Extent1\".\"SALARY\" > ", sql);
-        Assert.Contains("OFFSET 1 ROWS", sql);
-        Assert.Contains("FETCH FIRST 1 ROWS ONLY", sql);
+        Assert.Contains("row_number() OVER (ORDER BY \"Extent1\".\"NAME\" ASC)", sql);
+        Assert.Contains("\"row_number\" > 1 AND ROWNUM <= 1", sql);
         Assert.Equal("cid", page.Single().Name);
+        Assert.Equal(new[] { "bob", "cid" }, emps.OrderBy(e => e.Name).Skip(1).Select(e => e.Name).ToArray());
 
         var joined = from e in emps join d in depts on e.DeptId equals d.Id where d.Name == "research" select new { e.Name, Dept = d.Name };
         Assert.Contains("INNER JOIN", ((ObjectQuery)joined).ToTraceString());

@@ -474,7 +474,7 @@ namespace Devart.Common.Entity
 
     private static bool IsCollection(EntityExpression expression)
     {
-      return expression.In(DbExpressionKind.Project, DbExpressionKind.Filter, DbExpressionKind.Sort, DbExpressionKind.Skip,
+      return expression.In(DbExpressionKind.Project, DbExpressionKind.Filter, DbExpressionKind.Sort, DbExpressionKind.Skip, DbExpressionKind.SkipTake,
         DbExpressionKind.Limit, DbExpressionKind.Distinct, DbExpressionKind.GroupBy, DbExpressionKind.Scan,
         DbExpressionKind.InnerJoin, DbExpressionKind.LeftOuterJoin, DbExpressionKind.FullOuterJoin, DbExpressionKind.CrossJoin,
         DbExpressionKind.UnionAll, DbExpressionKind.Intersect, DbExpressionKind.Except, DbExpressionKind.NewInstance,

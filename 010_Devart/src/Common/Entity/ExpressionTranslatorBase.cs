@@ -552,7 +552,10 @@ namespace Devart.Common.Entity
 
     public override EntityExpression Visit(DbLimitExpression expression)
     {
-      return TranslateLimit(expression);
+      // A limit over a skip is rendered with it, as one skip and take.
+      LimitExpression limit = (LimitExpression)TranslateLimit(expression);
+      SkipSource skip = limit.Argument as SkipSource;
+      return skip == null ? (EntityExpression)limit : new SkipTakeExpression(skip, limit);
     }
 
     public override EntityExpression Visit(DbDistinctExpression expression)

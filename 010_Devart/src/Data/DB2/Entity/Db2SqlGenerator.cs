@@ -139,6 +139,46 @@ namespace Devart.Data.DB2.Entity
 			return statement;
 		}
 
+		public override IStatementWriter Visit(SkipSource e) {
+			if ((this.Connection.ServerType == Db2TargetKind.Sequence && this.Connection.Version.Major < 9) ||
+				(this.Connection.ServerType == Db2TargetKind.Identity && this.Connection.Version.Major < 6))
+				throw new NotSupportedException("Skip expression is not supported by the connected DB2 server.");
+			SelectStatement selectStatement = (SelectStatement)base.Visit(e);
+			IStatementWriter count = selectStatement.Skip;
+			selectStatement.Skip = null;
+			Symbol fromSymbol;
+			SelectStatement result = this.CreateNewSelectStatement(selectStatement, e.Input.VariableName, e, out fromSymbol);
+			// With no sort keys the row counter is ROWNUM; with sort keys it is row_number() OVER (ORDER
+			// BY ...) so numbering follows the requested order. Either way the column is aliased
+			// row_number.
+			if (e.SortOrder.Count == 0)
+				selectStatement.Select.Append(", ROWNUM");
+			else {
+				selectStatement.Select.Append(", row_number() OVER (ORDER BY ");
+				selectStatement.Select.Append(selectStatement.OrderBy);
+				selectStatement.Select.Append(")");
+			}
+			selectStatement.Select.Append(" AS " + QuoteIdentifier("row_number"));
+			// The numbered inner select becomes a derived table, and the outer select keeps only rows
+			// numbered above the skip count. For example, skipping 10 keeps rows 11 and on.
+			symbolTable.EnterScope();
+			this.AddFromSymbol(result, e.Input.VariableName, fromSymbol, true);
+			result.Where.Append(fromSymbol);
+			result.Where.Append("." + QuoteIdentifier("row_number") + " > ");
+			result.Where.Append(count);
+			// The sort keys are joined to the outer ORDER BY as well, because the order inside the
+			// derived table is not kept in the outer result.
+			string separator = "";
+			foreach (SortKey key in e.SortOrder) {
+				result.OrderBy.Append(separator);
+				result.OrderBy.Append(key.Expression.Accept<IStatementWriter>(this));
+				result.OrderBy.Append(key.Ascending ? " ASC" : " DESC");
+				separator = ", ";
+			}
+			symbolTable.ExitScope();
+			return result;
+		}
+
 		public override IStatementWriter Visit(SkipTakeExpression e) {
 			SelectStatement selectExpression = (SelectStatement)((IResultVisitor<IStatementWriter>)this).Visit(e.GetSource());
 			// This appends to an existing condition text, which is why it starts with AND.
