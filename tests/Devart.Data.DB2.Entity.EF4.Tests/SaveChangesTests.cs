@@ -1,10 +1,14 @@
 /*
  * Insert, update and delete through SaveChanges, on the batch update path (the default) and on
- * single commands with batch updates switched off.
+ * single commands with batch updates switched off; a batch gathers statements up to BatchSize.
  */
 using System;
+using System.Collections.Generic;
 using System.Data.Objects;
+using System.Diagnostics;
 using System.Linq;
+using System.Text.RegularExpressions;
+using Devart.Common;
 using Devart.Data.DB2.Entity.Configuration;
 using Xunit;
 
@@ -48,6 +52,55 @@ namespace Devart.Data.DB2.Entity.Tests
       finally
       {
         DB2EntityProviderConfig.Instance.DmlOptions.BatchUpdates.Enabled = true;
+      }
+    }
+
+    /// <summary>
+    /// Collects the statements the provider has run (with their row counts), as its monitor traces them.
+    /// </summary>
+    private sealed class StatementListener : TraceListener
+    {
+      public readonly List<string> Statements = new List<string>();
+
+      public override void Write(string message)
+      {
+      }
+
+      public override void WriteLine(string message)
+      {
+        if (message.StartsWith("AfterEvent DB2Command: ") && Regex.IsMatch(message, @"\(\d+\)$"))
+          Statements.Add(message);
+      }
+    }
+
+    [Fact]
+    public void BatchUpdatesGatherStatementsUpToBatchSize()
+    {
+      string suffix = TestModel.NewSuffix();
+      StatementListener listener = new StatementListener();
+      DB2EntityProviderConfig.Instance.DmlOptions.BatchUpdates.BatchSize = 2;
+      try
+      {
+        using (ObjectContext context = TestModel.CreateContext(suffix))
+        {
+          context.CreateDatabase();
+          context.CreateObjectSet<Dept>("Depts").AddObject(new Dept { Id = 1, Name = "sales" });
+          for (int i = 1; i <= 2; i++)
+            context.CreateObjectSet<Emp>("Emps").AddObject(new Emp { Id = i, Name = "e" + i, DeptId = 1, Hired = DateTime.Today });
+          Trace.Listeners.Add(listener);
+          ProviderMonitor.Instance.IsActive = true;
+          Assert.Equal(3, context.SaveChanges());
+          ProviderMonitor.Instance.IsActive = false;
+          Assert.Equal(new[] { 2, 1 }, listener.Statements.Select(s => Regex.Matches(s, "INSERT INTO").Count).Where(n => n > 0));
+          Assert.Equal(2, context.CreateObjectSet<Emp>("Emps").Count());
+          context.DeleteDatabase();
+        }
+      }
+      finally
+      {
+        ProviderMonitor.Instance.IsActive = false;
+        Trace.Listeners.Remove(listener);
+        DB2EntityProviderConfig.Instance.DmlOptions.BatchUpdates.BatchSize = 0;
       }
     }
   }

@@ -6,7 +6,7 @@ namespace Devart.Common.Entity
   /// <summary>
   /// Handles an execution of insert and update commands for a value set.
   /// </summary>
-  internal abstract class CommandBatch : IExpressionVisitor
+  internal abstract class CommandBatch : IConnectionCommandBuilder
   {
     /// <summary>
     /// Zero or less turns off size-triggered flushing, so commands run only on FlushPending.
@@ -20,7 +20,7 @@ namespace Devart.Common.Entity
     IAsyncResult task;
     BatchExecutor asyncCaller;
 
-    protected abstract ModificationCommandBatch CreateBatch(DbConnectionBase connection, List<BatchCommand> commands);
+    protected abstract BatchCommandExecutor CreateBatch(DbConnectionBase connection, List<BatchCommand> commands);
 
     List<BatchCommand> mPairs = new List<BatchCommand>();
 
@@ -34,25 +34,25 @@ namespace Devart.Common.Entity
       }
 
       mController = controller;
-      mBatchSize = ProviderServices.Translator.BatchUpdates.BatchSize;
+      mBatchSize = EntityProviderConfig.DmlOptions.BatchUpdates.BatchSize;
     }
 
     /// <summary>
     /// Adds a command to the batch command execution queue.
     /// </summary>
     /// <param name="pair"></param>
-    public void Visit(BatchCommand pair)
+    public void Append(BatchCommand pair)
     {
       mPairs.Add(pair);
       if ((mBatchSize > 0) && (mPairs.Count >= mBatchSize))
       {
-        if (!ProviderServices.Translator.BatchUpdates.Asynchronous)
+        if (!EntityProviderConfig.DmlOptions.BatchUpdates.Asynchronous)
         {
           FlushPending();
           return;
         }
 
-        ModificationCommandBatch batch = CreateBatch(mController.Connection, mPairs);
+        BatchCommandExecutor batch = CreateBatch(mController.Connection, mPairs);
         batch.Prepare();
         // A new list is used instead of clearing, because the handed-off batch may still hold the
         // old one.
@@ -95,12 +95,12 @@ namespace Devart.Common.Entity
       }
     }
 
-    void IExpressionVisitor.Complete()
+    void ICommandBuilder.Build()
     {
       FlushPending();
     }
 
-    void StartTask(ModificationCommandBatch batch)
+    void StartTask(BatchCommandExecutor batch)
     {
       if (task != null)
       {
@@ -127,7 +127,7 @@ namespace Devart.Common.Entity
 
       try
       {
-        asyncCaller.EndInvoke(task).CheckConcurrency();
+        asyncCaller.EndInvoke(task).VerifyRowCount();
       }
       finally
       {
@@ -135,13 +135,13 @@ namespace Devart.Common.Entity
       }
     }
 
-    ModificationCommandBatch TaskExecution(ModificationCommandBatch batch)
+    BatchCommandExecutor TaskExecution(BatchCommandExecutor batch)
     {
-      batch.RunCommand();
+      batch.ExecuteCommand();
       return batch;
     }
 
-    public IExpressionVisitor ForConnection(DbConnectionBase connection)
+    public ICommandBuilder ForConnection(DbConnectionBase connection)
     {
       return mController.CreateCommandBatch(connection);
     }
@@ -151,6 +151,6 @@ namespace Devart.Common.Entity
       get { return mPairs.Count; }
     }
 
-    private delegate ModificationCommandBatch BatchExecutor(ModificationCommandBatch batch);
+    private delegate BatchCommandExecutor BatchExecutor(BatchCommandExecutor batch);
   }
 }

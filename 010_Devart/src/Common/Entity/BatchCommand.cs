@@ -2,7 +2,8 @@
  * The command the provider hands to EF (BatchCommand): it wraps the native provider command that
  * holds the generated SQL and parameters, reads results through the dialect's typed reader, and
  * keeps the translated tree and the writer so that the batch executor can write the statement
- * again into a batch. NullCommand is the native command of a statement that only runs inside a
+ * again into a batch; BatchController keeps the command batch that gathers a transaction's
+ * batched statements. NullCommand is the native command of a statement that only runs inside a
  * batch; PrimitiveTypeProvider maps the model's primitive kinds to parameter types.
  */
 using System;
@@ -10,6 +11,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 
 namespace Devart.Common.Entity
@@ -138,31 +140,37 @@ namespace Devart.Common.Entity
 
     protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
     {
+      BatchController.Flush(nativeCommand.Transaction);
       return CreateReader(behavior);
     }
 
     /// <summary>
-    /// A statement written for a batch runs through the batch executor (as a batch of its own when
-    /// EF executes it directly); any other runs on its native command.
+    /// A statement written for a batch joins the command batch of its transaction and counts as
+    /// one row (the batch checks the rows when it runs); outside a transaction it runs at once as a
+    /// batch of its own. Any other runs on its native command, after the gathered statements.
     /// </summary>
     public override int ExecuteNonQuery()
     {
       if (nativeCommand is NullCommand)
       {
-        BatchCommandExecutor executor = CreateBatchExecutor((DbConnectionBase)nativeCommand.Connection, new List<BatchCommand> { this });
-        executor.ExecuteBatch();
-        return executor.RowsAffected;
+        ICommandBuilder batch = BatchController.GetBatch(nativeCommand.Transaction as DbTransactionBase, (DbConnectionBase)nativeCommand.Connection, CreateCommandBatch);
+        batch.Append(this);
+        if (nativeCommand.Transaction == null)
+          batch.Build();
+        return 1;
       }
+      BatchController.Flush(nativeCommand.Transaction);
       return nativeCommand.ExecuteNonQuery();
     }
 
     /// <summary>
-    /// The dialect's executor of batched statements.
+    /// The dialect's command batch.
     /// </summary>
-    protected abstract BatchCommandExecutor CreateBatchExecutor(DbConnectionBase connection, List<BatchCommand> commands);
+    protected abstract CommandBatch CreateCommandBatch(BatchController controller);
 
     public override object ExecuteScalar()
     {
+      BatchController.Flush(nativeCommand.Transaction);
       return nativeCommand.ExecuteScalar();
     }
 
@@ -231,6 +239,62 @@ namespace Devart.Common.Entity
     }
 
     #endregion
+  }
+
+  /// <summary>
+  /// Keeps the command batch of each transaction: it runs when full, before a statement that is
+  /// not batched runs in the transaction and before the transaction commits; a rollback drops it.
+  /// </summary>
+  internal class BatchController
+  {
+    private static readonly ConditionalWeakTable<DbTransactionBase, CommandBatch> batches = new ConditionalWeakTable<DbTransactionBase, CommandBatch>();
+    private readonly Func<BatchController, CommandBatch> factory;
+
+    private BatchController(DbConnectionBase connection, Func<BatchController, CommandBatch> factory)
+    {
+      Connection = connection;
+      this.factory = factory;
+    }
+
+    public DbConnectionBase Connection { get; private set; }
+
+    public IConnectionCommandBuilder CreateCommandBatch(DbConnectionBase connection)
+    {
+      return factory(new BatchController(connection, factory));
+    }
+
+    /// <summary>
+    /// The transaction's batch, made on first use; with no transaction a new one.
+    /// </summary>
+    public static ICommandBuilder GetBatch(DbTransactionBase transaction, DbConnectionBase connection, Func<BatchController, CommandBatch> factory)
+    {
+      CommandBatch batch;
+      if (transaction != null && batches.TryGetValue(transaction, out batch))
+        return batch;
+      batch = factory(new BatchController(connection, factory));
+      if (transaction == null)
+        return batch;
+      batches.Add(transaction, batch);
+      transaction.a(new TransactionStartHandler(delegate(DbTransactionBase sender, ConnectionStateChange change)
+      {
+        if (change == ConnectionStateChange.CommitTransaction)
+          Flush(sender);
+        else if (change == ConnectionStateChange.RollbackTransaction)
+          batches.Remove(sender);
+      }));
+      return batch;
+    }
+
+    /// <summary>
+    /// Runs the statements the transaction's batch holds.
+    /// </summary>
+    public static void Flush(DbTransaction transaction)
+    {
+      CommandBatch batch;
+      DbTransactionBase owner = transaction as DbTransactionBase;
+      if (owner != null && batches.TryGetValue(owner, out batch))
+        batch.FlushPending();
+    }
   }
 
   /// <summary>

@@ -339,6 +339,16 @@ namespace Devart.Common.Entity
     {
       get { return settings.AllowNullValues; }
     }
+
+    public int BatchSize
+    {
+      get { return settings.Timeout; }
+    }
+
+    public bool Asynchronous
+    {
+      get { return settings.CaseSensitive; }
+    }
   }
 
   /// <summary>

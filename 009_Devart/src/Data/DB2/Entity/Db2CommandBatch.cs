@@ -14,9 +14,9 @@ namespace Devart.Data.DB2.Entity
     {
     }
 
-    protected override ModificationCommandBatch CreateBatch(DbConnectionBase connection, List<BatchCommand> commands)
+    protected override BatchCommandExecutor CreateBatch(DbConnectionBase connection, List<BatchCommand> commands)
     {
-      return new DB2StoredProcedureBatch(connection, commands);
+      return new DB2CallBatchExecutor(connection, commands);
     }
   }
 }

@@ -1,5 +1,5 @@
 /*
- * The DB2 executor of batched statements for the command wrapper.
+ * The DB2 command batch of the command wrapper.
  */
 using System.Collections.Generic;
 using Devart.Common;
@@ -9,9 +9,9 @@ namespace Devart.Data.DB2.Entity
 {
   internal partial class Db2CommandWrapper
   {
-    protected override BatchCommandExecutor CreateBatchExecutor(DbConnectionBase connection, List<BatchCommand> commands)
+    protected override CommandBatch CreateCommandBatch(BatchController controller)
     {
-      return new DB2CallBatchExecutor(connection, commands);
+      return new Db2CommandBatch(controller);
     }
   }
 }
