@@ -1,11 +1,13 @@
 /*
  * Query SQL: LINQ to Entities and Entity SQL queries over the test model become DB2 SQL
- * (ToTraceString) and return the right rows; canonical functions the server cannot run are refused.
+ * (ToTraceString) and return the right rows; canonical functions the server cannot run are refused;
+ * with DisableQuoting only names that need quotes are quoted.
  */
 using System;
 using System.Data.Common;
 using System.Data.Objects;
 using System.Linq;
+using Devart.Data.DB2.Entity.Configuration;
 using Xunit;
 
 namespace Devart.Data.DB2.Entity.Tests
@@ -76,6 +78,25 @@ namespace Devart.Data.DB2.Entity.Tests
         var bob = functions.Single();
         Assert.Equal(3, bob.Length);
         Assert.Equal("Bob", bob.Capital);
+      }
+    }
+
+    [Fact]
+    public void DisableQuotingQuotesOnlyNamesThatNeedIt()
+    {
+      DB2EntityProviderConfig.Instance.Workarounds.DisableQuoting = true;
+      try
+      {
+        using (ObjectContext context = TestModel.CreateContext(data.Suffix))
+        {
+          string sql = ((ObjectQuery)context.CreateObjectSet<Emp>("Emps").Where(e => e.Salary > 1000)).ToTraceString();
+          Assert.Contains("FROM EF4_EMP_" + data.Suffix + " \"Extent1\"", sql);
+          Assert.Contains("(\"Extent1\".SALARY > ", sql);
+        }
+      }
+      finally
+      {
+        DB2EntityProviderConfig.Instance.Workarounds.DisableQuoting = false;
       }
     }
 

@@ -49,13 +49,12 @@ namespace Devart.Data.DB2
     }
 
     /// <summary>
-    /// When names are preserved, no quoting is applied at all, even for names that would otherwise
-    /// need it.
+    /// Every name is quoted; with DisableQuoting only a name that DB2Utils says needs quotes.
     /// </summary>
     public static string QuoteIfConfigured(string name)
     {
-      if (ProviderServices.Features.PreserveNames)
-        return name;
+      if (!EntityProviderConfig.GetWorkarounds().GetDisableQuoting())
+        return name.Length > 1 && name[0] == '"' && name[name.Length - 1] == '"' ? name : "\"" + name.Replace("\"", "\"\"") + "\"";
 
       return QuoteIfNeeded(name);
     }

@@ -350,6 +350,7 @@ namespace Devart.Common.Entity
     protected abstract FunctionTranslatorBase CreateFunctionTranslator();
     protected abstract LiteralFormatter CreateLiteralFormatter();
     protected abstract TypeMappingBase GetTypeMapping();
+    protected abstract QuotingStrategy GetQuotingStrategy();
 
     public abstract int MaxNameLength { get; }
 
@@ -1544,14 +1545,14 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
-    /// An identifier in double quotes; one longer than the server allows is remembered so that it
-    /// can be replaced by an alias.
+    /// An identifier quoted by the dialect's quoting strategy; one longer than the server allows is
+    /// remembered so that it can be replaced by an alias.
     /// </summary>
     internal string QuoteIdentifier(string name)
     {
       if (name.Length > MaxNameLength && !longIdentifiers.Contains(name))
         longIdentifiers.Add(name);
-      return "\"" + name.Replace("\"", "\"\"") + "\"";
+      return GetQuotingStrategy().QuoteIdentifier(name);
     }
 
     #endregion

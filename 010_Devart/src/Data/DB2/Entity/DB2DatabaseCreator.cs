@@ -285,12 +285,12 @@ namespace Devart.Data.DB2.Entity
 		#region Helpers
 		protected override string NormalizeName(string name)
 		{
-			return DB2Names.GetQuotedObjectName(name);
+			return IdentifierQuoter.QuoteQualifiedName(name);
 		}
 
 		protected override string DenormalizeName(string name)
 		{
-			return DB2Names.ExtractObjectName(name);
+			return IdentifierQuoter.RemoveQuotes(name);
 		}
 
 		protected override ProviderCapabilities CreateCommandBuilder()

@@ -1,5 +1,5 @@
 /*
- * DB2 pieces of the database creator: quoting of DB2 identifiers (DB2Names), the restriction set
+ * DB2 pieces of the database creator: the restriction set
  * over DB2's catalog, the DB2 table (tablespaces) and column (identity clause per configuration)
  * definitions, and the name of the schemas metadata collection.
  */
@@ -11,97 +11,6 @@ using Devart.Data.DB2.Entity.Configuration;
 
 namespace Devart.Data.DB2.Entity
 {
-  /// <summary>
-  /// DB2 identifier quoting: names are put in double quotes, inner quotes doubled.
-  /// </summary>
-  internal static class DB2Names
-  {
-    public static string QuoteIdentifier(string name)
-    {
-      if (string.IsNullOrEmpty(name))
-        return name;
-      if (name.Length > 1 && name[0] == '"' && name[name.Length - 1] == '"')
-        return name;
-      return "\"" + name.Replace("\"", "\"\"") + "\"";
-    }
-
-    /// <summary>
-    /// Quotes each part of a dotted name ("SCHEMA.TABLE"); parts already quoted stay as they are.
-    /// </summary>
-    public static string GetQuotedObjectName(string name)
-    {
-      if (string.IsNullOrEmpty(name))
-        return name;
-      List<string> parts = SplitName(name);
-      for (int i = 0; i < parts.Count; i++)
-        parts[i] = QuoteIdentifier(parts[i]);
-      return string.Join(".", parts.ToArray());
-    }
-
-    /// <summary>
-    /// The last part of a dotted name without its quotes.
-    /// </summary>
-    public static string ExtractObjectName(string name)
-    {
-      if (string.IsNullOrEmpty(name))
-        return name;
-      List<string> parts = SplitName(name);
-      return Unquote(parts[parts.Count - 1]);
-    }
-
-    public static string Unquote(string name)
-    {
-      if (name != null && name.Length > 1 && name[0] == '"' && name[name.Length - 1] == '"')
-        return name.Substring(1, name.Length - 2).Replace("\"\"", "\"");
-      return name;
-    }
-
-    /// <summary>
-    /// Quoted column name in a statement.
-    /// </summary>
-    public static string e(string name)
-    {
-      return QuoteIdentifier(name);
-    }
-
-    /// <summary>
-    /// Quoted identifier of a DML statement.
-    /// </summary>
-    public static string f(string name)
-    {
-      return QuoteIdentifier(name);
-    }
-
-    /// <summary>
-    /// Column alias of a returned column (quoted, the plain name).
-    /// </summary>
-    public static string c(string name)
-    {
-      return QuoteIdentifier(Unquote(name));
-    }
-
-    private static List<string> SplitName(string name)
-    {
-      List<string> parts = new List<string>();
-      StringBuilder part = new StringBuilder();
-      bool quoted = false;
-      foreach (char c in name)
-      {
-        if (c == '"')
-          quoted = !quoted;
-        if (c == '.' && !quoted)
-        {
-          parts.Add(part.ToString());
-          part.Length = 0;
-        }
-        else
-          part.Append(c);
-      }
-      parts.Add(part.ToString());
-      return parts;
-    }
-  }
-
   /// <summary>
   /// Restriction set over the DB2 catalog.
   /// </summary>

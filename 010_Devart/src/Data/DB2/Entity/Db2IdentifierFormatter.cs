@@ -13,11 +13,11 @@ namespace Devart.Data.DB2.Entity
     }
 
     /// <summary>
-    /// Quoting is left to DB2Names.QuoteIdentifier.
+    /// Quoting is left to IdentifierQuoter.QuoteIfConfigured.
     /// </summary>
     protected override string QuoteIdentifier(string name)
     {
-      return DB2Names.QuoteIdentifier(name);
+      return IdentifierQuoter.QuoteIfConfigured(name);
     }
   }
 }

@@ -38,7 +38,7 @@ namespace Devart.Data.DB2.Entity
 
         protected override string QuoteIdentifier(string name)
         {
-            return DB2Names.f(name);
+            return IdentifierQuoter.QuoteQualifiedName(name);
         }
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace Devart.Data.DB2.Entity
 
         internal override string EscapeIdentifier(string name)
         {
-            return DB2Names.e(name);
+            return IdentifierQuoter.QuoteIfConfigured(name);
         }
 
         protected override bool SupportsDefaultValues
@@ -149,7 +149,7 @@ namespace Devart.Data.DB2.Entity
                 sql.Append(" FROM ");
                 sql.Append(defaultTableName);
                 sql.Append(" WHERE ");
-                string columnName = DB2Names.e(collection[0]);
+                string columnName = IdentifierQuoter.QuoteIfConfigured(collection[0]);
                 sql.Append(columnName);
                 sql.Append(EntityProviderConfig.f().g());                
                 sql.Append("IDENTITY_VAL_LOCAL()");
@@ -177,7 +177,7 @@ namespace Devart.Data.DB2.Entity
 
         /// <summary>
         /// Writes the escaped column names with the configured separator between them. When the
-        /// alias option is on and the escaped form differs from DB2Names.c, it adds AS with that
+        /// alias option is on and the escaped form differs from IdentifierQuoter.QuoteIfNeeded, it adds AS with that
         /// form.
         /// </summary>
         void AppendColumnList(List<string> columns, StringBuilder sql)
@@ -186,11 +186,11 @@ namespace Devart.Data.DB2.Entity
             foreach (string original in columns)
             {
                 sql.Append(str);
-                string str3 = DB2Names.e(original);
+                string str3 = IdentifierQuoter.QuoteIfConfigured(original);
                 sql.Append(str3);
                 if (EntityProviderConfig.b().c())
                 {
-                    string str2 = DB2Names.c(original);
+                    string str2 = IdentifierQuoter.QuoteIfNeeded(original);
                     if (str3 != str2)
                     {
                         sql.Append(" AS ");

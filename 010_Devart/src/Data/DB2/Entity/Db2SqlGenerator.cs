@@ -328,6 +328,10 @@ namespace Devart.Data.DB2.Entity
 			return new Db2LiteralFormatter(this.Connection);
 		}
 
+		protected override QuotingStrategy GetQuotingStrategy() {
+			return Db2QuotingStrategy.Instance;
+		}
+
 		protected override TypeMappingBase GetTypeMapping() {
 			return global::Devart.Data.DB2.Db2EntityTypeMappings.Default;
 		}

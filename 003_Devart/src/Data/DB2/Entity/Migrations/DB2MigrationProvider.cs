@@ -1,7 +1,7 @@
 /*
  * DB2's parts of migration generation, each over the EF provider's DB2 classes: nodes
  * (Db2ObjectFactory), commands (Db2ActionFactory), SQL (Db2SqlGenerator2), literals
- * (Db2LiteralFormatter), store types (DB2ProviderServices), identifier quoting (DB2Names) and the
+ * (Db2LiteralFormatter), store types (DB2ProviderServices), identifier quoting (IdentifierQuoter) and the
  * server's limits.
  */
 using System.Data.Metadata.Edm;
@@ -125,12 +125,12 @@ namespace Devart.Data.DB2.Entity.Migrations
   {
     internal static string e(string name)
     {
-      return DB2Names.QuoteIdentifier(name);
+      return IdentifierQuoter.QuoteIfConfigured(name);
     }
 
     internal static string d(string name)
     {
-      return DB2Names.Unquote(name);
+      return IdentifierQuoter.UnquoteIdentifier(name);
     }
   }
 }
