@@ -16,6 +16,13 @@ namespace Devart.Data.DB2.Entity.Tests
       DB2EntityProviderConfig config = DB2EntityProviderConfig.Instance;
       Assert.True(config.CodeFirstOptions.UseNonUnicodeStrings);
       Assert.Equal(NumericIdentityBehavior.GeneratedByDefaultAsIdentity, config.DatabaseScript.Column.NumericIdentityBehavior);
+      // Attributes an element leaves out keep their defaults.
+      Assert.False(config.DatabaseScript.ForeignKey.IndexCreation);
+      Assert.True(config.DatabaseScript.ForeignKey.Enabled);
+      Assert.Equal(10, config.DmlOptions.BatchUpdates.BatchSize);
+      Assert.True(config.DmlOptions.BatchUpdates.Enabled);
+      Assert.True(config.DmlOptions.BatchUpdates.ConcurrencyCheck);
+      Assert.True(config.CodeFirstOptions.TruncateLongDefaultNames);
 
       config.DmlOptions.BatchUpdates.Enabled = false;
       Assert.False(config.DmlOptions.BatchUpdates.Enabled);

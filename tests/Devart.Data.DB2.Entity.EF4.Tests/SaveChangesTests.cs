@@ -78,6 +78,7 @@ namespace Devart.Data.DB2.Entity.Tests
     {
       string suffix = TestModel.NewSuffix();
       StatementListener listener = new StatementListener();
+      int batchSize = DB2EntityProviderConfig.Instance.DmlOptions.BatchUpdates.BatchSize;
       DB2EntityProviderConfig.Instance.DmlOptions.BatchUpdates.BatchSize = 2;
       try
       {
@@ -100,7 +101,7 @@ namespace Devart.Data.DB2.Entity.Tests
       {
         ProviderMonitor.Instance.IsActive = false;
         Trace.Listeners.Remove(listener);
-        DB2EntityProviderConfig.Instance.DmlOptions.BatchUpdates.BatchSize = 0;
+        DB2EntityProviderConfig.Instance.DmlOptions.BatchUpdates.BatchSize = batchSize;
       }
     }
   }

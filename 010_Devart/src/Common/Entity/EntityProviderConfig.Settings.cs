@@ -448,6 +448,16 @@ namespace Devart.Common.Entity
       AsynchronousBatch = config.CaseSensitive;
     }
 
+    // Mono resets the constructor's values before reading the element; left-out attributes keep these.
+    protected override void Init()
+    {
+      base.Init();
+      GenerationSettings config = EntityProviderConfig.GetDmlOptions().Settings;
+      Enabled = config.AllowNullValues;
+      BatchSize = config.Timeout;
+      AsynchronousBatch = config.CaseSensitive;
+    }
+
     protected override void PostDeserialize()
     {
       GenerationSettings config = EntityProviderConfig.GetDmlOptions().Settings;
@@ -492,6 +502,16 @@ namespace Devart.Common.Entity
       ParametersAsLiterals = config.UseDateTimeAsDate;
     }
 
+    // Mono resets the constructor's values before reading the element; left-out attributes keep these.
+    protected override void Init()
+    {
+      base.Init();
+      ProviderOptions config = EntityProviderConfig.GetQueryOptions();
+      NoEscapeLike = config.UseLegacyNaming;
+      UseCSharpNullComparisonBehavior = config.TruncateLongDefaultNames;
+      ParametersAsLiterals = config.UseDateTimeAsDate;
+    }
+
     protected override void PostDeserialize()
     {
       ProviderOptions config = EntityProviderConfig.GetQueryOptions();
@@ -530,6 +550,14 @@ namespace Devart.Common.Entity
   {
     public EntityProviderCodeFirstConfigurationSection()
     {
+      RemoveSchemaFromDefaultConstraintName = EntityProviderConfig.CodeFirstOptions.RemoveSchemaFromDefaultConstraintName;
+      AddTableNameInDefaultIndexName = EntityProviderConfig.CodeFirstOptions.AddTableNameInDefaultIndexName;
+    }
+
+    // Mono resets the constructor's values before reading the element; left-out attributes keep these.
+    protected override void Init()
+    {
+      base.Init();
       RemoveSchemaFromDefaultConstraintName = EntityProviderConfig.CodeFirstOptions.RemoveSchemaFromDefaultConstraintName;
       AddTableNameInDefaultIndexName = EntityProviderConfig.CodeFirstOptions.AddTableNameInDefaultIndexName;
     }

@@ -41,6 +41,13 @@ namespace Devart.Common.Entity
 			SetSqlFormattingConfig(EntityProviderConfig.GetSqlFormatting(), this);
 		}
 
+		// Mono resets the constructor's values before reading the element; left-out attributes keep these.
+		protected override void Init()
+		{
+			base.Init();
+			SetSqlFormattingConfig(EntityProviderConfig.GetSqlFormatting(), this);
+		}
+
 		protected override void PostDeserialize()
 		{
 			// Applies all four formatting flags in one pass after the element has been read.
@@ -117,6 +124,13 @@ namespace Devart.Common.Entity
 			SetInheritanceModelConfig(EntityProviderConfig.GetDatabaseScript().GetForeignKey(), this);
 		}
 
+		// Mono resets the constructor's values before reading the element; left-out attributes keep these.
+		protected override void Init()
+		{
+			base.Init();
+			SetInheritanceModelConfig(EntityProviderConfig.GetDatabaseScript().GetForeignKey(), this);
+		}
+
 		protected override void PostDeserialize()
 		{
 			SetInheritanceModelConfig(this, EntityProviderConfig.GetDatabaseScript().GetForeignKey());
@@ -158,6 +172,13 @@ namespace Devart.Common.Entity
 	{
 		public EntityProviderCommonSchemaConfigurationElement()
 		{
+			SetCommonDatabaseScriptConfig(EntityProviderConfig.GetDatabaseScript().GetSchema(), this);
+		}
+
+		// Mono resets the constructor's values before reading the element; left-out attributes keep these.
+		protected override void Init()
+		{
+			base.Init();
 			SetCommonDatabaseScriptConfig(EntityProviderConfig.GetDatabaseScript().GetSchema(), this);
 		}
 
@@ -212,6 +233,13 @@ namespace Devart.Common.Entity
 		/// </summary>
 		public EntityProviderWorkaroundConfigurationSection()
 		{
+			SetWorkaroundConfig(EntityProviderConfig.GetWorkarounds(), this);
+		}
+
+		// Mono resets the constructor's values before reading the element; left-out attributes keep these.
+		protected override void Init()
+		{
+			base.Init();
 			SetWorkaroundConfig(EntityProviderConfig.GetWorkarounds(), this);
 		}
 
@@ -281,6 +309,13 @@ namespace Devart.Common.Entity
 			SetDmlConfig(EntityProviderConfig.GetDmlOptions(), this);
 		}
 
+		// Mono resets the constructor's values before reading the element; left-out attributes keep these.
+		protected override void Init()
+		{
+			base.Init();
+			SetDmlConfig(EntityProviderConfig.GetDmlOptions(), this);
+		}
+
 		protected override void PostDeserialize()
 		{
 			SetDmlConfig(this, EntityProviderConfig.GetDmlOptions());
@@ -342,6 +377,13 @@ namespace Devart.Common.Entity
 			SetConcurentBatchUpdateConfig(EntityProviderConfig.GetDmlOptions().Settings, this);
 		}
 
+		// Mono resets the constructor's values before reading the element; left-out attributes keep these.
+		protected override void Init()
+		{
+			base.Init();
+			SetConcurentBatchUpdateConfig(EntityProviderConfig.GetDmlOptions().Settings, this);
+		}
+
 		protected override void PostDeserialize()
 		{
 			// The base applies the shared batch options before ConcurrencyCheck is set.
@@ -378,6 +420,13 @@ namespace Devart.Common.Entity
 		{
 			// Seeds CaseInsensitiveLike from the shared query options. The base constructor, which
 			// runs first, seeds the other query flags.
+			SetCaseInsensitiveQueryConfig(EntityProviderConfig.GetQueryOptions(), this);
+		}
+
+		// Mono resets the constructor's values before reading the element; left-out attributes keep these.
+		protected override void Init()
+		{
+			base.Init();
 			SetCaseInsensitiveQueryConfig(EntityProviderConfig.GetQueryOptions(), this);
 		}
 

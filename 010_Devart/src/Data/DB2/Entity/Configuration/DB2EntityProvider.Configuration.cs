@@ -60,6 +60,13 @@ namespace Devart.Data.DB2.Entity.Configuration
 			SetDB2Config(DB2EntityProviderConfig.Instance.DatabaseScript.Schema, this);
 		}
 
+		// Mono resets the constructor's values before reading the element; left-out attributes keep these.
+		protected override void Init()
+		{
+			base.Init();
+			SetDB2Config(DB2EntityProviderConfig.Instance.DatabaseScript.Schema, this);
+		}
+
 		protected override void PostDeserialize()
 		{
 			// The base pushes its own values (DeleteDatabaseBehaviour) first, then this element
@@ -103,6 +110,13 @@ namespace Devart.Data.DB2.Entity.Configuration
 			SetDB2Config(DB2EntityProviderConfig.Instance.DatabaseScript.ForeignKey, this);
 		}
 
+		// Mono resets the constructor's values before reading the element; left-out attributes keep these.
+		protected override void Init()
+		{
+			base.Init();
+			SetDB2Config(DB2EntityProviderConfig.Instance.DatabaseScript.ForeignKey, this);
+		}
+
 		protected override void PostDeserialize()
 		{
 			// The base copies Enabled and IndexCreation into the shared foreign key options.
@@ -124,6 +138,13 @@ namespace Devart.Data.DB2.Entity.Configuration
 	{
 		public DB2EntityProviderTableConfigurationElement()
 		{
+			SetDB2Config(DB2EntityProviderConfig.Instance.DatabaseScript.Table, this);
+		}
+
+		// Mono resets the constructor's values before reading the element; left-out attributes keep these.
+		protected override void Init()
+		{
+			base.Init();
 			SetDB2Config(DB2EntityProviderConfig.Instance.DatabaseScript.Table, this);
 		}
 
@@ -180,6 +201,13 @@ namespace Devart.Data.DB2.Entity.Configuration
 			SetDB2Config(DB2EntityProviderConfig.Instance.DatabaseScript.Column, this);
 		}
 
+		// Mono resets the constructor's values before reading the element; left-out attributes keep these.
+		protected override void Init()
+		{
+			base.Init();
+			SetDB2Config(DB2EntityProviderConfig.Instance.DatabaseScript.Column, this);
+		}
+
 		protected override void PostDeserialize()
 		{
 			base.PostDeserialize();
@@ -214,6 +242,13 @@ namespace Devart.Data.DB2.Entity.Configuration
 	{
 		public DB2EntityProviderQueryConfigurationSection()
 		{
+			SetDB2Config(DB2EntityProviderConfig.Instance.QueryOptions, this);
+		}
+
+		// Mono resets the constructor's values before reading the element; left-out attributes keep these.
+		protected override void Init()
+		{
+			base.Init();
 			SetDB2Config(DB2EntityProviderConfig.Instance.QueryOptions, this);
 		}
 
@@ -277,6 +312,13 @@ namespace Devart.Data.DB2.Entity.Configuration
 		/// </summary>
 		public DB2EntityProviderCodeFirstConfigurationSection()
 		{
+			SetDB2Config(DB2EntityProviderConfig.Instance.CodeFirstOptions, this);
+		}
+
+		// Mono resets the constructor's values before reading the element; left-out attributes keep these.
+		protected override void Init()
+		{
+			base.Init();
 			SetDB2Config(DB2EntityProviderConfig.Instance.CodeFirstOptions, this);
 		}
 
