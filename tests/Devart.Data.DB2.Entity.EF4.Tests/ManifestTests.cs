@@ -1,6 +1,6 @@
 /*
  * Provider manifest tests: the manifest token from a server version, and the manifest of each server
- * kind (type mapping both ways, facets, store functions).
+ * kind (type mapping both ways, facets, store functions, the schema reader's store schema definition).
  */
 using System.Data.Common;
 using System.Data.Metadata.Edm;
@@ -46,6 +46,8 @@ namespace Devart.Data.DB2.Entity.Tests
       Assert.Equal(100, (int)store.Facets["MaxLength"].Value);
       Assert.Equal(PrimitiveTypeKind.String, ((PrimitiveType)manifest.GetEdmType(store).EdmType).PrimitiveTypeKind);
       Assert.Contains(manifest.GetStoreFunctions(), f => f.Name == "DAYOFWEEK");
+      // The schema reader's store schema definition of the edition.
+      Assert.Single(new StoreItemCollection(new[] { manifest.GetInformation("StoreSchemaDefinition") }).GetItems<EntityContainer>());
     }
 
     [Fact]
