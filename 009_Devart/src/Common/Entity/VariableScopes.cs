@@ -11,7 +11,7 @@ namespace Devart.Common.Entity
     /// <summary>
     /// A stack of maps.
     /// </summary>
-    private List<Dictionary<string, QueryNode>> maps = new List<Dictionary<string, QueryNode>>();
+    private List<Dictionary<string, Symbol>> maps = new List<Dictionary<string, Symbol>>();
 
     /// <summary>
     /// Initializes a new instance of the VariableScopes class.
@@ -25,7 +25,7 @@ namespace Devart.Common.Entity
     /// </summary>
     /// <param name="alias">The alias.</param>
     /// <param name="var">The expression.</param>
-    internal void SetVariable(string alias, QueryNode var)
+    internal void SetVariable(string alias, Symbol var)
     {
       // Writes to the innermost scope and needs PushScope to have run first; with no scope on the
       // stack the index is -1 and the call throws.
@@ -39,7 +39,7 @@ namespace Devart.Common.Entity
     {
       // Aliases compare case-insensitively under the current culture, so "A" and "a" name the same
       // variable.
-      this.maps.Add(new Dictionary<string, QueryNode>(StringComparer.CurrentCultureIgnoreCase));
+      this.maps.Add(new Dictionary<string, Symbol>(StringComparer.CurrentCultureIgnoreCase));
     }
 
     /// <summary>
@@ -56,7 +56,7 @@ namespace Devart.Common.Entity
     /// </summary>
     /// <param name="alias">The alias to lookup.</param>
     /// <returns>The defined expression.</returns>
-    internal QueryNode LookupVariable(string alias)
+    internal Symbol LookupVariable(string alias)
     {
       // Searches from the innermost scope outward, so an inner alias hides an outer one with the
       // same name.

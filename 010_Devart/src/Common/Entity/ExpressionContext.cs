@@ -1,8 +1,8 @@
 /*
  * Second half of the query pipeline: ExpressionContext writes the SQL of a translated query. It
  * visits the provider's expression model and builds SELECT statements (SelectStatement) from
- * nested SqlBuilder fragments; extents are named by symbols (Symbol, JoinSymbol) kept in a scoped
- * symbol table, and a node is folded into the current statement when the statement can still take
+ * nested SqlBuilder fragments; extents are named by symbols (Symbol, JoinSymbol) kept in scopes
+ * (VariableScopes), and a node is folded into the current statement when the statement can still take
  * it (IsCompatible), otherwise the statement becomes a sub-query of a new one. ScriptContext is the
  * text the fragments are finally written to. The dialect (Db2SqlGenerator) overrides single steps.
  */
@@ -290,40 +290,6 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// Stack of name scopes of the extents.
-  /// </summary>
-  internal class SymbolTable
-  {
-    private readonly List<Dictionary<string, Symbol>> scopes = new List<Dictionary<string, Symbol>>();
-
-    public void EnterScope()
-    {
-      scopes.Add(new Dictionary<string, Symbol>(StringComparer.Ordinal));
-    }
-
-    public void ExitScope()
-    {
-      scopes.RemoveAt(scopes.Count - 1);
-    }
-
-    public void Add(string name, Symbol value)
-    {
-      scopes[scopes.Count - 1][name] = value;
-    }
-
-    public Symbol Lookup(string name)
-    {
-      for (int i = scopes.Count - 1; i >= 0; i--)
-      {
-        Symbol symbol;
-        if (scopes[i].TryGetValue(name, out symbol))
-          return symbol;
-      }
-      return null;
-    }
-  }
-
-  /// <summary>
   /// Writes the SQL of a translated query.
   /// </summary>
   internal abstract class ExpressionContext : IResultVisitor<IStatementWriter>
@@ -338,7 +304,7 @@ namespace Devart.Common.Entity
     private FunctionTranslatorBase functionTranslator;
 
     protected Dictionary<string, int> allExtentNames = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
-    protected SymbolTable symbolTable = new SymbolTable();
+    protected VariableScopes symbolTable = new VariableScopes();
 
     protected ExpressionContext(VersionInfo serverInfo)
     {
@@ -454,8 +420,8 @@ namespace Devart.Common.Entity
     protected virtual SelectStatement VisitQueryTree(QueryCommandTree tree, out List<ColumnInfo> columns)
     {
       columns = tree.Root.ResultColumns;
-      symbolTable = new SymbolTable();
-      symbolTable.EnterScope();
+      symbolTable = new VariableScopes();
+      symbolTable.PushScope();
       EntityExpression root = tree.Root.Expression;
       SelectStatement statement;
       if (IsCollection(root))
@@ -522,10 +488,10 @@ namespace Devart.Common.Entity
       {
         const string inputVarName = "c";
         Symbol fromSymbol;
-        symbolTable.EnterScope();
+        symbolTable.PushScope();
         result = VisitInputExpression(expression, inputVarName, out fromSymbol);
         AddFromSymbol(result, inputVarName, fromSymbol, true);
-        symbolTable.ExitScope();
+        symbolTable.PopScope();
       }
       if (addDefaultColumns && result.Select.IsEmpty)
         AddDefaultColumns(result);
@@ -654,7 +620,7 @@ namespace Devart.Common.Entity
         allExtentNames[fromSymbol.Name] = 0;
       }
       if (addToSymbolTable)
-        symbolTable.Add(inputVarName, fromSymbol);
+        symbolTable.SetVariable(inputVarName, fromSymbol);
     }
 
     /// <summary>
@@ -777,10 +743,10 @@ namespace Devart.Common.Entity
       if (!IsCompatible(result, DbExpressionKind.Filter))
         result = CreateNewSelectStatement(result, inputVarName, true, out fromSymbol);
       selectStatementStack.Push(result);
-      symbolTable.EnterScope();
+      symbolTable.PushScope();
       AddFromSymbol(result, inputVarName, fromSymbol, true);
       result.Where.Append(e.GetPredicate().Expression.Accept<IStatementWriter>(this));
-      symbolTable.ExitScope();
+      symbolTable.PopScope();
       selectStatementStack.Pop();
       return result;
     }
@@ -803,7 +769,7 @@ namespace Devart.Common.Entity
       if (!IsCompatible(result, DbExpressionKind.Project))
         result = CreateNewSelectStatement(result, e.Input.VariableName, true, out fromSymbol);
       selectStatementStack.Push(result);
-      symbolTable.EnterScope();
+      symbolTable.PushScope();
       AddFromSymbol(result, e.Input.VariableName, fromSymbol, true);
       NewInstanceExpression row = e.Projection as NewInstanceExpression;
       if (row != null && row.Initializers.All(i => i.VariableName != null && !(i.VariableName == "X" && row.Initializers.Count > 1)))
@@ -828,7 +794,7 @@ namespace Devart.Common.Entity
         result.Select.Append(QuoteIdentifier("X"));
         result.OutputColumns = new List<string> { "X" };
       }
-      symbolTable.ExitScope();
+      symbolTable.PopScope();
       selectStatementStack.Pop();
       return result;
     }
@@ -852,7 +818,7 @@ namespace Devart.Common.Entity
       if (!IsCompatible(result, kind))
         result = CreateNewSelectStatement(result, e.Input.VariableName, true, out fromSymbol);
       selectStatementStack.Push(result);
-      symbolTable.EnterScope();
+      symbolTable.PushScope();
       AddFromSymbol(result, e.Input.VariableName, fromSymbol, true);
       string separator = "";
       foreach (SortKey key in e.SortOrder)
@@ -862,7 +828,7 @@ namespace Devart.Common.Entity
         result.OrderBy.Append(key.Ascending ? " ASC" : " DESC");
         separator = ", ";
       }
-      symbolTable.ExitScope();
+      symbolTable.PopScope();
       selectStatementStack.Pop();
       return result;
     }
@@ -999,7 +965,7 @@ namespace Devart.Common.Entity
       }
       else
         result = CurrentSelectStatement;
-      symbolTable.EnterScope();
+      symbolTable.PushScope();
       string separator = "";
       bool isLeftMostInput = true;
       foreach (ExpressionBinding input in inputs)
@@ -1024,7 +990,7 @@ namespace Devart.Common.Entity
         result.From.Append(joinCondition.Accept<IStatementWriter>(this));
         isParentAJoinStack.Pop();
       }
-      symbolTable.ExitScope();
+      symbolTable.PopScope();
       if (!IsParentAJoin)
         selectStatementStack.Pop();
       return result;
@@ -1086,7 +1052,7 @@ namespace Devart.Common.Entity
         result.FromExtents.RemoveRange(fromSymbolStart, result.FromExtents.Count - fromSymbolStart);
         fromSymbol = new JoinSymbol(input.VariableName, extents);
         result.FromExtents.Add(fromSymbol);
-        symbolTable.Add(input.VariableName, fromSymbol);
+        symbolTable.SetVariable(input.VariableName, fromSymbol);
       }
     }
 
@@ -1097,9 +1063,9 @@ namespace Devart.Common.Entity
       if (!IsCompatible(result, DbExpressionKind.GroupBy))
         result = CreateNewSelectStatement(result, e.Input.VariableName, true, out fromSymbol);
       selectStatementStack.Push(result);
-      symbolTable.EnterScope();
+      symbolTable.PushScope();
       AddFromSymbol(result, e.Input.VariableName, fromSymbol, true);
-      symbolTable.Add(e.GroupVariableName, fromSymbol);
+      symbolTable.SetVariable(e.GroupVariableName, fromSymbol);
       List<string> output = new List<string>();
       string separator = "";
       foreach (KeyValuePair<string, EntityExpression> key in e.Keys)
@@ -1124,7 +1090,7 @@ namespace Devart.Common.Entity
         separator = ", ";
       }
       result.OutputColumns = output;
-      symbolTable.ExitScope();
+      symbolTable.PopScope();
       selectStatementStack.Pop();
       return result;
     }
@@ -1174,7 +1140,7 @@ namespace Devart.Common.Entity
 
     public virtual IStatementWriter Visit(VariableReferenceExpression e)
     {
-      Symbol result = symbolTable.Lookup(e.VariableName);
+      Symbol result = symbolTable.LookupVariable(e.VariableName);
       if (result == null)
         throw new InvalidOperationException(string.Format("The variable '{0}' is not bound.", e.VariableName));
       if (selectStatementStack.Count > 0 && !CurrentSelectStatement.FromExtents.Contains(result))

@@ -48,7 +48,7 @@ namespace Devart.Data.DB2.Entity
 				allExtentNames[fromSymbol.Name] = 0;
 			}
 			if (addToSymbolTable)
-				symbolTable.Add(inputVarName, fromSymbol);
+				symbolTable.SetVariable(inputVarName, fromSymbol);
 		}
 
 		protected override IStatementWriter VisitNewInstance(NewInstanceExpression e) {
@@ -161,7 +161,7 @@ namespace Devart.Data.DB2.Entity
 			selectStatement.Select.Append(" AS " + QuoteIdentifier("row_number"));
 			// The numbered inner select becomes a derived table, and the outer select keeps only rows
 			// numbered above the skip count. For example, skipping 10 keeps rows 11 and on.
-			symbolTable.EnterScope();
+			symbolTable.PushScope();
 			this.AddFromSymbol(result, e.Input.VariableName, fromSymbol, true);
 			result.Where.Append(fromSymbol);
 			result.Where.Append("." + QuoteIdentifier("row_number") + " > ");
@@ -175,7 +175,7 @@ namespace Devart.Data.DB2.Entity
 				result.OrderBy.Append(key.Ascending ? " ASC" : " DESC");
 				separator = ", ";
 			}
-			symbolTable.ExitScope();
+			symbolTable.PopScope();
 			return result;
 		}
 
