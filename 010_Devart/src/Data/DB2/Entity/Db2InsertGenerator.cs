@@ -177,8 +177,8 @@ namespace Devart.Data.DB2.Entity
 
         /// <summary>
         /// Writes the escaped column names with the configured separator between them. When the
-        /// alias option is on and the escaped form differs from IdentifierQuoter.QuoteIfNeeded, it adds AS with that
-        /// form.
+        /// alias option is on and the escaped form differs from the unquoted name quoted again, it
+        /// adds AS with that form.
         /// </summary>
         void AppendColumnList(List<string> columns, StringBuilder sql)
         {
@@ -190,7 +190,7 @@ namespace Devart.Data.DB2.Entity
                 sql.Append(str3);
                 if (EntityProviderConfig.b().c())
                 {
-                    string str2 = IdentifierQuoter.QuoteIfNeeded(original);
+                    string str2 = IdentifierQuoter.QuoteIfConfigured(IdentifierQuoter.RemoveQuotes(original));
                     if (str3 != str2)
                     {
                         sql.Append(" AS ");
