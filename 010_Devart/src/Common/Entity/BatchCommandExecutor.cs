@@ -27,13 +27,6 @@ namespace Devart.Common.Entity
     private bool prepared;
     private int rowsAffected;
 
-    /// <summary>
-    /// Rows the batch affected.
-    /// </summary>
-    internal int RowsAffected
-    {
-      get { return rowsAffected; }
-    }
     protected List<BatchCommand> deleteCommands = new List<BatchCommand>();
 
     public BatchCommandExecutor(DbConnectionBase dbConnection, List<BatchCommand> commands)
