@@ -1,11 +1,13 @@
 /*
  * Query SQL: LINQ to Entities and Entity SQL queries over the test model become DB2 SQL
- * (ToTraceString) and return the right rows; canonical functions the server cannot run are refused.
+ * (ToTraceString) and return the right rows; canonical functions the server cannot run are refused;
+ * with DisableQuoting only names that need quotes are quoted.
  */
 using System;
 using System.Data.Common;
 using System.Data.Objects;
 using System.Linq;
+using Devart.Data.DB2.Entity.Configuration;
 using Xunit;
 
 namespace Devart.Data.DB2.Entity.Tests
@@ -56,9 +58,10 @@ namespace Devart.Data.DB2.Entity.Tests
         var page = emps.Where(e => e.Salary > 1000).OrderBy(e => e.Name).Skip(1).Take(1).Select(e => new { e.Name, e.Salary });
         string sql = ((ObjectQuery)page).ToTraceString();
         Assert.Contains("WHERE (\"Extent1\".\"SALARY\" > ", sql);
-        Assert.Contains("OFFSET 1 ROWS", sql);
-        Assert.Contains("FETCH FIRST 1 ROWS ONLY", sql);
+        Assert.Contains("row_number() OVER (ORDER BY \"Extent1\".\"NAME\" ASC)", sql);
+        Assert.Contains("\"row_number\" > 1 AND ROWNUM <= 1", sql);
         Assert.Equal("cid", page.Single().Name);
+        Assert.Equal(new[] { "bob", "cid" }, emps.OrderBy(e => e.Name).Skip(1).Select(e => e.Name).ToArray());
 
         var joined = from e in emps join d in depts on e.DeptId equals d.Id where d.Name == "research" select new { e.Name, Dept = d.Name };
         Assert.Contains("INNER JOIN", ((ObjectQuery)joined).ToTraceString());
@@ -75,6 +78,25 @@ namespace Devart.Data.DB2.Entity.Tests
         var bob = functions.Single();
         Assert.Equal(3, bob.Length);
         Assert.Equal("Bob", bob.Capital);
+      }
+    }
+
+    [Fact]
+    public void DisableQuotingQuotesOnlyNamesThatNeedIt()
+    {
+      DB2EntityProviderConfig.Instance.Workarounds.DisableQuoting = true;
+      try
+      {
+        using (ObjectContext context = TestModel.CreateContext(data.Suffix))
+        {
+          string sql = ((ObjectQuery)context.CreateObjectSet<Emp>("Emps").Where(e => e.Salary > 1000)).ToTraceString();
+          Assert.Contains("FROM EF4_EMP_" + data.Suffix + " \"Extent1\"", sql);
+          Assert.Contains("(\"Extent1\".SALARY > ", sql);
+        }
+      }
+      finally
+      {
+        DB2EntityProviderConfig.Instance.Workarounds.DisableQuoting = false;
       }
     }
 
