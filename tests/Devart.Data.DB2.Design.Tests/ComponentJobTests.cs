@@ -104,6 +104,8 @@ namespace Devart.Data.DB2.Design.Tests
         DB2Command command = (DB2Command)host.CreateComponent(typeof(DB2Command), "db2Command1");
         command.CommandText = select;
         command.Connection = connection;
+        command.Parameters.Add(new DB2Parameter("@author", DB2Type.VarChar));
+        command.Parameters.Add(new DB2Parameter("@maxprice", 10));
         DB2DataTable table = (DB2DataTable)host.CreateComponent(typeof(DB2DataTable), "db2DataTable1");
         table.Connection = connection;
         table.SelectCommand = command;
@@ -137,6 +139,9 @@ namespace Devart.Data.DB2.Design.Tests
         DB2DataAdapter readAdapter = (DB2DataAdapter)type.GetField("db2DataAdapter1").GetValue(form);
         Assert.Equal(select, readAdapter.GetSelectCommand().CommandText);
         Assert.Same(readConnection, readAdapter.GetSelectCommand().Connection);
+        // The command's parameters come back with it, the one without a value too.
+        Assert.Equal(new object[] { "@author", System.DBNull.Value, "@maxprice", 10 },
+          readAdapter.GetSelectCommand().Parameters.Cast<DbParameter>().SelectMany(p => new[] { p.ParameterName, p.Value }));
       }
     }
 

@@ -73,6 +73,9 @@ namespace Devart.Common.Design
     public override object Serialize(IDesignerSerializationManager manager, object value)
     {
       serializationManager = manager;
+      // A parameter without a value holds DBNull, which has no creation expression of its own.
+      if (GetExpression(manager, DBNull.Value) == null)
+        SetExpression(manager, DBNull.Value, new CodeFieldReferenceExpression(new CodeTypeReferenceExpression(typeof(DBNull)), "Value"));
       object code = GetComponentSerializer(manager).Serialize(manager, value);
       CodeStatementCollection statements = code as CodeStatementCollection;
       if (statements != null)

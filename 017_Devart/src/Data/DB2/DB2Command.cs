@@ -882,6 +882,15 @@ namespace Devart.Data.DB2
     }
 
     /// <summary>
+    /// The parameters collection, typed, as the designer and its serializer see it.
+    /// </summary>
+    [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+    public new DB2ParameterBinding Parameters
+    {
+      get { return GetParameters(); }
+    }
+
+    /// <summary>
     /// The parameters collection.
     /// </summary>
     protected override DbParameterCollection DbParameterCollection 
