@@ -138,6 +138,25 @@ namespace Devart.Data.DB2.Design.Tests
     }
 
     [Fact]
+    public void ConvertedParameterAddCompilesAgainstTheProvider()
+    {
+      string path = TempFile("using System.Data;\nusing System.Data.SqlClient;\n"
+        + "public class A { public static SqlCommand Make() { SqlCommand c = new SqlCommand(); c.Parameters.Add(\"@a\", SqlDbType.Int); return c; } }\n");
+      try {
+        Assert.True(new DB2ProviderConverter((WizardFlags)32 /* Update */).ConvertFile(path));
+        CompilerParameters parameters = new CompilerParameters { GenerateInMemory = true };
+        parameters.ReferencedAssemblies.AddRange(new[] { "System.dll", "System.Data.dll", typeof(DB2Command).Assembly.Location, typeof(global::Devart.Common.DbDataTable).Assembly.Location });
+        CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromFile(parameters, path);
+        Assert.Empty(results.Errors.Cast<CompilerError>().Where(e => !e.IsWarning).Select(e => e.ToString()));
+        DB2Command command = (DB2Command)results.CompiledAssembly.GetType("A").GetMethod("Make").Invoke(null, null);
+        Assert.Equal(DB2Type.Integer, command.Parameters["@a"].DB2Type);
+      }
+      finally {
+        File.Delete(path);
+      }
+    }
+
+    [Fact]
     public void ConverterLeavesOtherProvidersAndUnchangedFilesAlone()
     {
       string source = "using System.Data.SqlClient;\nclass A { SqlCommand c; }\n";

@@ -73,6 +73,14 @@ namespace Devart.Data.DB2
     }
 
     /// <summary>
+    /// Adds a parameter with the given name and type and returns it.
+    /// </summary>
+    public DB2Parameter Add(string parameterName, DB2Type type)
+    {
+      return AddParameter(new DB2Parameter(parameterName, type));
+    }
+
+    /// <summary>
     /// Adds a parameter with the given name and value and returns it.
     /// </summary>
     public DB2Parameter a(string parameterName, object value)
