@@ -79,6 +79,11 @@ namespace Devart.Data.DB2.Design.Tests
 
         // The loader stores its column names quoted.
         Assert.Equal(new[] { "\"id\"", "\"name\"" }, loader.Columns.Cast<global::Devart.Common.LoaderColumn>().Select(c => c.GetName().ToLowerInvariant()));
+        // Again, on the connection the first time left open: the loader asks before it replaces them.
+        string asked = null;
+        Ui.Modal(() => Verb(host, loader, "Create columns").Invoke(), box => { asked = box.Text; if (asked == "Confirmation") Ui.Click(box, "Yes"); });
+        Assert.Equal("Confirmation", asked);
+        Assert.Equal(2, loader.Columns.Count);
 
         // The table drop-down lists the tables of the connection, quoted; the one picked is returned.
         IWindowsFormsEditorService dropDown = Fake.Of<IWindowsFormsEditorService>("DropDownControl", (System.Action<Control>)(panel => {

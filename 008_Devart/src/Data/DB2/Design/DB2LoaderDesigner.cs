@@ -11,15 +11,16 @@ namespace Devart.Data.DB2.Design
   public class DB2LoaderDesigner : global::Devart.Common.Design.DbLoaderDesigner
   {
     /// <summary>
-    /// Opens the loader connection and asks for confirmation before replacing existing columns.
-    /// Errors are shown in a message box.
+    /// Opens the loader connection when it is closed and asks for confirmation before replacing
+    /// existing columns. Errors are shown in a message box.
     /// </summary>
     protected override void OnCreateColumns(object sender, EventArgs e)
     {
       try {
         DB2Loader component = (DB2Loader)Component;
         if (component.Connection != null) {
-          component.Connection.Open();
+          if (component.Connection.State != ConnectionState.Open)
+            component.Connection.Open();
           // The prompt appears only when columns already exist; with none, columns are created
           // directly.
           if (component.Columns.Count == 0 ||
