@@ -98,7 +98,7 @@ namespace Devart.Data.DB2.Design.Tests
     }
 
     [Fact]
-    public void DesignedConnectionTableAndAdapterSerializeToCode()
+    public void DesignedConnectionTableDataSetAndAdapterSerializeToCode()
     {
       const string select = "SELECT 1 FROM SYSIBM.SYSDUMMY1";
       using (TestSurface surface = new TestSurface()) {
@@ -116,18 +116,30 @@ namespace Devart.Data.DB2.Design.Tests
         table.SelectCommand = command;
         DB2DataAdapter adapter = (DB2DataAdapter)host.CreateComponent(typeof(DB2DataAdapter), "db2DataAdapter1");
         adapter.SelectCommand = command;
+        // A DataSet's table, added by hand, with its own command and a column.
+        DB2DataSet dataSet = (DB2DataSet)host.CreateComponent(typeof(DB2DataSet), "db2DataSet1");
+        dataSet.Connection = connection;
+        DB2DataTable items = new DB2DataTable(new DB2Command(select));
+        items.TableName = "items";
+        items.Columns.Add("x", typeof(int));
+        dataSet.Tables.Add(items);
 
         DesignerSerializationManager manager = surface.CreateSerializationManager();
-        string code = "";
+        string creations = "", code = "";
         using (manager.CreateSession()) {
           IDesignerSerializationManager m = manager;
-          foreach (System.ComponentModel.IComponent component in new System.ComponentModel.IComponent[] { connection, command, table, adapter })
-            code += Code((CodeStatementCollection)((CodeDomSerializer)m.GetSerializer(component.GetType(), typeof(CodeDomSerializer))).Serialize(manager, component));
+          foreach (System.ComponentModel.IComponent component in host.Container.Components.Cast<System.ComponentModel.IComponent>().Skip(1)) {
+            CodeStatement[] statements = ((CodeStatementCollection)((CodeDomSerializer)m.GetSerializer(component.GetType(), typeof(CodeDomSerializer))).Serialize(manager, component)).Cast<CodeStatement>().ToArray();
+            // As in the IDE's InitializeComponent, all components are created before any is set up.
+            System.Func<CodeStatement, bool> creates = st => st is CodeAssignStatement && ((CodeAssignStatement)st).Right is CodeObjectCreateExpression;
+            creations += Code(new CodeStatementCollection(statements.Where(creates).ToArray()));
+            code += Code(new CodeStatementCollection(statements.Where(st => !creates(st)).ToArray()));
+          }
         }
 
         // The code compiles back, as the IDE's InitializeComponent, to the same settings.
-        string source = "public class Form1 { public Devart.Data.DB2.DB2Connection db2Connection1; public Devart.Data.DB2.DB2DataTable db2DataTable1;\n"
-          + "public Devart.Data.DB2.DB2DataAdapter db2DataAdapter1; public Devart.Data.DB2.DB2Command db2Command1;\npublic void InitializeComponent() {\n" + code + "} }";
+        string source = "public class Form1 {\n" + string.Concat(host.Container.Components.Cast<System.ComponentModel.IComponent>().Skip(1).Select(c => "public " + c.GetType().FullName + " " + c.Site.Name + ";\n"))
+          + "public void InitializeComponent() {\n" + creations + code + "} }";
         CompilerParameters parameters = new CompilerParameters { GenerateInMemory = true };
         parameters.ReferencedAssemblies.AddRange(new[] { "System.dll", "System.Data.dll", "System.Xml.dll",
           typeof(DB2Connection).Assembly.Location, typeof(global::Devart.Common.DbDataTable).Assembly.Location });
@@ -147,6 +159,11 @@ namespace Devart.Data.DB2.Design.Tests
         // The command's parameters come back with it, the one without a value too.
         Assert.Equal(new object[] { "@author", System.DBNull.Value, "@maxprice", 10 },
           readAdapter.GetSelectCommand().Parameters.Cast<DbParameter>().SelectMany(p => new[] { p.ParameterName, p.Value }));
+        DB2DataSet readDataSet = (DB2DataSet)type.GetField("db2DataSet1").GetValue(form);
+        DB2DataTable readItems = (DB2DataTable)readDataSet.Tables["items"];
+        Assert.Same(readConnection, readItems.Connection);
+        Assert.Equal(select, readItems.SelectCommand.CommandText);
+        Assert.Equal(new[] { "x" }, readItems.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
       }
     }
 

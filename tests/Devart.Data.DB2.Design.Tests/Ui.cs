@@ -140,6 +140,20 @@ namespace Devart.Data.DB2.Design.Tests
       BeginLoad(typeof(TestRoot));
       return (IDesignerHost)GetService(typeof(IDesignerHost));
     }
+
+    /// <summary>
+    /// Removes the components last first: a DataSet that leaves takes its tables with it, and
+    /// Mono's host, which removes them first to last, then fails on a table that is gone.
+    /// </summary>
+    protected override void Dispose(bool disposing)
+    {
+      IDesignerHost host = (IDesignerHost)GetService(typeof(IDesignerHost));
+      if (disposing && host != null)
+        foreach (IComponent component in host.Container.Components.Cast<IComponent>().Reverse().ToList())
+          if (component != host.RootComponent && component.Site != null)
+            host.Container.Remove(component);
+      base.Dispose(disposing);
+    }
   }
 
   [Designer(typeof(TestRootDesigner), typeof(IRootDesigner))]

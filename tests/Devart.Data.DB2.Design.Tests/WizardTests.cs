@@ -67,6 +67,9 @@ namespace Devart.Data.DB2.Design.Tests
           Assert.Equal(new[] { "id", "name" }, result.Columns.Cast<DataColumn>().Select(c => c.ColumnName.ToLowerInvariant()));
           Assert.NotNull(result.InsertCommand);
           Assert.Same(connection, result.Connection);
+          // The table and its commands stand on the surface, where the form's code is written from.
+          Assert.Contains(result, host.Container.Components.Cast<IComponent>());
+          Assert.Contains(result.InsertCommand, host.Container.Components.Cast<IComponent>());
         }
       }
       finally {

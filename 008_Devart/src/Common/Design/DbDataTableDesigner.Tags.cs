@@ -8,6 +8,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Data;
+using System.Data.Common;
 
 namespace Devart.Common.Design
 {
@@ -76,13 +77,24 @@ namespace Devart.Common.Design
     }
 
     /// <summary>
-    /// Puts a table of a DataSet on the design surface under a free name.
+    /// Puts a table of a DataSet on the design surface under a free name, with its columns and,
+    /// hidden, the commands it holds, so the form's code creates them all.
     /// </summary>
     public static void AddTableComponent(IDesignerHost host, DbDataTable table)
     {
       if (host == null || table == null || table.Site != null)
         return;
       host.Container.Add(table, DesignUtils.GetUniqueSiteName(host, DesignUtils.SanitizeSiteName(table.TableName), true));
+      foreach (string name in new string[] { "SelectCommand", "InsertCommand", "UpdateCommand", "DeleteCommand" }) {
+        DbCommand command = (DbCommand)TypeDescriptor.GetProperties(table)[name].GetValue(table);
+        if (command != null && command.Site == null) {
+          command.DesignTimeVisible = false;
+          host.Container.Add(command, DesignUtils.GetUniqueSiteName(host, table.Site.Name + name, true));
+        }
+      }
+      DbDataTableDesigner designer = host.GetDesigner(table) as DbDataTableDesigner;
+      if (designer != null)
+        designer.CreateColumnsInDesignTime();
     }
   }
 }

@@ -143,6 +143,15 @@ namespace Devart.Common.Design
           ds.Tables.CollectionChanged += new CollectionChangeEventHandler(OnDataSetTablesCollectionChanged);
         }
       }
+      else
+      {
+        // The tables of the provider's own data set stand on the design surface, where
+        // AssociatedComponents finds them and the form's code writes them.
+        DbDataSet ds = (DbDataSet)Component;
+        foreach (DbDataTable table in ds.Tables)
+          DbDataTableDesigner.AddTableComponent(dh, table);
+        ds.Tables.CollectionChanged += new CollectionChangeEventHandler(OnDataSetTablesCollectionChanged);
+      }
     }
 
     /// <summary>
@@ -439,6 +448,8 @@ namespace Devart.Common.Design
           else if (e.Action == CollectionChangeAction.Remove)
             nc.Remove(e.Element as IComponent);
       }
+      else if (e.Action == CollectionChangeAction.Add)
+        DbDataTableDesigner.AddTableComponent((IDesignerHost)GetService(typeof(IDesignerHost)), e.Element as DbDataTable);
     }
 
     protected abstract System.Type DataSetType { get; }
