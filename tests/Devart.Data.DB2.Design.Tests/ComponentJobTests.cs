@@ -182,6 +182,15 @@ namespace Devart.Data.DB2.Design.Tests
         string text = "SELECT name FROM " + table + " WHERE id = @id";
         string[] shown = null;
 
+        // Cancel puts back what the pages wrote on the way: the text and the parameters.
+        Ui.Modal(() => Verb(host, command, "CommandText...").Invoke(), form => {
+          Ui.All(form).OfType<TextBox>().First(t => t.Multiline && t.Visible).Text = text;
+          Ui.All(form).OfType<TabControl>().Single().SelectedIndex = 1;
+          Ui.Click(form, "Cancel");
+        });
+        Assert.Equal("", command.CommandText);
+        Assert.Empty(command.Parameters);
+
         Ui.Modal(() => Verb(host, command, "CommandText...").Invoke(), form => {
           Ui.All(form).OfType<TextBox>().First(t => t.Multiline && t.Visible).Text = text;
           Ui.All(form).OfType<TabControl>().Single().SelectedIndex = 1;

@@ -359,7 +359,8 @@ namespace Devart.Common.Design
 
   /// <summary>
   /// The command editor: a text page and a parameters page over a copy-free edit of the command;
-  /// OK writes the pages to the command. "Execute" previews the command's result.
+  /// OK writes the pages to the command, Cancel puts back what they wrote on the way. "Execute"
+  /// previews the command's result.
   /// </summary>
   public abstract class CommandEditorForm : ComponentEditorForm
   {
@@ -371,6 +372,9 @@ namespace Devart.Common.Design
     private Button btExecute;
     private int initialTab;
     private bool webEnvironment;
+    private string savedText;
+    private CommandType savedType;
+    private ArrayList savedParameters;
 
     protected CommandEditorForm()
     {
@@ -457,6 +461,12 @@ namespace Devart.Common.Design
         if (webEnvironment)
           parametersFrame.InitializeForWebEnvironment();
       }
+      // The pages write into the command as the user goes; Cancel puts this back.
+      savedText = Command.CommandText;
+      savedType = Command.CommandType;
+      savedParameters = new ArrayList();
+      foreach (ICloneable parameter in Command.Parameters)
+        savedParameters.Add(parameter.Clone());
       textFrame.Command = Command;
       textFrame.FillControls();
       parametersFrame.Command = Command;
@@ -494,6 +504,18 @@ namespace Devart.Common.Design
         parametersFrame.GetFromControls();
       }
       return base.AcceptChanges();
+    }
+
+    protected override void OnFormClosed(FormClosedEventArgs e)
+    {
+      if (DialogResult != DialogResult.OK && savedParameters != null) {
+        Command.CommandType = savedType;
+        Command.CommandText = savedText;
+        Command.Parameters.Clear();
+        foreach (object parameter in savedParameters)
+          Command.Parameters.Add(parameter);
+      }
+      base.OnFormClosed(e);
     }
 
     private void btExecute_Click(object sender, EventArgs e)
