@@ -8,6 +8,7 @@ using System;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Data.Common;
+using System.Drawing.Design;
 using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
@@ -35,6 +36,12 @@ namespace Devart.Data.DB2.Design.Tests
       return Fake.Of<ITypeDescriptorContext>("Instance", instance);
     }
 
+    /// <summary>The editor that a property grid offers for the property.</summary>
+    private static UITypeEditor Editor(object instance, string property)
+    {
+      return (UITypeEditor)TypeDescriptor.GetProperties(instance)[property].GetEditor(typeof(UITypeEditor));
+    }
+
     /// <summary>Fills the form's property grid (a connection string builder) with the test database's settings.</summary>
     private static void FillSettings(Form form)
     {
@@ -59,7 +66,7 @@ namespace Devart.Data.DB2.Design.Tests
         DB2Command command = (DB2Command)host.CreateComponent(typeof(DB2Command), "db2Command1");
         object value = null;
 
-        Ui.Modal(() => value = new DB2ConnectionEditor().EditValue(Context(command), Provider(surface, list => "New..."), null), form => {
+        Ui.Modal(() => value = Editor(command, "Connection").EditValue(Context(command), Provider(surface, list => "New..."), null), form => {
           FillSettings(form);
           Ui.Click(form, "OK");
         });
@@ -78,7 +85,7 @@ namespace Devart.Data.DB2.Design.Tests
         DB2Connection connection = (DB2Connection)host.CreateComponent(typeof(DB2Connection), "db2Connection1");
         object value = null;
 
-        Ui.Modal(() => value = new DB2ConnectionStringEditor().EditValue(Context(connection), Provider(surface, null), ""), form => {
+        Ui.Modal(() => value = Editor(connection, "ConnectionString").EditValue(Context(connection), Provider(surface, null), ""), form => {
           FillSettings(form);
           Ui.Click(form, "OK");
         });
@@ -95,11 +102,12 @@ namespace Devart.Data.DB2.Design.Tests
       using (DB2Connection opened = TestDb.Open()) {
         surface.Load();
         string[] servers = null, databases = null;
-        object server = new DB2ConnectionServerEditor().EditValue(Context(null), Provider(surface, list => {
+        DB2ConnectionStringBuilder settings = new DB2ConnectionStringBuilder(TestDb.ConnectionString);
+        object server = Editor(settings, "Server").EditValue(Context(settings), Provider(surface, list => {
           servers = list.Items.Cast<string>().ToArray();
           return full["Server"];
         }), null);
-        object database = new DB2ConnectionDatabaseEditor().EditValue(Context(new DB2Connection(TestDb.ConnectionString)), Provider(surface, list => {
+        object database = Editor(settings, "Database").EditValue(Context(settings), Provider(surface, list => {
           databases = list.Items.Cast<string>().ToArray();
           return full["Database"];
         }), null);
@@ -108,6 +116,8 @@ namespace Devart.Data.DB2.Design.Tests
         Assert.Equal(full["Server"], server);
         Assert.Contains((string)full["Database"], databases);
         Assert.Equal(full["Database"], database);
+        // Its own connection, which the licence check refuses, gives the schema list.
+        Assert.IsType<DB2ConnectionStringBuilderCurrentSchemaEditor>(Editor(settings, "CurrentSchema"));
       }
     }
   }

@@ -394,6 +394,7 @@ namespace Devart.Data.DB2
     /// <summary>
     /// The connection as a property, for the designer.
     /// </summary>
+    [Editor("Devart.Data.DB2.Design.DB2ConnectionEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
     public DB2Connection Connection
     {
       get { return GetConnection(); }

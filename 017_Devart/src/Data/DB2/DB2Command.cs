@@ -928,6 +928,7 @@ namespace Devart.Data.DB2
     /// <summary>
     /// The connection as the provider's type, which the designers look up by name.
     /// </summary>
+    [Editor("Devart.Data.DB2.Design.DB2ConnectionEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
     public new DB2Connection Connection
     {
       get { return (DB2Connection)base.Connection; }

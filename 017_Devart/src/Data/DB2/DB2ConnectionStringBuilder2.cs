@@ -549,11 +549,13 @@ namespace Devart.Data.DB2
         /// SetDatabase does; the getters other than Database read the text, so they follow a
         /// ConnectionString assigned after construction.
         /// </summary>
+        [System.ComponentModel.Editor("Devart.Data.DB2.Design.DB2ConnectionDatabaseEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
         public string Database
         {
             get { return this.GetDatabase(); }
             set { this.SetDatabase(value); }
         }
+        [System.ComponentModel.Editor("Devart.Data.DB2.Design.DB2ConnectionServerEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
         public string Server
         {
             get { return this.b("Server", ""); }
@@ -660,6 +662,7 @@ namespace Devart.Data.DB2
         {
             return this.currentSchema;
         }
+        [System.ComponentModel.Editor("Devart.Data.DB2.Design.DB2ConnectionStringBuilderCurrentSchemaEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
         public string CurrentSchema
         {
             get { return this.b("Current Schema", ""); }

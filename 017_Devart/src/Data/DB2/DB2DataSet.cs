@@ -53,6 +53,7 @@ namespace Devart.Data.DB2
 		/// <summary>
 		/// The getter casts, so it throws if the stored connection is another type.
 		/// </summary>
+		[Editor("Devart.Data.DB2.Design.DB2ConnectionEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
 		public DB2Connection DB2Connection
 		{
 			get { return (DB2Connection)base.GetConnection(); }

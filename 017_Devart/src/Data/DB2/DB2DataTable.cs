@@ -247,6 +247,7 @@ namespace Devart.Data.DB2
 
 		#region Properties
 
+		[Editor("Devart.Data.DB2.Design.DB2ConnectionEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
 		public DB2Connection DB2Connection
 		{
 			get { return (DB2Connection)base.Connection; }
@@ -255,6 +256,7 @@ namespace Devart.Data.DB2
 		/// <summary>
 		/// The connection typed for DB2, so generated tables can pass it to a DB2Command.
 		/// </summary>
+		[Editor("Devart.Data.DB2.Design.DB2ConnectionEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
 		public new DB2Connection Connection
 		{
 			get { return DB2Connection; }

@@ -390,6 +390,14 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 			set { SetPassword(value); }
 		}
 
+		[Editor("Devart.Data.DB2.Design.DB2ConnectionStringEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
+		public override string ConnectionString
+		{
+			get { return base.ConnectionString; }
+			set { base.ConnectionString = value; }
+		}
+
+		[Editor("Devart.Data.DB2.Design.DB2ConnectionServerEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
 		public string Server
 		{
 			get { return GetServer(); }
