@@ -282,6 +282,31 @@ namespace Devart.Data.DB2.Design.Tests
     }
 
     [Fact]
+    public void DataTableCreatesColumnsFromItsQueryClosedAndOpen()
+    {
+      using (TestSurface surface = new TestSurface())
+      using (DB2Connection setup = TestDb.Open()) {
+        string table = TestDb.CreateTable(setup, "id INTEGER NOT NULL PRIMARY KEY, name VARCHAR(20)");
+        IDesignerHost host = surface.Load();
+        TestConnection connection = TestConnection.Create(host);
+
+        // A table never opened, and an open one whose columns opening made (not on the surface),
+        // which asks before it replaces them.
+        foreach (bool open in new[] { false, true }) {
+          DB2DataTable dataTable = (DB2DataTable)host.CreateComponent(typeof(DB2DataTable), open ? "openTable" : "closedTable");
+          dataTable.Connection = connection;
+          dataTable.SelectCommand = new DB2Command("SELECT id, name FROM " + table, connection);
+          dataTable.Active = open;
+          Ui.Modal(() => Verb(host, dataTable, "Create columns").Invoke(), box => Ui.Click(box, "Yes"));
+          Assert.Equal(new[] { "id", "name" }, dataTable.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName.ToLowerInvariant()));
+          // The columns stand on the surface, so the form's code writes them.
+          Assert.All(dataTable.Columns.Cast<System.Data.DataColumn>(), c => Assert.Same(c, host.Container.Components[c.Site.Name]));
+        }
+        connection.Close();
+      }
+    }
+
+    [Fact]
     public void DataSetPreviewShowsTheRowsOfItsTables()
     {
       using (TestSurface surface = new TestSurface())

@@ -317,10 +317,31 @@ namespace Devart.Common
 
 		/// <summary>
 		/// Columns of a table opened without columns are made from the query schema, in ordinal
-		/// order, with unique names and the table mapping applied.
+		/// order, with unique names and the table mapping applied. Called with no reader at hand (the
+		/// designer's Create columns), it runs the query for its schema on the table's connection.
 		/// </summary>
 		protected virtual void CreateColumns()
 		{
+			if (iReader == null)
+			{
+				if (!IsFillable)
+					return;
+				PrepareCommands();
+				DbConnection conn = iSelectCommand.Connection;
+				bool openedHere = conn.State == ConnectionState.Closed;
+				if (openedHere)
+					conn.Open();
+				try
+				{
+					ReadQuerySchema();
+				}
+				finally
+				{
+					if (openedHere)
+						conn.Close();
+				}
+				return;
+			}
 			DataTable schema = ReadSchemaTable();
 			if (schema == null)
 				return;

@@ -530,9 +530,10 @@ namespace Devart.Common.Design
             MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
             return;
         // Columns are removed from the designer container only; the table itself clears them later
-        // in CreateColumnsInternal.
+        // in CreateColumnsInternal. Columns that opening the table made are not in it.
         foreach (DataColumn obj in adapter.Columns)
-          host.Container.Remove(obj);
+          if (obj.Site != null)
+            host.Container.Remove(obj);
         if (CreateColumnsInternal(host, adapter))
         {
           IComponentChangeService changeService = adapter.Site == null
