@@ -1,7 +1,8 @@
 /*
  * The component jobs run through their designers' verbs on a DesignSurface: the connection's
- * Connect verb and its connect form, the loader's column creation, and a designed connection and
- * data table written to CodeDom code that compiles back to the same settings. The connection component opens behind the licence check (TestDb).
+ * Connect verb and its connect form, the loader's and the data table's column creation, and a
+ * designed connection, command, data table, DataSet and adapter written to CodeDom code that
+ * compiles back to the same settings. The connection component opens behind the licence check (TestDb).
  */
 using System.CodeDom;
 using System.CodeDom.Compiler;

@@ -116,7 +116,8 @@ namespace Devart.Data.DB2.Design.Tests
         Assert.Equal(full["Server"], server);
         Assert.Contains((string)full["Database"], databases);
         Assert.Equal(full["Database"], database);
-        // Its own connection, which the licence check refuses, gives the schema list.
+        // The current-schema drop-down lists through a connection of its own, which the licence
+        // check refuses; it is offered all the same.
         Assert.IsType<DB2ConnectionStringBuilderCurrentSchemaEditor>(Editor(settings, "CurrentSchema"));
       }
     }
