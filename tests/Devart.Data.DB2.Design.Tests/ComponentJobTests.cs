@@ -1,7 +1,8 @@
 /*
  * The component jobs run through their designers' verbs on a DesignSurface: the connection's
- * Connect verb and its connect form, the loader's column creation, and a designed connection and
- * data table written to CodeDom code that compiles back to the same settings. The connection component opens behind the licence check (TestDb).
+ * Connect verb and its connect form, the loader's and the data table's column creation, and a
+ * designed connection, command, data table, DataSet and adapter written to CodeDom code that
+ * compiles back to the same settings. The connection component opens behind the licence check (TestDb).
  */
 using System.CodeDom;
 using System.CodeDom.Compiler;
@@ -79,6 +80,11 @@ namespace Devart.Data.DB2.Design.Tests
 
         // The loader stores its column names quoted.
         Assert.Equal(new[] { "\"id\"", "\"name\"" }, loader.Columns.Cast<global::Devart.Common.LoaderColumn>().Select(c => c.GetName().ToLowerInvariant()));
+        // Again, on the connection the first time left open: the loader asks before it replaces them.
+        string asked = null;
+        Ui.Modal(() => Verb(host, loader, "Create columns").Invoke(), box => { asked = box.Text; if (asked == "Confirmation") Ui.Click(box, "Yes"); });
+        Assert.Equal("Confirmation", asked);
+        Assert.Equal(2, loader.Columns.Count);
 
         // The table drop-down lists the tables of the connection, quoted; the one picked is returned.
         IWindowsFormsEditorService dropDown = Fake.Of<IWindowsFormsEditorService>("DropDownControl", (System.Action<Control>)(panel => {
@@ -93,7 +99,7 @@ namespace Devart.Data.DB2.Design.Tests
     }
 
     [Fact]
-    public void DesignedConnectionTableAndAdapterSerializeToCode()
+    public void DesignedConnectionTableDataSetAndAdapterSerializeToCode()
     {
       const string select = "SELECT 1 FROM SYSIBM.SYSDUMMY1";
       using (TestSurface surface = new TestSurface()) {
@@ -104,23 +110,37 @@ namespace Devart.Data.DB2.Design.Tests
         DB2Command command = (DB2Command)host.CreateComponent(typeof(DB2Command), "db2Command1");
         command.CommandText = select;
         command.Connection = connection;
+        command.Parameters.Add(new DB2Parameter("@author", DB2Type.VarChar));
+        command.Parameters.Add(new DB2Parameter("@maxprice", 10));
         DB2DataTable table = (DB2DataTable)host.CreateComponent(typeof(DB2DataTable), "db2DataTable1");
         table.Connection = connection;
         table.SelectCommand = command;
         DB2DataAdapter adapter = (DB2DataAdapter)host.CreateComponent(typeof(DB2DataAdapter), "db2DataAdapter1");
         adapter.SelectCommand = command;
+        // A DataSet's table, added by hand, with its own command and a column.
+        DB2DataSet dataSet = (DB2DataSet)host.CreateComponent(typeof(DB2DataSet), "db2DataSet1");
+        dataSet.Connection = connection;
+        DB2DataTable items = new DB2DataTable(new DB2Command(select));
+        items.TableName = "items";
+        items.Columns.Add("x", typeof(int));
+        dataSet.Tables.Add(items);
 
         DesignerSerializationManager manager = surface.CreateSerializationManager();
-        string code = "";
+        string creations = "", code = "";
         using (manager.CreateSession()) {
           IDesignerSerializationManager m = manager;
-          foreach (System.ComponentModel.IComponent component in new System.ComponentModel.IComponent[] { connection, command, table, adapter })
-            code += Code((CodeStatementCollection)((CodeDomSerializer)m.GetSerializer(component.GetType(), typeof(CodeDomSerializer))).Serialize(manager, component));
+          foreach (System.ComponentModel.IComponent component in host.Container.Components.Cast<System.ComponentModel.IComponent>().Skip(1)) {
+            CodeStatement[] statements = ((CodeStatementCollection)((CodeDomSerializer)m.GetSerializer(component.GetType(), typeof(CodeDomSerializer))).Serialize(manager, component)).Cast<CodeStatement>().ToArray();
+            // As in the IDE's InitializeComponent, all components are created before any is set up.
+            System.Func<CodeStatement, bool> creates = st => st is CodeAssignStatement && ((CodeAssignStatement)st).Right is CodeObjectCreateExpression;
+            creations += Code(new CodeStatementCollection(statements.Where(creates).ToArray()));
+            code += Code(new CodeStatementCollection(statements.Where(st => !creates(st)).ToArray()));
+          }
         }
 
         // The code compiles back, as the IDE's InitializeComponent, to the same settings.
-        string source = "public class Form1 { public Devart.Data.DB2.DB2Connection db2Connection1; public Devart.Data.DB2.DB2DataTable db2DataTable1;\n"
-          + "public Devart.Data.DB2.DB2DataAdapter db2DataAdapter1; public Devart.Data.DB2.DB2Command db2Command1;\npublic void InitializeComponent() {\n" + code + "} }";
+        string source = "public class Form1 {\n" + string.Concat(host.Container.Components.Cast<System.ComponentModel.IComponent>().Skip(1).Select(c => "public " + c.GetType().FullName + " " + c.Site.Name + ";\n"))
+          + "public void InitializeComponent() {\n" + creations + code + "} }";
         CompilerParameters parameters = new CompilerParameters { GenerateInMemory = true };
         parameters.ReferencedAssemblies.AddRange(new[] { "System.dll", "System.Data.dll", "System.Xml.dll",
           typeof(DB2Connection).Assembly.Location, typeof(global::Devart.Common.DbDataTable).Assembly.Location });
@@ -137,6 +157,14 @@ namespace Devart.Data.DB2.Design.Tests
         DB2DataAdapter readAdapter = (DB2DataAdapter)type.GetField("db2DataAdapter1").GetValue(form);
         Assert.Equal(select, readAdapter.GetSelectCommand().CommandText);
         Assert.Same(readConnection, readAdapter.GetSelectCommand().Connection);
+        // The command's parameters come back with it, the one without a value too.
+        Assert.Equal(new object[] { "@author", System.DBNull.Value, "@maxprice", 10 },
+          readAdapter.GetSelectCommand().Parameters.Cast<DbParameter>().SelectMany(p => new[] { p.ParameterName, p.Value }));
+        DB2DataSet readDataSet = (DB2DataSet)type.GetField("db2DataSet1").GetValue(form);
+        DB2DataTable readItems = (DB2DataTable)readDataSet.Tables["items"];
+        Assert.Same(readConnection, readItems.Connection);
+        Assert.Equal(select, readItems.SelectCommand.CommandText);
+        Assert.Equal(new[] { "x" }, readItems.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
       }
     }
 
@@ -154,6 +182,15 @@ namespace Devart.Data.DB2.Design.Tests
         command.ParameterCheck = true;
         string text = "SELECT name FROM " + table + " WHERE id = @id";
         string[] shown = null;
+
+        // Cancel puts back what the pages wrote on the way: the text and the parameters.
+        Ui.Modal(() => Verb(host, command, "CommandText...").Invoke(), form => {
+          Ui.All(form).OfType<TextBox>().First(t => t.Multiline && t.Visible).Text = text;
+          Ui.All(form).OfType<TabControl>().Single().SelectedIndex = 1;
+          Ui.Click(form, "Cancel");
+        });
+        Assert.Equal("", command.CommandText);
+        Assert.Empty(command.Parameters);
 
         Ui.Modal(() => Verb(host, command, "CommandText...").Invoke(), form => {
           Ui.All(form).OfType<TextBox>().First(t => t.Multiline && t.Visible).Text = text;
@@ -241,6 +278,31 @@ namespace Devart.Data.DB2.Design.Tests
         Assert.Equal(2, rows);
         using (DB2Command check = new DB2Command("SELECT name FROM " + table + " WHERE id = 1", setup))
           Assert.Equal("uno", check.ExecuteScalar());
+        connection.Close();
+      }
+    }
+
+    [Fact]
+    public void DataTableCreatesColumnsFromItsQueryClosedAndOpen()
+    {
+      using (TestSurface surface = new TestSurface())
+      using (DB2Connection setup = TestDb.Open()) {
+        string table = TestDb.CreateTable(setup, "id INTEGER NOT NULL PRIMARY KEY, name VARCHAR(20)");
+        IDesignerHost host = surface.Load();
+        TestConnection connection = TestConnection.Create(host);
+
+        // A table never opened, and an open one whose columns opening made (not on the surface),
+        // which asks before it replaces them.
+        foreach (bool open in new[] { false, true }) {
+          DB2DataTable dataTable = (DB2DataTable)host.CreateComponent(typeof(DB2DataTable), open ? "openTable" : "closedTable");
+          dataTable.Connection = connection;
+          dataTable.SelectCommand = new DB2Command("SELECT id, name FROM " + table, connection);
+          dataTable.Active = open;
+          Ui.Modal(() => Verb(host, dataTable, "Create columns").Invoke(), box => Ui.Click(box, "Yes"));
+          Assert.Equal(new[] { "id", "name" }, dataTable.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName.ToLowerInvariant()));
+          // The columns stand on the surface, so the form's code writes them.
+          Assert.All(dataTable.Columns.Cast<System.Data.DataColumn>(), c => Assert.Same(c, host.Container.Components[c.Site.Name]));
+        }
         connection.Close();
       }
     }

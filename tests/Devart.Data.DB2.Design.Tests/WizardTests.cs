@@ -67,6 +67,9 @@ namespace Devart.Data.DB2.Design.Tests
           Assert.Equal(new[] { "id", "name" }, result.Columns.Cast<DataColumn>().Select(c => c.ColumnName.ToLowerInvariant()));
           Assert.NotNull(result.InsertCommand);
           Assert.Same(connection, result.Connection);
+          // The table and its commands stand on the surface, where the form's code is written from.
+          Assert.Contains(result, host.Container.Components.Cast<IComponent>());
+          Assert.Contains(result.InsertCommand, host.Container.Components.Cast<IComponent>());
         }
       }
       finally {
@@ -131,6 +134,25 @@ namespace Devart.Data.DB2.Design.Tests
       try {
         Assert.True(new DB2ProviderConverter((WizardFlags)provider).ConvertFile(path));
         Assert.Equal(expected, File.ReadAllText(path));
+      }
+      finally {
+        File.Delete(path);
+      }
+    }
+
+    [Fact]
+    public void ConvertedParameterAddCompilesAgainstTheProvider()
+    {
+      string path = TempFile("using System.Data;\nusing System.Data.SqlClient;\n"
+        + "public class A { public static SqlCommand Make() { SqlCommand c = new SqlCommand(); c.Parameters.Add(\"@a\", SqlDbType.Int); return c; } }\n");
+      try {
+        Assert.True(new DB2ProviderConverter((WizardFlags)32 /* Update */).ConvertFile(path));
+        CompilerParameters parameters = new CompilerParameters { GenerateInMemory = true };
+        parameters.ReferencedAssemblies.AddRange(new[] { "System.dll", "System.Data.dll", typeof(DB2Command).Assembly.Location, typeof(global::Devart.Common.DbDataTable).Assembly.Location });
+        CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromFile(parameters, path);
+        Assert.Empty(results.Errors.Cast<CompilerError>().Where(e => !e.IsWarning).Select(e => e.ToString()));
+        DB2Command command = (DB2Command)results.CompiledAssembly.GetType("A").GetMethod("Make").Invoke(null, null);
+        Assert.Equal(DB2Type.Integer, command.Parameters["@a"].DB2Type);
       }
       finally {
         File.Delete(path);
