@@ -1,6 +1,7 @@
 /*
  * Insert, update and delete through SaveChanges, on the batch update path (the default) and on
- * single commands with batch updates switched off; a batch gathers statements up to BatchSize.
+ * single commands with batch updates switched off; a batch gathers statements up to BatchSize; the
+ * DML options InsertNullBehaviour and EmptyUpdates shape the statements.
  */
 using System;
 using System.Collections.Generic;
@@ -56,11 +57,13 @@ namespace Devart.Data.DB2.Entity.Tests
     }
 
     /// <summary>
-    /// Collects the statements the provider has run (with their row counts), as its monitor traces them.
+    /// Collects the statements the provider has run (Statements: those with their row counts), as its
+    /// monitor traces them.
     /// </summary>
     private sealed class StatementListener : TraceListener
     {
       public readonly List<string> Statements = new List<string>();
+      public readonly List<string> Commands = new List<string>();
 
       public override void Write(string message)
       {
@@ -68,6 +71,8 @@ namespace Devart.Data.DB2.Entity.Tests
 
       public override void WriteLine(string message)
       {
+        if (message.StartsWith("AfterEvent DB2Command: "))
+          Commands.Add(message);
         if (message.StartsWith("AfterEvent DB2Command: ") && Regex.IsMatch(message, @"\(\d+\)$"))
           Statements.Add(message);
       }
@@ -102,6 +107,51 @@ namespace Devart.Data.DB2.Entity.Tests
         ProviderMonitor.Instance.IsActive = false;
         Trace.Listeners.Remove(listener);
         DB2EntityProviderConfig.Instance.DmlOptions.BatchUpdates.BatchSize = batchSize;
+      }
+    }
+
+    [Fact]
+    public void InsertNullBehaviourAndEmptyUpdatesShapeStatements()
+    {
+      string suffix = TestModel.NewSuffix();
+      StatementListener listener = new StatementListener();
+      DB2EntityProviderDmlConfig dml = DB2EntityProviderConfig.Instance.DmlOptions;
+      InsertNullBehaviour insertNullBehaviour = dml.InsertNullBehaviour;
+      bool emptyUpdates = dml.EmptyUpdates;
+      bool concurrencyCheck = dml.BatchUpdates.ConcurrencyCheck;
+      dml.InsertNullBehaviour = InsertNullBehaviour.InsertDefaultOrOmit;
+      dml.EmptyUpdates = false;
+      // The read counts no rows, which the batch's row check would refuse.
+      dml.BatchUpdates.ConcurrencyCheck = false;
+      try
+      {
+        using (ObjectContext context = TestModel.CreateContext(suffix))
+        {
+          context.CreateDatabase();
+          Dept dept = new Dept { Id = 1, Name = "sales" };
+          context.CreateObjectSet<Dept>("Depts").AddObject(dept);
+          context.SaveChanges();
+          // A null takes the column default of the store model.
+          Assert.Equal(7, context.CreateObjectSet<Dept>("Depts").Select(d => d.Budget).Single());
+
+          // A row touched only for its concurrency check is read, not updated.
+          context.ObjectStateManager.GetObjectStateEntry(dept).SetModified();
+          Trace.Listeners.Add(listener);
+          ProviderMonitor.Instance.IsActive = true;
+          Assert.Equal(1, context.SaveChanges());
+          ProviderMonitor.Instance.IsActive = false;
+          Assert.Contains(listener.Commands, s => s.Contains("SELECT 1"));
+          Assert.DoesNotContain(listener.Commands, s => s.Contains("UPDATE"));
+          context.DeleteDatabase();
+        }
+      }
+      finally
+      {
+        ProviderMonitor.Instance.IsActive = false;
+        Trace.Listeners.Remove(listener);
+        dml.InsertNullBehaviour = insertNullBehaviour;
+        dml.EmptyUpdates = emptyUpdates;
+        dml.BatchUpdates.ConcurrencyCheck = concurrencyCheck;
       }
     }
   }

@@ -20,6 +20,7 @@ namespace Devart.Data.DB2.Entity.Tests
   {
     public int Id { get; set; }
     public string Name { get; set; }
+    public int? Budget { get; set; }
   }
 
   public class Emp
@@ -52,7 +53,8 @@ namespace Devart.Data.DB2.Entity.Tests
   </EntityContainer>
   <EntityType Name='Dept'><Key><PropertyRef Name='Id' /></Key>
     <Property Name='Id' Type='Int32' Nullable='false' />
-    <Property Name='Name' Type='String' Nullable='false' MaxLength='50' Unicode='false' />
+    <Property Name='Name' Type='String' Nullable='false' MaxLength='50' Unicode='false' ConcurrencyMode='Fixed' />
+    <Property Name='Budget' Type='Int32' Nullable='true' />
   </EntityType>
   <EntityType Name='Emp'><Key><PropertyRef Name='Id' /></Key>
     <Property Name='Id' Type='Int32' Nullable='false' />
@@ -77,6 +79,7 @@ namespace Devart.Data.DB2.Entity.Tests
   <EntityType Name='DEPT'><Key><PropertyRef Name='ID' /></Key>
     <Property Name='ID' Type='integer' Nullable='false' />
     <Property Name='NAME' Type='varchar' Nullable='false' MaxLength='50' />
+    <Property Name='BUDGET' Type='integer' Nullable='true' DefaultValue='7' />
   </EntityType>
   <EntityType Name='EMP'><Key><PropertyRef Name='ID' /></Key>
     <Property Name='ID' Type='integer' Nullable='false' />
@@ -95,7 +98,7 @@ namespace Devart.Data.DB2.Entity.Tests
     private const string Msl = @"<Mapping Space='C-S' xmlns='http://schemas.microsoft.com/ado/2008/09/mapping/cs'>
   <EntityContainerMapping StorageEntityContainer='TestStore' CdmEntityContainer='TestEntities'>
     <EntitySetMapping Name='Depts'><EntityTypeMapping TypeName='TestModel.Dept'><MappingFragment StoreEntitySet='DEPT'>
-      <ScalarProperty Name='Id' ColumnName='ID' /><ScalarProperty Name='Name' ColumnName='NAME' />
+      <ScalarProperty Name='Id' ColumnName='ID' /><ScalarProperty Name='Name' ColumnName='NAME' /><ScalarProperty Name='Budget' ColumnName='BUDGET' />
     </MappingFragment></EntityTypeMapping></EntitySetMapping>
     <EntitySetMapping Name='Emps'><EntityTypeMapping TypeName='TestModel.Emp'><MappingFragment StoreEntitySet='EMP'>
       <ScalarProperty Name='Id' ColumnName='ID' /><ScalarProperty Name='Name' ColumnName='NAME' /><ScalarProperty Name='Salary' ColumnName='SALARY' />

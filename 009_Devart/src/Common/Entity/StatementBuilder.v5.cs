@@ -9,106 +9,106 @@ namespace Devart.Common.Entity
 {
   /// <summary>
   /// Builds DML and stored-procedure command text for one command at a time; a single instance
-  /// carries state (ColumnList, IsParameterized, Dialect) between calls.
+  /// carries state (ResultColumns, n(), Dialect) between calls.
   /// </summary>
-  internal abstract class StatementBuilder
+  internal abstract partial class CommandResult
   {
     protected static readonly int DefaultBuilderCapacity = 256;
 
     /// <summary>
     /// The options are only stored here; nothing in this class reads them.
     /// </summary>
-    public StatementBuilder(ServerVersionBase options)
+    public CommandResult(VersionInfo options)
     {
-      this.Options = options;
+      _options = options;
     }
 
-    List<FunctionParameter2> _columnList;
-    public List<FunctionParameter2> ColumnList
+    List<ColumnInfo> _columnList;
+    public List<ColumnInfo> ResultColumns
     {
       get { return _columnList; }
       private set { _columnList = value; }
     }
 
     bool _isParameterized = false;
-    DialectSettings _dialect = null;
+    CommandBuilder _dialect = null;
 
-    protected abstract bool CanUseDefaultUpdate { get; }
+    protected abstract bool SupportsOutputParameters { get; }
 
-    internal abstract string QuoteIdentifier(string name);
+    internal abstract string EscapeIdentifier(string name);
     internal abstract DbParameterBase CreateParameter();
 
-    protected abstract ParameterCollector CreateSqlWriter(StringBuilder sqlBuilder, DmlTarget target, bool needParameters);
+    protected abstract er CreateContext(StringBuilder sqlBuilder, ModificationCommandTree target, bool needParameters);
 
-    protected abstract DialectSettings CreateDialect();
+    protected abstract CommandBuilder CreateParameterFactory();
 
-    protected abstract string RenderName(ObjectNameKind kind);
+    protected abstract string GetTypeName(PrimitiveTypeKind kind);
 
     /// <summary>
     /// Writes an INSERT into the command. In parameterized mode the command text already holds the
     /// table name and is replaced by the finished statement, and the parameters are left untouched.
     /// </summary>
-    internal void BuildInsert(InsertStatement insert, DbCommand command)
+    public void Write(InsertCommand insert, DbCommand command)
     {
       string tableName = null;
       // The table name must be read before CommandText is overwritten at the end of this method.
-      if (IsParameterized)
+      if (n())
       {
         tableName = command.CommandText;
       }
 
       // Records the returned columns' type info for the caller before any SQL is written.
-      if (insert.HasReturning)
+      if (insert.h())
       {
-        this.ColumnList = ToColumnList(insert.ReturningExpression);
+        this.ResultColumns = ToColumnList(insert.b());
       }
 
       StringBuilder sqlBuilder = new StringBuilder(DefaultBuilderCapacity);
-      ParameterCollector context = this.CreateSqlWriter(sqlBuilder, insert, insert.HasReturning);
+      er context = this.CreateContext(sqlBuilder, insert, insert.h());
       if (Dialect != null)
       {
         context.Dialect = Dialect;
       }
-      List<ColumnAssignment> columns = insert.InsertColumns;
+      List<PropertyAssignment> columns = insert.SetClauses.Cast<PropertyAssignment>().ToList();
       sqlBuilder.Append("INSERT INTO ");
-      if (IsParameterized)
+      if (n())
       {
         sqlBuilder.Append(tableName);
       }
       else
       {
-        insert.Target.Expression.Visit(context);
+        Visit(context, insert.Target.Expression);
       }
       // When a null behaviour is configured, the column list is rebuilt: nulls are dropped or
       // replaced by column defaults, and computed columns that have defaults are added.
-      if (ProviderServices.Translator.InsertNullBehaviour != default(InsertNullBehaviour))
+      if (EntityProviderConfig.GetDmlOptions().NullBehaviour != default(InsertNullBehaviour))
       {
-        columns = ApplyNullBehaviour(insert.InsertColumns, insert.Target.Expression as DmlScanExpression);
+        columns = ApplyNullBehaviour(insert.SetClauses.Cast<PropertyAssignment>().ToList(), insert.Target.Expression as TableDefinition);
       }
       // The filtering above can leave nothing to insert. Without DEFAULT VALUES support this
       // throws; otherwise the first original column is given the DEFAULT keyword, e.g. "INSERT
       // INTO T(A) VALUES(DEFAULT)".
       if (columns.Count == 0)
       {
-        if (SupportsInsertDefaultValues)
+        if (SupportsDefaultValues)
         {
-          if (UsesReturningInsert)
+          if (SupportsReturningClause)
           {
-            TryBuildReturningInsert(insert, command, context, sqlBuilder);
+            WriteDefaultValues(insert, command, context, sqlBuilder);
             return;
           }
 
           // Take(1) runs on the unfiltered list, so this depends on the insert having at least one
           // column to begin with.
-          columns = Enumerable.Take(insert.InsertColumns, 1).ToList();
-          Enumerable.First(columns).Value = new StringLiteralExpression(DefaultKeyword);
+          columns = Enumerable.Take(insert.SetClauses.Cast<PropertyAssignment>(), 1).ToList();
+          Enumerable.First(columns).Value = new SqlExpression(DefaultKeyword);
         }
         else
           throw new NotSupportedException("Empty insert statement.");
       }
 
       sqlBuilder.Append('(');
-      string delimiter = ProviderServices.Configuration.CommaSeparator();
+      string delimiter = EntityProviderConfig.f().f();
 
       bool first = true;
       foreach (var value in columns)
@@ -122,14 +122,14 @@ namespace Devart.Common.Entity
           sqlBuilder.Append(delimiter);
         }
 
-        value.Property.Visit(context);
+        Visit(context, value.Property);
       }
 
       sqlBuilder.Append(')');
-      AppendOptionalSeparator(sqlBuilder);
+      c(sqlBuilder);
 
       string valuesClause;
-      if (ProviderServices.Configuration.SpaceAroundOperators())
+      if (EntityProviderConfig.f().GetExtraSpaces())
       {
         valuesClause = "VALUES (";
       }
@@ -151,21 +151,18 @@ namespace Devart.Common.Entity
           sqlBuilder.Append(delimiter);
         }
 
-        value.Value.Visit(context);
-
-        // Each value is registered against its column so the writer can tie returned values or
-        // parameters to it.
-        context.AppendResultColumn(value.Property, value.Value);
+        // Each value is written against its column, which types its parameter.
+        Visit(context, value.Value, value.Property);
       }
 
       sqlBuilder.Append(")");
-      if (insert.HasReturning)
+      if (insert.h())
       {
-        AppendReturning(sqlBuilder, insert, context, insert.ReturningExpression);
+        AppendReturningClause(sqlBuilder, insert, context, insert.b());
       }
 
       // In parameterized mode the caller owns the parameters, so none are added here.
-      if (!IsParameterized)
+      if (!n())
       {
         this.WriteCommandParameters(command, context);
       }
@@ -177,16 +174,16 @@ namespace Devart.Common.Entity
     /// those with a new name are added, so a name that is already present keeps its existing
     /// parameter.
     /// </summary>
-    private void WriteCommandParameters(DbCommand command, ParameterCollector context)
+    private void WriteCommandParameters(DbCommand command, er context)
     {
       if (command.Parameters.Count == 0)
       {
-        command.Parameters.AddRange(context.Parameters.ToArray());
+        command.Parameters.AddRange(context.h().ToArray());
       }
       else
       {
         var dbParameters = command.Parameters.OfType<DbParameter>();
-        foreach (DbParameterBase dbParameter in context.Parameters)
+        foreach (DbParameterBase dbParameter in context.h())
         {
           if (!dbParameters.Any(_ => _.ParameterName == dbParameter.ParameterName))
             command.Parameters.Add(dbParameter);
@@ -196,47 +193,47 @@ namespace Devart.Common.Entity
 
     /// <summary>
     /// Rebuilds the insert column list under the configured InsertNullBehaviour. A
-    /// TableScanExpression value is handled as a null. Computed columns with defaults come first in
+    /// NullExpression value is handled as a null. Computed columns with defaults come first in
     /// the list.
     /// </summary>
-    internal List<ColumnAssignment> ApplyNullBehaviour(List<ColumnAssignment> values, DmlScanExpression scan)
+    internal List<PropertyAssignment> ApplyNullBehaviour(List<PropertyAssignment> values, TableDefinition scan)
     {
-      List<ColumnAssignment> list = CollectDefaultColumns(values, false, scan);
-      foreach (ColumnAssignment value in values)
+      List<PropertyAssignment> list = CollectDefaultColumns(values, false, scan);
+      foreach (PropertyAssignment value in values)
       {
-        InsertNullBehaviour behaviour = ProviderServices.Translator.InsertNullBehaviour;
+        InsertNullBehaviour behaviour = EntityProviderConfig.GetDmlOptions().NullBehaviour;
         switch (behaviour)
         {
           case InsertNullBehaviour.InsertDefaultOrOmit:
           case InsertNullBehaviour.InsertDefaultOrNull:
             string defaultValue = null;
-            ColumnDefinition2 column = value.Property as ColumnDefinition2;
+            ColumnDefinition column = value.Property as ColumnDefinition;
             if (column != null)
             {
               defaultValue = column.DefaultValue;
               // A column default is applied only to a null value or to a primary key; for any
               // other value it is cleared, so the supplied value is kept.
-              if (!string.IsNullOrEmpty(defaultValue) && !(value.Value is TableScanExpression) && !column.IsPrimaryKey)
+              if (!string.IsNullOrEmpty(defaultValue) && !(value.Value is NullExpression) && !column.IsPrimaryKey)
               {
                 defaultValue = null;
               }
             }
             if (!string.IsNullOrEmpty(defaultValue))
             {
-              value.Value = new StringLiteralExpression(defaultValue);
+              value.Value = new SqlExpression(defaultValue);
               list.Add(value);
               continue;
             }
             // A null without a default is omitted under InsertDefaultOrOmit and kept as a null
             // under InsertDefaultOrNull.
-            if ((value.Value is TableScanExpression) && (ProviderServices.Translator.InsertNullBehaviour != InsertNullBehaviour.InsertDefaultOrNull))
+            if ((value.Value is NullExpression) && (EntityProviderConfig.GetDmlOptions().NullBehaviour != InsertNullBehaviour.InsertDefaultOrNull))
             {
               continue;
             }
             list.Add(value);
             break;
           case InsertNullBehaviour.Omit:
-            if (value.Value is TableScanExpression)
+            if (value.Value is NullExpression)
             {
               continue;
             }
@@ -253,9 +250,9 @@ namespace Devart.Common.Entity
     /// Puts the computed-column defaults ahead of the given assignments for UPDATE; nothing is
     /// added unless a default-based null behaviour is configured.
     /// </summary>
-    internal List<ColumnAssignment> WithDefaultColumns(List<ColumnAssignment> values, DmlScanExpression scan)
+    internal List<PropertyAssignment> WithDefaultColumns(List<PropertyAssignment> values, TableDefinition scan)
     {
-      List<ColumnAssignment> list = CollectDefaultColumns(values, true, scan);
+      List<PropertyAssignment> list = CollectDefaultColumns(values, true, scan);
       list.AddRange(values);
       return list;
     }
@@ -264,16 +261,16 @@ namespace Devart.Common.Entity
     /// Collects the expression columns of the target that have a default value, as literal
     /// assignments. With forceInsert set, identity columns are skipped.
     /// </summary>
-    internal List<ColumnAssignment> CollectDefaultColumns(List<ColumnAssignment> values, bool forceInsert, DmlScanExpression scan)
+    internal List<PropertyAssignment> CollectDefaultColumns(List<PropertyAssignment> values, bool forceInsert, TableDefinition scan)
     {
-      List<ColumnAssignment> computed = new List<ColumnAssignment>();
-      if ((ProviderServices.Translator.InsertNullBehaviour != InsertNullBehaviour.InsertDefaultOrOmit) && (ProviderServices.Translator.InsertNullBehaviour != InsertNullBehaviour.InsertDefaultOrNull))
+      List<PropertyAssignment> computed = new List<PropertyAssignment>();
+      if ((EntityProviderConfig.GetDmlOptions().NullBehaviour != InsertNullBehaviour.InsertDefaultOrOmit) && (EntityProviderConfig.GetDmlOptions().NullBehaviour != InsertNullBehaviour.InsertDefaultOrNull))
       {
         return computed;
       }
 
       if (scan != null)
-        foreach (ColumnDefinition2 column in scan.Columns)
+        foreach (ColumnDefinition column in scan.GetColumnList())
         {
           if (column.IsExpression)
           {
@@ -281,8 +278,8 @@ namespace Devart.Common.Entity
             {
               if (!string.IsNullOrEmpty(column.DefaultValue))
               {
-                StringLiteralExpression expression = new StringLiteralExpression(column.DefaultValue);
-                ColumnAssignment value = new ColumnAssignment(column, expression);
+                SqlExpression expression = new SqlExpression(column.DefaultValue);
+                PropertyAssignment value = new PropertyAssignment(column, expression);
                 computed.Add(value);
               }
             }
@@ -292,12 +289,12 @@ namespace Devart.Common.Entity
       return computed;
     }
 
-    protected virtual bool SupportsInsertDefaultValues
+    protected virtual bool SupportsDefaultValues
     {
       get { return false; }
     }
 
-    protected virtual bool UsesReturningInsert
+    protected virtual bool SupportsReturningClause
     {
       get { return false; }
     }
@@ -307,31 +304,31 @@ namespace Devart.Common.Entity
       get { return "DEFAULT"; }
     }
 
-    protected virtual bool TryBuildReturningInsert(InsertStatement insert, DbCommand command, ParameterCollector context, StringBuilder sqlBuilder)
+    protected virtual bool WriteDefaultValues(InsertCommand insert, DbCommand command, er context, StringBuilder sqlBuilder)
     {
       return false;
     }
 
-    internal void BuildUpdate(UpdateStatement update, DbCommand command)
+    public void Write(UpdateCommand update, DbCommand command)
     {
-      if (update.HasReturning)
+      if (update.h())
       {
-        this.ColumnList = ToColumnList(update.ReturningExpression);
+        this.ResultColumns = ToColumnList(update.b());
       }
 
       StringBuilder sqlBuilder = new StringBuilder(DefaultBuilderCapacity);
-      ParameterCollector context = this.CreateSqlWriter(sqlBuilder, update, update.HasReturning);
+      er context = this.CreateContext(sqlBuilder, update, update.h());
 
       if (Dialect != null)
       {
         context.Dialect = Dialect;
       }
 
-      List<ColumnAssignment> computedProperties = this.WithDefaultColumns(update.Assignments, update.Target.Expression as DmlScanExpression);
+      List<PropertyAssignment> computedProperties = this.WithDefaultColumns(update.SetClauses.Cast<PropertyAssignment>().ToList(), update.Target.Expression as TableDefinition);
       // With nothing to set, a SELECT that touches the row is written instead of an UPDATE, unless
       // an empty update is both allowed and supported.
       if ((computedProperties.Count == 0) && 
-        (!ProviderServices.Translator.UpdateWithoutChanges || !this.CanUseDefaultUpdate))
+        (!EntityProviderConfig.GetDmlOptions().UseBatching || !this.SupportsOutputParameters))
       {
         WriteDefaultUpdate(update, sqlBuilder, context);
       }
@@ -340,7 +337,7 @@ namespace Devart.Common.Entity
         AppendUpdateSet(update, computedProperties, sqlBuilder, context);
       }
 
-      if (!IsParameterized)
+      if (!n())
       {
         this.WriteCommandParameters(command, context);
       }
@@ -352,13 +349,13 @@ namespace Devart.Common.Entity
     /// Writes UPDATE ... SET ... WHERE. If there are no assignments, a no-op "col = col" SET on the
     /// result or key columns is written so the row still counts as updated.
     /// </summary>
-    protected void AppendUpdateSet(UpdateStatement update, List<ColumnAssignment> computedProperties, StringBuilder sqlBuilder, ParameterCollector context)
+    protected void AppendUpdateSet(UpdateCommand update, List<PropertyAssignment> computedProperties, StringBuilder sqlBuilder, er context)
     {
       sqlBuilder.Append("UPDATE ");
-      update.Target.Expression.Visit(context);
+      Visit(context, update.Target.Expression);
       AppendSeparator(sqlBuilder);
       string setExpression;
-      if (ProviderServices.Configuration.ExtendTopLevel())
+      if (EntityProviderConfig.f().GetIndenting())
       {
         setExpression = "   SET ";
       }
@@ -368,9 +365,9 @@ namespace Devart.Common.Entity
       }
 
       sqlBuilder.Append(setExpression);
-      string delimiter = ProviderServices.Configuration.CommaSeparator();
+      string delimiter = EntityProviderConfig.f().f();
       string equalOperator;
-      if (ProviderServices.Configuration.SpaceAroundOperators())
+      if (EntityProviderConfig.f().GetExtraSpaces())
       {
         equalOperator = " = ";
       }
@@ -392,22 +389,22 @@ namespace Devart.Common.Entity
             sqlBuilder.Append(delimiter);
           }
 
-          column.Property.Visit(context);
+          Visit(context, column.Property);
           sqlBuilder.Append(equalOperator);
-          column.Value.Visit(context);
+          Visit(context, column.Value, column.Property);
         }
       }
       else
       {
-        DmlScanExpression scanExpression = update.Target.Expression as DmlScanExpression;
+        TableDefinition scanExpression = update.Target.Expression as TableDefinition;
         if (scanExpression == null)
         {
           throw new InvalidOperationException(string.Format("DbDmlScanExpression waiting, but '{0}' found.",
             update.Target.Expression.GetType().FullName));
         }
 
-        List<PropertyExpression> columns = this.GetResultColumns(update.ReturningExpression, scanExpression);
-        var excludedColumns = this.GetExcludedColumns();
+        List<PropertyExpression> columns = this.a(update.b(), scanExpression);
+        var excludedColumns = this.ReservedWords();
         if (excludedColumns.Count > 0)
         {
           columns = columns.Where(_ => !excludedColumns.Contains(_.PropertyName)).ToList();
@@ -416,13 +413,13 @@ namespace Devart.Common.Entity
         {
           // If every candidate column was excluded, key columns are used; with no keys at all, the
           // partial UPDATE text is cleared and a SELECT is written instead.
-          if (scanExpression.KeyColumns.Count() > 0)
+          if (scanExpression.GetPrimaryKeyColumns().Count() > 0)
           {
-            columns = scanExpression.KeyColumns.OfType<PropertyExpression>().ToList();
+            columns = scanExpression.GetPrimaryKeyColumns().OfType<PropertyExpression>().ToList();
           }
           else
           {
-            StringBuilderUtils.Clear(sqlBuilder);
+            sqlBuilder.Length = 0;
             WriteDefaultUpdate(update, sqlBuilder, context);
             return;
           }
@@ -439,7 +436,7 @@ namespace Devart.Common.Entity
           {
             sqlBuilder.Append(delimiter);
           }
-          string columnName = QuoteIdentifier(column.PropertyName);
+          string columnName = EscapeIdentifier(column.PropertyName);
           sqlBuilder.Append(columnName);
           sqlBuilder.Append(equalOperator);
           sqlBuilder.Append(columnName);
@@ -448,7 +445,7 @@ namespace Devart.Common.Entity
 
       AppendSeparator(sqlBuilder);
       string whereExpression = null;
-      if (ProviderServices.Configuration.ExtendTopLevel())
+      if (EntityProviderConfig.f().GetIndenting())
       {
         whereExpression = " WHERE ";
       }
@@ -457,17 +454,17 @@ namespace Devart.Common.Entity
         whereExpression = "WHERE ";
       }
       sqlBuilder.Append(whereExpression);
-      update.WhereExpression.Visit(context);
-      if (update.HasReturning)
+      Visit(context, update.GetPredicate());
+      if (update.h())
       {
-        AppendReturning(sqlBuilder, update, context, update.ReturningExpression);
+        AppendReturningClause(sqlBuilder, update, context, update.b());
       }
     }
 
     /// <summary>
     /// Derived builders return column names that must not appear in a no-op SET.
     /// </summary>
-    protected virtual List<string> GetExcludedColumns()
+    protected virtual List<string> ReservedWords()
     {
       return new List<string>();
     }
@@ -476,12 +473,12 @@ namespace Devart.Common.Entity
     /// Writes "SELECT &lt;returning or 1&gt; FROM target WHERE ..." in place of an update that
     /// changes nothing.
     /// </summary>
-    void WriteDefaultUpdate(UpdateStatement update, StringBuilder stringBuilder, ParameterCollector context)
+    void WriteDefaultUpdate(UpdateCommand update, StringBuilder stringBuilder, er context)
     {
       stringBuilder.Append("SELECT ");
-      if (update.HasReturning)
+      if (update.h())
       {
-        update.ReturningExpression.Visit(context);
+        Visit(context, update.b());
       }
       else
       {
@@ -491,7 +488,7 @@ namespace Devart.Common.Entity
       AppendSeparator(stringBuilder);
 
       string targetClause;
-      if (ProviderServices.Configuration.ExtendTopLevel())
+      if (EntityProviderConfig.f().GetIndenting())
       {
         targetClause = "  FROM ";
       }
@@ -500,11 +497,11 @@ namespace Devart.Common.Entity
         targetClause = "FROM ";
       }
       stringBuilder.Append(targetClause);
-      update.Target.Expression.Visit(context);
+      Visit(context, update.Target.Expression);
       AppendSeparator(stringBuilder);
 
       string whereClause;
-      if (ProviderServices.Configuration.ExtendTopLevel())
+      if (EntityProviderConfig.f().GetIndenting())
       {
         whereClause = " WHERE ";
       }
@@ -514,19 +511,19 @@ namespace Devart.Common.Entity
       }
       stringBuilder.Append(whereClause);
 
-      update.WhereExpression.Visit(context);
+      Visit(context, update.GetPredicate());
     }
 
-    internal void BuildDelete(DeleteStatement delete, DbCommand command)
+    public void Write(DbModificationCommand delete, DbCommand command)
     {
       string tableName = null;
-      if (IsParameterized)
+      if (n())
       {
         tableName = command.CommandText;
       }
 
       StringBuilder sqlBuilder = new StringBuilder(DefaultBuilderCapacity);
-      ParameterCollector context = this.CreateSqlWriter(sqlBuilder, delete, false);
+      er context = this.CreateContext(sqlBuilder, delete, false);
 
       if (Dialect != null)
       {
@@ -534,20 +531,20 @@ namespace Devart.Common.Entity
       }
 
       sqlBuilder.Append("DELETE FROM ");
-      if (IsParameterized)
+      if (n())
       {
         sqlBuilder.Append(tableName);
       }
       else
       {
-        delete.Target.Expression.Visit(context);
+        Visit(context, delete.Target.Expression);
       }
 
       AppendSeparator(sqlBuilder);
       sqlBuilder.Append("WHERE ");
-      delete.WhereExpression.Visit(context);
+      Visit(context, delete.GetPredicate());
 
-      if (!IsParameterized)
+      if (!n())
       {
         this.WriteCommandParameters(command, context);
       }
@@ -559,7 +556,7 @@ namespace Devart.Common.Entity
     /// Derived builders that support returned values override this; the base throws whenever a
     /// returning expression is present.
     /// </summary>
-    protected virtual void AppendReturning(StringBuilder sqlBuilder, DmlTarget target, ParameterCollector context, DbExpression returning)
+    protected virtual void AppendReturningClause(StringBuilder sqlBuilder, ModificationCommandTree target, er context, EntityExpression returning)
     {
       if (returning != null)
       {
@@ -571,21 +568,21 @@ namespace Devart.Common.Entity
     /// Returns the columns named by the returning list, or the table's key columns when nothing is
     /// returned.
     /// </summary>
-    protected List<PropertyExpression> GetResultColumns(DbExpression returning, DmlScanExpression scan)
+    protected List<PropertyExpression> a(EntityExpression returning, TableDefinition scan)
     {
       List<PropertyExpression> columns;
       if (returning != null)
       {
-        SetClauseList list = returning as SetClauseList;
+        NewInstanceExpression list = returning as NewInstanceExpression;
         if (list == null)
         {
           throw new NotImplementedException(string.Format("Unexpected result set expression '{0}'.", returning.ExpressionKind));
         }
-        columns = list.Items.Select(binding => binding.Expression).OfType<PropertyExpression>().ToList();
+        columns = list.Initializers.Select(binding => binding.Expression).OfType<PropertyExpression>().ToList();
       }
       else
       {
-        columns = scan.KeyColumns.OfType<PropertyExpression>().ToList();
+        columns = scan.GetPrimaryKeyColumns().OfType<PropertyExpression>().ToList();
       }
       return columns;
     }
@@ -594,11 +591,11 @@ namespace Devart.Common.Entity
     /// Appends "; SELECT &lt;returning&gt; FROM target WHERE keys = ...;" to read back generated
     /// values after the change.
     /// </summary>
-    protected void AppendReturningSelect(StringBuilder sqlBuilder, DmlTarget target, ParameterCollector context, DbExpression returning)
+    protected void AppendReturningSelect(StringBuilder sqlBuilder, ModificationCommandTree target, er context, EntityExpression returning)
     {
       if (returning == null) { return; }
       sqlBuilder.Append(";");
-      AppendOptionalSeparator(sqlBuilder);
+      c(sqlBuilder);
       sqlBuilder.Append("SELECT ");
 
       // PlainResultSet is reset in finally so a failed visit cannot leave the writer in result-set
@@ -606,7 +603,7 @@ namespace Devart.Common.Entity
       context.PlainResultSet = true;
       try
       {
-        returning.Visit(context);
+        Visit(context, returning);
       }
       finally
       {
@@ -615,7 +612,7 @@ namespace Devart.Common.Entity
       AppendSeparator(sqlBuilder);
 
       string targetClause;
-      if (ProviderServices.Configuration.ExtendTopLevel())
+      if (EntityProviderConfig.f().GetIndenting())
       {
         targetClause = "  FROM ";
       }
@@ -624,7 +621,7 @@ namespace Devart.Common.Entity
         targetClause = "FROM ";
       }
       sqlBuilder.Append(targetClause);
-      target.Target.Expression.Visit(context);
+      Visit(context, target.Target.Expression);
       AppendSeparator(sqlBuilder);
 
       List<KeyValuePair<string, string>> conditionList = this.GetReturningKeyPairs(target, context);
@@ -635,10 +632,10 @@ namespace Devart.Common.Entity
     /// Pairs each quoted key column with the parameter that supplied its value, or with a
     /// server-generated value expression. Only one key may be server-generated.
     /// </summary>
-    protected virtual List<KeyValuePair<string, string>> GetReturningKeyPairs(DmlTarget target, ParameterCollector context)
+    protected virtual List<KeyValuePair<string, string>> GetReturningKeyPairs(ModificationCommandTree target, er context)
     {
       List<KeyValuePair<string, string>> conditionList = new List<KeyValuePair<string, string>>();
-      DmlScanExpression expression = target.Target.Expression as DmlScanExpression;
+      TableDefinition expression = target.Target.Expression as TableDefinition;
       if (expression == null)
       {
         throw new InvalidOperationException(string.Format("DbDmlScanExpression waiting, but '{0}' found.",
@@ -646,11 +643,11 @@ namespace Devart.Common.Entity
       }
 
       bool autoIncrementParameterAdded = false;
-      if (Enumerable.Count(expression.KeyColumns) > 0)
+      if (Enumerable.Count(expression.GetPrimaryKeyColumns()) > 0)
       {
-        foreach (ColumnDefinition2 column in expression.KeyColumns)
+        foreach (ColumnDefinition column in expression.GetPrimaryKeyColumns())
         {
-          string columnName = QuoteIdentifier(column.PropertyName);
+          string columnName = EscapeIdentifier(column.PropertyName);
           string value = null;
           DbParameter parameter;
           if (context.IdentityParameters.TryGetValue(column.PropertyName, out parameter))
@@ -662,7 +659,7 @@ namespace Devart.Common.Entity
             else
             {
               // If no dialect is set, a new one is created here only to get the parameter prefix.
-              value = this.CreateDialect().ParameterPrefix;
+              value = this.CreateParameterFactory().ParameterPrefix;
             }
             value += parameter.ParameterName;
           }
@@ -675,7 +672,7 @@ namespace Devart.Common.Entity
                 expression.TableName));
             }
 
-            value = RenderName(column.PrimitiveTypeKind);
+            value = GetTypeName(column.PrimitiveTypeKind);
             autoIncrementParameterAdded = true;
           }
 
@@ -690,10 +687,10 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Writes "WHERE k1 = v1 AND k2 = v2;" from the pairs. An empty list leaves a bare "WHERE ;".
     /// </summary>
-    protected void AppendKeyWhere(StringBuilder sqlBuilder, DmlTarget target, ParameterCollector context, DbExpression returning, List<KeyValuePair<string, string>> conditionList)
+    protected void AppendKeyWhere(StringBuilder sqlBuilder, ModificationCommandTree target, er context, EntityExpression returning, List<KeyValuePair<string, string>> conditionList)
     {
       string whereClause;
-      if (ProviderServices.Configuration.ExtendTopLevel())
+      if (EntityProviderConfig.f().GetIndenting())
       {
         whereClause = " WHERE ";
       }
@@ -703,7 +700,7 @@ namespace Devart.Common.Entity
       }
       sqlBuilder.Append(whereClause);
       string equalOperator;
-      if (ProviderServices.Configuration.SpaceAroundOperators())
+      if (EntityProviderConfig.f().GetExtraSpaces())
       {
         equalOperator = " = ";
       }
@@ -731,21 +728,21 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
-    /// Maps each returning binding to its type info; a binding that is not a FunctionParameter2
+    /// Maps each returning binding to its type info; a binding that is not a ColumnInfo
     /// becomes a null entry, so list positions still match the bindings.
     /// </summary>
-    protected static List<FunctionParameter2> ToColumnList(DbExpression expression)
+    protected static List<ColumnInfo> ToColumnList(EntityExpression expression)
     {
-      ArgumentValidator.CheckNotNull(expression, "expr");
-      SetClauseList list = expression as SetClauseList;
+      CommonUtils.CheckNotNull(expression, "expr");
+      NewInstanceExpression list = expression as NewInstanceExpression;
       if (list == null)
       {
         throw new InvalidOperationException(string.Format("Unexpected result set expression '{0}'.", expression.ExpressionKind));
       }
-      return list.Items
-        .Select(binding => binding.Expression as FunctionParameter2)
-        .Select(parameter => parameter != null ? new ColumnTypeInfo(parameter.PrimitiveTypeKind, parameter.DatabaseSpecificType) : null)
-        .Cast<FunctionParameter2>()
+      return list.Initializers
+        .Select(binding => binding.Expression as ColumnInfo)
+        .Select(parameter => parameter != null ? new TypeMapping(parameter.PrimitiveTypeKind, parameter.DatabaseSpecificType) : null)
+        .Cast<ColumnInfo>()
         .ToList();
     }
 
@@ -753,24 +750,24 @@ namespace Devart.Common.Entity
     /// Sets up a function call: explicit command text is used as is, otherwise the command becomes
     /// a stored procedure named by schema and function.
     /// </summary>
-    internal void BuildFunctionBatch(FunctionBatch dmlExpression, DbCommand command)
+    public void Write(FunctionCommandTree dmlExpression, DbCommand command)
     {
-      if (IsParameterized)
+      if (n())
       {
         throw new InvalidOperationException("Unexpected function batch command.");
       }
 
-      if (dmlExpression.ReturningStatement != null)
+      if (dmlExpression.Body != null)
       {
-        this.ColumnList = ToColumnList(dmlExpression.ReturningStatement);
+        this.ResultColumns = dmlExpression.Body.ResultColumns;
       }
 
-      FunctionCommand functionCommandDefinition = dmlExpression.FunctionCommand;
+      JoinedSetExpression functionCommandDefinition = dmlExpression.Command;
       List<DbParameterBase> parameters = this.CreateFunctionParameters(functionCommandDefinition);
       command.Parameters.AddRange(parameters.ToArray());
-      if (!string.IsNullOrEmpty(functionCommandDefinition.CommandText))
+      if (!string.IsNullOrEmpty(functionCommandDefinition.TableName()))
       {
-        command.CommandText = functionCommandDefinition.CommandText;
+        command.CommandText = functionCommandDefinition.TableName();
         return;
       }
       else
@@ -780,80 +777,79 @@ namespace Devart.Common.Entity
       command.CommandText = this.PrepareFunctionCommandText(functionCommandDefinition);
     }
 
-    protected virtual List<DbParameterBase> CreateFunctionParameters(FunctionCommand functionCommandDefinition)
+    protected virtual List<DbParameterBase> CreateFunctionParameters(JoinedSetExpression functionCommandDefinition)
     {
-      return this.CreateDialect().CreateParameters(functionCommandDefinition);
+      return this.CreateParameterFactory().CreateParameters(functionCommandDefinition);
     }
 
-    string PrepareFunctionCommandText(FunctionCommand definition)
+    string PrepareFunctionCommandText(JoinedSetExpression definition)
     {
-      string functionName = FormatName(((FunctionExpression)definition).Title);
+      string functionName = QuoteIdentifier(definition.Label());
 
       // The schema prefix is left out when schemas are ignored, or when it equals the default
       // schema and default-schema omission is enabled.
-      if (!string.IsNullOrEmpty(definition.SchemaName) && !ProviderServices.Features.IgnoreSchemaName)
+      if (!string.IsNullOrEmpty(definition.SchemaName()) && !EntityProviderConfig.GetWorkarounds().GetIgnoreSchemaName())
       {
-        if (!ProviderServices.Features.OmitDefaultSchema || definition.SchemaName != FeatureFlags.DefaultSchema)
+        if (!EntityProviderConfig.GetWorkarounds().GetIgnoreDboSchemaName() || definition.SchemaName() != "dbo")
         {
-          functionName = QuoteIdentifier(definition.SchemaName) + "." + functionName;
+          functionName = EscapeIdentifier(definition.SchemaName()) + "." + functionName;
         }
       }
 
       return functionName;
     }
 
-    protected virtual string FormatName(string name)
+    protected virtual string QuoteIdentifier(string name)
     {
-      return QuoteIdentifier(name);
+      return EscapeIdentifier(name);
     }
 
-    protected bool IsParameterized
+    protected bool n()
     {
-      get { return _isParameterized; }
-      private set { _isParameterized = value; }
+      return _isParameterized;
     }
 
     /// <summary>
     /// Switches this builder to parameterized mode for every later call; the next Build call then
     /// reads the table name from this command's text.
     /// </summary>
-    internal void BuildSelect(DmlTarget expression, DbCommand command)
+    public void WriteBatch(ModificationCommandTree expression, DbCommand command)
     {
-      IsParameterized = true;
+      _isParameterized = true;
 
       StringBuilder sqlBuilder = new StringBuilder(80);
-      ParameterCollector context = this.CreateSqlWriter(sqlBuilder, expression, expression.HasReturning);
-      expression.Target.Expression.Visit(context);
+      er context = this.CreateContext(sqlBuilder, expression, expression.h());
+      Visit(context, expression.Target.Expression);
       command.CommandText = sqlBuilder.ToString();
     }
 
-    internal void BuildFunctionCommand(FunctionBatch expression, DbCommand command)
+    public void WriteBatch(FunctionCommandTree expression, DbCommand command)
     {
-      IsParameterized = true;
+      _isParameterized = true;
 
-      FunctionCommand functionDefinition = expression.FunctionCommand;
+      JoinedSetExpression functionDefinition = expression.Command;
       command.CommandText = PrepareFunctionCommandText(functionDefinition);
-      List<DbParameterBase> parameters = CreateDialect().CreateParameters(functionDefinition);
+      List<DbParameterBase> parameters = CreateParameterFactory().CreateParameters(functionDefinition);
       command.Parameters.AddRange(parameters.ToArray());
     }
 
-    public DialectSettings Dialect
+    public CommandBuilder Dialect
     {
       get { return _dialect; }
       set { _dialect = value; }
     }
 
-    protected bool IsPrimaryKeyColumn(ColumnDefinition2 column)
+    protected bool IsPrimaryKeyColumn(ColumnDefinition column)
     {
       return column.IsPrimaryKey;
     }
 
-    protected bool IsIdentityColumn(ColumnDefinition2 column)
+    protected bool IsIdentityColumn(ColumnDefinition column)
     {
       return column.IsIdentity;
     }
 
-    protected string GetPropertyName(PropertyExpression column)
+    protected string b(PropertyExpression column)
     {
       return column.PropertyName;
     }
@@ -863,7 +859,7 @@ namespace Devart.Common.Entity
     /// </summary>
     protected virtual void AppendSeparator(StringBuilder stringBuilder)
     {
-      if (ProviderServices.Configuration.LineBreaks())
+      if (EntityProviderConfig.f().a())
       {
         stringBuilder.AppendLine();
       }
@@ -876,20 +872,19 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Adds a separator only when line breaks are enabled; otherwise nothing is added.
     /// </summary>
-    protected void AppendOptionalSeparator(StringBuilder stringBuilder)
+    protected void c(StringBuilder stringBuilder)
     {
-      if (ProviderServices.Configuration.LineBreaks())
+      if (EntityProviderConfig.f().a())
       {
         this.AppendSeparator(stringBuilder);
       }
     }
 
-    ServerVersionBase _options;
+    VersionInfo _options;
 
-    internal ServerVersionBase Options
+    internal VersionInfo r()
     {
-      get { return _options; }
-      private set { _options = value; }
+      return _options;
     }
   }
 }

@@ -12,7 +12,6 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Text.RegularExpressions;
 
 namespace Devart.Common.Entity
 {
@@ -23,7 +22,6 @@ namespace Devart.Common.Entity
     private readonly List<ColumnInfo> columns;
     private CommandResult commandResult;
     private CommandResult attachedWriter;
-    private BatchParameterSession session;
     private PrimitiveTypeProvider dialect;
     private object result;
     protected VersionInfo options;
@@ -72,7 +70,7 @@ namespace Devart.Common.Entity
     {
       commandResult = value;
       if (value != null)
-        options = value.GetProvider();
+        options = value.r();
       // A copy of a batched statement keeps the writer that writes it into the batch.
       if (value != null && nativeCommand is NullCommand)
         AttachWriter(value);
@@ -106,7 +104,6 @@ namespace Devart.Common.Entity
     internal void AttachWriter(CommandResult writer)
     {
       attachedWriter = writer;
-      session = new BatchParameterSession(writer);
     }
 
     internal bool IsPrepared()
@@ -119,9 +116,12 @@ namespace Devart.Common.Entity
       return nativeCommand != null;
     }
 
-    internal BatchParameterSession GetBatchParSession()
+    /// <summary>
+    /// The writer writes the statement again into the batch.
+    /// </summary>
+    internal CommandResult GetBatchParSession()
     {
-      return session;
+      return attachedWriter;
     }
 
     internal void SetResult(object value)
@@ -294,45 +294,6 @@ namespace Devart.Common.Entity
       DbTransactionBase owner = transaction as DbTransactionBase;
       if (owner != null && batches.TryGetValue(owner, out batch))
         batch.FlushPending();
-    }
-  }
-
-  /// <summary>
-  /// Writes a batched statement again (the batch may have changed its tree, e.g. merged deletes)
-  /// and moves its parameters into the batch under names unique in the batch.
-  /// </summary>
-  internal class BatchParameterSession
-  {
-    private readonly CommandResult writer;
-    private CommandBuilder builder;
-
-    public BatchParameterSession(CommandResult writer)
-    {
-      this.writer = writer;
-    }
-
-    public void AddParams(CommandBuilder builder)
-    {
-      this.builder = builder;
-    }
-
-    public void Reset(ModificationCommandTree tree, DbCommand command)
-    {
-      command.Parameters.Clear();
-      writer.WriteBatch(tree, command);
-      if (builder == null)
-        return;
-      List<DbParameterBase> moved = command.Parameters.Cast<DbParameterBase>().ToList();
-      command.Parameters.Clear();
-      string text = command.CommandText;
-      foreach (DbParameterBase parameter in moved)
-      {
-        string newName = "b" + builder.Parameters.Count.ToString(System.Globalization.CultureInfo.InvariantCulture);
-        text = Regex.Replace(text, Regex.Escape(builder.ParameterPrefix + parameter.ParameterName) + @"(?![\w])", builder.ParameterPrefix + newName);
-        parameter.ParameterName = newName;
-        builder.Parameters.Add(parameter);
-      }
-      command.CommandText = text;
     }
   }
 

@@ -22,6 +22,7 @@ namespace Devart.Common.Entity
   {
     private readonly ProviderManifest manifest;
     private ExpressionVisitState state = ExpressionVisitState.None;
+    private ExpressionBinding target;
 
     protected ExpressionTranslatorBase(ProviderManifest manifest)
     {
@@ -64,6 +65,7 @@ namespace Devart.Common.Entity
     public SqlFragment Translate(DbCommandTree tree)
     {
       SqlFragment fragment = CreateSqlFragment();
+      target = null;
       fragment.Parameters = tree.Parameters
         .Select(p => CreateParameter(p.Key, p.Value))
         .ToList();
@@ -145,9 +147,13 @@ namespace Devart.Common.Entity
       return new TypeMapping(kind, size);
     }
 
+    /// <summary>
+    /// The target table of a modification; its columns stand for the properties of its variable.
+    /// </summary>
     private ExpressionBinding TranslateTarget(DbExpressionBinding target)
     {
-      return new ExpressionBinding(TranslateTable((DbScanExpression)target.Expression), target.VariableName);
+      this.target = new ExpressionBinding(TranslateTable((DbScanExpression)target.Expression), target.VariableName);
+      return this.target;
     }
 
     private EntityExpression TranslatePredicate(DbExpression predicate)
@@ -203,7 +209,8 @@ namespace Devart.Common.Entity
       string schema = GetMetadataValue(function, "Schema");
       string storeName = GetMetadataValue(function, "StoreFunctionNameAttribute");
       ((IColumnSpec)result).SetSchemaName(string.IsNullOrEmpty(schema) ? null : schema);
-      ((IColumnSpec)result).SetTableName(string.IsNullOrEmpty(storeName) ? function.Name : storeName);
+      ((IChildExpressions)result).SetLabel(string.IsNullOrEmpty(storeName) ? function.Name : storeName);
+      ((IColumnSpec)result).SetTableName(function.CommandTextAttribute);
       foreach (FunctionParameter parameter in function.Parameters)
       {
         int size;
@@ -439,6 +446,13 @@ namespace Devart.Common.Entity
 
     public override EntityExpression Visit(DbPropertyExpression expression)
     {
+      DbVariableReferenceExpression variable = expression.Instance as DbVariableReferenceExpression;
+      if (target != null && variable != null && variable.VariableName == target.VariableName)
+      {
+        ColumnDefinition column = ((TableDefinition)target.Expression).GetColumnList().FirstOrDefault(c => c.PropertyName == expression.Property.Name);
+        if (column != null)
+          return column;
+      }
       PropertyExpression property = new PropertyExpression(expression.Property.Name, expression.Instance.Accept(this));
       EdmProperty edmProperty = expression.Property as EdmProperty;
       if (edmProperty != null)
@@ -478,6 +492,11 @@ namespace Devart.Common.Entity
             ? generated.Value.ToString() : null;
           column.IsIdentity = pattern == "Identity";
           column.IsComputed = pattern == "Computed";
+          Facet defaultValue;
+          if (member.TypeUsage.Facets.TryGetValue(FacetNames.DefaultValue, false, out defaultValue) && defaultValue.Value != null)
+            column.DefaultValue = defaultValue.Value is string
+              ? "'" + ((string)defaultValue.Value).Replace("'", "''") + "'"
+              : Convert.ToString(defaultValue.Value, System.Globalization.CultureInfo.InvariantCulture);
         }
       }
       return table;

@@ -1,9 +1,8 @@
 /*
- * The DML half of the pipeline: CommandResult writes INSERT, UPDATE, DELETE and stored procedure
- * calls from the provider's modification trees into a command (text and parameters; values become
- * parameters, or literals in the native mode), with the dialect's returning clause for values the
- * server generates; er is the state of one statement being written. CommandBuilder creates and
- * types the parameters of the dialect.
+ * Pieces of the DML writer (CommandResult, joined from 009's statement builder) that neither folder
+ * holds: er is the state of one statement being written, the partial CommandResult writes its
+ * table, columns, values (parameters, or literals in the native mode) and predicates, and
+ * CommandBuilder creates and types the parameters of the dialect.
  */
 using System;
 using System.Collections.Generic;
@@ -34,6 +33,21 @@ namespace Devart.Common.Entity
     public bool Batched { get; private set; }
 
     /// <summary>
+    /// The batch's parameter collector, which takes the statement's parameters; null outside a batch.
+    /// </summary>
+    public CommandBuilder Dialect { get; set; }
+
+    /// <summary>
+    /// Set while the returned columns are written as a plain select list.
+    /// </summary>
+    public bool PlainResultSet { get; set; }
+
+    /// <summary>
+    /// Parameters that hold the values of key columns, by column name.
+    /// </summary>
+    public Dictionary<string, DbParameter> IdentityParameters { get; } = new Dictionary<string, DbParameter>();
+
+    /// <summary>
     /// The parameters of the statement in order.
     /// </summary>
     public List<DbParameter> h()
@@ -50,137 +64,14 @@ namespace Devart.Common.Entity
     }
   }
 
-  internal abstract class CommandResult
+  /// <summary>
+  /// The part of the DML writer that 009's statement builder hands to its SQL writer (a visitor
+  /// that neither folder holds): the target table, columns, values and predicates written into
+  /// the statement, and the names the batch executor calls.
+  /// </summary>
+  internal abstract partial class CommandResult
   {
-    private readonly VersionInfo provider;
-    private List<ColumnInfo> resultColumns;
     private CommandBuilder parameterFactory;
-
-    protected CommandResult(VersionInfo provider)
-    {
-      this.provider = provider;
-    }
-
-    #region Dialect members
-
-    protected abstract string QuoteIdentifier(string name);
-    internal abstract string EscapeIdentifier(string name);
-    internal abstract DbParameterBase CreateParameter();
-    protected abstract CommandBuilder CreateParameterFactory();
-    protected abstract er CreateContext(StringBuilder sql, ModificationCommandTree tree, bool flag);
-    protected abstract string GetTypeName(PrimitiveTypeKind kind);
-
-    protected virtual bool SupportsDefaultValues
-    {
-      get { return false; }
-    }
-
-    protected virtual bool SupportsReturningClause
-    {
-      get { return false; }
-    }
-
-    protected virtual bool SupportsOutputParameters
-    {
-      get { return false; }
-    }
-
-    protected virtual List<string> ReservedWords()
-    {
-      return new List<string>();
-    }
-
-    /// <summary>
-    /// Writes the dialect's way of reading back the returning columns.
-    /// </summary>
-    protected virtual void AppendReturningClause(StringBuilder sql, ModificationCommandTree tree, er context, EntityExpression returning)
-    {
-      if (returning != null)
-        throw new NotSupportedException("Server generated values are not supported.");
-    }
-
-    /// <summary>
-    /// Writes an INSERT without values; false when the dialect has no such form.
-    /// </summary>
-    protected virtual bool WriteDefaultValues(InsertCommand command, DbCommand dbCommand, er context, StringBuilder sql)
-    {
-      return false;
-    }
-
-    protected virtual void AppendSeparator(StringBuilder sql)
-    {
-      if (EntityProviderConfig.f().a())
-        sql.AppendLine();
-      else
-        sql.Append(' ');
-    }
-
-    #endregion
-
-    #region Helpers for the dialect
-
-    internal VersionInfo GetProvider()
-    {
-      return provider;
-    }
-
-    /// <summary>
-    /// The server version.
-    /// </summary>
-    protected VersionInfo r()
-    {
-      return provider;
-    }
-
-    /// <summary>
-    /// True in the native mode, where values are written as literals instead of parameters.
-    /// </summary>
-    protected bool n()
-    {
-      return EntityProviderConfig.GetDmlOptions().IsNativeMode();
-    }
-
-    protected void c(StringBuilder sql)
-    {
-      AppendSeparator(sql);
-    }
-
-    /// <summary>
-    /// The quoted column name of a property.
-    /// </summary>
-    protected string b(PropertyExpression property)
-    {
-      return QuoteIdentifier(property.PropertyName);
-    }
-
-    /// <summary>
-    /// The table columns that the returning projection reads, in its order.
-    /// </summary>
-    protected List<PropertyExpression> a(EntityExpression returning, TableDefinition table)
-    {
-      List<PropertyExpression> result = new List<PropertyExpression>();
-      NewInstanceExpression row = returning as NewInstanceExpression;
-      IEnumerable<EntityExpression> items = row != null
-        ? row.Initializers.Select(i => i.Expression)
-        : new[] { returning };
-      foreach (EntityExpression item in items)
-      {
-        PropertyExpression property = item as PropertyExpression;
-        if (property == null)
-          throw new NotSupportedException("Only columns can be returned.");
-        ColumnDefinition column = table.GetColumnList().FirstOrDefault(c => c.PropertyName == property.PropertyName);
-        result.Add(column != null ? (PropertyExpression)column : property);
-      }
-      return result;
-    }
-
-    /// <summary>
-    /// Types of the columns read back from the statement.
-    /// </summary>
-    public List<ColumnInfo> ResultColumns
-    {
-      get { return resultColumns; }
-    }
 
     private CommandBuilder ParameterFactory
     {
@@ -192,185 +83,68 @@ namespace Devart.Common.Entity
       }
     }
 
-    #endregion
-
-    #region Writing
-
-    public void Write(InsertCommand tree, DbCommand command)
+    /// <summary>
+    /// Gives the statement the batch's parameter collector, which takes its parameters.
+    /// </summary>
+    internal void AddParams(CommandBuilder builder)
     {
-      WriteInsert(tree, command, false);
-    }
-
-    public void Write(UpdateCommand tree, DbCommand command)
-    {
-      WriteUpdate(tree, command, false);
-    }
-
-    public void Write(DbModificationCommand tree, DbCommand command)
-    {
-      if (tree is UpdateCommand)
-        WriteUpdate((UpdateCommand)tree, command, false);
-      else
-        WriteDelete(tree, command, false);
-    }
-
-    public void Write(FunctionCommandTree tree, DbCommand command)
-    {
-      WriteFunction(tree, command);
+      Dialect = builder;
     }
 
     /// <summary>
-    /// Writes a statement that is to run inside a batch.
+    /// Writes a batched statement into its command, whose text holds the target table.
     /// </summary>
-    public void WriteBatch(ModificationCommandTree tree, DbCommand command)
+    internal void Reset(ModificationCommandTree tree, DbCommand command)
     {
       if (tree is InsertCommand)
-        WriteInsert((InsertCommand)tree, command, true);
+        Write((InsertCommand)tree, command);
       else if (tree is UpdateCommand)
-        WriteUpdate((UpdateCommand)tree, command, true);
+        Write((UpdateCommand)tree, command);
       else
-        WriteDelete((DbModificationCommand)tree, command, true);
+        Write((DbModificationCommand)tree, command);
     }
 
-    public void WriteBatch(FunctionCommandTree tree, DbCommand command)
+    private void Visit(er context, EntityExpression expression)
     {
-      WriteFunction(tree, command);
-    }
-
-    private string TableName(ModificationCommandTree tree)
-    {
-      ScanExpression table = (ScanExpression)tree.f().Expression;
-      if (string.IsNullOrEmpty(table.SchemaName))
-        return QuoteIdentifier(table.TableName);
-      return QuoteIdentifier(table.SchemaName) + "." + QuoteIdentifier(table.TableName);
-    }
-
-    private void WriteInsert(InsertCommand tree, DbCommand command, bool batched)
-    {
-      StringBuilder sql = new StringBuilder();
-      er context = CreateContext(sql, tree, batched);
-      sql.Append("INSERT INTO ");
-      sql.Append(TableName(tree));
-      SetResultColumns(tree);
-      if (tree.SetClauses.Count == 0)
-      {
-        if (SupportsDefaultValues && WriteDefaultValues(tree, command, context, sql))
-          return;
-        throw new NotSupportedException("An INSERT without values is not supported.");
-      }
-      sql.Append("(");
-      string separator = "";
-      foreach (PropertyAssignment clause in tree.SetClauses.Cast<PropertyAssignment>())
-      {
-        sql.Append(separator);
-        sql.Append(QuoteIdentifier(((PropertyExpression)clause.Property).PropertyName));
-        separator = EntityProviderConfig.f().f();
-      }
-      sql.Append(")");
-      c(sql);
-      sql.Append("VALUES (");
-      separator = "";
-      foreach (PropertyAssignment clause in tree.SetClauses.Cast<PropertyAssignment>())
-      {
-        sql.Append(separator);
-        WriteValue(context, clause.Value, clause.Property as ColumnInfo, sql);
-        separator = EntityProviderConfig.f().f();
-      }
-      sql.Append(")");
-      if (tree.h())
-        AppendReturningClause(sql, tree, context, tree.b());
-      Finish(command, context, sql);
-    }
-
-    private void WriteUpdate(UpdateCommand tree, DbCommand command, bool batched)
-    {
-      StringBuilder sql = new StringBuilder();
-      er context = CreateContext(sql, tree, batched);
-      SetResultColumns(tree);
-      sql.Append("UPDATE ");
-      sql.Append(TableName(tree));
-      c(sql);
-      sql.Append("SET ");
-      string separator = "";
-      if (tree.SetClauses.Count == 0)
-      {
-        // Nothing to set (only server values are read back): a harmless self-assignment of the
-        // first key column keeps the statement valid.
-        TableDefinition table = (TableDefinition)tree.f().Expression;
-        ColumnDefinition key = table.GetPrimaryKeyColumns().First();
-        sql.Append(QuoteIdentifier(key.PropertyName));
-        sql.Append(EntityProviderConfig.f().g());
-        sql.Append(QuoteIdentifier(key.PropertyName));
-      }
-      foreach (PropertyAssignment clause in tree.SetClauses.Cast<PropertyAssignment>())
-      {
-        sql.Append(separator);
-        sql.Append(QuoteIdentifier(((PropertyExpression)clause.Property).PropertyName));
-        sql.Append(EntityProviderConfig.f().g());
-        WriteValue(context, clause.Value, clause.Property as ColumnInfo, sql);
-        separator = EntityProviderConfig.f().f();
-      }
-      c(sql);
-      sql.Append("WHERE ");
-      WriteCondition(context, tree.GetPredicate(), sql);
-      if (tree.h())
-        AppendReturningClause(sql, tree, context, tree.b());
-      Finish(command, context, sql);
-    }
-
-    private void WriteDelete(DbModificationCommand tree, DbCommand command, bool batched)
-    {
-      StringBuilder sql = new StringBuilder();
-      er context = CreateContext(sql, tree, batched);
-      sql.Append("DELETE FROM ");
-      sql.Append(TableName(tree));
-      c(sql);
-      sql.Append("WHERE ");
-      WriteCondition(context, tree.GetPredicate(), sql);
-      Finish(command, context, sql);
+      Visit(context, expression, null);
     }
 
     /// <summary>
-    /// A stored procedure call: the procedure name and its parameters; the batch executor or the
-    /// command adds the argument list.
+    /// Writes an expression; a value assigned to a column is typed after it.
     /// </summary>
-    private void WriteFunction(FunctionCommandTree tree, DbCommand command)
+    private void Visit(er context, EntityExpression expression, EntityExpression column)
     {
-      JoinedSetExpression function = tree.Command;
-      StringBuilder sql = new StringBuilder();
-      if (!string.IsNullOrEmpty(function.SchemaName()))
+      StringBuilder sql = context.Sql;
+      ScanExpression table = expression as ScanExpression;
+      if (table != null)
       {
-        sql.Append(QuoteIdentifier(function.SchemaName()));
-        sql.Append(".");
+        if (!string.IsNullOrEmpty(table.SchemaName))
+          sql.Append(QuoteIdentifier(table.SchemaName)).Append(".");
+        sql.Append(QuoteIdentifier(table.TableName));
+        return;
       }
-      sql.Append(QuoteIdentifier(function.TableName()));
-      command.CommandText = sql.ToString();
-      command.CommandType = CommandType.StoredProcedure;
-      foreach (DbParameterBase parameter in ParameterFactory.CreateParameters(function))
-        command.Parameters.Add(parameter);
-      if (tree.Body != null)
-        resultColumns = tree.Body.ResultColumns;
-    }
-
-    private void SetResultColumns(ModificationCommandTree tree)
-    {
-      resultColumns = null;
-      if (!tree.h())
-        return;
-      TableDefinition table = tree.f().Expression as TableDefinition;
-      if (table == null)
-        return;
-      resultColumns = a(tree.b(), table).Cast<ColumnInfo>().ToList();
-    }
-
-    private void Finish(DbCommand command, er context, StringBuilder sql)
-    {
-      if (!n())
+      NewInstanceExpression row = expression as NewInstanceExpression;
+      if (row != null)
       {
-        foreach (DbParameter parameter in context.h())
-          command.Parameters.Add(parameter);
+        string separator = "";
+        foreach (ColumnInitializer item in row.Initializers)
+        {
+          sql.Append(separator);
+          Visit(context, item.Expression);
+          separator = EntityProviderConfig.f().f();
+        }
+        return;
       }
-      command.CommandText = sql.ToString();
+      SqlExpression text = expression as SqlExpression;
+      if (text != null)
+      {
+        sql.Append(text.SqlText);
+        return;
+      }
+      if (column != null)
+        WriteValue(context, expression, column as ColumnInfo, sql);
+      else
+        WriteExpression(context, expression, sql);
     }
 
     /// <summary>
@@ -392,14 +166,19 @@ namespace Devart.Common.Entity
       ColumnInfo facets = column ?? argument;
       if (argument.DatabaseSpecificType == 0 && column != null && column.PrimitiveTypeKind == argument.PrimitiveTypeKind)
         argument.DatabaseSpecificType = column.DatabaseSpecificType;
-      if (n())
+      if (EntityProviderConfig.GetDmlOptions().IsNativeMode())
       {
         sql.Append(context.FormatLiteral(argument));
         return;
       }
-      string name = "p" + context.h().Count.ToString(CultureInfo.InvariantCulture);
+      // In a batch the parameters go to the batch's collector, under names unique in the batch.
+      int count = context.Dialect != null ? context.Dialect.Parameters.Count : context.h().Count;
+      string name = "p" + count.ToString(CultureInfo.InvariantCulture);
       DbParameterBase parameter = ParameterFactory.CreateValueParameter(name, argument.Value, facets);
-      context.h().Add(parameter);
+      if (context.Dialect != null)
+        context.Dialect.Parameters.Add(parameter);
+      else
+        context.h().Add(parameter);
       sql.Append(ParameterFactory.ParameterPrefix);
       sql.Append(name);
     }
@@ -493,7 +272,6 @@ namespace Devart.Common.Entity
         WriteExpression(context, operand, sql);
     }
 
-    #endregion
   }
 
   /// <summary>
