@@ -1,7 +1,7 @@
 /*
  * The reverse-engineering schema reader: the provider's store schema definition and mapping load
  * with EF's SchemaInformation model through EF's metadata, and Entity SQL over it lists a table of
- * the database with its columns.
+ * the database with its columns and its foreign key's columns.
  */
 using System.Data.Common;
 using System.Data.EntityClient;
@@ -52,6 +52,17 @@ namespace Devart.Data.DB2.Entity.Tests
               while (reader.Read())
                 columns.Add(reader.GetString(0) + " " + reader.GetString(1));
               Assert.Equal(new[] { "ID INTEGER", "NAME VARCHAR", "SALARY INTEGER", "DEPT_ID INTEGER", "HIRED TIMESTAMP" }, columns);
+            }
+
+            command = connection.CreateCommand();
+            command.CommandText = "SELECT k.FromColumn.Name, k.ToColumn.Name FROM SchemaInformation.TableForeignKeys AS k " +
+              "WHERE k.FromColumn.Parent.Name = @table";
+            command.Parameters.AddWithValue("table", "EF4_EMP_" + suffix);
+            using (DbDataReader reader = command.ExecuteReader(System.Data.CommandBehavior.SequentialAccess))
+            {
+              Assert.True(reader.Read());
+              Assert.Equal("DEPT_ID ID", reader.GetString(0) + " " + reader.GetString(1));
+              Assert.False(reader.Read());
             }
           }
         }
