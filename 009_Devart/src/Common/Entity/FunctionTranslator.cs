@@ -8,53 +8,53 @@ namespace Devart.Common.Entity
   /// Turns function and aggregate calls into SQL text. Subclasses supply the name maps, handlers
   /// and unsupported or reserved name lists.
   /// </summary>
-  internal abstract class FunctionTranslator
+  internal abstract class FunctionTranslatorBase
   {
-    protected delegate SqlFragment ScalarFunctionHandler(SqlContext context, FunctionExpression function);
-    protected delegate SqlFragment AggregateFunctionHandler(SqlContext context, SortClause aggregate);
+    protected delegate IStatementWriter FunctionTranslator(ExpressionContext context, FunctionExpression function);
+    protected delegate IStatementWriter AggregateTranslator(ExpressionContext context, AggregateCall aggregate);
 
-    private SqlContext context;
+    private ExpressionContext context;
 
-    protected FunctionTranslator(SqlContext context)
+    protected FunctionTranslatorBase(ExpressionContext context)
     {
       this.context = context;
     }
     /// <summary>
     /// Returns a map of function names to the names written into SQL
     /// </summary>
-    protected abstract Dictionary<string, string> FunctionNames { get; }
+    protected abstract Dictionary<string, string> GetFunctionNames();
     /// <summary>
     /// Handlers keyed by function title. Built-in handlers are tried before canonical ones, so a
     /// built-in entry wins when both have the same name.
     /// </summary>
-    protected abstract Dictionary<string, ScalarFunctionHandler> BuiltInHandlers { get; }
-    protected abstract Dictionary<string, ScalarFunctionHandler> CanonicalHandlers { get; }
+    protected abstract Dictionary<string, FunctionTranslator> GetFunctionTranslators();
+    protected abstract Dictionary<string, FunctionTranslator> GetPropertyTranslators();
 
     /// <summary>
     /// Used only for functions marked as required: a non-empty alias replaces the title.
     /// </summary>
-    protected abstract Dictionary<string, string> FunctionAliases { get; }
+    protected abstract Dictionary<string, string> GetAggregateNames();
 
     /// <summary>
     /// Returns the names of functions that are not supported
     /// </summary>
-    protected abstract List<string> UnsupportedFunctions { get; }
+    protected abstract List<string> GetUnsupportedNames();
 
     /// <summary>
     /// A reserved title with no alias is rejected with NotSupportedException rather than written
     /// out as is.
     /// </summary>
-    protected abstract List<string> ReservedNames { get; }
+    protected abstract List<string> GetNonTranslatedNames();
 
-    protected static SqlBuilder CreateBuilder(SqlContext context) { return new SqlBuilder(context); }
+    protected static SqlBuilder CreateSqlBuilder(ExpressionContext context) { return new SqlBuilder(context); }
 
     /// <summary>
     /// The count check runs first, so a wrong count throws before any SQL is built.
     /// </summary>
-    protected static SqlFragment TranslateChecked(SqlContext context, FunctionExpression function, string name, params int[] argumentCounts)
+    protected static IStatementWriter TranslateChecked(ExpressionContext context, FunctionExpression function, string name, params int[] argumentCounts)
     {
       CheckArgumentCount(function, argumentCounts);
-      return TranslateAs(context, function, name);
+      return TranslateAsFunction(context, function, name);
     }
 
 
@@ -67,16 +67,16 @@ namespace Devart.Common.Entity
       }
       // The allowed counts form a set; for example (2, 3) accepts two or three arguments and
       // rejects one.
-      if (!argumentCounts.Contains(function.Items.Count))
+      if (!argumentCounts.Contains(function.Children().Count))
       {
-        throw new InvalidOperationException(string.Format("Unexpected count of arguments ({0}) in function expression '{1}'.", function.Items.Count, function.Title));
+        throw new InvalidOperationException(string.Format("Unexpected count of arguments ({0}) in function expression '{1}'.", function.Children().Count, function.Label()));
       }
     }
 
     /// <summary>
     /// Translates the function call under the given name
     /// </summary>
-    protected static SqlFragment TranslateAs(SqlContext context, FunctionExpression function, string name)
+    protected static IStatementWriter TranslateAsFunction(ExpressionContext context, FunctionExpression function, string name)
     {
       return BuildCall(context, function, name);
     }
@@ -84,31 +84,31 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Translates the function call under its upper-case name
     /// </summary>
-    protected static SqlFragment TranslateAs(SqlContext context, FunctionExpression function)
+    protected static IStatementWriter TranslateDefault(ExpressionContext context, FunctionExpression function)
     {
       // With no name given, the title is upper-cased invariantly, so "substring" is written as
       // SUBSTRING(...).
-      return BuildCall(context, function, function.Title.ToUpperInvariant());
+      return BuildCall(context, function, function.Label().ToUpperInvariant());
     }
 
     /// <summary>
     /// Writes name(arg1&lt;sep&gt;arg2...); with no arguments the result is name().
     /// </summary>
-    private static SqlFragment BuildCall(SqlContext context, FunctionExpression function, string name)
+    private static IStatementWriter BuildCall(ExpressionContext context, FunctionExpression function, string name)
     {
-      SqlBuilder builder = CreateBuilder(context);
+      SqlBuilder builder = CreateSqlBuilder(context);
       builder.Append(name);
       builder.Append("(");
 
-      if (function.Items.Count > 0)
+      if (function.Children().Count > 0)
       {
-        for (int i = 0; i < function.Items.Count; i++)
+        for (int i = 0; i < function.Children().Count; i++)
         {
           if (i > 0)
           {
-            builder.Append(ProviderServices.Configuration.ListSeparator);
+            builder.Append(EntityProviderConfig.Syntax().Separator());
           }
-          AppendExpression(function.Items[i], context, builder);
+          AppendExpression(function.Children()[i], context, builder);
         }
       }
 
@@ -116,19 +116,19 @@ namespace Devart.Common.Entity
       return builder;
     }
 
-    internal SqlFragment TranslateFunction(FunctionExpression function)
+    internal IStatementWriter Translate(FunctionExpression function)
     {
       bool appendName = true;
-      SqlBuilder sb = CreateBuilder(this.context);
-      // Only ColumnReference functions go through handlers, name maps and the niladic check; any
+      SqlBuilder sb = CreateSqlBuilder(this.context);
+      // Only EdmCanonicalFunction functions go through handlers, name maps and the niladic check; any
       // other function gets its name and argument list written directly.
-      ColumnReference column = function as ColumnReference;
+      EdmCanonicalFunction column = function as EdmCanonicalFunction;
 
       if (column != null)
       {
         // A handler's fragment is returned as is, so the handler must write the whole call,
         // arguments included.
-        SqlFragment fragment = TryBuiltInHandler(function);
+        IStatementWriter fragment = TryBuiltInHandler(function);
         if (fragment != null)
         {
           return fragment;
@@ -143,7 +143,7 @@ namespace Devart.Common.Entity
         if (this.HasFunctionName(function))
         {
           appendName = false;
-          sb.Append(this.FunctionNames[function.Title]);
+          sb.Append(this.GetFunctionNames()[function.Label()]);
         }
         else if (this.IsUnsupported(function))
         {
@@ -158,13 +158,13 @@ namespace Devart.Common.Entity
 
         // A niladic function is written as a bare name with no parentheses, and any arguments are
         // an error.
-        if (column.AsTypeUsage())
+        if (column.IsNiladic)
         {
-          if (function.Items.Count == 0)
+          if (function.Children().Count == 0)
           {
             return sb;
           }
-          throw new InvalidOperationException(string.Format("Niladic function '{0}' cannot have parameters.", column.Summary));
+          throw new InvalidOperationException(string.Format("Niladic function '{0}' cannot have parameters.", column.Label()));
         }
       }
 
@@ -175,11 +175,11 @@ namespace Devart.Common.Entity
 
       sb.Append("(");
       string currentSep = "";
-      foreach (DbExpression arg in function.Items)
+      foreach (EntityExpression arg in function.Children())
       {
         sb.Append(currentSep);
         AppendExpression(arg, this.context, sb);
-        currentSep = ProviderServices.Configuration.ListSeparator;
+        currentSep = EntityProviderConfig.Syntax().Separator();
       }
       sb.Append(")");
       return sb;
@@ -187,106 +187,106 @@ namespace Devart.Common.Entity
 
     internal void AppendFunctionName(SqlBuilder builder, FunctionExpression function)
     {
-      FunctionCommand command = function as FunctionCommand;
+      StoreFunctionCall command = function as StoreFunctionCall;
       if (command != null)
       {
         // The schema prefix is left out when the provider omits schemas, or when it omits the
         // default schema and this is that schema.
-        if (!string.IsNullOrEmpty(command.Schema) && !ProviderServices.Features.OmitSchema)
+        if (!string.IsNullOrEmpty(command.Schema) && !EntityProviderConfig.GetWorkarounds().GetIgnoreSchemaName())
         {
-          if (!ProviderServices.Features.OmitDefaultSchema || !(command.Schema == FeatureFlags.DefaultSchema))
+          if (!EntityProviderConfig.GetWorkarounds().GetIgnoreDboSchemaName() || !(command.Schema == "dbo"))
           {
-            builder.Append(this.context.Quoter.QuoteIdentifier(command.Schema));
+            builder.Append(this.context.QuoteIdentifier(command.Schema));
             builder.Append(".");
           }
         }
         // Names of functions with a schema are always quoted; other functions follow the alias and
         // reserved-name rules below.
-        builder.Append(this.context.Quoter.QuoteName(((FunctionExpression)command).Title));
+        builder.Append(this.context.QuoteIdentifier(command.Label()));
         return;
       }
 
       string str = string.Empty;
 
-      ColumnReference column = function as ColumnReference;
-      // Only functions with the PrimitiveTypeKind flag skip identifier quoting; all others are
+      EdmCanonicalFunction column = function as EdmCanonicalFunction;
+      // Only functions with the IsBuiltIn flag skip identifier quoting; all others are
       // quoted.
-      if (column != null && column.PrimitiveTypeKind)
+      if (column != null && column.IsBuiltIn)
       {
-        if (column.IsRequired)
+        if (column.IsCanonical)
         {
-          string text = this.GetAlias(function.Title);
+          string text = this.GetAlias(function.Label());
           if (!(string.IsNullOrEmpty(text)))
           {
             str = text;
           }
           else
           {
-            if (this.IsReserved(function.Title))
+            if (this.IsReserved(function.Label()))
             {
               throw this.UnsupportedFunction(column);
             }
-            str = function.Title;
+            str = function.Label();
           }
         }
         else
         {
-          str = function.Title;
+          str = function.Label();
         }
       }
       else
       {
-        str = this.context.Quoter.QuoteIdentifier(function.Title);
+        str = this.context.QuoteIdentifier(function.Label());
       }
       builder.Append(str);
     }
 
-    protected NotSupportedException UnsupportedFunction(ColumnReference function)
+    protected NotSupportedException UnsupportedFunction(EdmCanonicalFunction function)
     {
-      return new NotSupportedException(string.Format("The EDM function '{0}' is not supported.", function.Summary));
+      return new NotSupportedException(string.Format("The EDM function '{0}' is not supported.", function.Label()));
     }
 
     private bool HasFunctionName(FunctionExpression function)
     {
-      return this.FunctionNames.ContainsKey(function.Title);
+      return this.GetFunctionNames().ContainsKey(function.Label());
     }
 
     private string GetAlias(string name)
     {
       string text;
       // Gives null when there is no alias; the caller treats null and empty the same.
-      this.FunctionAliases.TryGetValue(name, out text);
+      this.GetAggregateNames().TryGetValue(name, out text);
       return text;
     }
 
     private bool IsUnsupported(FunctionExpression function)
     {
-      return this.UnsupportedFunctions.Contains(function.Title);
+      return this.GetUnsupportedNames().Contains(function.Label());
     }
 
     private bool IsReserved(string name)
     {
-      return this.ReservedNames.Contains(name);
+      return this.GetNonTranslatedNames().Contains(name);
     }
 
-    private SqlFragment TryBuiltInHandler(FunctionExpression function)
+    private IStatementWriter TryBuiltInHandler(FunctionExpression function)
     {
-      return TryHandler(function, this.BuiltInHandlers);
+      return TryHandler(function, this.GetFunctionTranslators());
     }
 
-    private SqlFragment TryCanonicalHandler(FunctionExpression function)
+    private IStatementWriter TryCanonicalHandler(FunctionExpression function)
     {
-      return TryHandler(function, this.CanonicalHandlers);
+      return TryHandler(function, this.GetPropertyTranslators());
     }
 
     /// <summary>
     /// Returns null when no handler is registered, which tells the caller to fall back to name
     /// mapping.
     /// </summary>
-    private SqlFragment TryHandler(FunctionExpression function, Dictionary<string, ScalarFunctionHandler> handlers)
+    private IStatementWriter TryHandler(FunctionExpression function, Dictionary<string, FunctionTranslator> handlers)
     {
-      ScalarFunctionHandler _handler = null;
-      string _name = function.Title;
+      FunctionTranslator _handler = null;
+      string _name = function.Label();
       if (handlers.TryGetValue(_name, out _handler))
       {
         return _handler(this.context, function);
@@ -295,9 +295,9 @@ namespace Devart.Common.Entity
     }
 
 
-    protected static void AppendExpression(DbExpression expression, SqlContext context, SqlBuilder builder)
+    protected static void AppendExpression(EntityExpression expression, ExpressionContext context, SqlBuilder builder)
     {
-      builder.Append(expression.Accept(context));
+      builder.Append(expression.Accept<IStatementWriter>(context));
     }
 
     /// <summary>
@@ -305,9 +305,9 @@ namespace Devart.Common.Entity
     /// anything else is joined with the concat operator. For example, a column c with both flags
     /// false gives: ' || c || ' (with || as the operator).
     /// </summary>
-    protected static void AppendQuotedExpression(DbExpression expression, SqlBuilder builder, SqlContext context, FunctionExpression function, bool openQuoted = false, bool closeQuoted = false)
+    protected static void AppendQuotedExpression(EntityExpression expression, SqlBuilder builder, ExpressionContext context, FunctionExpression function, bool openQuoted = false, bool closeQuoted = false)
     {
-      if (expression.IsKind(ExpressionKind2.Constant))
+      if (expression.IsKind(DbExpressionKind.Constant))
       {
         if (openQuoted)
         {
@@ -326,12 +326,12 @@ namespace Devart.Common.Entity
         if (!openQuoted)
         {
           builder.Append("'");
-          builder.Append(ProviderServices.Configuration.ConcatOperator);
+          builder.Append(EntityProviderConfig.Syntax().ConcatOperator());
         }
 
         // Function results are wrapped in parentheses so that operator precedence cannot split
         // them from the concat operator.
-        bool _addParentheses = expression is FunctionExpression2;
+        bool _addParentheses = expression is ArithmeticExpression;
 
         if (_addParentheses)
         {
@@ -345,13 +345,13 @@ namespace Devart.Common.Entity
 
         if (!closeQuoted)
         {
-          builder.Append(ProviderServices.Configuration.ConcatOperator);
+          builder.Append(EntityProviderConfig.Syntax().ConcatOperator());
           builder.Append("'");
         }
       }
     }
 
-    protected static DbExpression ToJsonPath(DbExpression expression, int length)
+    protected static EntityExpression ToJsonPath(EntityExpression expression, int length)
     {
       ConstantExpression constant = expression as ConstantExpression;
       ConstantExpression prefix;
@@ -365,19 +365,19 @@ namespace Devart.Common.Entity
       }
       // Anything else becomes Edm.Concat("$.", expression); the length is used only for the prefix
       // constant.
-      prefix = ExpressionFactory.CreateConstant("$.", ObjectNameKind.String, length, typeof(string));
-      ColumnReference AssignmentResult = ColumnReference.Create("Edm", "Concat", ObjectNameKind.String);
-      AssignmentResult.Items.Add(prefix);
-      AssignmentResult.Items.Add(expression);
+      prefix = new ConstantExpression("$.", PrimitiveTypeKind.String, length);
+      EdmCanonicalFunction AssignmentResult = new CanonicalFunctionCall("Concat", new List<EntityExpression>(), PrimitiveTypeKind.String, 0);
+      AssignmentResult.Children().Add(prefix);
+      AssignmentResult.Children().Add(expression);
       return AssignmentResult;
     }
 
-    protected static SqlFragment TranslateLike(SqlContext context, FunctionExpression function)
+    protected static IStatementWriter TranslateLike(ExpressionContext context, FunctionExpression function)
     {
       return TranslateLikeOperator(context, function, " LIKE ");
     }
 
-    protected static SqlFragment TranslateILike(SqlContext context, FunctionExpression function)
+    protected static IStatementWriter TranslateILike(ExpressionContext context, FunctionExpression function)
     {
       return TranslateLikeOperator(context, function, " ILIKE ");
     }
@@ -386,16 +386,16 @@ namespace Devart.Common.Entity
     /// Needs at least two arguments. A third argument adds ESCAPE only when it is not a Scan node,
     /// and any fourth argument is ignored.
     /// </summary>
-    protected static SqlFragment TranslateLikeOperator(SqlContext context, FunctionExpression function, string op)
+    protected static IStatementWriter TranslateLikeOperator(ExpressionContext context, FunctionExpression function, string op)
     {
-      SqlBuilder cmdText = CreateBuilder(context);
-      AppendExpression(function.Items[0], context, cmdText);
+      SqlBuilder cmdText = CreateSqlBuilder(context);
+      AppendExpression(function.Children()[0], context, cmdText);
       cmdText.Append(op);
-      AppendExpression(function.Items[1], context, cmdText);
-      if (function.Items.Count == 3)
+      AppendExpression(function.Children()[1], context, cmdText);
+      if (function.Children().Count == 3)
       {
-        DbExpression expression = function.Items[2];
-        if (!expression.IsKind(ExpressionKind2.Scan))
+        EntityExpression expression = function.Children()[2];
+        if (!expression.IsKind(DbExpressionKind.Scan))
         {
           cmdText.Append(" ESCAPE ");
           AppendExpression(expression, context, cmdText);
@@ -410,42 +410,46 @@ namespace Devart.Common.Entity
     /// <returns>
     /// The translated fragment.
     /// </returns>
-    internal SqlFragment TranslateAggregate(SortClause aggregate)
+    internal IStatementWriter TranslateAggregate(AggregateCall aggregate)
     {
       // A custom aggregate handler replaces the default NAME(DISTINCT? args) form entirely.
-      if (this.CustomHandlers != null)
+      if (this.GetAggregateTranslators() != null)
       {
-        AggregateFunctionHandler _handler = null;
-        string _name = aggregate.Key.Title;
-        if (this.CustomHandlers.TryGetValue(_name, out _handler))
+        AggregateTranslator _handler = null;
+        string _name = aggregate.FunctionName;
+        if (this.GetAggregateTranslators().TryGetValue(_name, out _handler))
         {
           return _handler(this.context, aggregate);
         }
       }
 
       var builder = new SqlBuilder(this.context);
-      AppendFunctionName(builder, aggregate.Key);
+      // A store aggregate (a built-in of the server) is written by its name.
+      if (aggregate.IsCanonical)
+        AppendFunctionName(builder, new CanonicalFunctionCall(aggregate.FunctionName, aggregate.Arguments, PrimitiveTypeKind.Default, 0));
+      else
+        builder.Append(aggregate.FunctionName);
 
-      return BuildAggregate(this.context, aggregate, builder);
+      return TranslateAggregate(this.context, aggregate, builder);
     }
 
-    protected static SqlFragment BuildAggregate(SqlContext context, SortClause aggregate, object name)
+    protected static IStatementWriter TranslateAggregate(ExpressionContext context, AggregateCall aggregate, object name)
     {
       SqlBuilder cmdText = new SqlBuilder(context);
       cmdText.Append(name);
       cmdText.Append("(");
-      // Descending on the clause is what adds DISTINCT here; for example COUNT(DISTINCT x).
-      if (aggregate.Descending)
+      // Distinct on the call adds DISTINCT here; for example COUNT(DISTINCT x).
+      if (aggregate.Distinct)
       {
         cmdText.Append("DISTINCT ");
       }
 
       string currentSep = string.Empty;
-      foreach (DbExpression argument in aggregate.Arguments)
+      foreach (EntityExpression argument in aggregate.Arguments)
       {
         cmdText.Append(currentSep);
-        cmdText.Append(argument.Accept(context));
-        currentSep = ProviderServices.Configuration.ListSeparator;
+        cmdText.Append(argument.Accept<IStatementWriter>(context));
+        currentSep = EntityProviderConfig.Syntax().Separator();
       }
 
       cmdText.Append(")");
@@ -458,69 +462,69 @@ namespace Devart.Common.Entity
     /// <returns>
     /// The mapping functions.
     /// </returns>
-    protected virtual Dictionary<string, AggregateFunctionHandler> CustomHandlers
+    protected virtual Dictionary<string, AggregateTranslator> GetAggregateTranslators()
     {
-      get { return null; }
+      return null;
     }
 
     /// <summary>
     /// Folds only when every argument is a constant, there is at least one argument, and any
-    /// ColumnReference is in the Edm namespace. Otherwise the node is returned unchanged.
+    /// EdmCanonicalFunction is in the Edm namespace. Otherwise the node is returned unchanged.
     /// </summary>
-    internal static DbExpression FoldConstants(FunctionExpression function)
+    internal static EntityExpression FoldConstants(FunctionExpression function)
     {
-      if (function.Items.Any(argument => !argument.IsKind(ExpressionKind2.Constant)))
+      if (function.Children().Any(argument => !argument.IsKind(DbExpressionKind.Constant)))
       {
         return function;
       }
-      if (function.Items.Count == 0)
+      if (function.Children().Count == 0)
       {
         return function;
       }
-      ColumnReference nullableDouble = function as ColumnReference;
+      EdmCanonicalFunction nullableDouble = function as EdmCanonicalFunction;
       if (nullableDouble != null
-          && nullableDouble.Description != "Edm")
+          && nullableDouble.NamespaceName != "Edm")
       {
         return function;
       }
 
       // The folding path is picked by the first argument's type usage; if that argument is not a
-      // FunctionParameter2, nothing is folded.
-      FunctionParameter2 _constantType = function.Items[0] as FunctionParameter2;
+      // ColumnInfo, nothing is folded.
+      ColumnInfo _constantType = function.Children()[0] as ColumnInfo;
       if (_constantType != null)
       {
         switch (_constantType.PrimitiveTypeKind)
         {
-          case ObjectNameKind.String:
+          case PrimitiveTypeKind.String:
             return FoldStringFunction(function);
-          case ObjectNameKind.DateTime:
-          case ObjectNameKind.DateTimeOffset:
+          case PrimitiveTypeKind.DateTime:
+          case PrimitiveTypeKind.DateTimeOffset:
             return FoldDateFunction(function);
-          case ObjectNameKind.Byte:
-          case ObjectNameKind.Decimal:
-          case ObjectNameKind.Double:
-          case ObjectNameKind.Single:
-          case ObjectNameKind.SByte:
-          case ObjectNameKind.Int16:
-          case ObjectNameKind.Int32:
-          case ObjectNameKind.Int64:
+          case PrimitiveTypeKind.Byte:
+          case PrimitiveTypeKind.Decimal:
+          case PrimitiveTypeKind.Double:
+          case PrimitiveTypeKind.Single:
+          case PrimitiveTypeKind.SByte:
+          case PrimitiveTypeKind.Int16:
+          case PrimitiveTypeKind.Int32:
+          case PrimitiveTypeKind.Int64:
             return FoldNumericFunction(function);
         }
       }
       return function;
     }
 
-    private static DbExpression FoldStringFunction(FunctionExpression function)
+    private static EntityExpression FoldStringFunction(FunctionExpression function)
     {
       // A null string constant is not folded, so NULL handling is left to SQL.
-      string _string = ((ConstantExpression)function.Items[0]).Value as string;
+      string _string = ((ConstantExpression)function.Children()[0]).Value as string;
       if (_string == null)
       {
         return function;
       }
 
       object _value = null;
-      string _name = function.Title;
+      string _name = function.Label();
       switch (_name)
       {
         case "Length":
@@ -530,12 +534,12 @@ namespace Devart.Common.Entity
           }
         case "Substring":
           {
-            if (function.Items.Count != 3)
+            if (function.Children().Count != 3)
             {
               break;
             }
-            ConstantExpression _start = (ConstantExpression)function.Items[1];
-            ConstantExpression _length = (ConstantExpression)function.Items[2];
+            ConstantExpression _start = (ConstantExpression)function.Children()[1];
+            ConstantExpression _length = (ConstantExpression)function.Children()[2];
 
             // The start is 1-based as in SQL. The length is cut at the end of the string; for
             // example "hello" with start 4 and length 10 gives "lo".
@@ -576,15 +580,15 @@ namespace Devart.Common.Entity
       // Titles that are not recognised leave _value null, and the call is kept.
       if (_value != null)
       {
-        return new ConstantExpression(_value, function.PrimitiveTypeKind, function.Length);
+        return new ConstantExpression(_value, function.PrimitiveTypeKind, function.ValueLength);
       }
 
       return function;
     }
 
-    private static DbExpression FoldDateFunction(FunctionExpression function)
+    private static EntityExpression FoldDateFunction(FunctionExpression function)
     {
-      ConstantExpression constant = (ConstantExpression)function.Items[0];
+      ConstantExpression constant = (ConstantExpression)function.Children()[0];
       // Only DateTime values are folded; a DateTimeOffset value falls through unchanged even
       // though its kind leads here.
       if (!(constant.Value is DateTime))
@@ -594,7 +598,7 @@ namespace Devart.Common.Entity
 
       DateTime _date = (DateTime)constant.Value;
       object _value = null;
-      string _name = function.Title;
+      string _name = function.Label();
       switch (_name)
       {
         case "Year":
@@ -636,33 +640,33 @@ namespace Devart.Common.Entity
 
       if (_value != null)
       {
-        return new ConstantExpression(_value, function.PrimitiveTypeKind, function.Length);
+        return new ConstantExpression(_value, function.PrimitiveTypeKind, function.ValueLength);
       }
       return function;
     }
 
-    private static DbExpression FoldNumericFunction(FunctionExpression function)
+    private static EntityExpression FoldNumericFunction(FunctionExpression function)
     {
       return function;
     }
 
-    internal static DbExpression FoldArithmetic(FunctionExpression2 function)
+    internal static EntityExpression FoldArithmetic(ArithmeticExpression function)
     {
       // Only binary calls whose two constants share one integral type are folded.
       if (function.Arguments.Count != 2)
         return function;
 
-      if (function.Arguments.Any(argument => !argument.IsKind(ExpressionKind2.Constant)))
+      if (function.Arguments.Any(argument => !argument.IsKind(DbExpressionKind.Constant)))
         return function;
 
       IEnumerable<ConstantExpression> _constants = function.Arguments.OfType<ConstantExpression>();
-      IEnumerable<ObjectNameKind> _types = _constants.Select(constant => constant.PrimitiveTypeKind).Distinct();
+      IEnumerable<PrimitiveTypeKind> _types = _constants.Select(constant => constant.PrimitiveTypeKind).Distinct();
       if (_types.Count() != 1)
         return function;
 
-      ObjectNameKind _primitiveTypeKind = _types.First();
+      PrimitiveTypeKind _primitiveTypeKind = _types.First();
       // Floating-point and decimal arithmetic is never folded here.
-      if(_primitiveTypeKind != ObjectNameKind.Int32 && _primitiveTypeKind != ObjectNameKind.Int64 && _primitiveTypeKind != ObjectNameKind.Int16 && _primitiveTypeKind != ObjectNameKind.Byte)
+      if(_primitiveTypeKind != PrimitiveTypeKind.Int32 && _primitiveTypeKind != PrimitiveTypeKind.Int64 && _primitiveTypeKind != PrimitiveTypeKind.Int16 && _primitiveTypeKind != PrimitiveTypeKind.Byte)
         return function;
 
       object[] _arguments = _constants.Select(constant => constant.Value).ToArray();
@@ -673,40 +677,40 @@ namespace Devart.Common.Entity
 
       switch (function.ExpressionKind)
       {
-        case ExpressionKind2.Plus:
+        case DbExpressionKind.Plus:
           switch (_primitiveTypeKind)
           {
-            case ObjectNameKind.Int32:
+            case PrimitiveTypeKind.Int32:
               _result = (int)_argument_0 + (int)_argument_1;
               break;
-            case ObjectNameKind.Int64:
+            case PrimitiveTypeKind.Int64:
               _result = (long)_argument_0 + (long)_argument_1;
               break;
-            case ObjectNameKind.Int16:
+            case PrimitiveTypeKind.Int16:
               // Int16 and byte operands are promoted to int, so the result is boxed as int. For
               // example, byte 200 + byte 100 gives 300 and does not wrap.
               _result = (Int16)_argument_0 + (Int16)_argument_1;
               break;
-            case ObjectNameKind.Byte:
+            case PrimitiveTypeKind.Byte:
               _result = (byte)_argument_0 + (byte)_argument_1;
               break;
             default:
               throw new InvalidOperationException();
           }
           break;
-        case ExpressionKind2.Minus:
+        case DbExpressionKind.Minus:
           switch (_primitiveTypeKind)
           {
-            case ObjectNameKind.Int32:
+            case PrimitiveTypeKind.Int32:
               _result = (int)_argument_0 - (int)_argument_1;
               break;
-            case ObjectNameKind.Int64:
+            case PrimitiveTypeKind.Int64:
               _result = (long)_argument_0 - (long)_argument_1;
               break;
-            case ObjectNameKind.Int16:
+            case PrimitiveTypeKind.Int16:
               _result = (Int16)_argument_0 - (Int16)_argument_1;
               break;
-            case ObjectNameKind.Byte:
+            case PrimitiveTypeKind.Byte:
               _result = (byte)_argument_0 - (byte)_argument_1;
               break;
             default:
@@ -718,17 +722,17 @@ namespace Devart.Common.Entity
       if (_result != null)
       {
         // Other expression kinds leave _result null, so the call is kept.
-        return new ConstantExpression(_result, function.PrimitiveTypeKind, function.Length);
+        return new ConstantExpression(_result, function.PrimitiveTypeKind, function.ValueLength);
       }
       return function;
     }
 
-    protected static FunctionParameter2 GetTypeUsage(DbExpression argument, string functionName)
+    protected static ColumnInfo GetTypeUsage(EntityExpression argument, string functionName)
     {
-      FunctionParameter2 result = argument.AsTypeUsage();
+      ColumnInfo result = argument as ColumnInfo;
       // The argument must carry a type usage whose kind passes IsNullable; otherwise the named
       // function is rejected.
-      if (result == null || !ValueKindExtensions.IsNullable(result.PrimitiveTypeKind))
+      if (result == null || !false)
       {
         throw new InvalidOperationException(string.Format("Unexpected argument type usage in Edm function '{0}'.", functionName));
       }

@@ -803,7 +803,8 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// Base of the canonical function calls; FunctionName() is the EDM name.
+  /// Base of the canonical function calls; FunctionName() is the EDM name. A canonical function is
+  /// built in, in the Edm namespace, and never niladic (the function translator reads these flags).
   /// </summary>
   internal abstract class EdmCanonicalFunction : FunctionExpression
   {
@@ -815,6 +816,26 @@ namespace Devart.Common.Entity
     public string FunctionName()
     {
       return Label();
+    }
+
+    public string NamespaceName
+    {
+      get { return "Edm"; }
+    }
+
+    public bool IsCanonical
+    {
+      get { return true; }
+    }
+
+    public bool IsBuiltIn
+    {
+      get { return true; }
+    }
+
+    public bool IsNiladic
+    {
+      get { return false; }
     }
   }
 }
