@@ -1,20 +1,32 @@
 /*
  * Insert, update and delete through SaveChanges, on the batch update path (the default) and on
  * single commands with batch updates switched off; a batch gathers statements up to BatchSize; the
- * DML options InsertNullBehaviour and EmptyUpdates shape the statements.
+ * DML options InsertNullBehaviour and EmptyUpdates shape the statements; inserts mapped to a stored
+ * procedure call it one by one, or in a batch with BatchStoredProcedures.
  */
 using System;
 using System.Collections.Generic;
 using System.Data.Objects;
+using System.Data.EntityClient;
+using System.Data.Mapping;
+using System.Data.Metadata.Edm;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Xml;
 using Devart.Common;
 using Devart.Data.DB2.Entity.Configuration;
 using Xunit;
 
 namespace Devart.Data.DB2.Entity.Tests
 {
+  public class Room
+  {
+    public int Id { get; set; }
+    public string Name { get; set; }
+  }
+
   [Collection(TestModel.Collection)]
   public class SaveChangesTests
   {
@@ -152,6 +164,86 @@ namespace Devart.Data.DB2.Entity.Tests
         dml.InsertNullBehaviour = insertNullBehaviour;
         dml.EmptyUpdates = emptyUpdates;
         dml.BatchUpdates.ConcurrencyCheck = concurrencyCheck;
+      }
+    }
+
+    private const string RoomCsdl = @"<Schema Namespace='RoomModel' xmlns='http://schemas.microsoft.com/ado/2008/09/edm'>
+  <EntityContainer Name='RoomEntities'><EntitySet Name='Rooms' EntityType='RoomModel.Room' /></EntityContainer>
+  <EntityType Name='Room'><Key><PropertyRef Name='Id' /></Key>
+    <Property Name='Id' Type='Int32' Nullable='false' /><Property Name='Name' Type='String' Nullable='false' MaxLength='50' /></EntityType>
+</Schema>";
+
+    private const string RoomSsdl = @"<Schema Namespace='RoomModel.Store' Provider='Devart.Data.DB2' ProviderManifestToken='DB2 for LUW, 9.7' xmlns='http://schemas.microsoft.com/ado/2009/02/edm/ssdl'>
+  <EntityContainer Name='RoomStore'><EntitySet Name='ROOM' EntityType='RoomModel.Store.ROOM' Table='EF4_ROOM_{0}' /></EntityContainer>
+  <EntityType Name='ROOM'><Key><PropertyRef Name='ID' /></Key>
+    <Property Name='ID' Type='integer' Nullable='false' /><Property Name='NAME' Type='varchar' Nullable='false' MaxLength='50' /></EntityType>
+  <Function Name='INS' StoreFunctionName='EF4_ROOM_INS_{0}' IsComposable='false'><Parameter Name='ID' Type='integer' Mode='In' /><Parameter Name='NAME' Type='varchar' Mode='In' /></Function>
+  <Function Name='UPD' StoreFunctionName='EF4_ROOM_INS_{0}' IsComposable='false'><Parameter Name='ID' Type='integer' Mode='In' /><Parameter Name='NAME' Type='varchar' Mode='In' /></Function>
+  <Function Name='DEL' StoreFunctionName='EF4_ROOM_INS_{0}' IsComposable='false'><Parameter Name='ID' Type='integer' Mode='In' /></Function>
+</Schema>";
+
+    private const string RoomMsl = @"<Mapping Space='C-S' xmlns='http://schemas.microsoft.com/ado/2008/09/mapping/cs'>
+  <EntityContainerMapping StorageEntityContainer='RoomStore' CdmEntityContainer='RoomEntities'><EntitySetMapping Name='Rooms'>
+    <EntityTypeMapping TypeName='RoomModel.Room'><MappingFragment StoreEntitySet='ROOM'>
+      <ScalarProperty Name='Id' ColumnName='ID' /><ScalarProperty Name='Name' ColumnName='NAME' /></MappingFragment></EntityTypeMapping>
+    <EntityTypeMapping TypeName='RoomModel.Room'><ModificationFunctionMapping>
+      <InsertFunction FunctionName='RoomModel.Store.INS'><ScalarProperty Name='Id' ParameterName='ID' /><ScalarProperty Name='Name' ParameterName='NAME' /></InsertFunction>
+      <UpdateFunction FunctionName='RoomModel.Store.UPD'><ScalarProperty Name='Id' ParameterName='ID' Version='Current' /><ScalarProperty Name='Name' ParameterName='NAME' Version='Current' /></UpdateFunction>
+      <DeleteFunction FunctionName='RoomModel.Store.DEL'><ScalarProperty Name='Id' ParameterName='ID' /></DeleteFunction>
+    </ModificationFunctionMapping></EntityTypeMapping>
+  </EntitySetMapping></EntityContainerMapping>
+</Mapping>";
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void InsertsMappedToAProcedureCallIt(bool batchStoredProcedures)
+    {
+      string suffix = TestModel.NewSuffix();
+      StatementListener listener = new StatementListener();
+      DB2EntityProviderBatchUpdateConfig batch = DB2EntityProviderConfig.Instance.DmlOptions.BatchUpdates;
+      bool concurrencyCheck = batch.ConcurrencyCheck;
+      batch.BatchStoredProcedures = batchStoredProcedures;
+      // A CALL counts no rows, which the batch's row check would refuse.
+      batch.ConcurrencyCheck = false;
+      DB2Connection store = new DB2Connection(TestModel.ConnectionString);
+      try
+      {
+        EdmItemCollection edm = new EdmItemCollection(new[] { XmlReader.Create(new StringReader(RoomCsdl)) });
+        StoreItemCollection ssdl = new StoreItemCollection(new[] { XmlReader.Create(new StringReader(string.Format(RoomSsdl, suffix))) });
+        MetadataWorkspace workspace = new MetadataWorkspace();
+        workspace.RegisterItemCollection(edm);
+        workspace.RegisterItemCollection(ssdl);
+        workspace.RegisterItemCollection(new StorageMappingItemCollection(edm, ssdl, new[] { XmlReader.Create(new StringReader(RoomMsl)) }));
+        workspace.RegisterItemCollection(new ObjectItemCollection());
+        workspace.LoadFromAssembly(typeof(Room).Assembly);
+        EntityConnection connection = new EntityConnection(workspace, store);
+        TestModel.OpenBehindLicence(store);
+        new DB2Command(string.Format("CREATE TABLE \"EF4_ROOM_{0}\" (\"ID\" INTEGER NOT NULL PRIMARY KEY, \"NAME\" VARCHAR(50) NOT NULL)", suffix), store).ExecuteNonQuery();
+        new DB2Command(string.Format("CREATE PROCEDURE \"EF4_ROOM_INS_{0}\" (\"ID\" INTEGER, \"NAME\" VARCHAR) LANGUAGE SQL AS $$ INSERT INTO \"EF4_ROOM_{0}\" VALUES (\"ID\", \"NAME\") $$", suffix), store).ExecuteNonQuery();
+        connection.Open();
+        using (ObjectContext context = new ObjectContext(connection))
+        {
+          context.DefaultContainerName = "RoomEntities";
+          context.CreateObjectSet<Room>("Rooms").AddObject(new Room { Id = 1, Name = "hall" });
+          context.CreateObjectSet<Room>("Rooms").AddObject(new Room { Id = 2, Name = "attic" });
+          Trace.Listeners.Add(listener);
+          ProviderMonitor.Instance.IsActive = true;
+          Assert.Equal(2, context.SaveChanges());
+          ProviderMonitor.Instance.IsActive = false;
+          Assert.Equal(new[] { "attic", "hall" }, context.CreateObjectSet<Room>("Rooms").OrderBy(r => r.Name).Select(r => r.Name).ToArray());
+          Assert.Equal(batchStoredProcedures, listener.Commands.Any(c => Regex.Matches(c, "CALL").Count == 2));
+        }
+      }
+      finally
+      {
+        ProviderMonitor.Instance.IsActive = false;
+        Trace.Listeners.Remove(listener);
+        batch.BatchStoredProcedures = false;
+        batch.ConcurrencyCheck = concurrencyCheck;
+        new DB2Command(string.Format("DROP PROCEDURE \"EF4_ROOM_INS_{0}\"", suffix), store).ExecuteNonQuery();
+        new DB2Command(string.Format("DROP TABLE \"EF4_ROOM_{0}\"", suffix), store).ExecuteNonQuery();
+        store.Close();
       }
     }
   }

@@ -341,13 +341,16 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
-    /// A copy with the text and connection; the parameters are written again when the batch runs.
+    /// A copy with the text, connection and parameters (those of a procedure call, which the caller
+    /// sets); a statement's values are written again when the batch runs.
     /// </summary>
     object ICloneable.Clone()
     {
       NullCommand clone = new NullCommand();
       clone.CommandText = CommandText;
       clone.connection = connection;
+      foreach (DbParameter parameter in parameters)
+        clone.parameters.Add(((ICloneable)parameter).Clone());
       return clone;
     }
 

@@ -425,8 +425,19 @@ namespace Devart.Common.Entity
       List<string> names = new List<string>();
       foreach (DbParameterBase parameter in command.Parameters.Cast<DbParameterBase>())
       {
-        DbParameterBase match = FindMatchingParameter(parameters, parameter);
-        names.Add(match != null ? match.ParameterName : parameter.ParameterName);
+        // The call names its parameters as the batch does; in the native mode values are literals.
+        if (functionParams == null)
+        {
+          DbParameterBase match = FindMatchingParameter(parameters, parameter);
+          if (match != null)
+            parameter.ParameterName = match.ParameterName;
+          else
+          {
+            parameter.ParameterName = "p" + parameters.Count.ToString(CultureInfo.InvariantCulture);
+            parameters.Add((DbParameterBase)((ICloneable)parameter).Clone());
+          }
+        }
+        names.Add(parameter.ParameterName);
       }
       return names;
     }

@@ -209,7 +209,7 @@ namespace Devart.Common.Entity
       string schema = GetMetadataValue(function, "Schema");
       string storeName = GetMetadataValue(function, "StoreFunctionNameAttribute");
       ((IColumnSpec)result).SetSchemaName(string.IsNullOrEmpty(schema) ? null : schema);
-      ((IChildExpressions)result).SetLabel(string.IsNullOrEmpty(storeName) ? function.Name : storeName);
+      ((FunctionExpression)result).SetTableName(string.IsNullOrEmpty(storeName) ? function.Name : storeName);
       ((IColumnSpec)result).SetTableName(function.CommandTextAttribute);
       foreach (FunctionParameter parameter in function.Parameters)
       {
