@@ -1,7 +1,7 @@
 /*
  * Second half of the query pipeline: ExpressionContext writes the SQL of a translated query. It
  * visits the provider's expression model and builds SELECT statements (SelectStatement) from
- * nested SqlBuilder fragments; extents are named by symbols (Symbol, JoinSymbol) kept in scopes
+ * nested SqlBuilder fragments; extents are named by symbols (Symbol, CompositeNode) kept in scopes
  * (VariableScopes), and a node is folded into the current statement when the statement can still take
  * it (IsCompatible), otherwise the statement becomes a sub-query of a new one. ScriptContext is the
  * text the fragments are finally written to. The dialect (Db2SqlGenerator) overrides single steps.
@@ -108,33 +108,6 @@ namespace Devart.Common.Entity
     public virtual void WriteStatement(ScriptContext context, ExpressionContext expressionContext)
     {
       context.Write(expressionContext.QuoteIdentifier(NewName));
-    }
-  }
-
-  /// <summary>
-  /// The symbol of a join input that is itself a join: its extents stay reachable by their
-  /// variable names.
-  /// </summary>
-  internal class JoinSymbol : Symbol
-  {
-    private readonly Dictionary<string, Symbol> nameToExtent = new Dictionary<string, Symbol>(StringComparer.Ordinal);
-
-    public JoinSymbol(string name, List<Symbol> extents)
-      : base(name, null)
-    {
-      ExtentList = new List<Symbol>(extents);
-      FlattenedExtentList = new List<Symbol>();
-      foreach (Symbol extent in extents)
-        nameToExtent[extent.Name] = extent;
-    }
-
-    public List<Symbol> ExtentList { get; private set; }
-    public List<Symbol> FlattenedExtentList { get; set; }
-    public bool IsNestedJoin { get; set; }
-
-    public Dictionary<string, Symbol> NameToExtent
-    {
-      get { return nameToExtent; }
     }
   }
 
@@ -518,8 +491,8 @@ namespace Devart.Common.Entity
         fromSymbol = result.FromExtents[0];
       else
       {
-        JoinSymbol joinSymbol = new JoinSymbol(inputVarName, result.FromExtents);
-        joinSymbol.FlattenedExtentList = result.AllJoinExtents;
+        CompositeNode joinSymbol = new CompositeNode(inputVarName, null, result.FromExtents);
+        joinSymbol.SetExtraNodes(result.AllJoinExtents);
         fromSymbol = joinSymbol;
         result.FromExtents.Clear();
         result.FromExtents.Add(fromSymbol);
@@ -581,13 +554,12 @@ namespace Devart.Common.Entity
       if (finalizeOldStatement && oldStatement.Select.IsEmpty)
       {
         AddDefaultColumns(oldStatement);
-        JoinSymbol oldJoinSymbol = oldStatement.FromExtents.Count > 0 ? oldStatement.FromExtents[0] as JoinSymbol : null;
+        CompositeNode oldJoinSymbol = oldStatement.FromExtents.Count > 0 ? oldStatement.FromExtents[0] as CompositeNode : null;
         if (oldJoinSymbol != null)
         {
-          JoinSymbol newJoinSymbol = new JoinSymbol(inputVarName, oldJoinSymbol.ExtentList);
-          newJoinSymbol.IsNestedJoin = true;
-          newJoinSymbol.ColumnNames = oldStatement.OutputColumns;
-          newJoinSymbol.FlattenedExtentList = oldJoinSymbol.FlattenedExtentList;
+          CompositeNode newJoinSymbol = new CompositeNode(inputVarName, oldStatement.OutputColumns, oldJoinSymbol.Nodes);
+          newJoinSymbol.SetDistinct(true);
+          newJoinSymbol.SetExtraNodes(oldJoinSymbol.ExtraNodes);
           newJoinSymbol.NewName = GetUniqueExtentName(inputVarName);
           fromSymbol = newJoinSymbol;
         }
@@ -639,12 +611,12 @@ namespace Devart.Common.Entity
 
     private void AddColumns(SelectStatement selectStatement, Symbol symbol, List<string> output, HashSet<string> used, ref string separator)
     {
-      JoinSymbol joinSymbol = symbol as JoinSymbol;
+      CompositeNode joinSymbol = symbol as CompositeNode;
       if (joinSymbol != null)
       {
-        if (!joinSymbol.IsNestedJoin)
+        if (!joinSymbol.IsDistinct)
         {
-          foreach (Symbol extent in joinSymbol.ExtentList)
+          foreach (Symbol extent in joinSymbol.Nodes)
             AddColumns(selectStatement, extent, output, used, ref separator);
           return;
         }
@@ -1013,14 +985,13 @@ namespace Devart.Common.Entity
           if (statement.Select.IsEmpty)
           {
             AddDefaultColumns(statement);
-            JoinSymbol oldJoinSymbol = statement.FromExtents.Count > 0 ? statement.FromExtents[0] as JoinSymbol : null;
+            CompositeNode oldJoinSymbol = statement.FromExtents.Count > 0 ? statement.FromExtents[0] as CompositeNode : null;
             if (IsJoinExpression(input.Expression) || oldJoinSymbol != null)
             {
-              JoinSymbol newJoinSymbol = new JoinSymbol(input.VariableName, oldJoinSymbol != null ? oldJoinSymbol.ExtentList : statement.FromExtents);
-              newJoinSymbol.IsNestedJoin = true;
-              newJoinSymbol.ColumnNames = statement.OutputColumns;
+              CompositeNode newJoinSymbol = new CompositeNode(input.VariableName, statement.OutputColumns, oldJoinSymbol != null ? oldJoinSymbol.Nodes : statement.FromExtents);
+              newJoinSymbol.SetDistinct(true);
               if (oldJoinSymbol != null)
-                newJoinSymbol.FlattenedExtentList = oldJoinSymbol.FlattenedExtentList;
+                newJoinSymbol.SetExtraNodes(oldJoinSymbol.ExtraNodes);
               newJoinSymbol.NewName = GetUniqueExtentName(input.VariableName);
               fromSymbol = newJoinSymbol;
             }
@@ -1050,7 +1021,7 @@ namespace Devart.Common.Entity
         for (int i = fromSymbolStart; i < result.FromExtents.Count; i++)
           extents.Add(result.FromExtents[i]);
         result.FromExtents.RemoveRange(fromSymbolStart, result.FromExtents.Count - fromSymbolStart);
-        fromSymbol = new JoinSymbol(input.VariableName, extents);
+        fromSymbol = new CompositeNode(input.VariableName, null, extents);
         result.FromExtents.Add(fromSymbol);
         symbolTable.SetVariable(input.VariableName, fromSymbol);
       }
@@ -1151,21 +1122,21 @@ namespace Devart.Common.Entity
     public virtual IStatementWriter Visit(PropertyExpression e)
     {
       IStatementWriter instanceSql = e.Instance.Accept<IStatementWriter>(this);
-      JoinSymbol joinSymbol = instanceSql as JoinSymbol;
+      CompositeNode joinSymbol = instanceSql as CompositeNode;
       if (joinSymbol != null)
       {
-        Symbol extent = joinSymbol.NameToExtent[e.PropertyName];
-        if (joinSymbol.IsNestedJoin)
+        Symbol extent = joinSymbol.NodesByName[e.PropertyName];
+        if (joinSymbol.IsDistinct)
           return new SymbolPair(joinSymbol, extent);
         return extent;
       }
       SymbolPair symbolPair = instanceSql as SymbolPair;
       if (symbolPair != null)
       {
-        JoinSymbol columnJoinSymbol = symbolPair.Column as JoinSymbol;
+        CompositeNode columnJoinSymbol = symbolPair.Column as CompositeNode;
         if (columnJoinSymbol != null)
         {
-          symbolPair.Column = columnJoinSymbol.NameToExtent[e.PropertyName];
+          symbolPair.Column = columnJoinSymbol.NodesByName[e.PropertyName];
           return symbolPair;
         }
         string renamed;
