@@ -3,19 +3,19 @@ namespace Devart.Common.Entity
   /// <summary>
   /// A DELETE target and its row filter; it never has a returning expression.
   /// </summary>
-  internal class DeleteStatement : DmlTarget
+  internal class DbModificationCommand : ModificationCommandTree
   {
-    public DeleteStatement(ExpressionBinding target, DbExpression where)
+    public DbModificationCommand(ExpressionBinding target, EntityExpression where)
       : base(target)
     {
       this.WhereExpression = where;
     }
 
-    public DbExpression WhereExpression { get; set; }
+    public EntityExpression WhereExpression { get; set; }
 
-    public override ConflictResolution GetStatementKind
+    public override DbCommandTreeKind Kind
     {
-      get { return ConflictResolution.Delete; }
+      get { return DbCommandTreeKind.Delete; }
     }
   }
 }

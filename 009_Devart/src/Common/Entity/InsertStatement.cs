@@ -6,26 +6,26 @@ namespace Devart.Common.Entity
   /// <summary>
   /// An INSERT target with its column values and an optional returning expression.
   /// </summary>
-  internal class InsertStatement : DmlTarget
+  internal class InsertCommand : ModificationCommandTree
   {
-    public InsertStatement(ExpressionBinding target, List<ColumnBase> columns, DbExpression returning)
+    public InsertCommand(ExpressionBinding target, List<ModificationClause> columns, EntityExpression returning)
       : base(target)
     {
-      // Each column must be a ColumnAssignment, or the cast throws.
-      this.InsertColumns = columns.ConvertAll(column => (ColumnAssignment)column).ToList();
+      // Each column must be a PropertyAssignment, or the cast throws.
+      this.InsertColumns = columns.ConvertAll(column => (PropertyAssignment)column).ToList();
       this.ReturningExpression = returning;
     }
 
-    public List<ColumnAssignment> InsertColumns { get; private set; }
+    public List<PropertyAssignment> InsertColumns { get; private set; }
 
-    public DbExpression ReturningExpression { get; set; }
+    public EntityExpression ReturningExpression { get; set; }
 
-    public override ConflictResolution GetStatementKind
+    public override DbCommandTreeKind Kind
     {
-      get { return ConflictResolution.Update; }
+      get { return DbCommandTreeKind.Insert; }
     }
 
-    public override bool HasReturning
+    public override bool HasBody
     {
       get { return this.ReturningExpression != null; }
     }

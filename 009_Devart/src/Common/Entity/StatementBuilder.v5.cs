@@ -60,7 +60,7 @@ namespace Devart.Common.Entity
       // Records the returned columns' type info for the caller before any SQL is written.
       if (insert.h())
       {
-        this.ResultColumns = ToColumnList(insert.b());
+        this.ResultColumns = ToColumnList(insert.ReturningExpression);
       }
 
       StringBuilder sqlBuilder = new StringBuilder(DefaultBuilderCapacity);
@@ -69,7 +69,7 @@ namespace Devart.Common.Entity
       {
         context.Dialect = Dialect;
       }
-      List<PropertyAssignment> columns = insert.SetClauses.Cast<PropertyAssignment>().ToList();
+      List<PropertyAssignment> columns = insert.InsertColumns;
       sqlBuilder.Append("INSERT INTO ");
       if (n())
       {
@@ -83,7 +83,7 @@ namespace Devart.Common.Entity
       // replaced by column defaults, and computed columns that have defaults are added.
       if (EntityProviderConfig.GetDmlOptions().NullBehaviour != default(InsertNullBehaviour))
       {
-        columns = ApplyNullBehaviour(insert.SetClauses.Cast<PropertyAssignment>().ToList(), insert.Target.Expression as TableDefinition);
+        columns = ApplyNullBehaviour(insert.InsertColumns, insert.Target.Expression as TableDefinition);
       }
       // The filtering above can leave nothing to insert. Without DEFAULT VALUES support this
       // throws; otherwise the first original column is given the DEFAULT keyword, e.g. "INSERT
@@ -100,7 +100,7 @@ namespace Devart.Common.Entity
 
           // Take(1) runs on the unfiltered list, so this depends on the insert having at least one
           // column to begin with.
-          columns = Enumerable.Take(insert.SetClauses.Cast<PropertyAssignment>(), 1).ToList();
+          columns = Enumerable.Take(insert.InsertColumns, 1).ToList();
           Enumerable.First(columns).Value = new SqlExpression(DefaultKeyword);
         }
         else
@@ -158,7 +158,7 @@ namespace Devart.Common.Entity
       sqlBuilder.Append(")");
       if (insert.h())
       {
-        AppendReturningClause(sqlBuilder, insert, context, insert.b());
+        AppendReturningClause(sqlBuilder, insert, context, insert.ReturningExpression);
       }
 
       // In parameterized mode the caller owns the parameters, so none are added here.
@@ -313,7 +313,7 @@ namespace Devart.Common.Entity
     {
       if (update.h())
       {
-        this.ResultColumns = ToColumnList(update.b());
+        this.ResultColumns = ToColumnList(update.ReturningExpression);
       }
 
       StringBuilder sqlBuilder = new StringBuilder(DefaultBuilderCapacity);
@@ -324,7 +324,7 @@ namespace Devart.Common.Entity
         context.Dialect = Dialect;
       }
 
-      List<PropertyAssignment> computedProperties = this.WithDefaultColumns(update.SetClauses.Cast<PropertyAssignment>().ToList(), update.Target.Expression as TableDefinition);
+      List<PropertyAssignment> computedProperties = this.WithDefaultColumns(update.Assignments, update.Target.Expression as TableDefinition);
       // With nothing to set, a SELECT that touches the row is written instead of an UPDATE, unless
       // an empty update is both allowed and supported.
       if ((computedProperties.Count == 0) && 
@@ -403,7 +403,7 @@ namespace Devart.Common.Entity
             update.Target.Expression.GetType().FullName));
         }
 
-        List<PropertyExpression> columns = this.a(update.b(), scanExpression);
+        List<PropertyExpression> columns = this.a(update.ReturningExpression, scanExpression);
         var excludedColumns = this.ReservedWords();
         if (excludedColumns.Count > 0)
         {
@@ -454,10 +454,10 @@ namespace Devart.Common.Entity
         whereExpression = "WHERE ";
       }
       sqlBuilder.Append(whereExpression);
-      Visit(context, update.GetPredicate());
+      Visit(context, update.WhereExpression);
       if (update.h())
       {
-        AppendReturningClause(sqlBuilder, update, context, update.b());
+        AppendReturningClause(sqlBuilder, update, context, update.ReturningExpression);
       }
     }
 
@@ -478,7 +478,7 @@ namespace Devart.Common.Entity
       stringBuilder.Append("SELECT ");
       if (update.h())
       {
-        Visit(context, update.b());
+        Visit(context, update.ReturningExpression);
       }
       else
       {
@@ -511,7 +511,7 @@ namespace Devart.Common.Entity
       }
       stringBuilder.Append(whereClause);
 
-      Visit(context, update.GetPredicate());
+      Visit(context, update.WhereExpression);
     }
 
     public void Write(DbModificationCommand delete, DbCommand command)
@@ -542,7 +542,7 @@ namespace Devart.Common.Entity
 
       AppendSeparator(sqlBuilder);
       sqlBuilder.Append("WHERE ");
-      Visit(context, delete.GetPredicate());
+      Visit(context, delete.WhereExpression);
 
       if (!n())
       {

@@ -6,29 +6,29 @@ namespace Devart.Common.Entity
   /// <summary>
   /// An UPDATE target with its assignments, filter and optional returning expression.
   /// </summary>
-  internal class UpdateStatement : DmlTarget
+  internal class UpdateCommand : ModificationCommandTree
   {
-    public UpdateStatement(ExpressionBinding target, DbExpression where, List<ColumnBase> assignments, DbExpression returning)
+    public UpdateCommand(ExpressionBinding target, EntityExpression where, List<ModificationClause> assignments, EntityExpression returning)
       : base(target)
     {
-      // Each assignment must be a ColumnAssignment, or the cast throws.
-      this.Assignments = assignments.ConvertAll(column => (ColumnAssignment)column).ToList();
+      // Each assignment must be a PropertyAssignment, or the cast throws.
+      this.Assignments = assignments.ConvertAll(column => (PropertyAssignment)column).ToList();
       this.WhereExpression = where;
       this.ReturningExpression = returning;
     }
 
-    public DbExpression WhereExpression { get; set; }
+    public EntityExpression WhereExpression { get; set; }
 
-    public List<ColumnAssignment> Assignments { get; private set; }
+    public List<PropertyAssignment> Assignments { get; private set; }
 
-    public DbExpression ReturningExpression { get; set; }
+    public EntityExpression ReturningExpression { get; set; }
 
-    public override ConflictResolution GetStatementKind
+    public override DbCommandTreeKind Kind
     {
-      get { return ConflictResolution.Insert2; }
+      get { return DbCommandTreeKind.Update; }
     }
 
-    public override bool HasReturning
+    public override bool HasBody
     {
       get { return this.ReturningExpression != null; }
     }

@@ -249,7 +249,7 @@ namespace Devart.Common.Entity
       {
         BatchCommand firstCommand = deleteCommands[0];
         DbModificationCommand firstTree = (DbModificationCommand)firstCommand.GetCommandTree();
-        EntityExpression predicate = firstTree.GetPredicate();
+        EntityExpression predicate = firstTree.WhereExpression;
         BinaryExpression comparison = predicate as BinaryExpression;
         // Only a predicate of the form property = constant can become an IN list.
         if (IsKeyComparison(comparison))
@@ -260,7 +260,7 @@ namespace Devart.Common.Entity
           keyValues.Add(firstValue);
           foreach (BatchCommand command in deleteCommands)
           {
-            comparison = ((DbModificationCommand)command.GetCommandTree()).GetPredicate() as BinaryExpression;
+            comparison = ((DbModificationCommand)command.GetCommandTree()).WhereExpression as BinaryExpression;
             if (IsKeyComparison(comparison))
             {
               PropertyExpression property = (PropertyExpression)comparison.GetLeft();
@@ -287,7 +287,7 @@ namespace Devart.Common.Entity
               TypedInExpression inExpression = new TypedInExpression();
               inExpression.SetSource(keyProperty);
               inExpression.GetValues().AddRange(keyValues);
-              firstTree.SetPredicate(inExpression);
+              firstTree.WhereExpression = inExpression;
               AddDelete(firstCommand);
             }
             else
@@ -306,7 +306,7 @@ namespace Devart.Common.Entity
                 if (valueCount >= MaxBatchSize)
                 {
                   BatchCommand command = deleteCommands[commandIndex];
-                  ((DbModificationCommand)command.GetCommandTree()).SetPredicate(inExpression);
+                  ((DbModificationCommand)command.GetCommandTree()).WhereExpression = inExpression;
                   AddDelete(command);
                   inExpression = new TypedInExpression();
                   inExpression.SetSource(keyProperty);
@@ -317,7 +317,7 @@ namespace Devart.Common.Entity
               if (inExpression.GetValues().Count > 0)
               {
                 BatchCommand command = deleteCommands[commandIndex];
-                ((DbModificationCommand)command.GetCommandTree()).SetPredicate(inExpression);
+                ((DbModificationCommand)command.GetCommandTree()).WhereExpression = inExpression;
                 AddDelete(command);
               }
             }
@@ -334,9 +334,9 @@ namespace Devart.Common.Entity
           {
             DbModificationCommand tree = (DbModificationCommand)command.GetCommandTree();
             if (tree != firstTree)
-              predicate = new AndNode(predicate, tree.GetPredicate());
+              predicate = new AndNode(predicate, tree.WhereExpression);
           }
-          firstTree.SetPredicate(predicate);
+          firstTree.WhereExpression = predicate;
           AddDelete(firstCommand);
         }
       }

@@ -1,7 +1,7 @@
 /*
  * The provider's command trees beside QueryCommandTree and FunctionCommandTree: the root of a
- * translated query (CommandTreeExpression), the modification trees of INSERT, UPDATE and DELETE
- * with their target binding, predicate, set clauses and returning projection, the set clause
+ * translated query (CommandTreeExpression), the base of the modification trees of INSERT, UPDATE
+ * and DELETE (009's statement classes) with their target binding, the set clause
  * (ModificationClause/PropertyAssignment) and the literal a formatter writes.
  */
 using System;
@@ -53,21 +53,20 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// INSERT, UPDATE or DELETE on a target table. f() is the target binding, b() the returning
-  /// projection (null when nothing is read back), h() tells whether there is one, g() the kind.
+  /// INSERT, UPDATE or DELETE on a target table: the base of 009's InsertStatement, UpdateStatement
+  /// and DeleteStatement (built as InsertCommand, UpdateCommand and DbModificationCommand). f() is
+  /// the target binding, h() tells whether values are read back, g() the kind.
   /// </summary>
   internal abstract class ModificationCommandTree : CommandTree
   {
     private readonly List<ParameterReferenceExpression> parameters = new List<ParameterReferenceExpression>();
 
-    protected ModificationCommandTree(ExpressionBinding target, EntityExpression returning)
+    protected ModificationCommandTree(ExpressionBinding target)
     {
       Target = target;
-      Returning = returning;
     }
 
     public ExpressionBinding Target { get; private set; }
-    public EntityExpression Returning { get; set; }
 
     public List<ParameterReferenceExpression> Parameters
     {
@@ -79,95 +78,14 @@ namespace Devart.Common.Entity
       return Target;
     }
 
-    public EntityExpression b()
-    {
-      return Returning;
-    }
-
     public bool h()
     {
-      return Returning != null;
+      return HasBody;
     }
 
     public DbCommandTreeKind g()
     {
       return Kind;
-    }
-
-    /// <summary>
-    /// A statement that reads back values has a result, so it cannot run inside a batch.
-    /// </summary>
-    public override bool HasBody
-    {
-      get { return Returning != null; }
-    }
-  }
-
-  /// <summary>
-  /// DELETE: the target rows chosen by a predicate. The batch executor may replace the predicate
-  /// (e.g. by an IN list of several deletes).
-  /// </summary>
-  internal class DbModificationCommand : ModificationCommandTree
-  {
-    private EntityExpression predicate;
-
-    public DbModificationCommand(ExpressionBinding target, EntityExpression predicate, EntityExpression returning)
-      : base(target, returning)
-    {
-      this.predicate = predicate;
-    }
-
-    public EntityExpression GetPredicate()
-    {
-      return predicate;
-    }
-
-    public void SetPredicate(EntityExpression value)
-    {
-      predicate = value;
-    }
-
-    public override DbCommandTreeKind Kind
-    {
-      get { return DbCommandTreeKind.Delete; }
-    }
-  }
-
-  /// <summary>
-  /// UPDATE: predicate plus set clauses.
-  /// </summary>
-  internal class UpdateCommand : DbModificationCommand
-  {
-    public UpdateCommand(ExpressionBinding target, EntityExpression predicate, List<ModificationClause> setClauses, EntityExpression returning)
-      : base(target, predicate, returning)
-    {
-      SetClauses = setClauses;
-    }
-
-    public List<ModificationClause> SetClauses { get; private set; }
-
-    public override DbCommandTreeKind Kind
-    {
-      get { return DbCommandTreeKind.Update; }
-    }
-  }
-
-  /// <summary>
-  /// INSERT: set clauses.
-  /// </summary>
-  internal class InsertCommand : ModificationCommandTree
-  {
-    public InsertCommand(ExpressionBinding target, List<ModificationClause> setClauses, EntityExpression returning)
-      : base(target, returning)
-    {
-      SetClauses = setClauses;
-    }
-
-    public List<ModificationClause> SetClauses { get; private set; }
-
-    public override DbCommandTreeKind Kind
-    {
-      get { return DbCommandTreeKind.Insert; }
     }
   }
 

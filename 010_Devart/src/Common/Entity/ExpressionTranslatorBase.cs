@@ -90,7 +90,7 @@ namespace Devart.Common.Entity
       {
         DbDeleteCommandTree delete = (DbDeleteCommandTree)tree;
         ExpressionBinding target = TranslateTarget(delete.Target);
-        fragment.Tree = new DbModificationCommand(target, TranslatePredicate(delete.Predicate), null);
+        fragment.Tree = new DbModificationCommand(target, TranslatePredicate(delete.Predicate));
       }
       else if (tree is DbFunctionCommandTree)
       {

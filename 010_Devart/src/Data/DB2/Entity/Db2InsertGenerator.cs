@@ -23,7 +23,7 @@ namespace Devart.Data.DB2.Entity
             sql.Append(" DEFAULT VALUES ");
             if (command.h())
             {
-                this.AppendReturningClause(sql, (ModificationCommandTree)command, context, command.b());
+                this.AppendReturningClause(sql, (ModificationCommandTree)command, context, command.ReturningExpression);
             }
             if (!this.n())
             {
