@@ -79,16 +79,12 @@ namespace Devart.Common.Entity
   /// </summary>
   abstract partial class ExpressionVisitor
   {
-    public void Visit(BinaryExpression2 expression) { VisitExpression(expression); }
     public void Visit(CastExpression expression) { VisitCast(expression); }
-    public void Visit(FilterExpression expression) { VisitExpression(expression); }
     public void Visit(InExpression expression) { VisitIn(expression); }
-    public void Visit(ParameterReferenceExpression expression) { VisitExpression(expression); }
     public void Visit(PropertyExpression expression) { VisitProperty(expression); }
     public void Visit(ScanExpression expression) { VisitScan(expression); }
     public void VisitLikeExpression(LikeExpression expression) { VisitLike(expression); }
     public void VisitPropertyExpression(PropertyExpression expression) { VisitProperty(expression); }
     public void VisitScanExpression(ScanExpression expression) { VisitScan(expression); }
-    public void VisitSkipTake(SkipTakeExpression expression) { VisitExpression(expression); }
   }
 }

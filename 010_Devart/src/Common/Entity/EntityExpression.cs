@@ -63,6 +63,69 @@ namespace Devart.Common.Entity
         public abstract void VisitVariable(VariableReferenceExpression expression);
         public abstract void VisitSql(SqlExpression expression);
 
+        // Visits of the nodes that 009's copy of this visitor (ee.cs) holds and this list lacked,
+        // in its order; a node file calls the overload named as here (Visit, VisitSkipTake). Each
+        // has the throwing default, so a visitor overrides only the nodes it handles.
+        public virtual void Visit(BinaryExpression2 expression)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public virtual void VisitCollectionExpression(ArithmeticExpression expression)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public virtual void VisitBindingListExpression(CrossJoinExpression expression)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public virtual void VisitTrimExpression(ElementExpression expression)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public virtual void VisitComparisonExpression(ExceptExpression expression)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public virtual void Visit(FilterExpression expression)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public virtual void VisitSelectExpression(GroupByExpression expression)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public virtual void VisitOrExpression(IntersectExpression expression)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public virtual void VisitInsertExpression(JoinExpression expression)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public virtual void Visit(ParameterReferenceExpression expression)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public virtual void VisitSetOperationExpression(SkipSource expression)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public virtual void VisitSkipTake(SkipTakeExpression expression)
+        {
+            throw new System.NotSupportedException();
+        }
+
         /// <summary>
         /// Does nothing; calling it never throws, whatever the argument.
         /// </summary>
