@@ -157,12 +157,7 @@ namespace Devart.Common
 			if (!IsFillable)
 				throw new InvalidOperationException(ErrorMessages.GetString("DbDataTable_NotFillable"));
 
-			PrepareCommands();
-			DbConnection conn = iSelectCommand.Connection;
-			bool openedHere = conn.State == ConnectionState.Closed;
-			if (openedHere)
-				conn.Open();
-			try
+			RunOnConnection(delegate
 			{
 				recordCount = 0;
 				if (queryRecordCount)
@@ -173,6 +168,23 @@ namespace Devart.Common
 				if (fetchAll)
 					FillRows();
 				active = true;
+			});
+		}
+
+		/// <summary>
+		/// Prepares the commands and runs action on the select command's connection, opening it for
+		/// the action when it is closed.
+		/// </summary>
+		private void RunOnConnection(Action action)
+		{
+			PrepareCommands();
+			DbConnection conn = iSelectCommand.Connection;
+			bool openedHere = conn.State == ConnectionState.Closed;
+			if (openedHere)
+				conn.Open();
+			try
+			{
+				action();
 			}
 			finally
 			{
@@ -324,22 +336,8 @@ namespace Devart.Common
 		{
 			if (iReader == null)
 			{
-				if (!IsFillable)
-					return;
-				PrepareCommands();
-				DbConnection conn = iSelectCommand.Connection;
-				bool openedHere = conn.State == ConnectionState.Closed;
-				if (openedHere)
-					conn.Open();
-				try
-				{
-					ReadQuerySchema();
-				}
-				finally
-				{
-					if (openedHere)
-						conn.Close();
-				}
+				if (IsFillable)
+					RunOnConnection(ReadQuerySchema);
 				return;
 			}
 			DataTable schema = ReadSchemaTable();
