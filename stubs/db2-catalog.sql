@@ -277,7 +277,7 @@ LANGUAGE sql STABLE AS $$
    WHERE r.routinetype = 'F' AND s.definertype = 'U'
      AND upper(p.routineschema) LIKE upper(COALESCE(schema_pattern, '%'))
      AND upper(p.routinename) LIKE upper(COALESCE(function_pattern, '%'))
-     AND COALESCE(p.parmname, '') LIKE COALESCE(parameter_pattern, '%')
+     AND upper(COALESCE(p.parmname, '')) LIKE upper(COALESCE(parameter_pattern, '%'))
      AND (catalog IS NULL OR catalog = current_database())
    ORDER BY 2, 3, 14, 12
 $$;

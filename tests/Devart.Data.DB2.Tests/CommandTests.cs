@@ -38,6 +38,21 @@ namespace Devart.Data.DB2.Tests
     }
 
     [Fact]
+    public void NamedParametersSurviveReparsing()
+    {
+      using (DB2Connection connection = TestDb.Open())
+      {
+        DB2Command command = new DB2Command();
+        command.Connection = connection;
+        command.Parameters.Add("@low", DB2Type.Integer).Value = 2;
+        command.Parameters.Add("@high", DB2Type.Integer).Value = 4;
+        command.CommandText = "SELECT COUNT(*) FROM generate_series(1, 10) g WHERE g >= @low AND g < @high";
+        command.ParameterCheck = true;
+        Assert.Equal(2L, Convert.ToInt64(command.ExecuteScalar()));
+      }
+    }
+
+    [Fact]
     public void StoredProcedureParametersAreDerivedFromServer()
     {
       using (DB2Connection connection = TestDb.Open())

@@ -67,5 +67,20 @@ namespace Devart.Data.DB2.Tests
         Assert.Equal("changed", new DB2Command("SELECT name FROM " + orders + " WHERE id = 2", connection).ExecuteScalar());
       }
     }
+
+    [Fact]
+    public void UpdateWithUpdatingTableButNoSelectGivesTheAdaptersMessage()
+    {
+      using (DB2Connection connection = TestDb.Open())
+      {
+        DB2DataTable data = new DB2DataTable();
+        data.Connection = connection;
+        data.UpdatingTable = TestDb.CreateTable(connection, "id INTEGER PRIMARY KEY");
+        data.Columns.Add("id", typeof(int));
+        data.Rows.Add(1);
+        InvalidOperationException ex = Assert.Throws<InvalidOperationException>(() => data.Update());
+        Assert.Contains("SelectCommand", ex.Message);
+      }
+    }
   }
 }

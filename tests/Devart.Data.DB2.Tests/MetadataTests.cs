@@ -30,6 +30,7 @@ namespace Devart.Data.DB2.Tests
         Assert.NotEmpty(connection.GetSchema("FunctionParameters", new[] { null, schema, function }).Rows);
         Assert.Equal(1, connection.GetSchema("Functions", new[] { null, schema.ToUpperInvariant(), function.ToUpperInvariant() }).Rows.Count);
         Assert.NotEmpty(connection.GetSchema("FunctionParameters", new[] { null, schema.ToUpperInvariant(), function.ToUpperInvariant() }).Rows);
+        Assert.Single(connection.GetSchema("FunctionParameters", new[] { null, schema, function, "A" }).Rows);
         DataRow integer = Assert.Single(connection.GetSchema("DataTypes").Select("TypeName = 'INTEGER'"));
         Assert.Equal("System.Int32", integer["DataType"]);
         Assert.ThrowsAny<ArgumentException>(() => connection.GetSchema("NoSuchCollection"));

@@ -3,8 +3,8 @@
  * schema (columns and key columns), optionally counts the rows, and fetches the rows through the
  * provider's adapter (StartRecord and MaxRecords give the page, FetchAll off leaves the rows for a
  * later Fill). Update writes the changes back through the adapter; commands left unset are built
- * by the provider's command builder from the SELECT. With CachedUpdates off each row change is
- * written at once.
+ * by the provider's command builder from the SELECT, or from UpdatingTable and its fields when that
+ * is set. With CachedUpdates off each row change is written at once.
  */
 using System;
 using System.Collections;

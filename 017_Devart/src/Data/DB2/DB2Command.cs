@@ -459,13 +459,10 @@ namespace Devart.Data.DB2
         for (int i = 0; i < GetParameters().Count; i++)
         {
           DB2Parameter param = GetParameters().GetParameter(i);
-          // Named parameters already present are unbound from this command, and their removal from
-          // the new list is requested.
+          // A named parameter that the new text still holds takes the place of the freshly parsed
+          // one, so its type and value survive reparsing.
           if (param.ParameterName != "?" && newParams.Contains(param.ParameterName))
-          {
-            param.SetBinding(null);
-            newParams.RemoveParameter(param);
-          }
+            newParams.SetParameter(newParams.IndexOf(param.ParameterName), param);
         }
 
         // A positional "?" at index i takes the existing parameter at the same index, so values

@@ -233,7 +233,7 @@ namespace Devart.Data.DB2
 		{
 			// With UpdatingTable set, the command builder (whose handler runs next) reads the
 			// updating table's key fields and fields instead of the SELECT, which may join tables.
-			if (UpdatingTable.Length > 0 && iDataAdapter.SelectCommand == iSelectCommand)
+			if (UpdatingTable.Length > 0 && iSelectCommand != null && iDataAdapter.SelectCommand == iSelectCommand)
 			{
 				string fields = string.Join(", ", (UpdatingKeyFields + ";" + UpdatingFields).Split(new char[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries));
 				DB2Command source = new DB2Command("SELECT " + (fields.Length > 0 ? fields : "*") + " FROM " + UpdatingTable, SelectCommand.Connection);
