@@ -1,8 +1,9 @@
 /*
  * Insert, update and delete through SaveChanges, on the batch update path (the default) and on
- * single commands with batch updates switched off; a batch gathers statements up to BatchSize; the
- * DML options InsertNullBehaviour and EmptyUpdates shape the statements; inserts mapped to a stored
- * procedure call it one by one, or in a batch with BatchStoredProcedures.
+ * single commands with batch updates switched off; a batch gathers statements up to BatchSize and
+ * merges several deletes into one; the DML options InsertNullBehaviour and EmptyUpdates shape the
+ * statements; inserts mapped to a stored procedure call it one by one, or in a batch with
+ * BatchStoredProcedures.
  */
 using System;
 using System.Collections.Generic;
@@ -65,6 +66,26 @@ namespace Devart.Data.DB2.Entity.Tests
       finally
       {
         DB2EntityProviderConfig.Instance.DmlOptions.BatchUpdates.Enabled = true;
+      }
+    }
+
+    [Fact]
+    public void SeveralDeletesWithAConcurrencyTokenDeleteEachRow()
+    {
+      string suffix = TestModel.NewSuffix();
+      using (ObjectContext context = TestModel.CreateContext(suffix))
+      {
+        context.CreateDatabase();
+        ObjectSet<Dept> depts = context.CreateObjectSet<Dept>("Depts");
+        for (int i = 1; i <= 3; i++)
+          depts.AddObject(new Dept { Id = i, Name = "d" + i });
+        context.SaveChanges();
+        // The token (Name) keeps the deletes from an IN list: they are merged into one statement.
+        foreach (Dept dept in depts.ToList())
+          depts.DeleteObject(dept);
+        Assert.Equal(3, context.SaveChanges());
+        Assert.Equal(0, depts.Count());
+        context.DeleteDatabase();
       }
     }
 

@@ -234,7 +234,7 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Merges the buffered deletes into as few statements as possible. When every delete compares
     /// the same key property with a constant of the same type, the key values become one IN list on
-    /// the first command; otherwise the predicates are joined with AND on the first command.
+    /// the first command; otherwise the predicates are joined with OR on the first command.
     /// </summary>
     private void FlushDeletes()
     {
@@ -266,7 +266,7 @@ namespace Devart.Common.Entity
               PropertyExpression property = (PropertyExpression)comparison.GetLeft();
               ArgumentExpression value = (ArgumentExpression)comparison.GetRight();
               // The key property, the primitive kind and the database type must all match; one
-              // mismatch drops the IN list and falls back to joining with AND.
+              // mismatch drops the IN list and falls back to joining with OR.
               if (keyProperty.Identity == property.Identity && firstValue.GetPrimitiveKind() == value.GetPrimitiveKind() && firstValue.GetDatabaseType() == value.GetDatabaseType())
               {
                 keyValues.Add(value);
@@ -327,7 +327,7 @@ namespace Devart.Common.Entity
           comparison = null;
 
         // The fallback for deletes that cannot be merged into an IN list: all predicates are
-        // joined with AND on the first command.
+        // joined with OR on the first command, so that each row matches its own predicate.
         if (comparison == null)
         {
           foreach (BatchCommand command in deleteCommands)

@@ -465,12 +465,12 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// AND of a modification predicate with a batch condition.
+  /// OR of the predicates of merged deletes: each row matches its own predicate.
   /// </summary>
   internal class AndNode : BinaryExpression
   {
     public AndNode(EntityExpression left, EntityExpression right)
-      : base(DbExpressionKind.And, left, right)
+      : base(DbExpressionKind.Or, left, right)
     {
     }
   }
