@@ -55,22 +55,26 @@ namespace Devart.Data.DB2.Entity.Tests
 
     /// <summary>
     /// CREATE TABLE of a model with a generated key and a timestamp with default SQL runs: one
-    /// identity clause, and the timestamp's DEFAULT.
+    /// identity clause, also when the key declares its store type in upper case, and the
+    /// timestamp's DEFAULT.
     /// </summary>
-    [Fact]
-    public void CreateTableOfGeneratedColumnsRuns()
+    [Theory]
+    [InlineData(null)]
+    [InlineData("INTEGER")]
+    public void CreateTableOfGeneratedColumnsRuns(string keyType)
     {
       string table = "m_" + Guid.NewGuid().ToString("N").Substring(0, 10);
       Model model = new Model();
       EntityType course = model.AddEntityType("Course");
       Property id = course.AddProperty("Id", typeof(int));
       id.ValueGenerated = ValueGenerated.OnAdd;
+      id.Relational().ColumnType = keyType;
       Property created = course.AddProperty("Created", typeof(DateTime));
       created.ValueGenerated = ValueGenerated.OnAdd;
       created.Relational().DefaultValueSql = "CURRENT TIMESTAMP";
       course.Relational().TableName = table;
       CreateTableOperation create = new CreateTableOperation { Name = table };
-      create.Columns.Add(new AddColumnOperation { Name = "Id", Table = table, ClrType = typeof(int), IsNullable = false });
+      create.Columns.Add(new AddColumnOperation { Name = "Id", Table = table, ClrType = typeof(int), ColumnType = keyType, IsNullable = false });
       create.Columns.Add(new AddColumnOperation { Name = "Created", Table = table, ClrType = typeof(DateTime), IsNullable = false, DefaultValueSql = "CURRENT TIMESTAMP" });
       create.PrimaryKey = new AddPrimaryKeyOperation { Name = "PK_" + table, Table = table, Columns = new[] { "Id" } };
 

@@ -145,7 +145,7 @@ namespace Devart.Data.DB2.Entity
 			PrimitiveTypeKind primitiveTypeKind = property.PrimitiveTypeKind;
 			// The tokens "sbyte" and "yes no char as boolean" replace the name built by the base
 			// class, so these names reach the switch below.
-			string typeName = base.BuildStoreTypeName(property, isPrimaryKey, providerManifestToken);
+			string typeName = base.BuildStoreTypeName(property, isPrimaryKey, providerManifestToken).ToLowerInvariant();
 			if (!string.IsNullOrEmpty(providerManifestToken))
 			{
 				if (providerManifestToken == "sbyte" || providerManifestToken == "yes no char as boolean")
