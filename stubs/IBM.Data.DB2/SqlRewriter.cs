@@ -14,6 +14,8 @@
 //   CHAR(expression) (the function)          -> db2_char(expression) (db2-catalog.sql)
 //   RENAME TABLE a TO b                      -> ALTER TABLE a RENAME TO b
 //   ALTER TABLE t DROP PRIMARY KEY           -> CALL sysibm.drop_primary_key('t') (db2-catalog.sql)
+//   DROP TABLE t                             -> DROP TABLE t CASCADE (DB2 drops the foreign keys that
+//                                               reference t with it; PostgreSQL also drops views over t)
 //   ... WHERE c AND ROWNUM <= n [ORDER BY k] -> ... WHERE c [ORDER BY k] LIMIT n; other ROWNUM -> row_number() OVER ()
 // LOCATE, YEAR .. SECOND are functions created by db2-catalog.sql.
 using System;
@@ -191,7 +193,8 @@ namespace IBM.Data.DB2
     /// <summary>
     /// "RENAME TABLE a TO b" becomes "ALTER TABLE a RENAME TO b"; "ALTER TABLE t DROP PRIMARY KEY",
     /// as the whole statement, a call of the catalog's procedure that drops the key by the name
-    /// PostgreSQL gave it.
+    /// PostgreSQL gave it; "DROP TABLE t" drops the foreign keys that reference t with it, as DB2
+    /// does.
     /// </summary>
     private static void RenameTableOrDropKey(List<Token> s)
     {
@@ -199,6 +202,14 @@ namespace IBM.Data.DB2
       int table = first < 0 ? -1 : Next(s, first);
       if (table < 0 || !s[table].Is("TABLE"))
         return;
+      if (s[first].Is("DROP"))
+      {
+        int last = Previous(s, s.Count);
+        if (s[last].IsSymbol(';'))
+          last = Previous(s, last);
+        s.Insert(last + 1, new Token(Kind.Text, " CASCADE"));
+        return;
+      }
       if (s[first].Is("RENAME"))
       {
         for (int k = Next(s, table); k >= 0; k = Next(s, k))

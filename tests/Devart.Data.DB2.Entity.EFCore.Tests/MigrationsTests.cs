@@ -123,6 +123,34 @@ namespace Devart.Data.DB2.Entity.Tests
     }
 
     /// <summary>
+    /// EnsureCreated creates the model's tables only while the database holds none of them;
+    /// EnsureDeleted drops them, a referenced table with the foreign key that references it.
+    /// </summary>
+    [Fact]
+    public void EnsureCreatedAndEnsureDeletedFollowTheModelsTables()
+    {
+      string suffix = Guid.NewGuid().ToString("N").Substring(0, 10);
+      Model model = new Model();
+      EntityType parent = model.AddEntityType("Parent");
+      Key parentKey = parent.SetPrimaryKey(new[] { parent.AddProperty("Id", typeof(int)) });
+      parent.Relational().TableName = "p_" + suffix;
+      EntityType child = model.AddEntityType("Child");
+      child.SetPrimaryKey(new[] { child.AddProperty("Id", typeof(int)) });
+      child.AddForeignKey(new[] { child.AddProperty("ParentId", typeof(int)) }, parentKey, parent);
+      child.Relational().TableName = "c_" + suffix;
+
+      using (Db2Context db = new Db2Context())
+      {
+        IRelationalDatabaseCreator creator = new DB2DatabaseCreator(db.Get<RelationalDatabaseCreatorDependencies>().With(model), db.Get<IRawSqlCommandBuilder>(), db.Get<IRelationalTypeMapper>());
+        Assert.True(creator.EnsureCreated());
+        TestDb.Execute(db.Connection, "INSERT INTO p_" + suffix + " VALUES (1)");
+        Assert.False(creator.EnsureCreated());
+        Assert.True(creator.EnsureDeleted());
+        Assert.Equal(0, Convert.ToInt32(new DB2Command("SELECT COUNT(*) FROM SYSCAT.TABLES WHERE TABNAME IN ('p_" + suffix + "', 'c_" + suffix + "')", db.Connection).ExecuteScalar()));
+      }
+    }
+
+    /// <summary>
     /// Alter, drop and rename operations: the column change is one statement per changed part,
     /// keys and indexes are dropped by name, and tables and indexes are renamed with RENAME.
     /// </summary>

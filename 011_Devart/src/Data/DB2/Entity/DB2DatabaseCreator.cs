@@ -83,8 +83,8 @@ namespace Devart.Data.DB2.Entity
         }
 
         /// <summary>
-        /// Despite the name, returns true when the count query finds one or more tables; an empty
-        /// model outside AllSchemaObjects mode skips the query and returns true.
+        /// Returns true when the count query finds no tables; an empty model outside
+        /// AllSchemaObjects mode skips the query and returns true.
         /// </summary>
         internal bool HasNoTables()
         {
@@ -96,7 +96,7 @@ namespace Devart.Data.DB2.Entity
                 return true; // no check of tables from nameless schema
             string sql = this.BuildTableListSql(types, allObjectsFromSchema);
             var res = this.ExecuteScalar2(sql);
-            return Convert.ToInt32(res) > 0;
+            return Convert.ToInt32(res) <= 0;
         }
 
         /// <summary>
