@@ -1,7 +1,20 @@
+using System;
+using System.Collections.Generic;
 using System.Configuration;
+using System.Linq.Expressions;
+using System.Text;
 using Devart.Common.Entity;
 using Devart.Data.DB2.Entity.Configuration;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Metadata.Internal;
+using Microsoft.EntityFrameworkCore.Query.Expressions;
+using Microsoft.EntityFrameworkCore.Query.ExpressionTranslators;
+using Microsoft.EntityFrameworkCore.Query.Sql;
+using Microsoft.EntityFrameworkCore.Storage;
+using Microsoft.EntityFrameworkCore.Update;
 using Xunit;
+using TableExpression = Microsoft.EntityFrameworkCore.Query.Expressions.TableExpression;
 
 namespace Devart.Data.DB2.Entity.Tests
 {
@@ -29,6 +42,79 @@ namespace Devart.Data.DB2.Entity.Tests
       }
       Assert.NotNull(ConfigurationManager.GetSection("Devart.Data.DB2.Entity"));
       Assert.True(config.CodeFirstOptions.UseNonUnicodeStrings);
+    }
+
+    /// <summary>A DB2 for iSeries V5 server, which reads generated keys back by a second statement.</summary>
+    private sealed class ISeriesV5Options : ProviderOptions2
+    {
+      public ProviderVersionBase a() => new Db2ISeriesVersionManifest(new Version(5, 4));
+      public void Initialize(IDbContextOptions options) { }
+      public void Validate(IDbContextOptions options) { }
+    }
+
+    /// <summary>
+    /// Query, formatting and workaround settings each reach the SQL on their own:
+    /// CaseInsensitiveLike folds the case of LIKE and CaseInsensitiveComparison that of string
+    /// equality, DisableQuoting quotes names only where DB2 needs it, IgnoreDboSchemaName leaves
+    /// the dbo schema off, and MultilineStatements breaks the line between two statements.
+    /// </summary>
+    [Fact]
+    public void SettingsReachTheGeneratedSql()
+    {
+      DB2EntityProviderConfig config = DB2EntityProviderConfig.Instance;
+      using (Db2Context db = new Db2Context())
+      {
+        EntityType item = new Model().AddEntityType("Item");
+        Property id = item.AddProperty("Id", typeof(int));
+        Property nameProperty = item.AddProperty("Name", typeof(string));
+        Func<string> query = () =>
+        {
+          SelectExpression select = db.Get<ISelectExpressionFactory>().Create(null);
+          TableExpression t = new TableExpression("ITEMS", "dbo", "t", null);
+          select.AddTable(t);
+          ColumnExpression name = new ColumnExpression("Name", nameProperty, t);
+          select.AddToProjection(new ColumnExpression("Id", id, t));
+          Expression startsWith = db.Get<ICompositeMethodCallTranslator>().Translate(Expression.Call(name, typeof(string).GetMethod("StartsWith", new[] { typeof(string) }), Expression.Constant("ap")), item.Model);
+          select.AddToPredicate(Expression.AndAlso(startsWith, Expression.Equal(name, Expression.Constant("apple"))));
+          return db.Get<IQuerySqlGeneratorFactory>().CreateDefault(select).GenerateSql(new Dictionary<string, object>()).CommandText;
+        };
+        try
+        {
+          config.QueryOptions.CaseInsensitiveLike = true;
+          Assert.Contains("WHERE (UPPER(\"t\".\"Name\") LIKE UPPER('ap%')) AND (\"t\".\"Name\" = 'apple')", query());
+          config.QueryOptions.CaseInsensitiveLike = false;
+          config.QueryOptions.CaseInsensitiveComparison = true;
+          Assert.Contains("WHERE (\"t\".\"Name\" LIKE 'ap%') AND ((UPPER(\"t\".\"Name\")) = (UPPER('apple')))", query());
+          config.QueryOptions.CaseInsensitiveComparison = false;
+          config.Workarounds.DisableQuoting = true;
+          Assert.Contains("SELECT t.Id\nFROM dbo.ITEMS t", query().Replace("\r", ""));
+          config.Workarounds.IgnoreDboSchemaName = true;
+          Assert.Contains("FROM ITEMS t", query());
+        }
+        finally
+        {
+          config.QueryOptions.CaseInsensitiveLike = config.QueryOptions.CaseInsensitiveComparison = false;
+          config.Workarounds.DisableQuoting = config.Workarounds.IgnoreDboSchemaName = false;
+        }
+
+        ColumnModification generatedId = new ColumnModification(id, "Id", () => "p0", null, null, true, false, true, false, false);
+        ColumnModification written = new ColumnModification(nameProperty, "Name", () => "p1", "x", null, false, true, false, false, false);
+        Db2UpdateSqlGenerator generator = new Db2UpdateSqlGenerator(db.Get<UpdateSqlGeneratorDependencies>(), new DB2TypeMapper(db.Get<RelationalTypeMapperDependencies>(), new ISeriesV5Options()));
+        ModificationCommand insert = new ModificationCommand("T", null, EntityState.Added, new[] { generatedId, written });
+        StringBuilder sql = new StringBuilder();
+        generator.AppendInsertOperation(sql, insert, 0);
+        Assert.Contains(";" + Environment.NewLine + "SELECT", sql.ToString());
+        try
+        {
+          config.SqlFormatting.MultilineStatements = false;
+          generator.AppendInsertOperation(sql.Clear(), insert, 0);
+          Assert.Contains(";SELECT \"Id\" FROM T WHERE \"Id\" = IDENTITY_VAL_LOCAL()", sql.ToString());
+        }
+        finally
+        {
+          config.SqlFormatting.MultilineStatements = true;
+        }
+      }
     }
   }
 }

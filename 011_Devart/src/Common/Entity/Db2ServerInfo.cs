@@ -1,6 +1,6 @@
 /*
  * Fixed names of the provider: the DB2 system schema, the migrations history table under its
- * EF Core name and under the name DB2 accepts unquoted, the nameless default schema, the
+ * EF Core name and under the name DB2 accepts unquoted, the dbo schema, the
  * prefixes of generated key, index and foreign key names, and what the server allows.
  */
 using System;
@@ -27,9 +27,9 @@ namespace Devart.Common.Entity
     internal const string i = DefaultTableName;
 
     /// <summary>
-    /// The default schema is the nameless one: objects in it are written unqualified.
+    /// The schema that IgnoreDboSchemaName (ProviderOptions.UseDefaultSchemaName) leaves off names.
     /// </summary>
-    internal static readonly string DefaultSchema = ObjectFilter.le;
+    internal static readonly string DefaultSchema = "dbo";
     internal static readonly string DefaultSchemaName = DefaultSchema;
     internal static readonly string mr = DefaultSchema;
 

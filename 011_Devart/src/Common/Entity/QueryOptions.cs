@@ -145,8 +145,18 @@ namespace Devart.Common.Entity
     public bool InlineParameters { get; set; }
 
     /// <summary>
-    /// The short names the SQL rewriter reads: a() RemoveLikeEscape, b() case-insensitive LIKE,
-    /// c() case-insensitive equality (both when CaseSensitive is false), e() InlineParameters.
+    /// LIKE compares its operands case-insensitively.
+    /// </summary>
+    public bool CaseInsensitiveLike { get; set; }
+
+    /// <summary>
+    /// String equality compares its operands case-insensitively.
+    /// </summary>
+    public bool CaseInsensitiveComparison { get; set; }
+
+    /// <summary>
+    /// The short names the SQL rewriter reads: a() RemoveLikeEscape, b() CaseInsensitiveLike,
+    /// c() CaseInsensitiveComparison, e() InlineParameters.
     /// </summary>
     internal bool a()
     {
@@ -155,12 +165,12 @@ namespace Devart.Common.Entity
 
     internal bool b()
     {
-      return this.GetCaseSensitive() == false;
+      return this.CaseInsensitiveLike;
     }
 
     internal bool c()
     {
-      return this.GetCaseSensitive() == false;
+      return this.CaseInsensitiveComparison;
     }
 
     internal bool e()

@@ -229,13 +229,13 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
-    /// The short names the SQL generators read: a() whether statements are laid out on lines,
-    /// f() the argument comma, g() "=", i() ">", m() "+", n() "-", o() "*", p() "/", q() the
-    /// string concatenation operator.
+    /// The short names the SQL generators read: a() whether statements are laid out on lines
+    /// (UseParentheses), f() the argument comma, g() "=", i() ">", m() "+", n() "-", o() "*",
+    /// p() "/", q() the string concatenation operator.
     /// </summary>
     internal bool a()
     {
-      return this.GetPrettyPrint();
+      return this.GetUseParentheses();
     }
 
     internal string f()

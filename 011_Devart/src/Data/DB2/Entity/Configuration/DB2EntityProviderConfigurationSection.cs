@@ -91,10 +91,6 @@ namespace Devart.Data.DB2.Entity.Configuration
         config.ExtraSpaces = this.ExtraSpaces;
       if (this.IsGiven("MultilineStatements"))
         config.MultilineStatements = this.MultilineStatements;
-      if (this.IsGiven("Indenting"))
-        config.Indenting = this.Indenting;
-      if (this.IsGiven("ColumnListStacking"))
-        config.ColumnListStacking = this.ColumnListStacking;
     }
 
     [ConfigurationProperty("ExtraSpaces")]
@@ -110,20 +106,6 @@ namespace Devart.Data.DB2.Entity.Configuration
       get { return (bool)base["MultilineStatements"]; }
       set { base["MultilineStatements"] = value; }
     }
-
-    [ConfigurationProperty("Indenting")]
-    public bool Indenting
-    {
-      get { return (bool)base["Indenting"]; }
-      set { base["Indenting"] = value; }
-    }
-
-    [ConfigurationProperty("ColumnListStacking")]
-    public bool ColumnListStacking
-    {
-      get { return (bool)base["ColumnListStacking"]; }
-      set { base["ColumnListStacking"] = value; }
-    }
   }
 
   [EditorBrowsable(EditorBrowsableState.Never)]
@@ -138,8 +120,6 @@ namespace Devart.Data.DB2.Entity.Configuration
         config.CaseInsensitiveLike = this.CaseInsensitiveLike;
       if (this.IsGiven("CaseInsensitiveComparison"))
         config.CaseInsensitiveComparison = this.CaseInsensitiveComparison;
-      if (this.IsGiven("UseCSharpNullComparisonBehavior"))
-        config.UseCSharpNullComparisonBehavior = this.UseCSharpNullComparisonBehavior;
       if (this.IsGiven("ParametersAsLiterals"))
         config.ParametersAsLiterals = this.ParametersAsLiterals;
     }
@@ -165,13 +145,6 @@ namespace Devart.Data.DB2.Entity.Configuration
       set { base["CaseInsensitiveComparison"] = value; }
     }
 
-    [ConfigurationProperty("UseCSharpNullComparisonBehavior")]
-    public bool UseCSharpNullComparisonBehavior
-    {
-      get { return (bool)base["UseCSharpNullComparisonBehavior"]; }
-      set { base["UseCSharpNullComparisonBehavior"] = value; }
-    }
-
     [ConfigurationProperty("ParametersAsLiterals")]
     public bool ParametersAsLiterals
     {
@@ -183,47 +156,6 @@ namespace Devart.Data.DB2.Entity.Configuration
   [EditorBrowsable(EditorBrowsableState.Never)]
   public class DB2EntityProviderDmlConfigurationElement : DB2EntityProviderConfigurationElement
   {
-    protected override void PostDeserialize()
-    {
-      DB2EntityProviderDmlConfig config = DB2EntityProviderConfig.Instance.DmlOptions;
-      if (this.IsGiven("ParametersAsLiterals"))
-        config.ParametersAsLiterals = this.ParametersAsLiterals;
-      if (this.IsGiven("InsertNullBehaviour"))
-        config.InsertNullBehaviour = this.InsertNullBehaviour;
-      if (this.IsGiven("ReuseParameters"))
-        config.ReuseParameters = this.ReuseParameters;
-      if (this.IsGiven("EmptyUpdates"))
-        config.EmptyUpdates = this.EmptyUpdates;
-    }
-
-    [ConfigurationProperty("ParametersAsLiterals")]
-    public bool ParametersAsLiterals
-    {
-      get { return (bool)base["ParametersAsLiterals"]; }
-      set { base["ParametersAsLiterals"] = value; }
-    }
-
-    [ConfigurationProperty("InsertNullBehaviour")]
-    public InsertNullBehaviour InsertNullBehaviour
-    {
-      get { return (InsertNullBehaviour)base["InsertNullBehaviour"]; }
-      set { base["InsertNullBehaviour"] = value; }
-    }
-
-    [ConfigurationProperty("ReuseParameters")]
-    public bool ReuseParameters
-    {
-      get { return (bool)base["ReuseParameters"]; }
-      set { base["ReuseParameters"] = value; }
-    }
-
-    [ConfigurationProperty("EmptyUpdates")]
-    public bool EmptyUpdates
-    {
-      get { return (bool)base["EmptyUpdates"]; }
-      set { base["EmptyUpdates"] = value; }
-    }
-
     [ConfigurationProperty("BatchUpdates")]
     public DB2EntityProviderBatchUpdateConfigurationElement BatchUpdates
     {
@@ -242,12 +174,8 @@ namespace Devart.Data.DB2.Entity.Configuration
         config.Enabled = this.Enabled;
       if (this.IsGiven("BatchSize"))
         config.BatchSize = this.BatchSize;
-      if (this.IsGiven("AsynchronousBatch"))
-        config.AsynchronousBatch = this.AsynchronousBatch;
       if (this.IsGiven("ConcurrencyCheck"))
         config.ConcurrencyCheck = this.ConcurrencyCheck;
-      if (this.IsGiven("BatchStoredProcedures"))
-        config.BatchStoredProcedures = this.BatchStoredProcedures;
     }
 
     [ConfigurationProperty("Enabled")]
@@ -264,25 +192,11 @@ namespace Devart.Data.DB2.Entity.Configuration
       set { base["BatchSize"] = value; }
     }
 
-    [ConfigurationProperty("AsynchronousBatch")]
-    public bool AsynchronousBatch
-    {
-      get { return (bool)base["AsynchronousBatch"]; }
-      set { base["AsynchronousBatch"] = value; }
-    }
-
     [ConfigurationProperty("ConcurrencyCheck")]
     public bool ConcurrencyCheck
     {
       get { return (bool)base["ConcurrencyCheck"]; }
       set { base["ConcurrencyCheck"] = value; }
-    }
-
-    [ConfigurationProperty("BatchStoredProcedures")]
-    public bool BatchStoredProcedures
-    {
-      get { return (bool)base["BatchStoredProcedures"]; }
-      set { base["BatchStoredProcedures"] = value; }
     }
   }
 
@@ -370,8 +284,6 @@ namespace Devart.Data.DB2.Entity.Configuration
         config.IgnoreDboSchemaName = this.IgnoreDboSchemaName;
       if (this.IsGiven("DisableQuoting"))
         config.DisableQuoting = this.DisableQuoting;
-      if (this.IsGiven("UseInvariantProviderManifestToken"))
-        config.UseInvariantProviderManifestToken = this.UseInvariantProviderManifestToken;
     }
 
     [ConfigurationProperty("IgnoreSchemaName")]
@@ -393,13 +305,6 @@ namespace Devart.Data.DB2.Entity.Configuration
     {
       get { return (bool)base["DisableQuoting"]; }
       set { base["DisableQuoting"] = value; }
-    }
-
-    [ConfigurationProperty("UseInvariantProviderManifestToken")]
-    public bool UseInvariantProviderManifestToken
-    {
-      get { return (bool)base["UseInvariantProviderManifestToken"]; }
-      set { base["UseInvariantProviderManifestToken"] = value; }
     }
   }
 

@@ -3,15 +3,11 @@ namespace Devart.Data.DB2.Entity.Configuration
   using global::Devart.Common.Entity;
 
   /// <summary>
-  /// SQL formatting settings; ExtraSpaces is the operator spacing of the shared SQL format, so it
-  /// acts process-wide.
+  /// SQL formatting settings; ExtraSpaces is the operator spacing and MultilineStatements the line
+  /// breaks between statements of the shared SQL format, so they act process-wide.
   /// </summary>
   public class DB2EntityProviderSqlFormattingConfig : DbEntityProviderConfig
   {
-    private bool multilineStatements;
-    private bool indenting;
-    private bool columnListStacking;
-
     internal DB2EntityProviderSqlFormattingConfig()
     {
     }
@@ -24,20 +20,8 @@ namespace Devart.Data.DB2.Entity.Configuration
 
     public bool MultilineStatements
     {
-      get { return this.multilineStatements; }
-      set { this.multilineStatements = value; }
-    }
-
-    public bool Indenting
-    {
-      get { return this.indenting; }
-      set { this.indenting = value; }
-    }
-
-    public bool ColumnListStacking
-    {
-      get { return this.columnListStacking; }
-      set { this.columnListStacking = value; }
+      get { return ProviderRegistry.GetSqlGenerator().GetUseParentheses(); }
+      set { ProviderRegistry.GetSqlGenerator().SetUseParentheses(value); }
     }
 
     /// <summary>
@@ -45,12 +29,12 @@ namespace Devart.Data.DB2.Entity.Configuration
     /// </summary>
     public void Enable()
     {
-      this.ExtraSpaces = this.MultilineStatements = this.Indenting = this.ColumnListStacking = true;
+      this.ExtraSpaces = this.MultilineStatements = true;
     }
 
     public void Disable()
     {
-      this.ExtraSpaces = this.MultilineStatements = this.Indenting = this.ColumnListStacking = false;
+      this.ExtraSpaces = this.MultilineStatements = false;
     }
   }
 }

@@ -3,15 +3,11 @@ namespace Devart.Data.DB2.Entity.Configuration
   using global::Devart.Common.Entity;
 
   /// <summary>
-  /// Workarounds; IgnoreSchemaName is the shared mapping option that the DDL and SQL writers read,
-  /// so it acts process-wide.
+  /// Workarounds; they are the shared mapping options that the DDL and SQL writers read, so they
+  /// act process-wide.
   /// </summary>
   public class DB2EntityProviderWorkaroundConfig : DbEntityProviderConfig
   {
-    private bool ignoreDboSchemaName;
-    private bool disableQuoting;
-    private bool useInvariantProviderManifestToken;
-
     internal DB2EntityProviderWorkaroundConfig()
     {
     }
@@ -24,20 +20,17 @@ namespace Devart.Data.DB2.Entity.Configuration
 
     public bool IgnoreDboSchemaName
     {
-      get { return this.ignoreDboSchemaName; }
-      set { this.ignoreDboSchemaName = value; }
+      get { return ProviderRegistry.GetMappingSource().UseDefaultSchemaName; }
+      set { ProviderRegistry.GetMappingSource().UseDefaultSchemaName = value; }
     }
 
+    /// <summary>
+    /// Identifiers are quoted only where DB2 needs it (the mapping option QuoteIdentifiers).
+    /// </summary>
     public bool DisableQuoting
     {
-      get { return this.disableQuoting; }
-      set { this.disableQuoting = value; }
-    }
-
-    public bool UseInvariantProviderManifestToken
-    {
-      get { return this.useInvariantProviderManifestToken; }
-      set { this.useInvariantProviderManifestToken = value; }
+      get { return ProviderRegistry.GetMappingSource().QuoteIdentifiers; }
+      set { ProviderRegistry.GetMappingSource().QuoteIdentifiers = value; }
     }
   }
 }

@@ -1202,9 +1202,10 @@ namespace System.Data.Common.CommandTrees
         return result;
       if (this.TryUnwrapConditionalSelect(binary, ref result))
         return result;
-      // This runs last, after the null, boolean and conditional rewrites have all returned without
-      // a match.
+      // These run last, after the null, boolean and conditional rewrites have all returned without
+      // a match: enums compared as strings, then the case folding of string equality.
       binary = this.RewriteEnumAsStringComparison(binary);
+      this.TryRewriteStringEqualityToLower(ref binary, ref result);
       return (Expression) binary;
     }
 
