@@ -55,22 +55,26 @@ namespace Devart.Data.DB2.Entity.Tests
 
     /// <summary>
     /// CREATE TABLE of a model with a generated key and a timestamp with default SQL runs: one
-    /// identity clause, and the timestamp's DEFAULT.
+    /// identity clause, also when the key declares its store type in upper case, and the
+    /// timestamp's DEFAULT.
     /// </summary>
-    [Fact]
-    public void CreateTableOfGeneratedColumnsRuns()
+    [Theory]
+    [InlineData(null)]
+    [InlineData("INTEGER")]
+    public void CreateTableOfGeneratedColumnsRuns(string keyType)
     {
       string table = "m_" + Guid.NewGuid().ToString("N").Substring(0, 10);
       Model model = new Model();
       EntityType course = model.AddEntityType("Course");
       Property id = course.AddProperty("Id", typeof(int));
       id.ValueGenerated = ValueGenerated.OnAdd;
+      id.Relational().ColumnType = keyType;
       Property created = course.AddProperty("Created", typeof(DateTime));
       created.ValueGenerated = ValueGenerated.OnAdd;
       created.Relational().DefaultValueSql = "CURRENT TIMESTAMP";
       course.Relational().TableName = table;
       CreateTableOperation create = new CreateTableOperation { Name = table };
-      create.Columns.Add(new AddColumnOperation { Name = "Id", Table = table, ClrType = typeof(int), IsNullable = false });
+      create.Columns.Add(new AddColumnOperation { Name = "Id", Table = table, ClrType = typeof(int), ColumnType = keyType, IsNullable = false });
       create.Columns.Add(new AddColumnOperation { Name = "Created", Table = table, ClrType = typeof(DateTime), IsNullable = false, DefaultValueSql = "CURRENT TIMESTAMP" });
       create.PrimaryKey = new AddPrimaryKeyOperation { Name = "PK_" + table, Table = table, Columns = new[] { "Id" } };
 
@@ -115,6 +119,34 @@ namespace Devart.Data.DB2.Entity.Tests
         IRelationalDatabaseCreator creator = db.Get<IRelationalDatabaseCreator>();
         Assert.True(creator.Exists());
         Assert.NotNull(creator.GenerateCreateScript());
+      }
+    }
+
+    /// <summary>
+    /// EnsureCreated creates the model's tables only while the database holds none of them;
+    /// EnsureDeleted drops them, a referenced table with the foreign key that references it.
+    /// </summary>
+    [Fact]
+    public void EnsureCreatedAndEnsureDeletedFollowTheModelsTables()
+    {
+      string suffix = Guid.NewGuid().ToString("N").Substring(0, 10);
+      Model model = new Model();
+      EntityType parent = model.AddEntityType("Parent");
+      Key parentKey = parent.SetPrimaryKey(new[] { parent.AddProperty("Id", typeof(int)) });
+      parent.Relational().TableName = "p_" + suffix;
+      EntityType child = model.AddEntityType("Child");
+      child.SetPrimaryKey(new[] { child.AddProperty("Id", typeof(int)) });
+      child.AddForeignKey(new[] { child.AddProperty("ParentId", typeof(int)) }, parentKey, parent);
+      child.Relational().TableName = "c_" + suffix;
+
+      using (Db2Context db = new Db2Context())
+      {
+        IRelationalDatabaseCreator creator = new DB2DatabaseCreator(db.Get<RelationalDatabaseCreatorDependencies>().With(model), db.Get<IRawSqlCommandBuilder>(), db.Get<IRelationalTypeMapper>());
+        Assert.True(creator.EnsureCreated());
+        TestDb.Execute(db.Connection, "INSERT INTO p_" + suffix + " VALUES (1)");
+        Assert.False(creator.EnsureCreated());
+        Assert.True(creator.EnsureDeleted());
+        Assert.Equal(0, Convert.ToInt32(new DB2Command("SELECT COUNT(*) FROM SYSCAT.TABLES WHERE TABNAME IN ('p_" + suffix + "', 'c_" + suffix + "')", db.Connection).ExecuteScalar()));
       }
     }
 
