@@ -54,9 +54,11 @@ namespace IBM.Data.DB2
           return DB2Type.Char;
         case "character varying": case "varchar": case "text": case "name": case "citext":
           return DB2Type.VarChar;
-        case "json": case "jsonb":
+        case "json": case "jsonb": case "clob":
           return DB2Type.Clob;
-        case "bytea":
+        case "dbclob":
+          return DB2Type.DbClob;
+        case "bytea": case "blob":
           return DB2Type.Blob;
         case "xml":
           return DB2Type.Xml;

@@ -45,5 +45,27 @@ namespace Devart.SSIS.DB2.Tests
             Assert.True(rows.IsNull(3));
             Assert.Equal(3.25m, rows[2]);
         }
+
+        [Fact]
+        public void ReadsLargeObjectColumns()
+        {
+            SsisHost.Execute("DROP TABLE IF EXISTS ssis_src_lobs");
+            SsisHost.Execute("CREATE TABLE ssis_src_lobs (label CLOB(1M), note DBCLOB(1M), picture BLOB(1M))");
+            SsisHost.Execute("INSERT INTO ssis_src_lobs VALUES ('label text', 'note text', CAST('AB' AS BLOB))");
+
+            Connections connections = new Connections();
+            ConnectionManager manager = SsisHost.CreateConnectionManager(connections);
+            IDTSBufferManager100 bufferManager = new IDTSBufferManager100();
+            DB2Source source = new DB2Source();
+            IDTSComponentMetaData100 metaData = SsisHost.Create(source, "Source", manager, bufferManager);
+            metaData.CustomPropertyCollection[SourceComponentBase.SqlCommandProperty].Value = "SELECT label, note, picture FROM ssis_src_lobs";
+
+            PipelineBuffer rows = SsisHost.RunSource(source, bufferManager).AsInput(true);
+
+            IDTSOutputColumnCollection100 columns = metaData.OutputCollection[0].OutputColumnCollection;
+            Assert.Equal(new[] { DataType.DT_NTEXT, DataType.DT_NTEXT, DataType.DT_IMAGE }, new[] { columns["label"].DataType, columns["note"].DataType, columns["picture"].DataType });
+            Assert.True(rows.NextRow());
+            Assert.Equal(new object[] { "label text", "note text", new byte[] { 65, 66 } }, new[] { rows[0], rows[1], rows[2] });
+        }
     }
 }
