@@ -2,7 +2,8 @@
 // Bulk copy: the rows of a DataRow array or a reader are inserted into DestinationTableName by a
 // prepared, parameterized INSERT, inside the connection's transaction when one is running. Column
 // mappings pair source columns with destination columns; without mappings the source columns go
-// to the destination columns of the same position.
+// to the destination columns of the same position. Identity columns are written only with
+// KeepIdentity. An error of a row's insert carries the row's 1-based number (DB2Error.RowNumber).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -164,24 +165,33 @@ namespace IBM.Data.DB2
       connection.CheckOpen();
       NpgsqlConnection cn = connection.Inner;
       NpgsqlTransaction own = null;
+      // The 1-based number of the row being written, which an error reports; 0 outside the rows.
+      int rowNumber = 0;
       try
       {
-        // Destination columns and their types, from an empty result of the table.
+        // Destination columns, their types and their identity columns (known with KeyInfo), from an
+        // empty result of the table.
         List<string> destNames = new List<string>();
         List<DB2Type> destTypes = new List<DB2Type>();
+        List<string> identities = new List<string>();
         using (NpgsqlCommand probe = new NpgsqlCommand("SELECT * FROM " + DestinationTableName + " LIMIT 0", cn))
-        using (NpgsqlDataReader r = probe.ExecuteReader())
+        using (NpgsqlDataReader r = probe.ExecuteReader(CommandBehavior.KeyInfo))
         {
           for (int i = 0; i < r.FieldCount; i++)
           {
             destNames.Add(r.GetName(i));
             destTypes.Add(TypeMap.FromPgName(r.GetDataTypeName(i)));
           }
+          foreach (Npgsql.Schema.NpgsqlDbColumn c in r.GetColumnSchema())
+            if ((c.IsAutoIncrement ?? false) || (c.IsIdentity ?? false))
+              identities.Add(c.ColumnName);
         }
 
         List<int> sources = new List<int>();
         List<string> targets = new List<string>();
         List<DB2Type> types = new List<DB2Type>();
+        // Without KeepIdentity the identity columns are left out, for the table to generate.
+        bool keepIdentity = (options & DB2BulkCopyOptions.KeepIdentity) != 0;
         if (columnMappings.Count > 0)
         {
           foreach (DB2BulkCopyColumnMapping m in columnMappings)
@@ -190,6 +200,8 @@ namespace IBM.Data.DB2
             if (src < 0 || src >= sourceCount)
               throw new InvalidOperationException("The source column " + m.SourceColumn + " does not exist.");
             string dest = string.IsNullOrEmpty(m.DestinationColumn) ? destNames[Math.Min(src, destNames.Count - 1)] : m.DestinationColumn;
+            if (!keepIdentity && Find(dest, identities) >= 0)
+              continue;
             sources.Add(src);
             targets.Add(dest);
             types.Add(TypeOf(dest, destNames, destTypes));
@@ -199,6 +211,8 @@ namespace IBM.Data.DB2
         {
           for (int i = 0; i < Math.Min(sourceCount, destNames.Count); i++)
           {
+            if (!keepIdentity && identities.Contains(destNames[i]))
+              continue;
             sources.Add(i);
             targets.Add(destNames[i]);
             types.Add(destTypes[i]);
@@ -209,7 +223,7 @@ namespace IBM.Data.DB2
         for (int i = 0; i < targets.Count; i++)
           sql.Append(i > 0 ? ", " : "").Append(QuoteName(targets[i]));
         sql.Append(')');
-        if ((options & DB2BulkCopyOptions.KeepIdentity) != 0)
+        if (keepIdentity)
           sql.Append(" OVERRIDING SYSTEM VALUE");
         sql.Append(" VALUES (");
         for (int i = 0; i < targets.Count; i++)
@@ -245,6 +259,7 @@ namespace IBM.Data.DB2
           bool prepared = false;
           rows(value =>
           {
+            rowNumber++;
             for (int i = 0; i < sources.Count; i++)
             {
               object v = TypeMap.Unwrap(value(sources[i]));
@@ -257,6 +272,7 @@ namespace IBM.Data.DB2
             }
             insert.ExecuteNonQuery();
           });
+          rowNumber = 0;
         }
         if (own != null)
           own.Commit();
@@ -266,6 +282,8 @@ namespace IBM.Data.DB2
         if (own != null)
           own.Rollback();
         Exception c = DB2Exception.From(e);
+        if (rowNumber > 0 && c is DB2Exception)
+          ((DB2Exception)c).Errors[0].RowNumber = rowNumber;
         if (c == e)
           throw;
         throw c;
@@ -274,14 +292,24 @@ namespace IBM.Data.DB2
 
     private static DB2Type TypeOf(string dest, List<string> names, List<DB2Type> types)
     {
+      int i = Find(dest, names);
+      return i >= 0 ? types[i] : DB2Type.Invalid;
+    }
+
+    /// <summary>
+    /// The index of a destination column (quoted or plain) among the table's column names; -1 if
+    /// none.
+    /// </summary>
+    private static int Find(string dest, List<string> names)
+    {
       string plain = dest.StartsWith("\"", StringComparison.Ordinal) ? dest.Trim('"').Replace("\"\"", "\"") : dest;
       for (int i = 0; i < names.Count; i++)
         if (names[i] == plain)
-          return types[i];
+          return i;
       for (int i = 0; i < names.Count; i++)
         if (string.Equals(names[i], plain, StringComparison.OrdinalIgnoreCase))
-          return types[i];
-      return DB2Type.Invalid;
+          return i;
+      return -1;
     }
 
     /// <summary>

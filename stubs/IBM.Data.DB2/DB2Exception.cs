@@ -24,7 +24,7 @@ namespace IBM.Data.DB2
     public string SQLState { get; private set; }
     public int NativeError { get; private set; }
     public string Source { get; private set; }
-    public int RowNumber { get; private set; }
+    public int RowNumber { get; internal set; }
 
     public override string ToString()
     {
