@@ -5,7 +5,8 @@
  * maps the columns by name and calls the phases in order, as the data flow engine does.
  *
  *   SsisPackage.exe [sourceTable destinationTable]   moves the rows (default: two demo tables)
- *   SsisPackage.exe --editor [sourceTable]           opens the DB2 Source editor (needs a display)
+ *   SsisPackage.exe --editor [sourceTable]           opens the DB2 connection manager's editor, then
+ *                                                    the DB2 Source editor (needs a display)
  *
  * The connection setting comes from DB2_CONNECTION_STRING (see README). DB2Connection.Open()
  * checks for a licence first and, with none, refuses; the package's connection manager shows that
@@ -56,7 +57,13 @@ namespace SsisPackage
 
       if (editor)
       {
-        // As the designer does: the type named by the component's UITypeName edits its metadata.
+        // As the designer does: the type named by the connection manager's UITypeName edits the
+        // manager in the provider's connect form. Its Connect opens the connection through Open(),
+        // which refuses without a licence; Cancel then keeps the manager as it was.
+        DB2ConnectionManagerUI managerUI = new DB2ConnectionManagerUI();
+        managerUI.Initialize(manager, null);
+        Console.WriteLine(managerUI.Edit(null, connections, null) ? "Connection: " + manager.ConnectionString : "Connection manager editor cancelled.");
+        // And the type named by the component's UITypeName edits its metadata.
         DB2SourceComponentUI ui = new DB2SourceComponentUI();
         ui.Initialize(sourceMeta, null);
         bool accepted = ui.Edit(null, new Variables(), connections);

@@ -1,8 +1,10 @@
 using System;
+using System.Data;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using Devart.Data.DB2;
 using Devart.SSIS.Common.Design;
 using Devart.SSIS.DB2.Design;
 using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
@@ -58,6 +60,84 @@ namespace Devart.SSIS.DB2.Tests
                     Assert.Equal("SELECT * FROM \"ssis_ed_table\"", editor.CommandText);
                     editor.Close();
                 }
+            }
+            finally
+            {
+                if (xvfb != null)
+                {
+                    xvfb.Kill();
+                    Environment.SetEnvironmentVariable("DISPLAY", null);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A manager whose connections open behind the licence check, as the connect form opens them.
+        /// </summary>
+        private class BehindLicenceManager : DB2ConnectionManager
+        {
+            protected override IDbConnection InitializeConnection()
+            {
+                return new BehindLicenceConnection { ConnectionString = ((DB2Connection)base.InitializeConnection()).ConnectionString };
+            }
+        }
+
+        private class BehindLicenceConnection : DB2Connection
+        {
+            public override void OpenConnection()
+            {
+                SsisHost.OpenBehindLicence(this);
+            }
+        }
+
+        /// <summary>
+        /// Calls edit, which shows the connect form, and there types the user and clicks the button;
+        /// any other window (an error box) or the form still open after that is closed.
+        /// </summary>
+        private static bool EditInConnectForm(Func<bool> edit, string user, string button)
+        {
+            bool clicked = false;
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 })
+            {
+                timer.Tick += delegate
+                {
+                    Form form = Application.OpenForms.Cast<Form>().LastOrDefault();
+                    if (form != null && clicked)
+                        form.Close();
+                    else if (form != null && form.Name == "ConnectForm")
+                    {
+                        clicked = true;
+                        form.Controls.Find("edUserId", true)[0].Text = user;
+                        ((Button)form.Controls.Find(button, true)[0]).PerformClick();
+                    }
+                };
+                timer.Start();
+                return edit();
+            }
+        }
+
+        [Fact]
+        public void ConnectionManagerUISetsTheManagersConnectionThroughTheConnectForm()
+        {
+            Process xvfb = StartDisplay();
+            try
+            {
+                DB2ConnectionStringBuilder settings = new DB2ConnectionStringBuilder(SsisHost.ConnectionString);
+                ConnectionManager manager = new ConnectionManager("{DB2-2}", "DB2 Connection",
+                    new BehindLicenceManager { ConnectionString = SsisHost.ConnectionString.Replace("UID=postgres", "UID=nobody") });
+                DB2ConnectionManagerUI ui = new DB2ConnectionManagerUI();
+                ui.Initialize(manager, null);
+
+                // Connect writes the form's settings into the manager, password included.
+                Assert.True(EditInConnectForm(() => ui.New(null, new Connections(), null), settings.UserID, "btConnect"));
+                DB2ConnectionManager edited = (DB2ConnectionManager)manager.InnerObject;
+                Assert.Equal(settings.UserID, edited.User);
+                Assert.Equal(settings.Server, edited.Server);
+                Assert.Equal(DTSExecResult.Success, edited.Validate(null));
+
+                // Cancel leaves it as it was.
+                Assert.False(EditInConnectForm(() => ui.Edit(null, new Connections(), null), "other", "btCancel"));
+                Assert.Equal(settings.UserID, edited.User);
             }
             finally
             {
