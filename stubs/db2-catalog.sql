@@ -58,9 +58,14 @@ CREATE OR REPLACE VIEW syscat.schemata AS
          pg_catalog.obj_description(n.oid, 'pg_namespace')::varchar AS remarks
     FROM pg_catalog.pg_namespace n;
 
-CREATE OR REPLACE VIEW syscat.tables AS
-  SELECT n.nspname::varchar AS tabschema,
-         c.relname::varchar AS tabname,
+-- DB2 stores unquoted names in upper case, PostgreSQL in lower case: the table catalog reports the
+-- names as PostgreSQL stores them, as citext (in pg_catalog, so its comparison is found whatever
+-- the search path), so that a table is found by its DB2 name whatever its case.
+CREATE EXTENSION IF NOT EXISTS citext SCHEMA pg_catalog;
+DROP VIEW IF EXISTS syscat.tables CASCADE;
+CREATE VIEW syscat.tables AS
+  SELECT n.nspname::citext AS tabschema,
+         c.relname::citext AS tabname,
          pg_catalog.pg_get_userbyid(c.relowner)::varchar AS owner,
          'U'::char(1) AS ownertype,
          (CASE c.relkind WHEN 'v' THEN 'V' WHEN 'm' THEN 'S' WHEN 'f' THEN 'N' ELSE 'T' END)::char(1) AS type,

@@ -1,7 +1,8 @@
 // Stand-in for IBM's DB2 .NET driver that hands the work to PostgreSQL through Npgsql.
 // Errors and notices: a PostgreSQL error (or a failure to reach the server) becomes a DB2Exception
-// whose single DB2Error carries the server's message and SQLSTATE; NativeError is a DB2-style
-// SQLCODE picked from the SQLSTATE. PostgreSQL notices become DB2InfoMessageEventArgs.
+// whose single DB2Error carries the server's message and SQLSTATE (DB2's, where the two differ);
+// NativeError is a DB2-style SQLCODE picked from the SQLSTATE. PostgreSQL notices become
+// DB2InfoMessageEventArgs.
 using System;
 using System.Collections;
 using System.Data.Common;
@@ -88,7 +89,10 @@ namespace IBM.Data.DB2
         return e;
       PostgresException pe = e as PostgresException;
       if (pe != null)
-        return new DB2Exception("ERROR [" + pe.SqlState + "] " + pe.MessageText, pe.SqlState, SqlCode(pe.SqlState), pe);
+      {
+        string sqlState = Db2SqlState(pe.SqlState);
+        return new DB2Exception("ERROR [" + sqlState + "] " + pe.MessageText, sqlState, SqlCode(pe.SqlState), pe);
+      }
       NpgsqlException ne = e as NpgsqlException;
       if (ne != null && (ne.IsTransient || ne.InnerException is System.IO.IOException
         || ne.InnerException is System.Net.Sockets.SocketException || ne.InnerException is TimeoutException))
@@ -98,6 +102,15 @@ namespace IBM.Data.DB2
       if (e is TimeoutException || e is System.Net.Sockets.SocketException)
         return new DB2Exception("ERROR [08001] " + e.Message, "08001", -30081, e);
       return e;
+    }
+
+    /// <summary>
+    /// DB2's SQLSTATE where PostgreSQL's differs: an undefined table or schema is DB2's undefined
+    /// object (42704).
+    /// </summary>
+    internal static string Db2SqlState(string sqlState)
+    {
+      return sqlState == "42P01" || sqlState == "3F000" ? "42704" : sqlState;
     }
 
     /// <summary>

@@ -2,6 +2,10 @@ using System;
 using Devart.Data.DB2;
 using Devart.Data.DB2.Tests;
 using Microsoft.EntityFrameworkCore;
+using Xunit;
+
+// SettingsTests switches the one shared provider configuration: the classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Devart.Data.DB2.Entity.Tests
 {

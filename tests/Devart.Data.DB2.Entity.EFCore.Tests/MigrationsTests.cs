@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
+using Devart.Data.DB2.Entity.Configuration;
 using Devart.Data.DB2.Tests;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata;
@@ -8,6 +10,7 @@ using Microsoft.EntityFrameworkCore.Metadata.Internal;
 using Microsoft.EntityFrameworkCore.Migrations;
 using Microsoft.EntityFrameworkCore.Migrations.Operations;
 using Microsoft.EntityFrameworkCore.Storage;
+using Microsoft.EntityFrameworkCore.Update;
 using Xunit;
 
 namespace Devart.Data.DB2.Entity.Tests
@@ -147,6 +150,85 @@ namespace Devart.Data.DB2.Entity.Tests
         Assert.False(creator.EnsureCreated());
         Assert.True(creator.EnsureDeleted());
         Assert.Equal(0, Convert.ToInt32(new DB2Command("SELECT COUNT(*) FROM SYSCAT.TABLES WHERE TABNAME IN ('p_" + suffix + "', 'c_" + suffix + "')", db.Connection).ExecuteScalar()));
+      }
+    }
+
+    private static Model OneTableModel(string schema, string table)
+    {
+      Model model = new Model();
+      EntityType entity = model.AddEntityType("Comet");
+      entity.SetPrimaryKey(new[] { entity.AddProperty("Id", typeof(int)) });
+      entity.Relational().Schema = schema;
+      entity.Relational().TableName = table;
+      return model;
+    }
+
+    private static int TablesNamed(Db2Context db, string table) =>
+      Convert.ToInt32(new DB2Command("SELECT COUNT(*) FROM SYSCAT.TABLES WHERE TABNAME = '" + table + "'", db.Connection).ExecuteScalar());
+
+    /// <summary>
+    /// At a first start EnsureDeleted passes over the model's tables that are not there, as DB2's
+    /// undefined object (42704); EnsureCreated then finds an unquoted upper-case table by its DB2
+    /// name, and each call runs only its own statements.
+    /// </summary>
+    [Fact]
+    public void FirstStartDeletesAndCreatesTheModelsTablesOnce()
+    {
+      string table = "COMET_" + Guid.NewGuid().ToString("N").Substring(0, 10).ToUpperInvariant();
+      using (Db2Context db = new Db2Context())
+      {
+        DB2DatabaseCreator creator = new DB2DatabaseCreator(db.Get<RelationalDatabaseCreatorDependencies>().With(OneTableModel(null, table)), db.Get<IRawSqlCommandBuilder>(), db.Get<IRelationalTypeMapper>());
+        try
+        {
+          DB2EntityProviderConfig.Instance.Workarounds.DisableQuoting = true;
+          Assert.True(creator.EnsureDeleted());
+          Assert.True(creator.EnsureCreated());
+          Assert.False(creator.EnsureCreated());
+          Assert.Equal(1, TablesNamed(db, table));
+          Assert.Equal(creator.GenerateDropScript(), creator.GenerateDropScript());
+          Assert.True(creator.EnsureDeleted());
+          Assert.True(creator.EnsureDeleted());
+        }
+        finally
+        {
+          DB2EntityProviderConfig.Instance.Workarounds.DisableQuoting = false;
+        }
+        Assert.Equal(0, TablesNamed(db, table));
+      }
+    }
+
+    /// <summary>
+    /// IgnoreSchemaName leaves the schema off the existence check and the drops as it does off
+    /// CREATE TABLE; IgnoreDboSchemaName leaves dbo off the modification statements and the drops.
+    /// </summary>
+    [Fact]
+    public void IgnoredSchemasAreLeftOffEveryStatement()
+    {
+      using (Db2Context db = new Db2Context())
+      {
+        DB2EntityProviderWorkaroundConfig workarounds = DB2EntityProviderConfig.Instance.Workarounds;
+        try
+        {
+          foreach (string schema in new[] { "STARS", "dbo" })
+          {
+            workarounds.IgnoreSchemaName = schema == "STARS";
+            workarounds.IgnoreDboSchemaName = schema == "dbo";
+            string table = "c_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            DB2DatabaseCreator creator = new DB2DatabaseCreator(db.Get<RelationalDatabaseCreatorDependencies>().With(OneTableModel(schema, table)), db.Get<IRawSqlCommandBuilder>(), db.Get<IRelationalTypeMapper>());
+            Assert.True(creator.EnsureCreated());
+            Assert.False(creator.EnsureCreated());
+            Assert.True(creator.EnsureDeleted());
+            Assert.Equal(0, TablesNamed(db, table));
+          }
+          ColumnModification id = new ColumnModification(new Model().AddEntityType("Log").AddProperty("Id", typeof(int)), "Id", () => "p0", 1, null, false, true, true, false, false);
+          StringBuilder sql = new StringBuilder();
+          db.Get<IUpdateSqlGenerator>().AppendInsertOperation(sql, new ModificationCommand("OBS_LOG", "dbo", EntityState.Added, new[] { id }), 0);
+          Assert.StartsWith("INSERT INTO OBS_LOG (", sql.ToString());
+        }
+        finally
+        {
+          workarounds.IgnoreSchemaName = workarounds.IgnoreDboSchemaName = false;
+        }
       }
     }
 

@@ -69,6 +69,30 @@ namespace Devart.Data.DB2.Entity.Tests
     }
 
     /// <summary>
+    /// String.Substring's zero-based start becomes DB2's one-based one once.
+    /// </summary>
+    [Fact]
+    public void SubstringStartsAtTheZeroBasedPosition()
+    {
+      using (Db2Context db = new Db2Context())
+      {
+        string items = TestDb.CreateTable(db.Connection, "\"Name\" varchar(20)");
+        TestDb.Execute(db.Connection, "INSERT INTO " + items + " VALUES ('velorum')");
+        EntityType item = new Model().AddEntityType("Item");
+        SelectExpression select = db.Get<ISelectExpressionFactory>().Create(null);
+        TableExpression t = new TableExpression(items, null, "t", null);
+        select.AddTable(t);
+        ColumnExpression name = new ColumnExpression("Name", item.AddProperty("Name", typeof(string)), t);
+        select.AddToProjection(db.Get<ICompositeMethodCallTranslator>().Translate(Expression.Call(name, typeof(string).GetMethod("Substring", new[] { typeof(int), typeof(int) }), Expression.Constant(0), Expression.Constant(3)), item.Model));
+        using (DbCommand command = db.Get<IRelationalConnection>().DbConnection.CreateCommand())
+        {
+          command.CommandText = Sql(db, select);
+          Assert.Equal("vel", command.ExecuteScalar());
+        }
+      }
+    }
+
+    /// <summary>
     /// CASE, canonical and DB2 functions, LIKE, IN and comparisons with null become DB2 SQL that
     /// runs: the null comparison is written as IS NULL.
     /// </summary>

@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Data.Common;
+using System.IO;
 using System.Linq.Expressions;
 using System.Text;
 using Devart.Common.Entity;
 using Devart.Data.DB2.Entity.Configuration;
+using Devart.Data.DB2.Tests;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata.Internal;
@@ -42,6 +45,60 @@ namespace Devart.Data.DB2.Entity.Tests
       }
       Assert.NotNull(ConfigurationManager.GetSection("Devart.Data.DB2.Entity"));
       Assert.True(config.CodeFirstOptions.UseNonUnicodeStrings);
+    }
+
+    /// <summary>
+    /// ParametersAsLiterals writes each parameter's value into the SQL as a literal, in the form of
+    /// the connection's server, and the command runs with the rows coming back.
+    /// </summary>
+    [Fact]
+    public void ParametersAsLiteralsWritesTheValuesIntoTheSql()
+    {
+      using (Db2Context db = new Db2Context())
+      {
+        string table = TestDb.CreateTable(db.Connection, "\"Id\" integer NOT NULL PRIMARY KEY, \"Name\" varchar(20)");
+        TestDb.Execute(db.Connection, "INSERT INTO " + table + " VALUES (1, 'one'), (2, 'two')");
+        try
+        {
+          DB2EntityProviderConfig.Instance.QueryOptions.ParametersAsLiterals = true;
+          using (DbCommand command = db.Get<IRelationalConnection>().DbConnection.CreateCommand())
+          {
+            command.CommandText = "SELECT \"Name\" FROM " + table + " WHERE \"Name\" = @p0";
+            command.Parameters.Add(db.Get<IRelationalTypeMapper>().FindMapping(typeof(string)).CreateParameter(command, "p0", "two"));
+            Assert.Equal("two", command.ExecuteScalar());
+            Assert.EndsWith("= 'two'", command.CommandText);
+          }
+        }
+        finally
+        {
+          DB2EntityProviderConfig.Instance.QueryOptions.ParametersAsLiterals = false;
+        }
+      }
+    }
+
+    /// <summary>
+    /// An attribute that the configuration file gives reaches its setting whatever its value, a
+    /// false one too; the settings that it leaves out keep theirs.
+    /// </summary>
+    [Fact]
+    public void FalseGivenInTheConfigurationFileReachesItsSetting()
+    {
+      DB2EntityProviderConfig config = DB2EntityProviderConfig.Instance;
+      string file = Path.GetTempFileName();
+      File.WriteAllText(file, "<configuration><configSections><section name=\"Devart.Data.DB2.Entity\" type=\"Devart.Data.DB2.Entity.Configuration.DB2EntityProviderConfigurationSection, Devart.Data.DB2.Entity.EFCore\" /></configSections>" +
+        "<Devart.Data.DB2.Entity><SqlFormatting ExtraSpaces=\"false\" /><DmlOptions><BatchUpdates ConcurrencyCheck=\"false\" /></DmlOptions></Devart.Data.DB2.Entity></configuration>");
+      try
+      {
+        ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = file }, ConfigurationUserLevel.None).GetSection("Devart.Data.DB2.Entity");
+        Assert.False(config.SqlFormatting.ExtraSpaces);
+        Assert.False(config.DmlOptions.BatchUpdates.ConcurrencyCheck);
+        Assert.True(config.SqlFormatting.MultilineStatements);
+      }
+      finally
+      {
+        config.SqlFormatting.ExtraSpaces = config.DmlOptions.BatchUpdates.ConcurrencyCheck = true;
+        File.Delete(file);
+      }
     }
 
     /// <summary>A DB2 for iSeries V5 server, which reads generated keys back by a second statement.</summary>

@@ -28,14 +28,6 @@ namespace Devart.Common.Entity
       routine.Expressions().AddRange(arguments);
       return routine;
     }
-
-    /// <summary>
-    /// .NET positions start at 0 and the canonical ones at 1.
-    /// </summary>
-    internal static Expression OneBased(Expression index)
-    {
-      return Expression.Add(index, Expression.Constant(1));
-    }
   }
 
   /// <summary>
@@ -103,8 +95,9 @@ namespace Devart.Common.Entity
                 return EdmCalls.Call(method.Name, typeof(string), instance);
             }
           }
+          // The start stays zero-based here: the SQL rewriter shifts it to the one-based position.
           if (instance != null && method.Name == "Substring" && args.Count == 2)
-            return EdmCalls.Call("Substring", typeof(string), instance, EdmCalls.OneBased(args[0]), args[1]);
+            return EdmCalls.Call("Substring", typeof(string), instance, args[0], args[1]);
           if (instance == null && method.Name == "Concat" && args.Count == 2 && args.All(a => a.Type == typeof(string)))
             return EdmCalls.Call("Concat", typeof(string), args[0], args[1]);
           return null;

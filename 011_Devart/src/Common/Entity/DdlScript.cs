@@ -28,6 +28,12 @@ namespace Devart.Common.Entity
     public string Text { get; private set; }
 
     public bool IsComment { get; private set; }
+
+    /// <summary>
+    /// The server's error codes that the run passes over for this statement (a missing object on
+    /// DROP).
+    /// </summary>
+    public List<int> ErrorCodes { get; } = new List<int>();
   }
 
   /// <summary>
@@ -41,10 +47,14 @@ namespace Devart.Common.Entity
     {
     }
 
-    public void AddStatement(string sql)
+    public void AddStatement(string sql, params int[] errorCodes)
     {
       if (!string.IsNullOrEmpty(sql))
-        this.statements.Add(new SqlStatement(sql, false));
+      {
+        SqlStatement statement = new SqlStatement(sql, false);
+        statement.ErrorCodes.AddRange(errorCodes);
+        this.statements.Add(statement);
+      }
     }
 
     public void AddComment(string text)
@@ -85,8 +95,17 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
+    /// True when the error is one that the statement lists as harmless; the dialect's script
+    /// reads the error's code.
+    /// </summary>
+    protected virtual bool IsIgnorable(SqlStatement statement, Exception exception)
+    {
+      return false;
+    }
+
+    /// <summary>
     /// Runs the statements one by one on the connection, opening it for the run when it is
-    /// closed.
+    /// closed; a statement's harmless error is passed over.
     /// </summary>
     public void Execute(DbConnection connection, int? commandTimeout)
     {
@@ -102,7 +121,13 @@ namespace Devart.Common.Entity
             command.CommandText = statement.Text;
             if (commandTimeout.HasValue)
               command.CommandTimeout = commandTimeout.Value;
-            command.ExecuteNonQuery();
+            try
+            {
+              command.ExecuteNonQuery();
+            }
+            catch (Exception e) when (this.IsIgnorable(statement, e))
+            {
+            }
           }
         }
       }
@@ -310,6 +335,11 @@ namespace Devart.Common.Entity
   {
     protected abstract DbExpressionVisitor CreateWriter(ScriptWriter script);
 
+    protected virtual ScriptWriter NewScript()
+    {
+      return new ScriptWriter();
+    }
+
     public ScriptWriter a(List<ProviderObjectBase> actions)
     {
       return this.CreateScript(actions);
@@ -317,7 +347,7 @@ namespace Devart.Common.Entity
 
     public ScriptWriter CreateScript(List<ProviderObjectBase> actions)
     {
-      ScriptWriter script = new ScriptWriter();
+      ScriptWriter script = this.NewScript();
       DbExpressionVisitor writer = this.CreateWriter(script);
       foreach (ProviderObjectBase action in actions)
         action.Accept(writer);

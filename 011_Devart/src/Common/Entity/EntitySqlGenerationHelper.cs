@@ -53,10 +53,9 @@ namespace Devart.Common.Entity
 
 		public override string DelimitIdentifier(string name, string schema)
 		{
-            // When the mapping source ignores schemas, the name is written unqualified even if a
-            // schema is given.
-            if (ProviderRegistry.GetMappingSource().IsSchemaIgnored())
-        		schema = null;
+            // When the mapping source ignores schemas, or the default one, the name is written
+            // unqualified even if that schema is given.
+            schema = WrittenSchema(schema);
 
 			if (!string.IsNullOrEmpty(schema))
 				return FormatIdentifier(schema) + "." + FormatIdentifier(name);
@@ -68,8 +67,7 @@ namespace Devart.Common.Entity
 		/// </summary>
 		public override void DelimitIdentifier(StringBuilder builder, string name, string schema)
 		{
-            if (ProviderRegistry.GetMappingSource().IsSchemaIgnored())
-				schema = null;
+            schema = WrittenSchema(schema);
 
 			if (!string.IsNullOrEmpty(schema))
 			{
@@ -77,6 +75,18 @@ namespace Devart.Common.Entity
 				builder.Append(".");
 			}
 			builder.Append(FormatIdentifier(name));
+		}
+
+		/// <summary>
+		/// The schema as the SELECT generator writes it: none when schemas are ignored, or when the
+		/// default schema is ignored and it is that one.
+		/// </summary>
+		internal static string WrittenSchema(string schema)
+		{
+			if (ProviderRegistry.GetMappingSource().IsSchemaIgnored()
+				|| (ProviderRegistry.GetMappingSource().IsDefaultSchemaIgnored() && schema == Db2ServerInfo.DefaultSchema))
+				return null;
+			return schema;
 		}
 
 		private string FormatIdentifier(string identifier)

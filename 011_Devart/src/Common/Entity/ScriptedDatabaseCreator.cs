@@ -162,6 +162,8 @@ namespace Devart.Common.Entity
 
         private List<ProviderObjectBase> CollectCreateCommands()
         {
+            // Each call collects its own commands.
+            this.Commands.Clear();
             this.OnBeforeCollect();
             List<IEntityType> tablesSorted = GetEntityTypes2();
             if ((ProviderRegistry.GetFunctionRegistry().DeleteOptions.DeleteBehaviour == DeleteDatabaseBehaviour.Schema)
@@ -311,6 +313,8 @@ namespace Devart.Common.Entity
 
         private List<ProviderObjectBase> CollectDropCommands()
         {
+            // Each call collects its own commands.
+            this.Commands.Clear();
             this.OnBeforeCollect();
             List<IEntityType> tables = GetEntityTypes2();
             bool databaseIsEmpty = (tables.Count == 0);
@@ -642,9 +646,9 @@ namespace Devart.Common.Entity
 
         protected string GetFullNameWithSchema(string schemaName, string name, out string outSchemaName)
         {
-            // The schema is left out when it is empty or when the settings exclude schema names;
-            // outSchemaName then comes back null.
-            if (!string.IsNullOrEmpty(schemaName) && Settings.IncludeSchemaName)
+            // The schema is left out when it is empty, when the settings exclude schema names or
+            // when the SQL generators leave it out; outSchemaName then comes back null.
+            if (!string.IsNullOrEmpty(EntitySqlGenerationHelper.WrittenSchema(schemaName)) && Settings.IncludeSchemaName)
                 outSchemaName = QuoteIdentifier(schemaName);
             else
                 outSchemaName = null;

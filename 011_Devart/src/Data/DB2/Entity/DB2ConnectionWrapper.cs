@@ -24,7 +24,11 @@ namespace Devart.Data.DB2.Entity
 
 		protected override DbCommandWrapper WrapCommand(DbCommandBase command)
 		{
-			return new DB2ParameterInliningCommand(command);
+			// The command gets the literal formatter of this connection's server, with which it
+			// writes parameters into its text.
+			DB2ParameterInliningCommand wrapped = new DB2ParameterInliningCommand(command);
+			wrapped.SetCommandContext(new Db2LiteralFormatter(DB2VersionDetector.Instance.DetectServer(this)));
+			return wrapped;
 		}
 
 		DB2Connection IDB2ConnectionAdapter.Connection

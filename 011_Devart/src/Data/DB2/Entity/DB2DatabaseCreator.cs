@@ -157,7 +157,8 @@ namespace Devart.Data.DB2.Entity
             }
             foreach (IEntityType entityType in innerTypes)
             {
-                string schemaName = GetSchemaName(entityType);
+                // The schema that the SQL generators leave out is looked for as the current one.
+                string schemaName = EntitySqlGenerationHelper.WrittenSchema(GetSchemaName(entityType));
                 string tableName = GetTableName(entityType);
                 if (string.IsNullOrEmpty(schemaName))
                 {

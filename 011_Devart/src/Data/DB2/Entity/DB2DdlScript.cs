@@ -2,8 +2,9 @@
  * DB2's side of the DDL action model: its DDL settings (DB2SqlProvider), statement sink
  * (DB2ScriptGenerator), description and action factories (DB2EntityMetadata.mk,
  * DB2ProviderServices.a), the writer that turns actions into DB2 statements (DB2DatabaseInspector)
- * and the history table's initialization script (e). Names reach the writer already quoted; values
- * of the data operations reach it already written as literals by the migrations builder.
+ * and its script (e), which is also the history table's initialization script. Names reach the
+ * writer already quoted; values of the data operations reach it already written as literals by
+ * the migrations builder.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -91,17 +92,27 @@ namespace Devart.Data.DB2.Entity
   }
 
   /// <summary>
-  /// The history table needs no preparation on DB2: CREATE TABLE of a table in a schema that does
-  /// not exist creates the schema implicitly, so the script has no statements.
+  /// A DB2 script: its run passes over the SQLSTATEs that a statement lists (42704, an undefined
+  /// object, on DROP). The history table needs no preparation on DB2: CREATE TABLE of a table in
+  /// a schema that does not exist creates the schema implicitly, so its script has no statements.
   /// </summary>
   internal class e : ScriptWriter
   {
+    internal const int UndefinedObject = 42704;
+
     public e(Db2VersionInfo version)
     {
       this.Version = version;
     }
 
     public Db2VersionInfo Version { get; private set; }
+
+    protected override bool IsIgnorable(SqlStatement statement, System.Exception exception)
+    {
+      DB2BulkException error = exception as DB2BulkException;
+      int code;
+      return error != null && int.TryParse(error.SqlState, out code) && statement.ErrorCodes.Contains(code);
+    }
   }
 
   /// <summary>
@@ -121,6 +132,11 @@ namespace Devart.Data.DB2.Entity
       return new Writer(script);
     }
 
+    protected override ScriptWriter NewScript()
+    {
+      return new e(this.version);
+    }
+
     private sealed class Writer : BaseDbVisitor
     {
       private readonly ScriptWriter script;
@@ -130,9 +146,9 @@ namespace Devart.Data.DB2.Entity
         this.script = script;
       }
 
-      private void Add(string sql)
+      private void Add(string sql, params int[] errorCodes)
       {
-        this.script.AddStatement(sql);
+        this.script.AddStatement(sql, errorCodes);
       }
 
       private static string List(IEnumerable<string> names)
@@ -212,7 +228,7 @@ namespace Devart.Data.DB2.Entity
 
       public override void Visit(ThreeLabelBoolAction action)
       {
-        this.Add("DROP TABLE " + action.Name);
+        this.Add("DROP TABLE " + action.Name, e.UndefinedObject);
       }
 
       public override void Visit(RenameTableSqlOperation action)
@@ -270,7 +286,7 @@ namespace Devart.Data.DB2.Entity
 
       public override void Visit(ItemListAction action)
       {
-        this.Add("ALTER TABLE " + action.TableName + " DROP CONSTRAINT " + action.Name);
+        this.Add("ALTER TABLE " + action.TableName + " DROP CONSTRAINT " + action.Name, e.UndefinedObject);
       }
 
       public override void Visit(CreateIndexSqlOperation action)
@@ -334,7 +350,7 @@ namespace Devart.Data.DB2.Entity
 
       public override void Visit(DropSchemaCommand action)
       {
-        this.Add("DROP SCHEMA " + action.Name + " RESTRICT");
+        this.Add("DROP SCHEMA " + action.Name + " RESTRICT", e.UndefinedObject);
       }
 
       public override void Visit(CommentCommand action)

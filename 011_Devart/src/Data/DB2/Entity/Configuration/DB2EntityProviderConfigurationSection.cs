@@ -1,7 +1,9 @@
 #region Using Directives
 
+using System.Collections.Generic;
 using System.Configuration;
 using System.ComponentModel;
+using System.Xml;
 
 #endregion
 
@@ -75,9 +77,23 @@ namespace Devart.Data.DB2.Entity.Configuration
   [EditorBrowsable(EditorBrowsableState.Never)]
   public abstract class DB2EntityProviderConfigurationElement : ConfigurationElement
   {
+    private readonly List<string> given = new List<string>();
+
+    /// <summary>
+    /// Notes the attributes that the file gives, whatever their values (Mono tells a value equal to
+    /// the attribute's default as not set here).
+    /// </summary>
+    protected override void DeserializeElement(XmlReader reader, bool serializeCollectionKey)
+    {
+      for (bool more = reader.MoveToFirstAttribute(); more; more = reader.MoveToNextAttribute())
+        this.given.Add(reader.Name);
+      reader.MoveToElement();
+      base.DeserializeElement(reader, serializeCollectionKey);
+    }
+
     protected bool IsGiven(string name)
     {
-      return this.ElementInformation.Properties[name].ValueOrigin == PropertyValueOrigin.SetHere;
+      return this.given.Contains(name);
     }
   }
 
