@@ -211,6 +211,32 @@ namespace Devart.Data.DB2.Design.Tests
       }
     }
 
+    /// <summary>
+    /// The Parameters page builds the parameters of an edited text command that has parameters
+    /// from its markers, with no warning, and keeps the value of one that the text still holds.
+    /// </summary>
+    [Fact]
+    public void CommandEditorBuildsTheParametersOfATextCommandFromItsText()
+    {
+      using (TestSurface surface = new TestSurface()) {
+        IDesignerHost host = surface.Load();
+        DB2Command command = (DB2Command)host.CreateComponent(typeof(DB2Command), "db2Command1");
+        command.Connection = TestConnection.Create(host);
+        command.ParameterCheck = true;
+        command.CommandText = "SELECT * FROM cruises WHERE vessel = @vessel";
+        command.Parameters[0].Value = "Aurora";
+        string[] shown = null;
+        Ui.Modal(() => Verb(host, command, "CommandText...").Invoke(), form => {
+          Ui.All(form).OfType<TextBox>().First(t => t.Multiline && t.Visible).Text = command.CommandText + " AND pax <= @maxpax";
+          Ui.All(form).OfType<TabControl>().Single().SelectedIndex = 1;
+          shown = ((global::Devart.Common.Design.CommandEditorForm)form).ParametersFrame.ParametersList.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+          Ui.Click(form, "OK");
+        });
+        Assert.Equal(new[] { "@vessel", "@maxpax" }, shown);
+        Assert.Equal("Aurora", command.Parameters["@vessel"].Value);
+      }
+    }
+
     [Fact]
     public void AdapterEditorGeneratesCommandsAndFillAndPreviewShowTheRows()
     {

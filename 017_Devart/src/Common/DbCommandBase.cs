@@ -334,12 +334,17 @@ namespace Devart.Common
     }
 
     /// <summary>
-    /// Fills the parameters of a stored procedure command from the server.
+    /// Fills the parameters of a stored procedure command from the server, and those of any other
+    /// command from the markers of its text (parameters that the text still holds keep their
+    /// values).
     /// </summary>
     internal void DeriveParameters()
     {
       if (commandType != CommandType.StoredProcedure)
-        throw new InvalidOperationException("DeriveParameters supports only CommandType.StoredProcedure.");
+      {
+        ParseParameters(commandText);
+        return;
+      }
       if (Connection == null)
         throw new InvalidOperationException(Errors.GetError("ConnectionNotInit"));
       if (Connection.State != ConnectionState.Open)
