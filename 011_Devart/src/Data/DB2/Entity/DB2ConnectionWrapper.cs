@@ -24,11 +24,7 @@ namespace Devart.Data.DB2.Entity
 
 		protected override DbCommandWrapper WrapCommand(DbCommandBase command)
 		{
-			// The command gets the literal formatter of this connection's server, with which it
-			// writes parameters into its text.
-			DB2ParameterInliningCommand wrapped = new DB2ParameterInliningCommand(command);
-			wrapped.SetCommandContext(new Db2LiteralFormatter(DB2VersionDetector.Instance.DetectServer(this)));
-			return wrapped;
+			return new DB2ParameterInliningCommand(command);
 		}
 
 		DB2Connection IDB2ConnectionAdapter.Connection

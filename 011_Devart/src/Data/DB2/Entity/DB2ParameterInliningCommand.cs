@@ -155,7 +155,13 @@ namespace Devart.Data.DB2.Entity {
 			get { return this.CommandContext() != null ? this.CommandContext().VersionInfo : null; }
 		}
 
+		/// <summary>
+		/// The literal formatter of the server of the command's connection, made when first asked
+		/// for (at execution, on the open connection) unless a clone shares its original's.
+		/// </summary>
 		internal Db2LiteralFormatter CommandContext() {
+			if (this.commandContext == null)
+				this.commandContext = new Db2LiteralFormatter(DB2VersionDetector.Instance.DetectServer(GetWrappedCommand().Connection));
 			return this.commandContext;
 		}
 		
