@@ -31,7 +31,6 @@ namespace Devart.Common.Entity
     /// </summary>
     internal static readonly string DefaultSchema = "dbo";
     internal static readonly string DefaultSchemaName = DefaultSchema;
-    internal static readonly string mr = DefaultSchema;
 
     /// <summary>
     /// Whether the history table's EF Core name has a DB2 name to be mapped to; on DB2 it has

@@ -111,19 +111,8 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
-    /// Short names read by the migrations builder: a() IgnoreSchemaName, b() UseDefaultSchemaName,
-    /// c() UseDefaultTableName.
+    /// Short name read by the migrations builder: c() UseDefaultTableName.
     /// </summary>
-    internal bool a()
-    {
-      return this.IgnoreSchemaName;
-    }
-
-    internal bool b()
-    {
-      return this.UseDefaultSchemaName;
-    }
-
     internal bool c()
     {
       return this.UseDefaultTableName;

@@ -158,11 +158,9 @@ namespace Devart.Common.Entity
       ArgumentValidator.ThrowIfNull(tableExpression, "tableExpression");
       // The schema prefix is dropped when schemas are ignored. It is also dropped when
       // default-schema omission is on and the schema equals the server default.
-      if (tableExpression.Schema != null && !ProviderRegistry.GetMappingSource().IsSchemaIgnored())
-      {
-        if (!ProviderRegistry.GetMappingSource().IsDefaultSchemaIgnored() || tableExpression.Schema != Db2ServerInfo.DefaultSchema)
-          Sql.Append(SqlGenerator.DelimitIdentifier(tableExpression.Schema)).Append(".");
-      }
+      string schema = EntitySqlGenerationHelper.WrittenSchema(tableExpression.Schema);
+      if (schema != null)
+        Sql.Append(SqlGenerator.DelimitIdentifier(schema)).Append(".");
       string tableName = tableExpression.Table;
       Sql.Append(SqlGenerator.DelimitIdentifier(tableName)).Append(" ").Append(SqlGenerator.DelimitIdentifier(tableExpression.Alias));
       return tableExpression;

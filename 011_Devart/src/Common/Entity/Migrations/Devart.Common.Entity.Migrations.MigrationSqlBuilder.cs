@@ -1200,10 +1200,7 @@ namespace Devart.Common.Entity.Migrations
     protected void SplitName(string fullName, out string schema, out string name)
     {
       this.SplitMultiPartName(fullName, out schema, out name);
-      if (ProviderRegistry.GetMappingSource().a() || (ProviderRegistry.GetMappingSource().b() && schema == Db2ServerInfo.mr))
-      {
-        schema = null;
-      }
+      schema = EntitySqlGenerationHelper.WrittenSchema(schema);
     }
     
     /// <summary>
