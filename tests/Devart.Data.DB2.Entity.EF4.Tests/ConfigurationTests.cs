@@ -2,6 +2,8 @@
  * Configuration from the app.config section Devart.Data.DB2.Entity and from
  * DB2EntityProviderConfig.Instance.
  */
+using System.Configuration;
+using System.IO;
 using Devart.Data.DB2.Entity.Configuration;
 using Xunit;
 
@@ -27,6 +29,31 @@ namespace Devart.Data.DB2.Entity.Tests
       config.DmlOptions.BatchUpdates.Enabled = false;
       Assert.False(config.DmlOptions.BatchUpdates.Enabled);
       config.DmlOptions.BatchUpdates.Enabled = true;
+    }
+
+    /// <summary>
+    /// A Table element after the Schema element, in the order that the section declares, leaves
+    /// the Schema's DeleteDatabaseBehaviour as it is and sets its tablespace.
+    /// </summary>
+    [Fact]
+    public void TableElementKeepsTheSchemasDeleteDatabaseBehaviour()
+    {
+      DB2EntityProviderConfig config = DB2EntityProviderConfig.Instance;
+      string file = Path.GetTempFileName();
+      File.WriteAllText(file, "<configuration><configSections><section name=\"Devart.Data.DB2.Entity\" type=\"Devart.Data.DB2.Entity.Configuration.DB2EntityProviderConfigurationSection, Devart.Data.DB2.Entity.EF4\" /></configSections>" +
+        "<Devart.Data.DB2.Entity><DatabaseScript><Schema DeleteDatabaseBehaviour=\"AllSchemaObjects\" /><Table TableTablespace=\"TS_PARTS\" /></DatabaseScript></Devart.Data.DB2.Entity></configuration>");
+      try
+      {
+        ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = file }, ConfigurationUserLevel.None).GetSection("Devart.Data.DB2.Entity");
+        Assert.Equal(DeleteDatabaseBehaviour.AllSchemaObjects, config.DatabaseScript.Schema.DeleteDatabaseBehaviour);
+        Assert.Equal("TS_PARTS", config.DatabaseScript.Table.TableTablespace);
+      }
+      finally
+      {
+        config.DatabaseScript.Schema.DeleteDatabaseBehaviour = DeleteDatabaseBehaviour.ModelObjectsOnly;
+        config.DatabaseScript.Table.TableTablespace = string.Empty;
+        File.Delete(file);
+      }
     }
   }
 }

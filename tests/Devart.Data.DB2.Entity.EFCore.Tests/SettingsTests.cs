@@ -49,7 +49,7 @@ namespace Devart.Data.DB2.Entity.Tests
 
     /// <summary>
     /// ParametersAsLiterals writes each parameter's value into the SQL as a literal, in the form of
-    /// the connection's server, and the command runs with the rows coming back.
+    /// the connection's server, under the name that the query's SQL gives it, and the rows come back.
     /// </summary>
     [Fact]
     public void ParametersAsLiteralsWritesTheValuesIntoTheSql()
@@ -58,15 +58,28 @@ namespace Devart.Data.DB2.Entity.Tests
       {
         string table = TestDb.CreateTable(db.Connection, "\"Id\" integer NOT NULL PRIMARY KEY, \"Name\" varchar(20)");
         TestDb.Execute(db.Connection, "INSERT INTO " + table + " VALUES (1, 'one'), (2, 'two')");
+        EntityType item = new Model().AddEntityType("Item");
+        Property id = item.AddProperty("Id", typeof(int));
+        SelectExpression select = db.Get<ISelectExpressionFactory>().Create(null);
+        TableExpression t = new TableExpression(table, null, "t", null);
+        select.AddTable(t);
+        ColumnExpression name = new ColumnExpression("Name", item.AddProperty("Name", typeof(string)), t);
+        select.AddToProjection(name);
+        select.AddToPredicate(Expression.AndAlso(
+          Expression.Equal(name, Expression.Parameter(typeof(string), "__name_0")),
+          Expression.GreaterThan(new ColumnExpression("Id", id, t), Expression.Parameter(typeof(int), "__id_1"))));
+        Dictionary<string, object> values = new Dictionary<string, object> { { "__name_0", "two" }, { "__id_1", 1 } };
+        IRelationalCommand query = db.Get<IQuerySqlGeneratorFactory>().CreateDefault(select).GenerateSql(values);
         try
         {
           DB2EntityProviderConfig.Instance.QueryOptions.ParametersAsLiterals = true;
           using (DbCommand command = db.Get<IRelationalConnection>().DbConnection.CreateCommand())
           {
-            command.CommandText = "SELECT \"Name\" FROM " + table + " WHERE \"Name\" = @p0";
-            command.Parameters.Add(db.Get<IRelationalTypeMapper>().FindMapping(typeof(string)).CreateParameter(command, "p0", "two"));
+            command.CommandText = query.CommandText;
+            foreach (IRelationalParameter parameter in query.Parameters)
+              parameter.AddDbParameter(command, values);
             Assert.Equal("two", command.ExecuteScalar());
-            Assert.EndsWith("= 'two'", command.CommandText);
+            Assert.EndsWith("= 'two') AND (\"t\".\"Id\" > 1)", command.CommandText);
           }
         }
         finally

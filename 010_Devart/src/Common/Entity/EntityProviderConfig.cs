@@ -182,9 +182,20 @@ namespace Devart.Common.Entity
 			SetCommonDatabaseScriptConfig(EntityProviderConfig.GetDatabaseScript().GetSchema(), this);
 		}
 
+		// Whether the file names DeleteDatabaseBehaviour on this element. The Table element derives
+		// from this one: an element that leaves it out keeps the value the file's other elements set.
+		private bool deleteDatabaseBehaviourGiven;
+
+		protected override void DeserializeElement(System.Xml.XmlReader reader, bool serializeCollectionKey)
+		{
+			deleteDatabaseBehaviourGiven = reader.GetAttribute("DeleteDatabaseBehaviour") != null;
+			base.DeserializeElement(reader, serializeCollectionKey);
+		}
+
 		protected override void PostDeserialize()
 		{
-			SetCommonDatabaseScriptConfig(this, EntityProviderConfig.GetDatabaseScript().GetSchema());
+			if (deleteDatabaseBehaviourGiven)
+				SetCommonDatabaseScriptConfig(this, EntityProviderConfig.GetDatabaseScript().GetSchema());
 		}
 
 		private static void SetCommonDatabaseScriptConfig(EntityProviderCommonSchemaConfigurationElement element, SchemaConfigOptions config)

@@ -64,11 +64,12 @@ namespace Devart.Data.DB2.Entity {
 				// A parameter is inlined when the global query option is set or the parameter
 				// itself is marked replaceable.
 				if (ProviderRegistry.GetQueryOptions().e() || parameter.IsReplaceable) {
-					string pattern = string.Format("@{0}", parameter.ParameterName);
+					// The provider names a parameter as the text holds it, prefix included ("@p0").
+					string pattern = parameter.ParameterName;
 					
 					string representation = CommandContext().FormatPrimitiveValue(parameter.Value, parameter.PrimitiveTypeKind, (int)parameter.DB2EntityDbType);
 					
-					// Plain text replacement: every occurrence of "@name" is replaced, including
+					// Plain text replacement: every occurrence of the name is replaced, including
 					// one that is a prefix of a longer name such as "@p1" inside "@p10".
 					GetWrappedCommand().CommandText = GetWrappedCommand().CommandText.Replace(pattern, representation);
 					GetWrappedCommand().Parameters.Remove(parameter);
@@ -148,11 +149,11 @@ namespace Devart.Data.DB2.Entity {
 		}
 		
 		/// <summary>
-		/// The server version the parameter values are converted for; none while the command has
-		/// no literal formatter.
+		/// The server version the parameter values are converted for: that of the command's
+		/// literal formatter.
 		/// </summary>
 		private ProviderVersionBase qx {
-			get { return this.CommandContext() != null ? this.CommandContext().VersionInfo : null; }
+			get { return this.CommandContext().VersionInfo; }
 		}
 
 		/// <summary>

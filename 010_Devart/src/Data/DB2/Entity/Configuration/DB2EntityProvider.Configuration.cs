@@ -151,9 +151,9 @@ namespace Devart.Data.DB2.Entity.Configuration
 		protected override void PostDeserialize()
 		{
 			base.PostDeserialize();
-			// Runs after the base has applied DeleteDatabaseBehaviour. All three tablespace names
-			// are then overwritten, including any left unset in the file, which keep the value
-			// seeded by the constructor.
+			// Runs after the base has applied DeleteDatabaseBehaviour, when this element names it.
+			// All three tablespace names are then overwritten, including any left unset in the
+			// file, which keep the value seeded by the constructor.
 			SetTableConfig(this, DB2EntityProviderConfig.Instance.DatabaseScript.Table);
 		}
 
