@@ -170,7 +170,8 @@ namespace IBM.Data.DB2
           separator = " AND ";
           if (value.Length >= 2 && value[0] == '"' && value[value.Length - 1] == '"')
           {
-            sql.Append(column).Append(" LIKE ").Append(parameter);
+            // As text: SYSCAT.TABLES reports its names as citext, whose LIKE ignores case.
+            sql.Append(column).Append("::text LIKE ").Append(parameter);
             value = value.Substring(1, value.Length - 2).Replace("\"\"", "\"");
           }
           else

@@ -25,6 +25,10 @@ namespace Devart.Data.DB2.Tests
 
         Assert.Equal(1, connection.GetSchema("Tables", new[] { null, schema, table }).Rows.Count);
         Assert.Equal(2, connection.GetSchema("Columns", new[] { null, schema, table }).Rows.Count);
+        // A quoted restriction matches the name exactly, an unquoted one whatever the case.
+        TestDb.Execute(connection, "CREATE TABLE \"" + table.ToUpperInvariant() + "\" (id INTEGER)");
+        Assert.Equal(table, Assert.Single(connection.GetSchema("Tables", new[] { null, "\"" + schema + "\"", "\"" + table + "\"" }).Select())["TABLE_NAME"]);
+        Assert.Equal(2, connection.GetSchema("Tables", new[] { null, schema, table }).Rows.Count);
         Assert.Equal(1, connection.GetSchema("Procedures", new[] { null, schema, procedure }).Rows.Count);
         Assert.Equal(1, connection.GetSchema("Functions", new[] { null, schema, function }).Rows.Count);
         Assert.NotEmpty(connection.GetSchema("FunctionParameters", new[] { null, schema, function }).Rows);

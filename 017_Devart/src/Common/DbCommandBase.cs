@@ -2,8 +2,9 @@
  * Shared base of the provider's commands. BaseCommand adds the ranged reader entry point that the
  * data adapter pages with. DbCommandBase keeps the command text, type, timeout and row source,
  * runs the execution sequence (PrepareExecution -> BeginExecution -> RunReader) that the provider
- * fills in, turns markers in the text into parameters when ParameterCheck is on, derives stored
- * procedure parameters on request, and implements ExecuteScalar and Prepare on top of the reader.
+ * fills in, turns markers in the text into parameters when ParameterCheck is on, derives the
+ * parameters on request (a stored procedure's from the server, another command's from its text),
+ * and implements ExecuteScalar and Prepare on top of the reader.
  */
 using System;
 using System.ComponentModel;

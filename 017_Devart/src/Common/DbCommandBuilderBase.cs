@@ -2,8 +2,8 @@
  * Shared base of the provider's command builders. The INSERT, UPDATE and DELETE text is generated
  * by DbCommandBuilder from the schema table of the adapter's select command; this class adds the
  * provider hooks (parameter name formatting, quoting, identity retrieval after an insert), the
- * table-name checked Get*Command overloads, a generated SELECT and DeriveParameters for stored
- * procedure commands.
+ * table-name checked Get*Command overloads, a generated SELECT and DeriveParameters (a stored
+ * procedure's parameters from the server, another command's from its text).
  */
 using System;
 using System.Collections.Generic;
@@ -421,7 +421,8 @@ namespace Devart.Common
     #endregion
 
     /// <summary>
-    /// Fills the parameters of a stored procedure command from the server.
+    /// Fills the parameters of a stored procedure command from the server, and those of any other
+    /// command from the markers of its text.
     /// </summary>
     public static void DeriveParameters(DbCommandBase command)
     {
