@@ -121,6 +121,8 @@ namespace Microsoft.EntityFrameworkCore.Storage
       parameter.ParameterName = name;
       if (Converter != null)
         value = Converter.ConvertToProvider(value);
+      else if (value is Enum)
+        value = Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType()), CultureInfo.InvariantCulture);
       parameter.Value = value ?? DBNull.Value;
       if (nullable.HasValue)
         parameter.IsNullable = nullable.Value;
@@ -346,8 +348,15 @@ namespace Microsoft.EntityFrameworkCore.Storage
     public virtual void AddParameter(string invariantName, string name, RelationalTypeMapping typeMapping, bool nullable) =>
       parameters.Add(new TypeMappedRelationalParameter(invariantName, name, typeMapping, nullable));
 
-    public virtual void AddParameter(string invariantName, string name, IProperty property) =>
-      parameters.Add(new TypeMappedRelationalParameter(invariantName, name, typeMapper.FindMapping(property), property.IsNullable));
+    /* The property's value converter (HasConversion) goes with its mapping, so the parameter gets the converted value. */
+    public virtual void AddParameter(string invariantName, string name, IProperty property)
+    {
+      var mapping = typeMapper.FindMapping(property);
+      var converter = property.GetValueConverter();
+      if (converter != null && mapping.Converter == null)
+        mapping = (RelationalTypeMapping)mapping.Clone(converter);
+      parameters.Add(new TypeMappedRelationalParameter(invariantName, name, mapping, property.IsNullable));
+    }
   }
 
   /* Text with indentation, used to write commands line by line. */

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using Devart.Data.DB2.Entity.Configuration;
 using Devart.Data.DB2.Tests;
@@ -6,6 +8,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Metadata.Internal;
 using Microsoft.EntityFrameworkCore.Storage;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 using Microsoft.EntityFrameworkCore.Update;
 using Xunit;
 
@@ -66,6 +69,71 @@ namespace Devart.Data.DB2.Entity.Tests
         Assert.Equal(ResultSetMapping.LastInResultSet, db.Get<IUpdateSqlGenerator>().AppendInsertOperation(sql, new ModificationCommand("T", null, EntityState.Added, new[] { generatedId, written }), 0));
         Assert.StartsWith("SELECT \"Id\"", sql.ToString());
         Assert.Matches("FROM (FINAL|NEW) TABLE \\(\\s*INSERT INTO T \\(", sql.ToString());
+      }
+    }
+
+    private enum Crust { Thin = 1, Crisp = 2 }
+
+    /// <summary>
+    /// With ParametersAsLiterals a saved row stores what its parameters would store: a null, a
+    /// value holding a parameter name, a double or float to its last digit, a fraction below a
+    /// millisecond, an empty byte array, an enum by its number or by the property's converter; and
+    /// an UPDATE named as EF Core names it (the key @p11 first, the SET columns @p0..@p10) changes
+    /// its own row.
+    /// </summary>
+    [Fact]
+    public void ParametersAsLiteralsStoreWhatTheParametersWould()
+    {
+      using (Db2Context db = new Db2Context())
+      {
+        string table = TestDb.CreateTable(db.Connection, "\"Id\" integer NOT NULL PRIMARY KEY, S varchar(20), N integer, D double, F real, T timestamp, B blob, E integer, C integer, G varchar(20), H varchar(20), K integer");
+        EntityType entity = new Model().AddEntityType("Row");
+        Property id = entity.AddProperty("Id", typeof(int));
+        Type[] types = { typeof(string), typeof(int?), typeof(double), typeof(float), typeof(DateTime), typeof(byte[]), typeof(Crust), typeof(Crust), typeof(string), typeof(string), typeof(int) };
+        Property[] properties = types.Select((type, i) => entity.AddProperty("SNDFTBECGHK"[i].ToString(), type)).ToArray();
+        properties[7]["ValueConverter"] = new ValueConverter<Crust, int>(v => (int)v * 10, v => (Crust)(v / 10));
+        DateTime time = new DateTime(2026, 12, 19, 14, 5, 7).AddTicks(2500);
+        object[] inserted = { null, null, 0.30000000000000004, 16777216f, time, new byte[0], Crust.Crisp, Crust.Thin, "see @p1", "mail @p0", 5 };
+        object[] updated = { "x", 15, double.MaxValue, 0.1f, time.AddTicks(10), new byte[] { 1 }, Crust.Thin, Crust.Crisp, null, "ann@p1zza.org", 6 };
+        Action<int, EntityState, object[]> save = (key, state, values) =>
+        {
+          int index = 0;
+          List<ColumnModification> columns = properties.Select((property, i) => new ColumnModification(property, property.Name, () => "p" + index++, values[i], null, false, true, false, false, false)).ToList();
+          bool added = state == EntityState.Added;
+          columns.Insert(0, new ColumnModification(id, "Id", () => "p" + index++, key, key, false, added, true, !added, false));
+          ModificationCommandBatch batch = db.Get<IModificationCommandBatchFactory>().Create();
+          Assert.True(batch.AddCommand(new ModificationCommand(table, null, state, columns)));
+          batch.Execute(db.Get<IRelationalConnection>());
+        };
+        Func<object[]> rowsAlike = () =>
+        {
+          List<object[]> rows = new List<object[]>();
+          using (System.Data.Common.DbDataReader reader = new DB2Command("SELECT * FROM " + table + " ORDER BY \"Id\"", db.Connection).ExecuteReader())
+            while (reader.Read())
+            {
+              object[] row = new object[reader.FieldCount];
+              reader.GetValues(row);
+              rows.Add(row);
+            }
+          Assert.Equal(rows[0].Skip(1), rows[1].Skip(1));
+          return rows[1];
+        };
+        save(1, EntityState.Added, inserted);
+        try
+        {
+          DB2EntityProviderConfig.Instance.QueryOptions.ParametersAsLiterals = true;
+          save(11, EntityState.Added, inserted);
+          rowsAlike();
+          save(11, EntityState.Modified, updated);
+        }
+        finally
+        {
+          DB2EntityProviderConfig.Instance.QueryOptions.ParametersAsLiterals = false;
+        }
+        save(1, EntityState.Modified, updated);
+        object[] row = rowsAlike();
+        Assert.Equal(double.MaxValue, row[3]);
+        Assert.Equal(20, row[8]);
       }
     }
   }

@@ -128,8 +128,11 @@ namespace Devart.Common.Entity
 		{
 			base.Dispose(disposing);
 			// Disposing the wrapper also disposes the inner connection, including one that was
-			// supplied by the caller.
-			InnerConnection?.Dispose();
+			// supplied by the caller; the finalizer leaves it alone.
+			if (disposing)
+			{
+				InnerConnection?.Dispose();
+			}
 		}
 	}
 }

@@ -98,14 +98,15 @@ namespace Devart.Common.Entity {
 
     /// <summary>
     /// Floating-point and decimal values use the invariant culture, so the decimal separator is
-    /// always '.' whatever the thread culture. For example 1.5 prints as "1.5", never "1,5". Other
+    /// always '.' whatever the thread culture. For example 1.5 prints as "1.5", never "1,5". A float
+    /// or double is written in its round-trip form, so it reads back as the same value. Other
     /// types fall back to culture-dependent ToString.
     /// </summary>
     internal virtual string FormatSingle(object value, int size) {
       if (value is float)
-        return ((float)value).ToString(System.Globalization.CultureInfo.InvariantCulture);
+        return ((float)value).ToString("R", System.Globalization.CultureInfo.InvariantCulture);
       else if (value is double)
-        return ((double)value).ToString(System.Globalization.CultureInfo.InvariantCulture);
+        return ((double)value).ToString("R", System.Globalization.CultureInfo.InvariantCulture);
       else if (value is decimal)
         return ((decimal)value).ToString(System.Globalization.CultureInfo.InvariantCulture);
       return value.ToString();
@@ -113,9 +114,9 @@ namespace Devart.Common.Entity {
 
     internal virtual string FormatDouble(object value, int size) {
       if (value is double)
-        return ((double)value).ToString(System.Globalization.CultureInfo.InvariantCulture);
+        return ((double)value).ToString("R", System.Globalization.CultureInfo.InvariantCulture);
       else if (value is float)
-        return ((float)value).ToString(System.Globalization.CultureInfo.InvariantCulture);
+        return ((float)value).ToString("R", System.Globalization.CultureInfo.InvariantCulture);
       else if (value is decimal)
         return ((decimal)value).ToString(System.Globalization.CultureInfo.InvariantCulture);
       return value.ToString();
@@ -125,9 +126,9 @@ namespace Devart.Common.Entity {
       if (value is decimal)
         return ((decimal)value).ToString(System.Globalization.CultureInfo.InvariantCulture);
       else if (value is double)
-        return ((double)value).ToString(System.Globalization.CultureInfo.InvariantCulture);
+        return ((double)value).ToString("R", System.Globalization.CultureInfo.InvariantCulture);
       else if (value is float)
-        return ((float)value).ToString(System.Globalization.CultureInfo.InvariantCulture);
+        return ((float)value).ToString("R", System.Globalization.CultureInfo.InvariantCulture);
       return value.ToString();
     }
 

@@ -5,6 +5,8 @@ namespace Devart.Data.DB2.Entity {
 	using global::Devart.Common;
 	using global::Devart.Common.Entity;
 	using System.Linq;
+	using System.Collections.Generic;
+	using System.Text.RegularExpressions;
 	
 	/// <summary>
 	/// Wraps a DB2 command so that parameters can be written into the SQL text as literals just
@@ -57,23 +59,27 @@ namespace Devart.Data.DB2.Entity {
 		}
 				
 		private void BindParameters() {
+			Dictionary<string, string> literals = new Dictionary<string, string>();
 			// Walks backwards because inlined parameters are removed from the collection during
 			// the loop.
 			for (int i = GetWrappedCommand().Parameters.Count - 1; i >= 0; i--) {
-				DB2EntityParameter parameter = (DB2EntityParameter)GetWrappedCommand().Parameters[i];
+				// A parameter that is not the provider's (a program's own DB2Parameter) is sent as it is.
+				DB2EntityParameter parameter = GetWrappedCommand().Parameters[i] as DB2EntityParameter;
 				// A parameter is inlined when the global query option is set or the parameter
 				// itself is marked replaceable.
-				if (ProviderRegistry.GetQueryOptions().e() || parameter.IsReplaceable) {
+				if (parameter != null && (ProviderRegistry.GetQueryOptions().e() || parameter.IsReplaceable)) {
 					// The provider names a parameter as the text holds it, prefix included ("@p0").
-					string pattern = parameter.ParameterName;
-					
-					string representation = CommandContext().FormatPrimitiveValue(parameter.Value, parameter.PrimitiveTypeKind, (int)parameter.DB2EntityDbType);
-					
-					// Plain text replacement: every occurrence of the name is replaced, including
-					// one that is a prefix of a longer name such as "@p1" inside "@p10".
-					GetWrappedCommand().CommandText = GetWrappedCommand().CommandText.Replace(pattern, representation);
+					literals[parameter.ParameterName] = parameter.Value == null || parameter.Value is DBNull ? "NULL" :
+						CommandContext().FormatPrimitiveValue(parameter.Value, parameter.PrimitiveTypeKind, (int)parameter.DB2EntityDbType);
 					GetWrappedCommand().Parameters.Remove(parameter);
 				}
+			}
+			
+			// One pass over the text: each name is replaced whole by its own literal ("@p1" is not
+			// taken from "@p10"), and a written literal is not read again.
+			if (literals.Count > 0) {
+				string names = string.Join("|", literals.Keys.Select(Regex.Escape));
+				GetWrappedCommand().CommandText = Regex.Replace(GetWrappedCommand().CommandText, "(?:" + names + ")(?![\\w@$#])", match => literals[match.Value]);
 			}
 			
 			if(GetWrappedCommand().Parameters.Count > 0) {

@@ -52,7 +52,8 @@ namespace Devart.Data.DB2.Entity
 			string separator = string.Empty;
 			// Each chunk holds up to 16000 hex digits, 8000 bytes; a 20000-byte value gives 40000
 			// digits and three chunks of 16000, 16000 and 8000 digits.
-			for (i = 0; i < hex.Length; i = checked(i + 16000))
+			// An empty value still gives one chunk, cast to length 1 (DB2 lengths start at 1).
+			for (i = 0; i < hex.Length || i == 0; i = checked(i + 16000))
 			{
 				builder.Append(separator);
 				separator = ProviderRegistry.GetSqlGenerator().q();
@@ -86,7 +87,7 @@ namespace Devart.Data.DB2.Entity
 					}
 					// The declared length is the byte count of this chunk, half its hex length, so
 					// 16000 digits give length 8000.
-					builder.Append((chunk.Length / 2).ToString(CultureInfo.InvariantCulture));
+					builder.Append(Math.Max(chunk.Length / 2, 1).ToString(CultureInfo.InvariantCulture));
 					builder.Append(")");
 					if (!versionInfo.SupportsIdentity)
 					{
@@ -99,7 +100,7 @@ namespace Devart.Data.DB2.Entity
 				case Db2TypeCode.Smallint:
 				case Db2TypeCode.Binary:
 					builder.Append("BLOB(");
-					builder.Append((chunk.Length / 2).ToString(CultureInfo.InvariantCulture));
+					builder.Append(Math.Max(chunk.Length / 2, 1).ToString(CultureInfo.InvariantCulture));
 					builder.Append(")");
 					break;
 				default:
@@ -118,9 +119,9 @@ namespace Devart.Data.DB2.Entity
 			StringBuilder builder = new StringBuilder();
 			DateTime dateTime = (DateTime)value;
 			builder.Append("TIMESTAMP ");
-			// Fractional seconds are written only when the millisecond part is non-zero; a value
-			// with ticks below one millisecond is written without fractions and loses them.
-			if (dateTime.Millisecond != 0)
+			// Fractional seconds are written whenever the value has a fraction of a second, below
+			// one millisecond too.
+			if (dateTime.Ticks % TimeSpan.TicksPerSecond != 0)
 			{
 				builder.Append(EscapeStringLiteral(dateTime.ToString("yyyy-MM-dd HH:mm:ss.fffffff", CultureInfo.InvariantCulture)));
 			}
@@ -141,7 +142,7 @@ namespace Devart.Data.DB2.Entity
 			StringBuilder builder = new StringBuilder();
 			builder.Append("TIMESTAMP ");
 			DateTimeOffset dateTimeOffset = (DateTimeOffset)value;
-			if (dateTimeOffset.Millisecond != 0)
+			if (dateTimeOffset.Ticks % TimeSpan.TicksPerSecond != 0)
 			{
 				builder.Append(EscapeStringLiteral(dateTimeOffset.ToString("yyyy-MM-dd HH:mm:ss.fffffffK", CultureInfo.InvariantCulture)));
 			}
