@@ -32,7 +32,9 @@ namespace IBM.Data.DB2
     {
       "$1SET search_path TO ",
       "$1SET search_path TO ",
-      "current_schema",
+      // DB2's register holds the schema that was set, whether or not it exists; PostgreSQL's
+      // current_schema is NULL when no schema of the search path exists.
+      "COALESCE(current_schema, btrim(split_part(current_setting('search_path'), ',', 1), ' \"'))",
       "localtimestamp",
       "current_date",
       "localtime",

@@ -57,11 +57,11 @@ namespace Devart.Data.DB2.Vs.Tests
       return names;
     }
 
-    private static DB2DataObjectEnumerator CreateEnumerator(out DataConnection connection)
+    private static DB2DataObjectEnumerator CreateEnumerator(out DataConnection connection, string options = "")
     {
       DataConnectionSupport support = (DataConnectionSupport)new DB2ProviderObjectFactory().CreateObject(typeof(DataConnectionSupport));
       connection = new DataConnection(support);
-      support.ConnectionString = TestDb.ConnectionString;
+      support.ConnectionString = TestDb.ConnectionString + options;
       return new DB2DataObjectEnumerator { Site = connection };
     }
 
@@ -124,6 +124,23 @@ namespace Devart.Data.DB2.Vs.Tests
           foreach (XAttribute item in type.Descendants().Attributes("itemName"))
             Assert.NotNull(reader.GetItem(item.Value));
         }
+      connection.ConnectionSupport.Close();
+    }
+
+    /// <summary>
+    /// Without a schema the Tables and Views lists take the connection's current schema, also one
+    /// that does not exist, which lists nothing.
+    /// </summary>
+    [Fact]
+    public void ListsWithoutASchemaTakeTheCurrentSchema()
+    {
+      DataConnection connection;
+      DB2DataObjectEnumerator enumerator = CreateEnumerator(out connection, ";Current Schema=" + schema.Name);
+      Assert.Equal(new[] { "customers", "orders" }, List(enumerator, "Table", "TABLE_NAME", new object[] { null }));
+      connection.ConnectionSupport.Close();
+      enumerator = CreateEnumerator(out connection, ";Current Schema=Lamp7");
+      Assert.Empty(List(enumerator, "Table", "TABLE_NAME", new object[] { null }));
+      Assert.Empty(List(enumerator, "View", "TABLE_NAME", new object[] { null }));
       connection.ConnectionSupport.Close();
     }
   }

@@ -4,7 +4,6 @@
  * AspNetIdentity.sql in a schema of its own and drops it afterwards.
  */
 using System;
-using System.Configuration;
 using System.Data.Common;
 using System.IO;
 using System.Linq;
@@ -20,22 +19,6 @@ namespace Devart.Data.DB2.Web.Identity.Tests
     public static DbConnection CreateConnection()
     {
       return new PostCheckConnection();
-    }
-
-    /// <summary>
-    /// Puts the current connection string into the config file's DefaultConnection entry, so that
-    /// "name=DefaultConnection" reads the database this run uses.
-    /// </summary>
-    public static void WriteDefaultConnection()
-    {
-      var map = new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
-      Configuration config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
-      ConnectionStringSettings settings = config.ConnectionStrings.ConnectionStrings["DefaultConnection"];
-      if (settings.ConnectionString == TestDb.ConnectionString)
-        return;
-      settings.ConnectionString = TestDb.ConnectionString;
-      config.Save(ConfigurationSaveMode.Modified);
-      ConfigurationManager.RefreshSection("connectionStrings");
     }
 
     private sealed class PostCheckConnection : DB2Connection

@@ -190,7 +190,6 @@ namespace Devart.Data.DB2.Web.Identity.Tests
     [Fact]
     public async Task A_connection_given_by_name_is_read_from_the_config_file()
     {
-      IdentityDb.WriteDefaultConnection();
       UserManager<IdentityUser> manager = CreateUserManager("name=DefaultConnection");
       var user = new IdentityUser(NewName("user"));
       Assert.True((await manager.CreateAsync(user)).Succeeded);
