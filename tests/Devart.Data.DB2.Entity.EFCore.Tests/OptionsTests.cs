@@ -45,7 +45,8 @@ namespace Devart.Data.DB2.Entity.Tests
     /// <summary>
     /// What the program hands in stays its own: its open connection stays open after a context
     /// over it is disposed and the connection's wrapper is collected, and its DB2Parameter goes out
-    /// as it is on a command of the context's connection, with ParametersAsLiterals off or on.
+    /// as it is on a command of the context's connection and its clone, with ParametersAsLiterals
+    /// off or on; a raw SQL's string constant keeps a parameter name, and a float finds its REAL.
     /// </summary>
     [Fact]
     public void UseDB2LeavesTheProgramsConnectionAndParametersAlone()
@@ -78,7 +79,11 @@ namespace Devart.Data.DB2.Entity.Tests
               command.CommandText = "SELECT CAST(@name AS varchar(10)) FROM SYSIBM.SYSDUMMY1";
               command.Parameters.Add(new DB2Parameter("@name", "pie"));
               Assert.Equal("pie", command.ExecuteScalar());
+              using (DbCommand clone = (DbCommand)((ICloneable)command).Clone())
+                Assert.Equal("pie", clone.ExecuteScalar());
             }
+            RawSqlCommand raw = db.Get<IRawSqlCommandBuilder>().Build("SELECT 'tag @p0' || CAST({0} AS varchar(5)) FROM SYSIBM.SYSDUMMY1 WHERE CAST(1.1 AS real) = {1}", new object[] { 66, 1.1f });
+            Assert.Equal("tag @p066", raw.RelationalCommand.ExecuteScalar(db.Get<IRelationalConnection>(), raw.ParameterValues));
           }
         }
         finally

@@ -93,7 +93,7 @@ namespace Devart.Data.DB2.Entity.Tests
         Property[] properties = types.Select((type, i) => entity.AddProperty("SNDFTBECGHK"[i].ToString(), type)).ToArray();
         properties[7]["ValueConverter"] = new ValueConverter<Crust, int>(v => (int)v * 10, v => (Crust)(v / 10));
         DateTime time = new DateTime(2026, 12, 19, 14, 5, 7).AddTicks(2500);
-        object[] inserted = { null, null, 0.30000000000000004, 16777216f, time, new byte[0], Crust.Crisp, Crust.Thin, "see @p1", "mail @p0", 5 };
+        object[] inserted = { null, null, 0.84551240822557006, 16777216f, time, new byte[0], Crust.Crisp, Crust.Thin, "see @p1", "mail @p0", 5 };
         object[] updated = { "x", 15, double.MaxValue, 0.1f, time.AddTicks(10), new byte[] { 1 }, Crust.Thin, Crust.Crisp, null, "ann@p1zza.org", 6 };
         Action<int, EntityState, object[]> save = (key, state, values) =>
         {

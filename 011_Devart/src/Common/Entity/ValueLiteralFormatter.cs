@@ -98,15 +98,16 @@ namespace Devart.Common.Entity {
 
     /// <summary>
     /// Floating-point and decimal values use the invariant culture, so the decimal separator is
-    /// always '.' whatever the thread culture. For example 1.5 prints as "1.5", never "1,5". A float
-    /// or double is written in its round-trip form, so it reads back as the same value. Other
-    /// types fall back to culture-dependent ToString.
+    /// always '.' whatever the thread culture. For example 1.5 prints as "1.5", never "1,5". A double
+    /// is written with 17 significant digits, so it reads back as the same value; a float is written
+    /// as the double it holds (1.1f as "1.1000000238418579"), so it stores the same REAL and compares
+    /// equal with one. Other types fall back to culture-dependent ToString.
     /// </summary>
     internal virtual string FormatSingle(object value, int size) {
       if (value is float)
-        return ((float)value).ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+        return ((double)(float)value).ToString("G17", System.Globalization.CultureInfo.InvariantCulture);
       else if (value is double)
-        return ((double)value).ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+        return ((double)value).ToString("G17", System.Globalization.CultureInfo.InvariantCulture);
       else if (value is decimal)
         return ((decimal)value).ToString(System.Globalization.CultureInfo.InvariantCulture);
       return value.ToString();
@@ -114,9 +115,9 @@ namespace Devart.Common.Entity {
 
     internal virtual string FormatDouble(object value, int size) {
       if (value is double)
-        return ((double)value).ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+        return ((double)value).ToString("G17", System.Globalization.CultureInfo.InvariantCulture);
       else if (value is float)
-        return ((float)value).ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+        return ((double)(float)value).ToString("G17", System.Globalization.CultureInfo.InvariantCulture);
       else if (value is decimal)
         return ((decimal)value).ToString(System.Globalization.CultureInfo.InvariantCulture);
       return value.ToString();
@@ -126,9 +127,9 @@ namespace Devart.Common.Entity {
       if (value is decimal)
         return ((decimal)value).ToString(System.Globalization.CultureInfo.InvariantCulture);
       else if (value is double)
-        return ((double)value).ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+        return ((double)value).ToString("G17", System.Globalization.CultureInfo.InvariantCulture);
       else if (value is float)
-        return ((float)value).ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+        return ((double)(float)value).ToString("G17", System.Globalization.CultureInfo.InvariantCulture);
       return value.ToString();
     }
 

@@ -76,10 +76,12 @@ namespace Devart.Data.DB2.Entity {
 			}
 			
 			// One pass over the text: each name is replaced whole by its own literal ("@p1" is not
-			// taken from "@p10"), and a written literal is not read again.
+			// taken from "@p10"), a written literal is not read again, and a string constant that
+			// the text holds ('tag @p0', a doubled quote inside) is left as it is.
 			if (literals.Count > 0) {
 				string names = string.Join("|", literals.Keys.Select(Regex.Escape));
-				GetWrappedCommand().CommandText = Regex.Replace(GetWrappedCommand().CommandText, "(?:" + names + ")(?![\\w@$#])", match => literals[match.Value]);
+				GetWrappedCommand().CommandText = Regex.Replace(GetWrappedCommand().CommandText, "'[^']*'|(?:" + names + ")(?![\\w@$#])",
+					match => match.Value[0] == '\'' ? match.Value : literals[match.Value]);
 			}
 			
 			if(GetWrappedCommand().Parameters.Count > 0) {
@@ -128,14 +130,14 @@ namespace Devart.Data.DB2.Entity {
 			}
 			
             // Parameters are copied before cloning so the clone gets independent parameter objects
-            // instead of shared ones.
-            System.Collections.Generic.List<DB2EntityParameter> parameters = Parameters.Cast<DB2EntityParameter>().ToList();
+            // instead of shared ones; a program's own DB2Parameter is cloned as it is.
+            System.Collections.Generic.List<ICloneable> parameters = Parameters.Cast<ICloneable>().ToList();
 			DbCommandBase clonableClone = (DbCommandBase)clonable.Clone();
             if (clonableClone is DB2Command)
             {
                 DB2Command command = (DB2Command)clonableClone;
                 command.Parameters.Clear();
-                foreach (DB2EntityParameter parameter in parameters)
+                foreach (ICloneable parameter in parameters)
                 {
                     ((DbParameterCollection)command.Parameters).Add(parameter.Clone());
                 }
