@@ -253,13 +253,11 @@ VALUES
 
           InitializeParams(cmd);
 
+          // The counter is raised before Open, and the finally block always lowers it.
+          Interlocked.Increment(ref processingThreads);
           try
           {
             conn.Open();
-
-            // The counter is raised only after Open succeeds, yet the finally block always lowers
-            // it. If Open throws, the count drops below its true value.
-            Interlocked.Increment(ref processingThreads);
 
             // log discarded event notification
             if (eventsDiscardedByBuffer != 0)
@@ -357,7 +355,7 @@ VALUES
       // set parameters
       cmd.Parameters[parameterIndex++].Value = evt != null ? evt.EventID.ToString("N", CultureInfo.InvariantCulture) : Guid.NewGuid().ToString("N", CultureInfo.InvariantCulture);
       cmd.Parameters[parameterIndex++].Value = evt != null ? evt.EventTimeUtc : DateTime.UtcNow;
-      cmd.Parameters[parameterIndex++].Value = evt != null ? evt.EventTime : DateTime.MinValue;
+      cmd.Parameters[parameterIndex++].Value = evt != null ? evt.EventTime : DateTime.Now;
       cmd.Parameters[parameterIndex++].Value = evt != null ? evt.GetType().ToString() : typeof(WebBaseEvent).ToString();
       cmd.Parameters[parameterIndex++].Value = evt != null ? Convert.ToDecimal(evt.EventSequence) : 0;
       cmd.Parameters[parameterIndex++].Value = evt != null ? Convert.ToDecimal(evt.EventOccurrence) : 0;
