@@ -8,7 +8,7 @@ namespace Devart.Data.DB2.Web.Providers
 {
 
     /// <summary>
-    /// Session state store for DB2; binary session data is sent as LongVarChar rather than Image.
+    /// Session state store for DB2; binary session data is sent as Blob rather than Image.
     /// </summary>
     public class DB2SessionStateStore : DbSessionStateStore
     {
@@ -45,8 +45,8 @@ namespace Devart.Data.DB2.Web.Providers
                     par.Value = ((bool)value) ? 1 : 0;
                     break;
                 case DbType.Binary:
-                    // Serialized session bytes go in a LongVarChar parameter.
-                    par.DB2Type = DB2Type.LongVarChar;
+                    // Serialized session bytes go in a Blob parameter.
+                    par.DB2Type = DB2Type.Blob;
                     par.Value = value;
                     break;
                 default:
