@@ -160,9 +160,17 @@ namespace EntityDeveloper
 			else
 			{
 				string result = (string)e.Result;
-				// The Version constructor throws on a null or malformed reply, and that exception
-				// is raised inside this handler rather than reported through e.Error.
-				Version ver = new Version(result);
+				// The Version constructor throws on a null or malformed reply; such a reply is
+				// ignored here, since it is not reported through e.Error.
+				Version ver;
+				try
+				{
+					ver = new Version(result);
+				}
+				catch (Exception)
+				{
+					return;
+				}
 				// Only a strictly newer server version opens the form; equal or older versions
 				// stay silent.
 				if (ver.CompareTo(ServiceManager.Shell.ProductInfo.Version) >	0)
