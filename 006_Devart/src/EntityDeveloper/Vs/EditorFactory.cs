@@ -244,8 +244,8 @@ namespace Devart.EntityDeveloper.Vs
         else if (document is IModelContainer)
           commandUIGuid = Guids.OtherDocUI;
 
-        // The editor object is handed back as both view and data, so the same IUnknown fills
-        // docView and docData.
+        // The editor object is handed back as both view and data; each gets its own IUnknown
+        // reference, since the caller releases docView and docData separately.
         IVsDocumentWindow window = ((IVsWindowService)ServiceManager.Windows).CreateDocumentWindow(
           document, parentHier, itemId, true) as IVsDocumentWindow;
 
@@ -258,7 +258,7 @@ namespace Devart.EntityDeveloper.Vs
 
         IntPtr unknownDocView = Marshal.GetIUnknownForObject(window.Editor);
         docView = unknownDocView;
-        docData = unknownDocView;
+        docData = Marshal.GetIUnknownForObject(window.Editor);
       }
       finally
       {
