@@ -45,6 +45,19 @@ namespace Devart.EntityDeveloper.Vs.Tests
 				Assert.Equal(EF.EntityFrameworkVersion.Version50, model.Settings.EntityFrameworkVersion);
 				Assert.Equal("Model1", model.Name);
 			}
+
+			// A .NET Framework 4.0 project gets a 4.0 model with Entity Framework 4.1.
+			using (var ws = new Workspace(".NETFramework,Version=v4.0"))
+			{
+				ws.Project.Properties.Add("TargetFramework", 0x40000);
+				FakeProjectItem item = ws.Project.AddFile("Model1.edml", "");
+				var wizard = new EfAddItemWizard();
+				Run(wizard, ws, item);
+
+				var model = (EF.EntityContextModel)wizard.Model;
+				Assert.Equal(global::EntityDeveloper.TargetFramework.NetFx40, model.Settings.TargetFramework);
+				Assert.Equal(EF.EntityFrameworkVersion.Version41, model.Settings.EntityFrameworkVersion);
+			}
 		}
 	}
 }

@@ -49,7 +49,7 @@ namespace Devart.EntityDeveloper.Vs
 				}
 				else if (frameworkVersion >= new Version(0, 4, 0, 0))
 				{
-					targetFramework = TargetFramework.NetFx35;
+					targetFramework = TargetFramework.NetFx40;
 					entityFrameworkVersion = EntityFrameworkVersion.Version41;
 				}
 				else
