@@ -160,9 +160,9 @@ namespace Devart.EntityDeveloper.Vs
 			if (!File.Exists(path))
 				return entityProviderSuffix;
 
-			// Loading from bytes reads the full name without loading from the file's path.
-			Assembly assembly = Assembly.Load(File.ReadAllBytes(path));
-			return assembly.GetName().FullName;
+			// Reading the assembly name from the file gets the full name without loading the assembly.
+			AssemblyName assemblyName = AssemblyName.GetAssemblyName(path);
+			return assemblyName.FullName;
 		}
 
 		/// <summary>
