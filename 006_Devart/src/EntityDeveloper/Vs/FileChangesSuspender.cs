@@ -25,6 +25,7 @@ namespace Devart.EntityDeveloper.Vs
 		/// that is already held or not held.
 		/// </summary>
 		private List<String> changeNotifSuspendedNames = new List<String>();
+		private Dictionary<String, Object> suspendedDocs = new Dictionary<String, Object>();
 		private Microsoft.VisualStudio.Shell.Interop.IVsDocDataFileChangeControl ourDocDataFileChangeControlInterface;
 		private Microsoft.VisualStudio.Shell.Interop.IVsRunningDocumentTable rdt;
 		private Microsoft.VisualStudio.Shell.Interop.IVsFileChangeEx ourIVsFileChangeEx;
@@ -81,6 +82,7 @@ namespace Devart.EntityDeveloper.Vs
 						if (o is IVsPersistDocData)
 						{
 							iVdoc= o as IVsPersistDocData;
+							suspendedDocs[fileName] = o;
 							if (o is Microsoft.VisualStudio.Shell.Interop.IVsDocDataFileChangeControl)
 							{
 								ourDocDataFileChangeControlInterface = o as IVsDocDataFileChangeControl;
@@ -118,12 +120,18 @@ namespace Devart.EntityDeveloper.Vs
 
 			if (ourIVsFileChangeEx != null)
 			{
-				iVdoc.ReloadDocData((uint)_VSRELOADDOCDATA.RDD_IgnoreNextFileChange);
+				Object doc;
+				suspendedDocs.TryGetValue(fileName, out doc);
+				IVsPersistDocData persistDoc = doc as IVsPersistDocData;
+				if (persistDoc != null)
+					persistDoc.ReloadDocData((uint)_VSRELOADDOCDATA.RDD_IgnoreNextFileChange);
 				ErrorHandler.ThrowOnFailure(ourIVsFileChangeEx.IgnoreFile(0, fileName, 0));
 				changeNotifSuspendedNames.Remove(fileName);
-				if (ourDocDataFileChangeControlInterface != null)
+				suspendedDocs.Remove(fileName);
+				IVsDocDataFileChangeControl changeControl = doc as IVsDocDataFileChangeControl;
+				if (changeControl != null)
 				{
-					ErrorHandler.ThrowOnFailure(ourDocDataFileChangeControlInterface.IgnoreFileChanges(0));
+					ErrorHandler.ThrowOnFailure(changeControl.IgnoreFileChanges(0));
 				}
 			}
 		}
