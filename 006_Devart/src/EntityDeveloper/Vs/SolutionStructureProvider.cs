@@ -68,6 +68,7 @@ namespace Devart.EntityDeveloper.Vs
 						break;
 				}
 			}
+			selectItemForm.Dispose();
 			return false;
 		}
 
@@ -263,7 +264,9 @@ namespace Devart.EntityDeveloper.Vs
                 return null;
 
 			var settings = activeProject.ProjectReferencesSettings();
-			// settings is not null-checked here, unlike in GetAssemblies.
+			// settings is null-checked here, as in GetAssemblies.
+			if (settings == null)
+				return null;
 			return settings.ConfigurationFile();
 		}
 
