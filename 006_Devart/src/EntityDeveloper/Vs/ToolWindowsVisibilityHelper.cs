@@ -232,7 +232,7 @@ namespace Devart.EntityDeveloper.Vs
 					var subKeyName = kv.Window.Id.ToString();
 					// The old subkey is deleted first so cookies no longer in the map are not left
 					// behind.
-					rootKey.DeleteSubKey(subKeyName, false);
+					rootKey.DeleteSubKeyTree(subKeyName, false);
 					RegistryKey subKey = rootKey.CreateSubKey(subKeyName);
 					try
 					{
