@@ -253,9 +253,13 @@ namespace Devart.EntityDeveloper.Vs
 								{
 									// Web, web site and .NET Core projects don't get the
 									// CopyToOutputDirectory value.
-									if (!this.ModelProject.IsWebType() && !this.ModelProject.IsWebSiteType() && !(this.ModelProject.IsDotNetCore()))
+									if (!project.IsWebType() && !project.IsWebSiteType() && !(project.IsDotNetCore()))
 									{
-										newItem.SetPropertyValue("CopyToOutputDirectory", (uint)file.CopyToDirectory);
+										try
+										{
+											newItem.SetPropertyValue("CopyToOutputDirectory", (uint)file.CopyToDirectory);
+										}
+										catch { }
 									}
 									if (!string.IsNullOrEmpty(file.BuildAction))
 									{
@@ -442,7 +446,7 @@ namespace Devart.EntityDeveloper.Vs
 					{
 						if (string.Compare(saveConnectionStringSetting.ConnectionString,
 								connectionStringSettings.ConnectionString,
-								StringComparison.InvariantCultureIgnoreCase) != 0)
+								StringComparison.Ordinal) != 0)
 						{
 							// Если есть, но содержится не верный connectionString, то меняем
 							saveConnectionStringSetting.ConnectionString =
