@@ -67,9 +67,12 @@ namespace Devart.EntityDeveloper.Vs
 									{
 										foreach (var childObject in keyValue.Value)
 										{
-											// Every child of an enum is treated as a member,
-											// whatever its kind.
-											RenameElement(GetElement(enumObject.Children, EnvDTE.vsCMElement.vsCMElementVariable, childObject.Name) as CodeElement2, ModelUtils.GetEscapedString(childObject.NewName, codeDomProvider));
+											// A namespace child is found by the enum's new name;
+											// every other child is treated as a member.
+											if (childObject.Kind == RefactoringCodeKind.Namespace)
+												RenameElement(FindNamespace(projectItem, ModelUtils.GetEscapedString(keyValue.Key.NewName, codeDomProvider)), ModelUtils.GetEscapedString(childObject.NewName, codeDomProvider));
+											else
+												RenameElement(GetElement(enumObject.Children, EnvDTE.vsCMElement.vsCMElementVariable, childObject.Name) as CodeElement2, ModelUtils.GetEscapedString(childObject.NewName, codeDomProvider));
 										}
 									}
 									break;
@@ -133,7 +136,7 @@ namespace Devart.EntityDeveloper.Vs
 			{
 				// Matching is on the parent's new name, so the model must already report children
 				// under the renamed parent.
-				RefactoringCodeObject parentObject = dictionary.Keys.FirstOrDefault(o => o.NewName == childObject.ParentName);
+				RefactoringCodeObject parentObject = dictionary.Keys.FirstOrDefault(o => (o.Kind == RefactoringCodeKind.ClassName || o.Kind == RefactoringCodeKind.EnumName) && o.NewName == childObject.ParentName);
 				if (parentObject != null)
 				{
 					dictionary[parentObject].Add(childObject);
