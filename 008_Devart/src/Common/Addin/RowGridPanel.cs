@@ -151,7 +151,7 @@ namespace Devart.Common.Addin
 				HeaderListView.Width = ClientSize.Width;
 
 				RowsPanel.Height = RowsPanel.Height < ClientSize.Height ? ClientSize.Height - 1 : RowsPanel.Height;
-				HeaderListView.Height = ClientSize.Height < ClientSize.Height ? ClientSize.Height - 1 : HeaderListView.Height;
+				HeaderListView.Height = HeaderListView.Height < ClientSize.Height ? ClientSize.Height - 1 : HeaderListView.Height;
 			}
 
 			// The scrollbar width is taken off again only when the bar is actually shown.
@@ -263,7 +263,7 @@ namespace Devart.Common.Addin
 		/// </summary>
 		private void HighlightRows(ArrayList host_and_ddl_rows)
 		{
-			for (int j = host_and_ddl_rows.Count - 1; j > 0; j--)
+			for (int j = host_and_ddl_rows.Count - 1; j >= 0; j--)
 			{
 				for (int i = 0; i < ((ArrayList)host_and_ddl_rows[j]).Count; i++)
 					// Checking if a row belongs to the last project group
@@ -335,6 +335,8 @@ namespace Devart.Common.Addin
 			set
 			{
 				// Cleaning workspace
+				while (Controls.Count > 0)
+					Controls[0].Dispose();
 				Controls.Clear();
 				rowCells = new ArrayList();
 
@@ -547,7 +549,8 @@ namespace Devart.Common.Addin
 				RowsPanel.Width = table_width;
 
 				// Adding some space for borders
-				Size = Size + new Size(3, 3);
+				if (BorderStyle != BorderStyle.FixedSingle)
+					Size = Size + new Size(3, 3);
 
 				BorderStyle = BorderStyle.FixedSingle;
 			}
