@@ -113,6 +113,8 @@ namespace Devart.Common.Design
         }
       }
 
+      try
+      {
       // The visited check stops endless recursion when tables reference each other in a cycle.
       if (processedTables.IndexOf(table) == -1)
         processedTables.Add(table);
@@ -135,10 +137,13 @@ namespace Devart.Common.Design
         throw new Exception("SelectCommand property is not specified.");
 
       table.Active = true;
-
-      // Only the root call restores the saved setting, after the whole chain has been activated.
+      }
+      finally
+      {
+      // Only the root call restores the saved setting, after the whole chain has been activated or has failed.
       if (isRoot && table.DataSet != null)
         table.DataSet.EnforceConstraints = enforceConstraints;
+      }
     }
 
     /// <summary> 
@@ -508,7 +513,17 @@ namespace Devart.Common.Design
         closeConnecton = CommandBehavior.CloseConnection;
       }
 
-      IDataReader dataReader = dbCommand.ExecuteReader(closeConnecton);
+      IDataReader dataReader;
+      try
+      {
+        dataReader = dbCommand.ExecuteReader(closeConnecton);
+      }
+      catch
+      {
+        if (closeConnecton == CommandBehavior.CloseConnection)
+          dbCommand.Connection.Close();
+        throw;
+      }
       RecordCount = 0;
       try 
       {
