@@ -207,6 +207,13 @@ namespace Devart.Data.DB2.Design.Tests
           row = ((System.Data.DataTable)Ui.All(form).OfType<DataGridView>().Single().DataSource).Rows.Cast<System.Data.DataRow>().Single().ItemArray;
         });
         Assert.Equal(new object[] { "two" }, row);
+        // Again: the connection that the verb opened was closed after the run.
+        row = null;
+        Ui.Modal(() => Verb(host, command, "Execute").Invoke(), form => {
+          row = ((System.Data.DataTable)Ui.All(form).OfType<DataGridView>().Single().DataSource).Rows.Cast<System.Data.DataRow>().Single().ItemArray;
+        });
+        Assert.Equal(new object[] { "two" }, row);
+        Assert.Equal(System.Data.ConnectionState.Closed, connection.State);
         connection.Close();
       }
     }

@@ -90,7 +90,7 @@ namespace Devart.Common.Design
           // stored procedure, already has parameters, or the new text holds a parameter prefix.
           if (((property != null) && !((bool) property.GetValue(ce.Component))) &&
             (((command.CommandType == CommandType.StoredProcedure) || (command.Parameters.Count > 0)) || 
-            ((((string) ce.NewValue).IndexOfAny(this.ParameterPrefixes) >= 0))) &&
+            ((ce.NewValue != null) && (((string) ce.NewValue).IndexOfAny(this.ParameterPrefixes) >= 0))) &&
             (MessageBox.Show(string.Format("Do you want to regenerate Parameters collection for {0}?",
               ((IComponent) ce.Component).Site.Name), "Confirmation", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes))
           {
@@ -114,23 +114,27 @@ namespace Devart.Common.Design
 
     internal void ShowCommandTextEditor(object A_0, O A_1)
     {
-      CommandEditorForm dialog = (CommandEditorForm) this.CreateCommandEditorForm();
-      dialog.Component = (global::System.ComponentModel.Component)base.Component;
-      dialog.SelectTextTab();
-
-      if (dialog.ShowDialog() == H.OK)
+      using (CommandEditorForm dialog = (CommandEditorForm) this.CreateCommandEditorForm())
       {
-        this.ComponentChanged();
+        dialog.Component = (global::System.ComponentModel.Component)base.Component;
+        dialog.SelectTextTab();
+
+        if (dialog.ShowDialog() == H.OK)
+        {
+          this.ComponentChanged();
+        }
       }
     }
     internal void ShowParametersEditor(object A_0, O A_1)
     {
-      CommandEditorForm dialog = (CommandEditorForm) this.CreateCommandEditorForm();
-      dialog.Component = (global::System.ComponentModel.Component)base.Component;
-      dialog.SelectParametersTab();
+      using (CommandEditorForm dialog = (CommandEditorForm) this.CreateCommandEditorForm())
+      {
+        dialog.Component = (global::System.ComponentModel.Component)base.Component;
+        dialog.SelectParametersTab();
 
-      if (dialog.ShowDialog() == H.OK)
-        this.ComponentChanged();
+        if (dialog.ShowDialog() == H.OK)
+          this.ComponentChanged();
+      }
     }
     internal void ExecuteCommand(object A_0, O A_1)
     {
@@ -144,13 +148,17 @@ namespace Devart.Common.Design
       }
       else
       {
+        IDbConnection openedConnection = null;
         try
         {
           IDbCommand command = (IDbCommand) base.Component;
-          // The connection is opened and never closed here; calling Open on one that is already
-          // open can throw, and that exception reaches the caller.
-          if (command.Connection != null)
-            command.Connection.Open();
+          // The connection is opened here only when it is closed, and a connection opened here is
+          // closed again in the finally block.
+          if ((command.Connection != null) && (command.Connection.State == ConnectionState.Closed))
+          {
+            openedConnection = command.Connection;
+            openedConnection.Open();
+          }
           IDbDataAdapter adapter = this.CreateAdapter();
           
           // A null adapter means the command is run with no preview of results, only a completion
@@ -170,6 +178,8 @@ namespace Devart.Common.Design
         finally
         {
           Cursor.Current = Cursors.Default;
+          if (openedConnection != null)
+            openedConnection.Close();
         }
       }
     }
