@@ -181,7 +181,7 @@ namespace Devart.Common.Design
         try
         {
           // Walks backward so RemoveAt does not shift entries still to be checked.
-          for (int i = dataTablesActiveState.Count - 1; i > 0; i--)
+          for (int i = dataTablesActiveState.Count - 1; i >= 0; i--)
           {
             PropertyInfo prop = dataSet.GetType().GetProperty((string)dataTablesActiveState[i]);
             if (prop == null)
