@@ -278,7 +278,7 @@ namespace Devart.Common.Design
 
     private void OnConfigureDataTable(object sender, EventArgs e)
     {
-      Form form = CreateDbDataTableEditorForm((DbDataTable)Component, (IDesignerHost)GetService(typeof(IDesignerHost)));
+      using (Form form = CreateDbDataTableEditorForm((DbDataTable)Component, (IDesignerHost)GetService(typeof(IDesignerHost))))
       if (form.ShowDialog() == DialogResult.OK)
       {
         ComponentChanged();
@@ -293,8 +293,8 @@ namespace Devart.Common.Design
         if (ds.Active && !ds.FetchAll)
           ds.CancelFetch();
         // The preview works on a clone, so rows loaded there stay out of the designed table.
-        DbDataTable clonedDataTable = (DbDataTable)((DataTable)ds).Clone();
-        DataTableEditorForm form = new DataTableEditorForm(clonedDataTable, this);
+        using (DbDataTable clonedDataTable = (DbDataTable)((DataTable)ds).Clone())
+        using (DataTableEditorForm form = new DataTableEditorForm(clonedDataTable, this))
         if (form.ShowDialog() == DialogResult.OK)
           ComponentChanged();
       }
