@@ -32,11 +32,13 @@ namespace Devart.Common.Design
 
     private void ScriptHandler(object sender, EventArgs e)
     {
-      DbScriptEditorBase editor = (DbScriptEditorBase)CreateForm();
-      editor.Component = (DbScript)base.Component;
-      // The change is reported only when the editor closes with OK.
-      if (editor.ShowDialog() == DialogResult.OK)          
-        ComponentChanged();
+      using (DbScriptEditorBase editor = (DbScriptEditorBase)CreateForm())
+      {
+        editor.Component = (DbScript)base.Component;
+        // The change is reported only when the editor closes with OK.
+        if (editor.ShowDialog() == DialogResult.OK)          
+          ComponentChanged();
+      }
     }
 
     private void Execute(object sender, EventArgs e)
@@ -56,9 +58,18 @@ namespace Devart.Common.Design
           // A null or whitespace-only script is reported rather than run.
           if ((script.ScriptText != null) && (script.ScriptText.Trim() != string.Empty))
           {
-            if (script.Connection.State != System.Data.ConnectionState.Open)
+            bool wasOpen = script.Connection.State == System.Data.ConnectionState.Open;
+            if (!wasOpen)
               script.Connection.Open();
-            script.Execute();
+            try
+            {
+              script.Execute();
+            }
+            finally
+            {
+              if (!wasOpen)
+                script.Connection.Close();
+            }
             MessageBox.Show(continueMessage, Component.Site.Name, MessageBoxButtons.OK, MessageBoxIcon.Information);
           }
           else
