@@ -36,6 +36,7 @@ namespace Devart.Common.Design
       // The designer-built editor is swapped for the one from DesignUtils, so its layout and event
       // wiring are set again by hand here.
       Controls.Remove(ScriptEditor);
+      ScriptEditor.Dispose();
       ScriptEditor = DesignUtils.CreateSqlEditor();
       Controls.Add(ScriptEditor);
       ScriptEditor.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom)
@@ -74,6 +75,7 @@ namespace Devart.Common.Design
       // replaces.
       newEditor.Leave += new EventHandler(edSql_Leave);
       newEditor.TextChanged += new EventHandler(edSql_TextChanged);
+      ScriptEditor.Dispose();
       ScriptEditor = newEditor;
       newEditor.Top = newEditor.Top + 1;
       newEditor.Height = newEditor.Height - 1;
@@ -295,9 +297,9 @@ namespace Devart.Common.Design
           // saving uses the same encoding.
           Decoder decoder = Encoding.Default.GetDecoder();
           Char[] chars = new Char[buf.Length];
-          decoder.GetChars(buf, 0, buf.Length, chars, 0);
+          int charCount = decoder.GetChars(buf, 0, buf.Length, chars, 0);
           StringBuilder str2 = new StringBuilder(buf.Length);
-          str2.Append(chars, 0, chars.Length);
+          str2.Append(chars, 0, charCount);
 
           ScriptEditor.Text = str2.ToString();
         }
@@ -310,9 +312,8 @@ namespace Devart.Common.Design
           Char[] chars = new Char[str.Length];
           str.CopyTo(0, chars, 0, str.Length);
           Encoder encoder = Encoding.Default.GetEncoder();
-          // The buffer holds one byte per char, which only fits when every character encodes to a
-          // single byte.
-          Byte[] buf = new Byte[str.Length];
+          // The buffer is sized to the number of bytes the text encodes to.
+          Byte[] buf = new Byte[encoder.GetByteCount(chars, 0, chars.Length, true)];
           encoder.GetBytes(chars, 0, chars.Length, buf, 0, true);
 
           Stream stream = saveFileDialog.OpenFile();
