@@ -51,9 +51,13 @@ namespace Devart.Common.Design
 
       // The editor form takes a container; the adapter is added so it has a site during editing.
       IContainer container = new Container();
+      try
+      {
       container.Add(adapter);
 
       DataAdapterEditorForm dialog = designer.CreateDataAdapterEditorForm(container, sds.Site.Name);
+      try
+      {
       dialog.DesignerHost = (IDesignerHost)designer.Component.Site.GetService(typeof(IDesignerHost));
 
       dialog.InitializeForWebEnvironment();
@@ -125,6 +129,16 @@ namespace Devart.Common.Design
         if (changeService != null)
           changeService.OnComponentChanged(designer.Component, null, null, null);
         designer.RefreshSchema(true);
+      }
+      }
+      finally
+      {
+        dialog.Dispose();
+      }
+      }
+      finally
+      {
+        container.Dispose();
       }
     }
 
