@@ -122,7 +122,8 @@ namespace Devart.Common.Design
 
         if (dlgConnection.ShowDialog() == DialogResult.OK)
         {
-          instance.ConnectionString = data.ConnectionString;
+          if (data.PropertyReference == null)
+            instance.ConnectionString = data.ConnectionString;
           DbSqlDataSourceDesignerBase.BindConnectionExpressions((SqlDataSource)designer.Component, data.StoredConnectionStringName);
           DbSqlDataSourceDesignerBase.SetConnectionCaption(data);
           DbSqlDataSourceDesignerBase.NotifyConnectionStringChanged(this.instance);
