@@ -252,8 +252,14 @@ namespace Devart.Common.Design
       // The change is raised only when something actually changed, which keeps the designer from
       // being marked dirty for nothing.
       if (changed)
-        OnComponentChanged(this, new ComponentChangedEventArgs(
-          dataSource, propertyCollection.Find(propertyName, false), null, parameters));
+      {
+        IComponentChangeService srv = (IComponentChangeService)GetService(typeof(IComponentChangeService));
+        if (srv != null)
+          srv.OnComponentChanged(dataSource, propertyCollection.Find(propertyName, false), null, parameters);
+        else
+          OnComponentChanged(this, new ComponentChangedEventArgs(
+            dataSource, propertyCollection.Find(propertyName, false), null, parameters));
+      }
     }
 
     protected override Parameter[] InferParameterNames(System.ComponentModel.Design.Data.DesignerDataConnection connection,
