@@ -67,6 +67,7 @@ namespace Devart.Common.Design
   public abstract class DbDataSetDesigner : CRComponentDesigner
   {
     private bool FInCache = false;
+    private Image FEditorImage = null;
 
     protected DbDataSetDesigner() : base()
     {
@@ -105,8 +106,9 @@ namespace Devart.Common.Design
           if (pd != null)
             pd.SetValue(ds.Connection, false);
 
-          // The nested container is used here before its null check below.
-          nc.Add(ds.Connection, "Connection");
+          // The connection is added to the nested container when one is available.
+          if (nc != null)
+            nc.Add(ds.Connection, "Connection");
         }
         if (nc != null)
         {
@@ -155,10 +157,29 @@ namespace Devart.Common.Design
     }
 
     /// <summary>
-    /// Detaches the shared IDE editor from this data set before disposing.
+    /// Unsubscribes from the selection, host and table-collection events and detaches the shared
+    /// IDE editor from this data set before disposing.
     /// </summary>
     protected override void Dispose(bool disposing)
     {
+      if (disposing)
+      {
+        ISelectionService ss = (ISelectionService)GetService(typeof(ISelectionService));
+        if (ss != null)
+        {
+          ss.SelectionChanged -= new EventHandler(OnSelectionChanged);
+          ss.SelectionChanging -= new EventHandler(OnSelectionChanging);
+        }
+        IDesignerHost dh = (IDesignerHost)GetService(typeof(IDesignerHost));
+        if (dh != null)
+        {
+          dh.Deactivated -= new EventHandler(OnDeactivated);
+          dh.Activated -= new EventHandler(OnActivated);
+        }
+        DbDataSet ds = Component as DbDataSet;
+        if (ds != null)
+          ds.Tables.CollectionChanged -= new CollectionChangeEventHandler(OnDataSetTablesCollectionChanged);
+      }
       InitDesignerOnDataSet(false, false);
       base.Dispose(disposing);
     }
@@ -176,8 +197,8 @@ namespace Devart.Common.Design
       try 
       {
         // Previews a clone so filling the preview never changes the designed component.
-        DataPreviewForm form = new DataPreviewForm(((DbDataSet)Component).Clone());
-        form.ShowDialog();
+        using (DataPreviewForm form = new DataPreviewForm(((DbDataSet)Component).Clone()))
+          form.ShowDialog();
       }
       catch (Exception ex)
       {
@@ -247,9 +268,11 @@ namespace Devart.Common.Design
 
     protected void OnEditTableFromCreator(object parameter, EventArgs e)
     {
-      Form mapping = CreateTableEditorForm((DbDataTable)parameter);
-      if (mapping.ShowDialog() == DialogResult.OK)
-        ccs.OnComponentChanged(parameter, null, null, null);
+      using (Form mapping = CreateTableEditorForm((DbDataTable)parameter))
+      {
+        if (mapping.ShowDialog() == DialogResult.OK)
+          ccs.OnComponentChanged(parameter, null, null, null);
+      }
     }
 
     protected void OnEditTableInDialog(object parameter, EventArgs e)
@@ -263,9 +286,11 @@ namespace Devart.Common.Design
         if (dataSet != null)
           dt2.Connection = dataSet.Connection;
       }
-      DataTableEditorForm fDataTableEditor = new DataTableEditorForm(dt2, this);
-      if (fDataTableEditor.ShowDialog() == DialogResult.OK)
-        ccs.OnComponentChanged(parameter, null, null, null);
+      using (DataTableEditorForm fDataTableEditor = new DataTableEditorForm(dt2, this))
+      {
+        if (fDataTableEditor.ShowDialog() == DialogResult.OK)
+          ccs.OnComponentChanged(parameter, null, null, null);
+      }
     }
 
     protected void OnAddTableComponent(object parameter, EventArgs e)
@@ -347,12 +372,18 @@ namespace Devart.Common.Design
     {
       try
       {
-        DbDataSet ds = (DbDataSet)Activator.CreateInstance(DataSetType);
-        Type t = ds.CreateDataTable().GetType();
-        Assembly assembly = t.Assembly;
-        // The editor icon is the bitmap resource named after the provider's data table type plus
-        // ".bmp".
-        Image image = new Bitmap(assembly.GetManifestResourceStream(t + ".bmp"));
+        if (FEditorImage == null)
+        {
+          using (DbDataSet ds = (DbDataSet)Activator.CreateInstance(DataSetType))
+          {
+            Type t = ds.CreateDataTable().GetType();
+            Assembly assembly = t.Assembly;
+            // The editor icon is the bitmap resource named after the provider's data table type plus
+            // ".bmp".
+            FEditorImage = new Bitmap(assembly.GetManifestResourceStream(t + ".bmp"));
+          }
+        }
+        Image image = FEditorImage;
 
         if (active)
           DataSetEditorInitMethod.Invoke(null, new object[] { (DbDataSet)Component, image, (IUIService)GetService(typeof(IUIService)), new EventHandler(this.OnEditTableFromCreator), new EventHandler(this.OnEditTableInDialog), new EventHandler(this.OnAddTableComponent), doubleClick });
@@ -417,7 +448,15 @@ namespace Devart.Common.Design
         if (path == null)
           throw new TypeLoadException("Can't find assembly path in the registry.");
 
-        Assembly openedAssembly = Assembly.LoadFrom(path);
+        Assembly openedAssembly;
+        try
+        {
+          openedAssembly = Assembly.LoadFrom(path);
+        }
+        catch (FileNotFoundException)
+        {
+          throw new TypeLoadException("Can't load assembly.");
+        }
         if (openedAssembly == null)
           throw new TypeLoadException("Can't load assembly.");
 
