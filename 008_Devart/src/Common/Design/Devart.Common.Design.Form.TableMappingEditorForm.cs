@@ -274,9 +274,11 @@ namespace Devart.Common.Design
       if (selectCommand != null && selectCommand.Connection != null)
       {
         IDataReader reader = null;
+        bool opened = false;
         try
         {
           selectCommand.Connection.Open();
+          opened = true;
           // KeyInfo makes providers fill BaseTableName, which InsertDataTable uses as the source
           // table name.
           reader = selectCommand.ExecuteReader(CommandBehavior.SchemaOnly | CommandBehavior.KeyInfo);
@@ -291,6 +293,8 @@ namespace Devart.Common.Design
         {
           if (reader != null)
             reader.Close();
+          if (opened)
+            selectCommand.Connection.Close();
         }
       }
       // Runs even when the schema read failed; schemaTable is then null and the stored mapping is
