@@ -29,10 +29,8 @@ namespace Devart.Common.Wizards
       strBuilder.AppendLine(@"<?xml-stylesheet type='text/xsl' href='_MigrationReport_Files/MigrationReport.xslt'?>");
       strBuilder.AppendLine("<UpgradeLog>");
       strBuilder.AppendLine("<Properties>");
-      // Values are inserted unescaped, so a quote or an ampersand in a name or message produces
-      // malformed XML.
-      strBuilder.AppendLine(string.Format("<Property Name=\"Solution\" Value=\"{0}\"></Property>", solutionFile));
-      strBuilder.AppendLine(string.Format("<Property Name=\"Solution File\" Value=\"{0}\"></Property>", solutionPath));
+      strBuilder.AppendLine(string.Format("<Property Name=\"Solution\" Value=\"{0}\"></Property>", System.Security.SecurityElement.Escape(solutionFile)));
+      strBuilder.AppendLine(string.Format("<Property Name=\"Solution File\" Value=\"{0}\"></Property>", System.Security.SecurityElement.Escape(solutionPath)));
       strBuilder.AppendLine(string.Format("<Property Name=\"Date\" Value=\"{0}\"></Property>", DateTime.Now.ToString()));
       strBuilder.AppendLine("</Properties>");
 
@@ -66,15 +64,15 @@ namespace Devart.Common.Wizards
 
     public static void AppendErrorEntry(string filename, string projectName, ProjectItem projectItem, Exception e)
     {
-      File.AppendAllText(filename, string.Format("<Event ErrorLevel=\"3\" Project=\"{0}\" Source=\"{1}\" Description=\"{2}\"></Event>", projectName, projectItem.Name, e.Message) + "\r\n");
+      File.AppendAllText(filename, string.Format("<Event ErrorLevel=\"3\" Project=\"{0}\" Source=\"{1}\" Description=\"{2}\"></Event>", System.Security.SecurityElement.Escape(projectName), System.Security.SecurityElement.Escape(projectItem.Name), System.Security.SecurityElement.Escape(e.Message)) + "\r\n");
     }
 
     public static void AppendConvertEntry(string filename, string projectName, ProjectItem projectItem, bool converted)
     {
       if (converted)
-        File.AppendAllText(filename, string.Format("<Event ErrorLevel=\"3\" Project=\"{0}\" Source=\"{1}\" Description=\"{2}\"></Event>", projectName, projectItem.Name, "Converted") + "\r\n");
+        File.AppendAllText(filename, string.Format("<Event ErrorLevel=\"3\" Project=\"{0}\" Source=\"{1}\" Description=\"{2}\"></Event>", System.Security.SecurityElement.Escape(projectName), System.Security.SecurityElement.Escape(projectItem.Name), "Converted") + "\r\n");
       else
-        File.AppendAllText(filename, string.Format("<Event ErrorLevel=\"3\" Project=\"{0}\" Source=\"{1}\" Description=\"{2}\"></Event>", projectName, projectItem.Name, "No need to convert") + "\r\n");
+        File.AppendAllText(filename, string.Format("<Event ErrorLevel=\"3\" Project=\"{0}\" Source=\"{1}\" Description=\"{2}\"></Event>", System.Security.SecurityElement.Escape(projectName), System.Security.SecurityElement.Escape(projectItem.Name), "No need to convert") + "\r\n");
     }
   }
 
@@ -201,7 +199,8 @@ namespace Devart.Common.Wizards
       {
         // Runs even when a conversion throws, so the report always ends with a closing UpgradeLog
         // tag. If the log was never created, fLogFile is null here.
-        MigrationLog.CloseLog(fLogFile);
+        if (fLogFile != null)
+          MigrationLog.CloseLog(fLogFile);
         Cursor.Current = Cursors.Default;
       }
     }
