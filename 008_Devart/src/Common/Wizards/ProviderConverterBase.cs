@@ -41,7 +41,7 @@ namespace Devart.Common.Wizards
 		/// </summary>
 		private const string Odbc_members =
 			"(?<string>\"[^\\n\"]*\")|" + // test for string
-			"(\\s(?<using>Microsoft.Data.Odbc)[\\s;])|" + // test for using 
+			"(\\s(?<using>(Microsoft.Data.Odbc)|(System.Data.Odbc))[\\s;])|" + // test for using 
 			"(\\W((?<namespace>(Microsoft.Data.Odbc)|(System.Data.Odbc))\\s*\\.\\s*){0,1}" + // test for namespace
 			"(?<typename>Odbc[a-zA-Z]+)" + // test for odbc type
 			"(\\s*\\.\\s*\\[?(?<member>[A-Z][a-zA-Z0-9]+)\\]?){0,1}\\W)";// test for odbc member
@@ -217,8 +217,8 @@ namespace Devart.Common.Wizards
 				capture = m.Groups["using"].Captures[0];
 
 				// do not convert Oracle unmanaged types to managed
-				if (addinPanel == WizardFlags.Keys && capture.Value == "Oracle.DataAccess.Types" ||
-					addinPanel == WizardFlags.Preview && capture.Value == "Oracle.ManagedDataAccess.Types")
+				if ((addinPanel & WizardFlags.Keys) != 0 && capture.Value == "Oracle.DataAccess.Types" ||
+					(addinPanel & WizardFlags.Preview) != 0 && capture.Value == "Oracle.ManagedDataAccess.Types")
 					return "";
 
 				// n is an offset into m.Value, which starts at m.Index in the file rather than at
