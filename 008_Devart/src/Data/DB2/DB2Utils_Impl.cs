@@ -243,14 +243,12 @@ namespace Devart.Data.DB2
       // name such as "\"" also matches and becomes empty.
       if (name[0] == '`' && name[last] == '`')
       {
-        name = name.Remove(last, 1);
-        name = name.Remove(0, 1);
+        name = last == 0 ? String.Empty : name.Substring(1, last - 1);
         return name;
       }
       else if (name[0] == '\"' && name[last] == '\"')
       {
-        name = name.Remove(last, 1);
-        name = name.Remove(0, 1);
+        name = last == 0 ? String.Empty : name.Substring(1, last - 1);
         return name;
       }
       return name;
@@ -323,9 +321,9 @@ namespace Devart.Data.DB2
               names.Add(name);
           }
           names.Sort();
-          // The sorted list replaces the cached reference, so a caller still holding the old list
-          // sees no changes.
-          dataSourceNames = names;
+          // The sorted names are added to the cached list in place, so every caller locks the same
+          // list.
+          dataSourceNames.AddRange(names);
         }
       }
 
@@ -463,7 +461,7 @@ namespace Devart.Data.DB2
           ORDER BY TABNAME";
         }
 
-        DB2Command command = new DB2Command(sql, (DB2Connection)connection);
+        using (DB2Command command = new DB2Command(sql, (DB2Connection)connection))
         using (DB2DataReader dr = command.ExecuteReader())
         {
           while (dr.Read())
@@ -548,7 +546,7 @@ namespace Devart.Data.DB2
                   ORDER BY ROUTINENAME, ROUTINEID";
         }
 
-        DB2Command command = new DB2Command(sql, (DB2Connection)connection);
+        using (DB2Command command = new DB2Command(sql, (DB2Connection)connection))
         using (DB2DataReader dr = command.ExecuteReader())
         {
           while (dr.Read())
@@ -603,7 +601,7 @@ namespace Devart.Data.DB2
       // After a split, i is one past the dot, so the owner is name[0..i-1) and the object name is
       // the rest. Example: "S.T" stops with i = 2, giving owner "S" and name "T". A trailing dot
       // gives an empty object name.
-      if (i != name.Length)
+      if (c == 's')
       {
         owner = name.Substring(0, i - 1);
         objname = name.Substring(i, name.Length - i);
