@@ -36,7 +36,7 @@ namespace Devart.Data.DB2.Design
     /// <summary>
     /// Text commands use the editor text as is; other types use the selected object name.
     /// Parameters are marked for regeneration only for non-procedure commands that already have
-    /// parameters or contain no "@".
+    /// parameters or contain "@".
     /// </summary>
     protected override void CommandTextChanged()
     {
@@ -48,7 +48,7 @@ namespace Devart.Data.DB2.Design
 
       if (Command.CommandText != cmdText) {
         NeedRegenerateParams = Command.CommandType != CommandType.StoredProcedure &&
-          (Command.Parameters.Count > 0 || cmdText.IndexOfAny(new char[] { '@' }) < 0);
+          (Command.Parameters.Count > 0 || cmdText.IndexOfAny(new char[] { '@' }) >= 0);
         Command.CommandText = cmdText;
         Modified = true;
       }
