@@ -510,7 +510,7 @@ namespace Devart.Data.DB2.Design
 					name = Prefix + i.ToString();
 
 				System.ComponentModel.ComponentCollection ContainerComponents = m_Wizard.Container.Components;
-				while (ContainerComponents[name] != null)
+				while (ContainerComponents[name] != null || (m_Wizard.DesignerHost != null && m_Wizard.DesignerHost.Container.Components[name] != null))
 					name = Prefix + (++i).ToString();
 
 				m_Wizard.Container.Add(cmd as IComponent, name);
