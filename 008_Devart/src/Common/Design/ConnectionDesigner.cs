@@ -270,8 +270,7 @@ namespace Devart.Common.Design
     protected void OnDataSetWizard(object sender, EventArgs e)
     {
       Type serviceType = Type.GetType(DswHelperServiceFullName, false);
-      // The name may carry the assembly's file name rather than its name; then the designer's
-      // own assembly is asked for the type.
+      // When the name does not resolve, the designer's own assembly is asked for the type.
       if (serviceType == null)
         serviceType = GetType().Assembly.GetType(DswHelperServiceFullName.Split(',')[0].Trim(), false);
       if (serviceType == null)

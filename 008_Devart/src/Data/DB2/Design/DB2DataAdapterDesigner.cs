@@ -45,9 +45,9 @@ namespace Devart.Data.DB2.Design
 		{
 			get
 			{
-				// Assembly-qualified type name built from this assembly's first file name, so the
+				// Assembly-qualified type name built from this assembly's full name, so the
 				// service type resolves from this assembly.
-				return String.Concat(new string[] { "Devart.Data.DB2.Design.DB2DswHelperService", ", ", this.GetType().Assembly.GetFiles()[0].Name });
+				return String.Concat(new string[] { "Devart.Data.DB2.Design.DB2DswHelperService", ", ", this.GetType().Assembly.FullName });
 			}
 		}
 		#endregion
