@@ -18,8 +18,9 @@ namespace Devart.Data.DB2.Design {
       protected override IList GetItems(bool allSchemas, object instance) {
         // Reloaded on every open, because the connection string can change.
         DynamicValueList = true;
-        DB2Connection fConnection = new DB2Connection((string)instance.GetType().GetProperty("ConnectionString").GetValue(instance, null));
-        return GetSyncTables(fConnection, allSchemas);
+        using (DB2Connection fConnection = new DB2Connection((string)instance.GetType().GetProperty("ConnectionString").GetValue(instance, null))) {
+          return GetSyncTables(fConnection, allSchemas);
+        }
       }
 
       protected override string[] GetCheckedItems(object instance) {
@@ -30,7 +31,7 @@ namespace Devart.Data.DB2.Design {
       private static ArrayList GetSyncTables(DB2Connection connection, bool allSchemas) {
         ArrayList list = new ArrayList();
         if (connection != null) {
-          // Open failures are not caught here, and the connection is left open.
+          // Open failures are not caught here, and the caller closes the connection.
           connection.Open();
           DB2Utils.FillTableNames(connection, list, allSchemas);
         }
