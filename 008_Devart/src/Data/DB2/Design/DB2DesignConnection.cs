@@ -650,7 +650,8 @@ namespace Devart.Data.DB2.Design
 
     /// <summary>
     /// Runs on the UI thread and blocks it while the names are read. It records the string first so
-    /// ConnectionStringChanged compares against it next time, and an error leaves the list empty.
+    /// ConnectionStringChanged compares against it next time. An error is reported, clears the
+    /// recorded string so the next drop-down fetches again, and leaves the list empty.
     /// </summary>
     private void GetDatabases()
     {
@@ -662,8 +663,10 @@ namespace Devart.Data.DB2.Design
         // Uses the component's Server, which SetConnectionString has just set from the form.
         this.cbDatabase.Items.AddRange(DB2Utils.GetDatabaseNames(connection.Server).ToArray());
       }
-      catch
+      catch (Exception ex)
       {
+        myOldCS = "";
+        MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
       }
       finally
       {
