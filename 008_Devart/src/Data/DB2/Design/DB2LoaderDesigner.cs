@@ -73,13 +73,13 @@ namespace Devart.Data.DB2.Design
           if (allSchemas != oldAllSchemas || !oldConnectionOptions.Equals(newConnectionOptions)) {
             oldAllSchemas = allSchemas;
             oldConnectionOptions = newConnectionOptions;
+            oldTables = list;
 
             isOpenedForMe = connection.State != ConnectionState.Open;
             if (isOpenedForMe)
               connection.Open();
             DB2Utils.FillTableNames(connection, list, allSchemas);
             // The connection stays open on success; it is closed only in the failure path.
-            oldTables = list;
           } else {
             return oldTables;
           }
