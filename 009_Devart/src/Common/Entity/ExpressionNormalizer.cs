@@ -158,9 +158,9 @@ namespace Devart.Common.Entity
       if (this.CurrentGroup == null)
         this.CurrentGroup = new InExpressionGroup();
 
-      // A negative cap means no limit; otherwise the constant is refused once the group reaches
+      // A cap of zero or less means no limit; otherwise the constant is refused once the group reaches
       // the cap.
-      if (this.MaxTermsPerGroup < 0 || this.CurrentGroup.Items().Count < this.MaxTermsPerGroup)
+      if (this.MaxTermsPerGroup <= 0 || this.CurrentGroup.Items().Count < this.MaxTermsPerGroup)
       {
         this.CurrentGroup.Items().Add(constant);
         return true;
@@ -240,7 +240,7 @@ namespace Devart.Common.Entity
         ExpressionList list = pair.Value;
         // With the default cap of -1 every list counts as short, so nothing is split unless a
         // subclass sets a positive cap.
-        if (list.Items().Count <= this.MaxTermsPerGroup)
+        if (this.MaxTermsPerGroup <= 0 || list.Items().Count <= this.MaxTermsPerGroup)
           continue;
 
         // With a cap of 2 and five items the chunks are [a,b], [c,d], [e]: the first fills Left,
