@@ -98,9 +98,15 @@ namespace Devart.Common.Entity
             return;
           }
 
-          // Take(1) runs on the unfiltered list, so this depends on the insert having at least one
-          // column to begin with.
+          // Take(1) runs on the unfiltered list; when that list is empty, the first column of the
+          // target table is used instead.
           columns = Enumerable.Take(insert.InsertColumns, 1).ToList();
+          TableDefinition emptyInsertScan = insert.Target.Expression as TableDefinition;
+          if (columns.Count == 0 && emptyInsertScan != null)
+          {
+            columns = emptyInsertScan.GetColumnList().Take(1)
+              .Select(column => new PropertyAssignment(column, new SqlExpression(DefaultKeyword))).ToList();
+          }
           Enumerable.First(columns).Value = new SqlExpression(DefaultKeyword);
         }
         else
