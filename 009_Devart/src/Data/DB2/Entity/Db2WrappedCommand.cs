@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Devart.Common.Entity;
 
 namespace Devart.Data.DB2.Entity
@@ -35,9 +36,9 @@ namespace Devart.Data.DB2.Entity
       {
         this.PrepareParameters();
       }
-      // The behavior argument is not passed through, so the inner command always runs with
-      // CommandBehavior.Default.
-      DbDataReader cm = this.o().ExecuteReader(System.Data.CommandBehavior.Default);
+      // The behavior argument is passed through, so the inner command runs with the requested
+      // CommandBehavior.
+      DbDataReader cm = this.o().ExecuteReader(behavior);
       return new Db2DataReader(cm, this.t());
     }
 
@@ -70,12 +71,17 @@ namespace Devart.Data.DB2.Entity
       {
         this.PrepareParameters();
       }
-      object cm = base.ExecuteScalar();
-      if (this.o().Parameters.Count > 0)
+      try
       {
-        this.CompleteParameters();
+        return base.ExecuteScalar();
       }
-      return cm;
+      finally
+      {
+        if (this.o().Parameters.Count > 0)
+        {
+          this.CompleteParameters();
+        }
+      }
     }
 
     public override int ExecuteNonQuery()
@@ -84,12 +90,17 @@ namespace Devart.Data.DB2.Entity
       {
         this.PrepareParameters();
       }
-      int cm = base.ExecuteNonQuery();
-      if (this.o().Parameters.Count > 0)
+      try
       {
-        this.CompleteParameters();
+        return base.ExecuteNonQuery();
       }
-      return cm;
+      finally
+      {
+        if (this.o().Parameters.Count > 0)
+        {
+          this.CompleteParameters();
+        }
+      }
     }
 
     /// <summary>
@@ -103,13 +114,13 @@ namespace Devart.Data.DB2.Entity
         EntityDb2Parameter cm = (EntityDb2Parameter)this.o().Parameters[i];
         if (ProviderServices.CommandBuilder().g() || cm.IsReplaceable)
         {
-          // Replace is a plain substring match, so a name that is a prefix of another name (for
-          // example "p1" and "p10") also rewrites the start of the longer marker.
+          // The name is replaced whole, so a name that is a prefix of another name (for example
+          // "p1" and "p10") leaves the longer marker intact.
           string text = string.Concat("@", cm.ParameterName);
           // The value is turned into a literal from its primitive kind and the DB2 type code, so
           // both must agree with the column the marker stands for.
           string cn = Context.a(cm.Value, cm.PrimitiveTypeKind, (int)cm.DB2EntityDbType);
-          this.o().CommandText = this.o().CommandText.Replace(text, cn);
+          this.o().CommandText = Regex.Replace(this.o().CommandText, Regex.Escape(text) + @"(?!\w)", m => cn);
           this.o().Parameters.Remove(cm);
         }
       }
