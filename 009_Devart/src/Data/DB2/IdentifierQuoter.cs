@@ -85,7 +85,8 @@ namespace Devart.Data.DB2
       if (name[0] == '"' && name[lastIndex] == '"')
       {
         name = name.Remove(lastIndex, 1);
-        name = name.Remove(0, 1);
+        if (name.Length > 0)
+          name = name.Remove(0, 1);
         return name;
       }
 
