@@ -65,7 +65,7 @@ namespace Devart.Common.Entity
 
         public override int IndexOf(string parameterName)
         {
-            return this.items.IndexOf((DbParameterBase)GetParameter(parameterName));
+            return this.items.FindIndex(x => x.ParameterName == parameterName);
         }
 
         public override int IndexOf(object value)
