@@ -596,14 +596,14 @@ namespace Devart.Common.Entity
         {
             GetWriter().Append("SEQUENCE ");
             GetWriter().Append(sequence.GetName());
-            // START WITH and INCREMENT BY are left out at 1 or below, so a negative increment or a
-            // start of 0 or less is never written and the server default applies.
-            if (sequence.GetStartWith() > 1L)
+            // START WITH and INCREMENT BY are left out only at their ascending default of 1; a
+            // descending sequence always writes its start value.
+            if (sequence.GetStartWith() != 1L || sequence.GetIncrement() < 0)
             {
                 GetWriter().Append(" START WITH ");
                 GetWriter().Append(sequence.GetStartWith().ToString(CultureInfo.InvariantCulture));
             }
-            if (sequence.GetIncrement() > 1)
+            if (sequence.GetIncrement() != 1)
             {
                 GetWriter().Append(" INCREMENT BY ");
                 GetWriter().Append(sequence.GetIncrement().ToString(CultureInfo.InvariantCulture));
@@ -629,7 +629,7 @@ namespace Devart.Common.Entity
             GetWriter().Append("ALTER SEQUENCE ");
             GetWriter().Append(sequence.GetName());
             GetWriter().Append(" RESTART");
-            if (sequence.GetStartWith() > 1L)
+            if (sequence.GetStartWith() != 1L)
             {
                 GetWriter().Append(" WITH ");
                 GetWriter().Append(sequence.GetStartWith().ToString(CultureInfo.InvariantCulture));
