@@ -282,8 +282,7 @@ namespace Devart.Data.DB2.Entity
 							(bool)typeFacets[FacetNames.FixedLength].Value;
 					Facet maxLengthFacet = typeFacets[FacetNames.MaxLength];
 					bool isUnbounded = maxLengthFacet.IsUnbounded || maxLengthFacet.Value == null;
-					// int.MinValue marks "no length" and is only read on paths where the type is
-					// fixed length.
+					// int.MinValue marks "no length" and is never passed on as a length.
 					int maxLength = isUnbounded ? int.MinValue : (int)maxLengthFacet.Value;
 					if (!isFixedLength)
 					{
@@ -315,12 +314,18 @@ namespace Devart.Data.DB2.Entity
 							false, maxLength);
 					}
 					if (GetServerVersion().HasSequences)
-						return TypeUsage.CreateBinaryTypeUsage(
-							(PrimitiveType)StoreTypeNameToStorePrimitiveType["binary"],
+						return isUnbounded
+							? TypeUsage.CreateBinaryTypeUsage(
+								(PrimitiveType)StoreTypeNameToStorePrimitiveType["binary"], true)
+							: TypeUsage.CreateBinaryTypeUsage(
+								(PrimitiveType)StoreTypeNameToStorePrimitiveType["binary"],
+								true, maxLength);
+					return isUnbounded
+						? TypeUsage.CreateBinaryTypeUsage(
+							(PrimitiveType)StoreTypeNameToStorePrimitiveType["char for bit data"], true)
+						: TypeUsage.CreateBinaryTypeUsage(
+							(PrimitiveType)StoreTypeNameToStorePrimitiveType["char for bit data"],
 							true, maxLength);
-					return TypeUsage.CreateBinaryTypeUsage(
-						(PrimitiveType)StoreTypeNameToStorePrimitiveType["char for bit data"],
-						true, maxLength);
 				case PrimitiveTypeKind.Boolean:
 					// Only an explicit request for the char-based boolean keeps it; every other
 					// boolean maps to the plain boolean store type.
@@ -719,7 +724,7 @@ namespace Devart.Data.DB2.Entity
 				case DB2EntityDbType.LongVarGraphic:
 					return CreateTypeUsage("long vargraphic", true, false, null, (int)dbType);
 				case DB2EntityDbType.LongVarChar:
-					return CreateTypeUsage("long varchar", false, true, null, (int)dbType);
+					return CreateTypeUsage("long varchar", false, false, null, (int)dbType);
 			}
 			throw new InvalidOperationException();
 		}
