@@ -347,9 +347,9 @@ namespace Devart.Data.DB2.Entity
     {
       SqlBuilder result = FunctionTranslatorBase.CreateSqlBuilder(context);
       // MICROSECOND yields 0 to 999999. It is widened to DEC(31,6) so that the division by 1000
-      // keeps its fraction, and the result is rounded to 0 places before INT. Example: 123456
-      // microseconds / 1000 = 123.456, which rounds to 123 ms.
-      result.Append("INT(ROUND(DEC(MICROSECOND(");
+      // keeps its fraction, and the result is truncated to 0 places before INT. Example: 123456
+      // microseconds / 1000 = 123.456, which truncates to 123 ms.
+      result.Append("INT(TRUNCATE(DEC(MICROSECOND(");
       FunctionTranslatorBase.AppendExpression(function.Children()[0], context, result);
       result.Append(")");
       result.Append(EntityProviderConfig.Syntax().Separator());
