@@ -112,6 +112,23 @@ namespace Devart.Data.DB2.Entity.Tests
         Assert.Contains("@low", sql);
         Assert.Contains("ORDER BY", sql);
         Assert.Equal(new[] { "cid", "ann" }, query.AsEnumerable().Select(r => (string)r[0]).ToArray());
+
+        // With parameters written as literals, @p1 leaves @p10 whole.
+        DB2EntityProviderConfig.Instance.QueryOptions.ParametersAsLiterals = true;
+        try
+        {
+          ObjectQuery<DbDataRecord> limited = context.CreateQuery<DbDataRecord>(
+            "SELECT e.Name FROM TestEntities.Emps AS e WHERE e.Salary > @p10 ORDER BY e.Name LIMIT @p1",
+            new ObjectParameter("p1", 2), new ObjectParameter("p10", 1000));
+          Assert.Equal(new[] { "ann", "cid" }, limited.AsEnumerable().Select(r => (string)r[0]).ToArray());
+        }
+        finally
+        {
+          DB2EntityProviderConfig.Instance.QueryOptions.ParametersAsLiterals = false;
+        }
+        // A timestamp literal keeps its fraction of a millisecond.
+        Assert.Equal(new[] { "ann", "cid" }, context.CreateQuery<string>(
+          "SELECT VALUE e.Name FROM TestEntities.Emps AS e WHERE e.Hired < DATETIME'2020-01-02 00:00:00.0005' ORDER BY e.Name").ToArray());
       }
     }
 

@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Devart.Common;
 using Devart.Common.Entity;
 
@@ -42,14 +43,19 @@ namespace Devart.Data.DB2.Entity
 		}
 
     /// <summary>
-    /// Restoring here runs after the reader is created, so prepared parameter values are put back
-    /// before the caller reads results.
+    /// Restoring here runs after the reader is created, or after execution throws, so prepared
+    /// parameter values are put back before the caller reads results.
     /// </summary>
     protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
     {
-      var result = base.ExecuteDbDataReader(behavior);
-      ReplaceBackVariableReferences();
-      return result;
+      try
+      {
+        return base.ExecuteDbDataReader(behavior);
+      }
+      finally
+      {
+        ReplaceBackVariableReferences();
+      }
     }
 
 		public Db2TypedDataReader ExecuteDb2Reader()
@@ -66,12 +72,15 @@ namespace Devart.Data.DB2.Entity
 			}
       // Substitution must happen before execution so that inlined literals reach the server in the
       // SQL text.
-      var result = base.ExecuteScalar();
-
-      // Skipped if execution throws, leaving parameter values in their prepared form.
-      ReplaceBackVariableReferences();
-
-      return result;
+      try
+      {
+        return base.ExecuteScalar();
+      }
+      finally
+      {
+        // Runs even if execution throws, so parameter values do not stay in their prepared form.
+        ReplaceBackVariableReferences();
+      }
 		}
 
     public override int ExecuteNonQuery()
@@ -80,11 +89,14 @@ namespace Devart.Data.DB2.Entity
       {
         ReplaceVariableReferences();
       }
-      var result = base.ExecuteNonQuery();
-
-      ReplaceBackVariableReferences();
-
-      return result;
+      try
+      {
+        return base.ExecuteNonQuery();
+      }
+      finally
+      {
+        ReplaceBackVariableReferences();
+      }
 
 		}
 
@@ -101,12 +113,12 @@ namespace Devart.Data.DB2.Entity
         Db2Parameter parameter = (Db2Parameter)GetNativeCommand().Parameters[i];
           if (EntityProviderConfig.GetCurrent().IsConstantParameterAlwaysReplaceableMode() || parameter.IsReplaceable)
           {
-            // Plain text replacement: a name that is a prefix of another, such as @p1 and @p10,
-            // can also rewrite part of the longer one.
+            // Whole-name replacement: a name that is a prefix of another, such as @p1 and @p10,
+            // leaves the longer one intact.
             string paramName = "@" + parameter.ParameterName;
             string paramValue = GetValueConverter().FormatLiteralValue(parameter.Value, parameter.PrimitiveTypeKind, (int)parameter.DB2EntityDbType);
 
-            GetNativeCommand().CommandText = GetNativeCommand().CommandText.Replace(paramName, paramValue);
+            GetNativeCommand().CommandText = Regex.Replace(GetNativeCommand().CommandText, Regex.Escape(paramName) + @"(?!\w)", m => paramValue);
 
             // Removed parameters are not restored, so a second execution runs with the literal
             // text and fewer parameters.
