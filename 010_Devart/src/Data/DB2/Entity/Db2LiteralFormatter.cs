@@ -107,9 +107,8 @@ namespace Devart.Data.DB2.Entity
       DateTime dateTime = (DateTime)value;
 
       ret.Append("TIMESTAMP ");
-      // Fractional seconds are written only when the milliseconds are non-zero, so ticks below one
-      // millisecond are dropped when the milliseconds are 0.
-      if (dateTime.Millisecond != 0)
+      // Fractional seconds are written only when the value has a non-zero fraction of a second.
+      if (dateTime.Ticks % TimeSpan.TicksPerSecond != 0)
       {
         ret.Append(QuoteString(dateTime.ToString("yyyy-MM-dd HH:mm:ss.fffffff", CultureInfo.InvariantCulture)));
       }
@@ -131,7 +130,7 @@ namespace Devart.Data.DB2.Entity
 
       ret.Append("TIMESTAMP ");
       DateTimeOffset dateTimeOffset = (DateTimeOffset)value;
-      if (dateTimeOffset.Millisecond != 0)
+      if (dateTimeOffset.Ticks % TimeSpan.TicksPerSecond != 0)
       {
         ret.Append(QuoteString(dateTimeOffset.ToString("yyyy-MM-dd HH:mm:ss.fffffffK", CultureInfo.InvariantCulture)));
       }
