@@ -73,12 +73,11 @@ namespace Devart.Common.Entity
       this.CheckAffectedRows(reader);
     }
 
-    protected override Task ConsumeAsync(RelationalDataReader reader, CancellationToken cancellationToken = default(CancellationToken))
+    protected override async Task ConsumeAsync(RelationalDataReader reader, CancellationToken cancellationToken = default(CancellationToken))
     {
-      // The check runs before the returned task completes, so it may read the row count early.
-      Task task = base.ConsumeAsync(reader, cancellationToken);
+      // The check runs once the consume has completed.
+      await base.ConsumeAsync(reader, cancellationToken).ConfigureAwait(false);
       this.CheckAffectedRows(reader);
-      return task;
     }
 
     private void CheckAffectedRows(RelationalDataReader reader)
