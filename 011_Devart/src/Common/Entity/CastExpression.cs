@@ -52,7 +52,7 @@ namespace Devart.Common.Entity
 		}
 
 		/// <summary>
-		/// The operand is replaced in place, so this node is changed rather than copied.
+		/// When the operand changes, a copy of this node is returned with the new operand.
 		/// </summary>
 		protected override Expression VisitChildren(ExpressionVisitor visitor)
 		{
@@ -60,7 +60,9 @@ namespace Devart.Common.Entity
 
 			if (expression != this.PrimitiveKind())
 			{
-				this.Operand(expression);
+				CastExpression copy = (CastExpression)this.MemberwiseClone();
+				copy.Operand(expression);
+				return copy;
 			}
 
 			return this;
