@@ -10,7 +10,7 @@ namespace Devart.Common.Entity
   internal class ColumnProperty : Property
   {
     public ColumnProperty(string name, Type propertyType, EntityType declaringEntityType, ConfigurationSource configurationSource)
-      : base(name, propertyType, null, null, declaringEntityType, ConfigurationSource.Explicit, null)
+      : base(name, propertyType, null, null, declaringEntityType, configurationSource, null)
     {
       // ClrType is overridden to return this stored type.
       this.clrType = propertyType;
