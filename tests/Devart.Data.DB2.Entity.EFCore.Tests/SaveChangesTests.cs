@@ -62,6 +62,14 @@ namespace Devart.Data.DB2.Entity.Tests
           DB2EntityProviderConfig.Instance.DmlOptions.BatchUpdates.Enabled = false;
         }
         Assert.Equal("1:uno", new DB2Command("SELECT CAST(\"Id\" AS varchar(5)) || ':' || \"Name\" FROM " + table, db.Connection).ExecuteScalar());
+        // A transaction disposed without a commit takes its insert back.
+        using (connection.BeginTransaction())
+        {
+          ModificationCommandBatch uncommitted = factory.Create();
+          Assert.True(uncommitted.AddCommand(Command(table, EntityState.Added, id, name, 3, "three")));
+          uncommitted.Execute(connection);
+        }
+        Assert.Equal(1L, Convert.ToInt64(new DB2Command("SELECT COUNT(*) FROM " + table, db.Connection).ExecuteScalar()));
 
         ColumnModification generatedId = new ColumnModification(id, "Id", () => "p9", null, null, true, false, true, false, false);
         ColumnModification written = new ColumnModification(name, "Name", () => "p10", "x", null, false, true, false, false, false);

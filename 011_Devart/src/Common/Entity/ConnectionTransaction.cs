@@ -48,6 +48,13 @@ namespace Devart.Common.Entity {
 			this.connection = null;
 			SetInternalTransaction(null);
 		}
+
+		protected override void Dispose(bool disposing) {
+			if (disposing && this.internalTransaction != null) {
+				this.internalTransaction.Dispose();
+			}
+			base.Dispose(disposing);
+		}
 		
 		public DbTransaction InternalTransaction() {
 			return this.internalTransaction;
