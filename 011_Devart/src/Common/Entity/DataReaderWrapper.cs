@@ -445,9 +445,9 @@ namespace Devart.Common.Entity
 			}
 			if (ClrTypeHelpers.IsEnumType(type))
 			{
-				// Enums are built from the Int64 value using typeof(T); for a nullable enum T this
-				// call throws, because ToObject needs an enum type.
-				return (T)Enum.ToObject(typeof(T), GetInt64(ordinal));
+				// Enums are built from the Int64 value using the non-nullable form of T, because
+				// ToObject needs an enum type.
+				return (T)Enum.ToObject(type, GetInt64(ordinal));
 			}
 			return innerReader.GetFieldValue<T>(ordinal);
 		}
