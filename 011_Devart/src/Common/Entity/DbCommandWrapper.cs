@@ -79,6 +79,7 @@ namespace Devart.Common.Entity
 		{
 			try
 			{
+				commandUsed = true;
 				BeforeExecute();
 				return CreateDataReader(behavior);
 			}
