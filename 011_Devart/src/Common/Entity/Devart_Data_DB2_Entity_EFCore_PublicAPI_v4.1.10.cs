@@ -156,14 +156,14 @@ namespace Devart.Common.Entity
 			List<Expression> list = new List<Expression>(values.Count());
 			foreach (Expression item in values)
 			{
-				if (ExpressionExtensions.TryGetConstantValue(item, out object constantValue) && constantValue != null)
+				if (ExpressionExtensions.TryGetConstantValue(item, out object constantValue))
 				{
 					AddValues(constantValue, item, list);
 					continue;
 				}
 				// A parameter is expanded into its current values, which ties the generated SQL to
 				// those values; ExpandedParameters records that this happened.
-				if (ExpressionExtensions.TryGetParameterName(item, out string parameterName) && parameterValues.TryGetValue(parameterName, out object parameterValue) && parameterValue != null)
+				if (ExpressionExtensions.TryGetParameterName(item, out string parameterName) && parameterValues.TryGetValue(parameterName, out object parameterValue))
 				{
 					ExpandedParameters = true;
 					AddValues(parameterValue, item, list);
@@ -201,9 +201,9 @@ namespace Devart.Common.Entity
 				values.Add(expression);
 				return;
 			}
-			// Null elements are skipped, and each remaining element is run through the parameter
-			// mapping's converter when there is one, then wrapped as a literal typed from the
-			// converted value.
+			// Null elements are left out of the literals and stand as one null constant below; each
+			// remaining element is run through the parameter mapping's converter when there is one,
+			// then wrapped as a literal typed from the converted value.
 			ValueExpression[] valueExpressions = enumerable.Cast<object>()
 				.Where((object v) => v != null)
 				.Select((object v) => converter == null ? v : converter.ConvertToProvider(v))
@@ -219,6 +219,9 @@ namespace Devart.Common.Entity
 				}
 			}
 			values.AddRange(valueExpressions);
+			// A null element is kept as one null constant, so the caller adds IS NULL for it.
+			if (enumerable.Cast<object>().Any((object v) => v == null))
+				values.Add(Expression.Constant(null));
 		}
 
 		/// <summary>
