@@ -365,7 +365,7 @@ namespace Devart.Common.Entity
 				int nextOpenParen = storeType.IndexOf("(", lastParen);
 				if (nextOpenParen > 0)
 				{
-					sizeEnd = nextOpenParen;
+					sizeEnd = nextOpenParen - 1;
 					if (sizeAllowed)
 					{
 						int nextCloseParen = storeType.IndexOf(")", nextOpenParen);
