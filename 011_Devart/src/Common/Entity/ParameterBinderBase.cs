@@ -200,7 +200,7 @@ namespace Devart.Common.Entity {
       if (value == null || value == DBNull.Value) {
         ((IKindedValue)dbParameter).DatabaseSpecificType2(NullGeographySrid);
       } else {
-        dbParameter.Value = SpatialValueHelpers.GetSpatialReferenceId(dbParameter.Value);
+        ConvertSpatialParameterValue(dbParameter);
       }
     }
 
