@@ -212,7 +212,11 @@ namespace Devart.Common.Entity
           // NOT over a bare boolean value or a single-column boolean subquery becomes "value =
           // false", because such a value cannot be negated directly.
           if (ExpressionExtensions.IsSimpleValue(unary.Operand) || this.IsNegationExempt(unary.Operand))
-            return this.CompareWithConstant(unary.Operand, 0, false);
+          {
+            int operandOrdinal;
+            this.TryGetBooleanOrdinal(unary.Operand, out operandOrdinal);
+            return this.CompareWithConstant(unary.Operand, operandOrdinal, false);
+          }
           SelectExpression operandSelect;
           SelectExpression select;
           if ((operandSelect = unary.Operand as SelectExpression) != null && (select = operandSelect).Projection != null && select.Projection.Count == 1)
@@ -301,8 +305,10 @@ namespace Devart.Common.Entity
                 return false;
               rightValue = (bool) rightClrConstant.Value;
             }
-            // Both true, or both false, makes the comparison always true. NotEqual is handled the
-            // same way as Equal here, so "true <> true" also counts.
+            // For Equal, both true or both false makes the comparison always true. For NotEqual,
+            // only differing values do.
+            if (binary.NodeType == ExpressionType.NotEqual)
+              return leftValue != rightValue;
             if (leftValue && rightValue)
               return true;
             if (!leftValue)
