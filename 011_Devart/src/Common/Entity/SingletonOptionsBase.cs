@@ -26,9 +26,9 @@ namespace Devart.Common.Entity
 
     public void Validate(IDbContextOptions contextOptions)
     {
-      // Checks the extension stored by Initialize, so Initialize must run first.
-      this.FindOptionsExtension(contextOptions);
-      if (string.IsNullOrEmpty(this.optionsExtension.ConnectionString) && this.optionsExtension.Connection == null)
+      // Checks the extension found in the options passed in.
+      RelationalOptionsExtension extension = this.FindOptionsExtension(contextOptions);
+      if (extension == null || (string.IsNullOrEmpty(extension.ConnectionString) && extension.Connection == null))
         throw new InvalidOperationException("No connection or connection string.");
     }
 
