@@ -32,13 +32,11 @@ namespace Devart.Common.Entity
       this.CheckAffectedRows(reader);
     }
 
-    protected override Task ConsumeAsync(RelationalDataReader reader, CancellationToken cancellationToken = default(CancellationToken))
+    protected override async Task ConsumeAsync(RelationalDataReader reader, CancellationToken cancellationToken = default(CancellationToken))
     {
-      // The row count is checked as soon as the task is created, before it completes, so the check
-      // can run before the reader has been consumed.
-      Task task = base.ConsumeAsync(reader, cancellationToken);
+      // The row count is checked only after the task completes, once the reader has been consumed.
+      await base.ConsumeAsync(reader, cancellationToken);
       this.CheckAffectedRows(reader);
-      return task;
     }
 
     private void CheckAffectedRows(RelationalDataReader reader)
