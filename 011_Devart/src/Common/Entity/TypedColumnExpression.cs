@@ -129,7 +129,9 @@ namespace Devart.Common.Entity
 
 			if (table != Table)
 			{
-				return new TypedColumnExpression(Name, Property, table, this);
+				TypedColumnExpression expression = new TypedColumnExpression(Name, Property, table, this);
+				expression.IsNullable(isNullable);
+				return expression;
 			}
 
 			return this;
