@@ -88,10 +88,10 @@ namespace Devart.Data.DB2.Entity
 
     protected override RelationalTypeMapping GetPropertyTypeMapping(IProperty property, Type clrType, string storeType)
     {
-      // Strings always go through the length-based rules with no explicit store type, so a store
-      // type set for a string property is ignored here.
+      // Strings go through the length-based rules unless a known store type is set for the
+      // property.
       if (clrType == typeof(string))
-        return CreateStringMapping(property, null);
+        return CreateStringMapping(property, storeType);
       if (clrType == typeof(decimal) || clrType == typeof(decimal?))
         return CreateDecimalMapping(property, storeType);
       return base.FindTypeMapping(property, clrType, storeType);
@@ -385,7 +385,7 @@ namespace Devart.Data.DB2.Entity
         case DB2DataType.LongVarGraphic:
           return CreateStringTypeMapping("long vargraphic", true, false, null, (int)dataType);
         case DB2DataType.LongVarChar:
-          return CreateStringTypeMapping("long varchar", false, true, null, (int)dataType);
+          return CreateStringTypeMapping("long varchar", false, false, null, (int)dataType);
         default:
           throw new InvalidOperationException();
       }
