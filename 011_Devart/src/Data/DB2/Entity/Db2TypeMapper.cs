@@ -436,7 +436,7 @@ namespace Devart.Data.DB2.Entity
 					mapping = this.CreateStringMapping("long vargraphic", true, false, null, (int)typeCode);
 					break;
 				case Db2TypeCode.VarGraphic:
-					mapping = this.CreateStringMapping("long varchar", false, true, null, (int)typeCode);
+					mapping = this.CreateStringMapping("long varchar", false, false, null, (int)typeCode);
 					break;
 				default:
 					throw new InvalidOperationException();
