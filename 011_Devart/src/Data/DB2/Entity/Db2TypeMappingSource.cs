@@ -135,11 +135,11 @@ namespace Devart.Data.DB2.Entity
 
 		protected override RelationalTypeMapping FindPropertyMapping(IProperty property, Type clrType, string storeTypeName)
 		{
-			// Strings ignore the configured store type name and are always sized from the property
+			// Strings honour a configured store type name and are sized from the property
 			// metadata.
 			if (clrType == typeof(string))
 			{
-				return this.GetStringMapping(property, (string)null);
+				return this.GetStringMapping(property, storeTypeName);
 			}
 			if (clrType == typeof(decimal) || clrType == typeof(decimal?))
 			{
@@ -511,7 +511,7 @@ namespace Devart.Data.DB2.Entity
 			case Db2Type.LongVarGraphic:
 				return this.CreateStringMapping("long vargraphic", true, false, default(int?), (int)type);
 			case Db2Type.LongVarChar:
-				return this.CreateStringMapping("long varchar", false, true, default(int?), (int)type);
+				return this.CreateStringMapping("long varchar", false, false, default(int?), (int)type);
 			default:
 				throw new InvalidOperationException();
 			}
