@@ -142,9 +142,8 @@ namespace Devart.Data.DB2.Entity.Design {
 				if (column.Table.PrimaryKey == null) {
 					column.Table.PrimaryKey = new DatabasePrimaryKey { Table = column.Table };
 				}
-				// The ordinal follows read order, not KEYSEQ: the third key column read gets 3
-				// whatever its KEYSEQ is.
-				primaryKeyOrdinal = column.Table.PrimaryKey.Columns.Count + 1;
+				// The ordinal follows the catalog KEYSEQ, not read order.
+				primaryKeyOrdinal = Convert.ToInt32(db2Reader["PK_ORDINAL"]);
 			}
 			if (!db2Reader.IsDBNull("COLUMN_DEFAULT")) {
 				string defaultValue = db2Reader.GetString("COLUMN_DEFAULT");
