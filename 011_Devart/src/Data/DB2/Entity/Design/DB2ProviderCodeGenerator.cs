@@ -8,9 +8,8 @@ namespace Devart.Data.DB2.Entity.Design {
 		/// </summary>
 		public string GenerateUseProvider( string connectionString, string language ) {
 			if (language == "CSharp") {
-				// Quotes are doubled for a verbatim string literal, but no '@' is emitted, so the
-				// text relies on the connection string holding no quotes.
-				return ".UseDB2(\"" + connectionString.Replace("\"", "\"\"") + "\")";
+				// Backslashes and quotes are escaped for a regular string literal.
+				return ".UseDB2(\"" + connectionString.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\")";
 			}
 			return null;
 		}
