@@ -975,6 +975,10 @@ namespace System.Data.Common.CommandTrees
       // subtracted to restore the zero-based .NET result. Example: "abc".IndexOf("b") finds
       // position 2 and returns 2 - 1 = 1; a miss gives 0 - 1 = -1, matching .NET.
       result = (Expression) ExpressionFactory.MakeBinary(ExpressionType.Subtract, (Expression) (RoutineExpression) function, (Expression) ValueExpression.Create((object) 1, PrimitiveTypeKind.Int32, TypedExpression.DefaultSize, typeof (int)), false, (MethodInfo) null, (LambdaExpression) null);
+      // With a start index the position is relative to the substring, so the start index is added
+      // back when a match is found; a miss still gives -1.
+      if (startIndex != null)
+        result = (Expression) Expression.Condition((Expression) ExpressionFactory.MakeBinary(ExpressionType.Equal, (Expression) (RoutineExpression) function, (Expression) ValueExpression.Create((object) 0, PrimitiveTypeKind.Int32, TypedExpression.DefaultSize, typeof (int)), false, (MethodInfo) null, (LambdaExpression) null), result, (Expression) ExpressionFactory.MakeBinary(ExpressionType.Add, result, startIndex, false, (MethodInfo) null, (LambdaExpression) null));
       return true;
     }
 
