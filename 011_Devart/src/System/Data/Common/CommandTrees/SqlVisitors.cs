@@ -169,13 +169,14 @@ namespace System.Data.Common.CommandTrees
         }
       }
 
-      // Only subquery sources are walked, and their result is discarded, so a replaced subquery
-      // never reaches the tree.
-      foreach (TableExpressionBase tables in selectExpression.Tables)
+      // Every table source is walked, and a replaced source is written back into its slot.
+      for (var index = 0; index < selectExpression.Tables.Count; index++)
       {
-        if (tables is SelectExpression)
+        var tables = selectExpression.Tables[index];
+        var tables2 = Visit(tables);
+        if (tables2 != tables)
         {
-          Visit(tables);
+          ((IList<TableExpressionBase>)selectExpression.Tables)[index] = (TableExpressionBase)tables2;
         }
       }
 
@@ -246,9 +247,8 @@ namespace System.Data.Common.CommandTrees
       var expression = Visit(e.Match);
       var expression2 = Visit(e.Pattern);
       var expression3 = e.EscapeChar == null ? null : Visit(e.EscapeChar);
-      // The escape check compares the visited pattern with the old escape, so a changed escape
-      // alone may still rebuild through this branch.
-      if (expression != e.Match || expression2 != e.Pattern || expression3 != null && expression2 != e.EscapeChar)
+      // The escape check compares the visited escape with the old escape.
+      if (expression != e.Match || expression2 != e.Pattern || expression3 != null && expression3 != e.EscapeChar)
       {
         e = expression3 == null
           ? new LikeExpression(expression, expression2)
