@@ -232,14 +232,22 @@ namespace Devart.Data.DB2.Design.Tests
         command.ParameterCheck = true;
         command.CommandText = "SELECT * FROM cruises WHERE vessel = @vessel";
         command.Parameters[0].Value = "Aurora";
+        command.Parameters[0].Direction = System.Data.ParameterDirection.Output;
         string[] shown = null;
+        bool valueEditable = false;
         Ui.Modal(() => Verb(host, command, "CommandText...").Invoke(), form => {
           Ui.All(form).OfType<TextBox>().First(t => t.Multiline && t.Visible).Text = command.CommandText + " AND pax <= @maxpax";
           Ui.All(form).OfType<TabControl>().Single().SelectedIndex = 1;
-          shown = ((global::Devart.Common.Design.CommandEditorForm)form).ParametersFrame.ParametersList.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+          global::Devart.Common.Design.ParametersFrame frame = ((global::Devart.Common.Design.CommandEditorForm)form).ParametersFrame;
+          shown = frame.ParametersList.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+          // An input parameter's value can be edited after an output parameter was selected.
+          frame.SelectedParamIndex = 0;
+          frame.SelectedParamIndex = 1;
+          valueEditable = Ui.All(frame).OfType<TextBox>().Single(t => t.Name == "edValue").Enabled;
           Ui.Click(form, "OK");
         });
         Assert.Equal(new[] { "@vessel", "@maxpax" }, shown);
+        Assert.True(valueEditable);
         Assert.Equal("Aurora", command.Parameters["@vessel"].Value);
       }
     }

@@ -329,6 +329,7 @@ namespace Devart.Common.Design
 			try
 			{
 				this.cbDataType.SelectedIndex = this.cbDataType.Items.IndexOf(GetDbType(index));
+				this.UpdateDataEnabled(EnabledEditing);
 				// Runs after the type is selected so the value controls are enabled or disabled
 				// before the value and null flag are filled in; the null check below reads
 				// NullValueCheckBox.Enabled.
@@ -350,7 +351,7 @@ namespace Devart.Common.Design
 				this.NullMappingCheckBox.Checked = (this[index] as DbParameterBase).SourceColumnNullMapping;
 				this.SourceColumnComboBox.Text = this[index].SourceColumn;
 				this.SourceVersionComboBox.SelectedItem = this[index].SourceVersion;
-				this.UpdateDataEnabled(EnabledEditing);
+				this.UpdateDataEnabled(EnabledEditing && this.ValueTextBox.Enabled);
 			}
 			finally
 			{
@@ -1098,10 +1099,12 @@ namespace Devart.Common.Design
 
 		private void btValue_Click(object sender, EventArgs e)
 		{
-			ParameterValueEditorForm dialog = (ParameterValueEditorForm)CreateParamValueEditor();
-			dialog.Parameter = SelectedParameter;
-			if (dialog.ShowDialog() == DialogResult.OK)
-				DisplayValue(SelectedParameter);
+			using (ParameterValueEditorForm dialog = (ParameterValueEditorForm)CreateParamValueEditor())
+			{
+				dialog.Parameter = SelectedParameter;
+				if (dialog.ShowDialog() == DialogResult.OK)
+					DisplayValue(SelectedParameter);
+			}
 		}
 
 		private void lvParamNames_MouseDown(object sender, MouseEventArgs e)
