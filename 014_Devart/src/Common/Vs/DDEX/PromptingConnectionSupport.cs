@@ -32,18 +32,20 @@ namespace Devart.Common.Vs.DDEX
         }
         catch (Exception ex)
         {
-          ConnectForm form = new ConnectForm();
-          ConfigureForm(form);
-          switch (form.ShowDialog())
+          using (ConnectForm form = new ConnectForm())
           {
-            case DialogResult.OK:
-              return true;
-            case DialogResult.Abort:
-              return false;
-            case DialogResult.Cancel:
-              throw ex;
-            default:
-              throw new NotSupportedException();
+            ConfigureForm(form);
+            switch (form.ShowDialog())
+            {
+              case DialogResult.OK:
+                return true;
+              case DialogResult.Abort:
+                return false;
+              case DialogResult.Cancel:
+                throw ex;
+              default:
+                throw new NotSupportedException();
+            }
           }
         }
       }
