@@ -123,14 +123,16 @@ namespace Devart.Data.DB2
       if (name[0] == '`' && name[num] == '`')
       {
         name = name.Remove(num, 1);
-        name = name.Remove(0, 1);
+        if (name.Length > 0)
+          name = name.Remove(0, 1);
         return name;
       }
 
       if (name[0] == '"' && name[num] == '"')
       {
         name = name.Remove(num, 1);
-        name = name.Remove(0, 1);
+        if (name.Length > 0)
+          name = name.Remove(0, 1);
         return name;
       }
 
@@ -254,7 +256,7 @@ namespace Devart.Data.DB2
       if (string.IsNullOrEmpty(value))
         return value;
 
-      if (IsQuoted(value))
+      if (IsQuoted(value) || value == "\"\"")
       {
         value = value.Substring(1, value.Length - 2);
         value = value.Replace("\"\"", "\"");
@@ -283,8 +285,8 @@ namespace Devart.Data.DB2
         case "LONG VARGRAPHIC":
         case "LONG VARBINARY":
         case "BLOB":
-        case "DBСLOB":
-        case "СLOB":
+        case "DBCLOB":
+        case "CLOB":
         case "VARGRAPHIC":
         case "GRAPHIC":
         case "XML":
@@ -336,9 +338,9 @@ namespace Devart.Data.DB2
           }
 
           arrayList.Sort();
-          // The list is replaced rather than filled in place, so callers that hold the previous
-          // list never see it change.
-          dataSourceNames = arrayList;
+          // The sorted names are added to the cached list in place, so every caller locks the same
+          // list.
+          dataSourceNames.AddRange(arrayList);
         }
       }
 
@@ -464,7 +466,8 @@ namespace Devart.Data.DB2
         else
           cText = "SELECT TABSCHEMA, TABNAME\r\n          FROM SYSCAT.TABLES\r\n          WHERE (TYPE = 'T' OR TYPE = 'V') AND TABSCHEMA = CURRENT SCHEMA\r\n          ORDER BY TABNAME";
 
-        using (DB2DataReader dataReader = new DB2Command(cText, (DB2Connection) connection).ExecuteReader())
+        using (DB2Command command = new DB2Command(cText, (DB2Connection) connection))
+        using (DB2DataReader dataReader = command.ExecuteReader())
         {
           while (dataReader.Read())
           {
@@ -515,7 +518,8 @@ namespace Devart.Data.DB2
         else
           cText = "SELECT\r\n                  ROUTINESCHEMA,\r\n                  ROUTINENAME\r\n                  FROM SYSCAT.ROUTINES\r\n                  WHERE ((ROUTINETYPE = 'F' AND FUNCTIONTYPE <> 'C' AND FUNCTIONTYPE <> 'R' AND ORIGIN IN ('E', 'Q', 'U')) OR (ROUTINETYPE = 'P' AND ORIGIN IN ('E', 'Q', 'U')))\r\n                  AND ROUTINESCHEMA = CURRENT SCHEMA\r\n                  ORDER BY ROUTINENAME, ROUTINEID";
 
-        using (DB2DataReader dataReader = new DB2Command(cText, (DB2Connection) connection).ExecuteReader())
+        using (DB2Command command = new DB2Command(cText, (DB2Connection) connection))
+        using (DB2DataReader dataReader = command.ExecuteReader())
         {
           while (dataReader.Read())
           {
@@ -582,7 +586,7 @@ namespace Devart.Data.DB2
 
       // After the loop, index points one past the dot, so index - 1 excludes the dot from the
       // schema. For "A.B", the dot is at 1 and index is 2, which gives schema "A" and object "B".
-      if (index != name.Length)
+      if (ch1 == 's')
       {
         schema = name.Substring(0, index - 1);
         objectName = name.Substring(index, name.Length - index);

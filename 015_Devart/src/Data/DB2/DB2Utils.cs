@@ -460,7 +460,8 @@ namespace Devart.Data.DB2
                         commandText = "SELECT TABSCHEMA, TABNAME \r\n          FROM SYSCAT.TABLES\r\n          WHERE (TYPE = 'T' OR TYPE = 'V') \r\n          AND TABSCHEMA NOT IN ('SYSCAT', 'SYSFUN', 'SYSPROC', 'SYSPUBLIC', 'SYSIBM', 'SYSIBMADM', 'SYSSTAT', 'SYSTOOLS', 'SQLJ')\r\n          ORDER BY TABSCHEMA, TABNAME";
                     else
                         commandText = "SELECT TABSCHEMA, TABNAME\r\n          FROM SYSCAT.TABLES\r\n          WHERE (TYPE = 'T' OR TYPE = 'V') AND TABSCHEMA = CURRENT SCHEMA\r\n          ORDER BY TABNAME";
-                using (var reader = new DB2Command(commandText, (DB2Connection)connection).ExecuteReader())
+                using (var command = new DB2Command(commandText, (DB2Connection)connection))
+                using (var reader = command.ExecuteReader())
                 {
                     while (reader.Read())
                     {
@@ -509,7 +510,8 @@ namespace Devart.Data.DB2
                     else
                         commandText = "SELECT\r\n                  ROUTINESCHEMA,\r\n                  ROUTINENAME\r\n                  FROM SYSCAT.ROUTINES\r\n                  WHERE ((ROUTINETYPE = 'F' AND FUNCTIONTYPE <> 'C' AND FUNCTIONTYPE <> 'R' AND ORIGIN IN ('E', 'Q', 'U')) OR (ROUTINETYPE = 'P' AND ORIGIN IN ('E', 'Q', 'U')))\r\n                  AND ROUTINESCHEMA = CURRENT SCHEMA\r\n                  ORDER BY ROUTINENAME, ROUTINEID";
 
-                using (var reader = new DB2Command(commandText, (DB2Connection)connection).ExecuteReader())
+                using (var command = new DB2Command(commandText, (DB2Connection)connection))
+                using (var reader = command.ExecuteReader())
                 {
                     while (reader.Read())
                     {
@@ -566,9 +568,8 @@ namespace Devart.Data.DB2
                 }
             }
 
-            // Stopping before the end means a dot was found. A trailing dot leaves the position at
-            // the end, so the whole text becomes the name.
-            if (position != fullName.Length)
+            // The 's' state means a dot was found; a trailing dot gives an empty name.
+            if (quote == 's')
             {
                 schema = fullName.Substring(0, position - 1);
                 name = fullName.Substring(position, fullName.Length - position);

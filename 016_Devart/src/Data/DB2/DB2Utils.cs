@@ -154,14 +154,14 @@ namespace Devart.Data.DB2
       if (name[0] == '`' && name[length] == '`')
       {
         name = name.Remove(length, 1);
-        name = name.Remove(0, 1);
+        name = name.Remove(0, Math.Min(1, name.Length));
         return name;
       }
 
       if (name[0] == '"' && name[length] == '"')
       {
         name = name.Remove(length, 1);
-        name = name.Remove(0, 1);
+        name = name.Remove(0, Math.Min(1, name.Length));
         return name;
       }
 
@@ -395,7 +395,7 @@ namespace Devart.Data.DB2
               serverNames.Add(serverName);
           }
           serverNames.Sort();
-          dataSources = serverNames;
+          dataSources.AddRange(serverNames);
         }
       }
 
@@ -691,8 +691,8 @@ namespace Devart.Data.DB2
         }
       }
       // The loop's last increment leaves nameBeginPos just past the dot, so the schema is the text
-      // before it; reaching the end of the string means no dot split the name.
-      if (nameBeginPos != name.Length)
+      // before it. The EndOfName state means a dot was found; a trailing dot gives an empty name.
+      if (insideQuotes == EndOfName)
       {
         schemaName = name.Substring(0, nameBeginPos - 1);
         objectName = name.Substring(nameBeginPos, name.Length - nameBeginPos);

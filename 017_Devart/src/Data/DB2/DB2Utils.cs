@@ -353,9 +353,9 @@ namespace Devart.Data.DB2
               sorted.Add(instanceName);
           }
           sorted.Sort();
-          // The cached list is swapped in only once it is complete, so a failed enumeration leaves
-          // the cache empty and the next call tries again.
-          FSqlServers = sorted;
+          // The names are added to the cached list only once the list is complete, so a failed
+          // enumeration leaves the cache empty and the next call tries again.
+          FSqlServers.AddRange(sorted);
         }
       }
       FDataSourcesObtained = true;
@@ -502,7 +502,8 @@ namespace Devart.Data.DB2
           ORDER BY TABNAME";
           }
         }
-        using (DB2DataReader reader = new DB2Command(sql, (DB2Connection)connection).ExecuteDb2Reader())
+        using (DB2Command command = new DB2Command(sql, (DB2Connection)connection))
+        using (DB2DataReader reader = command.ExecuteDb2Reader())
         {
           while (reader.Read())
           {
@@ -597,7 +598,8 @@ namespace Devart.Data.DB2
                   ORDER BY ROUTINENAME, ROUTINEID";
           }
         }
-        using (DB2DataReader reader = new DB2Command(sql, (DB2Connection)connection).ExecuteDb2Reader())
+        using (DB2Command command = new DB2Command(sql, (DB2Connection)connection))
+        using (DB2DataReader reader = command.ExecuteDb2Reader())
         {
           while (reader.Read())
           {
@@ -659,7 +661,7 @@ namespace Devart.Data.DB2
         i++;
       }
 
-      if (i != len)
+      if (quoteChar == 's')
       {
         schemaName = packageName.Substring(0, i - 1);
         name = packageName.Substring(i, len - i);
