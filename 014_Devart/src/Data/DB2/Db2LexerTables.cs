@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using Devart.Common;
 
@@ -42,10 +43,10 @@ namespace Devart.Data.DB2
 		static Db2LexerTables()
 		{
 			// Copying through the Hashtable(IDictionary) constructor takes entries but not the
-			// source comparer, so lookups in these copies fall back to the default comparer rather
-			// than the ignore-case one the source tables use.
-			QuoteTokenMap = new Hashtable(SqlLexerTables.SymbolTokens);
-			KeywordTokens = new Hashtable(SqlLexerTables.SqlKeywordTokens);
+			// source comparer, so these copies are given an ignore-case comparer to match the
+			// ignore-case one the source tables use.
+			QuoteTokenMap = new Hashtable(SqlLexerTables.SymbolTokens, StringComparer.OrdinalIgnoreCase);
+			KeywordTokens = new Hashtable(SqlLexerTables.SqlKeywordTokens, StringComparer.OrdinalIgnoreCase);
 			QuoteChars = new char[] { '"' };
 			TrimChars = new char[] { '"' };
 			// Hashtable.Add throws on a key already present, so a key added here must not exist in
