@@ -137,6 +137,15 @@ namespace Devart.Data.DB2.Vs.Tests
       DataConnection connection;
       DB2DataObjectEnumerator enumerator = CreateEnumerator(out connection, ";Current Schema=" + schema.Name);
       Assert.Equal(new[] { "customers", "orders" }, List(enumerator, "Table", "TABLE_NAME", new object[] { null }));
+      // The connection is free again for another thread once the list is made.
+      System.Threading.Thread other = new System.Threading.Thread(() =>
+      {
+        connection.GetLockedProviderObject();
+        connection.UnlockProviderObject();
+      });
+      other.IsBackground = true;
+      other.Start();
+      Assert.True(other.Join(5000));
       connection.ConnectionSupport.Close();
       enumerator = CreateEnumerator(out connection, ";Current Schema=Lamp7");
       Assert.Empty(List(enumerator, "Table", "TABLE_NAME", new object[] { null }));

@@ -26,11 +26,11 @@ namespace Devart.Data.DB2.Vs.DDEX
 			// The provider object stays locked for the whole enumeration and is released only in
 			// the finally block, so every path below must stay inside the try.
 			DB2Connection conn = Connection.GetLockedProviderObject() as DB2Connection;
-			if (conn.State != ConnectionState.Open)
-				Connection.ConnectionSupport.Open(true);
-
 			try
 			{
+				if (conn.State != ConnectionState.Open)
+					Connection.ConnectionSupport.Open(true);
+
 				// special case for EnumerateObjects("")
 				if (typeName.Equals("",
 				StringComparison.InvariantCultureIgnoreCase))
@@ -277,11 +277,18 @@ namespace Devart.Data.DB2.Vs.DDEX
 			DB2Connection conn = Connection.GetLockedProviderObject() as
 			DB2Connection;
 			string result = null;
-			using (DB2Command cmd = new DB2Command("SELECT CURRENT SCHEMA FROM SYSIBM.SYSDUMMY1", conn))
+			try
 			{
-				// TrimEnd strips the padding the CURRENT SCHEMA register can carry, so the name
-				// matches catalog values.
-				result = Convert.ToString(cmd.ExecuteScalar()).TrimEnd();
+				using (DB2Command cmd = new DB2Command("SELECT CURRENT SCHEMA FROM SYSIBM.SYSDUMMY1", conn))
+				{
+					// TrimEnd strips the padding the CURRENT SCHEMA register can carry, so the name
+					// matches catalog values.
+					result = Convert.ToString(cmd.ExecuteScalar()).TrimEnd();
+				}
+			}
+			finally
+			{
+				Connection.UnlockProviderObject();
 			}
 			return result;
 		}
