@@ -328,6 +328,7 @@ namespace Devart.Common.Design
 			try
 			{
 				DataTypeCombo.SelectedIndex = DataTypeCombo.Items.IndexOf(GetDbType(index));
+				EnableEditing(EnabledEditing);
 				ParameterDbTypeChanged(GetDbType(index));
 
 				DirectionCombo.SelectedIndex = DirectionCombo.Items.IndexOf(this [index].Direction);
@@ -350,7 +351,7 @@ namespace Devart.Common.Design
 				SourceColumnCombo.Text = this [index].SourceColumn;
 				SourceVersionCombo.SelectedItem = this [index].SourceVersion;
 
-				EnableEditing(EnabledEditing);
+				EnableEditing(EnabledEditing && ValueTextBox.Enabled);
 			}
 			finally
 			{
@@ -1096,10 +1097,12 @@ namespace Devart.Common.Design
 
 		private void btValue_Click(object sender, EventArgs e)
 		{
-			ParameterValueEditorForm editor = (ParameterValueEditorForm)CreateParamValueEditor();
-			editor.Parameter = SelectedParameter;
-			if (editor.ShowDialog() == DialogResult.OK)
-				DisplayValue(SelectedParameter);
+			using (ParameterValueEditorForm editor = (ParameterValueEditorForm)CreateParamValueEditor())
+			{
+				editor.Parameter = SelectedParameter;
+				if (editor.ShowDialog() == DialogResult.OK)
+					DisplayValue(SelectedParameter);
+			}
 		}
 
 		private void lvParams_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
