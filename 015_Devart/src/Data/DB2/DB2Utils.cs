@@ -137,6 +137,8 @@ namespace Devart.Data.DB2
             if (name == null || name.Length == 0)
                 return name;
             int nameLength = name.Length - 1;
+            if (nameLength == 0 && (name[0] == '`' || name[0] == '"'))
+                return string.Empty;
             if (name[0] == '`' && name[nameLength] == '`')
             {
                 name = name.Remove(nameLength, 1);
@@ -351,7 +353,7 @@ namespace Devart.Data.DB2
                             arrayList.Add(serverName);
                     }
                     arrayList.Sort();
-                    dataSourceNames = arrayList;
+                    dataSourceNames.AddRange(arrayList);
                 }
             }
             // Set even when the enumeration returned nothing. It only tells callers that a scan
