@@ -67,6 +67,7 @@ namespace Devart.Data.DB2.Design
             DB2Type type = (DB2Type)dbType;
             switch (type)
             {
+                case DB2Type.Char:
                 case DB2Type.VarChar:
                 case DB2Type.LongVarChar:
                 case DB2Type.LongVarCharForBitData:
