@@ -78,6 +78,8 @@ namespace Devart.Common.Web.Identity
 
 		public virtual List<string> SelectNamesById(List<TKey> roleIds)
 		{
+			if (roleIds.Count == 0)
+				return new List<string>();
 			StringBuilder SQL = new StringBuilder(256 + 128 * roleIds.Count);
 			SQL.Append("SELECT ");
 			SQL.Append(DataSource.QuoteColumnName(NameColumnName));
