@@ -69,6 +69,9 @@ namespace Devart.Data.DB2.Web.Identity.Tests
       IdentityUser updated = await manager.FindByNameAsync(name);
       Assert.True(updated.EmailConfirmed && updated.PhoneNumberConfirmed && updated.TwoFactorEnabled && updated.LockoutEnabled);
       Assert.Equal("555-0100", updated.PhoneNumber);
+      // The phone number is cleared by setting it to null.
+      Assert.True((await manager.SetPhoneNumberAsync(user.Id, null)).Succeeded);
+      Assert.Null((await manager.FindByIdAsync(user.Id)).PhoneNumber);
       Assert.Equal("stamp-2", updated.SecurityStamp);
       Assert.Equal(byId.PasswordHash, updated.PasswordHash);
       Assert.Equal(1, updated.AccessFailedCount);

@@ -358,7 +358,6 @@ namespace Devart.Common.Web.Identity
     public Task SetPhoneNumberAsync(TIdentityUser user, string phoneNumber)
     {
       Guard.ThrowIfNull(user, nameof(user));
-      Guard.ThrowIfNullOrWhiteSpace(phoneNumber, nameof(phoneNumber));
       
       user.PhoneNumber = phoneNumber;
       
