@@ -545,7 +545,7 @@ namespace Devart.Data.DB2
           WHERE (TYPE = 'T' OR TYPE = 'V') AND TABSCHEMA = CURRENT SCHEMA
           ORDER BY TABNAME";
 
-      DB2Command command = new DB2Command(cmdText, (DB2Connection)connection);
+      using (DB2Command command = new DB2Command(cmdText, (DB2Connection)connection))
       using (DB2DataReader reader = command.ExecuteReader())
       {
         while (reader.Read())
@@ -637,7 +637,7 @@ namespace Devart.Data.DB2
                   AND ROUTINESCHEMA = CURRENT SCHEMA
                   ORDER BY ROUTINENAME, ROUTINEID";
 
-      DB2Command command = new DB2Command(cmdText, (DB2Connection)connection);
+      using (DB2Command command = new DB2Command(cmdText, (DB2Connection)connection))
       using (DB2DataReader reader = command.ExecuteReader())
       {
         while (reader.Read())
