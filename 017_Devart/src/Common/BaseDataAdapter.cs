@@ -39,7 +39,17 @@ namespace Devart.Common
 				behavior = CommandBehavior.CloseConnection;
 			}
 
-			DbDataReader reader = command.ExecuteReader(behavior, startRecord, maxRecords);
+			DbDataReader reader;
+			try
+			{
+				reader = command.ExecuteReader(behavior, startRecord, maxRecords);
+			}
+			catch
+			{
+				if (behavior == CommandBehavior.CloseConnection)
+					command.Connection.Close();
+				throw;
+			}
 
 			// The reader is closed even if filling throws, which also releases a connection opened
 			// above.
