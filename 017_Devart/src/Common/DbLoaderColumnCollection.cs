@@ -183,8 +183,8 @@ namespace Devart.Common
 
 		public void SetName(string value)
 		{
-			// Checks the current name, not the new value, so null can be stored here.
-			if (sourceColumn == null)
+			// Checks the new value, so null is never stored here.
+			if (value == null)
 				throw new ArgumentNullException("name");
 			sourceColumn = value;
 		}
