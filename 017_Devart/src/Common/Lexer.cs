@@ -823,9 +823,9 @@ namespace Devart.Common
           if (!m_RemovePair)
           {
             str = ExtractToken();
-            if ((m_Mode & LexerOptions.SPLIT_QUOTE_CHAR) != 0)
+            if ((m_Mode & LexerOptions.SPLIT_QUOTE_CHAR) != 0 && str != null)
             {
-              // Under REMOVE_PAIR the text is null, which is why this reduction is skipped.
+              // A doubled quote is reduced to one; under NO_TEXT the text is null and this is skipped.
               str = str.Replace(new string(quote, 2), quote.ToString());
             }
           }
@@ -888,7 +888,7 @@ namespace Devart.Common
         }
         string name = ExtractToken();
 
-        if (needReplace)
+        if (needReplace && name != null)
           name = name.Replace(new string(endQuote, 2), endQuote.ToString());
 
         return new ScannedToken(TokenKind.sID, name, 0, position, m_Column, line, column, lines, cols);
@@ -921,11 +921,11 @@ namespace Devart.Common
 
         string symbol = ExtractToken();
 
-        if ((m_Mode & LexerOptions.UPPER_CASE_IDENT) != 0)
+        if (symbol != null && (m_Mode & LexerOptions.UPPER_CASE_IDENT) != 0)
         {
           symbol = symbol.ToUpper(m_CultureInfo);
         }
-        else if ((m_Mode & LexerOptions.LOWER_CASE_IDENT) != 0)
+        else if (symbol != null && (m_Mode & LexerOptions.LOWER_CASE_IDENT) != 0)
         {
           symbol = symbol.ToLower(m_CultureInfo);
         }
@@ -1009,7 +1009,11 @@ namespace Devart.Common
             if (this.DecimalSeparator == NumberFormatInfo.InvariantInfo.NumberDecimalSeparator)
               tObject = Convert.ToDecimal(tObject, CultureInfo.InvariantCulture);
             else
-              tObject = Convert.ToDecimal(tObject, NumberFormatInfo.CurrentInfo);
+            {
+              NumberFormatInfo nfi = (NumberFormatInfo) NumberFormatInfo.CurrentInfo.Clone();
+              nfi.NumberDecimalSeparator = this.DecimalSeparator;
+              tObject = Convert.ToDecimal(tObject, nfi);
+            }
           }
         }
         catch{}
