@@ -79,6 +79,7 @@ namespace Devart.Common
       }
       catch (InvalidOperationException ex)
       {
+        this.counter = (PerformanceCounter) null;
       }
     }
 
