@@ -33,9 +33,12 @@ namespace Devart.Common
 
     public static TransactionConnections FindRegistry(Transaction transaction)
     {
-      TransactionConnections registry;
-      TransactionConnections.registries.TryGetValue(transaction, out registry);
-      return registry;
+      lock (TransactionConnections.registries)
+      {
+        TransactionConnections registry;
+        TransactionConnections.registries.TryGetValue(transaction, out registry);
+        return registry;
+      }
     }
 
     /// <summary>
