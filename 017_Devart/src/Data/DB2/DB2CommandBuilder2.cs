@@ -559,7 +559,7 @@ namespace Devart.Data.DB2
 				if (CommonUtils.IsNullOrEmpty(value))
 					schemaSeparators = null;
 				else
-					schemaSeparators = CommonUtils.Split(value, GetIdentifierSeparators());
+					schemaSeparators = CommonUtils.Split(value, new char[] { ';' });
 
 				RefreshSchema();
 			}
