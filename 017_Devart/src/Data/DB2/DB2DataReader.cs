@@ -144,6 +144,7 @@ namespace Devart.Data.DB2
 			// The cached schema is cleared first, because the next result set can have different
 			// columns. It is cleared even if advancing then fails.
 			_cachedSchema = null;
+			_isNullInited = false;
 			using (_connection.GetMonitor().Enter())
 			{
 				try
