@@ -73,11 +73,11 @@ namespace Devart.Data.DB2
     /// <seealso cref="Prepare"/>
     public void Unprepare()
     {
-      // The flag is flipped, not cleared: on an unprepared statement it becomes true before the
-      // throw, so a failed call leaves IsPrepared true.
-      isprepared = !isprepared;
-      if (!isprepared)
+      // The flag is cleared only on a prepared statement: on an unprepared statement the call
+      // throws and IsPrepared stays false.
+      if (isprepared)
       {
+        isprepared = false;
         if (IsRegistered && (connection != null))
         {
           connection.ActiveCommands.Remove(this);
