@@ -317,6 +317,7 @@ namespace Devart.Data.DB2.DB2Types
       if (isNull != null && XmlConvert.ToBoolean(isNull))
       {
         wrappedValue = IBM.Data.DB2Types.DB2TimeStampOffset.Null;
+        reader.Skip();
         return; // DONE!
       }
 
