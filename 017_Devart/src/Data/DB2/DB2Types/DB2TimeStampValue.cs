@@ -297,6 +297,7 @@ namespace Devart.Data.DB2.DB2Types
       if (isNull != null && XmlConvert.ToBoolean(isNull))
       {
         wrappedValue = IBM.Data.DB2Types.DB2TimeStamp.Null;
+        reader.Skip();
         return; // DONE!
       }
 
