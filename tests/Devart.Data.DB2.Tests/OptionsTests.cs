@@ -1,5 +1,10 @@
 using System;
 using System.Data;
+using System.Data.SqlTypes;
+using System.IO;
+using System.Text;
+using System.Xml;
+using System.Xml.Serialization;
 using Devart.Data.DB2;
 using Devart.Data.DB2.DB2Types;
 using Xunit;
@@ -54,6 +59,28 @@ namespace Devart.Data.DB2.Tests
       Assert.True(DB2TimeStampValue.Null.IsNull);
       Assert.Equal(stamp, DB2TimeStampValue.Parse(stamp.ToString(), 6));
       Assert.True(stamp.CompareTo(DB2TimeStampValue.Null) > 0);
+
+      // A null that a value writes to XML (xsi:nil) reads back as null, and the reader moves on
+      // past its element.
+      foreach (IXmlSerializable value in new IXmlSerializable[] { DB2StringValue.Null, DB2TimeValue.Null, DB2TimeStampValue.Null, DB2TimeStampOffsetValue.Null })
+      {
+        StringBuilder xml = new StringBuilder();
+        using (XmlWriter writer = XmlWriter.Create(xml))
+        {
+          writer.WriteStartElement("r");
+          writer.WriteStartElement("v");
+          value.WriteXml(writer);
+          writer.WriteEndElement();
+          writer.WriteElementString("w", "");
+          writer.WriteEndElement();
+        }
+        XmlReader reader = XmlReader.Create(new StringReader(xml.ToString()));
+        reader.ReadStartElement("r");
+        IXmlSerializable read = (IXmlSerializable)Activator.CreateInstance(value.GetType());
+        read.ReadXml(reader);
+        Assert.True(((INullable)read).IsNull);
+        Assert.Equal("w", reader.LocalName);
+      }
     }
   }
 }

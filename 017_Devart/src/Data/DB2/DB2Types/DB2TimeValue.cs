@@ -252,10 +252,11 @@ namespace Devart.Data.DB2.DB2Types
     void IXmlSerializable.ReadXml(XmlReader reader)
     {
       string isNull = reader.GetAttribute("nil", XmlSchema.InstanceNamespace);
-      // An xsi:nil attribute of "true" or "1" marks null; no content is read.
+      // An xsi:nil attribute of "true" or "1" marks null; the element is skipped unread.
       if (isNull != null && XmlConvert.ToBoolean(isNull))
       {
         wrappedValue = IBM.Data.DB2Types.DB2Time.Null;
+        reader.Skip();
         return; // DONE!
       }
 
