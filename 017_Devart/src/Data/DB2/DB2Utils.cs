@@ -151,7 +151,7 @@ namespace Devart.Data.DB2
       if (name[0] == '`' && name[len] == '`')
       {
         name = name.Remove(len, 1);
-        name = name.Remove(0, 1);
+        name = name.Remove(0, Math.Min(1, name.Length));
         return name;
       }
 
@@ -159,7 +159,7 @@ namespace Devart.Data.DB2
       if (name[0] == '"' && name[len] == '"')
       {
         name = name.Remove(len, 1);
-        name = name.Remove(0, 1);
+        name = name.Remove(0, Math.Min(1, name.Length));
       }
 
       return name;
