@@ -159,6 +159,9 @@ namespace Devart.Data.DB2.Devart.Data.Keywords
 
       int len = name.Length - 1;
 
+      if (len == 0 && (name[0] == BacktickQuoteChar || name[0] == DoubleQuoteChar))
+        return EmptyString;
+
       if (name[0] == BacktickQuoteChar && name[len] == BacktickQuoteChar)
       {
         name = name.Remove(len, 1);
