@@ -127,10 +127,11 @@ namespace Devart.Data.DB2
                     }
                   case 1008:
                     {
-                      if ((depth = (byte)(depth - 1)) < 0)
+                      if (depth == 0)
                       {
                         return this.a("Error occurred while parsing condition: invalid parentheses count.");
                       }
+                      depth = (byte)(depth - 1);
                       break;
                     }
                 }
