@@ -459,11 +459,12 @@ namespace VelneNo.Common
 
 		public void ResetScaling()
 		{
-			// Only the transform is reset; the graphics mode stays advanced.
+			// The transform is reset and the saved graphics mode is restored.
 			if (this.scaled)
 			{
 				this.transform = new VelneNo.Common.ThemeNative.TransformMatrix(1f, 0f, 0f, 1f, 0f, 0f);
 				VelneNo.Common.ThemeNative.SetWorldTransform(this.hdc, ref this.transform);
+				VelneNo.Common.ThemeNative.SetGraphicsMode(this.hdc, this.graphicsMode);
 				this.scaled = false;
 			}
 		}
@@ -559,6 +560,7 @@ namespace VelneNo.Common
 			if (this.suspendedScaled)
 			{
 				this.transform = this.suspendedTransform;
+				this.graphicsMode = VelneNo.Common.ThemeNative.SetGraphicsMode(this.hdc, 2);
 				VelneNo.Common.ThemeNative.SetWorldTransform(this.hdc, ref this.transform);
 				this.scaled = true;
 			}
@@ -833,7 +835,9 @@ namespace VelneNo.Common
 			{
 				this.ChangeBackColor(color);
 				this.ChangePenColor(color);
+				IntPtr previousBrush = VelneNo.Common.ThemeNative.SelectObject(this.hdc, this.brush);
 				VelneNo.Common.ThemeNative.Polygon(this.hdc, points, points.Length);
+				VelneNo.Common.ThemeNative.SelectObject(this.hdc, previousBrush);
 			}
 			finally
 			{
