@@ -108,7 +108,7 @@ namespace VelneNo.Common
 			}
 
 			if ((stringLength==-1))
-			{	stringLength = s.Length;
+			{	stringLength = s.Length - start;
 			}
 			// When enabled and metrics exist, width is estimated as length times average character
 			// width, e.g. 10 chars at 7 px gives 70, skipping GDI+ entirely.
@@ -442,7 +442,9 @@ namespace VelneNo.Common
 			{	return;
 			}
 			if ((imageNumber >= 0) && (imageNumber < imageList.Images.Count))
-			{	_graphics.DrawImage(imageList.Images[imageNumber], bounds.Left, bounds.Top);
+			{	using (Image image = imageList.Images[imageNumber])
+				{	_graphics.DrawImage(image, bounds.Left, bounds.Top);
+				}
 			}
 		}
 
@@ -455,7 +457,9 @@ namespace VelneNo.Common
 			{	return;
 			}
 			if ((imageNumber >= 0) && (imageNumber < imageList.Images.Count))
-			{	_graphics.DrawImage(imageList.Images[imageNumber], bounds, x, y, xSize, ySize, graphicsUnit, imageAttributes);
+			{	using (Image image = imageList.Images[imageNumber])
+				{	_graphics.DrawImage(image, bounds, x, y, xSize, ySize, graphicsUnit, imageAttributes);
+				}
 			}
 		}
 
@@ -685,9 +689,8 @@ namespace VelneNo.Common
 		public virtual void SetClipHandle(IntPtr hrgn)
 		{	if (hrgn != IntPtr.Zero)
 			{	System.Drawing.Region clipRgn = Region.FromHrgn(hrgn);
-				// Complement mode keeps the given region minus the current clip, not a plain
-				// replacement of the clip.
-				_graphics.SetClip(clipRgn, System.Drawing.Drawing2D.CombineMode.Complement);
+				// Replace mode makes the given region the new clip.
+				_graphics.SetClip(clipRgn, System.Drawing.Drawing2D.CombineMode.Replace);
 				clipRgn.Dispose();
 			}
 		}
