@@ -34,10 +34,12 @@ namespace Devart.Common.Design
 
     protected void ConfigureAdapter(object sender, EventArgs e)
     {
-      DataAdapterEditorForm form = (DataAdapterEditorForm)CreateDataAdapterEditorForm();
-      form.Component = Component;
-      form.DesignerHost = (IDesignerHost)GetService(typeof(IDesignerHost));
-      form.ShowDialog();
+      using (DataAdapterEditorForm form = (DataAdapterEditorForm)CreateDataAdapterEditorForm())
+      {
+        form.Component = Component;
+        form.DesignerHost = (IDesignerHost)GetService(typeof(IDesignerHost));
+        form.ShowDialog();
+      }
     }
 
     protected override void OnComponentChanged(object sender, ComponentChangedEventArgs ce)
