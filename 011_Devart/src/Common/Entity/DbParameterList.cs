@@ -56,8 +56,8 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
-    /// Replaces the parameter in place; the target index comes from the lookup by name, so it
-    /// throws under the same conditions.
+    /// Replaces the parameter in place; the target index comes from IndexOf(string), so a missing
+    /// name throws and of several with the name the first is replaced.
     /// </summary>
     protected override void SetParameter(string parameterName, DbParameter value)
     {
@@ -128,11 +128,11 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
-    /// Unlike IndexOf(object), a missing name throws instead of returning -1.
+    /// Like IndexOf(object), a missing name returns -1.
     /// </summary>
     public override int IndexOf(string parameterName)
     {
-      return this.parameters.IndexOf((DbParameterBase)GetParameter(parameterName));
+      return this.parameters.FindIndex(p => p.ParameterName == parameterName);
     }
 
     public override int IndexOf(object value)
