@@ -52,6 +52,15 @@ namespace Devart.Common.Entity
 			InternalTransaction = null;
 		}
 
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && _internalTransaction != null)
+			{
+				_internalTransaction.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
 		public DbTransaction InternalTransaction
 		{
 			get
