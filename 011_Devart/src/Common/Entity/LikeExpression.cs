@@ -105,8 +105,7 @@ namespace Devart.Common.Entity
 
     /// <summary>
     /// All three children are visited before any is replaced, so a visitor sees the original values
-    /// throughout. The node is updated in place, and the same instance is returned even when a
-    /// child changed.
+    /// throughout. When a child changes, a copy of this node is returned with the new children.
     /// </summary>
     protected override Expression VisitChildren(ExpressionVisitor visitor)
     {
@@ -114,12 +113,14 @@ namespace Devart.Common.Entity
       Expression expression2 = visitor.Visit(this.GetPattern());
       // Escape may be null, which is passed to the visitor unchanged.
       Expression expression3 = visitor.Visit(this.GetEscape());
-      if (expression1 != this.GetArgument())
-        this.SetArgument(expression1);
-      if (expression2 != this.GetPattern())
-        this.SetPattern(expression2);
-      if (expression3 != this.GetEscape())
-        this.SetEscape(expression3);
+      if (expression1 != this.GetArgument() || expression2 != this.GetPattern() || expression3 != this.GetEscape())
+      {
+        LikeExpression copy = (LikeExpression) this.MemberwiseClone();
+        copy.SetArgument(expression1);
+        copy.SetPattern(expression2);
+        copy.SetEscape(expression3);
+        return (Expression) copy;
+      }
       return (Expression) this;
     }
 
