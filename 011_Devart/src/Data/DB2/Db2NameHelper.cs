@@ -94,12 +94,11 @@ namespace Devart.Data.DB2
         return quoted;
 
       int length = quoted.Length - 1;
-      // A single '"' matches both checks; removing it twice throws, because the second Remove runs
-      // on an empty string.
+      // A single '"' is both the opening and the closing quote and comes back empty.
       if (quoted[0] == '"' && quoted[length] == '"')
       {
         quoted = quoted.Remove(length, 1);
-        quoted = quoted.Remove(0, 1);
+        quoted = quoted.Remove(0, Math.Min(1, quoted.Length));
         return quoted;
       }
 
