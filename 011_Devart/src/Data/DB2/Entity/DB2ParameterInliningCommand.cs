@@ -29,11 +29,13 @@ namespace Devart.Data.DB2.Entity {
 		}
 		
 		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) {
-			DbDataReader result = base.ExecuteDbDataReader(behavior);
-			// Runs after the reader is created, so remaining parameters are converted back while
-			// the reader may still be open.
-			UnbindParameters();
-			return result;
+			try {
+				return base.ExecuteDbDataReader(behavior);
+			} finally {
+				// Runs after the reader is created, or after execution throws, so remaining
+				// parameters are converted back while the reader may still be open.
+				UnbindParameters();
+			}
 		}
 		
 		public DB2EntityDataReader ExecuteTypedReader() {
@@ -44,18 +46,22 @@ namespace Devart.Data.DB2.Entity {
 			if (GetWrappedCommand().Parameters.Count > 0) {
 				BindParameters();
 			}
-			object result = base.ExecuteScalar();
-			UnbindParameters();
-			return result;
+			try {
+				return base.ExecuteScalar();
+			} finally {
+				UnbindParameters();
+			}
 		}
 		
 		public override int ExecuteNonQuery() {
 			if (GetWrappedCommand().Parameters.Count > 0) {
 				BindParameters();
 			}
-			int result = base.ExecuteNonQuery();
-			UnbindParameters();
-			return result;
+			try {
+				return base.ExecuteNonQuery();
+			} finally {
+				UnbindParameters();
+			}
 		}
 				
 		private void BindParameters() {
