@@ -391,13 +391,13 @@ namespace Devart.Data.DB2.Entity
     }
 
     /// <summary>
-    /// MICROSECOND is widened to DEC(31,6), combined with 1000, rounded to 0 places and converted
+    /// MICROSECOND is widened to DEC(31,6), combined with 1000, truncated to 0 places and converted
     /// to INT, so the result is a whole number.
     /// </summary>
     private static IRelationalCommandBuilder Millisecond(RelationalSqlGenerator generator, FunctionExpression function)
     {
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
-      builder.Append("INT(ROUND(DEC(MICROSECOND(");
+      builder.Append("INT(TRUNCATE(DEC(MICROSECOND(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
       builder.Append(")");
       builder.Append(ProviderRegistry.GetSqlGenerator().f());
