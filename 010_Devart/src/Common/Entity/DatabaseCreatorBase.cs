@@ -56,7 +56,7 @@ namespace Devart.Common.Entity
     protected abstract DbObjectBase GetDefaultOptions();
     protected abstract DbActionFactory GetTypeMapper();
 
-    internal abstract bool ShouldCreateDatabase();
+    internal abstract bool DatabaseExists();
 
     /// <summary>
     /// True when a foreign key can be created on the table (a dialect rejects some column types).

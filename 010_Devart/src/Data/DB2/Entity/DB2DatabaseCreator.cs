@@ -59,10 +59,10 @@ namespace Devart.Data.DB2.Entity
 		#endregion Overrides
 
 		/// <summary>
-		/// Creation proceeds only when HasSchemaTables finds at least one matching table, or
+		/// The database exists when HasSchemaTables finds at least one matching table, or
 		/// returns true early without querying.
 		/// </summary>
-		internal override bool ShouldCreateDatabase()
+		internal override bool DatabaseExists()
 		{
 			return IsCreationSupported() && HasSchemaTables();
 		}

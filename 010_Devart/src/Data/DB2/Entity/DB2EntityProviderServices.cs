@@ -94,7 +94,7 @@ namespace Devart.Data.DB2.Entity
       StoreItemCollection storeItemCollection)
     {
       DB2DatabaseCreator utility = new DB2DatabaseCreator(storeItemCollection, connection, commandTimeout, GetManifest(connection));
-      return utility.ShouldCreateDatabase();
+      return utility.DatabaseExists();
     }
 
     public string DeleteDatabaseScript(string providerManifestToken, StoreItemCollection storeItemCollection)
