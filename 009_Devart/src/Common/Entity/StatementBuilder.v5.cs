@@ -114,7 +114,7 @@ namespace Devart.Common.Entity
       }
 
       sqlBuilder.Append('(');
-      string delimiter = EntityProviderConfig.f().f();
+      string delimiter = EntityProviderConfig.GetSqlFormatting().GetListSeparator();
 
       bool first = true;
       foreach (var value in columns)
@@ -135,7 +135,7 @@ namespace Devart.Common.Entity
       c(sqlBuilder);
 
       string valuesClause;
-      if (EntityProviderConfig.f().GetExtraSpaces())
+      if (EntityProviderConfig.GetSqlFormatting().GetExtraSpaces())
       {
         valuesClause = "VALUES (";
       }
@@ -361,7 +361,7 @@ namespace Devart.Common.Entity
       Visit(context, update.Target.Expression);
       AppendSeparator(sqlBuilder);
       string setExpression;
-      if (EntityProviderConfig.f().GetIndenting())
+      if (EntityProviderConfig.GetSqlFormatting().GetIndenting())
       {
         setExpression = "   SET ";
       }
@@ -371,9 +371,9 @@ namespace Devart.Common.Entity
       }
 
       sqlBuilder.Append(setExpression);
-      string delimiter = EntityProviderConfig.f().f();
+      string delimiter = EntityProviderConfig.GetSqlFormatting().GetListSeparator();
       string equalOperator;
-      if (EntityProviderConfig.f().GetExtraSpaces())
+      if (EntityProviderConfig.GetSqlFormatting().GetExtraSpaces())
       {
         equalOperator = " = ";
       }
@@ -451,7 +451,7 @@ namespace Devart.Common.Entity
 
       AppendSeparator(sqlBuilder);
       string whereExpression = null;
-      if (EntityProviderConfig.f().GetIndenting())
+      if (EntityProviderConfig.GetSqlFormatting().GetIndenting())
       {
         whereExpression = " WHERE ";
       }
@@ -494,7 +494,7 @@ namespace Devart.Common.Entity
       AppendSeparator(stringBuilder);
 
       string targetClause;
-      if (EntityProviderConfig.f().GetIndenting())
+      if (EntityProviderConfig.GetSqlFormatting().GetIndenting())
       {
         targetClause = "  FROM ";
       }
@@ -507,7 +507,7 @@ namespace Devart.Common.Entity
       AppendSeparator(stringBuilder);
 
       string whereClause;
-      if (EntityProviderConfig.f().GetIndenting())
+      if (EntityProviderConfig.GetSqlFormatting().GetIndenting())
       {
         whereClause = " WHERE ";
       }
@@ -618,7 +618,7 @@ namespace Devart.Common.Entity
       AppendSeparator(sqlBuilder);
 
       string targetClause;
-      if (EntityProviderConfig.f().GetIndenting())
+      if (EntityProviderConfig.GetSqlFormatting().GetIndenting())
       {
         targetClause = "  FROM ";
       }
@@ -696,7 +696,7 @@ namespace Devart.Common.Entity
     protected void AppendKeyWhere(StringBuilder sqlBuilder, ModificationCommandTree target, er context, EntityExpression returning, List<KeyValuePair<string, string>> conditionList)
     {
       string whereClause;
-      if (EntityProviderConfig.f().GetIndenting())
+      if (EntityProviderConfig.GetSqlFormatting().GetIndenting())
       {
         whereClause = " WHERE ";
       }
@@ -706,7 +706,7 @@ namespace Devart.Common.Entity
       }
       sqlBuilder.Append(whereClause);
       string equalOperator;
-      if (EntityProviderConfig.f().GetExtraSpaces())
+      if (EntityProviderConfig.GetSqlFormatting().GetExtraSpaces())
       {
         equalOperator = " = ";
       }
@@ -865,7 +865,7 @@ namespace Devart.Common.Entity
     /// </summary>
     protected virtual void AppendSeparator(StringBuilder stringBuilder)
     {
-      if (EntityProviderConfig.f().a())
+      if (EntityProviderConfig.GetSqlFormatting().GetMultilineStatements())
       {
         stringBuilder.AppendLine();
       }
@@ -880,7 +880,7 @@ namespace Devart.Common.Entity
     /// </summary>
     protected void c(StringBuilder stringBuilder)
     {
-      if (EntityProviderConfig.f().a())
+      if (EntityProviderConfig.GetSqlFormatting().GetMultilineStatements())
       {
         this.AppendSeparator(stringBuilder);
       }

@@ -131,7 +131,7 @@ namespace Devart.Common.Entity
         {
           sql.Append(separator);
           Visit(context, item.Expression);
-          separator = EntityProviderConfig.f().f();
+          separator = EntityProviderConfig.GetSqlFormatting().GetListSeparator();
         }
         return;
       }
@@ -245,7 +245,7 @@ namespace Devart.Common.Entity
         {
           sql.Append(separator);
           WriteValue(context, value, inExpression.GetOperand() as ColumnInfo, sql);
-          separator = EntityProviderConfig.f().f();
+          separator = EntityProviderConfig.GetSqlFormatting().GetListSeparator();
         }
         sql.Append("))");
         return;

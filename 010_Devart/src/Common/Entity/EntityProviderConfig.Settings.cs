@@ -101,22 +101,6 @@ namespace Devart.Common.Entity
     {
       return SqlSyntax.Instance;
     }
-
-    /// <summary>
-    /// The SQL formatting group (short form used by the DML generator).
-    /// </summary>
-    public static SqlFormatSettings f()
-    {
-      return sqlFormatting;
-    }
-
-    /// <summary>
-    /// The workarounds group (short form used by the DML generator).
-    /// </summary>
-    public static WorkaroundConfigOptions b()
-    {
-      return workarounds;
-    }
   }
 
   /// <summary>
@@ -142,19 +126,6 @@ namespace Devart.Common.Entity
     public string MultiplyOperator() { return Settings.MultiplyOperator; }
     public string DivideOperator() { return Settings.DivideOperator; }
     public string EqualsOperator() { return Settings.EqualsOperator; }
-  }
-
-  /// <summary>
-  /// Short forms of the formatting and workaround options used by the DML generator: a() = line
-  /// breaks between clauses, f() = list separator, g() = equality operator, c() = write an alias
-  /// for a returned column whose quoted name differs from the model's name.
-  /// </summary>
-  internal static class ShortOptionExtensions
-  {
-    public static bool a(this SqlFormatSettings settings) { return settings.UseLineBreaks; }
-    public static string f(this SqlFormatSettings settings) { return settings.ListSeparator; }
-    public static string g(this SqlFormatSettings settings) { return settings.EqualsOperator; }
-    public static bool c(this WorkaroundConfigOptions options) { return !options.GetDisableQuoting(); }
   }
 
   /// <summary>

@@ -47,7 +47,7 @@ namespace Devart.Data.DB2.Entity
         /// </summary>
         protected override void AppendSeparator(System.Text.StringBuilder sql)
         {
-            if (EntityProviderConfig.f().a())
+            if (EntityProviderConfig.GetSqlFormatting().GetMultilineStatements())
             {
                 if (n())
                 {
@@ -151,7 +151,7 @@ namespace Devart.Data.DB2.Entity
                 sql.Append(" WHERE ");
                 string columnName = IdentifierQuoter.QuoteIfConfigured(collection[0]);
                 sql.Append(columnName);
-                sql.Append(EntityProviderConfig.f().g());                
+                sql.Append(EntityProviderConfig.GetSqlFormatting().EqualsOperator);                
                 sql.Append("IDENTITY_VAL_LOCAL()");
                 return;
             }
@@ -188,7 +188,7 @@ namespace Devart.Data.DB2.Entity
                 sql.Append(str);
                 string str3 = IdentifierQuoter.QuoteIfConfigured(original);
                 sql.Append(str3);
-                if (EntityProviderConfig.b().c())
+                if (!EntityProviderConfig.GetWorkarounds().GetDisableQuoting())
                 {
                     string str2 = IdentifierQuoter.QuoteIfConfigured(IdentifierQuoter.RemoveQuotes(original));
                     if (str3 != str2)
@@ -199,7 +199,7 @@ namespace Devart.Data.DB2.Entity
                 }
                 // The separator is assigned after the first column, so no separator comes before
                 // the first name.
-                str = EntityProviderConfig.f().f();
+                str = EntityProviderConfig.GetSqlFormatting().GetListSeparator();
             }
         }
 
