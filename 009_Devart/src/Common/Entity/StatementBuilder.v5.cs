@@ -58,13 +58,13 @@ namespace Devart.Common.Entity
       }
 
       // Records the returned columns' type info for the caller before any SQL is written.
-      if (insert.h())
+      if (insert.HasBody)
       {
         this.ResultColumns = ToColumnList(insert.ReturningExpression);
       }
 
       StringBuilder sqlBuilder = new StringBuilder(DefaultBuilderCapacity);
-      er context = this.CreateContext(sqlBuilder, insert, insert.h());
+      er context = this.CreateContext(sqlBuilder, insert, insert.HasBody);
       if (Dialect != null)
       {
         context.Dialect = Dialect;
@@ -162,7 +162,7 @@ namespace Devart.Common.Entity
       }
 
       sqlBuilder.Append(")");
-      if (insert.h())
+      if (insert.HasBody)
       {
         AppendReturningClause(sqlBuilder, insert, context, insert.ReturningExpression);
       }
@@ -317,13 +317,13 @@ namespace Devart.Common.Entity
 
     public void Write(UpdateCommand update, DbCommand command)
     {
-      if (update.h())
+      if (update.HasBody)
       {
         this.ResultColumns = ToColumnList(update.ReturningExpression);
       }
 
       StringBuilder sqlBuilder = new StringBuilder(DefaultBuilderCapacity);
-      er context = this.CreateContext(sqlBuilder, update, update.h());
+      er context = this.CreateContext(sqlBuilder, update, update.HasBody);
 
       if (Dialect != null)
       {
@@ -461,7 +461,7 @@ namespace Devart.Common.Entity
       }
       sqlBuilder.Append(whereExpression);
       Visit(context, update.WhereExpression);
-      if (update.h())
+      if (update.HasBody)
       {
         AppendReturningClause(sqlBuilder, update, context, update.ReturningExpression);
       }
@@ -482,7 +482,7 @@ namespace Devart.Common.Entity
     void WriteDefaultUpdate(UpdateCommand update, StringBuilder stringBuilder, er context)
     {
       stringBuilder.Append("SELECT ");
-      if (update.h())
+      if (update.HasBody)
       {
         Visit(context, update.ReturningExpression);
       }
@@ -824,7 +824,7 @@ namespace Devart.Common.Entity
       _isParameterized = true;
 
       StringBuilder sqlBuilder = new StringBuilder(80);
-      er context = this.CreateContext(sqlBuilder, expression, expression.h());
+      er context = this.CreateContext(sqlBuilder, expression, expression.HasBody);
       Visit(context, expression.Target.Expression);
       command.CommandText = sqlBuilder.ToString();
     }

@@ -48,14 +48,14 @@ namespace Devart.Common.Entity
   /// <summary>
   /// Base of the assignment clauses.
   /// </summary>
-  internal abstract class i : ModificationClause
+  internal abstract class AssignmentClause : ModificationClause
   {
   }
 
   /// <summary>
   /// INSERT, UPDATE or DELETE on a target table: the base of 009's InsertStatement, UpdateStatement
-  /// and DeleteStatement (built as InsertCommand, UpdateCommand and DbModificationCommand). f() is
-  /// the target binding, h() tells whether values are read back, g() the kind.
+  /// and DeleteStatement (built as InsertCommand, UpdateCommand and DbModificationCommand).
+  /// HasBody tells whether values are read back.
   /// </summary>
   internal abstract class ModificationCommandTree : CommandTree
   {
@@ -71,21 +71,6 @@ namespace Devart.Common.Entity
     public List<ParameterReferenceExpression> Parameters
     {
       get { return parameters; }
-    }
-
-    public ExpressionBinding f()
-    {
-      return Target;
-    }
-
-    public bool h()
-    {
-      return HasBody;
-    }
-
-    public DbCommandTreeKind g()
-    {
-      return Kind;
     }
   }
 

@@ -37,7 +37,7 @@ namespace Devart.Common.Entity
 	/// <summary>
 	/// Assigns a value expression to a property expression, as in a SET item.
 	/// </summary>
-	class PropertyAssignment : i
+	class PropertyAssignment : AssignmentClause
 	{
 		public PropertyAssignment(EntityExpression property, EntityExpression value)
 		{

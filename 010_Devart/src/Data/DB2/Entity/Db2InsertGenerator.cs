@@ -21,7 +21,7 @@ namespace Devart.Data.DB2.Entity
         protected override bool WriteDefaultValues(InsertCommand command, System.Data.Common.DbCommand dbCommand, er context, System.Text.StringBuilder sql)
         {
             sql.Append(" DEFAULT VALUES ");
-            if (command.h())
+            if (command.HasBody)
             {
                 this.AppendReturningClause(sql, (ModificationCommandTree)command, context, command.ReturningExpression);
             }
@@ -110,13 +110,13 @@ namespace Devart.Data.DB2.Entity
             {
                 return;
             }
-            TableDefinition dbDmlScanExpression = tree.f().Expression as TableDefinition;
+            TableDefinition dbDmlScanExpression = tree.Target.Expression as TableDefinition;
             if (dbDmlScanExpression == null)
             {
-                throw new InvalidOperationException(string.Format("DbDmlScanExpression waiting, but '{0}' found.", tree.f().Expression.GetType().FullName));
+                throw new InvalidOperationException(string.Format("DbDmlScanExpression waiting, but '{0}' found.", tree.Target.Expression.GetType().FullName));
             }
             List<PropertyExpression> list = a(returning, dbDmlScanExpression);
-            DbCommandTreeKind commandKind = tree.g();
+            DbCommandTreeKind commandKind = tree.Kind;
             var str = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(list, new Func<PropertyExpression, string>(this.GetColumnName)));
             // Identity targets below major version 6 cannot wrap the statement. Instead a second
             // SELECT is appended that finds the row by IDENTITY_VAL_LOCAL(). This works only for
