@@ -38,7 +38,7 @@ namespace Devart.Common.Entity
     internal abstract string EscapeIdentifier(string name);
     internal abstract DbParameterBase CreateParameter();
 
-    protected abstract er CreateContext(StringBuilder sqlBuilder, ModificationCommandTree target, bool needParameters);
+    protected abstract DmlStatementContext CreateContext(StringBuilder sqlBuilder, ModificationCommandTree target, bool needParameters);
 
     protected abstract CommandBuilder CreateParameterFactory();
 
@@ -64,7 +64,7 @@ namespace Devart.Common.Entity
       }
 
       StringBuilder sqlBuilder = new StringBuilder(DefaultBuilderCapacity);
-      er context = this.CreateContext(sqlBuilder, insert, insert.HasBody);
+      DmlStatementContext context = this.CreateContext(sqlBuilder, insert, insert.HasBody);
       if (Dialect != null)
       {
         context.Dialect = Dialect;
@@ -180,16 +180,16 @@ namespace Devart.Common.Entity
     /// those with a new name are added, so a name that is already present keeps its existing
     /// parameter.
     /// </summary>
-    private void WriteCommandParameters(DbCommand command, er context)
+    private void WriteCommandParameters(DbCommand command, DmlStatementContext context)
     {
       if (command.Parameters.Count == 0)
       {
-        command.Parameters.AddRange(context.h().ToArray());
+        command.Parameters.AddRange(context.GetParameters().ToArray());
       }
       else
       {
         var dbParameters = command.Parameters.OfType<DbParameter>();
-        foreach (DbParameterBase dbParameter in context.h())
+        foreach (DbParameterBase dbParameter in context.GetParameters())
         {
           if (!dbParameters.Any(_ => _.ParameterName == dbParameter.ParameterName))
             command.Parameters.Add(dbParameter);
@@ -310,7 +310,7 @@ namespace Devart.Common.Entity
       get { return "DEFAULT"; }
     }
 
-    protected virtual bool WriteDefaultValues(InsertCommand insert, DbCommand command, er context, StringBuilder sqlBuilder)
+    protected virtual bool WriteDefaultValues(InsertCommand insert, DbCommand command, DmlStatementContext context, StringBuilder sqlBuilder)
     {
       return false;
     }
@@ -323,7 +323,7 @@ namespace Devart.Common.Entity
       }
 
       StringBuilder sqlBuilder = new StringBuilder(DefaultBuilderCapacity);
-      er context = this.CreateContext(sqlBuilder, update, update.HasBody);
+      DmlStatementContext context = this.CreateContext(sqlBuilder, update, update.HasBody);
 
       if (Dialect != null)
       {
@@ -355,7 +355,7 @@ namespace Devart.Common.Entity
     /// Writes UPDATE ... SET ... WHERE. If there are no assignments, a no-op "col = col" SET on the
     /// result or key columns is written so the row still counts as updated.
     /// </summary>
-    protected void AppendUpdateSet(UpdateCommand update, List<PropertyAssignment> computedProperties, StringBuilder sqlBuilder, er context)
+    protected void AppendUpdateSet(UpdateCommand update, List<PropertyAssignment> computedProperties, StringBuilder sqlBuilder, DmlStatementContext context)
     {
       sqlBuilder.Append("UPDATE ");
       Visit(context, update.Target.Expression);
@@ -479,7 +479,7 @@ namespace Devart.Common.Entity
     /// Writes "SELECT &lt;returning or 1&gt; FROM target WHERE ..." in place of an update that
     /// changes nothing.
     /// </summary>
-    void WriteDefaultUpdate(UpdateCommand update, StringBuilder stringBuilder, er context)
+    void WriteDefaultUpdate(UpdateCommand update, StringBuilder stringBuilder, DmlStatementContext context)
     {
       stringBuilder.Append("SELECT ");
       if (update.HasBody)
@@ -529,7 +529,7 @@ namespace Devart.Common.Entity
       }
 
       StringBuilder sqlBuilder = new StringBuilder(DefaultBuilderCapacity);
-      er context = this.CreateContext(sqlBuilder, delete, false);
+      DmlStatementContext context = this.CreateContext(sqlBuilder, delete, false);
 
       if (Dialect != null)
       {
@@ -562,7 +562,7 @@ namespace Devart.Common.Entity
     /// Derived builders that support returned values override this; the base throws whenever a
     /// returning expression is present.
     /// </summary>
-    protected virtual void AppendReturningClause(StringBuilder sqlBuilder, ModificationCommandTree target, er context, EntityExpression returning)
+    protected virtual void AppendReturningClause(StringBuilder sqlBuilder, ModificationCommandTree target, DmlStatementContext context, EntityExpression returning)
     {
       if (returning != null)
       {
@@ -597,7 +597,7 @@ namespace Devart.Common.Entity
     /// Appends "; SELECT &lt;returning&gt; FROM target WHERE keys = ...;" to read back generated
     /// values after the change.
     /// </summary>
-    protected void AppendReturningSelect(StringBuilder sqlBuilder, ModificationCommandTree target, er context, EntityExpression returning)
+    protected void AppendReturningSelect(StringBuilder sqlBuilder, ModificationCommandTree target, DmlStatementContext context, EntityExpression returning)
     {
       if (returning == null) { return; }
       sqlBuilder.Append(";");
@@ -638,7 +638,7 @@ namespace Devart.Common.Entity
     /// Pairs each quoted key column with the parameter that supplied its value, or with a
     /// server-generated value expression. Only one key may be server-generated.
     /// </summary>
-    protected virtual List<KeyValuePair<string, string>> GetReturningKeyPairs(ModificationCommandTree target, er context)
+    protected virtual List<KeyValuePair<string, string>> GetReturningKeyPairs(ModificationCommandTree target, DmlStatementContext context)
     {
       List<KeyValuePair<string, string>> conditionList = new List<KeyValuePair<string, string>>();
       TableDefinition expression = target.Target.Expression as TableDefinition;
@@ -693,7 +693,7 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Writes "WHERE k1 = v1 AND k2 = v2;" from the pairs. An empty list leaves a bare "WHERE ;".
     /// </summary>
-    protected void AppendKeyWhere(StringBuilder sqlBuilder, ModificationCommandTree target, er context, EntityExpression returning, List<KeyValuePair<string, string>> conditionList)
+    protected void AppendKeyWhere(StringBuilder sqlBuilder, ModificationCommandTree target, DmlStatementContext context, EntityExpression returning, List<KeyValuePair<string, string>> conditionList)
     {
       string whereClause;
       if (EntityProviderConfig.GetSqlFormatting().GetIndenting())
@@ -824,7 +824,7 @@ namespace Devart.Common.Entity
       _isParameterized = true;
 
       StringBuilder sqlBuilder = new StringBuilder(80);
-      er context = this.CreateContext(sqlBuilder, expression, expression.HasBody);
+      DmlStatementContext context = this.CreateContext(sqlBuilder, expression, expression.HasBody);
       Visit(context, expression.Target.Expression);
       command.CommandText = sqlBuilder.ToString();
     }

@@ -1,6 +1,6 @@
 /*
  * Pieces of the DML writer (CommandResult, joined from 009's statement builder) that neither folder
- * holds: er is the state of one statement being written, the partial CommandResult writes its
+ * holds: DmlStatementContext is the state of one statement being written, the partial CommandResult writes its
  * table, columns, values (parameters, or literals in the native mode) and predicates, and
  * CommandBuilder creates and types the parameters of the dialect.
  */
@@ -17,11 +17,11 @@ namespace Devart.Common.Entity
   /// <summary>
   /// State of one statement being written: its text, its tree and the parameters made so far.
   /// </summary>
-  internal class er
+  internal class DmlStatementContext
   {
     private readonly List<DbParameter> parameters = new List<DbParameter>();
 
-    public er(StringBuilder sql, ModificationCommandTree tree, bool batched)
+    public DmlStatementContext(StringBuilder sql, ModificationCommandTree tree, bool batched)
     {
       Sql = sql;
       Tree = tree;
@@ -50,7 +50,7 @@ namespace Devart.Common.Entity
     /// <summary>
     /// The parameters of the statement in order.
     /// </summary>
-    public List<DbParameter> h()
+    public List<DbParameter> GetParameters()
     {
       return parameters;
     }
@@ -104,7 +104,7 @@ namespace Devart.Common.Entity
         Write((DbModificationCommand)tree, command);
     }
 
-    private void Visit(er context, EntityExpression expression)
+    private void Visit(DmlStatementContext context, EntityExpression expression)
     {
       Visit(context, expression, null);
     }
@@ -112,7 +112,7 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Writes an expression; a value assigned to a column is typed after it.
     /// </summary>
-    private void Visit(er context, EntityExpression expression, EntityExpression column)
+    private void Visit(DmlStatementContext context, EntityExpression expression, EntityExpression column)
     {
       StringBuilder sql = context.Sql;
       ScanExpression table = expression as ScanExpression;
@@ -150,7 +150,7 @@ namespace Devart.Common.Entity
     /// <summary>
     /// A value: a parameter typed after the column, or a literal in the native mode.
     /// </summary>
-    private void WriteValue(er context, EntityExpression value, ColumnInfo column, StringBuilder sql)
+    private void WriteValue(DmlStatementContext context, EntityExpression value, ColumnInfo column, StringBuilder sql)
     {
       if (value is NullExpression)
       {
@@ -172,18 +172,18 @@ namespace Devart.Common.Entity
         return;
       }
       // In a batch the parameters go to the batch's collector, under names unique in the batch.
-      int count = context.Dialect != null ? context.Dialect.Parameters.Count : context.h().Count;
+      int count = context.Dialect != null ? context.Dialect.Parameters.Count : context.GetParameters().Count;
       string name = "p" + count.ToString(CultureInfo.InvariantCulture);
       DbParameterBase parameter = ParameterFactory.CreateValueParameter(name, argument.Value, facets);
       if (context.Dialect != null)
         context.Dialect.Parameters.Add(parameter);
       else
-        context.h().Add(parameter);
+        context.GetParameters().Add(parameter);
       sql.Append(ParameterFactory.ParameterPrefix);
       sql.Append(name);
     }
 
-    private void WriteCondition(er context, EntityExpression predicate, StringBuilder sql)
+    private void WriteCondition(DmlStatementContext context, EntityExpression predicate, StringBuilder sql)
     {
       WriteExpression(context, predicate, sql);
     }
@@ -192,7 +192,7 @@ namespace Devart.Common.Entity
     /// The expressions of a modification predicate: comparisons of columns with values, IN,
     /// IS NULL, AND, OR, NOT.
     /// </summary>
-    private void WriteExpression(er context, EntityExpression expression, StringBuilder sql)
+    private void WriteExpression(DmlStatementContext context, EntityExpression expression, StringBuilder sql)
     {
       BinaryExpression binary = expression as BinaryExpression;
       if (binary != null)
@@ -264,7 +264,7 @@ namespace Devart.Common.Entity
       throw new NotSupportedException(string.Format("The expression '{0}' is not supported in a modification.", expression.ExpressionKind));
     }
 
-    private void WriteOperand(er context, EntityExpression operand, EntityExpression other, StringBuilder sql)
+    private void WriteOperand(DmlStatementContext context, EntityExpression operand, EntityExpression other, StringBuilder sql)
     {
       if (operand is ArgumentExpression)
         WriteValue(context, operand, other as ColumnInfo, sql);

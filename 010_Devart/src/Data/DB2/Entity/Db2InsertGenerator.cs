@@ -18,7 +18,7 @@ namespace Devart.Data.DB2.Entity
         /// copied onto the command only when n() is false. The command text is set last, so it
         /// includes the returning SQL.
         /// </summary>
-        protected override bool WriteDefaultValues(InsertCommand command, System.Data.Common.DbCommand dbCommand, er context, System.Text.StringBuilder sql)
+        protected override bool WriteDefaultValues(InsertCommand command, System.Data.Common.DbCommand dbCommand, DmlStatementContext context, System.Text.StringBuilder sql)
         {
             sql.Append(" DEFAULT VALUES ");
             if (command.HasBody)
@@ -27,7 +27,7 @@ namespace Devart.Data.DB2.Entity
             }
             if (!this.n())
             {
-                foreach (System.Data.Common.DbParameter parameter in context.h())
+                foreach (System.Data.Common.DbParameter parameter in context.GetParameters())
                 {
                     dbCommand.Parameters.Add(parameter);
                 }
@@ -98,12 +98,12 @@ namespace Devart.Data.DB2.Entity
             return new Db2ParameterTypeMapper();
         }
 
-        protected override er CreateContext(StringBuilder sql, ModificationCommandTree tree, bool flag)
+        protected override DmlStatementContext CreateContext(StringBuilder sql, ModificationCommandTree tree, bool flag)
         {
             return new ReturningContext(sql, tree, flag, Provider);
         }
 
-        protected override void AppendReturningClause(StringBuilder sql, ModificationCommandTree tree, er context, EntityExpression returning)
+        protected override void AppendReturningClause(StringBuilder sql, ModificationCommandTree tree, DmlStatementContext context, EntityExpression returning)
         {
             // No returning expression means no extra SQL, and the INSERT stays as built.
             if (returning == null)

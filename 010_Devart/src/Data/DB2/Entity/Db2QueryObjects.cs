@@ -56,7 +56,7 @@ namespace Devart.Data.DB2.Entity
   /// <summary>
   /// State of a DB2 DML statement; literals of the native mode are written by the DB2 formatter.
   /// </summary>
-  internal class ReturningContext : er
+  internal class ReturningContext : DmlStatementContext
   {
     private readonly Db2LiteralFormatter formatter;
 
