@@ -9,7 +9,7 @@ namespace Devart.Common.Entity
 {
   /// <summary>
   /// Builds DML and stored-procedure command text for one command at a time; a single instance
-  /// carries state (ResultColumns, n(), Dialect) between calls.
+  /// carries state (ResultColumns, IsParameterized(), Dialect) between calls.
   /// </summary>
   internal abstract partial class CommandResult
   {
@@ -52,7 +52,7 @@ namespace Devart.Common.Entity
     {
       string tableName = null;
       // The table name must be read before CommandText is overwritten at the end of this method.
-      if (n())
+      if (IsParameterized())
       {
         tableName = command.CommandText;
       }
@@ -71,7 +71,7 @@ namespace Devart.Common.Entity
       }
       List<PropertyAssignment> columns = insert.InsertColumns;
       sqlBuilder.Append("INSERT INTO ");
-      if (n())
+      if (IsParameterized())
       {
         sqlBuilder.Append(tableName);
       }
@@ -132,7 +132,7 @@ namespace Devart.Common.Entity
       }
 
       sqlBuilder.Append(')');
-      c(sqlBuilder);
+      AppendSeparatorIfMultiline(sqlBuilder);
 
       string valuesClause;
       if (EntityProviderConfig.GetSqlFormatting().GetExtraSpaces())
@@ -168,7 +168,7 @@ namespace Devart.Common.Entity
       }
 
       // In parameterized mode the caller owns the parameters, so none are added here.
-      if (!n())
+      if (!IsParameterized())
       {
         this.WriteCommandParameters(command, context);
       }
@@ -343,7 +343,7 @@ namespace Devart.Common.Entity
         AppendUpdateSet(update, computedProperties, sqlBuilder, context);
       }
 
-      if (!n())
+      if (!IsParameterized())
       {
         this.WriteCommandParameters(command, context);
       }
@@ -409,7 +409,7 @@ namespace Devart.Common.Entity
             update.Target.Expression.GetType().FullName));
         }
 
-        List<PropertyExpression> columns = this.a(update.ReturningExpression, scanExpression);
+        List<PropertyExpression> columns = this.GetReturningOrKeyColumns(update.ReturningExpression, scanExpression);
         var excludedColumns = this.ReservedWords();
         if (excludedColumns.Count > 0)
         {
@@ -523,7 +523,7 @@ namespace Devart.Common.Entity
     public void Write(DbModificationCommand delete, DbCommand command)
     {
       string tableName = null;
-      if (n())
+      if (IsParameterized())
       {
         tableName = command.CommandText;
       }
@@ -537,7 +537,7 @@ namespace Devart.Common.Entity
       }
 
       sqlBuilder.Append("DELETE FROM ");
-      if (n())
+      if (IsParameterized())
       {
         sqlBuilder.Append(tableName);
       }
@@ -550,7 +550,7 @@ namespace Devart.Common.Entity
       sqlBuilder.Append("WHERE ");
       Visit(context, delete.WhereExpression);
 
-      if (!n())
+      if (!IsParameterized())
       {
         this.WriteCommandParameters(command, context);
       }
@@ -574,7 +574,7 @@ namespace Devart.Common.Entity
     /// Returns the columns named by the returning list, or the table's key columns when nothing is
     /// returned.
     /// </summary>
-    protected List<PropertyExpression> a(EntityExpression returning, TableDefinition scan)
+    protected List<PropertyExpression> GetReturningOrKeyColumns(EntityExpression returning, TableDefinition scan)
     {
       List<PropertyExpression> columns;
       if (returning != null)
@@ -601,7 +601,7 @@ namespace Devart.Common.Entity
     {
       if (returning == null) { return; }
       sqlBuilder.Append(";");
-      c(sqlBuilder);
+      AppendSeparatorIfMultiline(sqlBuilder);
       sqlBuilder.Append("SELECT ");
 
       // PlainResultSet is reset in finally so a failed visit cannot leave the writer in result-set
@@ -758,7 +758,7 @@ namespace Devart.Common.Entity
     /// </summary>
     public void Write(FunctionCommandTree dmlExpression, DbCommand command)
     {
-      if (n())
+      if (IsParameterized())
       {
         throw new InvalidOperationException("Unexpected function batch command.");
       }
@@ -810,7 +810,7 @@ namespace Devart.Common.Entity
       return EscapeIdentifier(name);
     }
 
-    protected bool n()
+    protected bool IsParameterized()
     {
       return _isParameterized;
     }
@@ -855,7 +855,7 @@ namespace Devart.Common.Entity
       return column.IsIdentity;
     }
 
-    protected string b(PropertyExpression column)
+    protected string GetPropertyName(PropertyExpression column)
     {
       return column.PropertyName;
     }
@@ -878,7 +878,7 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Adds a separator only when line breaks are enabled; otherwise nothing is added.
     /// </summary>
-    protected void c(StringBuilder stringBuilder)
+    protected void AppendSeparatorIfMultiline(StringBuilder stringBuilder)
     {
       if (EntityProviderConfig.GetSqlFormatting().GetMultilineStatements())
       {
@@ -888,7 +888,7 @@ namespace Devart.Common.Entity
 
     VersionInfo _options;
 
-    internal VersionInfo r()
+    internal VersionInfo GetOptions()
     {
       return _options;
     }

@@ -70,7 +70,7 @@ namespace Devart.Common.Entity
     {
       commandResult = value;
       if (value != null)
-        options = value.r();
+        options = value.GetOptions();
       // A copy of a batched statement keeps the writer that writes it into the batch.
       if (value != null && nativeCommand is NullCommand)
         AttachWriter(value);

@@ -15,7 +15,7 @@ namespace Devart.Data.DB2.Entity
 
         /// <summary>
         /// Emits DEFAULT VALUES, then the returning clause if one is requested. Parameters are
-        /// copied onto the command only when n() is false. The command text is set last, so it
+        /// copied onto the command only when IsParameterized() is false. The command text is set last, so it
         /// includes the returning SQL.
         /// </summary>
         protected override bool WriteDefaultValues(InsertCommand command, System.Data.Common.DbCommand dbCommand, DmlStatementContext context, System.Text.StringBuilder sql)
@@ -25,7 +25,7 @@ namespace Devart.Data.DB2.Entity
             {
                 this.AppendReturningClause(sql, (ModificationCommandTree)command, context, command.ReturningExpression);
             }
-            if (!this.n())
+            if (!this.IsParameterized())
             {
                 foreach (System.Data.Common.DbParameter parameter in context.GetParameters())
                 {
@@ -42,14 +42,14 @@ namespace Devart.Data.DB2.Entity
         }
 
         /// <summary>
-        /// With the line-break option on, a bare '\n' is written when n() holds and AppendLine
+        /// With the line-break option on, a bare '\n' is written when IsParameterized() holds and AppendLine
         /// otherwise; with the option off a single space separates clauses.
         /// </summary>
         protected override void AppendSeparator(System.Text.StringBuilder sql)
         {
             if (EntityProviderConfig.GetSqlFormatting().GetMultilineStatements())
             {
-                if (n())
+                if (IsParameterized())
                 {
                     sql.Append('\n');
                     return;
@@ -115,7 +115,7 @@ namespace Devart.Data.DB2.Entity
             {
                 throw new InvalidOperationException(string.Format("DbDmlScanExpression waiting, but '{0}' found.", tree.Target.Expression.GetType().FullName));
             }
-            List<PropertyExpression> list = a(returning, dbDmlScanExpression);
+            List<PropertyExpression> list = GetReturningOrKeyColumns(returning, dbDmlScanExpression);
             DbCommandTreeKind commandKind = tree.Kind;
             var str = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(list, new Func<PropertyExpression, string>(this.GetColumnName)));
             // Identity targets below major version 6 cannot wrap the statement. Instead a second
@@ -142,7 +142,7 @@ namespace Devart.Data.DB2.Entity
                 }
                 // The semicolon splits the batch into the INSERT and the follow-up SELECT.
                 sql.Append(";");
-                this.c(sql);
+                this.AppendSeparatorIfMultiline(sql);
                 sql.Append("SELECT ");
                 this.AppendColumnList(str, sql);
                 string defaultTableName = Db2SqlGenerator.Instance.a((ScanExpression)dbDmlScanExpression);
@@ -210,17 +210,17 @@ namespace Devart.Data.DB2.Entity
 
         internal Db2VersionInfo Provider
         {
-            get { return (Db2VersionInfo)r(); }
+            get { return (Db2VersionInfo)GetOptions(); }
         }
 
         string GetColumnName(PropertyExpression property)
         {
-            return b(property);
+            return GetPropertyName(property);
         }
 
         string GetColumnName(ColumnDefinition column)
         {
-            return b((PropertyExpression)column);
+            return GetPropertyName((PropertyExpression)column);
         }
     }
 }
