@@ -41,13 +41,13 @@ namespace Devart.Common.Entity
     TResult Visit(VariableReferenceExpression expression);
     TResult Visit(r expression);
     TResult VisitOther(EntityExpression expression);
-    TResult b(AndExpression expression);
-    TResult b(FunctionExpression expression);
-    TResult b(IsNullExpression expression);
-    TResult b(NotExpression expression);
-    TResult b(SqlExpression expression);
-    TResult c(NullExpression expression);
-    TResult d(NewInstanceExpression expression);
+    TResult VisitAnd(AndExpression expression);
+    TResult VisitFunction(FunctionExpression expression);
+    TResult VisitIsNull(IsNullExpression expression);
+    TResult VisitNot(NotExpression expression);
+    TResult VisitSql(SqlExpression expression);
+    TResult VisitNull(NullExpression expression);
+    TResult VisitNewInstance(NewInstanceExpression expression);
   }
 
   /// <summary>
@@ -66,12 +66,12 @@ namespace Devart.Common.Entity
     EntityExpression Visit(ScanExpression expression);
     EntityExpression Visit(SkipTakeExpression expression);
     EntityExpression Bind(BinaryExpression2 expression);
-    EntityExpression b(AndExpression expression);
-    EntityExpression b(IsNullExpression expression);
-    EntityExpression b(NewInstanceExpression expression);
-    EntityExpression b(NotExpression expression);
-    EntityExpression b(NullExpression expression);
-    EntityExpression b(SqlExpression expression);
+    EntityExpression VisitAnd(AndExpression expression);
+    EntityExpression VisitIsNull(IsNullExpression expression);
+    EntityExpression VisitNewInstance(NewInstanceExpression expression);
+    EntityExpression VisitNot(NotExpression expression);
+    EntityExpression VisitNull(NullExpression expression);
+    EntityExpression VisitSql(SqlExpression expression);
   }
 
   /// <summary>

@@ -19,12 +19,12 @@ namespace Devart.Common.Entity
 
         public override TResult Accept<TResult>(IResultVisitor<TResult> visitor)
         {
-            return visitor.b(this);
+            return visitor.VisitAnd(this);
         }
 
         public override EntityExpression Rewrite(IExpressionRewriter rewriter)
         {
-            return rewriter.b(this);
+            return rewriter.VisitAnd(this);
         }
     }
 
@@ -156,12 +156,12 @@ namespace Devart.Common.Entity
 
         public override TResult Accept<TResult>(IResultVisitor<TResult> visitor)
         {
-            return visitor.b(this);
+            return visitor.VisitIsNull(this);
         }
 
         public override EntityExpression Rewrite(IExpressionRewriter rewriter)
         {
-            return rewriter.b(this);
+            return rewriter.VisitIsNull(this);
         }
     }
 
@@ -195,12 +195,12 @@ namespace Devart.Common.Entity
         /// </summary>
         public override TResult Accept<TResult>(IResultVisitor<TResult> visitor)
         {
-            return visitor.d(this);
+            return visitor.VisitNewInstance(this);
         }
 
         public override EntityExpression Rewrite(IExpressionRewriter rewriter)
         {
-            return rewriter.b(this);
+            return rewriter.VisitNewInstance(this);
         }
 
         public List<ColumnInitializer> Initializers
@@ -285,12 +285,12 @@ namespace Devart.Common.Entity
 
         public override TResult Accept<TResult>(IResultVisitor<TResult> visitor)
         {
-            return visitor.b(this);
+            return visitor.VisitNot(this);
         }
 
         public override EntityExpression Rewrite(IExpressionRewriter rewriter)
         {
-            return rewriter.b(this);
+            return rewriter.VisitNot(this);
         }
     }
 
@@ -319,12 +319,12 @@ namespace Devart.Common.Entity
 
         public override TResult Accept<TResult>(IResultVisitor<TResult> visitor)
         {
-            return visitor.c(this);
+            return visitor.VisitNull(this);
         }
 
         public override EntityExpression Rewrite(IExpressionRewriter rewriter)
         {
-            return rewriter.b(this);
+            return rewriter.VisitNull(this);
         }
     }
 
@@ -345,12 +345,12 @@ namespace Devart.Common.Entity
 
         public override TResult Accept<TResult>(IResultVisitor<TResult> visitor)
         {
-            return visitor.b(this);
+            return visitor.VisitSql(this);
         }
 
         public override EntityExpression Rewrite(IExpressionRewriter rewriter)
         {
-            return rewriter.b(this);
+            return rewriter.VisitSql(this);
         }
 
         public string SqlText

@@ -1066,7 +1066,7 @@ namespace Devart.Common.Entity
       return result;
     }
 
-    IStatementWriter IResultVisitor<IStatementWriter>.d(NewInstanceExpression e)
+    IStatementWriter IResultVisitor<IStatementWriter>.VisitNewInstance(NewInstanceExpression e)
     {
       return VisitNewInstance(e);
     }
@@ -1191,7 +1191,7 @@ namespace Devart.Common.Entity
       return result;
     }
 
-    IStatementWriter IResultVisitor<IStatementWriter>.c(NullExpression e)
+    IStatementWriter IResultVisitor<IStatementWriter>.VisitNull(NullExpression e)
     {
       return Visit(e);
     }
@@ -1228,12 +1228,12 @@ namespace Devart.Common.Entity
       return result;
     }
 
-    IStatementWriter IResultVisitor<IStatementWriter>.b(AndExpression e)
+    IStatementWriter IResultVisitor<IStatementWriter>.VisitAnd(AndExpression e)
     {
       return Visit((BinaryExpression)e);
     }
 
-    IStatementWriter IResultVisitor<IStatementWriter>.b(NotExpression e)
+    IStatementWriter IResultVisitor<IStatementWriter>.VisitNot(NotExpression e)
     {
       SqlBuilder result = CreateResultExpression();
       result.Append("NOT (");
@@ -1242,7 +1242,7 @@ namespace Devart.Common.Entity
       return result;
     }
 
-    IStatementWriter IResultVisitor<IStatementWriter>.b(IsNullExpression e)
+    IStatementWriter IResultVisitor<IStatementWriter>.VisitIsNull(IsNullExpression e)
     {
       SqlBuilder result = CreateResultExpression();
       result.Append("(");
@@ -1251,14 +1251,14 @@ namespace Devart.Common.Entity
       return result;
     }
 
-    IStatementWriter IResultVisitor<IStatementWriter>.b(SqlExpression e)
+    IStatementWriter IResultVisitor<IStatementWriter>.VisitSql(SqlExpression e)
     {
       SqlBuilder result = CreateResultExpression();
       result.Append(e.SqlText);
       return result;
     }
 
-    IStatementWriter IResultVisitor<IStatementWriter>.b(FunctionExpression e)
+    IStatementWriter IResultVisitor<IStatementWriter>.VisitFunction(FunctionExpression e)
     {
       return Visit(e);
     }

@@ -81,7 +81,7 @@ namespace Devart.Common.Entity
         /// </summary>
         public override TResult Accept<TResult>(IResultVisitor<TResult> visitor)
         {
-            return visitor.b(this);
+            return visitor.VisitFunction(this);
         }
     }
 }
