@@ -133,7 +133,6 @@ namespace Devart.Common.Entity
     /// Database-specific type "unset".
     /// </summary>
     public const int DefaultSize = 0;
-    protected const int ic = DefaultSize;
     protected const int ExpressionDefaultCopacity = DefaultSize;
 
     private PrimitiveTypeKind typeKind;
@@ -263,9 +262,9 @@ namespace Devart.Common.Entity
   /// <summary>
   /// Base of the logical connectives (AND).
   /// </summary>
-  internal abstract class m : BinaryExpression
+  internal abstract class LogicalBinaryExpression : BinaryExpression
   {
-    protected m(DbExpressionKind kind, EntityExpression left, EntityExpression right)
+    protected LogicalBinaryExpression(DbExpressionKind kind, EntityExpression left, EntityExpression right)
       : base(kind, left, right)
     {
     }

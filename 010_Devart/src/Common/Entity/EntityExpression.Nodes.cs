@@ -79,11 +79,6 @@ namespace Devart.Common.Entity
       set { variableName = value; }
     }
 
-    public string a()
-    {
-      return variableName;
-    }
-
     public override TResult Accept<TResult>(IResultVisitor<TResult> visitor)
     {
       return visitor.Visit(this);
@@ -354,9 +349,9 @@ namespace Devart.Common.Entity
   /// <summary>
   /// UNION ALL.
   /// </summary>
-  internal class r : SetOperationExpression
+  internal class UnionAllExpression : SetOperationExpression
   {
-    public r(EntityExpression left, EntityExpression right)
+    public UnionAllExpression(EntityExpression left, EntityExpression right)
       : base(DbExpressionKind.UnionAll, left, right)
     {
     }
@@ -478,9 +473,9 @@ namespace Devart.Common.Entity
   /// <summary>
   /// The server version a command tree was built for; carried so the generator can consult it.
   /// </summary>
-  internal class z : EntityExpression
+  internal class ServerVersionExpression : EntityExpression
   {
-    public z(VersionInfo version)
+    public ServerVersionExpression(VersionInfo version)
       : base(DbExpressionKind.ServerVersion)
     {
       Version = version;

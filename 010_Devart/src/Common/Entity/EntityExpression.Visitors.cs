@@ -39,7 +39,7 @@ namespace Devart.Common.Entity
     TResult Visit(SubqueryExpression expression);
     TResult Visit(TupleExpression expression);
     TResult Visit(VariableReferenceExpression expression);
-    TResult Visit(r expression);
+    TResult Visit(UnionAllExpression expression);
     TResult VisitOther(EntityExpression expression);
     TResult VisitAnd(AndExpression expression);
     TResult VisitFunction(FunctionExpression expression);

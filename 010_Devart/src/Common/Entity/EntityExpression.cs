@@ -6,7 +6,7 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Logical AND node built from two operand expressions; the operands are held by the base type.
     /// </summary>
-    class AndExpression : m
+    class AndExpression : LogicalBinaryExpression
     {
         public AndExpression(EntityExpression left, EntityExpression right) : base(DbExpressionKind.And, left, right)
         {
@@ -38,7 +38,7 @@ namespace Devart.Common.Entity
         public abstract void VisitLike(LikeExpression expression);
         public abstract void VisitOr(BinaryExpression expression);
         public abstract void VisitParameter(ArgumentExpression expression);
-        public abstract void VisitServerVersion(z expression);
+        public abstract void VisitServerVersion(ServerVersionExpression expression);
         public abstract void VisitConstant(ConstantExpression expression);
         public abstract void VisitProperty(PropertyExpression expression);
         public abstract void VisitColumn(ColumnExpression expression);
@@ -59,7 +59,7 @@ namespace Devart.Common.Entity
         public abstract void VisitSubquery(SubqueryExpression expression);
         public abstract void VisitRowset(RowsetExpression expression);
         public abstract void VisitOrderBy(OrderByExpression expression);
-        public abstract void VisitRange(r expression);
+        public abstract void VisitRange(UnionAllExpression expression);
         public abstract void VisitVariable(VariableReferenceExpression expression);
         public abstract void VisitSql(SqlExpression expression);
 
@@ -251,7 +251,7 @@ namespace Devart.Common.Entity
             {
                 if (Variable != null)
                 {
-                    return Variable.a();
+                    return Variable.VariableName;
                 }
                 return variableName;
             }
@@ -300,11 +300,11 @@ namespace Devart.Common.Entity
     /// </summary>
     class NullExpression : TypedExpression
     {
-        public NullExpression() : this(PrimitiveTypeKind.Default, ic)
+        public NullExpression() : this(PrimitiveTypeKind.Default, DefaultSize)
         {
         }
 
-        public NullExpression(PrimitiveTypeKind kind) : this(kind, ic)
+        public NullExpression(PrimitiveTypeKind kind) : this(kind, DefaultSize)
         {
         }
 

@@ -866,7 +866,7 @@ namespace Devart.Common.Entity
       return result;
     }
 
-    public virtual IStatementWriter Visit(r e)
+    public virtual IStatementWriter Visit(UnionAllExpression e)
     {
       return VisitSetOperation(e, "UNION ALL");
     }

@@ -594,7 +594,7 @@ namespace Devart.Common.Entity
 
     public override EntityExpression Visit(DbUnionAllExpression expression)
     {
-      return new r(expression.Left.Accept(this), expression.Right.Accept(this));
+      return new UnionAllExpression(expression.Left.Accept(this), expression.Right.Accept(this));
     }
 
     public override EntityExpression Visit(DbIntersectExpression expression)

@@ -15,11 +15,11 @@ namespace Devart.Common.Entity
         /// <summary>
         /// Parameterless form starts with an empty name and an empty, non-null argument list.
         /// </summary>
-        protected FunctionExpression() : this("", new List<EntityExpression>(), PrimitiveTypeKind.Default, ic)
+        protected FunctionExpression() : this("", new List<EntityExpression>(), PrimitiveTypeKind.Default, DefaultSize)
         {
         }
         
-        protected FunctionExpression(string name, List<EntityExpression> args) : this(name, args, PrimitiveTypeKind.Default, ic)
+        protected FunctionExpression(string name, List<EntityExpression> args) : this(name, args, PrimitiveTypeKind.Default, DefaultSize)
         {
         }
 
