@@ -23,14 +23,6 @@ namespace Devart.Common.Entity
     {
       return new NotSupportedException(string.Format("Primitive type kind '{0}' is not supported.", kind));
     }
-
-    /// <summary>
-    /// A value of a primitive kind that the reader cannot read.
-    /// </summary>
-    public static NotSupportedException a(PrimitiveTypeKind kind)
-    {
-      return NotSupported(kind);
-    }
   }
 
   internal static class ExceptionFactory

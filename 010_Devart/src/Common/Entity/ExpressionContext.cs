@@ -1435,7 +1435,7 @@ namespace Devart.Common.Entity
     /// <summary>
     /// The quoted (schema-qualified) name of a table.
     /// </summary>
-    internal string a(ScanExpression table)
+    internal string GetQuotedTableName(ScanExpression table)
     {
       if (string.IsNullOrEmpty(table.SchemaName))
         return QuoteIdentifier(table.TableName);

@@ -145,7 +145,7 @@ namespace Devart.Data.DB2.Entity
                 this.AppendSeparatorIfMultiline(sql);
                 sql.Append("SELECT ");
                 this.AppendColumnList(str, sql);
-                string defaultTableName = Db2SqlGenerator.Instance.a((ScanExpression)dbDmlScanExpression);
+                string defaultTableName = Db2SqlGenerator.Instance.GetQuotedTableName((ScanExpression)dbDmlScanExpression);
                 sql.Append(" FROM ");
                 sql.Append(defaultTableName);
                 sql.Append(" WHERE ");

@@ -73,7 +73,7 @@ namespace Devart.Data.DB2.Entity
 						case PrimitiveTypeKind.Guid:
 							return reader.GetGuid(ordinal);
 						default:
-							throw BatchErrorFactory.a(ms.PrimitiveTypeKind);
+							throw BatchErrorFactory.NotSupported(ms.PrimitiveTypeKind);
 					}
 				}
 			}
