@@ -56,7 +56,7 @@ namespace Devart.Common.Entity.Migrations
   }
 
   /// <summary>
-  /// A command that carries a statement node built by the DataTypeFormatter; b() returns it.
+  /// A command that carries a statement node built by the DataTypeFormatter; GetStatement() returns it.
   /// </summary>
   internal abstract class StatementCommand : MigrationCommand
   {
@@ -67,7 +67,7 @@ namespace Devart.Common.Entity.Migrations
       statement = value;
     }
 
-    public object b()
+    public object GetStatement()
     {
       return statement;
     }
@@ -78,7 +78,7 @@ namespace Devart.Common.Entity.Migrations
     internal override void AddSteps(List<SchemaStep> steps, DbActionFactory actions, DbObjectBase objects)
     {
       TableNode step = actions.CreateTableNode();
-      step.Table = ((TableDefinitionNode)b()).ToTable(objects);
+      step.Table = ((TableDefinitionNode)GetStatement()).ToTable(objects);
       steps.Add(step);
     }
   }
@@ -96,19 +96,19 @@ namespace Devart.Common.Entity.Migrations
   }
 
   /// <summary>
-  /// b() and c() set the old and the new name.
+  /// SetOldName() and SetNewName() set the old and the new name.
   /// </summary>
   internal class RenameTableCommand : MigrationCommand
   {
     public string OldName { get; set; }
     public string NewName { get; set; }
 
-    public void b(string value)
+    public void SetOldName(string value)
     {
       OldName = value;
     }
 
-    public void c(string value)
+    public void SetNewName(string value)
     {
       NewName = value;
     }
@@ -184,20 +184,20 @@ namespace Devart.Common.Entity.Migrations
   }
 
   /// <summary>
-  /// The CREATE INDEX command; its statement (b()) is an IndexCommand.
+  /// The CREATE INDEX command; its statement (GetStatement()) is an IndexCommand.
   /// </summary>
   internal class CreateIndexNode : StatementCommand
   {
     internal override void AddSteps(List<SchemaStep> steps, DbActionFactory actions, DbObjectBase objects)
     {
       UniqueKeyNode step = actions.CreateUniqueKeyNode();
-      step.KeyInfo = ((IndexCommand)b()).ToIndex(objects);
+      step.KeyInfo = ((IndexCommand)GetStatement()).ToIndex(objects);
       steps.Add(step);
     }
   }
 
   /// <summary>
-  /// e() sets the name, i() and g() return the name and the table.
+  /// SetName() sets the name, GetName() and GetTable() return the name and the table.
   /// </summary>
   internal class DropIndexCommand : MigrationCommand
   {
@@ -206,17 +206,17 @@ namespace Devart.Common.Entity.Migrations
     public bool HasDefaultName { get; set; }
     public List<string> ColumnNames { get; set; }
 
-    public void e(string value)
+    public void SetName(string value)
     {
       Name = value;
     }
 
-    public string i()
+    public string GetName()
     {
       return Name;
     }
 
-    public string g()
+    public string GetTable()
     {
       return Table;
     }
@@ -235,7 +235,7 @@ namespace Devart.Common.Entity.Migrations
     internal override void AddSteps(List<SchemaStep> steps, DbActionFactory actions, DbObjectBase objects)
     {
       IndexNode step = actions.CreateIndexNode();
-      step.IndexInfo = ((PrimaryKeyNode)b()).ToPrimaryKey(objects);
+      step.IndexInfo = ((PrimaryKeyNode)GetStatement()).ToPrimaryKey(objects);
       steps.Add(step);
     }
   }
@@ -260,7 +260,7 @@ namespace Devart.Common.Entity.Migrations
     internal override void AddSteps(List<SchemaStep> steps, DbActionFactory actions, DbObjectBase objects)
     {
       global::Devart.Common.Entity.ForeignKeyNode step = actions.CreateForeignKeyNode();
-      step.ForeignKey = ((ForeignKeyNode)b()).ToForeignKey(objects);
+      step.ForeignKey = ((ForeignKeyNode)GetStatement()).ToForeignKey(objects);
       steps.Add(step);
     }
   }
@@ -409,7 +409,7 @@ namespace Devart.Common.Entity.Migrations
   }
 
   /// <summary>
-  /// An index of CREATE INDEX; h() sets the name, m() and j() return the name and the table.
+  /// An index of CREATE INDEX; SetName() sets the name, GetName() and GetTable() return the name and the table.
   /// </summary>
   internal class IndexCommand
   {
@@ -418,17 +418,17 @@ namespace Devart.Common.Entity.Migrations
     public bool Unique { get; set; }
     public List<string> Columns { get; set; }
 
-    public void h(string value)
+    public void SetName(string value)
     {
       Name = value;
     }
 
-    public string m()
+    public string GetName()
     {
       return Name;
     }
 
-    public string j()
+    public string GetTable()
     {
       return Table;
     }
@@ -491,7 +491,7 @@ namespace Devart.Common.Entity.Migrations
 
   /// <summary>
   /// Makes the commands; the provider's action factory (DbActionFactory) makes the schema steps
-  /// that the commands become. g() is RenameTable.
+  /// that the commands become.
   /// </summary>
   internal class DdlStatementFactory
   {
@@ -510,7 +510,6 @@ namespace Devart.Common.Entity.Migrations
     public virtual CreateTableCommand CreateTable() { return new CreateTableCommand(); }
     public virtual DropTableCommand DropTable() { return new DropTableCommand(); }
     public virtual RenameTableCommand RenameTable() { return new RenameTableCommand(); }
-    public RenameTableCommand g() { return RenameTable(); }
     public virtual AddColumnCommand AddColumn() { return new AddColumnCommand(); }
     public virtual AlterColumnCommand AlterColumn() { return new AlterColumnCommand(); }
     public virtual DropColumnCommand DropColumn() { return new DropColumnCommand(); }

@@ -27,12 +27,12 @@ namespace Devart.Data.DB2.Entity.Migrations
     /// </summary>
     protected override MigrationCommand BuildRenameTable(RenameTableOperation operation)
     {
-      var command = StatementFactory.g();
-      command.b(QuoteQualifiedName(operation.Name));
+      var command = StatementFactory.RenameTable();
+      command.SetOldName(QuoteQualifiedName(operation.Name));
       string schemaName;
       string name;
       SplitNameOmittingDefaultSchema(operation.NewName, out schemaName, out name);
-      command.c(QuoteIdentifier(name));
+      command.SetNewName(QuoteIdentifier(name));
       return command;
     }
 
@@ -48,15 +48,15 @@ namespace Devart.Data.DB2.Entity.Migrations
     protected override MigrationCommand BuildCreateIndex(CreateIndexOperation operation)
     {
       c4 command = (c4)base.BuildCreateIndex(operation);
-      IndexCommand index = (IndexCommand)command.b();
-      index.h(AddSchema(index.m(), index.j()));
+      IndexCommand index = (IndexCommand)command.GetStatement();
+      index.SetName(AddSchema(index.GetName(), index.GetTable()));
       return command;
     }
 
     protected override MigrationCommand BuildDropIndex(DropIndexOperation operation)
     {
       dj command = (dj)base.BuildDropIndex(operation);
-      command.e(AddSchema(command.i(), command.g()));
+      command.SetName(AddSchema(command.GetName(), command.GetTable()));
       return command;
     }
 
