@@ -56,7 +56,7 @@ namespace Devart.Common.Entity.Migrations
       if (!column.Precision.HasValue)
       {
         if (column.ClrType == typeof(DateTime) || column.ClrType == typeof(DateTimeOffset) || column.ClrType == typeof(TimeSpan))
-          if (PrecisionFacetReader.b(column.TypeUsage, ref precision))
+          if (PrecisionFacetReader.TryGetPrecision(column.TypeUsage, ref precision))
             column.Precision = precision;
       }
     }
@@ -67,7 +67,7 @@ namespace Devart.Common.Entity.Migrations
     /// </summary>
     public IEnumerable<MigrationOperation> RewriteOperations(IEnumerable<MigrationOperation> operations)
     {
-      if (ConfigurationHost.b().b())
+      if (ConfigurationHost.Schemas().OmitDefaultSchema())
         return ExcludeOperations(operations);
       else
         return operations;
@@ -91,7 +91,7 @@ namespace Devart.Common.Entity.Migrations
     {
       // Foreign key operations return null, and so are removed, unless the second configuration
       // flag is set.
-      switch (OperationClassifier.b(operation))
+      switch (OperationClassifier.GetKind(operation))
       {
         case OperationKind.CreateTableOperation:
           return CheckCreateTableOperation((CreateTableOperation)operation);
@@ -118,11 +118,11 @@ namespace Devart.Common.Entity.Migrations
         case OperationKind.DropPrimaryKeyOperation:
           return CheckDropPrimaryKeyOperation((DropPrimaryKeyOperation)operation);
         case OperationKind.AddForeignKeyOperation:
-          if (!ConfigurationHost.c().c().a())
+          if (!ConfigurationHost.Features().ForeignKeys().Supported())
             return null;
           return CheckAddForeignKeyOperation((AddForeignKeyOperation)operation);
         case OperationKind.DropForeignKeyOperation:
-          if (!ConfigurationHost.c().c().a())
+          if (!ConfigurationHost.Features().ForeignKeys().Supported())
             return null;
           return CheckDropForeignKeyOperation((DropForeignKeyOperation)operation);
         case OperationKind.SqlOperation:
@@ -286,7 +286,7 @@ namespace Devart.Common.Entity.Migrations
     /// </summary>
     private static bool NeedToProcess(string id)
     {
-      if (ConfigurationHost.b().b())
+      if (ConfigurationHost.Schemas().OmitDefaultSchema())
         return id != null && id.StartsWith("dbo.");
       else
         return false;
@@ -297,7 +297,7 @@ namespace Devart.Common.Entity.Migrations
     /// </summary>
     private static string RemoveOwner(string id)
     {
-      if (ConfigurationHost.b().b() &&
+      if (ConfigurationHost.Schemas().OmitDefaultSchema() &&
           id != null)
         return id.Replace("dbo.", string.Empty);
       else

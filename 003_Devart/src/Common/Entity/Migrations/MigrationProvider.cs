@@ -79,7 +79,7 @@ namespace Devart.Common.Entity.Migrations
   }
 
   /// <summary>
-  /// One SQL statement written for a command; a() is its text.
+  /// One SQL statement written for a command; GetSql() is its text.
   /// </summary>
   internal sealed class GeneratedCommand
   {
@@ -92,7 +92,7 @@ namespace Devart.Common.Entity.Migrations
       this.command = command;
     }
 
-    public string a()
+    public string GetSql()
     {
       return sql;
     }
@@ -104,8 +104,8 @@ namespace Devart.Common.Entity.Migrations
   }
 
   /// <summary>
-  /// The statements of a Generate call: h() the statements, l() the header of a script and d() the
-  /// text that ends each scripted statement.
+  /// The statements of a Generate call: GetCommands() the statements, GetHeader() the header of a
+  /// script and GetTerminator() the text that ends each scripted statement.
   /// </summary>
   internal sealed class CommandBatch
   {
@@ -119,17 +119,17 @@ namespace Devart.Common.Entity.Migrations
       this.separator = separator;
     }
 
-    public List<GeneratedCommand> h()
+    public List<GeneratedCommand> GetCommands()
     {
       return commands;
     }
 
-    public string l()
+    public string GetHeader()
     {
       return header;
     }
 
-    public string d()
+    public string GetTerminator()
     {
       return separator;
     }
@@ -137,8 +137,8 @@ namespace Devart.Common.Entity.Migrations
 
   /// <summary>
   /// Writes commands as SQL: each command becomes schema steps of the provider's action and object
-  /// factories, and the provider's DDL generator writes the steps' statements. b() switches on
-  /// scripting (a script for the user rather than statements to run).
+  /// factories, and the provider's DDL generator writes the steps' statements. SetScripting()
+  /// switches on scripting (a script for the user rather than statements to run).
   /// </summary>
   internal abstract class StatementBuilder
   {
@@ -148,7 +148,7 @@ namespace Devart.Common.Entity.Migrations
     protected abstract DbActionFactory Actions { get; }
     protected abstract DbObjectBase Objects { get; }
 
-    public void b(bool value)
+    public void SetScripting(bool value)
     {
       scripting = value;
     }
@@ -172,7 +172,7 @@ namespace Devart.Common.Entity.Migrations
     /// A command may give several statements (DB2 alters a column in several steps); they keep the
     /// commands' order.
     /// </summary>
-    public CommandBatch a(List<MigrationCommand> commands)
+    public CommandBatch BuildBatch(List<MigrationCommand> commands)
     {
       CommandBatch batch = new CommandBatch(ScriptHeader, StatementTerminator);
       SqlGeneratorBase generator = CreateSqlGenerator();
@@ -181,7 +181,7 @@ namespace Devart.Common.Entity.Migrations
         List<SchemaStep> steps = new List<SchemaStep>();
         command.AddSteps(steps, Actions, Objects);
         foreach (ScriptStatement statement in generator.BuildScript(steps).Statements)
-          batch.h().Add(new GeneratedCommand(statement.Text, command));
+          batch.GetCommands().Add(new GeneratedCommand(statement.Text, command));
       }
       return batch;
     }

@@ -36,7 +36,7 @@ namespace Devart.Common.Entity.Migrations
   }
 
   /// <summary>
-  /// Tells the kind of an operation by its exact type; b() is the same test.
+  /// Tells the kind of an operation by its exact type.
   /// </summary>
   internal static class OperationClassifier
   {
@@ -49,11 +49,6 @@ namespace Devart.Common.Entity.Migrations
           operation.GetType().Namespace == typeof(MigrationOperation).Namespace)
         return kind;
       return OperationKind.Unknown;
-    }
-
-    public static OperationKind b(MigrationOperation operation)
-    {
-      return GetKind(operation);
     }
   }
 
@@ -149,12 +144,12 @@ namespace Devart.Common.Entity.Migrations
   }
 
   /// <summary>
-  /// b() reads the precision of a column's type: the facet's value, or else the default that its
-  /// description gives; false when the type has neither.
+  /// TryGetPrecision() reads the precision of a column's type: the facet's value, or else the
+  /// default that its description gives; false when the type has neither.
   /// </summary>
   internal static class PrecisionFacetReader
   {
-    public static bool b(TypeUsage typeUsage, ref byte precision)
+    public static bool TryGetPrecision(TypeUsage typeUsage, ref byte precision)
     {
       Facet facet;
       if (typeUsage == null || !typeUsage.Facets.TryGetValue("Precision", false, out facet))
@@ -182,12 +177,12 @@ namespace Devart.Common.Entity.Migrations
   }
 
   /// <summary>
-  /// c() tells where the migration runs: Visual Studio's Package Manager Console, the dotnet
-  /// command line, Entity Framework's own command-line runner or an application.
+  /// GetHostKind() tells where the migration runs: Visual Studio's Package Manager Console, the
+  /// dotnet command line, Entity Framework's own command-line runner or an application.
   /// </summary>
   internal static class HostEnvironment
   {
-    public static HostKind c()
+    public static HostKind GetHostKind()
     {
       string name;
       using (Process process = Process.GetCurrentProcess())
@@ -205,8 +200,7 @@ namespace Devart.Common.Entity.Migrations
 
   /// <summary>
   /// The options of migration generation, read from the EF provider's configuration (code-first
-  /// options, workarounds, database script and SQL formatting). b() and c() are the workarounds and
-  /// the database script groups.
+  /// options, workarounds, database script and SQL formatting).
   /// </summary>
   internal static class ConfigurationHost
   {
@@ -219,27 +213,6 @@ namespace Devart.Common.Entity.Migrations
     public static MigrationSchemas Schemas() { return schemas; }
     public static MigrationNaming Naming() { return naming; }
     public static MigrationSyntax Syntax() { return syntax; }
-
-    public static WorkaroundConfigOptions b()
-    {
-      return EntityProviderConfig.GetWorkarounds();
-    }
-
-    public static DatabaseScriptSettings c()
-    {
-      return EntityProviderConfig.GetDatabaseScript();
-    }
-  }
-
-  /// <summary>
-  /// Short forms of ConfigurationHost's groups: workarounds.b() = leave out the "dbo" schema,
-  /// script.c() = foreign key options, foreignKey.a() = foreign keys are created.
-  /// </summary>
-  internal static class ConfigurationHostExtensions
-  {
-    public static bool b(this WorkaroundConfigOptions options) { return options.GetIgnoreDboSchemaName(); }
-    public static GeneratorOptions c(this DatabaseScriptSettings options) { return options.GetForeignKey(); }
-    public static bool a(this GeneratorOptions options) { return options.GetQuoteNames(); }
   }
 
   internal sealed class MigrationFeatures
@@ -249,7 +222,7 @@ namespace Devart.Common.Entity.Migrations
 
   internal sealed class MigrationForeignKeys
   {
-    public bool Supported() { return ConfigurationHost.c().c().a(); }
+    public bool Supported() { return EntityProviderConfig.GetDatabaseScript().GetForeignKey().GetQuoteNames(); }
   }
 
   internal sealed class MigrationSchemas

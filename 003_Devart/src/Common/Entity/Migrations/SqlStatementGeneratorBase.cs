@@ -26,11 +26,11 @@ namespace Devart.Common.Entity.Migrations
       bool scripting = false;
       // Scripting is detected from the host: in the Package Manager Console by a script runner on
       // the call stack, and on the command line by "database update ... --script".
-      if (HostEnvironment.c() == HostKind.PackageManagerConsole)
+      if (HostEnvironment.GetHostKind() == HostKind.PackageManagerConsole)
       {
         scripting = Environment.StackTrace.Contains("ScriptUpdateRunner");
       }
-      else if (HostEnvironment.c() == HostKind.DotNetCli || HostEnvironment.c() == HostKind.EfCommandLine)
+      else if (HostEnvironment.GetHostKind() == HostKind.DotNetCli || HostEnvironment.GetHostKind() == HostKind.EfCommandLine)
       {
         string[] args = Environment.GetCommandLineArgs();
         // Needs at least four arguments, so "database update" with nothing after it is never
@@ -44,8 +44,8 @@ namespace Devart.Common.Entity.Migrations
       generator.IsInitialized = scripting;
       List<MigrationCommand> commands = generator.Generate(migrationOperations);
       StatementBuilder builder = CreateStatementBuilder(providerInfo);
-      builder.b(scripting);
-      CommandBatch batch = builder.a(commands);
+      builder.SetScripting(scripting);
+      CommandBatch batch = builder.BuildBatch(commands);
 
       // A header is added only when at least 8 seconds passed since the previous run; generation
       // from 00:00:00 to 00:00:10 gives 10 s, so the header is added.
@@ -53,21 +53,21 @@ namespace Devart.Common.Entity.Migrations
       LastRunTime = generator.OperationTime;
       bool addHeader = elapsed >= new TimeSpan(0, 0, 8);
 
-      List<MigrationStatement> statements = CreateStatementList(batch.h().Count);
-      foreach (GeneratedCommand command in batch.h())
+      List<MigrationStatement> statements = CreateStatementList(batch.GetCommands().Count);
+      foreach (GeneratedCommand command in batch.GetCommands())
       {
         MigrationStatement statement = new MigrationStatement();
-        statement.Sql = command.a();
+        statement.Sql = command.GetSql();
         if (scripting)
         {
           // The header goes on the first statement only; every scripted statement then gets the
           // separator appended.
           if (addHeader)
           {
-            statement.Sql = batch.l() + statement.Sql;
+            statement.Sql = batch.GetHeader() + statement.Sql;
             addHeader = false;
           }
-          statement.Sql += batch.d();
+          statement.Sql += batch.GetTerminator();
         }
         statement.SuppressTransaction = false;
         AddStatement(statements, statement);
