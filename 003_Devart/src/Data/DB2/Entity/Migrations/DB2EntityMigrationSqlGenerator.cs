@@ -33,7 +33,7 @@ namespace Devart.Data.DB2.Entity.Migrations
 
     private DB2ProviderManifest CreateInitializer(string providerManifestToken)
     {
-      return ProviderManifestLoader.a.b(providerManifestToken);
+      return ProviderManifestLoader.Instance.GetManifest(providerManifestToken);
     }
 
     private DB2StatementGenerator CreateSqlGeneratorHelper(object connection)

@@ -12,7 +12,7 @@ namespace Devart.Data.DB2.Entity.Migrations
 {
   internal class DB2DataTypeFormatter : DataTypeFormatter
   {
-    internal static readonly DB2DataTypeFormatter a = new DB2DataTypeFormatter();
+    internal static readonly DB2DataTypeFormatter Instance = new DB2DataTypeFormatter();
 
     private DB2DataTypeFormatter()
       : base(Db2ObjectFactory.Instance)
@@ -22,7 +22,7 @@ namespace Devart.Data.DB2.Entity.Migrations
 
   internal class DB2FunctionFormatter : DdlStatementFactory
   {
-    internal static readonly DB2FunctionFormatter a = new DB2FunctionFormatter();
+    internal static readonly DB2FunctionFormatter Instance = new DB2FunctionFormatter();
 
     private DB2FunctionFormatter()
       : base(Db2ActionFactory.Instance)
@@ -46,12 +46,12 @@ namespace Devart.Data.DB2.Entity.Migrations
 
     protected override DbActionFactory Actions
     {
-      get { return DB2FunctionFormatter.a.Actions; }
+      get { return DB2FunctionFormatter.Instance.Actions; }
     }
 
     protected override DbObjectBase Objects
     {
-      get { return DB2DataTypeFormatter.a.Objects; }
+      get { return DB2DataTypeFormatter.Instance.Objects; }
     }
   }
 
@@ -119,16 +119,16 @@ namespace Devart.Data.DB2.Entity.Migrations
   }
 
   /// <summary>
-  /// e() quotes a DB2 identifier, d() removes the quotes.
+  /// QuoteIdentifier() quotes a DB2 identifier, UnquoteIdentifier() removes the quotes.
   /// </summary>
   internal static class DB2SqlEscaper
   {
-    internal static string e(string name)
+    internal static string QuoteIdentifier(string name)
     {
       return IdentifierQuoter.QuoteIfConfigured(name);
     }
 
-    internal static string d(string name)
+    internal static string UnquoteIdentifier(string name)
     {
       return IdentifierQuoter.UnquoteIdentifier(name);
     }

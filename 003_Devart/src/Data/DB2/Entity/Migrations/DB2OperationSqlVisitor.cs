@@ -2,15 +2,7 @@ using System;
 using System.Data.Entity.Migrations.Model;
 using Devart.Common.Entity;
 using Devart.Common.Entity.Migrations;
-using dy = Devart.Common.Entity.Migrations.ColumnNode;
-using c4 = Devart.Common.Entity.Migrations.CreateIndexNode;
-using dj = Devart.Common.Entity.Migrations.DropIndexCommand;
-using ex = Devart.Common.Entity.Migrations.ProviderHelper;
-using e1 = Devart.Common.Entity.Migrations.TypeMapper;
-using dw = Devart.Common.Entity.Migrations.MigrationOptions;
-using d7 = Devart.Common.Entity.Migrations.DataTypeFormatter;
-using c7 = Devart.Common.Entity.Migrations.DdlStatementFactory;
-using dv = Devart.Common.Entity.Migrations.ProviderContext;
+using ColumnNode = Devart.Common.Entity.Migrations.ColumnNode;
 
 namespace Devart.Data.DB2.Entity.Migrations
 {
@@ -36,7 +28,7 @@ namespace Devart.Data.DB2.Entity.Migrations
       return command;
     }
 
-    protected override string GetDefaultLiteral(dy context, PrimitiveTypeKind primitiveType, int maxLength)
+    protected override string GetDefaultLiteral(ColumnNode context, PrimitiveTypeKind primitiveType, int maxLength)
     {
       // Geometry columns get no default literal.
       if (primitiveType == PrimitiveTypeKind.Geometry)
@@ -47,7 +39,7 @@ namespace Devart.Data.DB2.Entity.Migrations
 
     protected override MigrationCommand BuildCreateIndex(CreateIndexOperation operation)
     {
-      c4 command = (c4)base.BuildCreateIndex(operation);
+      CreateIndexNode command = (CreateIndexNode)base.BuildCreateIndex(operation);
       IndexCommand index = (IndexCommand)command.GetStatement();
       index.SetName(AddSchema(index.GetName(), index.GetTable()));
       return command;
@@ -55,7 +47,7 @@ namespace Devart.Data.DB2.Entity.Migrations
 
     protected override MigrationCommand BuildDropIndex(DropIndexOperation operation)
     {
-      dj command = (dj)base.BuildDropIndex(operation);
+      DropIndexCommand command = (DropIndexCommand)base.BuildDropIndex(operation);
       command.SetName(AddSchema(command.GetName(), command.GetTable()));
       return command;
     }
@@ -82,32 +74,32 @@ namespace Devart.Data.DB2.Entity.Migrations
       return id;
     }
 
-    protected override ex CreateTypeNameBuilder()
+    protected override ProviderHelper CreateTypeNameBuilder()
     {
       return new DB2ProviderHelper(Manifest);
     }
 
-    protected override e1 CreateLiteralGenerator()
+    protected override TypeMapper CreateLiteralGenerator()
     {
       return new DB2TypeMapper(Manifest);
     }
 
-    protected override dw CreateOptions()
+    protected override MigrationOptions CreateOptions()
     {
       return new DB2SqlNameProvider(Manifest);
     }
 
-    protected override d7 CreateNodeFactory()
+    protected override DataTypeFormatter CreateNodeFactory()
     {
-      return DB2DataTypeFormatter.a;
+      return DB2DataTypeFormatter.Instance;
     }
 
-    protected override c7 CreateStatementFactory()
+    protected override DdlStatementFactory CreateStatementFactory()
     {
-      return DB2FunctionFormatter.a;
+      return DB2FunctionFormatter.Instance;
     }
 
-    protected override dv CreateContext()
+    protected override ProviderContext CreateContext()
     {
       return new DB2SqlFactory((DB2SqlNameProvider)Options);
     }
@@ -118,12 +110,12 @@ namespace Devart.Data.DB2.Entity.Migrations
 
     protected override string QuoteIdentifier(string name)
     {
-      return DB2SqlEscaper.e(name);
+      return DB2SqlEscaper.QuoteIdentifier(name);
     }
 
     protected override string UnquoteIdentifier(string name)
     {
-      return DB2SqlEscaper.d(name);
+      return DB2SqlEscaper.UnquoteIdentifier(name);
     }
 
     private DB2ProviderManifest Manifest

@@ -36,12 +36,12 @@ namespace Devart.Data.DB2.Entity.Migrations
   }
 
   /// <summary>
-  /// b() gives the manifest of a token; manifests are kept per token, since reading one parses the
-  /// manifest document.
+  /// GetManifest() gives the manifest of a token; manifests are kept per token, since reading one
+  /// parses the manifest document.
   /// </summary>
   internal class ProviderManifestLoader
   {
-    internal static readonly ProviderManifestLoader a = new ProviderManifestLoader();
+    internal static readonly ProviderManifestLoader Instance = new ProviderManifestLoader();
 
     private readonly Dictionary<string, DB2ProviderManifest> manifests = new Dictionary<string, DB2ProviderManifest>();
 
@@ -54,7 +54,7 @@ namespace Devart.Data.DB2.Entity.Migrations
       DB2EntityProviderConfig config = DB2EntityProviderConfig.Instance;
     }
 
-    internal DB2ProviderManifest b(string token)
+    internal DB2ProviderManifest GetManifest(string token)
     {
       lock (manifests)
       {
