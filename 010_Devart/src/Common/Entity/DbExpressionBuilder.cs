@@ -99,7 +99,7 @@ namespace Devart.Common.Entity
 
 	/// <summary>
 	/// Parameter reference node. The shorter constructors fill in PrimitiveTypeKind.Default and
-	/// ExpressionDefaultCopacity.
+	/// DefaultSize.
 	/// </summary>
 	internal class ParameterReferenceExpression : TypedExpression
 	{
@@ -109,10 +109,10 @@ namespace Devart.Common.Entity
 		bool _IsQuoted;
 
 		public ParameterReferenceExpression(string parameterName) :
-			this(parameterName, PrimitiveTypeKind.Default, ExpressionDefaultCopacity) {
+			this(parameterName, PrimitiveTypeKind.Default, DefaultSize) {
 		}
 		public ParameterReferenceExpression(string parameterName, PrimitiveTypeKind kind) :
-			this(parameterName, kind, ExpressionDefaultCopacity) {
+			this(parameterName, kind, DefaultSize) {
 		}
 		public ParameterReferenceExpression(string parameterName, PrimitiveTypeKind kind, int capacity) :
 			base(DbExpressionKind.ParameterReference, kind, capacity) {

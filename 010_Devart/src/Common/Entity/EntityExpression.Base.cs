@@ -133,7 +133,6 @@ namespace Devart.Common.Entity
     /// Database-specific type "unset".
     /// </summary>
     public const int DefaultSize = 0;
-    protected const int ExpressionDefaultCopacity = DefaultSize;
 
     private PrimitiveTypeKind typeKind;
     private int databaseSpecificType;
