@@ -23,7 +23,7 @@ namespace Devart.Data.DB2.Entity
             sql.Append(" DEFAULT VALUES ");
             if (command.HasBody)
             {
-                this.AppendReturningClause(sql, (ModificationCommandTree)command, context, command.ReturningExpression);
+                this.AppendReturningClause(sql, command, context, command.ReturningExpression);
             }
             if (!this.IsParameterized())
             {
@@ -145,7 +145,7 @@ namespace Devart.Data.DB2.Entity
                 this.AppendSeparatorIfMultiline(sql);
                 sql.Append("SELECT ");
                 this.AppendColumnList(str, sql);
-                string defaultTableName = Db2SqlGenerator.Instance.GetQuotedTableName((ScanExpression)dbDmlScanExpression);
+                string defaultTableName = Db2SqlGenerator.Instance.GetQuotedTableName(dbDmlScanExpression);
                 sql.Append(" FROM ");
                 sql.Append(defaultTableName);
                 sql.Append(" WHERE ");
@@ -220,7 +220,7 @@ namespace Devart.Data.DB2.Entity
 
         string GetColumnName(ColumnDefinition column)
         {
-            return GetPropertyName((PropertyExpression)column);
+            return GetPropertyName(column);
         }
     }
 }
