@@ -148,7 +148,7 @@ namespace Devart.Common
     {
       PooledConnection entry = connection.GetPool();
       if (entry != null)
-        entry.d((object)connection);
+        entry.ReleaseConnection((object)connection);
       else
         connection.ai();
     }
@@ -160,7 +160,7 @@ namespace Devart.Common
     {
       PooledConnection entry = connection.GetPool();
       if (entry != null)
-        entry.e((object)connection);
+        entry.DestroyConnection((object)connection);
       else
         connection.ai();
     }

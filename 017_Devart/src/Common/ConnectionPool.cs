@@ -2,7 +2,7 @@
  * Pools connection entries by ConnectionKey and prunes them on a timer that first fires after 60
  * seconds and then every 30. GetOrCreateEntry finds or records entries through weak references.
  * AddEntry puts an entry on the strong list that FindEntry, Maintain and the timer walk. Lists are
- * copied under their lock and processed outside it. Counters change only when PoolOptions.j()
+ * copied under their lock and processed outside it. Counters change only when PoolOptions.UsesPerformanceCounters()
  * returns true.
  */
 using System;
@@ -47,7 +47,7 @@ namespace Devart.Common
 
     /// <summary>
     /// Holds the entries lock, so no entry is added during the walk. The delay is 25000 when
-    /// CommonUtils.b() is true; otherwise it is the value tracer.a returns for the 10000 and 40000
+    /// CommonUtils.b() is true; otherwise it is the value tracer.Next returns for the 10000 and 40000
     /// bounds.
     /// </summary>
     public void Maintain(bool forced)
@@ -63,9 +63,9 @@ namespace Devart.Common
           }
           else
           {
-            delay = ConnectionPool.tracer.a(MinLifetimeDelay, MaxLifetimeDelay);
+            delay = ConnectionPool.tracer.Next(MinLifetimeDelay, MaxLifetimeDelay);
           }
-          entry.a(delay, forced);
+          entry.SetIdleLifetime(delay, forced);
         }
 
       }
@@ -90,7 +90,7 @@ namespace Devart.Common
       }
       foreach (PooledConnection entry in array)
       {
-        if (entry.l().Equals((object) key))
+        if (entry.GetKey().Equals((object) key))
         {
           return entry;
         }
@@ -113,7 +113,7 @@ namespace Devart.Common
             try
             {
               PooledConnection entry = (PooledConnection) weakReference.Target;
-              if (entry != null && entry.l().Equals((object) key))
+              if (entry != null && entry.GetKey().Equals((object) key))
               {
                 return entry;
               }
@@ -130,7 +130,7 @@ namespace Devart.Common
         TraceHelper.a(this.Provider.e(), MonitorTracePoint.BeforeEvent, (object) newEntry, identifier);
         TraceHelper.a(this.Provider.e(), MonitorTracePoint.AfterEvent, (object) newEntry, identifier);
         this.entryReferences.Add((object) new WeakReference((object) newEntry));
-        if (this.PoolOptions.j())
+        if (this.PoolOptions.UsesPerformanceCounters())
         {
           this.provider.f().n.Increment();
         }
@@ -158,18 +158,18 @@ namespace Devart.Common
         foreach (PooledConnection entry in array)
         {
           this.Cleanup(entry);
-          // Counters n and o move only for entries whose k() is zero. Such an entry leaves the
-          // list only if h() also returns true.
-          if (entry.k() == 0)
+          // Counters n and o move only for entries whose GetTotalCount() is zero. Such an entry leaves the
+          // list only if IsEmptyForRemoval() also returns true.
+          if (entry.GetTotalCount() == 0)
           {
             lock (this.entries)
             {
-              if (this.PoolOptions.j())
+              if (this.PoolOptions.UsesPerformanceCounters())
               {
                 this.Provider.f().n.Decrement();
                 this.Provider.f().o.Increment();
               }
-              if (entry.h())
+              if (entry.IsEmptyForRemoval())
               {
                 this.entries.Remove((object) entry);
               }
@@ -190,7 +190,7 @@ namespace Devart.Common
             }
             else
             {
-              if (this.PoolOptions.j())
+              if (this.PoolOptions.UsesPerformanceCounters())
               {
                 this.Provider.f().o.Decrement();
               }
@@ -208,10 +208,10 @@ namespace Devart.Common
     private void Cleanup(PooledConnection entry)
     {
       ArrayList arrayList;
-      lock (entry.m())
+      lock (entry.GetBusyList())
       {
-        arrayList = new ArrayList(entry.m().Count);
-        foreach (object obj in entry.m())
+        arrayList = new ArrayList(entry.GetBusyList().Count);
+        foreach (object obj in entry.GetBusyList())
           arrayList.Add(obj);
       }
       for (int index = 0; index < arrayList.Count; ++index)
@@ -226,17 +226,17 @@ namespace Devart.Common
             if (connection.ap())
             {
               connection.d((object) null);
-              if (this.PoolOptions.j())
+              if (this.PoolOptions.UsesPerformanceCounters())
               {
                 this.Provider.f().k.Increment();
               }
               if (connection.am())
               {
-                entry.d((object) connection);
+                entry.ReleaseConnection((object) connection);
               }
               else
               {
-                entry.e((object) connection);
+                entry.DestroyConnection((object) connection);
               }
             }
           }
@@ -250,45 +250,45 @@ namespace Devart.Common
       int ageLimit;
       int checkTo;
       int expectedRemovals;
-      entry.a(out checkFrom, out ageLimit, out checkTo, out expectedRemovals);
-      int itemCount = entry.p();
+      entry.GetCleanupBounds(out checkFrom, out ageLimit, out checkTo, out expectedRemovals);
+      int itemCount = entry.GetIdleCount();
       int removed = 0;
-      // Walks at most p() items and stops when entry.a returns null. An item is removed when its
-      // age minus ageLimit is at most zero while k() exceeds n(), or when IsUsable rejects it.
+      // Walks at most GetIdleCount() items and stops when entry.TakeOldestIdle returns null. An item is removed when its
+      // age minus ageLimit is at most zero while GetTotalCount() exceeds GetMinPoolSize(), or when IsUsable rejects it.
       // Otherwise it is returned with its age.
       for (int index = 0; index < itemCount; ++index)
       {
         int age;
-        object obj = entry.a(checkFrom, checkTo, out age);
+        object obj = entry.TakeOldestIdle(checkFrom, checkTo, out age);
         if (obj != null)
         {
-          if (age - ageLimit <= 0 && entry.k() > entry.n())
+          if (age - ageLimit <= 0 && entry.GetTotalCount() > entry.GetMinPoolSize())
           {
-            entry.e(obj);
+            entry.DestroyConnection(obj);
             ++removed;
           }
-          else if (this.IsUsable(obj, entry.b()))
+          else if (this.IsUsable(obj, entry.GetValidateConnection()))
           {
-            entry.a(obj, age);
+            entry.PutBackIdle(obj, age);
           }
           else
           {
-            entry.e(obj);
+            entry.DestroyConnection(obj);
             ++removed;
           }
         }
         else
           break;
       }
-      // Calls entry.e() once for each removal short of expectedRemovals. For example, expecting 3
+      // Calls entry.DestroyOneIdle() once for each removal short of expectedRemovals. For example, expecting 3
       // and removing 1 gives two calls.
       if (removed < expectedRemovals)
       {
         int remaining = expectedRemovals - removed;
         for (int index = 0; index < remaining; ++index)
-          entry.e();
+          entry.DestroyOneIdle();
       }
-      entry.d();
+      entry.FillToMinPoolSize();
     }
 
     internal void AddEntry(PooledConnection entry)
@@ -307,7 +307,7 @@ namespace Devart.Common
 
     internal object CreateInternalConnection(PooledConnection entry, ConnectionOptions connectionOptions)
     {
-      return this.provider.a(entry, entry.l(), connectionOptions);
+      return this.provider.a(entry, entry.GetKey(), connectionOptions);
     }
 
     /// <summary>

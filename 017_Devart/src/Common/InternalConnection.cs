@@ -353,7 +353,7 @@ namespace Devart.Common
       if (GetOwnerConnection() == null && !reserved)
       {
         if (poolEntry != null)
-          poolEntry.d((object)this);
+          poolEntry.ReleaseConnection((object)this);
         else
           ai();
       }

@@ -1,9 +1,9 @@
 /*
  * One group of pooled sessions that share a ConnectionKey. Idle sessions wait in arrival order,
- * each stamped with the tick count at which it was returned; busy sessions are listed in m() so
+ * each stamped with the tick count at which it was returned; busy sessions are listed in GetBusyList() so
  * the pool timer can reclaim those whose owner was collected. GetConnection hands out an idle
  * session or creates one while fewer than Max Pool Size exist, and otherwise waits up to the
- * connect timeout for a return. Clearing the group (a with forced set) destroys the idle sessions
+ * connect timeout for a return. Clearing the group (SetIdleLifetime with forced set) destroys the idle sessions
  * and bumps the generation, so busy sessions of the old generation are destroyed when returned.
  * ConnectionPoolOptions holds the pool settings and Tracer the random spread of idle lifetimes.
  */
@@ -39,7 +39,7 @@ namespace Devart.Common
     /// <summary>
     /// The key the group was created for.
     /// </summary>
-    internal ConnectionKey l()
+    internal ConnectionKey GetKey()
     {
       return key;
     }
@@ -47,7 +47,7 @@ namespace Devart.Common
     /// <summary>
     /// Busy sessions; lock it before reading.
     /// </summary>
-    internal ArrayList m()
+    internal ArrayList GetBusyList()
     {
       return busy;
     }
@@ -55,7 +55,7 @@ namespace Devart.Common
     /// <summary>
     /// All sessions of the group, busy and idle.
     /// </summary>
-    internal int k()
+    internal int GetTotalCount()
     {
       lock (this)
         return total;
@@ -64,7 +64,7 @@ namespace Devart.Common
     /// <summary>
     /// Idle sessions.
     /// </summary>
-    internal int p()
+    internal int GetIdleCount()
     {
       lock (this)
         return idle.Count;
@@ -73,7 +73,7 @@ namespace Devart.Common
     /// <summary>
     /// Min Pool Size.
     /// </summary>
-    internal int n()
+    internal int GetMinPoolSize()
     {
       return pool.PoolOptions.MinPoolSize;
     }
@@ -81,7 +81,7 @@ namespace Devart.Common
     /// <summary>
     /// Whether idle sessions are validated before reuse.
     /// </summary>
-    internal bool b()
+    internal bool GetValidateConnection()
     {
       return pool.PoolOptions.ValidateConnection || key.GetValidateConnection();
     }
@@ -89,7 +89,7 @@ namespace Devart.Common
     /// <summary>
     /// True when the group holds no session and can leave the pool's list.
     /// </summary>
-    internal bool h()
+    internal bool IsEmptyForRemoval()
     {
       lock (this)
       {
@@ -105,7 +105,7 @@ namespace Devart.Common
     /// <summary>
     /// Sets the idle lifetime used by the next cleanup; forced clears the group at once.
     /// </summary>
-    internal void a(int delay, bool forced)
+    internal void SetIdleLifetime(int delay, bool forced)
     {
       ArrayList removed = null;
       lock (this)
@@ -132,7 +132,7 @@ namespace Devart.Common
     /// Bounds for one cleanup pass: idle sessions returned before ageLimit are candidates for
     /// removal, and expectedRemovals sessions are owed to an earlier clear.
     /// </summary>
-    internal void a(out int checkFrom, out int ageLimit, out int checkTo, out int expectedRemovals)
+    internal void GetCleanupBounds(out int checkFrom, out int ageLimit, out int checkTo, out int expectedRemovals)
     {
       lock (this)
       {
@@ -148,7 +148,7 @@ namespace Devart.Common
     /// Takes the oldest idle session out for a check and gives the tick count of its return; null
     /// when the range is used up.
     /// </summary>
-    internal object a(int checkFrom, int checkTo, out int age)
+    internal object TakeOldestIdle(int checkFrom, int checkTo, out int age)
     {
       lock (this)
       {
@@ -166,7 +166,7 @@ namespace Devart.Common
     /// <summary>
     /// Puts a checked session back with its original stamp.
     /// </summary>
-    internal void a(object connection, int age)
+    internal void PutBackIdle(object connection, int age)
     {
       lock (this)
       {
@@ -179,7 +179,7 @@ namespace Devart.Common
     /// <summary>
     /// Returns a session to the idle list, or destroys it when it cannot be reused.
     /// </summary>
-    internal void d(object connection)
+    internal void ReleaseConnection(object connection)
     {
       InternalConnection session = (InternalConnection)connection;
       bool destroy;
@@ -206,7 +206,7 @@ namespace Devart.Common
     /// <summary>
     /// Destroys a session that has left both lists.
     /// </summary>
-    internal void e(object connection)
+    internal void DestroyConnection(object connection)
     {
       lock (busy)
         busy.Remove(connection);
@@ -221,25 +221,25 @@ namespace Devart.Common
     /// <summary>
     /// Destroys one idle session, if any.
     /// </summary>
-    internal void e()
+    internal void DestroyOneIdle()
     {
       object connection;
       int age;
-      connection = a(0, 1, out age);
+      connection = TakeOldestIdle(0, 1, out age);
       if (connection != null)
-        e(connection);
+        DestroyConnection(connection);
     }
 
     /// <summary>
     /// Ends a cleanup pass by creating sessions up to Min Pool Size.
     /// </summary>
-    internal void d()
+    internal void FillToMinPoolSize()
     {
       while (true)
       {
         lock (this)
         {
-          if (total >= n() || total >= pool.PoolOptions.MaxPoolSize)
+          if (total >= GetMinPoolSize() || total >= pool.PoolOptions.MaxPoolSize)
             return;
           total++;
         }
@@ -249,7 +249,7 @@ namespace Devart.Common
           session = (InternalConnection)pool.CreateInternalConnection(this, null);
           session.SetPool(this, generation);
           session.OpenSession();
-          a((object)session, Environment.TickCount);
+          PutBackIdle((object)session, Environment.TickCount);
         }
         catch
         {
@@ -309,7 +309,7 @@ namespace Devart.Common
         if (candidate != null)
         {
           InternalConnection session = (InternalConnection)candidate;
-          if (session.am() && pool.IsUsable(session, b()))
+          if (session.am() && pool.IsUsable(session, GetValidateConnection()))
           {
             lock (busy)
               busy.Add(session);
@@ -380,7 +380,7 @@ namespace Devart.Common
     /// <summary>
     /// Whether the pool updates the provider's performance counters.
     /// </summary>
-    internal bool j()
+    internal bool UsesPerformanceCounters()
     {
       return performanceCounters;
     }
@@ -430,7 +430,7 @@ namespace Devart.Common
   {
     private readonly Random random = new Random();
 
-    internal int a(int minValue, int maxValue)
+    internal int Next(int minValue, int maxValue)
     {
       lock (random)
         return random.Next(minValue, maxValue);
