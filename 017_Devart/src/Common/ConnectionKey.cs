@@ -2,7 +2,7 @@
  * Parses a connection string into canonical keyword/value pairs and serves as the key under which
  * pools and transaction registries keep connections. Every spelling of a keyword is mapped to its
  * canonical name through the provider's keyword table, so Host=x and Server=x give equal keys.
- * Typed readers (b for text, a for int and bool) return a default for a missing keyword and throw
+ * Typed readers (GetString for text, GetInt and GetBool) return a default for a missing keyword and throw
  * ArgumentException for a value that cannot be converted. Two keys are equal when IsSameOptions
  * says so; the hash is recomputed from the canonical pairs whenever a value changes.
  */
@@ -75,7 +75,7 @@ namespace Devart.Common
     /// <summary>
     /// Text value of a canonical keyword, or the default when it is absent.
     /// </summary>
-    internal string b(string name, string defaultValue)
+    internal string GetString(string name, string defaultValue)
     {
       object value;
       if (!base.TryGetValue(name, out value) || value == null)
@@ -83,9 +83,9 @@ namespace Devart.Common
       return Convert.ToString(value, CultureInfo.InvariantCulture);
     }
 
-    internal int a(string name, int defaultValue)
+    internal int GetInt(string name, int defaultValue)
     {
-      string text = b(name, null);
+      string text = GetString(name, null);
       if (text == null || text.Trim().Length == 0)
         return defaultValue;
       int result;
@@ -97,9 +97,9 @@ namespace Devart.Common
     /// <summary>
     /// Accepts true/false, yes/no and 1/0 in any case.
     /// </summary>
-    internal bool a(string name, bool defaultValue)
+    internal bool GetBool(string name, bool defaultValue)
     {
-      string text = b(name, null);
+      string text = GetString(name, null);
       if (text == null || text.Trim().Length == 0)
         return defaultValue;
       switch (text.Trim().ToLowerInvariant())
@@ -120,7 +120,7 @@ namespace Devart.Common
     /// <summary>
     /// True when the canonical keyword was given in the connection string.
     /// </summary>
-    internal bool d(string name)
+    internal bool HasKeyword(string name)
     {
       return base.ContainsKey(name);
     }
@@ -128,7 +128,7 @@ namespace Devart.Common
     /// <summary>
     /// Replaces the text of a canonical keyword, so ConnectionString reflects the new value.
     /// </summary>
-    internal void d(string name, string value)
+    internal void SetString(string name, string value)
     {
       this[name] = value;
     }
@@ -136,7 +136,7 @@ namespace Devart.Common
     /// <summary>
     /// The base part of IsSameOptions: both keys are of the same provider type.
     /// </summary>
-    internal bool d(object obj)
+    internal bool IsSameKeyType(object obj)
     {
       ConnectionKey other = obj as ConnectionKey;
       return other != null && other.GetType() == GetType();
@@ -145,7 +145,7 @@ namespace Devart.Common
     /// <summary>
     /// The connection string for traces and pool names; without secrets when hidePassword is set.
     /// </summary>
-    internal string c(bool hidePassword)
+    internal string GetConnectionString(bool hidePassword)
     {
       StringBuilder text = new StringBuilder();
       foreach (string name in base.Keys)
@@ -154,7 +154,7 @@ namespace Devart.Common
           continue;
         if (hidePassword && name.IndexOf("Pwd", StringComparison.OrdinalIgnoreCase) >= 0)
           continue;
-        DbConnectionStringBuilder.AppendKeyValuePair(text, name, b(name, ""));
+        DbConnectionStringBuilder.AppendKeyValuePair(text, name, GetString(name, ""));
       }
       return text.ToString();
     }
@@ -163,7 +163,7 @@ namespace Devart.Common
     /// Local transaction scope: one connection per transaction, which TransactionConnections
     /// enforces.
     /// </summary>
-    internal bool bq()
+    internal bool IsTransactionScopeLocal()
     {
       return GetTransactionScopeLocal();
     }
@@ -185,7 +185,7 @@ namespace Devart.Common
 
     public virtual bool IsSameOptions(object obj)
     {
-      return d(obj);
+      return IsSameKeyType(obj);
     }
 
     public virtual int ComputeHashCode()
@@ -205,7 +205,7 @@ namespace Devart.Common
       names.Sort(StringComparer.OrdinalIgnoreCase);
       int hash = 17;
       foreach (string name in names)
-        hash = unchecked(hash * 31 + StringComparer.OrdinalIgnoreCase.GetHashCode(name) * 7 + b(name, "").GetHashCode());
+        hash = unchecked(hash * 31 + StringComparer.OrdinalIgnoreCase.GetHashCode(name) * 7 + GetString(name, "").GetHashCode());
       hashCode = hash;
     }
 

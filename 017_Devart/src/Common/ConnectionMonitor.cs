@@ -1,7 +1,7 @@
 /*
  * The per-connection lock and error manager, reached through ax() and GetMonitor(). Lock and
  * Enter take the connection's monitor lock for the length of a using block. An operation that may
- * be retried runs inside a(true); an error inside it is passed to a(connection, stage, action, e),
+ * be retried runs inside BeginScope(true); an error inside it is passed to HandleException(connection, stage, action, e),
  * which traces it and answers what to do: b (retry) only for the outermost retryable scope, once,
  * for an error the connection calls recoverable, without an active transaction, and after the
  * connection has been reopened; a (rethrow) otherwise. Trace and TraceEvent only report an error.
@@ -28,16 +28,16 @@ namespace Devart.Common
     /// <summary>
     /// A scope in which errors are only reported.
     /// </summary>
-    internal IDisposable a()
+    internal IDisposable BeginScope()
     {
-      return a(false);
+      return BeginScope(false);
     }
 
     /// <summary>
     /// A scope in which, when it is the outermost one and allowRetry is set, a recoverable error
     /// may be retried once.
     /// </summary>
-    internal IDisposable a(bool allowRetry)
+    internal IDisposable BeginScope(bool allowRetry)
     {
       Monitor.Enter(syncRoot);
       depth++;
@@ -49,7 +49,7 @@ namespace Devart.Common
       return new Scope(this, true);
     }
 
-    internal ExceptionAction a(ConnectionOptions source, ExceptionStage stage, ExceptionAction action, Exception e)
+    internal ExceptionAction HandleException(ConnectionOptions source, ExceptionStage stage, ExceptionAction action, Exception e)
     {
       IBoxedValue.TraceException(e, source);
       if (action != ExceptionAction.b || depth != 1 || !retryAllowed || retries > 0)
@@ -84,12 +84,12 @@ namespace Devart.Common
 
     public void Trace(ConnectionOptions source, ExceptionStage stage, ExceptionAction action, Exception e)
     {
-      a(source, stage, action, e);
+      HandleException(source, stage, action, e);
     }
 
     public void TraceEvent(ConnectionOptions source, ExceptionStage stage, ExceptionAction action, Exception e)
     {
-      a(source, stage, action, e);
+      HandleException(source, stage, action, e);
     }
 
     private sealed class Scope : IDisposable

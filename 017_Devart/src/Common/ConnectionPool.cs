@@ -126,7 +126,7 @@ namespace Devart.Common
         // The new entry is recorded only as a weak reference here. The timer sees it only after
         // AddEntry.
         PooledConnection newEntry = new PooledConnection(this, key);
-        string identifier = key.c(true);
+        string identifier = key.GetConnectionString(true);
         TraceHelper.a(this.Provider.e(), MonitorTracePoint.BeforeEvent, (object) newEntry, identifier);
         TraceHelper.a(this.Provider.e(), MonitorTracePoint.AfterEvent, (object) newEntry, identifier);
         this.entryReferences.Add((object) new WeakReference((object) newEntry));

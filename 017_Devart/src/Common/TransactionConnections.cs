@@ -93,7 +93,7 @@ namespace Devart.Common
     public bool HasConnections() => this.m_dicOwnedConnections.Count > 0;
 
     /// <summary>
-    /// Returns null when nothing matches, except when key.bq() is true. In that case, an unseen key
+    /// Returns null when nothing matches, except when key.IsTransactionScopeLocal() is true. In that case, an unseen key
     /// while other keys are registered, or a known key with no connection passing a7(), throws
     /// NotSupportedException.
     /// </summary>
@@ -104,7 +104,7 @@ namespace Devart.Common
         List<InternalConnection> connectionList;
         if (!this.m_dicOwnedConnections.TryGetValue(key, out connectionList))
         {
-          if (key.bq() && this.m_dicOwnedConnections.Count > 0)
+          if (key.IsTransactionScopeLocal() && this.m_dicOwnedConnections.Count > 0)
             throw new NotSupportedException("Connections with different connection strings inside the same local transaction are not currently supported.");
           return (InternalConnection) null;
         }
@@ -122,7 +122,7 @@ namespace Devart.Common
             }
           }
         }
-        if (key.bq())
+        if (key.IsTransactionScopeLocal())
           throw new NotSupportedException("Multiple simultaneous connections inside the same local transaction are not currently supported.");
         return (InternalConnection) null;
       }

@@ -271,90 +271,90 @@ namespace Devart.Data.DB2
         {
             // Each name passed below is one of the canonical values in ConnectionKeywordMap, never
             // an alternate spelling such as Pwd or UID.
-            this.database = this.b("Database", "");
-            this.server = this.b("Server", "");
-            this.userId = this.b("User ID", "");
-            this.password = this.b("Password", "");
+            this.database = this.GetString("Database", "");
+            this.server = this.GetString("Server", "");
+            this.userId = this.GetString("User ID", "");
+            this.password = this.GetString("Password", "");
             // The pool sizes default to 0 and 100. The checks at the end hold them to 0 <= min <=
             // max, with max >= 1.
-            this.minPoolSize = this.a("Min Pool Size", 0);
-            this.maxPoolSize = this.a("Max Pool Size", 100);
-            this.connectionLifetime = this.a("Connection Lifetime", 0);
+            this.minPoolSize = this.GetInt("Min Pool Size", 0);
+            this.maxPoolSize = this.GetInt("Max Pool Size", 100);
+            this.connectionLifetime = this.GetInt("Connection Lifetime", 0);
             // Pooling defaults to true, and SetPooling is the only way to change it later.
-            this.pooling = this.a("Pooling", true);
-            this.enlist = this.a("Enlist", false);
+            this.pooling = this.GetBool("Pooling", true);
+            this.enlist = this.GetBool("Enlist", false);
             // The defaults are 15 for the connect timeout and 30, set below, for the default
             // command timeout.
-            this.connectTimeout = this.a("Connect Timeout", 15);
-            this.persistSecurityInfo = this.a("Persist Security Info", false);
-            this.transactionScopeLocal = this.a("Transaction Scope Local", false);
-            this.validateConnection = this.a("Validate Connection", false);
-            this.defaultCommandTimeout = this.a("Default Command Timeout", 30);
+            this.connectTimeout = this.GetInt("Connect Timeout", 15);
+            this.persistSecurityInfo = this.GetBool("Persist Security Info", false);
+            this.transactionScopeLocal = this.GetBool("Transaction Scope Local", false);
+            this.validateConnection = this.GetBool("Validate Connection", false);
+            this.defaultCommandTimeout = this.GetInt("Default Command Timeout", 30);
             // The default text binary16 goes through the same parser as user text, so it must stay
             // one of the accepted cases; binary16 and binary(16) give the same member.
-            this.guidMapping = DB2ConnectionStringBuilder.ParseGuidMapping(this.b("GuidMapping", "binary16"));
+            this.guidMapping = DB2ConnectionStringBuilder.ParseGuidMapping(this.GetString("GuidMapping", "binary16"));
             // The default is built from the enum itself. FormatFitHighPrecisionType(UnInitialized)
             // gives UnInitialized through ToString, the parser lowers that to uninitialized, and
             // it maps back to UnInitialized. Renaming that member or dropping its case would break
             // the default.
-            this.fitHighPrecisionType = DB2ConnectionStringBuilder.ParseFitHighPrecisionType(this.b("FitHighPrecisionType", DB2ConnectionStringBuilder.FormatFitHighPrecisionType(DB2FitHighPrecisionType.UnInitialized)));
+            this.fitHighPrecisionType = DB2ConnectionStringBuilder.ParseFitHighPrecisionType(this.GetString("FitHighPrecisionType", DB2ConnectionStringBuilder.FormatFitHighPrecisionType(DB2FitHighPrecisionType.UnInitialized)));
             // ConnStrPwdEncrypt, DelimIdent and RetryParameterBindingOnError default to true; the
             // other flags in this block default to false.
-            this.connStrPwdEncrypt = this.a("ConnStrPwdEncrypt", true);
-            this.ensureDefaultDfrm = this.a("EnsureDefaultDFRM", false);
+            this.connStrPwdEncrypt = this.GetBool("ConnStrPwdEncrypt", true);
+            this.ensureDefaultDfrm = this.GetBool("EnsureDefaultDFRM", false);
             // The integer options from MapDate through CodePage default to 0 and get no range
             // check afterwards.
-            this.mapDate = this.a("MapDate", 0);
-            this.mapTime = this.a("MapTime", 0);
-            this.mapTimestamp = this.a("MapTimestamp", 0);
-            this.staticLatch = this.a("StaticLatch", 0);
-            this.graphic = this.a("Graphic", 0);
-            this.convertToLong = this.a("ConvertToLong", 0);
-            this.interrupt = this.a("Interrupt", 0);
-            this.hostVarParameters = this.a("HostVarParameters", false);
-            this.delimIdent = this.a("DelimIdent", true);
-            this.disableCursorHold = this.a("DisableCursorHold", false);
-            this.retrieveXmlInBinaryFormat = this.a("RetrieveXmlInBinaryFormat", false);
-            this.retryParameterBindingOnError = this.a("RetryParameterBindingOnError", true);
-            this.connectNodeNumber = this.a("ConnectNodeNumber", 0);
-            this.codePage = this.a("CodePage", 0);
+            this.mapDate = this.GetInt("MapDate", 0);
+            this.mapTime = this.GetInt("MapTime", 0);
+            this.mapTimestamp = this.GetInt("MapTimestamp", 0);
+            this.staticLatch = this.GetInt("StaticLatch", 0);
+            this.graphic = this.GetInt("Graphic", 0);
+            this.convertToLong = this.GetInt("ConvertToLong", 0);
+            this.interrupt = this.GetInt("Interrupt", 0);
+            this.hostVarParameters = this.GetBool("HostVarParameters", false);
+            this.delimIdent = this.GetBool("DelimIdent", true);
+            this.disableCursorHold = this.GetBool("DisableCursorHold", false);
+            this.retrieveXmlInBinaryFormat = this.GetBool("RetrieveXmlInBinaryFormat", false);
+            this.retryParameterBindingOnError = this.GetBool("RetryParameterBindingOnError", true);
+            this.connectNodeNumber = this.GetInt("ConnectNodeNumber", 0);
+            this.codePage = this.GetInt("CodePage", 0);
             // The remaining options are text, and nothing below validates them.
-            this.serverType = this.b("ServerType", "");
-            this.trustedContextSystemUserId = this.b("TrustedContextSystemUserID", "");
-            this.trustedContextSystemPassword = this.b("TrustedContextSystemPassword", "");
-            this.security = this.b("Security", "");
-            this.sslClientKeystoredb = this.b("SSLClientKeystoredb", "");
-            this.sslClientKeystash = this.b("SSLClientKeystash", "");
-            this.concurrentAccessResolution = this.b("ConcurrentAccessResolution", "");
-            this.executionMode = this.b("ExecutionMode", "");
-            this.captureMode = this.b("CaptureMode", "");
-            this.pureQueryXml = this.b("PureQueryXML", "");
-            this.traceFile = this.b("TraceFile", "");
-            this.collection = this.b("Collection", "");
-            this.rootPkgName = this.b("RootPkgName", "");
-            this.walletId = this.b("WalletID", "");
-            this.walletPwd = this.b("WalletPwd", "");
-            this.statementConcentrator = this.b("StatementConcentrator", "");
-            this.db2Explain = this.b("DB2Explain", "");
-            this.clientAccountingString = this.b("ClientAccountingString", "");
-            this.clientApplicationName = this.b("ClientApplicationName", "");
-            this.clientUserId = this.b("ClientUserID", "");
-            this.clientWorkstationName = this.b("ClientWorkstationName", "");
-            this.programId = this.b("ProgramId", "");
-            this.programName = this.b("ProgramName", "");
-            this.sessionTimeZone = this.b("SessionTimeZone", "");
-            this.targetPrincipal = this.b("TargetPrincipal", "");
-            this.currentPackageSet = this.b("CurrentPackageSet", "");
-            this.currentSchema = this.b("Current Schema", "");
-            this.authentication = this.b("Authentication", "");
-            this.sysSchema = this.b("SysSchema", "");
-            this.tableType = this.b("TableType", "");
-            this.schemaList = this.b("SchemaList", "");
-            this.isolationLevel = this.b("Isolation Level", "");
-            this.instance = this.b("Instance", "");
-            this.dbName = this.b("DBName", "");
-            this.clientEncAlg = this.b("ClientEncAlg", "");
-            this.cliSchema = this.b("CLISchema", "");
+            this.serverType = this.GetString("ServerType", "");
+            this.trustedContextSystemUserId = this.GetString("TrustedContextSystemUserID", "");
+            this.trustedContextSystemPassword = this.GetString("TrustedContextSystemPassword", "");
+            this.security = this.GetString("Security", "");
+            this.sslClientKeystoredb = this.GetString("SSLClientKeystoredb", "");
+            this.sslClientKeystash = this.GetString("SSLClientKeystash", "");
+            this.concurrentAccessResolution = this.GetString("ConcurrentAccessResolution", "");
+            this.executionMode = this.GetString("ExecutionMode", "");
+            this.captureMode = this.GetString("CaptureMode", "");
+            this.pureQueryXml = this.GetString("PureQueryXML", "");
+            this.traceFile = this.GetString("TraceFile", "");
+            this.collection = this.GetString("Collection", "");
+            this.rootPkgName = this.GetString("RootPkgName", "");
+            this.walletId = this.GetString("WalletID", "");
+            this.walletPwd = this.GetString("WalletPwd", "");
+            this.statementConcentrator = this.GetString("StatementConcentrator", "");
+            this.db2Explain = this.GetString("DB2Explain", "");
+            this.clientAccountingString = this.GetString("ClientAccountingString", "");
+            this.clientApplicationName = this.GetString("ClientApplicationName", "");
+            this.clientUserId = this.GetString("ClientUserID", "");
+            this.clientWorkstationName = this.GetString("ClientWorkstationName", "");
+            this.programId = this.GetString("ProgramId", "");
+            this.programName = this.GetString("ProgramName", "");
+            this.sessionTimeZone = this.GetString("SessionTimeZone", "");
+            this.targetPrincipal = this.GetString("TargetPrincipal", "");
+            this.currentPackageSet = this.GetString("CurrentPackageSet", "");
+            this.currentSchema = this.GetString("Current Schema", "");
+            this.authentication = this.GetString("Authentication", "");
+            this.sysSchema = this.GetString("SysSchema", "");
+            this.tableType = this.GetString("TableType", "");
+            this.schemaList = this.GetString("SchemaList", "");
+            this.isolationLevel = this.GetString("Isolation Level", "");
+            this.instance = this.GetString("Instance", "");
+            this.dbName = this.GetString("DBName", "");
+            this.clientEncAlg = this.GetString("ClientEncAlg", "");
+            this.cliSchema = this.GetString("CLISchema", "");
             // A timeout of 0 passes; only negative values fail. This check runs first, so a string
             // with both a negative connect timeout and bad pool sizes reports the timeout.
             if (this.connectTimeout < 0)
@@ -400,7 +400,7 @@ namespace Devart.Data.DB2
                 return false;
             // Password, trusted context password and wallet password are compared too, so two
             // strings that differ only in a secret do not carry the same options.
-            return base.d(obj) && this.database == bx.database && this.server == bx.server && this.userId == bx.userId
+            return base.IsSameKeyType(obj) && this.database == bx.database && this.server == bx.server && this.userId == bx.userId
                 && this.password == bx.password && this.minPoolSize == bx.minPoolSize && this.maxPoolSize == bx.maxPoolSize
                 && this.connectionLifetime == bx.connectionLifetime && this.pooling == bx.pooling && this.connectTimeout == bx.connectTimeout
                 && this.enlist == bx.enlist && this.transactionScopeLocal == bx.transactionScopeLocal && this.validateConnection == bx.validateConnection
@@ -501,14 +501,14 @@ namespace Devart.Data.DB2
         }
 
         /// <summary>
-        /// Gives false whenever d("Password") is false. Otherwise the result comes from calling a
+        /// Gives false whenever HasKeyword("Password") is false. Otherwise the result comes from calling GetBool
         /// with Persist Security Info and a default of false, not from the persistSecurityInfo
         /// field set by the constructor.
         /// </summary>
         internal bool IsPasswordPersisted()
         {
-            if (this.d("Password"))
-                return this.a("Persist Security Info", false);
+            if (this.HasKeyword("Password"))
+                return this.GetBool("Persist Security Info", false);
             return false;
         }
 
@@ -526,7 +526,7 @@ namespace Devart.Data.DB2
         public void SetDatabase(string value)
         {
             this.database = value;
-            this.d("Database", value);
+            this.SetString("Database", value);
         }
 
         /// <summary>
@@ -558,23 +558,23 @@ namespace Devart.Data.DB2
         [System.ComponentModel.Editor("Devart.Data.DB2.Design.DB2ConnectionServerEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
         public string Server
         {
-            get { return this.b("Server", ""); }
-            set { this.server = value; this.d("Server", value); }
+            get { return this.GetString("Server", ""); }
+            set { this.server = value; this.SetString("Server", value); }
         }
         public string UserID
         {
-            get { return this.b("User ID", ""); }
-            set { this.userId = value; this.d("User ID", value); }
+            get { return this.GetString("User ID", ""); }
+            set { this.userId = value; this.SetString("User ID", value); }
         }
         public string Password
         {
-            get { return this.b("Password", ""); }
-            set { this.password = value; this.d("Password", value); }
+            get { return this.GetString("Password", ""); }
+            set { this.password = value; this.SetString("Password", value); }
         }
         public bool PersistSecurityInfo
         {
-            get { return this.a("Persist Security Info", false); }
-            set { this.persistSecurityInfo = value; this.d("Persist Security Info", value ? "true" : "false"); }
+            get { return this.GetBool("Persist Security Info", false); }
+            set { this.persistSecurityInfo = value; this.SetString("Persist Security Info", value ? "true" : "false"); }
         }
         /// <summary>
         /// Always between 0 and GetMaxPoolSize for a constructed instance.
@@ -602,7 +602,7 @@ namespace Devart.Data.DB2
         public void SetPooling(bool value)
         {
             this.pooling = value;
-            this.d("Pooling", value ? "true" : "false");
+            this.SetString("Pooling", value ? "true" : "false");
         }
 
         /// <summary>
@@ -652,7 +652,7 @@ namespace Devart.Data.DB2
         }
         public int DefaultCommandTimeout
         {
-            get { return this.a("Default Command Timeout", 30); }
+            get { return this.GetInt("Default Command Timeout", 30); }
         }
         private GuidMappingMode GetGuidMapping()
         {
@@ -665,8 +665,8 @@ namespace Devart.Data.DB2
         [System.ComponentModel.Editor("Devart.Data.DB2.Design.DB2ConnectionStringBuilderCurrentSchemaEditor, Devart.Data.DB2.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
         public string CurrentSchema
         {
-            get { return this.b("Current Schema", ""); }
-            set { this.currentSchema = value; this.d("Current Schema", value); }
+            get { return this.GetString("Current Schema", ""); }
+            set { this.currentSchema = value; this.SetString("Current Schema", value); }
         }
         public string GetAuthentication()
         {

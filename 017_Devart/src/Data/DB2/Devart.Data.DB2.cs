@@ -111,7 +111,7 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 			// A live session is required, and the builder's database is updated only after the
 			// session call succeeds, so a failure leaves the stored name unchanged.
 			EnsureOpen();
-			using (ax().a())
+			using (ax().BeginScope())
 			{
 				try
 				{
@@ -124,7 +124,7 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 					// The converted exception is reported to ax() with stage b and action a, but
 					// the original exception is what gets rethrown.
 					Exception e = DB2BulkException.a(ee);
-					ax().a(this, ExceptionStage.b, ExceptionAction.a, e);
+					ax().HandleException(this, ExceptionStage.b, ExceptionAction.a, e);
 					throw;
 				}
 			}
@@ -176,7 +176,7 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 
 		public DB2Transaction BeginDB2TransactionLevel(IsolationLevel il)
 		{
-			using (ax().a(true))
+			using (ax().BeginScope(true))
 			{
 				// Retries with no limit: each failure is converted and passed to ax() with stage d
 				// and default action b, and the loop repeats unless action a comes back. If
@@ -191,7 +191,7 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 					catch (Exception e)
 					{
 						Exception ex = DB2BulkException.a(e);
-						ExceptionAction action = ax().a(this, ExceptionStage.d, ExceptionAction.b, ex);
+						ExceptionAction action = ax().HandleException(this, ExceptionStage.d, ExceptionAction.b, ex);
 						if (action == ExceptionAction.a)
 						{
 							if (ex != e)
@@ -451,7 +451,7 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 			DB2ConnectionStringBuilder builder = GetConnectionStringBuilder();
 			if (builder != null)
 			{
-				return builder.a("Connect Timeout", 15);
+				return builder.GetInt("Connect Timeout", 15);
 			}
 			return 15;
 		}
