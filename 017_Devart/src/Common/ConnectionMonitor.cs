@@ -1,5 +1,5 @@
 /*
- * The per-connection lock and error manager, reached through ax() and GetMonitor(). Lock and
+ * The per-connection lock and error manager, reached through EnsureMonitor() and GetMonitor(). Lock and
  * Enter take the connection's monitor lock for the length of a using block. An operation that may
  * be retried runs inside BeginScope(true); an error inside it is passed to HandleException(connection, stage, action, e),
  * which traces it and answers what to do: b (retry) only for the outermost retryable scope, once,

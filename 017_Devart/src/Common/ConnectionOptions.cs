@@ -6,7 +6,7 @@
  * or new one), opens it, raises the state change and enlists in the ambient transaction when the
  * key asks for it. Close hands the session back: to its pool, or to the transaction it is
  * enlisted in until that ends. State changes go to StateChange and to the handlers added through
- * c. The paired a/b notifications trace an operation before and after it; b with
+ * AddStateHandler. The paired BeforeOperation/AfterOperation notifications trace an operation before and after it; AfterOperation with
  * ConnectionStateChange.c resets a zombied transaction. DbConnectionBase keeps the commands
  * attached to a connection.
  */
@@ -125,7 +125,7 @@ namespace Devart.Common
     /// <summary>
     /// The parsed options of the current connection string; null before one is set.
     /// </summary>
-    internal ConnectionKey al()
+    internal ConnectionKey GetKey()
     {
       return key;
     }
@@ -162,7 +162,7 @@ namespace Devart.Common
     /// <summary>
     /// Whether the current options use a pool.
     /// </summary>
-    internal bool ay()
+    internal bool IsPooled()
     {
       return key != null && factory.IsPooled(key);
     }
@@ -170,7 +170,7 @@ namespace Devart.Common
     /// <summary>
     /// Turns pooling on or off by rewriting the connection string; the connection must be closed.
     /// </summary>
-    internal void c(bool pooling)
+    internal void ChangePooling(bool pooling)
     {
       if (key == null)
         return;
@@ -182,7 +182,7 @@ namespace Devart.Common
     /// <summary>
     /// Keeps an object for the application.
     /// </summary>
-    internal void c(object value)
+    internal void StoreUserState(object value)
     {
       userState = value;
     }
@@ -195,7 +195,7 @@ namespace Devart.Common
     /// <summary>
     /// The client host name the application reports.
     /// </summary>
-    internal void m(string value)
+    internal void StoreHostName(string value)
     {
       hostName = value;
     }
@@ -203,7 +203,7 @@ namespace Devart.Common
     /// <summary>
     /// A one-line description: data source, database, server version when open, and host.
     /// </summary>
-    internal string a1()
+    internal string DescribeConnection()
     {
       string text = DataSource + "/" + Database;
       if (state == ConnectionState.Open)
@@ -216,7 +216,7 @@ namespace Devart.Common
     /// <summary>
     /// The parsed options as an object.
     /// </summary>
-    internal object a2()
+    internal object GetOptionsObject()
     {
       return key;
     }
@@ -243,14 +243,14 @@ namespace Devart.Common
     /// <summary>
     /// The open session, or null when the connection has none.
     /// </summary>
-    internal InternalConnection an()
+    internal InternalConnection GetOpenSession()
     {
       if (session == null || session is ClosedConnection)
         return null;
       return session;
     }
 
-    internal ConnectionMonitor ax()
+    internal ConnectionMonitor EnsureMonitor()
     {
       if (monitor == null)
         monitor = new ConnectionMonitor(this);
@@ -259,7 +259,7 @@ namespace Devart.Common
 
     internal ConnectionMonitor GetMonitor()
     {
-      return ax();
+      return EnsureMonitor();
     }
 
     internal bool IsClosing()
@@ -270,7 +270,7 @@ namespace Devart.Common
     /// <summary>
     /// Sets the state and tells StateChange and the added handlers.
     /// </summary>
-    internal void b(ConnectionState newState)
+    internal void ChangeState(ConnectionState newState)
     {
       ConnectionState oldState = state;
       state = newState;
@@ -283,12 +283,12 @@ namespace Devart.Common
         handlers(this, args);
     }
 
-    internal void c(StateChangeHandler handler)
+    internal void AddStateHandler(StateChangeHandler handler)
     {
       stateHandlers += handler;
     }
 
-    internal void d(StateChangeHandler handler)
+    internal void RemoveStateHandler(StateChangeHandler handler)
     {
       stateHandlers -= handler;
     }
@@ -296,7 +296,7 @@ namespace Devart.Common
     /// <summary>
     /// Before an operation of kind change.
     /// </summary>
-    internal void a(ConnectionStateChange change)
+    internal void BeforeOperation(ConnectionStateChange change)
     {
       IBoxedValue.TraceConnectionCall(MonitorTracePoint.BeforeEvent, this);
     }
@@ -304,7 +304,7 @@ namespace Devart.Common
     /// <summary>
     /// After an operation of kind change; for c the active transaction is dropped.
     /// </summary>
-    internal void b(ConnectionStateChange change)
+    internal void AfterOperation(ConnectionStateChange change)
     {
       if (change == ConnectionStateChange.c)
         ResetActiveTransaction();
@@ -314,17 +314,17 @@ namespace Devart.Common
     /// <summary>
     /// Start handler attached to each transaction.
     /// </summary>
-    internal void a(DbTransactionBase transaction, ConnectionStateChange change)
+    internal void OnTransactionStart(DbTransactionBase transaction, ConnectionStateChange change)
     {
-      a(change);
+      BeforeOperation(change);
     }
 
     /// <summary>
     /// End handler attached to each transaction.
     /// </summary>
-    internal void b(DbTransactionBase transaction, ConnectionStateChange change)
+    internal void OnTransactionEnd(DbTransactionBase transaction, ConnectionStateChange change)
     {
-      b(change);
+      AfterOperation(change);
     }
 
     /// <summary>
@@ -354,7 +354,7 @@ namespace Devart.Common
     {
       session = replacement;
       if (close && !closing)
-        b(ConnectionState.Closed);
+        ChangeState(ConnectionState.Closed);
     }
 
     #endregion
@@ -398,7 +398,7 @@ namespace Devart.Common
       if (key == null)
         throw new InvalidOperationException(ErrorMessages.a("ConnectionStringNotInit"));
       InternalConnection connection = factory.GetConnection(this, key);
-      connection.d(this);
+      connection.SetOwner(this);
       session = connection;
       try
       {
@@ -407,11 +407,11 @@ namespace Devart.Common
       catch
       {
         session = null;
-        connection.d(null);
+        connection.SetOwner(null);
         factory.DestroyConnection(connection);
         throw;
       }
-      b(ConnectionState.Open);
+      ChangeState(ConnectionState.Open);
       if (key.GetEnlist() && connection.GetEnlistedTransaction() == null)
       {
         Transaction transaction = Transaction.Current;
@@ -425,7 +425,7 @@ namespace Devart.Common
       InternalConnection connection = session;
       if (connection == null)
       {
-        b(ConnectionState.Closed);
+        ChangeState(ConnectionState.Closed);
         return;
       }
       closing = true;
@@ -439,7 +439,7 @@ namespace Devart.Common
         {
           CloseActiveTransaction();
           session = null;
-          connection.d(null);
+          connection.SetOwner(null);
           // A session still enlisted in a transaction stays with it and returns to its pool
           // when the transaction ends.
           if (!(connection is ClosedConnection) && connection.GetEnlistedTransaction() == null)
@@ -449,7 +449,7 @@ namespace Devart.Common
       finally
       {
         closing = false;
-        b(ConnectionState.Closed);
+        ChangeState(ConnectionState.Closed);
       }
     }
 
@@ -516,7 +516,7 @@ namespace Devart.Common
     /// </summary>
     public override DataTable GetSchema(string collectionName, string[] restrictionValues)
     {
-      InternalConnection connection = an();
+      InternalConnection connection = GetOpenSession();
       if (state != ConnectionState.Open || connection == null)
         throw new InvalidOperationException(ErrorMessages.a("ConnMustOpen"));
       return factory.GetSchemaProvider(connection).GetSchema2(this, connection, collectionName, restrictionValues);

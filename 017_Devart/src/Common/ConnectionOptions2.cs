@@ -50,12 +50,12 @@ namespace Devart.Common
     /// <summary>
     /// The monitor that traces pool events.
     /// </summary>
-    internal ProviderMonitor e()
+    internal ProviderMonitor GetPoolMonitor()
     {
       return GetSchemaProvider();
     }
 
-    internal PoolCounters f()
+    internal PoolCounters GetCounters()
     {
       lock (this)
       {
@@ -68,7 +68,7 @@ namespace Devart.Common
     /// <summary>
     /// Validates an idle session before reuse.
     /// </summary>
-    internal bool c(InternalConnection connection)
+    internal bool IsConnectionValid(InternalConnection connection)
     {
       try
       {
@@ -83,7 +83,7 @@ namespace Devart.Common
     /// <summary>
     /// Creates a session for a pool group.
     /// </summary>
-    internal object a(PooledConnection entry, ConnectionKey key, ConnectionOptions options)
+    internal object CreatePooledConnection(PooledConnection entry, ConnectionKey key, ConnectionOptions options)
     {
       InternalConnection connection = CreateConnection(key, options, options);
       InitializeConnection(connection, key);
@@ -150,7 +150,7 @@ namespace Devart.Common
       if (entry != null)
         entry.ReleaseConnection((object)connection);
       else
-        connection.ai();
+        connection.Destroy();
     }
 
     /// <summary>
@@ -162,7 +162,7 @@ namespace Devart.Common
       if (entry != null)
         entry.DestroyConnection((object)connection);
       else
-        connection.ai();
+        connection.Destroy();
     }
 
     /// <summary>
@@ -176,7 +176,7 @@ namespace Devart.Common
     /// <summary>
     /// Clears every pool: idle sessions are closed, busy ones are closed when returned.
     /// </summary>
-    internal void c()
+    internal void ClearAllPools()
     {
       ArrayList list;
       lock (pools)
@@ -188,9 +188,9 @@ namespace Devart.Common
     /// <summary>
     /// Clears the pool of one connection's key.
     /// </summary>
-    internal void b(ConnectionOptions connection)
+    internal void ClearPool(ConnectionOptions connection)
     {
-      ConnectionKey key = connection.al();
+      ConnectionKey key = connection.GetKey();
       if (key == null)
         return;
       ConnectionPool pool = GetPool(key, false);
@@ -218,21 +218,21 @@ namespace Devart.Common
   }
 
   /// <summary>
-  /// Pool performance counters: k counts sessions reclaimed from collected owners, n the active
-  /// pool groups and o the inactive ones.
+  /// Pool performance counters: reclaimedConnections counts sessions reclaimed from collected owners, activePoolGroups the active
+  /// pool groups and inactivePoolGroups the inactive ones.
   /// </summary>
   internal class PoolCounters
   {
     private const string CategoryName = "Devart Data Provider";
-    internal readonly PerformanceCounterWrapper k = new PerformanceCounterWrapper(CategoryName, "NumberOfReclaimedConnections", "Connections reclaimed from owners that were collected without Close.", PerformanceCounterType.NumberOfItems32);
-    internal readonly PerformanceCounterWrapper n = new PerformanceCounterWrapper(CategoryName, "NumberOfActiveConnectionPoolGroups", "Active connection pool groups.", PerformanceCounterType.NumberOfItems32);
-    internal readonly PerformanceCounterWrapper o = new PerformanceCounterWrapper(CategoryName, "NumberOfInactiveConnectionPoolGroups", "Connection pool groups waiting to be removed.", PerformanceCounterType.NumberOfItems32);
+    internal readonly PerformanceCounterWrapper reclaimedConnections = new PerformanceCounterWrapper(CategoryName, "NumberOfReclaimedConnections", "Connections reclaimed from owners that were collected without Close.", PerformanceCounterType.NumberOfItems32);
+    internal readonly PerformanceCounterWrapper activePoolGroups = new PerformanceCounterWrapper(CategoryName, "NumberOfActiveConnectionPoolGroups", "Active connection pool groups.", PerformanceCounterType.NumberOfItems32);
+    internal readonly PerformanceCounterWrapper inactivePoolGroups = new PerformanceCounterWrapper(CategoryName, "NumberOfInactiveConnectionPoolGroups", "Connection pool groups waiting to be removed.", PerformanceCounterType.NumberOfItems32);
 
     public PoolCounters()
     {
-      k.Initialize();
-      n.Initialize();
-      o.Initialize();
+      reclaimedConnections.Initialize();
+      activePoolGroups.Initialize();
+      inactivePoolGroups.Initialize();
     }
   }
 }

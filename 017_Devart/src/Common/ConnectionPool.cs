@@ -127,12 +127,12 @@ namespace Devart.Common
         // AddEntry.
         PooledConnection newEntry = new PooledConnection(this, key);
         string identifier = key.GetConnectionString(true);
-        TraceHelper.a(this.Provider.e(), MonitorTracePoint.BeforeEvent, (object) newEntry, identifier);
-        TraceHelper.a(this.Provider.e(), MonitorTracePoint.AfterEvent, (object) newEntry, identifier);
+        TraceHelper.a(this.Provider.GetPoolMonitor(), MonitorTracePoint.BeforeEvent, (object) newEntry, identifier);
+        TraceHelper.a(this.Provider.GetPoolMonitor(), MonitorTracePoint.AfterEvent, (object) newEntry, identifier);
         this.entryReferences.Add((object) new WeakReference((object) newEntry));
         if (this.PoolOptions.UsesPerformanceCounters())
         {
-          this.provider.f().n.Increment();
+          this.provider.GetCounters().activePoolGroups.Increment();
         }
         return newEntry;
       }
@@ -158,7 +158,7 @@ namespace Devart.Common
         foreach (PooledConnection entry in array)
         {
           this.Cleanup(entry);
-          // Counters n and o move only for entries whose GetTotalCount() is zero. Such an entry leaves the
+          // Counters activePoolGroups and inactivePoolGroups move only for entries whose GetTotalCount() is zero. Such an entry leaves the
           // list only if IsEmptyForRemoval() also returns true.
           if (entry.GetTotalCount() == 0)
           {
@@ -166,8 +166,8 @@ namespace Devart.Common
             {
               if (this.PoolOptions.UsesPerformanceCounters())
               {
-                this.Provider.f().n.Decrement();
-                this.Provider.f().o.Increment();
+                this.Provider.GetCounters().activePoolGroups.Decrement();
+                this.Provider.GetCounters().inactivePoolGroups.Increment();
               }
               if (entry.IsEmptyForRemoval())
               {
@@ -192,7 +192,7 @@ namespace Devart.Common
             {
               if (this.PoolOptions.UsesPerformanceCounters())
               {
-                this.Provider.f().o.Decrement();
+                this.Provider.GetCounters().inactivePoolGroups.Decrement();
               }
               this.entryReferences.RemoveAt(index);
             }
@@ -217,20 +217,20 @@ namespace Devart.Common
       for (int index = 0; index < arrayList.Count; ++index)
       {
         InternalConnection connection = (InternalConnection) arrayList[index];
-        // TryEnter skips a connection that another thread holds instead of waiting for it. ap() is
+        // TryEnter skips a connection that another thread holds instead of waiting for it. IsOwnerCollected() is
         // checked again inside the lock because it may have changed before the lock was taken.
-        if (connection.ap() && Monitor.TryEnter((object) connection))
+        if (connection.IsOwnerCollected() && Monitor.TryEnter((object) connection))
         {
           try
           {
-            if (connection.ap())
+            if (connection.IsOwnerCollected())
             {
-              connection.d((object) null);
+              connection.SetOwner((object) null);
               if (this.PoolOptions.UsesPerformanceCounters())
               {
-                this.Provider.f().k.Increment();
+                this.Provider.GetCounters().reclaimedConnections.Increment();
               }
-              if (connection.am())
+              if (connection.CanReturnToPool())
               {
                 entry.ReleaseConnection((object) connection);
               }
@@ -302,12 +302,12 @@ namespace Devart.Common
     /// </summary>
     internal bool IsUsable(object connection, bool validate)
     {
-      return !validate || this.provider.c((InternalConnection) connection);
+      return !validate || this.provider.IsConnectionValid((InternalConnection) connection);
     }
 
     internal object CreateInternalConnection(PooledConnection entry, ConnectionOptions connectionOptions)
     {
-      return this.provider.a(entry, entry.GetKey(), connectionOptions);
+      return this.provider.CreatePooledConnection(entry, entry.GetKey(), connectionOptions);
     }
 
     /// <summary>
@@ -317,7 +317,7 @@ namespace Devart.Common
     {
       try
       {
-        ((InternalConnection) connection).ai();
+        ((InternalConnection) connection).Destroy();
       }
       catch
       {

@@ -1,7 +1,7 @@
 /*
  * Base of a provider session: one physical connection that a pool hands to one owning connection
  * object at a time. The owner is held weakly, so a session whose owner was collected without Close
- * is found by the pool timer (ap) and reclaimed. A session can be enlisted in a System.Transactions
+ * is found by the pool timer (IsOwnerCollected) and reclaimed. A session can be enlisted in a System.Transactions
  * transaction through EnlistTransaction, which begins a local transaction on the session and commits
  * or rolls it back when the transaction ends; until then the session stays registered in
  * TransactionConnections instead of returning to its pool. ClosedConnection is the placeholder
@@ -99,9 +99,9 @@ namespace Devart.Common
     }
 
     /// <summary>
-    /// Attaches or detaches (null) the owning connection; attaching ends a reservation made by c.
+    /// Attaches or detaches (null) the owning connection; attaching ends a reservation made by SetAvailable.
     /// </summary>
-    internal void d(object connection)
+    internal void SetOwner(object connection)
     {
       if (connection == null)
       {
@@ -119,7 +119,7 @@ namespace Devart.Common
     /// <summary>
     /// The owning connection as the pool and the transaction registry see it.
     /// </summary>
-    internal object aq()
+    internal object GetOwner()
     {
       return GetOwnerConnection();
     }
@@ -127,7 +127,7 @@ namespace Devart.Common
     /// <summary>
     /// True when an owner was attached but has been collected without closing the session.
     /// </summary>
-    internal bool ap()
+    internal bool IsOwnerCollected()
     {
       return ownerAssigned && owner != null && !owner.IsAlive;
     }
@@ -135,23 +135,23 @@ namespace Devart.Common
     /// <summary>
     /// Free for another connection inside the same transaction: no owner and no reservation.
     /// </summary>
-    internal bool a7()
+    internal bool IsAvailable()
     {
       return !reserved && GetOwnerConnection() == null;
     }
 
     /// <summary>
-    /// c(false) reserves the session for the caller of TransactionConnections.GetConnection.
+    /// SetAvailable(false) reserves the session for the caller of TransactionConnections.GetConnection.
     /// </summary>
-    internal void c(bool available)
+    internal void SetAvailable(bool available)
     {
       reserved = !available;
     }
 
     /// <summary>
-    /// The session can go back to its pool: not marked by ax, and still open.
+    /// The session can go back to its pool: not marked by DoNotPool, and still open.
     /// </summary>
-    internal bool am()
+    internal bool CanReturnToPool()
     {
       if (doNotPool)
         return false;
@@ -168,7 +168,7 @@ namespace Devart.Common
     /// <summary>
     /// Marks the session as not reusable, so closing its owner destroys it instead of pooling it.
     /// </summary>
-    internal void ax()
+    internal void DoNotPool()
     {
       doNotPool = true;
     }
@@ -211,7 +211,7 @@ namespace Devart.Common
     /// Destroys the session: closes it and releases the physical connection. Called by the pool
     /// and for sessions that are not pooled.
     /// </summary>
-    internal void ai()
+    internal void Destroy()
     {
       try
       {
@@ -225,7 +225,7 @@ namespace Devart.Common
 
     protected virtual void ReleaseNativeConnection()
     {
-      d(null);
+      SetOwner(null);
     }
 
     protected virtual void ClearState()
@@ -249,7 +249,7 @@ namespace Devart.Common
     /// <summary>
     /// Server version reported by the owner's ServerVersion.
     /// </summary>
-    internal string at()
+    internal string GetOwnerServerVersion()
     {
       return GetServerVersion();
     }
@@ -257,7 +257,7 @@ namespace Devart.Common
     /// <summary>
     /// Switches the session to another database.
     /// </summary>
-    internal void c(string database)
+    internal void ChangeDatabase(string database)
     {
       ChangeDatabase2(database);
     }
@@ -273,7 +273,7 @@ namespace Devart.Common
     /// <summary>
     /// Begins a driver transaction for an explicit transaction of the owner.
     /// </summary>
-    internal IDbTransaction b(System.Data.IsolationLevel level)
+    internal IDbTransaction BeginNativeTransaction(System.Data.IsolationLevel level)
     {
       return BeginDbTransaction(level);
     }
@@ -355,7 +355,7 @@ namespace Devart.Common
         if (poolEntry != null)
           poolEntry.ReleaseConnection((object)this);
         else
-          ai();
+          Destroy();
       }
     }
 

@@ -188,7 +188,7 @@ namespace Devart.Common
       lock (this)
       {
         int lifetime = pool.PoolOptions.ConnectionLifetime;
-        destroy = !session.am() || session.GetGeneration() != generation
+        destroy = !session.CanReturnToPool() || session.GetGeneration() != generation
           || (lifetime > 0 && unchecked(Environment.TickCount - session.GetCreatedTicks()) > lifetime * 1000);
         if (destroy)
           total--;
@@ -309,7 +309,7 @@ namespace Devart.Common
         if (candidate != null)
         {
           InternalConnection session = (InternalConnection)candidate;
-          if (session.am() && pool.IsUsable(session, GetValidateConnection()))
+          if (session.CanReturnToPool() && pool.IsUsable(session, GetValidateConnection()))
           {
             lock (busy)
               busy.Add(session);

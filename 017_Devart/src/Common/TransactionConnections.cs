@@ -3,7 +3,7 @@
  * later open inside the same transaction can reuse one. A static map holds one registry per
  * transaction. The registry is created on the first AddConnection and removed when the
  * transaction's TransactionCompleted event fires. Each registry groups its connections by
- * ConnectionKey, and GetConnection hands out the first connection in the key's list whose a7() is
+ * ConnectionKey, and GetConnection hands out the first connection in the key's list whose IsAvailable() is
  * true.
  */
 using System;
@@ -79,7 +79,7 @@ namespace Devart.Common
       {
         // The key is read from the connection's own options. Registering the same connection twice
         // lists it twice.
-        ConnectionKey key = ((ConnectionOptions) connection.aq()).al();
+        ConnectionKey key = ((ConnectionOptions) connection.GetOwner()).GetKey();
         List<InternalConnection> connectionList;
         if (!this.m_dicOwnedConnections.TryGetValue(key, out connectionList))
         {
@@ -94,7 +94,7 @@ namespace Devart.Common
 
     /// <summary>
     /// Returns null when nothing matches, except when key.IsTransactionScopeLocal() is true. In that case, an unseen key
-    /// while other keys are registered, or a known key with no connection passing a7(), throws
+    /// while other keys are registered, or a known key with no connection passing IsAvailable(), throws
     /// NotSupportedException.
     /// </summary>
     public InternalConnection TakeAvailable(ConnectionKey key)
@@ -110,13 +110,13 @@ namespace Devart.Common
         }
         foreach (InternalConnection connection in connectionList)
         {
-          // The connection is locked while a7() is checked and c(false) is called, so the two
+          // The connection is locked while IsAvailable() is checked and SetAvailable(false) is called, so the two
           // steps cannot interleave with another holder of that lock.
           lock (connection)
           {
-            if (connection.a7())
+            if (connection.IsAvailable())
             {
-              connection.c(false);
+              connection.SetAvailable(false);
               InternalConnection available = connection;
               return available;
             }

@@ -19,12 +19,12 @@ namespace Devart.Data.DB2
 
     internal ConnectionKey GetConnectionOptions()
     {
-      return al();
+      return GetKey();
     }
 
     internal InternalConnection GetSession()
     {
-      return an();
+      return GetOpenSession();
     }
 
     internal ConnectionSession GetInternalConnection()
@@ -34,7 +34,7 @@ namespace Devart.Data.DB2
 
     internal IProvider DbProvider
     {
-      get { return an() as IProvider; }
+      get { return GetOpenSession() as IProvider; }
     }
 
     internal bool Closing
@@ -55,7 +55,7 @@ namespace Devart.Data.DB2
     /// </summary>
     internal void FinalizeSession()
     {
-      InternalConnection session = an();
+      InternalConnection session = GetOpenSession();
       if (session != null && session.GetState() != ConnectionState.Open && State == ConnectionState.Open)
         Close();
     }
@@ -80,7 +80,7 @@ namespace Devart.Data.DB2
     {
       get
       {
-        InternalConnection session = an();
+        InternalConnection session = GetOpenSession();
         return session != null && session.GetEnlistedTransaction() != null;
       }
     }
@@ -90,7 +90,7 @@ namespace Devart.Data.DB2
     /// </summary>
     internal InternalConnection InnerTransaction
     {
-      get { return an(); }
+      get { return GetOpenSession(); }
     }
 
     public string ServerType

@@ -59,10 +59,10 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 		}
 
 		public static void ClearPool()
-			=> DB2ConnectionFactory.Instance2.c();
+			=> DB2ConnectionFactory.Instance2.ClearAllPools();
 
 		public static void ReturnToPool(DB2Connection connection)
-			=> DB2ConnectionFactory.Instance2.b(connection);
+			=> DB2ConnectionFactory.Instance2.ClearPool(connection);
 
 		public override void OpenConnection()
 		{
@@ -111,20 +111,20 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 			// A live session is required, and the builder's database is updated only after the
 			// session call succeeds, so a failure leaves the stored name unchanged.
 			EnsureOpen();
-			using (ax().BeginScope())
+			using (EnsureMonitor().BeginScope())
 			{
 				try
 				{
-					an().c(database);
+					GetOpenSession().ChangeDatabase(database);
 					GetConnectionStringBuilder().SetDatabase(database);
 					return;
 				}
 				catch (Exception ee)
 				{
-					// The converted exception is reported to ax() with stage b and action a, but
+					// The converted exception is reported to EnsureMonitor() with stage b and action a, but
 					// the original exception is what gets rethrown.
 					Exception e = DB2BulkException.a(ee);
-					ax().HandleException(this, ExceptionStage.b, ExceptionAction.a, e);
+					EnsureMonitor().HandleException(this, ExceptionStage.b, ExceptionAction.a, e);
 					throw;
 				}
 			}
@@ -144,20 +144,20 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 			try
 			{
 				EnsureOpen();
-				ConnectionSession session = an() as ConnectionSession;
+				ConnectionSession session = GetOpenSession() as ConnectionSession;
 				if (session == null)
 				{
 					throw new InvalidOperationException(ErrorMessages.a("ConnectionNotInit"));
 				}
-				IDbTransaction nativeTransaction = session.b(isolationLevel);
+				IDbTransaction nativeTransaction = session.BeginNativeTransaction(isolationLevel);
 				CommonUtils.a(nativeTransaction, "nativeTransaction");
 				// The transaction is created between paired base.a and base.b calls with the same
 				// state-change value, and handlers a and b are attached to its start and end.
-				base.a(ConnectionStateChange.a);
+				base.BeforeOperation(ConnectionStateChange.a);
 				currentTransaction = new DB2Transaction(this, nativeTransaction);
-				base.b(ConnectionStateChange.a);
-				currentTransaction.a(new TransactionStartHandler(a));
-				currentTransaction.a(new TransactionEndHandler(b));
+				base.AfterOperation(ConnectionStateChange.a);
+				currentTransaction.a(new TransactionStartHandler(OnTransactionStart));
+				currentTransaction.a(new TransactionEndHandler(OnTransactionEnd));
 				return currentTransaction;
 			}
 			catch (DB2Exception ex)
@@ -176,9 +176,9 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 
 		public DB2Transaction BeginDB2TransactionLevel(IsolationLevel il)
 		{
-			using (ax().BeginScope(true))
+			using (EnsureMonitor().BeginScope(true))
 			{
-				// Retries with no limit: each failure is converted and passed to ax() with stage d
+				// Retries with no limit: each failure is converted and passed to EnsureMonitor() with stage d
 				// and default action b, and the loop repeats unless action a comes back. If
 				// conversion produced a different object, that object is thrown; if it returned
 				// the same exception, the original is rethrown with its stack.
@@ -191,7 +191,7 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 					catch (Exception e)
 					{
 						Exception ex = DB2BulkException.a(e);
-						ExceptionAction action = ax().HandleException(this, ExceptionStage.d, ExceptionAction.b, ex);
+						ExceptionAction action = EnsureMonitor().HandleException(this, ExceptionStage.d, ExceptionAction.b, ex);
 						if (action == ExceptionAction.a)
 						{
 							if (ex != e)
@@ -419,7 +419,7 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 		{
 			// A live session's database name takes priority over the connection string, so it
 			// reflects ChangeDatabase without reconnecting.
-			ConnectionSession session = an() as ConnectionSession;
+			ConnectionSession session = GetOpenSession() as ConnectionSession;
 			if (session != null)
 			{
 				return session.GetDatabaseName();
@@ -478,10 +478,10 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 
 		public void SetState(ConnectionState state)
 		{
-			// base.b is called only when the requested state differs from the current one.
+			// base.ChangeState is called only when the requested state differs from the current one.
 			if (state != base.State)
 			{
-				base.b(state);
+				base.ChangeState(state);
 			}
 		}
 
@@ -489,7 +489,7 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 		{
 			get
 			{
-				return an().at();
+				return GetOpenSession().GetOwnerServerVersion();
 			}
 		}
 
@@ -497,18 +497,18 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 			=> GetNativeConnection().GetNativeConnection().ServerType;
 
 		public bool IsPoolingEnabled()
-			=> ay();
+			=> IsPooled();
 
 		public void SetPooling(bool value)
-			=> c(value);
+			=> ChangePooling(value);
 
 		protected override void ReopenConnection()
 		{
-			// The session's ax() is called before Close and Open, so it acts on the old session.
-			ConnectionSession session = an() as ConnectionSession;
+			// The session's DoNotPool() is called before Close and Open, so it acts on the old session.
+			ConnectionSession session = GetOpenSession() as ConnectionSession;
 			if (session != null)
 			{
-				session.ax();
+				session.DoNotPool();
 			}
 			Close();
 			Open();
@@ -541,8 +541,8 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 			// paired calls with value c.
 			if (GetCurrentTransaction() != null && GetCurrentTransaction().IsConnectionZombied)
 			{
-				base.a(ConnectionStateChange.c);
-				base.b(ConnectionStateChange.c);
+				base.BeforeOperation(ConnectionStateChange.c);
+				base.AfterOperation(ConnectionStateChange.c);
 			}
 		}
 
@@ -564,10 +564,10 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 			=> Events.RemoveHandler(InfoMessageEventKey, handler);
 
 		public void AddStateChangeHandler(StateChangeHandler handler)
-			=> c(handler);
+			=> AddStateHandler(handler);
 
 		public void RemoveStateChangeHandler(StateChangeHandler handler)
-			=> d(handler);
+			=> RemoveStateHandler(handler);
 
 		public void AddErrorHandler(ConnectionErrorHandler handler)
 			=> Events.AddHandler(ErrorEventKey, handler);
@@ -579,11 +579,11 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 			=> currentTransaction;
 
 		private DB2ConnectionStringBuilder GetConnectionStringBuilder()
-			=> (DB2ConnectionStringBuilder)al();
+			=> (DB2ConnectionStringBuilder)GetKey();
 
 		internal ConnectionSession GetNativeConnection()
 		{
-			ConnectionSession session = an() as ConnectionSession;
+			ConnectionSession session = GetOpenSession() as ConnectionSession;
 			if (session == null)
 			{
 				throw new InvalidOperationException(ErrorMessages.a("ConnectionNotInit"));
@@ -611,16 +611,16 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 		}
 
 		public string GetConnectionInfo()
-			=> a1();
+			=> DescribeConnection();
 
 		public void SetHostName(string value)
-			=> m(value);
+			=> StoreHostName(value);
 
 		public object GetNativeOptions()
-			=> a2();
+			=> GetOptionsObject();
 
 		public void SetUserState(object value)
-			=> base.c(value);
+			=> base.StoreUserState(value);
 
 		/// <summary>
 		/// Static key objects for the per-instance Events list, so each connection keeps its own
