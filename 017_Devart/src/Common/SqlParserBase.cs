@@ -41,7 +41,7 @@ namespace Devart.Common
     /// <summary>
     /// True when the span lies in the parsed text, so the part can be patched in place.
     /// </summary>
-    internal bool n()
+    internal bool IsInText()
     {
       return Start >= 0 && End >= Start;
     }
@@ -60,7 +60,7 @@ namespace Devart.Common
       Items = items;
     }
 
-    internal TextRange b()
+    internal TextRange GetRange()
     {
       return Range;
     }
@@ -80,7 +80,7 @@ namespace Devart.Common
       clause = new SqlClause(this);
     }
 
-    internal SqlClause b()
+    internal SqlClause GetClause()
     {
       return clause;
     }
@@ -134,11 +134,11 @@ namespace Devart.Common
     /// <summary>
     /// The item's SQL text; an item made in code joins its alias with aliasOperator.
     /// </summary>
-    internal abstract string h(string aliasOperator);
+    internal abstract string GetText(string aliasOperator);
 
     public override string ToString()
     {
-      return h(" ");
+      return GetText(" ");
     }
   }
 
@@ -153,7 +153,7 @@ namespace Devart.Common
     public string Table;
     public string Name;
 
-    internal override string h(string aliasOperator)
+    internal override string GetText(string aliasOperator)
     {
       if (Text != null)
         return Text;
@@ -182,7 +182,7 @@ namespace Devart.Common
       this.quoteEnd = quoteEnd;
     }
 
-    internal override string h(string aliasOperator)
+    internal override string GetText(string aliasOperator)
     {
       if (Text != null)
         return Text;
@@ -210,30 +210,30 @@ namespace Devart.Common
     /// <summary>
     /// The statement text: the text to parse, and after GenerateQuery the text built.
     /// </summary>
-    protected internal string ahg;
+    protected internal string statementText;
     /// <summary>
     /// When set, a parse error throws; otherwise it makes the parse return false.
     /// </summary>
-    protected internal bool ahx;
+    protected internal bool throwErrors;
     /// <summary>
     /// The WHERE condition, without the keyword; empty when there is none.
     /// </summary>
-    protected internal string ahh = string.Empty;
+    protected internal string whereCondition = string.Empty;
     /// <summary>
     /// The HAVING condition, without the keyword; empty when there is none.
     /// </summary>
-    protected internal string ahi = string.Empty;
+    protected internal string havingCondition = string.Empty;
     /// <summary>
     /// Start and end of the WHERE condition in the parsed text. With no WHERE clause the start is
     /// -1 and the end is where a WHERE clause would go (after the FROM list).
     /// </summary>
-    protected internal int ahj = -1;
-    protected internal int ahk = -1;
+    protected internal int whereStart = -1;
+    protected internal int whereEnd = -1;
     /// <summary>
-    /// Start and end of the HAVING condition, in the same way as ahj and ahk.
+    /// Start and end of the HAVING condition, in the same way as whereStart and whereEnd.
     /// </summary>
-    protected internal int ahl = -1;
-    protected internal int ahm = -1;
+    protected internal int havingStart = -1;
+    protected internal int havingEnd = -1;
 
     private readonly SqlItemCollection columns = new SqlItemCollection();
     private readonly SqlItemCollection tables = new SqlItemCollection();
@@ -258,7 +258,7 @@ namespace Devart.Common
     /// <summary>
     /// The select list.
     /// </summary>
-    internal SqlItemCollection l()
+    internal SqlItemCollection GetColumns()
     {
       return columns;
     }
@@ -266,7 +266,7 @@ namespace Devart.Common
     /// <summary>
     /// The FROM list.
     /// </summary>
-    internal SqlItemCollection m()
+    internal SqlItemCollection GetTables()
     {
       return tables;
     }
@@ -274,15 +274,15 @@ namespace Devart.Common
     /// <summary>
     /// The WHERE condition.
     /// </summary>
-    internal string n()
+    internal string GetWhereCondition()
     {
-      return ahh;
+      return whereCondition;
     }
 
     /// <summary>
     /// The ORDER BY list.
     /// </summary>
-    internal SqlItemCollection o()
+    internal SqlItemCollection GetOrderBy()
     {
       return orderBy;
     }
@@ -290,7 +290,7 @@ namespace Devart.Common
     /// <summary>
     /// The GROUP BY list.
     /// </summary>
-    internal SqlItemCollection p()
+    internal SqlItemCollection GetGroupBy()
     {
       return groupBy;
     }
@@ -298,7 +298,7 @@ namespace Devart.Common
     /// <summary>
     /// SELECT DISTINCT.
     /// </summary>
-    internal bool r()
+    internal bool IsDistinct()
     {
       return distinct;
     }
@@ -306,7 +306,7 @@ namespace Devart.Common
     /// <summary>
     /// SELECT ALL.
     /// </summary>
-    internal bool s()
+    internal bool IsAll()
     {
       return all;
     }
@@ -317,8 +317,8 @@ namespace Devart.Common
     /// </summary>
     public string WhereClause
     {
-      get { return ahh; }
-      set { ahh = value == null ? string.Empty : value; }
+      get { return whereCondition; }
+      set { whereCondition = value == null ? string.Empty : value; }
     }
 
     /// <summary>
@@ -326,40 +326,40 @@ namespace Devart.Common
     /// </summary>
     public override string ToString()
     {
-      string before = ahg;
+      string before = statementText;
       GenerateQuery();
       // The positions belong to the old text, so the new text is read again; if that fails the
       // parts keep no place in the text and the next call writes the whole query.
-      if (ahg != before)
+      if (statementText != before)
         Reparse();
-      return ahg;
+      return statementText;
     }
 
     private void Reparse()
     {
-      string text = ahg;
-      bool throwOnError = ahx;
-      ahx = false;
+      string text = statementText;
+      bool throwOnError = throwErrors;
+      throwErrors = false;
       try
       {
-        if (!a(source))
+        if (!Parse(source))
         {
-          ahg = text;
+          statementText = text;
           parsedText = null;
-          columns.b().Range.Start = -1;
-          tables.b().Range.Start = -1;
+          columns.GetClause().Range.Start = -1;
+          tables.GetClause().Range.Start = -1;
         }
       }
       catch
       {
-        ahg = text;
+        statementText = text;
         parsedText = null;
-        columns.b().Range.Start = -1;
-        tables.b().Range.Start = -1;
+        columns.GetClause().Range.Start = -1;
+        tables.GetClause().Range.Start = -1;
       }
       finally
       {
-        ahx = throwOnError;
+        throwErrors = throwOnError;
       }
     }
 
@@ -381,7 +381,7 @@ namespace Devart.Common
     protected abstract bool SkipCondition(object cursor, bool isWhere);
 
     /// <summary>
-    /// Rebuilds ahg from the parts.
+    /// Rebuilds statementText from the parts.
     /// </summary>
     protected abstract bool GenerateQuery();
 
@@ -420,15 +420,15 @@ namespace Devart.Common
       tables.Clear();
       orderBy.Clear();
       groupBy.Clear();
-      columns.b().Range.Start = columns.b().Range.End = -1;
-      tables.b().Range.Start = tables.b().Range.End = -1;
-      orderBy.b().Range.Start = orderBy.b().Range.End = -1;
-      groupBy.b().Range.Start = groupBy.b().Range.End = -1;
+      columns.GetClause().Range.Start = columns.GetClause().Range.End = -1;
+      tables.GetClause().Range.Start = tables.GetClause().Range.End = -1;
+      orderBy.GetClause().Range.Start = orderBy.GetClause().Range.End = -1;
+      groupBy.GetClause().Range.Start = groupBy.GetClause().Range.End = -1;
       distinct = false;
       all = false;
-      ahh = string.Empty;
-      ahi = string.Empty;
-      ahj = ahk = ahl = ahm = -1;
+      whereCondition = string.Empty;
+      havingCondition = string.Empty;
+      whereStart = whereEnd = havingStart = havingEnd = -1;
       parsedText = null;
     }
 
@@ -437,30 +437,30 @@ namespace Devart.Common
     #region Parsing
 
     /// <summary>
-    /// Reports a parse error: throws when ahx is set, otherwise returns false. The message is a
+    /// Reports a parse error: throws when throwErrors is set, otherwise returns false. The message is a
     /// message key or a plain message.
     /// </summary>
-    protected internal bool a(string message)
+    protected internal bool ParseError(string message)
     {
-      if (ahx)
+      if (throwErrors)
         throw new InvalidOperationException(ErrorMessages.GetString(message));
       return false;
     }
 
     /// <summary>
-    /// Parses ahg as a statement of the given kind.
+    /// Parses statementText as a statement of the given kind.
     /// </summary>
-    protected internal bool a(SqlSource source)
+    protected internal bool Parse(SqlSource source)
     {
       this.source = source;
       Reset();
       object cursor = CreateCursor();
       Lexer lexer = (Lexer)cursor;
-      parsedText = ahg;
+      parsedText = statementText;
 
       Token token = Next(lexer);
       if (!IsKeyword(token, SqlTokenCodes.SelectKeyword))
-        return a("SelectStatement_SelectExpected");
+        return ParseError("SelectStatement_SelectExpected");
       token = Next(lexer);
       if (IsKeyword(token, SqlTokenCodes.DistinctKeyword))
       {
@@ -476,44 +476,44 @@ namespace Devart.Common
       if (!ParseList(lexer, columns, false, true))
         return false;
       if (!IsKeyword(lexer.CurrentToken, SqlTokenCodes.FromKeyword))
-        return a("SelectStatement_FromExpected");
+        return ParseError("SelectStatement_FromExpected");
       if (!SkipOnlyKeyword(cursor, true))
         return false;
       Next(lexer);
       if (!ParseList(lexer, tables, true, false))
         return false;
       if (tables.Count == 0)
-        return a("SelectStatement_TableExpected");
+        return ParseError("SelectStatement_TableExpected");
 
-      ahk = tables.b().Range.End;
+      whereEnd = tables.GetClause().Range.End;
       if (IsKeyword(lexer.CurrentToken, SqlTokenCodes.WhereKeyword))
       {
-        if (!ReadCondition(cursor, true, out ahj, out ahk, out ahh))
+        if (!ReadCondition(cursor, true, out whereStart, out whereEnd, out whereCondition))
           return false;
       }
 
       if (IsKeyword(lexer.CurrentToken, SqlTokenCodes.GroupKeyword))
       {
         if (!IsKeyword(Next(lexer), SqlTokenCodes.ByKeyword))
-          return a("SelectStatement_ByExpected");
+          return ParseError("SelectStatement_ByExpected");
         Next(lexer);
         if (!ParseList(lexer, groupBy, false, false))
           return false;
       }
 
-      ahm = End(lexer.PreviousToken());
+      havingEnd = End(lexer.PreviousToken());
       if (IsKeyword(lexer.CurrentToken, SqlTokenCodes.HavingKeyword))
       {
-        if (!ReadCondition(cursor, false, out ahl, out ahm, out ahi))
+        if (!ReadCondition(cursor, false, out havingStart, out havingEnd, out havingCondition))
           return false;
       }
 
       // With no ORDER BY in the text, its end marks where an added ORDER BY goes.
-      orderBy.b().Range.End = ahm;
+      orderBy.GetClause().Range.End = havingEnd;
       if (IsKeyword(lexer.CurrentToken, SqlTokenCodes.OrderKeyword))
       {
         if (!IsKeyword(Next(lexer), SqlTokenCodes.ByKeyword))
-          return a("SelectStatement_ByExpected");
+          return ParseError("SelectStatement_ByExpected");
         Next(lexer);
         if (!ParseList(lexer, orderBy, false, false))
           return false;
@@ -570,7 +570,7 @@ namespace Devart.Common
           else if (token.Kind == TokenKind.sSYMBOL && token.Code == SqlTokenCodes.CommaToken)
             endOfItem = true;
           else if (token.Kind == TokenKind.sSYMBOL && token.Code == SqlTokenCodes.CloseParenToken)
-            return a("SelectStatement_ParenthesesMismatch");
+            return ParseError("SelectStatement_ParenthesesMismatch");
           else if (IsListEnd(token))
             endOfList = true;
         }
@@ -579,12 +579,12 @@ namespace Devart.Common
           if (item.Count > 0)
           {
             list.Add(isTables ? (SqlItem)MakeTable(item) : MakeSelectItem(item, hasAliases));
-            if (list.b().Range.Start < 0)
-              list.b().Range.Start = Start(item[0]);
-            list.b().Range.End = End(item[item.Count - 1]);
+            if (list.GetClause().Range.Start < 0)
+              list.GetClause().Range.Start = Start(item[0]);
+            list.GetClause().Range.End = End(item[item.Count - 1]);
           }
           else if (endOfItem || list.Count > 0)
-            return a(isTables ? "SelectStatement_TableExpected" : "SelectStatement_ColumnExpected");
+            return ParseError(isTables ? "SelectStatement_TableExpected" : "SelectStatement_ColumnExpected");
           if (endOfList)
             return true;
           item.Clear();
@@ -768,11 +768,11 @@ namespace Devart.Common
     /// patches and position the end of the last part patched, both in parsed text terms. A list
     /// that the text lacks is added with its keyword at the end of its range, when one is given.
     /// </summary>
-    protected void b(SqlClause clause, StringBuilder sb, ref int position, ref int offset, string aliasOperator, string keyword = null)
+    protected void PatchClause(SqlClause clause, StringBuilder sb, ref int position, ref int offset, string aliasOperator, string keyword = null)
     {
-      TextRange range = clause.b();
-      bool missing = !range.n() && keyword != null && range.End >= 0 && clause.Items.Count > 0;
-      if (!range.n() && !missing)
+      TextRange range = clause.GetRange();
+      bool missing = !range.IsInText() && keyword != null && range.End >= 0 && clause.Items.Count > 0;
+      if (!range.IsInText() && !missing)
         return;
       if (clause.Items.Changed)
       {
@@ -781,7 +781,7 @@ namespace Devart.Common
         {
           if (text.Length > 0)
             text.Append(", ");
-          text.Append(item.h(aliasOperator));
+          text.Append(item.GetText(aliasOperator));
         }
         if (missing)
           Replace(sb, range.End, range.End, " " + keyword + " " + text, ref offset);
@@ -795,7 +795,7 @@ namespace Devart.Common
     /// Writes a changed WHERE or HAVING condition in sb: replaces the old one, adds keyword and
     /// condition at end when there was none, or drops keyword and condition when it became empty.
     /// </summary>
-    protected void a(int start, int end, string condition, StringBuilder sb, ref int position, ref int offset, string keyword)
+    protected void PatchCondition(int start, int end, string condition, StringBuilder sb, ref int position, ref int offset, string keyword)
     {
       condition = condition == null ? string.Empty : condition.Trim();
       if (parsedText == null || end < 0)

@@ -59,7 +59,7 @@ namespace Devart.Data.DB2
 
       public void Clear()
       {
-        parser.o().Clear();
+        parser.GetOrderBy().Clear();
       }
 
       /// <summary>
@@ -69,7 +69,7 @@ namespace Devart.Data.DB2
       {
         SelectItem item = new SelectItem();
         item.Expression = descending ? expression + " DESC" : expression;
-        parser.o().Add(item);
+        parser.GetOrderBy().Add(item);
       }
     }
   }

@@ -31,10 +31,10 @@ namespace Devart.Data.DB2
       parser = new SelectParser();
 
       parser.options = options;
-      parser.ahg = text;
-      parser.ahx = throwOnError;
+      parser.statementText = text;
+      parser.throwErrors = throwOnError;
 
-      return parser.a(source);
+      return parser.Parse(source);
     }
 
     public static SelectParser Parse(string text, SqlSource source)
@@ -54,7 +54,7 @@ namespace Devart.Data.DB2
 
     protected override object CreateCursor()
     {
-      Lexer lexer = new Lexer(ahg, KeywordTable.QuoteCharTable, KeywordTable.Keywords, options);
+      Lexer lexer = new Lexer(statementText, KeywordTable.QuoteCharTable, KeywordTable.Keywords, options);
       // The invariant separator makes numeric literals lex the same under any thread culture, so
       // 1.5 keeps its dot.
       lexer.DecimalSeparator = NumberFormatInfo.InvariantInfo.NumberDecimalSeparator;
@@ -88,7 +88,7 @@ namespace Devart.Data.DB2
             }
           default:
             {
-              return this.a("SelectStatement_EndExpected");
+              return this.ParseError("SelectStatement_EndExpected");
             }
         }
       }
@@ -129,7 +129,7 @@ namespace Devart.Data.DB2
                     {
                       if (depth == 0)
                       {
-                        return this.a("Error occurred while parsing condition: invalid parentheses count.");
+                        return this.ParseError("Error occurred while parsing condition: invalid parentheses count.");
                       }
                       depth = (byte)(depth - 1);
                       break;
@@ -194,74 +194,74 @@ namespace Devart.Data.DB2
     {
       StringBuilder sb = new StringBuilder();
       sb.Append("SELECT ");
-      if (r())
+      if (IsDistinct())
       {
         sb.Append(" DISTINCT ");
       }
-      if (s())
+      if (IsAll())
       {
         sb.Append(" ALL ");
       }
-      foreach (SelectItem item in l())
+      foreach (SelectItem item in GetColumns())
       {
-        sb.Append(item.h(AliasOperator()) + ",");
+        sb.Append(item.GetText(AliasOperator()) + ",");
       }
       // Drops the comma left after the last item.
       sb.Remove(sb.Length - 1, 1);
       sb.Append(" FROM ");
-      foreach (TableSource table in m())
+      foreach (TableSource table in GetTables())
       {
         sb.Append(table.ToString() + ",");
       }
       sb.Remove(sb.Length - 1, 1);
 
-      if (n() != null && n().Length > 0)
-        sb.Append(" WHERE " + n());
+      if (GetWhereCondition() != null && GetWhereCondition().Length > 0)
+        sb.Append(" WHERE " + GetWhereCondition());
 
-      if (p().Count > 0)
+      if (GetGroupBy().Count > 0)
       {
         sb.Append(" GROUP BY ");
-        foreach (SelectItem groupItem in p())
+        foreach (SelectItem groupItem in GetGroupBy())
         {
-          sb.Append(groupItem.h(null) + ",");
+          sb.Append(groupItem.GetText(null) + ",");
         }
         sb.Remove(sb.Length - 1, 1);
       }
 
-      if (o().Count > 0)
+      if (GetOrderBy().Count > 0)
       {
         sb.Append(" ORDER BY ");
-        foreach (SelectItem orderItem in o())
+        foreach (SelectItem orderItem in GetOrderBy())
         {
-          sb.Append(orderItem.h(null) + ",");
+          sb.Append(orderItem.GetText(null) + ",");
         }
         sb.Remove(sb.Length - 1, 1);
       }
 
-      ahg = sb.ToString();
+      statementText = sb.ToString();
     }
 
     private void UpdateQuery()
     {
-      StringBuilder sb = new StringBuilder(ahg);
+      StringBuilder sb = new StringBuilder(statementText);
       int position = 0;
       int offset = 0;
       // position and offset carry across these calls, so sections must be patched in statement
       // order: columns, tables, WHERE, GROUP BY, HAVING, ORDER BY.
-      b(l().b(), sb, ref position, ref offset, AliasOperator());
-      b(m().b(), sb, ref position, ref offset, " ");
-      a(ahj, ahk, ahh, sb, ref position, ref offset, "WHERE");
-      b(p().b(), sb, ref position, ref offset, (string)null);
-      a(ahl, ahm, ahi, sb, ref position, ref offset, "HAVING");
-      b(o().b(), sb, ref position, ref offset, (string)null, "ORDER BY");
-      ahg = sb.ToString();
+      PatchClause(GetColumns().GetClause(), sb, ref position, ref offset, AliasOperator());
+      PatchClause(GetTables().GetClause(), sb, ref position, ref offset, " ");
+      PatchCondition(whereStart, whereEnd, whereCondition, sb, ref position, ref offset, "WHERE");
+      PatchClause(GetGroupBy().GetClause(), sb, ref position, ref offset, (string)null);
+      PatchCondition(havingStart, havingEnd, havingCondition, sb, ref position, ref offset, "HAVING");
+      PatchClause(GetOrderBy().GetClause(), sb, ref position, ref offset, (string)null, "ORDER BY");
+      statementText = sb.ToString();
     }
 
     protected override bool GenerateQuery()
     {
       // When this holds, the original text is edited in place. Otherwise the whole query is
       // rebuilt from the parsed parts.
-      if (l().b().b().n())
+      if (GetColumns().GetClause().GetRange().IsInText())
       {
         UpdateQuery();
       }
