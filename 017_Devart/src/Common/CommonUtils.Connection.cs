@@ -42,7 +42,7 @@ namespace Devart.Common
     /// True when pool groups use a fixed idle lifetime rather than a random one: on a single
     /// processor, where spreading the cleanups brings nothing.
     /// </summary>
-    internal static bool b()
+    internal static bool UseFixedIdleLifetime()
     {
       return Environment.ProcessorCount == 1;
     }

@@ -68,7 +68,7 @@ namespace Devart.Common
         throw new ArgumentNullException("keyword");
       string name = keywordMap != null ? (string)keywordMap[keyword.Trim()] : keyword;
       if (name == null)
-        throw new ArgumentException(ErrorMessages.a("UnknownConnectionOption", (object)keyword));
+        throw new ArgumentException(ErrorMessages.GetMessage("UnknownConnectionOption", (object)keyword));
       return name;
     }
 
@@ -90,7 +90,7 @@ namespace Devart.Common
         return defaultValue;
       int result;
       if (!int.TryParse(text.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out result))
-        throw new ArgumentException(ErrorMessages.a("InvalidConnectionOptionValue", (object)name));
+        throw new ArgumentException(ErrorMessages.GetMessage("InvalidConnectionOptionValue", (object)name));
       return result;
     }
 
@@ -113,7 +113,7 @@ namespace Devart.Common
         case "0":
           return false;
         default:
-          throw new ArgumentException(ErrorMessages.a("InvalidConnectionOptionValue", (object)name));
+          throw new ArgumentException(ErrorMessages.GetMessage("InvalidConnectionOptionValue", (object)name));
       }
     }
 

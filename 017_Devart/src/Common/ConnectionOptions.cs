@@ -104,7 +104,7 @@ namespace Devart.Common
       set
       {
         if (state != ConnectionState.Closed)
-          throw new InvalidOperationException(ErrorMessages.a("ConnectionStringChangeOpen"));
+          throw new InvalidOperationException(ErrorMessages.GetMessage("ConnectionStringChangeOpen"));
         // Parsed at once, so a bad string fails here rather than at Open.
         ConnectionKey newKey = factory.ParseConnectionString(value);
         key = newKey;
@@ -394,9 +394,9 @@ namespace Devart.Common
     internal void OpenInternal()
     {
       if (state == ConnectionState.Open)
-        throw new InvalidOperationException(ErrorMessages.a("ConnectionAlreadyOpen"));
+        throw new InvalidOperationException(ErrorMessages.GetMessage("ConnectionAlreadyOpen"));
       if (key == null)
-        throw new InvalidOperationException(ErrorMessages.a("ConnectionStringNotInit"));
+        throw new InvalidOperationException(ErrorMessages.GetMessage("ConnectionStringNotInit"));
       InternalConnection connection = factory.GetConnection(this, key);
       connection.SetOwner(this);
       session = connection;
@@ -518,7 +518,7 @@ namespace Devart.Common
     {
       InternalConnection connection = GetOpenSession();
       if (state != ConnectionState.Open || connection == null)
-        throw new InvalidOperationException(ErrorMessages.a("ConnMustOpen"));
+        throw new InvalidOperationException(ErrorMessages.GetMessage("ConnMustOpen"));
       return factory.GetSchemaProvider(connection).GetSchema2(this, connection, collectionName, restrictionValues);
     }
 

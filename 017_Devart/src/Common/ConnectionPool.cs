@@ -47,7 +47,7 @@ namespace Devart.Common
 
     /// <summary>
     /// Holds the entries lock, so no entry is added during the walk. The delay is 25000 when
-    /// CommonUtils.b() is true; otherwise it is the value tracer.Next returns for the 10000 and 40000
+    /// CommonUtils.UseFixedIdleLifetime() is true; otherwise it is the value tracer.Next returns for the 10000 and 40000
     /// bounds.
     /// </summary>
     public void Maintain(bool forced)
@@ -57,7 +57,7 @@ namespace Devart.Common
         foreach (PooledConnection entry in this.entries)
         {
           int delay;
-          if (CommonUtils.b())
+          if (CommonUtils.UseFixedIdleLifetime())
           {
             delay = 25000;
           }
@@ -127,8 +127,8 @@ namespace Devart.Common
         // AddEntry.
         PooledConnection newEntry = new PooledConnection(this, key);
         string identifier = key.GetConnectionString(true);
-        TraceHelper.a(this.Provider.GetPoolMonitor(), MonitorTracePoint.BeforeEvent, (object) newEntry, identifier);
-        TraceHelper.a(this.Provider.GetPoolMonitor(), MonitorTracePoint.AfterEvent, (object) newEntry, identifier);
+        TraceHelper.TraceEvent(this.Provider.GetPoolMonitor(), MonitorTracePoint.BeforeEvent, (object) newEntry, identifier);
+        TraceHelper.TraceEvent(this.Provider.GetPoolMonitor(), MonitorTracePoint.AfterEvent, (object) newEntry, identifier);
         this.entryReferences.Add((object) new WeakReference((object) newEntry));
         if (this.PoolOptions.UsesPerformanceCounters())
         {

@@ -185,7 +185,7 @@ namespace Devart.Common
     /// <summary>
     /// Tells whether the parameters are refreshed from the server before each execution.
     /// </summary>
-    internal bool @as()
+    internal bool GetParameterCheck()
     {
       return parameterCheck;
     }

@@ -1,5 +1,5 @@
 /*
- * Messages of the connection classes, keyed by name. a returns the message for a key through
+ * Messages of the connection classes, keyed by name. GetMessage returns the message for a key through
  * GetString, with any arguments formatted in; an unknown key returns the key itself.
  */
 using System.Collections.Generic;
@@ -27,14 +27,14 @@ namespace Devart.Common
       { "DB2Transaction_AlreadyUsed", "This transaction has completed; it is no longer usable." },
     };
 
-    internal static string a(string key)
+    internal static string GetMessage(string key)
     {
       return GetString(key);
     }
 
-    internal static string a(string key, params object[] args)
+    internal static string GetMessage(string key, params object[] args)
     {
-      return string.Format(CultureInfo.CurrentCulture, a(key), args);
+      return string.Format(CultureInfo.CurrentCulture, GetMessage(key), args);
     }
   }
 }

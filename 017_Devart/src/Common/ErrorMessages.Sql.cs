@@ -31,7 +31,7 @@ namespace Devart.Common
     /// </summary>
     public static string GetValue(string key, params object[] args)
     {
-      return ErrorMessages.a(key, args);
+      return ErrorMessages.GetMessage(key, args);
     }
   }
 }

@@ -320,7 +320,7 @@ namespace Devart.Common
       {
         if (enlistedTransaction.Equals(transaction))
           return;
-        throw new InvalidOperationException(ErrorMessages.a("ConnectionAlreadyEnlisted"));
+        throw new InvalidOperationException(ErrorMessages.GetMessage("ConnectionAlreadyEnlisted"));
       }
       BeginTransaction(Guid.Empty, transaction.IsolationLevel);
       enlistedTransaction = transaction;
@@ -436,17 +436,17 @@ namespace Devart.Common
 
     public override void ChangeDatabase2(string database)
     {
-      throw new InvalidOperationException(ErrorMessages.a("ConnMustOpen"));
+      throw new InvalidOperationException(ErrorMessages.GetMessage("ConnMustOpen"));
     }
 
     public override DbTransaction BeginDbTransaction(System.Data.IsolationLevel level)
     {
-      throw new InvalidOperationException(ErrorMessages.a("ConnMustOpen"));
+      throw new InvalidOperationException(ErrorMessages.GetMessage("ConnMustOpen"));
     }
 
     public override void BeginTransaction(Guid transactionId, System.Transactions.IsolationLevel isolation)
     {
-      throw new InvalidOperationException(ErrorMessages.a("ConnMustOpen"));
+      throw new InvalidOperationException(ErrorMessages.GetMessage("ConnMustOpen"));
     }
 
     public override void CommitTransaction()

@@ -301,7 +301,7 @@ namespace Devart.Common
           {
             int remaining = timeout <= 0 ? Timeout.Infinite : timeout * 1000 - unchecked(Environment.TickCount - start);
             if (timeout > 0 && remaining <= 0)
-              throw new InvalidOperationException(ErrorMessages.a("PoolTimeout"));
+              throw new InvalidOperationException(ErrorMessages.GetMessage("PoolTimeout"));
             Monitor.Wait(this, remaining);
             continue;
           }

@@ -49,7 +49,7 @@ namespace Devart.Common
 
   internal static class TraceHelper
   {
-    internal static void a(ProviderMonitor monitor, MonitorTracePoint point, object source, string text)
+    internal static void TraceEvent(ProviderMonitor monitor, MonitorTracePoint point, object source, string text)
     {
       if (monitor != null)
         monitor.OnEvent(point, source, text);
@@ -68,7 +68,7 @@ namespace Devart.Common
       /// <summary>
       /// Reports an error of an open to the monitor.
       /// </summary>
-      internal static void a(Exception e, object connection)
+      internal static void TraceOpenError(Exception e, object connection)
       {
         TraceException(e, connection);
       }

@@ -9,7 +9,7 @@ namespace Devart.Common.InternalHelpers
 {
   internal static class ValueConverter
   {
-    internal static string a(object value)
+    internal static string ToOptionText(object value)
     {
       if (value == null || value is DBNull)
         return "";

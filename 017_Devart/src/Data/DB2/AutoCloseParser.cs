@@ -16,7 +16,7 @@ namespace Devart.Data.DB2
     public AutoCloseParser(DB2Command command) : base(command)
     {
       // Read once here, so later changes on the command do not affect preparation.
-      useIdentity = command.@as();
+      useIdentity = command.GetParameterCheck();
     }
 
     protected override void OnPrepare()

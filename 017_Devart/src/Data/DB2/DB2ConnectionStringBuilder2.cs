@@ -358,22 +358,22 @@ namespace Devart.Data.DB2
             // A timeout of 0 passes; only negative values fail. This check runs first, so a string
             // with both a negative connect timeout and bad pool sizes reports the timeout.
             if (this.connectTimeout < 0)
-                throw new ArgumentException(ErrorMessages.a("InvalidConnectionOptionValue", (object) "connect timeout"));
+                throw new ArgumentException(ErrorMessages.GetMessage("InvalidConnectionOptionValue", (object) "connect timeout"));
             if (this.defaultCommandTimeout < 0)
-                throw new ArgumentException(ErrorMessages.a("InvalidConnectionOptionValue", (object) "default command timeout"));
+                throw new ArgumentException(ErrorMessages.GetMessage("InvalidConnectionOptionValue", (object) "default command timeout"));
             // A lifetime of 0, the default, passes; any negative value throws.
             if (this.connectionLifetime < 0)
-                throw new ArgumentException(ErrorMessages.a("InvalidConnectionOptionValue", (object) "connection lifetime"));
+                throw new ArgumentException(ErrorMessages.GetMessage("InvalidConnectionOptionValue", (object) "connection lifetime"));
             // Checked before the min/max relation: Max Pool Size=0 fails here even when Min Pool
             // Size is also 0, so a built instance always has max of at least 1.
             if (this.maxPoolSize < 1)
-                throw new ArgumentException(ErrorMessages.a("InvalidConnectionOptionValue", (object) "max pool size"));
+                throw new ArgumentException(ErrorMessages.GetMessage("InvalidConnectionOptionValue", (object) "max pool size"));
             if (this.minPoolSize < 0)
-                throw new ArgumentException(ErrorMessages.a("InvalidConnectionOptionValue", (object) "min pool size"));
+                throw new ArgumentException(ErrorMessages.GetMessage("InvalidConnectionOptionValue", (object) "min pool size"));
             // Equal values are allowed. Min Pool Size=10;Max Pool Size=5 passes the two single
             // checks above and fails here with its own message.
             if (this.maxPoolSize < this.minPoolSize)
-                throw new ArgumentException(ErrorMessages.a("InvalidMinMaxPoolSizeValues"));
+                throw new ArgumentException(ErrorMessages.GetMessage("InvalidMinMaxPoolSizeValues"));
         }
 
         /// <summary>
@@ -445,7 +445,7 @@ namespace Devart.Data.DB2
         {
             if (value is DB2FitHighPrecisionType)
                 return (DB2FitHighPrecisionType) value;
-            switch (ValueConverter.a(value).ToLowerInvariant())
+            switch (ValueConverter.ToOptionText(value).ToLowerInvariant())
             {
                 // The case labels are lower case because the switched text is lowered first; an
                 // upper-case label would never match.
@@ -460,7 +460,7 @@ namespace Devart.Data.DB2
                 default:
                     // An unknown name throws ArgumentException instead of falling back to a
                     // default.
-                    throw new ArgumentException(ErrorMessages.a("InvalidConnectionString"));
+                    throw new ArgumentException(ErrorMessages.GetMessage("InvalidConnectionString"));
             }
         }
 
@@ -474,7 +474,7 @@ namespace Devart.Data.DB2
         {
             if (value is GuidMappingMode)
                 return (GuidMappingMode) value;
-            switch (ValueConverter.a(value).ToLowerInvariant())
+            switch (ValueConverter.ToOptionText(value).ToLowerInvariant())
             {
                 case "":
                 case "none":
@@ -487,7 +487,7 @@ namespace Devart.Data.DB2
                     return GuidMappingMode.c;
                 default:
                     // Unknown text throws ArgumentException rather than picking a default.
-                    throw new ArgumentException(ErrorMessages.a("InvalidConnectionString"));
+                    throw new ArgumentException(ErrorMessages.GetMessage("InvalidConnectionString"));
             }
         }
 

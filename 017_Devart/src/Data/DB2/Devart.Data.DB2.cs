@@ -82,7 +82,7 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 				// exception is then rethrown with its stack intact.
 				RaiseError(e);
 				ResetTransactionState();
-				IBoxedValue.a(e, this);
+				IBoxedValue.TraceOpenError(e, this);
 				throw;
 			}
 		}
@@ -147,7 +147,7 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 				ConnectionSession session = GetOpenSession() as ConnectionSession;
 				if (session == null)
 				{
-					throw new InvalidOperationException(ErrorMessages.a("ConnectionNotInit"));
+					throw new InvalidOperationException(ErrorMessages.GetMessage("ConnectionNotInit"));
 				}
 				IDbTransaction nativeTransaction = session.BeginNativeTransaction(isolationLevel);
 				CommonUtils.a(nativeTransaction, "nativeTransaction");
@@ -244,7 +244,7 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 		{
 			if (State != ConnectionState.Open)
 			{
-				throw new InvalidOperationException(ErrorMessages.a("ConnMustOpen"));
+				throw new InvalidOperationException(ErrorMessages.GetMessage("ConnMustOpen"));
 			}
 		}
 
@@ -586,7 +586,7 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 			ConnectionSession session = GetOpenSession() as ConnectionSession;
 			if (session == null)
 			{
-				throw new InvalidOperationException(ErrorMessages.a("ConnectionNotInit"));
+				throw new InvalidOperationException(ErrorMessages.GetMessage("ConnectionNotInit"));
 			}
 			return session;
 		}
