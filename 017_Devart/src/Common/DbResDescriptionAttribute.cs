@@ -56,7 +56,7 @@ namespace Devart.Common.Devart.Data.DB2188717
   /// <summary>
   /// Messages of the statement wrapper.
   /// </summary>
-  internal static class d
+  internal static class StatementMessages
   {
     private static readonly Dictionary<string, string> messages = new Dictionary<string, string>(StringComparer.Ordinal)
     {

@@ -28,7 +28,7 @@ namespace Devart.Common
       startHandlers += handler;
     }
 
-    internal void a(TransactionEndHandler handler)
+    internal void AddEndHandler(TransactionEndHandler handler)
     {
       endHandlers += handler;
     }

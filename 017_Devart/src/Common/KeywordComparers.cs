@@ -7,16 +7,16 @@ using System.Collections;
 
 namespace Devart.Common.Devart.Data.DB2188717
 {
-  internal static class e
+  internal static class KeywordComparers
   {
     /// <summary>
     /// Comparer of the symbol and quote table.
     /// </summary>
-    public static readonly IEqualityComparer a = StringComparer.Ordinal;
+    public static readonly IEqualityComparer SymbolComparer = StringComparer.Ordinal;
 
     /// <summary>
     /// Comparer of the keyword table.
     /// </summary>
-    public static readonly IEqualityComparer b = StringComparer.OrdinalIgnoreCase;
+    public static readonly IEqualityComparer KeywordComparer = StringComparer.OrdinalIgnoreCase;
   }
 }

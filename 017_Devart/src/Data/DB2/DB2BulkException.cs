@@ -2,7 +2,7 @@
  * The provider's exception. CreateException (also reached as a and Convert) turns a driver
  * DB2Exception into a DB2BulkException that keeps the server's message, the driver exception as
  * inner exception and each driver error as a ProviderInfo; any other exception is returned as it
- * is, so callers can tell by reference whether a new object must be thrown. a() reports a lost
+ * is, so callers can tell by reference whether a new object must be thrown. IsConnectionLost() reports a lost
  * connection (SQLSTATE class 08, or a communication error code), which the connection may retry
  * after reopening. DB2Errors is the list of errors of an exception or an info message.
  */
@@ -53,7 +53,7 @@ namespace Devart.Data.DB2
     /// <summary>
     /// True for an error that means the connection to the server was lost.
     /// </summary>
-    internal bool a()
+    internal bool IsConnectionLost()
     {
       foreach (ProviderInfo error in errors)
       {

@@ -32,7 +32,7 @@ namespace Devart.Data.DB2
     /// <summary>
     /// Reads the current row's value of the named column.
     /// </summary>
-    internal object an(string name)
+    internal object GetValueByName(string name)
     {
       return GetValue(GetOrdinal(name));
     }

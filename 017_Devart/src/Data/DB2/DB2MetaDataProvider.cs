@@ -179,10 +179,10 @@ namespace Devart.Data.DB2
           while (reader.Read())
           {
             DataRow row = table.NewRow();
-            row["FUNCTION_CATALOG"] = reader.an("FUNCTION_CAT");
-            row["FUNCTION_SCHEMA"] = reader.an("FUNCTION_SCHEM");
-            row["FUNCTION_NAME"] = reader.an("FUNCTION_NAME");
-            row["REMARKS"] = reader.an("REMARKS");
+            row["FUNCTION_CATALOG"] = reader.GetValueByName("FUNCTION_CAT");
+            row["FUNCTION_SCHEMA"] = reader.GetValueByName("FUNCTION_SCHEM");
+            row["FUNCTION_NAME"] = reader.GetValueByName("FUNCTION_NAME");
+            row["REMARKS"] = reader.GetValueByName("REMARKS");
             table.Rows.Add(row);
           }
         }

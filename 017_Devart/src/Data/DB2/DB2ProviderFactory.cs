@@ -81,7 +81,7 @@ namespace Devart.Data.DB2
       get { return DB2ProviderFactory.Instance; }
     }
 
-    internal static DB2ProviderFactory sc
+    internal static DB2ProviderFactory Factory
     {
       get { return DB2ProviderFactory.Instance; }
     }
@@ -94,7 +94,7 @@ namespace Devart.Data.DB2
     /// <summary>
     /// Creates the connection factory once, before the first connection uses it.
     /// </summary>
-    internal static void a()
+    internal static void Initialize()
     {
       if (initialized)
         return;

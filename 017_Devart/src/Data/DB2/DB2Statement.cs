@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using SR = Devart.Common.Devart.Data.DB2188717.d;
+using SR = Devart.Common.Devart.Data.DB2188717.StatementMessages;
 
 namespace Devart.Data.DB2
 {

@@ -157,7 +157,7 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 				currentTransaction = new DB2Transaction(this, nativeTransaction);
 				base.AfterOperation(ConnectionStateChange.a);
 				currentTransaction.a(new TransactionStartHandler(OnTransactionStart));
-				currentTransaction.a(new TransactionEndHandler(OnTransactionEnd));
+				currentTransaction.AddEndHandler(new TransactionEndHandler(OnTransactionEnd));
 				return currentTransaction;
 			}
 			catch (DB2Exception ex)
@@ -301,7 +301,7 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 			=> new DB2Connection(this);
 
 		protected override DbProviderFactory GetProviderFactory()
-			=> DB2Provider.sc;
+			=> DB2Provider.Factory;
 
 		public string GetUserId()
 		{
@@ -522,10 +522,10 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 
 		protected override bool IsRecoverableError(Exception e)
 		{
-			// Only a DB2BulkException whose a() returns true counts as recoverable; any other type
+			// Only a DB2BulkException whose IsConnectionLost() returns true counts as recoverable; any other type
 			// gives false.
 			DB2BulkException bulkException = e as DB2BulkException;
-			if (bulkException != null && bulkException.a())
+			if (bulkException != null && bulkException.IsConnectionLost())
 			{
 				return true;
 			}
@@ -637,7 +637,7 @@ public partial class DB2Connection : ConnectionOptions, IDbConnection, IDisposab
 		/// </summary>
 		static DB2Connection()
 		{
-			DB2Initializer.a();
+			DB2Initializer.Initialize();
 		}
 	}
 /// <summary>

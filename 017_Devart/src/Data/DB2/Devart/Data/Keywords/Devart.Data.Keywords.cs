@@ -38,8 +38,8 @@ namespace Devart.Data.DB2.Devart.Data.Keywords
         {
           // Both tables start from the shared symbol and keyword maps and are built with the
           // comparers passed here, so lookups follow those comparers rather than the default.
-          QuoteCharTable = new Hashtable(global::Devart.Common.SqlTokenCodes.SymbolMap, global::Devart.Common.Devart.Data.DB2188717.e.a);
-          Keywords = new Hashtable(global::Devart.Common.SqlTokenCodes.KeywordMap, global::Devart.Common.Devart.Data.DB2188717.e.b);
+          QuoteCharTable = new Hashtable(global::Devart.Common.SqlTokenCodes.SymbolMap, global::Devart.Common.Devart.Data.DB2188717.KeywordComparers.SymbolComparer);
+          Keywords = new Hashtable(global::Devart.Common.SqlTokenCodes.KeywordMap, global::Devart.Common.Devart.Data.DB2188717.KeywordComparers.KeywordComparer);
           QuoteChars = new char[] { '"' };
           AltQuoteChars = new char[] { '"' };
           QuoteCharTable.Add("\"", 10002);
