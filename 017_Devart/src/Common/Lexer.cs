@@ -159,7 +159,7 @@ namespace Devart.Common
     }
 
     public Lexer(string text, LexerOptions mode) :
-        this(text, LexerTables.j, LexerTables.k, mode)
+        this(text, LexerTables.Symbols, LexerTables.Keywords, mode)
     {}
 
     public Lexer(
@@ -176,7 +176,7 @@ namespace Devart.Common
     public Lexer(
       TextReader textReader,
       LexerOptions mode
-    ) :this (textReader, LexerTables.j, LexerTables.k, mode)
+    ) :this (textReader, LexerTables.Symbols, LexerTables.Keywords, mode)
     {
     }
 

@@ -127,19 +127,19 @@ namespace Devart.Common
   }
 
   /// <summary>
-  /// Default tables of the Lexer: j the symbol table (the shared symbols and the '"' identifier
-  /// quote), k the shared keyword table.
+  /// Default tables of the Lexer: Symbols the symbol table (the shared symbols and the '"' identifier
+  /// quote), Keywords the shared keyword table.
   /// </summary>
   internal static class LexerTables
   {
-    public static readonly Hashtable j;
-    public static readonly Hashtable k;
+    public static readonly Hashtable Symbols;
+    public static readonly Hashtable Keywords;
 
     static LexerTables()
     {
-      j = new Hashtable(SqlTokenCodes.SymbolMap, StringComparer.Ordinal);
-      j["\""] = 10002;
-      k = new Hashtable(SqlTokenCodes.KeywordMap, StringComparer.OrdinalIgnoreCase);
+      Symbols = new Hashtable(SqlTokenCodes.SymbolMap, StringComparer.Ordinal);
+      Symbols["\""] = 10002;
+      Keywords = new Hashtable(SqlTokenCodes.KeywordMap, StringComparer.OrdinalIgnoreCase);
     }
   }
 }
