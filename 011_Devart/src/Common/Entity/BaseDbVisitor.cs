@@ -9,23 +9,23 @@ namespace Devart.Common.Entity
   {
     public override void Visit(RequiredTextAction action) { }
     public override void Visit(DropSchemaCommand command) { }
-    public override void Visit(bc action) { }
+    public override void Visit(CreateTableCommand action) { }
     public override void Visit(ThreeLabelBoolAction action) { }
     public override void Visit(RenameTableSqlOperation operation) { }
     public override void Visit(b7 action) { }
-    public override void Visit(bg action) { }
-    public override void Visit(bh action) { }
-    public override void Visit(bz action) { }
-    public override void Visit(b5 action) { }
-    public override void Visit(bd action) { }
+    public override void Visit(AddColumnCommand action) { }
+    public override void Visit(AlterColumnCommand action) { }
+    public override void Visit(DropColumnCommand action) { }
+    public override void Visit(RenameColumnCommand action) { }
+    public override void Visit(AddPrimaryKeyCommand action) { }
     public override void Visit(ThreeTextAction action) { }
-    public override void Visit(be action) { }
+    public override void Visit(AddForeignKeyCommand action) { }
     public override void Visit(ItemListAction action) { }
     public override void Visit(CreateIndexSqlOperation operation) { }
     public override void Visit(OptionListAction action) { }
-    public override void Visit(bj action) { }
-    public override void Visit(bk action) { }
-    public override void Visit(bl action) { }
+    public override void Visit(CreateSequenceCommand action) { }
+    public override void Visit(AlterSequenceCommand action) { }
+    public override void Visit(RestartSequenceCommand action) { }
     public override void Visit(SequenceDropCommand command) { }
     public override void Visit(bm action) { }
     public override void Visit(bx action) { }

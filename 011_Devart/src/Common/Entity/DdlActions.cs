@@ -209,23 +209,23 @@ namespace Devart.Common.Entity
   {
     public abstract void Visit(RequiredTextAction action);
     public abstract void Visit(DropSchemaCommand action);
-    public abstract void Visit(bc action);
+    public abstract void Visit(CreateTableCommand action);
     public abstract void Visit(ThreeLabelBoolAction action);
     public abstract void Visit(RenameTableSqlOperation action);
     public abstract void Visit(b7 action);
-    public abstract void Visit(bg action);
-    public abstract void Visit(bh action);
-    public abstract void Visit(bz action);
-    public abstract void Visit(b5 action);
-    public abstract void Visit(bd action);
+    public abstract void Visit(AddColumnCommand action);
+    public abstract void Visit(AlterColumnCommand action);
+    public abstract void Visit(DropColumnCommand action);
+    public abstract void Visit(RenameColumnCommand action);
+    public abstract void Visit(AddPrimaryKeyCommand action);
     public abstract void Visit(ThreeTextAction action);
-    public abstract void Visit(be action);
+    public abstract void Visit(AddForeignKeyCommand action);
     public abstract void Visit(ItemListAction action);
     public abstract void Visit(CreateIndexSqlOperation action);
     public abstract void Visit(OptionListAction action);
-    public abstract void Visit(bj action);
-    public abstract void Visit(bk action);
-    public abstract void Visit(bl action);
+    public abstract void Visit(CreateSequenceCommand action);
+    public abstract void Visit(AlterSequenceCommand action);
+    public abstract void Visit(RestartSequenceCommand action);
     public abstract void Visit(SequenceDropCommand action);
     public abstract void Visit(bm action);
     public abstract void Visit(bx action);
@@ -284,12 +284,12 @@ namespace Devart.Common.Entity
   /// <summary>
   /// ALTER TABLE ... ADD COLUMN: a(table), b(column).
   /// </summary>
-  internal class bg : ActionBase
+  internal class AddColumnCommand : ActionBase
   {
     private string table;
     private ColumnDefinition column;
 
-    public bg()
+    public AddColumnCommand()
       : base(ActionKind.AddColumn)
     {
     }
@@ -308,13 +308,13 @@ namespace Devart.Common.Entity
   /// <summary>
   /// ALTER TABLE ... ALTER COLUMN: a(table), b(new column), a(old column, when known).
   /// </summary>
-  internal class bh : ActionBase
+  internal class AlterColumnCommand : ActionBase
   {
     private string table;
     private ColumnDefinition column;
     private ColumnDefinition oldColumn;
 
-    public bh()
+    public AlterColumnCommand()
       : base(ActionKind.AlterColumn)
     {
     }
@@ -335,12 +335,12 @@ namespace Devart.Common.Entity
   /// <summary>
   /// ALTER TABLE ... DROP COLUMN: d(table), e(column).
   /// </summary>
-  internal class bz : ActionBase
+  internal class DropColumnCommand : ActionBase
   {
     private string table;
     private string column;
 
-    public bz()
+    public DropColumnCommand()
       : base(ActionKind.DropColumn)
     {
     }
@@ -359,13 +359,13 @@ namespace Devart.Common.Entity
   /// <summary>
   /// ALTER TABLE ... RENAME COLUMN: a(table), b(old name), c(new name).
   /// </summary>
-  internal class b5 : ActionBase
+  internal class RenameColumnCommand : ActionBase
   {
     private string table;
     private string oldName;
     private string newName;
 
-    public b5()
+    public RenameColumnCommand()
       : base(ActionKind.RenameColumn)
     {
     }
@@ -386,17 +386,17 @@ namespace Devart.Common.Entity
   /// <summary>
   /// CREATE TABLE of a table description.
   /// </summary>
-  internal class bc : ActionBase
+  internal class CreateTableCommand : ActionBase
   {
-    private cs table;
+    private TableDescription table;
 
-    public bc()
+    public CreateTableCommand()
       : base(ActionKind.CreateTable)
     {
     }
 
-    public void a(cs value) { this.table = value; }
-    public cs a() { return this.table; }
+    public void a(TableDescription value) { this.table = value; }
+    public TableDescription a() { return this.table; }
 
     public override void Accept(DbExpressionVisitor visitor)
     {
@@ -407,11 +407,11 @@ namespace Devart.Common.Entity
   /// <summary>
   /// ALTER TABLE ... ADD PRIMARY KEY of a key description.
   /// </summary>
-  internal class bd : ActionBase
+  internal class AddPrimaryKeyCommand : ActionBase
   {
     private BasicEntity key;
 
-    public bd()
+    public AddPrimaryKeyCommand()
       : base(ActionKind.AddPrimaryKey)
     {
     }
@@ -429,11 +429,11 @@ namespace Devart.Common.Entity
   /// ALTER TABLE ... ADD FOREIGN KEY of a foreign key description (b() gives it back for an
   /// inline constraint of CREATE TABLE).
   /// </summary>
-  internal class be : ActionBase
+  internal class AddForeignKeyCommand : ActionBase
   {
     private TableDefinition foreignKey;
 
-    public be()
+    public AddForeignKeyCommand()
       : base(ActionKind.AddForeignKey)
     {
     }
@@ -448,14 +448,14 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// CREATE SEQUENCE (bj), ALTER SEQUENCE (bk), ALTER SEQUENCE ... RESTART (bl) of a sequence
+  /// CREATE SEQUENCE (CreateSequenceCommand), ALTER SEQUENCE (AlterSequenceCommand), ALTER SEQUENCE ... RESTART (RestartSequenceCommand) of a sequence
   /// description.
   /// </summary>
-  internal class bj : ActionBase
+  internal class CreateSequenceCommand : ActionBase
   {
     private VersionedRecord sequence;
 
-    public bj()
+    public CreateSequenceCommand()
       : base(ActionKind.CreateSequence)
     {
     }
@@ -469,11 +469,11 @@ namespace Devart.Common.Entity
     }
   }
 
-  internal class bk : ActionBase
+  internal class AlterSequenceCommand : ActionBase
   {
     private VersionedRecord sequence;
 
-    public bk()
+    public AlterSequenceCommand()
       : base(ActionKind.AlterSequence)
     {
     }
@@ -487,11 +487,11 @@ namespace Devart.Common.Entity
     }
   }
 
-  internal class bl : ActionBase
+  internal class RestartSequenceCommand : ActionBase
   {
     private VersionedRecord sequence;
 
-    public bl()
+    public RestartSequenceCommand()
       : base(ActionKind.RestartSequence)
     {
     }

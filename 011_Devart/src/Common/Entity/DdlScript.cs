@@ -1,5 +1,5 @@
 /*
- * The parts around the DDL actions: the descriptions the actions carry (table cs, column
+ * The parts around the DDL actions: the descriptions the actions carry (table TableDescription, column
  * ColumnDefinition, index ProviderSettingBase), the factory of descriptions (EntitySqlGenerator),
  * the factory of actions (EntityProviderInfo), the provider's DDL settings (EntityMetadataReader),
  * the statement sink (EntityScriptBuilder), and the writer (EntityTypeMapper) that visits a list
@@ -176,7 +176,7 @@ namespace Devart.Common.Entity
   /// A table of CREATE TABLE: its name (h, or the parts through IDescribedAction), columns (e),
   /// primary key (a), foreign keys (g) and unique constraints (h()).
   /// </summary>
-  internal class cs : IDescribedAction
+  internal class TableDescription : IDescribedAction
   {
     private readonly List<ColumnDefinition> columns = new List<ColumnDefinition>();
     private List<TableDefinition> foreignKeys = new List<TableDefinition>();
@@ -185,7 +185,7 @@ namespace Devart.Common.Entity
     private string schema;
     private string objectName;
 
-    public cs()
+    public TableDescription()
     {
     }
 
@@ -265,7 +265,7 @@ namespace Devart.Common.Entity
   internal class EntitySqlGenerator
   {
 #pragma warning disable 618
-    public virtual cs d() { return new cs(); }
+    public virtual TableDescription d() { return new TableDescription(); }
     public virtual ColumnDefinition e() { return new ColumnDefinition(); }
     public virtual BasicEntity f() { return BasicEntity.Create(); }
     public virtual TableDefinition g() { return TableDefinition.Create(); }
@@ -281,23 +281,23 @@ namespace Devart.Common.Entity
   internal class EntityProviderInfo
   {
 #pragma warning disable 618
-    public virtual bg a() { return new bg(); }
-    public virtual bh b() { return new bh(); }
-    public virtual bz c() { return new bz(); }
-    public virtual b5 d() { return new b5(); }
-    public virtual bc e() { return new bc(); }
+    public virtual AddColumnCommand a() { return new AddColumnCommand(); }
+    public virtual AlterColumnCommand b() { return new AlterColumnCommand(); }
+    public virtual DropColumnCommand c() { return new DropColumnCommand(); }
+    public virtual RenameColumnCommand d() { return new RenameColumnCommand(); }
+    public virtual CreateTableCommand e() { return new CreateTableCommand(); }
     public virtual ThreeLabelBoolAction f() { return ThreeLabelBoolAction.CreateInstance(); }
     public virtual RenameTableSqlOperation g() { return new RenameTableSqlOperation(); }
-    public virtual bd i() { return new bd(); }
+    public virtual AddPrimaryKeyCommand i() { return new AddPrimaryKeyCommand(); }
     public virtual ThreeTextAction j() { return ThreeTextAction.CreateInstance(); }
-    public virtual be k() { return new be(); }
+    public virtual AddForeignKeyCommand k() { return new AddForeignKeyCommand(); }
     public virtual ItemListAction l() { return ItemListAction.CreateInstance(); }
     public virtual CreateIndexSqlOperation m() { return new CreateIndexSqlOperation(); }
     public virtual OptionListAction n() { return OptionListAction.CreateInstance(); }
     public virtual RenameIndexSqlOperation o() { return new RenameIndexSqlOperation(); }
-    public virtual bj r() { return new bj(); }
-    public virtual bk s() { return new bk(); }
-    public virtual bl t() { return new bl(); }
+    public virtual CreateSequenceCommand r() { return new CreateSequenceCommand(); }
+    public virtual AlterSequenceCommand s() { return new AlterSequenceCommand(); }
+    public virtual RestartSequenceCommand t() { return new RestartSequenceCommand(); }
     public virtual SequenceDropCommand u() { return new SequenceDropCommand(); }
     public virtual CodeActiveAction x() { return new CodeActiveAction(); }
     public virtual NameTableAction z() { return NameTableAction.CreateInstance(); }

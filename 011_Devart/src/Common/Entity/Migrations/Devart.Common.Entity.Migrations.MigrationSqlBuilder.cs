@@ -236,7 +236,7 @@ namespace Devart.Common.Entity.Migrations
     /// </summary>
     protected virtual ProviderObjectBase GenerateCreateTable(Microsoft.EntityFrameworkCore.Migrations.Operations.CreateTableOperation operation)
     {
-      cs table = this.GetTableBuilderFactory().d();
+      TableDescription table = this.GetTableBuilderFactory().d();
       string tableName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Name : operation.Name;
       table.h(this.QualifyTableName(tableName, table));
       // An empty primary key column list is treated like no key at all, so no key definition is
@@ -296,8 +296,8 @@ namespace Devart.Common.Entity.Migrations
         foreach (var foreignKey in operation.ForeignKeys)
         {
           // The full AddForeignKey command is built and only its inner definition is kept. The
-          // casts rely on the factories returning be and CreateIndexSqlOperation.
-          be foreignKeyCommand = (be) this.GenerateAddForeignKey(foreignKey);
+          // casts rely on the factories returning AddForeignKeyCommand and CreateIndexSqlOperation.
+          AddForeignKeyCommand foreignKeyCommand = (AddForeignKeyCommand) this.GenerateAddForeignKey(foreignKey);
           table.g().Add(foreignKeyCommand.b());
         }
       }
@@ -310,7 +310,7 @@ namespace Devart.Common.Entity.Migrations
           table.h().Add(uniqueCommand.b());
         }
       }
-      bc createCommand = this.GetCommandFactory().e();
+      CreateTableCommand createCommand = this.GetCommandFactory().e();
       createCommand.a(table);
       return createCommand;
     }
@@ -354,7 +354,7 @@ namespace Devart.Common.Entity.Migrations
     
     protected virtual ProviderObjectBase GenerateAddColumn(Microsoft.EntityFrameworkCore.Migrations.Operations.AddColumnOperation operation)
     {
-      bg command = this.GetCommandFactory().a();
+      AddColumnCommand command = this.GetCommandFactory().a();
       string tableName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Table : operation.Table;
       command.a(this.QualifyTableName(tableName, null));
       // The isNewColumn flag passed as true lets GetColumnType supply a type default literal for
@@ -365,7 +365,7 @@ namespace Devart.Common.Entity.Migrations
     
     protected virtual ProviderObjectBase GenerateAlterColumn(Microsoft.EntityFrameworkCore.Migrations.Operations.AlterColumnOperation operation)
     {
-      bh command = this.GetCommandFactory().b();
+      AlterColumnCommand command = this.GetCommandFactory().b();
       string tableName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Table : operation.Table;
       command.a(this.QualifyTableName(tableName, null));
       // Both the new and the old column definitions are passed with isAltered set. The old column
@@ -381,7 +381,7 @@ namespace Devart.Common.Entity.Migrations
     
     protected virtual ProviderObjectBase GenerateDropColumn(Microsoft.EntityFrameworkCore.Migrations.Operations.DropColumnOperation operation)
     {
-      bz command = this.GetCommandFactory().c();
+      DropColumnCommand command = this.GetCommandFactory().c();
       string tableName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Table : operation.Table;
       command.d(this.QualifyTableName(tableName, null));
       command.e(this.QuoteIdentifier(operation.Name));
@@ -390,7 +390,7 @@ namespace Devart.Common.Entity.Migrations
     
     protected virtual ProviderObjectBase GenerateRenameColumn(Microsoft.EntityFrameworkCore.Migrations.Operations.RenameColumnOperation operation)
     {
-      b5 command = this.GetCommandFactory().d();
+      RenameColumnCommand command = this.GetCommandFactory().d();
       string tableName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Table : operation.Table;
       command.a(this.NormalizeName(tableName));
       command.b(this.QuoteIdentifier(operation.Name));
@@ -805,7 +805,7 @@ namespace Devart.Common.Entity.Migrations
       primaryKey.e(this.QualifyTableName(operation.Table, null));
       primaryKey.h(this.GetPrimaryKeyName(OperationDefinitionMapper.ToPrimaryKeyDefinition(operation)));
       primaryKey.b(operation.Columns.Select(QuoteKeyColumn).ToList());
-      bd command = this.GetCommandFactory().i();
+      AddPrimaryKeyCommand command = this.GetCommandFactory().i();
       command.a(primaryKey);
       return command;
     }
@@ -864,7 +864,7 @@ namespace Devart.Common.Entity.Migrations
       }
       foreignKey.SetColumns(operation.PrincipalColumns.Select(QuotePrincipalColumn).ToList());
       foreignKey.SetUniqueKey(this.GetForeignKeyAction(operation));
-      be command = this.GetCommandFactory().k();
+      AddForeignKeyCommand command = this.GetCommandFactory().k();
       command.a(foreignKey);
       return command;
     }
@@ -938,7 +938,7 @@ namespace Devart.Common.Entity.Migrations
       sequence.SetIsDeleted(operation.IsCyclic);
       sequence.SetParentId(operation.MinValue);
       sequence.SetModifiedId(operation.MaxValue);
-      bj command = this.GetCommandFactory().r();
+      CreateSequenceCommand command = this.GetCommandFactory().r();
       command.a(sequence);
       return command;
     }
@@ -951,7 +951,7 @@ namespace Devart.Common.Entity.Migrations
       sequence.SetIsDeleted(operation.IsCyclic);
       sequence.SetParentId(operation.MinValue);
       sequence.SetModifiedId(operation.MaxValue);
-      bk command = this.GetCommandFactory().s();
+      AlterSequenceCommand command = this.GetCommandFactory().s();
       command.a(sequence);
       return command;
     }
@@ -961,7 +961,7 @@ namespace Devart.Common.Entity.Migrations
       VersionedRecord sequence = this.GetTableBuilderFactory().i();
       sequence.h(this.ConcatName(operation.Schema, operation.Name));
       sequence.SetVersion(operation.StartValue);
-      bl command = this.GetCommandFactory().t();
+      RestartSequenceCommand command = this.GetCommandFactory().t();
       command.a(sequence);
       return command;
     }

@@ -213,9 +213,9 @@ namespace Devart.Data.DB2.Entity
         return string.Join(" AND ", parts.ToArray());
       }
 
-      public override void Visit(bc action)
+      public override void Visit(CreateTableCommand action)
       {
-        cs table = action.a();
+        TableDescription table = action.a();
         List<string> parts = table.e().Select(Column).ToList();
         if (table.PrimaryKey != null)
           parts.Add(Constraint(table.PrimaryKey.GetName()) + "PRIMARY KEY (" + List(table.PrimaryKey.GetItems()) + ")");
@@ -236,7 +236,7 @@ namespace Devart.Data.DB2.Entity
         this.Add("RENAME TABLE " + action.b() + " TO " + action.c());
       }
 
-      public override void Visit(bg action)
+      public override void Visit(AddColumnCommand action)
       {
         this.Add("ALTER TABLE " + action.a() + " ADD COLUMN " + Column(action.b()));
       }
@@ -244,7 +244,7 @@ namespace Devart.Data.DB2.Entity
       /// <summary>
       /// The type, the null rule and the default are each set by their own statement.
       /// </summary>
-      public override void Visit(bh action)
+      public override void Visit(AlterColumnCommand action)
       {
         ColumnDefinition column = action.b();
         ColumnDefinition old = action.c();
@@ -257,17 +257,17 @@ namespace Devart.Data.DB2.Entity
           this.Add(alter + (string.IsNullOrEmpty(column.DefaultExpression) ? " DROP DEFAULT" : " SET DEFAULT " + column.DefaultExpression));
       }
 
-      public override void Visit(bz action)
+      public override void Visit(DropColumnCommand action)
       {
         this.Add("ALTER TABLE " + action.d() + " DROP COLUMN " + action.e());
       }
 
-      public override void Visit(b5 action)
+      public override void Visit(RenameColumnCommand action)
       {
         this.Add("ALTER TABLE " + action.a() + " RENAME COLUMN " + action.b() + " TO " + action.c());
       }
 
-      public override void Visit(bd action)
+      public override void Visit(AddPrimaryKeyCommand action)
       {
         BasicEntity key = action.a();
         this.Add("ALTER TABLE " + key.GetTable() + " ADD " + Constraint(key.GetName()) + "PRIMARY KEY (" + List(key.GetItems()) + ")");
@@ -278,7 +278,7 @@ namespace Devart.Data.DB2.Entity
         this.Add("ALTER TABLE " + action.Table + (string.IsNullOrEmpty(action.KeyName) ? " DROP PRIMARY KEY" : " DROP CONSTRAINT " + action.KeyName));
       }
 
-      public override void Visit(be action)
+      public override void Visit(AddForeignKeyCommand action)
       {
         TableDefinition foreignKey = action.b();
         this.Add("ALTER TABLE " + foreignKey.GetTable() + " ADD " + ForeignKey(foreignKey));
@@ -315,19 +315,19 @@ namespace Devart.Data.DB2.Entity
         return sql.ToString();
       }
 
-      public override void Visit(bj action)
+      public override void Visit(CreateSequenceCommand action)
       {
         VersionedRecord sequence = action.a();
         this.Add("CREATE SEQUENCE " + sequence.GetName() + " START WITH " + sequence.GetVersion() + SequenceOptions(sequence));
       }
 
-      public override void Visit(bk action)
+      public override void Visit(AlterSequenceCommand action)
       {
         VersionedRecord sequence = action.a();
         this.Add("ALTER SEQUENCE " + sequence.GetName() + SequenceOptions(sequence));
       }
 
-      public override void Visit(bl action)
+      public override void Visit(RestartSequenceCommand action)
       {
         VersionedRecord sequence = action.a();
         this.Add("ALTER SEQUENCE " + sequence.GetName() + " RESTART WITH " + sequence.GetVersion());
