@@ -481,12 +481,12 @@ namespace Devart.Data.DB2.Entity.Migrations
 
 		protected override EntitySqlGenerator CreateTableBuilderFactory()
 		{
-			return DB2EntityMetadata.mk;
+			return DB2EntityMetadata.Instance;
 		}
 
 		protected override EntityProviderInfo CreateCommandFactory()
 		{
-			return DB2ProviderServices.a;
+			return DB2ProviderServices.Instance;
 		}
 
 		protected override EntityScriptBuilder CreateBatchCollection()

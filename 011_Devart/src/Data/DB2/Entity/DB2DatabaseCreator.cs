@@ -324,12 +324,12 @@ namespace Devart.Data.DB2.Entity
 
         protected override EntitySqlGenerator CreateScriptFactory()
         {
-            return DB2EntityMetadata.mk;
+            return DB2EntityMetadata.Instance;
         }
 
         protected override EntityProviderInfo CreateCommandFactory()
         {
-            return DB2ProviderServices.a;
+            return DB2ProviderServices.Instance;
         }
 
         protected Db2VersionInfo Context()

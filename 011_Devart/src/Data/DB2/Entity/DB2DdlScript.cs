@@ -1,8 +1,8 @@
 /*
  * DB2's side of the DDL action model: its DDL settings (DB2SqlProvider), statement sink
- * (DB2ScriptGenerator), description and action factories (DB2EntityMetadata.mk,
- * DB2ProviderServices.a), the writer that turns actions into DB2 statements (DB2DatabaseInspector)
- * and its script (e), which is also the history table's initialization script. Names reach the
+ * (DB2ScriptGenerator), description and action factories (DB2EntityMetadata.Instance,
+ * DB2ProviderServices.Instance), the writer that turns actions into DB2 statements (DB2DatabaseInspector)
+ * and its script (DB2DdlScript), which is also the history table's initialization script. Names reach the
  * writer already quoted; values of the data operations reach it already written as literals by
  * the migrations builder.
  */
@@ -70,7 +70,7 @@ namespace Devart.Data.DB2.Entity
   /// </summary>
   internal class DB2EntityMetadata : EntitySqlGenerator
   {
-    internal static readonly DB2EntityMetadata mk = new DB2EntityMetadata();
+    internal static readonly DB2EntityMetadata Instance = new DB2EntityMetadata();
 
     public override ColumnDefinition e()
     {
@@ -88,7 +88,7 @@ namespace Devart.Data.DB2.Entity
   /// </summary>
   internal class DB2ProviderServices : EntityProviderInfo
   {
-    internal static readonly DB2ProviderServices a = new DB2ProviderServices();
+    internal static readonly DB2ProviderServices Instance = new DB2ProviderServices();
   }
 
   /// <summary>
@@ -96,11 +96,11 @@ namespace Devart.Data.DB2.Entity
   /// object, on DROP). The history table needs no preparation on DB2: CREATE TABLE of a table in
   /// a schema that does not exist creates the schema implicitly, so its script has no statements.
   /// </summary>
-  internal class e : ScriptWriter
+  internal class DB2DdlScript : ScriptWriter
   {
     internal const int UndefinedObject = 42704;
 
-    public e(Db2VersionInfo version)
+    public DB2DdlScript(Db2VersionInfo version)
     {
       this.Version = version;
     }
@@ -134,7 +134,7 @@ namespace Devart.Data.DB2.Entity
 
     protected override ScriptWriter NewScript()
     {
-      return new e(this.version);
+      return new DB2DdlScript(this.version);
     }
 
     private sealed class Writer : BaseDbVisitor
@@ -228,7 +228,7 @@ namespace Devart.Data.DB2.Entity
 
       public override void Visit(ThreeLabelBoolAction action)
       {
-        this.Add("DROP TABLE " + action.Name, e.UndefinedObject);
+        this.Add("DROP TABLE " + action.Name, DB2DdlScript.UndefinedObject);
       }
 
       public override void Visit(RenameTableSqlOperation action)
@@ -286,7 +286,7 @@ namespace Devart.Data.DB2.Entity
 
       public override void Visit(ItemListAction action)
       {
-        this.Add("ALTER TABLE " + action.TableName + " DROP CONSTRAINT " + action.Name, e.UndefinedObject);
+        this.Add("ALTER TABLE " + action.TableName + " DROP CONSTRAINT " + action.Name, DB2DdlScript.UndefinedObject);
       }
 
       public override void Visit(CreateIndexSqlOperation action)
@@ -350,7 +350,7 @@ namespace Devart.Data.DB2.Entity
 
       public override void Visit(DropSchemaCommand action)
       {
-        this.Add("DROP SCHEMA " + action.Name + " RESTRICT", e.UndefinedObject);
+        this.Add("DROP SCHEMA " + action.Name + " RESTRICT", DB2DdlScript.UndefinedObject);
       }
 
       public override void Visit(CommentCommand action)

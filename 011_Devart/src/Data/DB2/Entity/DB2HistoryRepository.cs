@@ -31,7 +31,7 @@ namespace Devart.Data.DB2.Entity
 
     protected override ScriptWriter CreateHistoryTable()
     {
-      return (ScriptWriter) new e(this.ServerVersionInfo);
+      return new DB2DdlScript(this.ServerVersionInfo);
     }
 
     protected Db2VersionInfo ServerVersionInfo
