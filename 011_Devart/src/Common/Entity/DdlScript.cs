@@ -259,57 +259,57 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// Makes the descriptions that actions carry: d table, e column, f primary key, g foreign key,
-  /// h index, i sequence.
+  /// Makes the descriptions that actions carry: a table, column, primary key, foreign key, index
+  /// or sequence.
   /// </summary>
   internal class EntitySqlGenerator
   {
 #pragma warning disable 618
-    public virtual TableDescription d() { return new TableDescription(); }
-    public virtual ColumnDefinition e() { return new ColumnDefinition(); }
-    public virtual BasicEntity f() { return BasicEntity.Create(); }
-    public virtual TableDefinition g() { return TableDefinition.Create(); }
-    public virtual ProviderSettingBase h() { return new ProviderSettingBase(); }
-    public virtual VersionedRecord i() { return VersionedRecord.Create(); }
+    public virtual TableDescription NewTable() { return new TableDescription(); }
+    public virtual ColumnDefinition NewColumn() { return new ColumnDefinition(); }
+    public virtual BasicEntity NewPrimaryKey() { return BasicEntity.Create(); }
+    public virtual TableDefinition NewForeignKey() { return TableDefinition.Create(); }
+    public virtual ProviderSettingBase NewIndex() { return new ProviderSettingBase(); }
+    public virtual VersionedRecord NewSequence() { return VersionedRecord.Create(); }
 #pragma warning restore 618
   }
 
   /// <summary>
-  /// Makes the actions. The migrations builder uses the short names, the database creator the
-  /// long ones.
+  /// Makes the actions. The migrations builder uses the New* methods, the database creator the
+  /// Create* ones.
   /// </summary>
   internal class EntityProviderInfo
   {
 #pragma warning disable 618
-    public virtual AddColumnCommand a() { return new AddColumnCommand(); }
-    public virtual AlterColumnCommand b() { return new AlterColumnCommand(); }
-    public virtual DropColumnCommand c() { return new DropColumnCommand(); }
-    public virtual RenameColumnCommand d() { return new RenameColumnCommand(); }
-    public virtual CreateTableCommand e() { return new CreateTableCommand(); }
-    public virtual ThreeLabelBoolAction f() { return ThreeLabelBoolAction.CreateInstance(); }
-    public virtual RenameTableSqlOperation g() { return new RenameTableSqlOperation(); }
-    public virtual AddPrimaryKeyCommand i() { return new AddPrimaryKeyCommand(); }
-    public virtual ThreeTextAction j() { return ThreeTextAction.CreateInstance(); }
-    public virtual AddForeignKeyCommand k() { return new AddForeignKeyCommand(); }
-    public virtual ItemListAction l() { return ItemListAction.CreateInstance(); }
-    public virtual CreateIndexSqlOperation m() { return new CreateIndexSqlOperation(); }
-    public virtual OptionListAction n() { return OptionListAction.CreateInstance(); }
-    public virtual RenameIndexSqlOperation o() { return new RenameIndexSqlOperation(); }
-    public virtual CreateSequenceCommand r() { return new CreateSequenceCommand(); }
-    public virtual AlterSequenceCommand s() { return new AlterSequenceCommand(); }
-    public virtual RestartSequenceCommand t() { return new RestartSequenceCommand(); }
-    public virtual SequenceDropCommand u() { return new SequenceDropCommand(); }
-    public virtual CodeActiveAction x() { return new CodeActiveAction(); }
-    public virtual NameTableAction z() { return NameTableAction.CreateInstance(); }
-    public virtual AliasedNameTableAction aa() { return AliasedNameTableAction.CreateInstance(); }
-    public virtual ValueTableAction ab() { return ValueTableAction.CreateInstance(); }
+    public virtual AddColumnCommand NewAddColumn() { return new AddColumnCommand(); }
+    public virtual AlterColumnCommand NewAlterColumn() { return new AlterColumnCommand(); }
+    public virtual DropColumnCommand NewDropColumn() { return new DropColumnCommand(); }
+    public virtual RenameColumnCommand NewRenameColumn() { return new RenameColumnCommand(); }
+    public virtual CreateTableCommand NewCreateTable() { return new CreateTableCommand(); }
+    public virtual ThreeLabelBoolAction NewDropTable() { return ThreeLabelBoolAction.CreateInstance(); }
+    public virtual RenameTableSqlOperation NewRenameTable() { return new RenameTableSqlOperation(); }
+    public virtual AddPrimaryKeyCommand NewAddPrimaryKey() { return new AddPrimaryKeyCommand(); }
+    public virtual ThreeTextAction NewDropPrimaryKey() { return ThreeTextAction.CreateInstance(); }
+    public virtual AddForeignKeyCommand NewAddForeignKey() { return new AddForeignKeyCommand(); }
+    public virtual ItemListAction NewDropForeignKey() { return ItemListAction.CreateInstance(); }
+    public virtual CreateIndexSqlOperation NewCreateIndex() { return new CreateIndexSqlOperation(); }
+    public virtual OptionListAction NewDropIndex() { return OptionListAction.CreateInstance(); }
+    public virtual RenameIndexSqlOperation NewRenameIndex() { return new RenameIndexSqlOperation(); }
+    public virtual CreateSequenceCommand NewCreateSequence() { return new CreateSequenceCommand(); }
+    public virtual AlterSequenceCommand NewAlterSequence() { return new AlterSequenceCommand(); }
+    public virtual RestartSequenceCommand NewRestartSequence() { return new RestartSequenceCommand(); }
+    public virtual SequenceDropCommand NewDropSequence() { return new SequenceDropCommand(); }
+    public virtual CodeActiveAction NewSql() { return new CodeActiveAction(); }
+    public virtual NameTableAction NewInsertData() { return NameTableAction.CreateInstance(); }
+    public virtual AliasedNameTableAction NewUpdateData() { return AliasedNameTableAction.CreateInstance(); }
+    public virtual ValueTableAction NewDeleteData() { return ValueTableAction.CreateInstance(); }
 
     public RequiredTextAction CreateSchemaCommand() { return RequiredTextAction.CreateInstance(); }
-    public ThreeLabelBoolAction CreateTableDrop() { return this.f(); }
+    public ThreeLabelBoolAction CreateTableDrop() { return this.NewDropTable(); }
     public DropSchemaCommand CreateSchemaDrop() { return new DropSchemaCommand(); }
-    public ItemListAction CreateForeignKeyDrop() { return this.l(); }
-    public SequenceDropCommand CreateSequenceDrop() { return this.u(); }
-    public CodeActiveAction CreateHistoryCommand() { return this.x(); }
+    public ItemListAction CreateForeignKeyDrop() { return this.NewDropForeignKey(); }
+    public SequenceDropCommand CreateSequenceDrop() { return this.NewDropSequence(); }
+    public CodeActiveAction CreateHistoryCommand() { return this.NewSql(); }
 #pragma warning restore 618
   }
 

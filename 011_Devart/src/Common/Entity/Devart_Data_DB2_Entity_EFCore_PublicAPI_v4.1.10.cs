@@ -387,7 +387,7 @@ namespace Devart.Data.DB2.Entity.Migrations
 
 		protected override ProviderObjectBase GenerateRenameTable(RenameTableOperation operation)
 		{
-			RenameTableSqlOperation rename = GetCommandFactory().g();
+			RenameTableSqlOperation rename = GetCommandFactory().NewRenameTable();
 			rename.b(NormalizeName(operation.Name));
 			// Only the unqualified part of the new name is used; the schema part is ignored, so
 			// the table keeps its schema.

@@ -236,14 +236,14 @@ namespace Devart.Common.Entity.Migrations
     /// </summary>
     protected virtual ProviderObjectBase GenerateCreateTable(Microsoft.EntityFrameworkCore.Migrations.Operations.CreateTableOperation operation)
     {
-      TableDescription table = this.GetTableBuilderFactory().d();
+      TableDescription table = this.GetTableBuilderFactory().NewTable();
       string tableName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Name : operation.Name;
       table.h(this.QualifyTableName(tableName, table));
       // An empty primary key column list is treated like no key at all, so no key definition is
       // attached.
       if (operation.PrimaryKey != null && operation.PrimaryKey.Columns.Count() > 0)
       {
-        BasicEntity primaryKey = this.GetTableBuilderFactory().f();
+        BasicEntity primaryKey = this.GetTableBuilderFactory().NewPrimaryKey();
         // The key name is set when the operation names the key.
         if (!string.IsNullOrEmpty(operation.PrimaryKey.Name))
         {
@@ -310,7 +310,7 @@ namespace Devart.Common.Entity.Migrations
           table.h().Add(uniqueCommand.b());
         }
       }
-      CreateTableCommand createCommand = this.GetCommandFactory().e();
+      CreateTableCommand createCommand = this.GetCommandFactory().NewCreateTable();
       createCommand.a(table);
       return createCommand;
     }
@@ -334,7 +334,7 @@ namespace Devart.Common.Entity.Migrations
     
     protected virtual ProviderObjectBase GenerateDropTable(Microsoft.EntityFrameworkCore.Migrations.Operations.DropTableOperation operation)
     {
-      ThreeLabelBoolAction command = this.GetCommandFactory().f();
+      ThreeLabelBoolAction command = this.GetCommandFactory().NewDropTable();
       string tableName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Name : operation.Name;
       command.e(this.QualifyTableName(tableName, command));
       return command;
@@ -342,7 +342,7 @@ namespace Devart.Common.Entity.Migrations
     
     protected virtual ProviderObjectBase GenerateRenameTable(Microsoft.EntityFrameworkCore.Migrations.Operations.RenameTableOperation operation)
     {
-      RenameTableSqlOperation command = this.GetCommandFactory().g();
+      RenameTableSqlOperation command = this.GetCommandFactory().NewRenameTable();
       string oldName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Name : operation.Name;
       string newName = !string.IsNullOrEmpty(operation.NewSchema) ? operation.NewSchema + "." + operation.NewName : operation.NewName;
       // Rename uses NormalizeName instead of QualifyTableName, so the default-name mapping in
@@ -354,7 +354,7 @@ namespace Devart.Common.Entity.Migrations
     
     protected virtual ProviderObjectBase GenerateAddColumn(Microsoft.EntityFrameworkCore.Migrations.Operations.AddColumnOperation operation)
     {
-      AddColumnCommand command = this.GetCommandFactory().a();
+      AddColumnCommand command = this.GetCommandFactory().NewAddColumn();
       string tableName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Table : operation.Table;
       command.a(this.QualifyTableName(tableName, null));
       // The isNewColumn flag passed as true lets GetColumnType supply a type default literal for
@@ -365,7 +365,7 @@ namespace Devart.Common.Entity.Migrations
     
     protected virtual ProviderObjectBase GenerateAlterColumn(Microsoft.EntityFrameworkCore.Migrations.Operations.AlterColumnOperation operation)
     {
-      AlterColumnCommand command = this.GetCommandFactory().b();
+      AlterColumnCommand command = this.GetCommandFactory().NewAlterColumn();
       string tableName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Table : operation.Table;
       command.a(this.QualifyTableName(tableName, null));
       // Both the new and the old column definitions are passed with isAltered set. The old column
@@ -381,7 +381,7 @@ namespace Devart.Common.Entity.Migrations
     
     protected virtual ProviderObjectBase GenerateDropColumn(Microsoft.EntityFrameworkCore.Migrations.Operations.DropColumnOperation operation)
     {
-      DropColumnCommand command = this.GetCommandFactory().c();
+      DropColumnCommand command = this.GetCommandFactory().NewDropColumn();
       string tableName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Table : operation.Table;
       command.d(this.QualifyTableName(tableName, null));
       command.e(this.QuoteIdentifier(operation.Name));
@@ -390,7 +390,7 @@ namespace Devart.Common.Entity.Migrations
     
     protected virtual ProviderObjectBase GenerateRenameColumn(Microsoft.EntityFrameworkCore.Migrations.Operations.RenameColumnOperation operation)
     {
-      RenameColumnCommand command = this.GetCommandFactory().d();
+      RenameColumnCommand command = this.GetCommandFactory().NewRenameColumn();
       string tableName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Table : operation.Table;
       command.a(this.NormalizeName(tableName));
       command.b(this.QuoteIdentifier(operation.Name));
@@ -404,7 +404,7 @@ namespace Devart.Common.Entity.Migrations
     /// </summary>
     protected virtual ColumnDefinition CreateColumnDefinition(ColumnSpec column, bool isKey, bool isIdentity, bool isNewColumn, bool isAltered)
     {
-      ColumnDefinition definition = this.GetTableBuilderFactory().e();
+      ColumnDefinition definition = this.GetTableBuilderFactory().NewColumn();
       definition.h(this.QuoteIdentifier(column.tb()));
       definition.a(column.e() ?? true);
       definition.b(column.f());
@@ -646,7 +646,7 @@ namespace Devart.Common.Entity.Migrations
     /// </summary>
     private CreateIndexSqlOperation BuildCreateIndex(IndexDefinition definition, bool isUnique)
     {
-      ProviderSettingBase index = this.GetTableBuilderFactory().h();
+      ProviderSettingBase index = this.GetTableBuilderFactory().NewIndex();
       index.h(this.GetIndexName(definition, false));
       if (this.GetOptions().k())
       {
@@ -661,7 +661,7 @@ namespace Devart.Common.Entity.Migrations
       }
       index.a(isUnique);
       index.b(definition.Columns.Select(QuoteIndexColumn).ToList());
-      CreateIndexSqlOperation command = this.GetCommandFactory().m();
+      CreateIndexSqlOperation command = this.GetCommandFactory().NewCreateIndex();
       command.a(index);
       return command;
     }
@@ -687,7 +687,7 @@ namespace Devart.Common.Entity.Migrations
     
     private OptionListAction BuildDropIndex(IndexDefinition definition)
     {
-      OptionListAction command = this.GetCommandFactory().n();
+      OptionListAction command = this.GetCommandFactory().NewDropIndex();
       command.d(this.QualifyTableName(definition.Table, command));
       command.e(this.GetIndexName(definition, true));
       return command;
@@ -700,7 +700,7 @@ namespace Devart.Common.Entity.Migrations
     
     protected virtual ProviderObjectBase GenerateRenameIndex(Microsoft.EntityFrameworkCore.Migrations.Operations.RenameIndexOperation operation)
     {
-      RenameIndexSqlOperation command = this.GetCommandFactory().o();
+      RenameIndexSqlOperation command = this.GetCommandFactory().NewRenameIndex();
       string tableName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Table : operation.Table;
       // Rename always trims the names, unlike create or drop, which take the trimming choice from
       // the definition.
@@ -801,11 +801,11 @@ namespace Devart.Common.Entity.Migrations
     
     protected virtual ProviderObjectBase GenerateAddPrimaryKey(Microsoft.EntityFrameworkCore.Migrations.Operations.AddPrimaryKeyOperation operation)
     {
-      BasicEntity primaryKey = this.GetTableBuilderFactory().f();
+      BasicEntity primaryKey = this.GetTableBuilderFactory().NewPrimaryKey();
       primaryKey.e(this.QualifyTableName(operation.Table, null));
       primaryKey.h(this.GetPrimaryKeyName(OperationDefinitionMapper.ToPrimaryKeyDefinition(operation)));
       primaryKey.b(operation.Columns.Select(QuoteKeyColumn).ToList());
-      AddPrimaryKeyCommand command = this.GetCommandFactory().i();
+      AddPrimaryKeyCommand command = this.GetCommandFactory().NewAddPrimaryKey();
       command.a(primaryKey);
       return command;
     }
@@ -813,7 +813,7 @@ namespace Devart.Common.Entity.Migrations
     protected virtual ProviderObjectBase GenerateDropPrimaryKey(Microsoft.EntityFrameworkCore.Migrations.Operations.DropPrimaryKeyOperation operation)
     {
       PrimaryKeyDefinition definition = OperationDefinitionMapper.ToDropPrimaryKeyDefinition(operation);
-      ThreeTextAction command = this.GetCommandFactory().j();
+      ThreeTextAction command = this.GetCommandFactory().NewDropPrimaryKey();
       command.b(definition.e());
       command.e(this.GetPrimaryKeyName(definition));
       command.d(this.QualifyTableName(operation.Table, command));
@@ -844,7 +844,7 @@ namespace Devart.Common.Entity.Migrations
     protected virtual ProviderObjectBase GenerateAddForeignKey(Microsoft.EntityFrameworkCore.Migrations.Operations.AddForeignKeyOperation operation)
     {
       ForeignKeyDefinition definition = OperationDefinitionMapper.ToForeignKeyDefinition(operation);
-      TableDefinition foreignKey = this.GetTableBuilderFactory().g();
+      TableDefinition foreignKey = this.GetTableBuilderFactory().NewForeignKey();
       foreignKey.e(this.NormalizeName(definition.Table));
       foreignKey.h(this.GetForeignKeyName(definition));
       if (definition.Columns != null)
@@ -864,7 +864,7 @@ namespace Devart.Common.Entity.Migrations
       }
       foreignKey.SetColumns(operation.PrincipalColumns.Select(QuotePrincipalColumn).ToList());
       foreignKey.SetUniqueKey(this.GetForeignKeyAction(operation));
-      AddForeignKeyCommand command = this.GetCommandFactory().k();
+      AddForeignKeyCommand command = this.GetCommandFactory().NewAddForeignKey();
       command.a(foreignKey);
       return command;
     }
@@ -894,7 +894,7 @@ namespace Devart.Common.Entity.Migrations
     protected virtual ProviderObjectBase GenerateDropForeignKey(Microsoft.EntityFrameworkCore.Migrations.Operations.DropForeignKeyOperation operation)
     {
       ForeignKeyDefinition definition = OperationDefinitionMapper.ToDropForeignKeyDefinition(operation);
-      ItemListAction command = this.GetCommandFactory().l();
+      ItemListAction command = this.GetCommandFactory().NewDropForeignKey();
       command.b(definition.e());
       command.d(this.QualifyTableName(definition.Table, command));
       command.e(this.GetForeignKeyName(definition));
@@ -929,7 +929,7 @@ namespace Devart.Common.Entity.Migrations
     
     protected virtual ProviderObjectBase GenerateCreateSequence(Microsoft.EntityFrameworkCore.Migrations.Operations.CreateSequenceOperation operation)
     {
-      VersionedRecord sequence = this.GetTableBuilderFactory().i();
+      VersionedRecord sequence = this.GetTableBuilderFactory().NewSequence();
       sequence.h(this.ConcatName(operation.Schema, operation.Name));
       // Only the values set here travel to the command. Alter omits the start value and restart
       // sets only the start value, matching what each statement can change.
@@ -938,44 +938,44 @@ namespace Devart.Common.Entity.Migrations
       sequence.SetIsDeleted(operation.IsCyclic);
       sequence.SetParentId(operation.MinValue);
       sequence.SetModifiedId(operation.MaxValue);
-      CreateSequenceCommand command = this.GetCommandFactory().r();
+      CreateSequenceCommand command = this.GetCommandFactory().NewCreateSequence();
       command.a(sequence);
       return command;
     }
     
     protected virtual ProviderObjectBase GenerateAlterSequence(Microsoft.EntityFrameworkCore.Migrations.Operations.AlterSequenceOperation operation)
     {
-      VersionedRecord sequence = this.GetTableBuilderFactory().i();
+      VersionedRecord sequence = this.GetTableBuilderFactory().NewSequence();
       sequence.h(this.ConcatName(operation.Schema, operation.Name));
       sequence.SetDepth(operation.IncrementBy);
       sequence.SetIsDeleted(operation.IsCyclic);
       sequence.SetParentId(operation.MinValue);
       sequence.SetModifiedId(operation.MaxValue);
-      AlterSequenceCommand command = this.GetCommandFactory().s();
+      AlterSequenceCommand command = this.GetCommandFactory().NewAlterSequence();
       command.a(sequence);
       return command;
     }
     
     protected virtual ProviderObjectBase GenerateRestartSequence(Microsoft.EntityFrameworkCore.Migrations.Operations.RestartSequenceOperation operation)
     {
-      VersionedRecord sequence = this.GetTableBuilderFactory().i();
+      VersionedRecord sequence = this.GetTableBuilderFactory().NewSequence();
       sequence.h(this.ConcatName(operation.Schema, operation.Name));
       sequence.SetVersion(operation.StartValue);
-      RestartSequenceCommand command = this.GetCommandFactory().t();
+      RestartSequenceCommand command = this.GetCommandFactory().NewRestartSequence();
       command.a(sequence);
       return command;
     }
     
     protected virtual ProviderObjectBase GenerateDropSequence(Microsoft.EntityFrameworkCore.Migrations.Operations.DropSequenceOperation operation)
     {
-      SequenceDropCommand command = this.GetCommandFactory().u();
+      SequenceDropCommand command = this.GetCommandFactory().NewDropSequence();
       command.e(this.ConcatName(operation.Schema, operation.Name));
       return command;
     }
     
     protected virtual ProviderObjectBase GenerateRawSql(Microsoft.EntityFrameworkCore.Migrations.Operations.SqlOperation operation)
     {
-      CodeActiveAction command = this.GetCommandFactory().x();
+      CodeActiveAction command = this.GetCommandFactory().NewSql();
       command.Code = operation.Sql;
       return command;
     }
@@ -1006,7 +1006,7 @@ namespace Devart.Common.Entity.Migrations
       {
         throw new System.InvalidOperationException("Empty Values argument of InsertData operation.");
       }
-      NameTableAction command = this.GetCommandFactory().z();
+      NameTableAction command = this.GetCommandFactory().NewInsertData();
       string quotedSchema;
       command.SetValue(this.BuildQuotedName(operation.Schema, operation.Table, out quotedSchema));
       
@@ -1047,7 +1047,7 @@ namespace Devart.Common.Entity.Migrations
         throw new System.InvalidOperationException(
           string.Format("The length of the first array dimension is different for Values (object[{0},{1}]) and KeyValues (object[{2},{3}]) arguments of UpdateData operation. They must have the same length of the first dimension.", operation.Values.GetLength(0), operation.Values.GetLength(1), operation.KeyValues.GetLength(0), operation.KeyValues.GetLength(1)));
       }
-      AliasedNameTableAction command = this.GetCommandFactory().aa();
+      AliasedNameTableAction command = this.GetCommandFactory().NewUpdateData();
       string quotedSchema;
       command.SetValue(this.BuildQuotedName(operation.Schema, operation.Table, out quotedSchema));
       command.Aliases = this.QuoteColumnNames(operation.Columns);
@@ -1071,7 +1071,7 @@ namespace Devart.Common.Entity.Migrations
       {
         throw new System.InvalidOperationException("Empty KeyValues argument of DeleteData operation.");
       }
-      ValueTableAction command = this.GetCommandFactory().ab();
+      ValueTableAction command = this.GetCommandFactory().NewDeleteData();
       string quotedSchema;
       command.SetValue(this.BuildQuotedName(operation.Schema, operation.Table, out quotedSchema));
       command.Values = this.QuoteColumnNames(operation.KeyColumns);

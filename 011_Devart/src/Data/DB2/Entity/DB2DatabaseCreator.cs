@@ -284,7 +284,7 @@ namespace Devart.Data.DB2.Entity
                 foreach (string t in tables)
                 {
                     // One drop command is queued per table, in the order the catalog returns them.
-                    ThreeLabelBoolAction command = CommandFactory.f();
+                    ThreeLabelBoolAction command = CommandFactory.NewDropTable();
                     command.e(t);
                     Commands.Add(command);
                 }

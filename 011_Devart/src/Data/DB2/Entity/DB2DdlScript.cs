@@ -72,12 +72,12 @@ namespace Devart.Data.DB2.Entity
   {
     internal static readonly DB2EntityMetadata Instance = new DB2EntityMetadata();
 
-    public override ColumnDefinition e()
+    public override ColumnDefinition NewColumn()
     {
       return new DB2ColumnDefinition();
     }
 
-    public override ProviderSettingBase h()
+    public override ProviderSettingBase NewIndex()
     {
       return new ServerSetting();
     }
