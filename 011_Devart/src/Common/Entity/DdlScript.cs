@@ -140,8 +140,8 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// A column of CREATE TABLE or ADD/ALTER COLUMN: h name, b store type, a nullable, b identity,
-  /// c default expression, d computed expression.
+  /// A column of CREATE TABLE or ADD/ALTER COLUMN: name, store type, nullable, identity, default
+  /// expression, computed expression.
   /// </summary>
   internal class ColumnDefinition
   {
@@ -158,23 +158,23 @@ namespace Devart.Common.Entity
     public string DefaultExpression { get; private set; }
     public string ComputedExpression { get; private set; }
 
-    public void h(string value) { this.Name = value; }
-    public void a(bool value) { this.IsNullable = value; }
-    public void b(bool value) { this.IsIdentity = value; }
-    public void b(string value) { this.StoreType = value; }
-    public void c(string value) { this.DefaultExpression = value; }
+    public void SetName(string value) { this.Name = value; }
+    public void SetIsNullable(bool value) { this.IsNullable = value; }
+    public void SetIsIdentity(bool value) { this.IsIdentity = value; }
+    public void SetStoreType(string value) { this.StoreType = value; }
+    public void SetDefaultExpression(string value) { this.DefaultExpression = value; }
     public void c(bool value) { this.flag = value; }
-    public void d(string value) { this.ComputedExpression = value; }
+    public void SetComputedExpression(string value) { this.ComputedExpression = value; }
 
-    public bool b() { return this.IsIdentity; }
+    public bool GetIsIdentity() { return this.IsIdentity; }
     public bool c() { return this.flag; }
-    public bool d() { return !string.IsNullOrEmpty(this.ComputedExpression); }
-    public bool e() { return this.IsNullable; }
+    public bool HasComputedExpression() { return !string.IsNullOrEmpty(this.ComputedExpression); }
+    public bool GetIsNullable() { return this.IsNullable; }
   }
 
   /// <summary>
-  /// A table of CREATE TABLE: its name (h, or the parts through IDescribedAction), columns (e),
-  /// primary key (a), foreign keys (g) and unique constraints (h()).
+  /// A table of CREATE TABLE: its name (SetName, or the parts through IDescribedAction), columns,
+  /// primary key, foreign keys and unique constraints.
   /// </summary>
   internal class TableDescription : IDescribedAction
   {
@@ -192,14 +192,14 @@ namespace Devart.Common.Entity
     public string Name { get; private set; }
     public BasicEntity PrimaryKey { get; private set; }
 
-    public void h(string value) { this.Name = value; }
-    public string m() { return this.Name; }
-    public void a(BasicEntity value) { this.PrimaryKey = value; }
-    public List<ColumnDefinition> e() { return this.columns; }
-    public void a(List<TableDefinition> value) { this.foreignKeys = value; }
-    public List<TableDefinition> g() { return this.foreignKeys; }
-    public void a(List<ProviderSettingBase> value) { this.uniqueConstraints = value; }
-    public List<ProviderSettingBase> h() { return this.uniqueConstraints; }
+    public void SetName(string value) { this.Name = value; }
+    public string GetName() { return this.Name; }
+    public void SetPrimaryKey(BasicEntity value) { this.PrimaryKey = value; }
+    public List<ColumnDefinition> GetColumns() { return this.columns; }
+    public void SetForeignKeys(List<TableDefinition> value) { this.foreignKeys = value; }
+    public List<TableDefinition> GetForeignKeys() { return this.foreignKeys; }
+    public void SetUniqueConstraints(List<ProviderSettingBase> value) { this.uniqueConstraints = value; }
+    public List<ProviderSettingBase> GetUniqueConstraints() { return this.uniqueConstraints; }
 
     string IDescribedAction.a() { return this.quotedSchema; }
     void IDescribedAction.a(string value) { this.quotedSchema = value; }
@@ -210,8 +210,8 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// An index or unique constraint: h name, e table, a unique, b columns; m() and j() read the
-  /// name and the table back.
+  /// An index or unique constraint: name, table, unique, columns; GetName() and GetTable() read
+  /// the name and the table back.
   /// </summary>
   internal class ProviderSettingBase
   {
@@ -220,12 +220,12 @@ namespace Devart.Common.Entity
     public bool IsUnique { get; private set; }
     public List<string> Columns { get; private set; }
 
-    public void h(string value) { this.Name = value; }
-    public void e(string value) { this.Table = value; }
-    public void a(bool value) { this.IsUnique = value; }
-    public void b(List<string> value) { this.Columns = value; }
-    public string m() { return this.Name; }
-    public string j() { return this.Table; }
+    public void SetName(string value) { this.Name = value; }
+    public void SetTable(string value) { this.Table = value; }
+    public void SetIsUnique(bool value) { this.IsUnique = value; }
+    public void SetColumns(List<string> value) { this.Columns = value; }
+    public string GetName() { return this.Name; }
+    public string GetTable() { return this.Table; }
   }
 
   /// <summary>

@@ -399,7 +399,7 @@ namespace Devart.Data.DB2.Entity.Migrations
 		protected override ColumnDefinition CreateColumnDefinition(ColumnSpec column, bool flag1, bool flag2, bool flag3, bool flag4)
 		{
 			DB2ColumnDefinition definition = (DB2ColumnDefinition)base.CreateColumnDefinition(column, flag1, flag2, flag3, flag4);
-			definition.a(column.k());
+			definition.SetClrType(column.k());
 			return definition;
 		}
 
@@ -425,7 +425,7 @@ namespace Devart.Data.DB2.Entity.Migrations
 		{
 			CreateIndexSqlOperation create = (CreateIndexSqlOperation)base.GenerateCreateIndex(operation);
 			ServerSetting index = (ServerSetting)create.b();
-			index.h(QualifyIndexName(index.m(), index.j()));
+			index.SetName(QualifyIndexName(index.GetName(), index.GetTable()));
 			return create;
 		}
 

@@ -238,7 +238,7 @@ namespace Devart.Common.Entity.Migrations
     {
       TableDescription table = this.GetTableBuilderFactory().NewTable();
       string tableName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Name : operation.Name;
-      table.h(this.QualifyTableName(tableName, table));
+      table.SetName(this.QualifyTableName(tableName, table));
       // An empty primary key column list is treated like no key at all, so no key definition is
       // attached.
       if (operation.PrimaryKey != null && operation.PrimaryKey.Columns.Count() > 0)
@@ -251,12 +251,12 @@ namespace Devart.Common.Entity.Migrations
         }
         // The key refers to the table by its qualified name, which was already set on the table
         // two steps earlier.
-        primaryKey.e(table.m());
+        primaryKey.e(table.GetName());
         foreach (var keyColumn in operation.PrimaryKey.Columns)
         {
           primaryKey.i().Add(this.QuoteIdentifier(keyColumn));
         }
-        table.a(primaryKey);
+        table.SetPrimaryKey(primaryKey);
       }
       System.Collections.Generic.List<string> identityColumns = null;
       foreach (var columnOperation in operation.Columns)
@@ -282,32 +282,32 @@ namespace Devart.Common.Entity.Migrations
           identityColumns.Add(column.Name);
         }
         ColumnDefinition columnDefinition = this.CreateColumnDefinition(columnSpec, isKey, isIdentity, false, false);
-        table.e().Add(columnDefinition);
+        table.GetColumns().Add(columnDefinition);
       }
       // Example: with two generated Int32 key columns "Id" and "Seq", generation throws and the
       // message lists "Id", "Seq".
       if (identityColumns != null && identityColumns.Count > 1)
       {
-        throw new System.InvalidOperationException(string.Format("The table {0} can have only one identity column. The list of identity columns: \"{1}\".", table.m(), string.Join("\", \"", identityColumns.ToArray())));
+        throw new System.InvalidOperationException(string.Format("The table {0} can have only one identity column. The list of identity columns: \"{1}\".", table.GetName(), string.Join("\", \"", identityColumns.ToArray())));
       }
       if (operation.ForeignKeys != null && operation.ForeignKeys.Count > 0)
       {
-        table.a(new System.Collections.Generic.List<TableDefinition>(operation.ForeignKeys.Count));
+        table.SetForeignKeys(new System.Collections.Generic.List<TableDefinition>(operation.ForeignKeys.Count));
         foreach (var foreignKey in operation.ForeignKeys)
         {
           // The full AddForeignKey command is built and only its inner definition is kept. The
           // casts rely on the factories returning AddForeignKeyCommand and CreateIndexSqlOperation.
           AddForeignKeyCommand foreignKeyCommand = (AddForeignKeyCommand) this.GenerateAddForeignKey(foreignKey);
-          table.g().Add(foreignKeyCommand.b());
+          table.GetForeignKeys().Add(foreignKeyCommand.b());
         }
       }
       if (operation.UniqueConstraints != null && operation.UniqueConstraints.Count > 0)
       {
-        table.a(new System.Collections.Generic.List<ProviderSettingBase>(operation.UniqueConstraints.Count));
+        table.SetUniqueConstraints(new System.Collections.Generic.List<ProviderSettingBase>(operation.UniqueConstraints.Count));
         foreach (var uniqueConstraint in operation.UniqueConstraints)
         {
           CreateIndexSqlOperation uniqueCommand = (CreateIndexSqlOperation) this.GenerateAddUniqueConstraint(uniqueConstraint);
-          table.h().Add(uniqueCommand.b());
+          table.GetUniqueConstraints().Add(uniqueCommand.b());
         }
       }
       CreateTableCommand createCommand = this.GetCommandFactory().NewCreateTable();
@@ -405,12 +405,12 @@ namespace Devart.Common.Entity.Migrations
     protected virtual ColumnDefinition CreateColumnDefinition(ColumnSpec column, bool isKey, bool isIdentity, bool isNewColumn, bool isAltered)
     {
       ColumnDefinition definition = this.GetTableBuilderFactory().NewColumn();
-      definition.h(this.QuoteIdentifier(column.tb()));
-      definition.a(column.e() ?? true);
-      definition.b(column.f());
-      definition.d(column.g());
-      definition.b(this.GetColumnStoreType(column, isKey, isIdentity, column.d()));
-      definition.c(this.GetColumnType(definition, column, isKey, isNewColumn));
+      definition.SetName(this.QuoteIdentifier(column.tb()));
+      definition.SetIsNullable(column.e() ?? true);
+      definition.SetIsIdentity(column.f());
+      definition.SetComputedExpression(column.g());
+      definition.SetStoreType(this.GetColumnStoreType(column, isKey, isIdentity, column.d()));
+      definition.SetDefaultExpression(this.GetColumnType(definition, column, isKey, isNewColumn));
       definition.c(false);
       return definition;
     }
@@ -432,7 +432,7 @@ namespace Devart.Common.Entity.Migrations
       {
         return this.FormatColumnValue(definition, kind, length, column.i());
       }
-      else if (isNewColumn && !definition.b() && !definition.c() && !definition.d() && !definition.e())
+      else if (isNewColumn && !definition.GetIsIdentity() && !definition.c() && !definition.HasComputedExpression() && !definition.GetIsNullable())
       {
         return this.GetDefaultLiteral(definition, kind, length);
       }
@@ -647,20 +647,20 @@ namespace Devart.Common.Entity.Migrations
     private CreateIndexSqlOperation BuildCreateIndex(IndexDefinition definition, bool isUnique)
     {
       ProviderSettingBase index = this.GetTableBuilderFactory().NewIndex();
-      index.h(this.GetIndexName(definition, false));
+      index.SetName(this.GetIndexName(definition, false));
       if (this.GetOptions().k())
       {
-        index.e(this.NormalizeName(definition.Table));
+        index.SetTable(this.NormalizeName(definition.Table));
       }
       else
       {
         string schema;
         string tableName;
         this.SplitName(definition.Table, out schema, out tableName);
-        index.e(this.QuoteIdentifier(tableName));
+        index.SetTable(this.QuoteIdentifier(tableName));
       }
-      index.a(isUnique);
-      index.b(definition.Columns.Select(QuoteIndexColumn).ToList());
+      index.SetIsUnique(isUnique);
+      index.SetColumns(definition.Columns.Select(QuoteIndexColumn).ToList());
       CreateIndexSqlOperation command = this.GetCommandFactory().NewCreateIndex();
       command.a(index);
       return command;

@@ -53,13 +53,13 @@ namespace Devart.Data.DB2.Entity
   }
 
   /// <summary>
-  /// A DB2 column of a table description; a(type) records the column's CLR type.
+  /// A DB2 column of a table description; SetClrType records the column's CLR type.
   /// </summary>
   internal class DB2ColumnDefinition : ColumnDefinition
   {
     public System.Type ClrType { get; private set; }
 
-    public void a(System.Type value)
+    public void SetClrType(System.Type value)
     {
       this.ClrType = value;
     }
@@ -216,14 +216,14 @@ namespace Devart.Data.DB2.Entity
       public override void Visit(CreateTableCommand action)
       {
         TableDescription table = action.a();
-        List<string> parts = table.e().Select(Column).ToList();
+        List<string> parts = table.GetColumns().Select(Column).ToList();
         if (table.PrimaryKey != null)
           parts.Add(Constraint(table.PrimaryKey.GetName()) + "PRIMARY KEY (" + List(table.PrimaryKey.GetItems()) + ")");
-        foreach (ProviderSettingBase unique in table.h())
+        foreach (ProviderSettingBase unique in table.GetUniqueConstraints())
           parts.Add(Constraint(unique.Name) + "UNIQUE (" + List(unique.Columns) + ")");
-        foreach (TableDefinition foreignKey in table.g())
+        foreach (TableDefinition foreignKey in table.GetForeignKeys())
           parts.Add(ForeignKey(foreignKey));
-        this.Add("CREATE TABLE " + table.m() + " (" + string.Join(", ", parts.ToArray()) + ")");
+        this.Add("CREATE TABLE " + table.GetName() + " (" + string.Join(", ", parts.ToArray()) + ")");
       }
 
       public override void Visit(ThreeLabelBoolAction action)
