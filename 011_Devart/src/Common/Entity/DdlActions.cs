@@ -103,11 +103,11 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
-    /// The statement sink the action is written to; b() and BuildName attach it.
+    /// The statement sink the action is written to; SetSink and BuildName attach it.
     /// </summary>
     public EntityScriptBuilder Sink { get; private set; }
 
-    public void b(EntityScriptBuilder sink)
+    public void SetSink(EntityScriptBuilder sink)
     {
       this.Sink = sink;
     }
@@ -282,7 +282,7 @@ namespace Devart.Common.Entity
 
 
   /// <summary>
-  /// ALTER TABLE ... ADD COLUMN: a(table), b(column).
+  /// ALTER TABLE ... ADD COLUMN of a column of a table.
   /// </summary>
   internal class AddColumnCommand : ActionBase
   {
@@ -294,10 +294,10 @@ namespace Devart.Common.Entity
     {
     }
 
-    public void a(string value) { this.table = value; }
-    public string a() { return this.table; }
-    public void b(ColumnDefinition value) { this.column = value; }
-    public ColumnDefinition b() { return this.column; }
+    public void SetTable(string value) { this.table = value; }
+    public string GetTable() { return this.table; }
+    public void SetColumn(ColumnDefinition value) { this.column = value; }
+    public ColumnDefinition GetColumn() { return this.column; }
 
     public override void Accept(DbExpressionVisitor visitor)
     {
@@ -306,7 +306,7 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// ALTER TABLE ... ALTER COLUMN: a(table), b(new column), a(old column, when known).
+  /// ALTER TABLE ... ALTER COLUMN of a table: the new column and the old one, when known.
   /// </summary>
   internal class AlterColumnCommand : ActionBase
   {
@@ -319,12 +319,12 @@ namespace Devart.Common.Entity
     {
     }
 
-    public void a(string value) { this.table = value; }
-    public string a() { return this.table; }
-    public void b(ColumnDefinition value) { this.column = value; }
-    public ColumnDefinition b() { return this.column; }
-    public void a(ColumnDefinition value) { this.oldColumn = value; }
-    public ColumnDefinition c() { return this.oldColumn; }
+    public void SetTable(string value) { this.table = value; }
+    public string GetTable() { return this.table; }
+    public void SetColumn(ColumnDefinition value) { this.column = value; }
+    public ColumnDefinition GetColumn() { return this.column; }
+    public void SetOldColumn(ColumnDefinition value) { this.oldColumn = value; }
+    public ColumnDefinition GetOldColumn() { return this.oldColumn; }
 
     public override void Accept(DbExpressionVisitor visitor)
     {
@@ -333,7 +333,7 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// ALTER TABLE ... DROP COLUMN: d(table), e(column).
+  /// ALTER TABLE ... DROP COLUMN of a column of a table.
   /// </summary>
   internal class DropColumnCommand : ActionBase
   {
@@ -345,10 +345,10 @@ namespace Devart.Common.Entity
     {
     }
 
-    public void d(string value) { this.table = value; }
-    public string d() { return this.table; }
-    public void e(string value) { this.column = value; }
-    public string e() { return this.column; }
+    public void SetTable(string value) { this.table = value; }
+    public string GetTable() { return this.table; }
+    public void SetColumn(string value) { this.column = value; }
+    public string GetColumn() { return this.column; }
 
     public override void Accept(DbExpressionVisitor visitor)
     {
@@ -357,7 +357,7 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// ALTER TABLE ... RENAME COLUMN: a(table), b(old name), c(new name).
+  /// ALTER TABLE ... RENAME COLUMN of a table: old name, new name.
   /// </summary>
   internal class RenameColumnCommand : ActionBase
   {
@@ -370,12 +370,12 @@ namespace Devart.Common.Entity
     {
     }
 
-    public void a(string value) { this.table = value; }
-    public string a() { return this.table; }
-    public void b(string value) { this.oldName = value; }
-    public string b() { return this.oldName; }
-    public void c(string value) { this.newName = value; }
-    public string c() { return this.newName; }
+    public void SetTable(string value) { this.table = value; }
+    public string GetTable() { return this.table; }
+    public void SetOldName(string value) { this.oldName = value; }
+    public string GetOldName() { return this.oldName; }
+    public void SetNewName(string value) { this.newName = value; }
+    public string GetNewName() { return this.newName; }
 
     public override void Accept(DbExpressionVisitor visitor)
     {
@@ -395,8 +395,8 @@ namespace Devart.Common.Entity
     {
     }
 
-    public void a(TableDescription value) { this.table = value; }
-    public TableDescription a() { return this.table; }
+    public void SetTable(TableDescription value) { this.table = value; }
+    public TableDescription GetTable() { return this.table; }
 
     public override void Accept(DbExpressionVisitor visitor)
     {
@@ -416,8 +416,8 @@ namespace Devart.Common.Entity
     {
     }
 
-    public void a(BasicEntity value) { this.key = value; }
-    public BasicEntity a() { return this.key; }
+    public void SetPrimaryKey(BasicEntity value) { this.key = value; }
+    public BasicEntity GetPrimaryKey() { return this.key; }
 
     public override void Accept(DbExpressionVisitor visitor)
     {
@@ -426,8 +426,8 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// ALTER TABLE ... ADD FOREIGN KEY of a foreign key description (b() gives it back for an
-  /// inline constraint of CREATE TABLE).
+  /// ALTER TABLE ... ADD FOREIGN KEY of a foreign key description (GetForeignKey() gives it back
+  /// for an inline constraint of CREATE TABLE).
   /// </summary>
   internal class AddForeignKeyCommand : ActionBase
   {
@@ -438,8 +438,8 @@ namespace Devart.Common.Entity
     {
     }
 
-    public void a(TableDefinition value) { this.foreignKey = value; }
-    public TableDefinition b() { return this.foreignKey; }
+    public void SetForeignKey(TableDefinition value) { this.foreignKey = value; }
+    public TableDefinition GetForeignKey() { return this.foreignKey; }
 
     public override void Accept(DbExpressionVisitor visitor)
     {
@@ -460,8 +460,8 @@ namespace Devart.Common.Entity
     {
     }
 
-    public void a(VersionedRecord value) { this.sequence = value; }
-    public VersionedRecord a() { return this.sequence; }
+    public void SetSequence(VersionedRecord value) { this.sequence = value; }
+    public VersionedRecord GetSequence() { return this.sequence; }
 
     public override void Accept(DbExpressionVisitor visitor)
     {
@@ -478,8 +478,8 @@ namespace Devart.Common.Entity
     {
     }
 
-    public void a(VersionedRecord value) { this.sequence = value; }
-    public VersionedRecord a() { return this.sequence; }
+    public void SetSequence(VersionedRecord value) { this.sequence = value; }
+    public VersionedRecord GetSequence() { return this.sequence; }
 
     public override void Accept(DbExpressionVisitor visitor)
     {
@@ -496,8 +496,8 @@ namespace Devart.Common.Entity
     {
     }
 
-    public void a(VersionedRecord value) { this.sequence = value; }
-    public VersionedRecord a() { return this.sequence; }
+    public void SetSequence(VersionedRecord value) { this.sequence = value; }
+    public VersionedRecord GetSequence() { return this.sequence; }
 
     public override void Accept(DbExpressionVisitor visitor)
     {
@@ -548,7 +548,7 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// CREATE [UNIQUE] INDEX of an index description; b() gives it back for an inline unique
+  /// CREATE [UNIQUE] INDEX of an index description; GetIndex() gives it back for an inline unique
   /// constraint of CREATE TABLE.
   /// </summary>
   internal class CreateIndexSqlOperation : ActionBase
@@ -560,8 +560,8 @@ namespace Devart.Common.Entity
     {
     }
 
-    public void a(ProviderSettingBase value) { this.index = value; }
-    public ProviderSettingBase b() { return this.index; }
+    public void SetIndex(ProviderSettingBase value) { this.index = value; }
+    public ProviderSettingBase GetIndex() { return this.index; }
 
     public override void Accept(DbExpressionVisitor visitor)
     {
@@ -570,7 +570,7 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// RENAME TABLE: b(old name), c(new name).
+  /// RENAME TABLE: old name, new name.
   /// </summary>
   internal class RenameTableSqlOperation : ActionBase
   {
@@ -582,10 +582,10 @@ namespace Devart.Common.Entity
     {
     }
 
-    public void b(string value) { this.oldName = value; }
-    public string b() { return this.oldName; }
-    public void c(string value) { this.newName = value; }
-    public string c() { return this.newName; }
+    public void SetOldName(string value) { this.oldName = value; }
+    public string GetOldName() { return this.oldName; }
+    public void SetNewName(string value) { this.newName = value; }
+    public string GetNewName() { return this.newName; }
 
     public override void Accept(DbExpressionVisitor visitor)
     {
@@ -594,8 +594,7 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// RENAME INDEX: a(table), b(old name), c(new name); read back as b() table, c() old name,
-  /// d() new name.
+  /// RENAME INDEX of a table: old name, new name.
   /// </summary>
   internal class RenameIndexSqlOperation : ActionBase
   {
@@ -608,12 +607,12 @@ namespace Devart.Common.Entity
     {
     }
 
-    public void a(string value) { this.table = value; }
-    public string b() { return this.table; }
-    public void b(string value) { this.oldName = value; }
-    public string c() { return this.oldName; }
-    public void c(string value) { this.newName = value; }
-    public string d() { return this.newName; }
+    public void SetTable(string value) { this.table = value; }
+    public string GetTable() { return this.table; }
+    public void SetOldName(string value) { this.oldName = value; }
+    public string GetOldName() { return this.oldName; }
+    public void SetNewName(string value) { this.newName = value; }
+    public string GetNewName() { return this.newName; }
 
     public override void Accept(DbExpressionVisitor visitor)
     {
@@ -622,7 +621,7 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// DROP SEQUENCE of a sequence name (e(name) or Name).
+  /// DROP SEQUENCE of a sequence name (SetName(name) or Name).
   /// </summary>
   internal class SequenceDropCommand : ActionBase
   {
@@ -633,7 +632,7 @@ namespace Devart.Common.Entity
 
     public string Name { get; set; }
 
-    public void e(string value) { this.Name = value; }
+    public void SetName(string value) { this.Name = value; }
 
     public override void Accept(DbExpressionVisitor visitor)
     {

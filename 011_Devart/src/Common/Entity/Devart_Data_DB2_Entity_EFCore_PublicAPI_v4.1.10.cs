@@ -388,11 +388,11 @@ namespace Devart.Data.DB2.Entity.Migrations
 		protected override ProviderObjectBase GenerateRenameTable(RenameTableOperation operation)
 		{
 			RenameTableSqlOperation rename = GetCommandFactory().NewRenameTable();
-			rename.b(NormalizeName(operation.Name));
+			rename.SetOldName(NormalizeName(operation.Name));
 			// Only the unqualified part of the new name is used; the schema part is ignored, so
 			// the table keeps its schema.
 			SplitName(operation.NewName, out string schema, out string name);
-			rename.c(QuoteIdentifier(name));
+			rename.SetNewName(QuoteIdentifier(name));
 			return rename;
 		}
 
@@ -424,7 +424,7 @@ namespace Devart.Data.DB2.Entity.Migrations
 		protected override ProviderObjectBase GenerateCreateIndex(CreateIndexOperation operation)
 		{
 			CreateIndexSqlOperation create = (CreateIndexSqlOperation)base.GenerateCreateIndex(operation);
-			ServerSetting index = (ServerSetting)create.b();
+			ServerSetting index = (ServerSetting)create.GetIndex();
 			index.SetName(QualifyIndexName(index.GetName(), index.GetTable()));
 			return create;
 		}
@@ -434,8 +434,8 @@ namespace Devart.Data.DB2.Entity.Migrations
 			RenameIndexSqlOperation rename = (RenameIndexSqlOperation)base.GenerateRenameIndex(operation);
 			// Both the old and the new index names are qualified with the table's schema so the
 			// rename refers to the same schema on each side.
-			rename.b(QualifyIndexName(rename.c(), rename.b()));
-			rename.c(QualifyIndexName(rename.d(), rename.b()));
+			rename.SetOldName(QualifyIndexName(rename.GetOldName(), rename.GetTable()));
+			rename.SetNewName(QualifyIndexName(rename.GetNewName(), rename.GetTable()));
 			return rename;
 		}
 

@@ -98,7 +98,7 @@ namespace Devart.Common.Entity.Migrations
       {
         foreach (ProviderObjectBase command in this.GetCommands())
         {
-          command.b(this.GetBatchCollection());
+          command.SetSink(this.GetBatchCollection());
         }
       }
       this.OnGenerationCompleted();
@@ -298,7 +298,7 @@ namespace Devart.Common.Entity.Migrations
           // The full AddForeignKey command is built and only its inner definition is kept. The
           // casts rely on the factories returning AddForeignKeyCommand and CreateIndexSqlOperation.
           AddForeignKeyCommand foreignKeyCommand = (AddForeignKeyCommand) this.GenerateAddForeignKey(foreignKey);
-          table.GetForeignKeys().Add(foreignKeyCommand.b());
+          table.GetForeignKeys().Add(foreignKeyCommand.GetForeignKey());
         }
       }
       if (operation.UniqueConstraints != null && operation.UniqueConstraints.Count > 0)
@@ -307,11 +307,11 @@ namespace Devart.Common.Entity.Migrations
         foreach (var uniqueConstraint in operation.UniqueConstraints)
         {
           CreateIndexSqlOperation uniqueCommand = (CreateIndexSqlOperation) this.GenerateAddUniqueConstraint(uniqueConstraint);
-          table.GetUniqueConstraints().Add(uniqueCommand.b());
+          table.GetUniqueConstraints().Add(uniqueCommand.GetIndex());
         }
       }
       CreateTableCommand createCommand = this.GetCommandFactory().NewCreateTable();
-      createCommand.a(table);
+      createCommand.SetTable(table);
       return createCommand;
     }
     
@@ -347,8 +347,8 @@ namespace Devart.Common.Entity.Migrations
       string newName = !string.IsNullOrEmpty(operation.NewSchema) ? operation.NewSchema + "." + operation.NewName : operation.NewName;
       // Rename uses NormalizeName instead of QualifyTableName, so the default-name mapping in
       // QualifyName does not apply to renamed tables.
-      command.b(this.NormalizeName(oldName));
-      command.c(this.NormalizeName(newName));
+      command.SetOldName(this.NormalizeName(oldName));
+      command.SetNewName(this.NormalizeName(newName));
       return command;
     }
     
@@ -356,10 +356,10 @@ namespace Devart.Common.Entity.Migrations
     {
       AddColumnCommand command = this.GetCommandFactory().NewAddColumn();
       string tableName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Table : operation.Table;
-      command.a(this.QualifyTableName(tableName, null));
+      command.SetTable(this.QualifyTableName(tableName, null));
       // The isNewColumn flag passed as true lets GetColumnType supply a type default literal for
       // added columns.
-      command.b(this.CreateColumnDefinition(this.CreateAddColumnInfo(operation), false, false, true, false));
+      command.SetColumn(this.CreateColumnDefinition(this.CreateAddColumnInfo(operation), false, false, true, false));
       return command;
     }
     
@@ -367,14 +367,14 @@ namespace Devart.Common.Entity.Migrations
     {
       AlterColumnCommand command = this.GetCommandFactory().NewAlterColumn();
       string tableName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Table : operation.Table;
-      command.a(this.QualifyTableName(tableName, null));
+      command.SetTable(this.QualifyTableName(tableName, null));
       // Both the new and the old column definitions are passed with isAltered set. The old column
       // ignores the model, so its store type comes only from the old operation data.
-      command.b(this.CreateColumnDefinition(this.CreateAlterColumnInfo(operation), false, false, false, true));
+      command.SetColumn(this.CreateColumnDefinition(this.CreateAlterColumnInfo(operation), false, false, false, true));
       if (operation.OldColumn != null)
       {
         ColumnSpec oldColumn = this.CreateColumnInfo(operation.OldColumn, operation.Schema, operation.Table, operation.Name, true);
-        command.a(this.CreateColumnDefinition(oldColumn, false, false, false, true));
+        command.SetOldColumn(this.CreateColumnDefinition(oldColumn, false, false, false, true));
       }
       return command;
     }
@@ -383,8 +383,8 @@ namespace Devart.Common.Entity.Migrations
     {
       DropColumnCommand command = this.GetCommandFactory().NewDropColumn();
       string tableName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Table : operation.Table;
-      command.d(this.QualifyTableName(tableName, null));
-      command.e(this.QuoteIdentifier(operation.Name));
+      command.SetTable(this.QualifyTableName(tableName, null));
+      command.SetColumn(this.QuoteIdentifier(operation.Name));
       return command;
     }
     
@@ -392,9 +392,9 @@ namespace Devart.Common.Entity.Migrations
     {
       RenameColumnCommand command = this.GetCommandFactory().NewRenameColumn();
       string tableName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Table : operation.Table;
-      command.a(this.NormalizeName(tableName));
-      command.b(this.QuoteIdentifier(operation.Name));
-      command.c(this.QuoteIdentifier(operation.NewName));
+      command.SetTable(this.NormalizeName(tableName));
+      command.SetOldName(this.QuoteIdentifier(operation.Name));
+      command.SetNewName(this.QuoteIdentifier(operation.NewName));
       return command;
     }
     
@@ -662,7 +662,7 @@ namespace Devart.Common.Entity.Migrations
       index.SetIsUnique(isUnique);
       index.SetColumns(definition.Columns.Select(QuoteIndexColumn).ToList());
       CreateIndexSqlOperation command = this.GetCommandFactory().NewCreateIndex();
-      command.a(index);
+      command.SetIndex(index);
       return command;
     }
     
@@ -716,9 +716,9 @@ namespace Devart.Common.Entity.Migrations
       {
         indexName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Name : operation.Name;
       }
-      command.a(this.NormalizeName(tableName));
-      command.b(this.BuildIndexName(indexName, tableName, trimName, false));
-      command.c(this.BuildIndexName(operation.NewName, tableName, trimName, false));
+      command.SetTable(this.NormalizeName(tableName));
+      command.SetOldName(this.BuildIndexName(indexName, tableName, trimName, false));
+      command.SetNewName(this.BuildIndexName(operation.NewName, tableName, trimName, false));
       return command;
     }
     
@@ -806,7 +806,7 @@ namespace Devart.Common.Entity.Migrations
       primaryKey.h(this.GetPrimaryKeyName(OperationDefinitionMapper.ToPrimaryKeyDefinition(operation)));
       primaryKey.b(operation.Columns.Select(QuoteKeyColumn).ToList());
       AddPrimaryKeyCommand command = this.GetCommandFactory().NewAddPrimaryKey();
-      command.a(primaryKey);
+      command.SetPrimaryKey(primaryKey);
       return command;
     }
     
@@ -865,7 +865,7 @@ namespace Devart.Common.Entity.Migrations
       foreignKey.SetColumns(operation.PrincipalColumns.Select(QuotePrincipalColumn).ToList());
       foreignKey.SetUniqueKey(this.GetForeignKeyAction(operation));
       AddForeignKeyCommand command = this.GetCommandFactory().NewAddForeignKey();
-      command.a(foreignKey);
+      command.SetForeignKey(foreignKey);
       return command;
     }
     
@@ -939,7 +939,7 @@ namespace Devart.Common.Entity.Migrations
       sequence.SetParentId(operation.MinValue);
       sequence.SetModifiedId(operation.MaxValue);
       CreateSequenceCommand command = this.GetCommandFactory().NewCreateSequence();
-      command.a(sequence);
+      command.SetSequence(sequence);
       return command;
     }
     
@@ -952,7 +952,7 @@ namespace Devart.Common.Entity.Migrations
       sequence.SetParentId(operation.MinValue);
       sequence.SetModifiedId(operation.MaxValue);
       AlterSequenceCommand command = this.GetCommandFactory().NewAlterSequence();
-      command.a(sequence);
+      command.SetSequence(sequence);
       return command;
     }
     
@@ -962,14 +962,14 @@ namespace Devart.Common.Entity.Migrations
       sequence.h(this.ConcatName(operation.Schema, operation.Name));
       sequence.SetVersion(operation.StartValue);
       RestartSequenceCommand command = this.GetCommandFactory().NewRestartSequence();
-      command.a(sequence);
+      command.SetSequence(sequence);
       return command;
     }
     
     protected virtual ProviderObjectBase GenerateDropSequence(Microsoft.EntityFrameworkCore.Migrations.Operations.DropSequenceOperation operation)
     {
       SequenceDropCommand command = this.GetCommandFactory().NewDropSequence();
-      command.e(this.ConcatName(operation.Schema, operation.Name));
+      command.SetName(this.ConcatName(operation.Schema, operation.Name));
       return command;
     }
     

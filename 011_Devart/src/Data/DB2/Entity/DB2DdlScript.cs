@@ -215,7 +215,7 @@ namespace Devart.Data.DB2.Entity
 
       public override void Visit(CreateTableCommand action)
       {
-        TableDescription table = action.a();
+        TableDescription table = action.GetTable();
         List<string> parts = table.GetColumns().Select(Column).ToList();
         if (table.PrimaryKey != null)
           parts.Add(Constraint(table.PrimaryKey.GetName()) + "PRIMARY KEY (" + List(table.PrimaryKey.GetItems()) + ")");
@@ -233,12 +233,12 @@ namespace Devart.Data.DB2.Entity
 
       public override void Visit(RenameTableSqlOperation action)
       {
-        this.Add("RENAME TABLE " + action.b() + " TO " + action.c());
+        this.Add("RENAME TABLE " + action.GetOldName() + " TO " + action.GetNewName());
       }
 
       public override void Visit(AddColumnCommand action)
       {
-        this.Add("ALTER TABLE " + action.a() + " ADD COLUMN " + Column(action.b()));
+        this.Add("ALTER TABLE " + action.GetTable() + " ADD COLUMN " + Column(action.GetColumn()));
       }
 
       /// <summary>
@@ -246,9 +246,9 @@ namespace Devart.Data.DB2.Entity
       /// </summary>
       public override void Visit(AlterColumnCommand action)
       {
-        ColumnDefinition column = action.b();
-        ColumnDefinition old = action.c();
-        string alter = "ALTER TABLE " + action.a() + " ALTER COLUMN " + column.Name;
+        ColumnDefinition column = action.GetColumn();
+        ColumnDefinition old = action.GetOldColumn();
+        string alter = "ALTER TABLE " + action.GetTable() + " ALTER COLUMN " + column.Name;
         if (old == null || old.StoreType != column.StoreType)
           this.Add(alter + " SET DATA TYPE " + column.StoreType);
         if (old == null || old.IsNullable != column.IsNullable)
@@ -259,17 +259,17 @@ namespace Devart.Data.DB2.Entity
 
       public override void Visit(DropColumnCommand action)
       {
-        this.Add("ALTER TABLE " + action.d() + " DROP COLUMN " + action.e());
+        this.Add("ALTER TABLE " + action.GetTable() + " DROP COLUMN " + action.GetColumn());
       }
 
       public override void Visit(RenameColumnCommand action)
       {
-        this.Add("ALTER TABLE " + action.a() + " RENAME COLUMN " + action.b() + " TO " + action.c());
+        this.Add("ALTER TABLE " + action.GetTable() + " RENAME COLUMN " + action.GetOldName() + " TO " + action.GetNewName());
       }
 
       public override void Visit(AddPrimaryKeyCommand action)
       {
-        BasicEntity key = action.a();
+        BasicEntity key = action.GetPrimaryKey();
         this.Add("ALTER TABLE " + key.GetTable() + " ADD " + Constraint(key.GetName()) + "PRIMARY KEY (" + List(key.GetItems()) + ")");
       }
 
@@ -280,7 +280,7 @@ namespace Devart.Data.DB2.Entity
 
       public override void Visit(AddForeignKeyCommand action)
       {
-        TableDefinition foreignKey = action.b();
+        TableDefinition foreignKey = action.GetForeignKey();
         this.Add("ALTER TABLE " + foreignKey.GetTable() + " ADD " + ForeignKey(foreignKey));
       }
 
@@ -291,7 +291,7 @@ namespace Devart.Data.DB2.Entity
 
       public override void Visit(CreateIndexSqlOperation action)
       {
-        ProviderSettingBase index = action.b();
+        ProviderSettingBase index = action.GetIndex();
         this.Add("CREATE " + (index.IsUnique ? "UNIQUE " : string.Empty) + "INDEX " + index.Name + " ON " + index.Table + " (" + List(index.Columns) + ")");
       }
 
@@ -302,7 +302,7 @@ namespace Devart.Data.DB2.Entity
 
       public override void Visit(RenameIndexSqlOperation action)
       {
-        this.Add("RENAME INDEX " + action.c() + " TO " + action.d());
+        this.Add("RENAME INDEX " + action.GetOldName() + " TO " + action.GetNewName());
       }
 
       private static string SequenceOptions(VersionedRecord sequence)
@@ -317,19 +317,19 @@ namespace Devart.Data.DB2.Entity
 
       public override void Visit(CreateSequenceCommand action)
       {
-        VersionedRecord sequence = action.a();
+        VersionedRecord sequence = action.GetSequence();
         this.Add("CREATE SEQUENCE " + sequence.GetName() + " START WITH " + sequence.GetVersion() + SequenceOptions(sequence));
       }
 
       public override void Visit(AlterSequenceCommand action)
       {
-        VersionedRecord sequence = action.a();
+        VersionedRecord sequence = action.GetSequence();
         this.Add("ALTER SEQUENCE " + sequence.GetName() + SequenceOptions(sequence));
       }
 
       public override void Visit(RestartSequenceCommand action)
       {
-        VersionedRecord sequence = action.a();
+        VersionedRecord sequence = action.GetSequence();
         this.Add("ALTER SEQUENCE " + sequence.GetName() + " RESTART WITH " + sequence.GetVersion());
       }
 
