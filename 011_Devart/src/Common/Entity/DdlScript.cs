@@ -37,7 +37,7 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// A generated script: its statements in order (h() gives the runnable ones).
+  /// A generated script: its statements in order (GetRunnableStatements() gives the runnable ones).
   /// </summary>
   internal class ScriptWriter
   {
@@ -65,7 +65,7 @@ namespace Devart.Common.Entity
     /// <summary>
     /// The statements to run, without the comments.
     /// </summary>
-    public List<SqlStatement> h()
+    public List<SqlStatement> GetRunnableStatements()
     {
       return this.statements.Where(statement => !statement.IsComment).ToList();
     }
@@ -114,7 +114,7 @@ namespace Devart.Common.Entity
         connection.Open();
       try
       {
-        foreach (SqlStatement statement in this.h())
+        foreach (SqlStatement statement in this.GetRunnableStatements())
         {
           using (DbCommand command = connection.CreateCommand())
           {
@@ -240,22 +240,22 @@ namespace Devart.Common.Entity
     public abstract bool DropForeignKeysEnabled { get; }
     public abstract bool IncludeSchemaName { get; }
 
-    /// <summary>b: a generated non-key integer column may be an identity column.</summary>
-    public abstract bool b();
-    /// <summary>c: a table may have more than one identity column.</summary>
-    public abstract bool c();
-    /// <summary>i: the principal table of a foreign key keeps its schema.</summary>
-    public abstract bool i();
-    /// <summary>k: the table of a new index keeps its schema.</summary>
-    public abstract bool k();
-    /// <summary>l, m: a new (l) or dropped (m) index is put in its table's schema.</summary>
-    public abstract bool l();
-    public abstract bool m();
+    /// <summary>A generated non-key integer column may be an identity column.</summary>
+    public abstract bool AllowsNonKeyIdentity();
+    /// <summary>A table may have more than one identity column.</summary>
+    public abstract bool AllowsManyIdentityColumns();
+    /// <summary>The principal table of a foreign key keeps its schema.</summary>
+    public abstract bool KeepsPrincipalTableSchema();
+    /// <summary>The table of a new index keeps its schema.</summary>
+    public abstract bool KeepsIndexTableSchema();
+    /// <summary>A new or a dropped index is put in its table's schema.</summary>
+    public abstract bool PutsNewIndexInTableSchema();
+    public abstract bool PutsDroppedIndexInTableSchema();
 
-    /// <summary>q, r, s: the identifier, constraint name and index name lengths.</summary>
-    public int q() { return this.MaxIdentifierLength; }
-    public int r() { return this.MaxConstraintNameLength; }
-    public int s() { return this.MaxIndexNameLength; }
+    /// <summary>The identifier, constraint name and index name lengths.</summary>
+    public int GetMaxIdentifierLength() { return this.MaxIdentifierLength; }
+    public int GetMaxConstraintNameLength() { return this.MaxConstraintNameLength; }
+    public int GetMaxIndexNameLength() { return this.MaxIndexNameLength; }
   }
 
   /// <summary>

@@ -342,10 +342,10 @@ namespace Devart.Common.Entity.Migrations
 			// The timestamp is taken from the translator after generation, so it reflects the time
 			// the translator used for this run.
 			Timestamp = translator.GetMigrationTime();
-			MigrationCommandListBuilder migrationCommandListBuilder = CreateCommandListBuilder(script.h().Count);
+			MigrationCommandListBuilder migrationCommandListBuilder = CreateCommandListBuilder(script.GetRunnableStatements().Count);
 			// Each generated statement becomes its own migration command, ending with EndCommand
 			// so statements run separately.
-			foreach (SqlStatement item in script.h())
+			foreach (SqlStatement item in script.GetRunnableStatements())
 			{
 				TableReference command = new TableReference();
 				command.Name = item.Text;

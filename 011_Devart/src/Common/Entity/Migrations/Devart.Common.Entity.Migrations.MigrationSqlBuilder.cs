@@ -272,8 +272,8 @@ namespace Devart.Common.Entity.Migrations
         }
         bool isIdentity = IsIdentityColumn(isKey, columnSpec.f(), columnSpec.c());
         // Identity columns are collected only so that more than one can be rejected. When
-        // options.c() is true, no list is kept and no count check is made.
-        if (isIdentity && !this.GetOptions().c())
+        // options.AllowsManyIdentityColumns() is true, no list is kept and no count check is made.
+        if (isIdentity && !this.GetOptions().AllowsManyIdentityColumns())
         {
           if (identityColumns == null)
           {
@@ -317,14 +317,14 @@ namespace Devart.Common.Entity.Migrations
     
     /// <summary>
     /// A column is an identity column only when it is value-generated, it is either a key or
-    /// options.b() allows non-key identities, and its kind is Int16, Int32 or Int64. A generated
+    /// options.AllowsNonKeyIdentity() allows non-key identities, and its kind is Int16, Int32 or Int64. A generated
     /// Guid or decimal column is never an identity.
     /// </summary>
     private bool IsIdentityColumn(bool isKey, bool isGenerated, PrimitiveTypeKind kind)
     {
       if (isGenerated)
       {
-        if (isKey || this.GetOptions().b())
+        if (isKey || this.GetOptions().AllowsNonKeyIdentity())
         {
           return kind == PrimitiveTypeKind.Int32 || kind == PrimitiveTypeKind.Int64 || kind == PrimitiveTypeKind.Int16;
         }
@@ -642,13 +642,13 @@ namespace Devart.Common.Entity.Migrations
     }
     
     /// <summary>
-    /// When options.k() is false, only the bare quoted table name is set and the schema is dropped.
+    /// When options.KeepsIndexTableSchema() is false, only the bare quoted table name is set and the schema is dropped.
     /// </summary>
     private CreateIndexSqlOperation BuildCreateIndex(IndexDefinition definition, bool isUnique)
     {
       ProviderSettingBase index = this.GetTableBuilderFactory().NewIndex();
       index.SetName(this.GetIndexName(definition, false));
-      if (this.GetOptions().k())
+      if (this.GetOptions().KeepsIndexTableSchema())
       {
         index.SetTable(this.NormalizeName(definition.Table));
       }
@@ -741,7 +741,7 @@ namespace Devart.Common.Entity.Migrations
       {
         // Trimming applies to the name only. The schema is reattached unchanged, so the full
         // result can still exceed the limit.
-        string trimmed = this.ApplyTypeSize(NamingConstants.d, name, this.GetOptions().s());
+        string trimmed = this.ApplyTypeSize(NamingConstants.d, name, this.GetOptions().GetMaxIndexNameLength());
         if (trimmed != name)
         {
           name = trimmed;
@@ -769,9 +769,10 @@ namespace Devart.Common.Entity.Migrations
           result = resultName;
         }
       }
-      // The table schema is added only when the index name has no schema of its own. Options l()
-      // and m() control create and drop separately.
-      if (!forDrop && this.GetOptions().l() || forDrop && this.GetOptions().m())
+      // The table schema is added only when the index name has no schema of its own. Options
+      // PutsNewIndexInTableSchema() and PutsDroppedIndexInTableSchema() control create and drop
+      // separately.
+      if (!forDrop && this.GetOptions().PutsNewIndexInTableSchema() || forDrop && this.GetOptions().PutsDroppedIndexInTableSchema())
       {
         string tableSchema;
         string tableOnlyName;
@@ -837,7 +838,7 @@ namespace Devart.Common.Entity.Migrations
       {
         name = this.RemoveSchemaPrefix(definition.Table, name);
       }
-      name = this.ApplyTypeSize(NamingConstants.a, name, this.GetOptions().r());
+      name = this.ApplyTypeSize(NamingConstants.a, name, this.GetOptions().GetMaxConstraintNameLength());
       return this.QuoteIdentifier(name);
     }
     
@@ -851,7 +852,7 @@ namespace Devart.Common.Entity.Migrations
       {
         foreignKey.b(definition.Columns.Select(QuoteForeignKeyColumn).ToList());
       }
-      if (this.GetOptions().i())
+      if (this.GetOptions().KeepsPrincipalTableSchema())
       {
         foreignKey.SetTableName(this.NormalizeName(definition.PrincipalTable));
       }
@@ -907,7 +908,7 @@ namespace Devart.Common.Entity.Migrations
     
     /// <summary>
     /// Both the dependent and the principal table schema prefixes are removed from the name before
-    /// it is truncated to r() characters.
+    /// it is truncated to GetMaxConstraintNameLength() characters.
     /// </summary>
     private string GetForeignKeyName(ForeignKeyDefinition definition)
     {
@@ -923,7 +924,7 @@ namespace Devart.Common.Entity.Migrations
           name = this.RemoveSchemaPrefix(definition.PrincipalTable, name);
         }
       }
-      name = this.ApplyTypeSize(NamingConstants.b, name, this.GetOptions().r());
+      name = this.ApplyTypeSize(NamingConstants.b, name, this.GetOptions().GetMaxConstraintNameLength());
       return this.QuoteIdentifier(name);
     }
     

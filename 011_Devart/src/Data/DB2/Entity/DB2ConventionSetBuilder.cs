@@ -19,7 +19,7 @@ namespace Devart.Data.DB2.Entity
       if (ProviderRegistry.GetValueConverters().e())
       {
         DB2SqlProvider provider = new DB2SqlProvider(this.Storage);
-        this.AddMaxIdentifierLengthConvention(conventionSet, provider.q());
+        this.AddMaxIdentifierLengthConvention(conventionSet, provider.GetMaxIdentifierLength());
       }
     }
 

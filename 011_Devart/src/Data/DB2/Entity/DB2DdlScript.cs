@@ -36,12 +36,12 @@ namespace Devart.Data.DB2.Entity
     public override bool DropForeignKeysEnabled { get { return true; } }
     public override bool IncludeSchemaName { get { return true; } }
 
-    public override bool b() { return false; }
-    public override bool c() { return false; }
-    public override bool i() { return true; }
-    public override bool k() { return true; }
-    public override bool l() { return true; }
-    public override bool m() { return true; }
+    public override bool AllowsNonKeyIdentity() { return false; }
+    public override bool AllowsManyIdentityColumns() { return false; }
+    public override bool KeepsPrincipalTableSchema() { return true; }
+    public override bool KeepsIndexTableSchema() { return true; }
+    public override bool PutsNewIndexInTableSchema() { return true; }
+    public override bool PutsDroppedIndexInTableSchema() { return true; }
   }
 
   internal class DB2ScriptGenerator : EntityScriptBuilder
