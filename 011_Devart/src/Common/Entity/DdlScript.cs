@@ -328,8 +328,8 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// Writes a list of actions as a script: a() for the migrations generator, CreateScript for
-  /// the database creator. The provider's subclass gives the writer of its SQL.
+  /// Writes a list of actions as a script, for the migrations generator and the database creator.
+  /// The provider's subclass gives the writer of its SQL.
   /// </summary>
   internal abstract class EntityTypeMapper
   {
@@ -338,11 +338,6 @@ namespace Devart.Common.Entity
     protected virtual ScriptWriter NewScript()
     {
       return new ScriptWriter();
-    }
-
-    public ScriptWriter a(List<ProviderObjectBase> actions)
-    {
-      return this.CreateScript(actions);
     }
 
     public ScriptWriter CreateScript(List<ProviderObjectBase> actions)

@@ -338,7 +338,7 @@ namespace Devart.Common.Entity.Migrations
 			}
 			MigrationSqlBuilder translator = CreateOperationTranslator(version);
 			List<ProviderObjectBase> list = translator.Generate(migrationOperations);
-			ScriptWriter script = CreateSqlScriptBuilder(version).a(list);
+			ScriptWriter script = CreateSqlScriptBuilder(version).CreateScript(list);
 			// The timestamp is taken from the translator after generation, so it reflects the time
 			// the translator used for this run.
 			Timestamp = translator.GetMigrationTime();
