@@ -38,11 +38,11 @@ namespace Devart.Common.Entity
 		public bool IsEnabled { get; set; }
 
 		/// <summary>
-		/// The table that DROP TABLE removes; e() sets it.
+		/// The table that DROP TABLE removes; SetName() sets it.
 		/// </summary>
 		public string Name { get; set; }
 
-		public void e(string value)
+		public void SetName(string value)
 		{
 			this.Name = value;
 		}
@@ -121,8 +121,8 @@ namespace Devart.Common.Entity
 		public string Name { get; set; }
 
 		/// <summary>
-		/// The table whose primary key is dropped (d), the key's name (e), and whether that name is
-		/// the generated one (b).
+		/// The table whose primary key is dropped, the key's name, and whether that name is the
+		/// generated one.
 		/// </summary>
 		public string Table { get; set; }
 
@@ -130,17 +130,17 @@ namespace Devart.Common.Entity
 
 		public bool IsDefaultName { get; set; }
 
-		public void b(bool value)
+		public void SetIsDefaultName(bool value)
 		{
 			this.IsDefaultName = value;
 		}
 
-		public void d(string value)
+		public void SetTable(string value)
 		{
 			this.Table = value;
 		}
 
-		public void e(string value)
+		public void SetKeyName(string value)
 		{
 			this.KeyName = value;
 		}
@@ -218,8 +218,8 @@ namespace Devart.Common.Entity
 		public List<string> Items { get; set; }
 
 		/// <summary>
-		/// The foreign key that is dropped (e, Name), its table (d, TableName), and whether its name
-		/// is the generated one (b).
+		/// The foreign key that is dropped (Name), its table (TableName), and whether its name is the
+		/// generated one.
 		/// </summary>
 		public string Name { get; set; }
 
@@ -227,17 +227,17 @@ namespace Devart.Common.Entity
 
 		public bool IsDefaultName { get; set; }
 
-		public void b(bool value)
+		public void SetIsDefaultName(bool value)
 		{
 			this.IsDefaultName = value;
 		}
 
-		public void d(string value)
+		public void SetTableName(string value)
 		{
 			this.TableName = value;
 		}
 
-		public void e(string value)
+		public void SetName(string value)
 		{
 			this.Name = value;
 		}
@@ -315,28 +315,28 @@ namespace Devart.Common.Entity
 		public List<string> Options { get; set; }
 
 		/// <summary>
-		/// The index that is dropped (e sets, i reads) and its table (d sets, g reads).
+		/// The index that is dropped and its table.
 		/// </summary>
 		public string TableName { get; set; }
 
 		public string IndexName { get; set; }
 
-		public void d(string value)
+		public void SetTableName(string value)
 		{
 			this.TableName = value;
 		}
 
-		public string g()
+		public string GetTableName()
 		{
 			return this.TableName;
 		}
 
-		public void e(string value)
+		public void SetIndexName(string value)
 		{
 			this.IndexName = value;
 		}
 
-		public string i()
+		public string GetIndexName()
 		{
 			return this.IndexName;
 		}

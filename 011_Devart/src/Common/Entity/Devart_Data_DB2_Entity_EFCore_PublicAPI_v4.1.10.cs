@@ -442,7 +442,7 @@ namespace Devart.Data.DB2.Entity.Migrations
 		protected override ProviderObjectBase GenerateDropIndex(DropIndexOperation operation)
 		{
 			OptionListAction drop = (OptionListAction)base.GenerateDropIndex(operation);
-			drop.e(QualifyIndexName(drop.i(), drop.g()));
+			drop.SetIndexName(QualifyIndexName(drop.GetIndexName(), drop.GetTableName()));
 			return drop;
 		}
 

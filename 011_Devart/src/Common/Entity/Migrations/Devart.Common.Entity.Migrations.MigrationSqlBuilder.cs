@@ -336,7 +336,7 @@ namespace Devart.Common.Entity.Migrations
     {
       ThreeLabelBoolAction command = this.GetCommandFactory().NewDropTable();
       string tableName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Name : operation.Name;
-      command.e(this.QualifyTableName(tableName, command));
+      command.SetName(this.QualifyTableName(tableName, command));
       return command;
     }
     
@@ -688,8 +688,8 @@ namespace Devart.Common.Entity.Migrations
     private OptionListAction BuildDropIndex(IndexDefinition definition)
     {
       OptionListAction command = this.GetCommandFactory().NewDropIndex();
-      command.d(this.QualifyTableName(definition.Table, command));
-      command.e(this.GetIndexName(definition, true));
+      command.SetTableName(this.QualifyTableName(definition.Table, command));
+      command.SetIndexName(this.GetIndexName(definition, true));
       return command;
     }
     
@@ -815,14 +815,14 @@ namespace Devart.Common.Entity.Migrations
     {
       PrimaryKeyDefinition definition = OperationDefinitionMapper.ToDropPrimaryKeyDefinition(operation);
       ThreeTextAction command = this.GetCommandFactory().NewDropPrimaryKey();
-      command.b(definition.e());
-      command.e(this.GetPrimaryKeyName(definition));
-      command.d(this.QualifyTableName(operation.Table, command));
+      command.SetIsDefaultName(definition.e());
+      command.SetKeyName(this.GetPrimaryKeyName(definition));
+      command.SetTable(this.QualifyTableName(operation.Table, command));
       // A second attempt with the operation schema is made only when the first produced an empty
       // command name and the table name was not already qualified.
       if (string.IsNullOrEmpty(command.Name) && !string.IsNullOrEmpty(operation.Schema) && !operation.Table.Contains('.'))
       {
-        command.d(this.QualifyTableName(operation.Schema + "." + operation.Table, command));
+        command.SetTable(this.QualifyTableName(operation.Schema + "." + operation.Table, command));
       }
       return command;
     }
@@ -896,9 +896,9 @@ namespace Devart.Common.Entity.Migrations
     {
       ForeignKeyDefinition definition = OperationDefinitionMapper.ToDropForeignKeyDefinition(operation);
       ItemListAction command = this.GetCommandFactory().NewDropForeignKey();
-      command.b(definition.e());
-      command.d(this.QualifyTableName(definition.Table, command));
-      command.e(this.GetForeignKeyName(definition));
+      command.SetIsDefaultName(definition.e());
+      command.SetTableName(this.QualifyTableName(definition.Table, command));
+      command.SetName(this.GetForeignKeyName(definition));
       if (definition.Columns != null)
       {
         command.Items = definition.Columns.Select(UnquoteForeignKeyColumn).ToList();

@@ -285,7 +285,7 @@ namespace Devart.Data.DB2.Entity
                 {
                     // One drop command is queued per table, in the order the catalog returns them.
                     ThreeLabelBoolAction command = CommandFactory.NewDropTable();
-                    command.e(t);
+                    command.SetName(t);
                     Commands.Add(command);
                 }
             }

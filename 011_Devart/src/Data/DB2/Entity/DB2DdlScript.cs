@@ -297,7 +297,7 @@ namespace Devart.Data.DB2.Entity
 
       public override void Visit(OptionListAction action)
       {
-        this.Add("DROP INDEX " + action.i());
+        this.Add("DROP INDEX " + action.GetIndexName());
       }
 
       public override void Visit(RenameIndexSqlOperation action)
