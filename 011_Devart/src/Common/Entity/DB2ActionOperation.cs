@@ -53,36 +53,36 @@ namespace Devart.Common.Entity
 		/// IDescribedAction reads and sets Label, Description and Value through these explicit members, so
 		/// callers through the interface never see IsEnabled.
 		/// </summary>
-		string IDescribedAction.a()
+		string IDescribedAction.GetQuotedSchema()
 		{
 			return this.Label;
 		}
 
-		void IDescribedAction.a(string value)
+		void IDescribedAction.SetQuotedSchema(string value)
 		{
 			this.Label = value;
 		}
 
 		public string Description { get; set; }
 
-		string IDescribedAction.b()
+		string IDescribedAction.GetSchema()
 		{
 			return this.Description;
 		}
 
-		void IDescribedAction.b(string value)
+		void IDescribedAction.SetSchema(string value)
 		{
 			this.Description = value;
 		}
 
 		public string Value { get; set; }
 
-		string IDescribedAction.c()
+		string IDescribedAction.GetObjectName()
 		{
 			return this.Value;
 		}
 
-		void IDescribedAction.c(string value)
+		void IDescribedAction.SetObjectName(string value)
 		{
 			this.Value = value;
 		}
@@ -149,36 +149,36 @@ namespace Devart.Common.Entity
 		/// In this class the interface's label, description and value map to Name, Title and Tag,
 		/// not to Label, Description and Value.
 		/// </summary>
-		string IDescribedAction.a()
+		string IDescribedAction.GetQuotedSchema()
 		{
 			return this.Name;
 		}
 
-		void IDescribedAction.a(string value)
+		void IDescribedAction.SetQuotedSchema(string value)
 		{
 			this.Name = value;
 		}
 
 		public string Title { get; set; }
 
-		string IDescribedAction.b()
+		string IDescribedAction.GetSchema()
 		{
 			return this.Title;
 		}
 
-		void IDescribedAction.b(string value)
+		void IDescribedAction.SetSchema(string value)
 		{
 			this.Title = value;
 		}
 
 		public string Tag { get; set; }
 
-		string IDescribedAction.c()
+		string IDescribedAction.GetObjectName()
 		{
 			return this.Tag;
 		}
 
-		void IDescribedAction.c(string value)
+		void IDescribedAction.SetObjectName(string value)
 		{
 			this.Tag = value;
 		}
@@ -244,36 +244,36 @@ namespace Devart.Common.Entity
 
 		public string Label { get; set; }
 
-		string IDescribedAction.a()
+		string IDescribedAction.GetQuotedSchema()
 		{
 			return this.Label;
 		}
 
-		void IDescribedAction.a(string value)
+		void IDescribedAction.SetQuotedSchema(string value)
 		{
 			this.Label = value;
 		}
 
 		public string Description { get; set; }
 
-		string IDescribedAction.b()
+		string IDescribedAction.GetSchema()
 		{
 			return this.Description;
 		}
 
-		void IDescribedAction.b(string value)
+		void IDescribedAction.SetSchema(string value)
 		{
 			this.Description = value;
 		}
 
 		public string Value { get; set; }
 
-		string IDescribedAction.c()
+		string IDescribedAction.GetObjectName()
 		{
 			return this.Value;
 		}
 
-		void IDescribedAction.c(string value)
+		void IDescribedAction.SetObjectName(string value)
 		{
 			this.Value = value;
 		}
@@ -343,36 +343,36 @@ namespace Devart.Common.Entity
 
 		public string Label { get; set; }
 
-		string IDescribedAction.a()
+		string IDescribedAction.GetQuotedSchema()
 		{
 			return this.Label;
 		}
 
-		void IDescribedAction.a(string value)
+		void IDescribedAction.SetQuotedSchema(string value)
 		{
 			this.Label = value;
 		}
 
 		public string Description { get; set; }
 
-		string IDescribedAction.b()
+		string IDescribedAction.GetSchema()
 		{
 			return this.Description;
 		}
 
-		void IDescribedAction.b(string value)
+		void IDescribedAction.SetSchema(string value)
 		{
 			this.Description = value;
 		}
 
 		public string Value { get; set; }
 
-		string IDescribedAction.c()
+		string IDescribedAction.GetObjectName()
 		{
 			return this.Value;
 		}
 
-		void IDescribedAction.c(string value)
+		void IDescribedAction.SetObjectName(string value)
 		{
 			this.Value = value;
 		}

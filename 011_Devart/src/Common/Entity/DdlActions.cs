@@ -39,17 +39,16 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// An action whose target the builder names: a() the quoted schema, b() the schema, c() the
-  /// object name.
+  /// An action whose target the builder names: the quoted schema, the schema, the object name.
   /// </summary>
   internal interface IDescribedAction
   {
-    string a();
-    void a(string value);
-    string b();
-    void b(string value);
-    string c();
-    void c(string value);
+    string GetQuotedSchema();
+    void SetQuotedSchema(string value);
+    string GetSchema();
+    void SetSchema(string value);
+    string GetObjectName();
+    void SetObjectName(string value);
   }
 
   /// <summary>

@@ -201,12 +201,12 @@ namespace Devart.Common.Entity
     public void SetUniqueConstraints(List<ProviderSettingBase> value) { this.uniqueConstraints = value; }
     public List<ProviderSettingBase> GetUniqueConstraints() { return this.uniqueConstraints; }
 
-    string IDescribedAction.a() { return this.quotedSchema; }
-    void IDescribedAction.a(string value) { this.quotedSchema = value; }
-    string IDescribedAction.b() { return this.schema; }
-    void IDescribedAction.b(string value) { this.schema = value; }
-    string IDescribedAction.c() { return this.objectName; }
-    void IDescribedAction.c(string value) { this.objectName = value; }
+    string IDescribedAction.GetQuotedSchema() { return this.quotedSchema; }
+    void IDescribedAction.SetQuotedSchema(string value) { this.quotedSchema = value; }
+    string IDescribedAction.GetSchema() { return this.schema; }
+    void IDescribedAction.SetSchema(string value) { this.schema = value; }
+    string IDescribedAction.GetObjectName() { return this.objectName; }
+    void IDescribedAction.SetObjectName(string value) { this.objectName = value; }
   }
 
   /// <summary>

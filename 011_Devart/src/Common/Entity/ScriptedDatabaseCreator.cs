@@ -689,9 +689,9 @@ namespace Devart.Common.Entity
             string tableSchema;
             string tableName;
             var name = ResolveTableName(entityType, out quotedSchema, out tableSchema, out tableName);
-            tableInfo.a(quotedSchema);
-            tableInfo.b(tableSchema);
-            tableInfo.c(tableName);
+            tableInfo.SetQuotedSchema(quotedSchema);
+            tableInfo.SetSchema(tableSchema);
+            tableInfo.SetObjectName(tableName);
             return name;
         }
 

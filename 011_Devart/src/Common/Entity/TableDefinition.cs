@@ -77,10 +77,10 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
-    /// Explicit interface members a, b and c map to schema, catalog and comment; keep each getter
-    /// paired with its setter when editing.
+    /// Explicit interface members GetQuotedSchema, GetSchema and GetObjectName (and their setters)
+    /// map to schema, catalog and comment; keep each getter paired with its setter when editing.
     /// </summary>
-    string IDescribedAction.a()
+    string IDescribedAction.GetQuotedSchema()
     {
       return this.GetSchemaName();
     }
@@ -90,7 +90,7 @@ namespace Devart.Common.Entity
       this.schemaName = value;
     }
 
-    void IDescribedAction.a(string value)
+    void IDescribedAction.SetQuotedSchema(string value)
     {
       this.SetSchemaName(value);
     }
@@ -100,7 +100,7 @@ namespace Devart.Common.Entity
       return this.catalogName;
     }
 
-    string IDescribedAction.b()
+    string IDescribedAction.GetSchema()
     {
       return this.GetCatalogName();
     }
@@ -110,7 +110,7 @@ namespace Devart.Common.Entity
       this.catalogName = value;
     }
 
-    void IDescribedAction.b(string value)
+    void IDescribedAction.SetSchema(string value)
     {
       this.SetCatalogName(value);
     }
@@ -120,7 +120,7 @@ namespace Devart.Common.Entity
       return this.comment;
     }
 
-    string IDescribedAction.c()
+    string IDescribedAction.GetObjectName()
     {
       return this.GetComment();
     }
@@ -130,7 +130,7 @@ namespace Devart.Common.Entity
       this.comment = value;
     }
 
-    void IDescribedAction.c(string value)
+    void IDescribedAction.SetObjectName(string value)
     {
       this.SetComment(value);
     }

@@ -1148,9 +1148,9 @@ namespace Devart.Common.Entity.Migrations
       string result = this.BuildQuotedName(schema, objectName, out quotedSchema);
       if (target != null)
       {
-        target.a(quotedSchema);
-        target.b(schema);
-        target.c(objectName);
+        target.SetQuotedSchema(quotedSchema);
+        target.SetSchema(schema);
+        target.SetObjectName(objectName);
       }
       return result;
     }
