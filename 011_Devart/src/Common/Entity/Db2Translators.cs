@@ -1,7 +1,7 @@
 /*
  * The method and member translators of the query pipeline: .NET string, date and math members
  * become canonical "Edm" routines, which the SQL rewriter and EdmFunctionGenerator write
- * as DB2 SQL; a method marked with the d3 attribute (DB2Functions) becomes a call of the server
+ * as DB2 SQL; a method marked with the ServerFunction attribute (DB2Functions) becomes a call of the server
  * function it names.
  */
 using System;
@@ -45,14 +45,14 @@ namespace Devart.Common.Entity
     public EntityTypeMapper2 TypeMapper { get; private set; }
 
     /// <summary>
-    /// A call of a method that carries the d3 attribute becomes a call of the server function it
+    /// A call of a method that carries the ServerFunction attribute becomes a call of the server function it
     /// names, e.g. DB2Functions.Acos(x) gives ACOS(x).
     /// </summary>
     private sealed class ServerFunctionTranslator : IMethodCallTranslator
     {
       public Expression Translate(MethodCallExpression methodCallExpression)
       {
-        d3Attribute function = methodCallExpression.Method.GetCustomAttribute<d3Attribute>();
+        ServerFunctionAttribute function = methodCallExpression.Method.GetCustomAttribute<ServerFunctionAttribute>();
         if (function == null)
           return null;
         return new SqlFunctionExpression(function.FunctionName, methodCallExpression.Type, methodCallExpression.Arguments);

@@ -15,12 +15,12 @@ namespace Devart.Common.Entity
   /// functions and the function name, e.g. ("Devart.Data.DB2", "ACOS").
   /// </summary>
   [AttributeUsage(AttributeTargets.Method, AllowMultiple = false, Inherited = false)]
-  internal sealed class d3Attribute : Attribute
+  internal sealed class ServerFunctionAttribute : Attribute
   {
     private readonly string namespaceName;
     private readonly string functionName;
 
-    public d3Attribute(string namespaceName, string functionName)
+    public ServerFunctionAttribute(string namespaceName, string functionName)
     {
       this.namespaceName = namespaceName;
       this.functionName = functionName;
