@@ -33,11 +33,11 @@ namespace Devart.Data.DB2.Entity.Tests
       DB2EntityProviderConfig config = DB2EntityProviderConfig.Instance;
       Assert.Same(config, DB2EntityProviderConfig.Instance);
       Assert.True(config.CodeFirstOptions.TruncateLongDefaultNames);
-      Assert.True(ProviderRegistry.GetValueConverters().d());
+      Assert.True(ProviderRegistry.GetValueConverters().TruncatesDefaultNames());
       try
       {
         config.CodeFirstOptions.RemoveSchemaFromDefaultConstraintName = true;
-        Assert.True(ProviderRegistry.GetValueConverters().b());
+        Assert.True(ProviderRegistry.GetValueConverters().GetRemoveSchemaFromDefaultConstraintName());
       }
       finally
       {

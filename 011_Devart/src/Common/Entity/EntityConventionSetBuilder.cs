@@ -76,7 +76,7 @@ namespace Devart.Common.Entity
     /// </summary>
     protected override Index CreateIndex(IReadOnlyList<Property> properties, bool unique, InternalEntityTypeBuilder builder)
     {
-      if (ProviderRegistry.GetFunctionRegistry().c().b())
+      if (ProviderRegistry.GetFunctionRegistry().GetForeignKey().GetIndexCreation())
         return base.CreateIndex(properties, unique, builder);
       return (Index) null;
     }

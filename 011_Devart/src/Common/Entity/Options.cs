@@ -27,26 +27,21 @@ namespace Devart.Common.Entity
 
         /// <summary>
         /// The same delete settings under the names the database creator and the configuration
-        /// read (a(), DatabaseDropping).
+        /// read (GetDeleteOptions(), DatabaseDropping).
         /// </summary>
         public DeleteBehaviourOptions DatabaseDropping
         {
             get { return this.DeleteOptions; }
         }
 
-        internal DeleteBehaviourOptions a()
+        internal DeleteBehaviourOptions GetDeleteOptions()
         {
             return this.DeleteOptions;
         }
 
         /// <summary>
-        /// Foreign key settings (c() and GetForeignKey() give the same object).
+        /// Foreign key settings.
         /// </summary>
-        internal ForeignKeyOptions c()
-        {
-            return this.foreignKeys;
-        }
-
         public ForeignKeyOptions GetForeignKey()
         {
             return this.foreignKeys;
@@ -55,15 +50,15 @@ namespace Devart.Common.Entity
         /// <summary>
         /// Index name settings.
         /// </summary>
-        internal IndexNameOptions d()
+        internal IndexNameOptions GetIndexNames()
         {
             return this.indexNames;
         }
     }
 
     /// <summary>
-    /// Whether foreign keys are created (a, Enabled) and whether each gets an index (b,
-    /// IndexCreation); both on by default.
+    /// Whether foreign keys are created (Enabled) and whether each gets an index (IndexCreation);
+    /// both on by default.
     /// </summary>
     internal class ForeignKeyOptions
     {
@@ -74,18 +69,16 @@ namespace Devart.Common.Entity
         public void SetEnabled(bool value) { this.enabled = value; }
         public bool GetIndexCreation() { return this.indexCreation; }
         public void SetIndexCreation(bool value) { this.indexCreation = value; }
-        internal bool a() { return this.enabled; }
-        internal bool b() { return this.indexCreation; }
     }
 
     /// <summary>
-    /// Whether index names are written without the schema of their table (a); off by default.
+    /// Whether index names are written without the schema of their table; off by default.
     /// </summary>
     internal class IndexNameOptions
     {
         public bool WithoutSchema { get; set; }
 
-        internal bool a() { return this.WithoutSchema; }
+        internal bool GetWithoutSchema() { return this.WithoutSchema; }
     }
 
     internal class DeleteBehaviourOptions
@@ -105,7 +98,7 @@ namespace Devart.Common.Entity
             set { this.DeleteBehaviour = value; }
         }
 
-        internal DeleteDatabaseBehaviour a() { return this.DeleteBehaviour; }
-        internal void a(DeleteDatabaseBehaviour value) { this.DeleteBehaviour = value; }
+        internal DeleteDatabaseBehaviour GetDeleteBehaviour() { return this.DeleteBehaviour; }
+        internal void SetDeleteBehaviour(DeleteDatabaseBehaviour value) { this.DeleteBehaviour = value; }
     }
 }

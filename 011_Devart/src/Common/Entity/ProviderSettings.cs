@@ -75,8 +75,8 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// Switches of the generated default names of keys, indexes and constraints. The short
-  /// accessors a(), b(), d(), e() are the ones the migrations builder and conventions read.
+  /// Switches of the generated default names of keys, indexes and constraints. The accessor
+  /// methods are the ones the migrations builder and conventions read.
   /// </summary>
   internal class ValueConverterRegistry
   {
@@ -90,22 +90,22 @@ namespace Devart.Common.Entity
 
     public bool UseHashedNames { get; set; }
 
-    internal bool a()
+    internal bool GetAddTableNameInDefaultIndexName()
     {
       return this.AddTableNameInDefaultIndexName;
     }
 
-    internal bool b()
+    internal bool GetRemoveSchemaFromDefaultConstraintName()
     {
       return this.RemoveSchemaFromDefaultConstraintName;
     }
 
-    internal bool d()
+    internal bool TruncatesDefaultNames()
     {
       return this.TruncateLongDefaultNames || this.TruncateAllLongNames;
     }
 
-    internal bool e()
+    internal bool GetTruncateAllLongNames()
     {
       return this.TruncateAllLongNames;
     }

@@ -177,14 +177,14 @@ namespace Devart.Common.Entity.Migrations
         case OperationKind.AddForeignKeyOperation:
           // While the registry check is false, foreign key add and drop operations are skipped
           // entirely rather than emitted.
-          if (!ProviderRegistry.GetFunctionRegistry().c().a())
+          if (!ProviderRegistry.GetFunctionRegistry().GetForeignKey().GetEnabled())
           {
             return;
           }
           command = this.GenerateAddForeignKey((Microsoft.EntityFrameworkCore.Migrations.Operations.AddForeignKeyOperation) operation);
           break;
         case OperationKind.DropForeignKeyOperation:
-          if (!ProviderRegistry.GetFunctionRegistry().c().a())
+          if (!ProviderRegistry.GetFunctionRegistry().GetForeignKey().GetEnabled())
           {
             return;
           }
@@ -708,7 +708,7 @@ namespace Devart.Common.Entity.Migrations
       string indexName;
       // Depending on the registry, the old index name either stays bare or is prefixed with the
       // table schema. The new name is never prefixed.
-      if (ProviderRegistry.GetFunctionRegistry().d().a())
+      if (ProviderRegistry.GetFunctionRegistry().GetIndexNames().GetWithoutSchema())
       {
         indexName = operation.Name;
       }
@@ -755,7 +755,7 @@ namespace Devart.Common.Entity.Migrations
           }
         }
       }
-      if (ProviderRegistry.GetValueConverters().a())
+      if (ProviderRegistry.GetValueConverters().GetAddTableNameInDefaultIndexName())
       {
         string resultSchema;
         string resultName;
@@ -834,7 +834,7 @@ namespace Devart.Common.Entity.Migrations
     private string GetPrimaryKeyName(PrimaryKeyDefinition definition)
     {
       string name = definition.d();
-      if (definition.e() && ProviderRegistry.GetValueConverters().b() && definition.Table.Contains('.') && name.Contains(definition.Table))
+      if (definition.e() && ProviderRegistry.GetValueConverters().GetRemoveSchemaFromDefaultConstraintName() && definition.Table.Contains('.') && name.Contains(definition.Table))
       {
         name = this.RemoveSchemaPrefix(definition.Table, name);
       }
@@ -913,7 +913,7 @@ namespace Devart.Common.Entity.Migrations
     private string GetForeignKeyName(ForeignKeyDefinition definition)
     {
       string name = definition.d();
-      if (definition.e() && ProviderRegistry.GetValueConverters().b())
+      if (definition.e() && ProviderRegistry.GetValueConverters().GetRemoveSchemaFromDefaultConstraintName())
       {
         if (definition.Table.Contains('.') && name.Contains(definition.Table))
         {
@@ -1250,7 +1250,7 @@ namespace Devart.Common.Entity.Migrations
     /// </summary>
     protected string ApplyTypeSize(string prefix, string name, int maxLength)
     {
-      if (ProviderRegistry.GetValueConverters().d())
+      if (ProviderRegistry.GetValueConverters().TruncatesDefaultNames())
       {
         return ScriptedDatabaseCreator.TruncateName(prefix, name, maxLength);
       }

@@ -16,7 +16,7 @@ namespace Devart.Data.DB2.Entity
       base.Process(conventionSet);
       // The identifier length convention is added only when this registry check passes, after the
       // base replacements.
-      if (ProviderRegistry.GetValueConverters().e())
+      if (ProviderRegistry.GetValueConverters().GetTruncateAllLongNames())
       {
         DB2SqlProvider provider = new DB2SqlProvider(this.Storage);
         this.AddMaxIdentifierLengthConvention(conventionSet, provider.GetMaxIdentifierLength());

@@ -24,11 +24,11 @@ namespace Devart.Data.DB2.Entity.Configuration
       // instance reads and writes the same setting.
       get
       {
-        return (DeleteDatabaseBehaviour) ProviderRegistry.GetFunctionRegistry().a().a();
+        return (DeleteDatabaseBehaviour) ProviderRegistry.GetFunctionRegistry().GetDeleteOptions().GetDeleteBehaviour();
       }
       set
       {
-        ProviderRegistry.GetFunctionRegistry().a().a((global::Devart.Common.Entity.DeleteDatabaseBehaviour) value);
+        ProviderRegistry.GetFunctionRegistry().GetDeleteOptions().SetDeleteBehaviour((global::Devart.Common.Entity.DeleteDatabaseBehaviour) value);
       }
     }
 
