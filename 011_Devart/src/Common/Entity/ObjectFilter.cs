@@ -1,7 +1,7 @@
 /*
  * ObjectFilter: the set of schemas or schema-qualified tables that a catalog query is limited
  * to, written as a WHERE condition over the catalog's own schema and table columns. A missing
- * schema (the marker le) stands for the connection's current schema, whose SQL the provider's
+ * schema (the marker DefaultSchema) stands for the connection's current schema, whose SQL the provider's
  * subclass gives (Db2SqlSyntax: CURRENT SCHEMA).
  */
 using System.Collections.Generic;
@@ -12,14 +12,10 @@ namespace Devart.Common.Entity
   internal class ObjectFilter
   {
     /// <summary>
-    /// Marker of "no schema given": the object lives in the current schema.
+    /// Marker of "no schema given": the object lives in the current schema. It is the schema
+    /// entry of objects that name no schema.
     /// </summary>
-    internal static readonly string le = string.Empty;
-
-    /// <summary>
-    /// The schema entry of objects that name no schema; the same marker as le.
-    /// </summary>
-    internal static readonly string DefaultSchema = le;
+    internal static readonly string DefaultSchema = string.Empty;
 
     private readonly List<string> schemas = new List<string>();
     private readonly List<KeyValuePair<string, string>> tables = new List<KeyValuePair<string, string>>();
@@ -46,11 +42,11 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Adds schemas; duplicates are kept once.
     /// </summary>
-    public void a(IEnumerable<string> schemaNames)
+    public void AddSchemas(IEnumerable<string> schemaNames)
     {
       foreach (string schema in schemaNames)
       {
-        string name = schema ?? le;
+        string name = schema ?? DefaultSchema;
         if (!this.schemas.Contains(name))
           this.schemas.Add(name);
       }
@@ -59,18 +55,18 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Adds one table of a schema (null or empty schema: the current schema).
     /// </summary>
-    public void a(string schema, string table)
+    public void AddTable(string schema, string table)
     {
       if (this.allTables)
-        this.a(new string[] { schema });
+        this.AddSchemas(new string[] { schema });
       else
-        this.tables.Add(new KeyValuePair<string, string>(schema ?? le, table));
+        this.tables.Add(new KeyValuePair<string, string>(schema ?? DefaultSchema, table));
     }
 
     /// <summary>
     /// Switches to all-tables mode: a table added later adds its whole schema.
     /// </summary>
-    public void d()
+    public void SetAllTablesMode()
     {
       this.allTables = true;
     }
@@ -79,7 +75,7 @@ namespace Devart.Common.Entity
     /// The condition "schema column is one of the schemas", e.g. (T.TABSCHEMA IN ('A', 'B')).
     /// With no schema added it is a condition that is never true.
     /// </summary>
-    public string a(string schemaColumn)
+    public string GetSchemaCondition(string schemaColumn)
     {
       if (this.schemas.Count == 0)
         return "1 = 0";
@@ -110,7 +106,7 @@ namespace Devart.Common.Entity
     /// The condition "schema and table column name one of the tables", e.g.
     /// ((C.TABSCHEMA = 'S' AND C.TABNAME = 'T') OR ...). With no table added it is never true.
     /// </summary>
-    public string b(string schemaColumn, string tableColumn)
+    public string GetTableCondition(string schemaColumn, string tableColumn)
     {
       if (this.tables.Count == 0)
         return "1 = 0";

@@ -23,7 +23,7 @@ namespace Devart.Common.Entity.Design {
 				return;
 			}
 			foreach (DatabaseTable table in tables) {
-				filter.a(DatabaseTableExtensions.GetSchema(table), table.Name);
+				filter.AddTable(DatabaseTableExtensions.GetSchema(table), table.Name);
 			}
 			string commandText = this.GetColumnsQuery(connection, filter);
 			this.ReadColumns(model, connection, filter, tablesByName, commandText, false);

@@ -64,13 +64,13 @@ namespace Devart.Data.DB2.Entity
                     List<string> schemas = this.b(types);
                     // The nameless-schema marker is not a real schema, so it is taken out of the
                     // count; if it was the only one, the method falls back to true.
-                    if (schemas.Contains(ObjectFilter.le))
-                        schemas.Remove(ObjectFilter.le);
+                    if (schemas.Contains(ObjectFilter.DefaultSchema))
+                        schemas.Remove(ObjectFilter.DefaultSchema);
 
                     if (schemas.Count > 0)
                     {
                         var schemaCondition = new Db2SqlSyntax();
-                        schemaCondition.a(schemas);
+                        schemaCondition.AddSchemas(schemas);
                         string schemaSql = this.BuildSchemaCountSql(schemaCondition);
                         var res = this.ExecuteScalar2(schemaSql);
                         // Any matching schema row is enough, so one present schema out of three
@@ -129,17 +129,17 @@ namespace Devart.Data.DB2.Entity
             {
                 case ColumnSizeKind.Modern:
                     //condition schemas
-                    if (useAllTablesFromSchemaMode) sql.Append(condition.a("TABSCHEMA"));
-                    else sql.Append(condition.b("TABSCHEMA", "TABNAME"));
+                    if (useAllTablesFromSchemaMode) sql.Append(condition.GetSchemaCondition("TABSCHEMA"));
+                    else sql.Append(condition.GetTableCondition("TABSCHEMA", "TABNAME"));
                     break;
                 case ColumnSizeKind.Medium:
-                    if (useAllTablesFromSchemaMode) sql.Append(condition.a("TABLE_SCHEMA"));
-                    else sql.Append(condition.b("TABLE_SCHEMA", "TABLE_NAME"));
+                    if (useAllTablesFromSchemaMode) sql.Append(condition.GetSchemaCondition("TABLE_SCHEMA"));
+                    else sql.Append(condition.GetTableCondition("TABLE_SCHEMA", "TABLE_NAME"));
                     break;
                 case ColumnSizeKind.Legacy:
                     // The legacy catalog keeps the schema in the CREATOR column.
-                    if (useAllTablesFromSchemaMode) sql.Append(condition.a("CREATOR"));
-                    else sql.Append(condition.b("CREATOR", "TABNAME"));
+                    if (useAllTablesFromSchemaMode) sql.Append(condition.GetSchemaCondition("CREATOR"));
+                    else sql.Append(condition.GetTableCondition("CREATOR", "TABNAME"));
                     break;
                 default:
                     throw new InvalidOperationException("Unexpected DB2ServerType value.");
@@ -153,7 +153,7 @@ namespace Devart.Data.DB2.Entity
             if (useAllTablesFromSchemaMode)
             {
                 // Switches the filter into all-tables mode before any pairs are added.
-                condition.d();
+                condition.SetAllTablesMode();
             }
             foreach (IEntityType entityType in innerTypes)
             {
@@ -164,9 +164,9 @@ namespace Devart.Data.DB2.Entity
                 {
                     // An unnamed schema is stored under the nameless-schema marker so it matches
                     // the marker removed in SchemaExists.
-                    schemaName = ObjectFilter.le;
+                    schemaName = ObjectFilter.DefaultSchema;
                 }
-                condition.a(schemaName, tableName);
+                condition.AddTable(schemaName, tableName);
             }
         }
 
@@ -197,9 +197,9 @@ namespace Devart.Data.DB2.Entity
             {
                 case ColumnSizeKind.Modern:
                     //schema condition
-                    sql.Append(schemaCondition.a("SCHEMANAME")); break;
+                    sql.Append(schemaCondition.GetSchemaCondition("SCHEMANAME")); break;
                 case ColumnSizeKind.Medium:
-                    sql.Append(schemaCondition.a("SCHEMA_NAME")); break;
+                    sql.Append(schemaCondition.GetSchemaCondition("SCHEMA_NAME")); break;
                 case ColumnSizeKind.Legacy:
                     throw new NotSupportedException();
                 default:
@@ -249,7 +249,7 @@ namespace Devart.Data.DB2.Entity
             if (Connection() == null) return;
 
             var schemaCondition = new Db2SqlSyntax();
-            schemaCondition.a(schemas);
+            schemaCondition.AddSchemas(schemas);
 
             List<string> tables = new List<string>();
 
@@ -257,13 +257,13 @@ namespace Devart.Data.DB2.Entity
             switch (Context().Dialect)
             {
                 case ColumnSizeKind.Modern:
-                    GET_ALL_USER_TABLES_SQL = "SELECT T.TABSCHEMA, T.TABNAME FROM SYSCAT.TABLES T WHERE T.TYPE = 'T' AND " + schemaCondition.a("T.TABSCHEMA"); break;
+                    GET_ALL_USER_TABLES_SQL = "SELECT T.TABSCHEMA, T.TABNAME FROM SYSCAT.TABLES T WHERE T.TYPE = 'T' AND " + schemaCondition.GetSchemaCondition("T.TABSCHEMA"); break;
                 case ColumnSizeKind.Medium:
                     // On the medium flavour system tables are excluded as well, so only user base
                     // tables are dropped.
-                    GET_ALL_USER_TABLES_SQL = "SELECT T.TABLE_SCHEMA, T.TABLE_NAME FROM QSYS2.SYSTABLES T WHERE T.TYPE = 'T' AND T.SYSTEM_TABLE = 'N' AND " + schemaCondition.a("T.TABLE_SCHEMA"); break;
+                    GET_ALL_USER_TABLES_SQL = "SELECT T.TABLE_SCHEMA, T.TABLE_NAME FROM QSYS2.SYSTABLES T WHERE T.TYPE = 'T' AND T.SYSTEM_TABLE = 'N' AND " + schemaCondition.GetSchemaCondition("T.TABLE_SCHEMA"); break;
                 case ColumnSizeKind.Legacy:
-                    GET_ALL_USER_TABLES_SQL = "SELECT T.CREATOR, T.TABNAME FROM SYSIBM.SYSTABLES T WHERE T.TYPE = 'T' AND " + schemaCondition.a("T.CREATOR"); break;
+                    GET_ALL_USER_TABLES_SQL = "SELECT T.CREATOR, T.TABNAME FROM SYSIBM.SYSTABLES T WHERE T.TYPE = 'T' AND " + schemaCondition.GetSchemaCondition("T.CREATOR"); break;
                 default:
                     throw new InvalidOperationException("Unexpected DB2ServerType.");
             }

@@ -116,7 +116,7 @@ namespace Devart.Data.DB2.Entity.Design {
 				"         C.IDENTITY\r\n" +
 				"    FROM SYSCAT.COLUMNS c\r\n" +
 				"   WHERE C.TABSCHEMA NOT IN ('SYSCAT', 'SYSFUN', 'SYSPROC', 'SYSPUBLIC', 'SYSIBM', 'SYSIBMADM', 'SYSSTAT', 'SYSTOOLS', 'SQLJ')\r\n" +
-				"     AND " + filter.b("C.TABSCHEMA", "C.TABNAME");
+				"     AND " + filter.GetTableCondition("C.TABSCHEMA", "C.TABNAME");
 		}
 
 		/// <summary>
@@ -207,7 +207,7 @@ namespace Devart.Data.DB2.Entity.Design {
 				"       INNER JOIN SYSCAT.KEYCOLUSE ForeignCols ON (FK.TABSCHEMA = ForeignCols.TABSCHEMA AND\r\n" +
 				"                                                   FK.CONSTNAME = ForeignCols.CONSTNAME AND\r\n" +
 				"                                                   PrimaryCols.COLSEQ = ForeignCols.COLSEQ)\r\n" +
-				" WHERE " + filter.b("FK.TABSCHEMA", "FK.TABNAME") + "\r\n" +
+				" WHERE " + filter.GetTableCondition("FK.TABSCHEMA", "FK.TABNAME") + "\r\n" +
 				"ORDER BY 2, 1, 6";
 		}
 
@@ -242,7 +242,7 @@ namespace Devart.Data.DB2.Entity.Design {
 				"         INNER JOIN SYSCAT.INDEXCOLUSE c ON (i.INDSCHEMA = c.INDSCHEMA AND\r\n" +
 				"                                             i.INDNAME = c.INDNAME)\r\n" +
 				"   WHERE i.UNIQUERULE != 'P'\r\n" +
-				"     AND " + filter.b("i.TABSCHEMA", "i.TABNAME") + "\r\n" +
+				"     AND " + filter.GetTableCondition("i.TABSCHEMA", "i.TABNAME") + "\r\n" +
 				"ORDER BY 2, 1, 4";
 		}
 
