@@ -399,7 +399,7 @@ namespace Devart.Data.DB2.Entity.Migrations
 		protected override ColumnDefinition CreateColumnDefinition(ColumnSpec column, bool flag1, bool flag2, bool flag3, bool flag4)
 		{
 			DB2ColumnDefinition definition = (DB2ColumnDefinition)base.CreateColumnDefinition(column, flag1, flag2, flag3, flag4);
-			definition.SetClrType(column.k());
+			definition.SetClrType(column.GetClrType());
 			return definition;
 		}
 

@@ -394,8 +394,8 @@ namespace Devart.Common.Entity
 				return string.Empty;
 			}
 
-			string storeType = typeColumn.d();
-			PrimitiveTypeKind kind = typeColumn.c();
+			string storeType = typeColumn.GetDbType();
+			PrimitiveTypeKind kind = typeColumn.GetTypeKind();
 
 			// A non-empty default type name overrides the column's own type.
 			if (!string.IsNullOrEmpty(defaultDatabaseTypeName))
@@ -410,7 +410,7 @@ namespace Devart.Common.Entity
 				// becomes "varchar(40)".
 				if (!string.IsNullOrEmpty(storeType) && !storeType.Contains("("))
 				{
-					int? maxLength = typeColumn.h();
+					int? maxLength = typeColumn.GetMaxLength();
 					if (maxLength.HasValue && maxLength.Value > 0 && AllowsLengthSuffix(storeType))
 					{
 						return storeType + "(" + maxLength.Value.ToString(CultureInfo.InvariantCulture) +")";

@@ -115,34 +115,30 @@ namespace Devart.Common.Entity.Migrations
       set { typeKind = value; }
     }
 
-    // The short names the migrations builder and the type mapper use. tb sets by argument type
-    // and tb() reads the name; the others:
-    // b(string) store type, b(bool) identity, b() CLR type; c(string) default SQL, c() kind;
-    // d(string) computed SQL, d() store type; e() nullable; f() identity; g() computed SQL;
-    // h() maximum length; i() default value; j() default SQL; k() CLR type; m() annotations.
-    public string tb() { return this.Name; }
-    public void tb(string value) { this.Name = value; }
-    public void tb(Type value) { this.Type = value; }
-    public void tb(PrimitiveTypeKind value) { this.TypeKind = value; }
-    public void tb(bool? value) { this.Nullable = value; }
-    public void tb(int? value) { this.MaxLength = value; }
-    public void tb(object value) { this.DefaultValue = value; }
-    public void tb(IEnumerable<Annotation> value) { this.Annotations = value; }
-    public void b(string value) { this.DbType = value; }
-    public void b(bool value) { this.IsIdentity = value; }
-    public Type b() { return this.Type; }
-    public void c(string value) { this.DefaultSQL = value; }
-    public PrimitiveTypeKind c() { return this.TypeKind; }
-    public void d(string value) { this.ComputedColumnSQL = value; }
-    public string d() { return this.DbType; }
-    public bool? e() { return this.Nullable; }
-    public bool f() { return this.IsIdentity ?? false; }
-    public string g() { return this.ComputedColumnSQL; }
-    public int? h() { return this.MaxLength; }
-    public object i() { return this.DefaultValue; }
-    public string j() { return this.DefaultSQL; }
-    public Type k() { return this.Type; }
-    public IEnumerable<Annotation> m() { return this.Annotations; }
+    // The accessors the migrations builder and the type mapper use; GetIsIdentity() reads an
+    // unspecified identity as false.
+    public string GetName() { return this.Name; }
+    public void SetName(string value) { this.Name = value; }
+    public void SetType(Type value) { this.Type = value; }
+    public void SetTypeKind(PrimitiveTypeKind value) { this.TypeKind = value; }
+    public void SetNullable(bool? value) { this.Nullable = value; }
+    public void SetMaxLength(int? value) { this.MaxLength = value; }
+    public void SetDefaultValue(object value) { this.DefaultValue = value; }
+    public void SetAnnotations(IEnumerable<Annotation> value) { this.Annotations = value; }
+    public void SetDbType(string value) { this.DbType = value; }
+    public void SetIsIdentity(bool value) { this.IsIdentity = value; }
+    public Type GetClrType() { return this.Type; }
+    public void SetDefaultSql(string value) { this.DefaultSQL = value; }
+    public PrimitiveTypeKind GetTypeKind() { return this.TypeKind; }
+    public void SetComputedColumnSql(string value) { this.ComputedColumnSQL = value; }
+    public string GetDbType() { return this.DbType; }
+    public bool? GetNullable() { return this.Nullable; }
+    public bool GetIsIdentity() { return this.IsIdentity ?? false; }
+    public string GetComputedColumnSql() { return this.ComputedColumnSQL; }
+    public int? GetMaxLength() { return this.MaxLength; }
+    public object GetDefaultValue() { return this.DefaultValue; }
+    public string GetDefaultSql() { return this.DefaultSQL; }
+    public IEnumerable<Annotation> GetAnnotations() { return this.Annotations; }
   }
 
 }

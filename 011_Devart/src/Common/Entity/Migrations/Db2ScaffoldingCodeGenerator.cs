@@ -15,23 +15,23 @@ namespace Devart.Common.Entity.Migrations
 		private ColumnSpec column;
 
 		public Db2ScaffoldingCodeGenerator(ColumnSpec column, EntityType entityType)
-			: base(column.tb(), GetPropertyType(column), entityType, ConfigurationSource.Convention)
+			: base(column.GetName(), GetPropertyType(column), entityType, ConfigurationSource.Convention)
 		{
 			this.column = column;
 
 			// When the column says nothing about nullability, the convention default stays in
 			// place.
-			if (column.e().HasValue)
+			if (column.GetNullable().HasValue)
 			{
-				SetIsNullable(column.e().Value, ConfigurationSource.Explicit);
+				SetIsNullable(column.GetNullable().Value, ConfigurationSource.Explicit);
 			}
 
-			if (column.h().HasValue)
+			if (column.GetMaxLength().HasValue)
 			{
-				this.SetMaxLength(column.h(), ConfigurationSource.Explicit);
+				this.SetMaxLength(column.GetMaxLength(), ConfigurationSource.Explicit);
 			}
 
-			if (column.f())
+			if (column.GetIsIdentity())
 			{
 				SetValueGenerated(ValueGenerated.OnAdd, ConfigurationSource.Explicit);
 			}
@@ -39,10 +39,10 @@ namespace Devart.Common.Entity.Migrations
 
 		private static Type GetPropertyType(ColumnSpec column)
 		{
-			Type type = column.b();
+			Type type = column.GetClrType();
 			if (type.GetTypeInfo().IsValueType)
 			{
-				if (column.e().HasValue && column.e().Value)
+				if (column.GetNullable().HasValue && column.GetNullable().Value)
 				{
 					// Avoids wrapping a type that is already Nullable<T>, which MakeGenericType
 					// would reject.

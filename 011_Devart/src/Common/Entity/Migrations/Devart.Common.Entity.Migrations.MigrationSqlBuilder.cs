@@ -270,7 +270,7 @@ namespace Devart.Common.Entity.Migrations
           // listed in a different case does not mark the column as a key.
           isKey = operation.PrimaryKey.Columns.Any(keyColumn => keyColumn == column.Name);
         }
-        bool isIdentity = IsIdentityColumn(isKey, columnSpec.f(), columnSpec.c());
+        bool isIdentity = IsIdentityColumn(isKey, columnSpec.GetIsIdentity(), columnSpec.GetTypeKind());
         // Identity columns are collected only so that more than one can be rejected. When
         // options.AllowsManyIdentityColumns() is true, no list is kept and no count check is made.
         if (isIdentity && !this.GetOptions().AllowsManyIdentityColumns())
@@ -405,32 +405,32 @@ namespace Devart.Common.Entity.Migrations
     protected virtual ColumnDefinition CreateColumnDefinition(ColumnSpec column, bool isKey, bool isIdentity, bool isNewColumn, bool isAltered)
     {
       ColumnDefinition definition = this.GetTableBuilderFactory().NewColumn();
-      definition.SetName(this.QuoteIdentifier(column.tb()));
-      definition.SetIsNullable(column.e() ?? true);
-      definition.SetIsIdentity(column.f());
-      definition.SetComputedExpression(column.g());
-      definition.SetStoreType(this.GetColumnStoreType(column, isKey, isIdentity, column.d()));
+      definition.SetName(this.QuoteIdentifier(column.GetName()));
+      definition.SetIsNullable(column.GetNullable() ?? true);
+      definition.SetIsIdentity(column.GetIsIdentity());
+      definition.SetComputedExpression(column.GetComputedColumnSql());
+      definition.SetStoreType(this.GetColumnStoreType(column, isKey, isIdentity, column.GetDbType()));
       definition.SetDefaultExpression(this.GetColumnType(definition, column, isKey, isNewColumn));
       definition.c(false);
       return definition;
     }
     
     /// <summary>
-    /// The precedence is: explicit SQL from j(), then a literal of the default value from i(),
-    /// then, only for new columns with none of the four definition flags set, a zero-like default
-    /// for the type. Otherwise the result is null.
+    /// The precedence is: explicit SQL from GetDefaultSql(), then a literal of the default value
+    /// from GetDefaultValue(), then, only for new columns with none of the four definition flags
+    /// set, a zero-like default for the type. Otherwise the result is null.
     /// </summary>
     protected virtual string GetColumnType(ColumnDefinition definition, ColumnSpec column, bool isKey, bool isNewColumn)
     {
-      if (column.j() != null)
+      if (column.GetDefaultSql() != null)
       {
-        return column.j();
+        return column.GetDefaultSql();
       }
-      PrimitiveTypeKind kind = ToPrimitiveKind(column.c());
+      PrimitiveTypeKind kind = ToPrimitiveKind(column.GetTypeKind());
       int length = this.GetColumnLength(column);
-      if (column.i() != null)
+      if (column.GetDefaultValue() != null)
       {
-        return this.FormatColumnValue(definition, kind, length, column.i());
+        return this.FormatColumnValue(definition, kind, length, column.GetDefaultValue());
       }
       else if (isNewColumn && !definition.GetIsIdentity() && !definition.c() && !definition.HasComputedExpression() && !definition.GetIsNullable())
       {
@@ -514,16 +514,16 @@ namespace Devart.Common.Entity.Migrations
     protected ColumnSpec CreateColumnInfo(Microsoft.EntityFrameworkCore.Migrations.Operations.ColumnOperation operation, string schema, string table, string columnName, bool ignoreModel = false)
     {
       ColumnSpec column = new ColumnSpec();
-      column.tb(columnName);
-      column.tb(operation.ClrType);
-      column.tb(ClrTypeHelpers.GetPrimitiveTypeKind(operation.ClrType));
-      column.b(operation.ColumnType);
-      column.tb(new bool?(operation.IsNullable));
-      column.tb(operation.MaxLength);
-      column.tb(operation.DefaultValue);
-      column.c(operation.DefaultValueSql);
-      column.d(operation.ComputedColumnSql);
-      column.tb(operation.GetAnnotations());
+      column.SetName(columnName);
+      column.SetType(operation.ClrType);
+      column.SetTypeKind(ClrTypeHelpers.GetPrimitiveTypeKind(operation.ClrType));
+      column.SetDbType(operation.ColumnType);
+      column.SetNullable(new bool?(operation.IsNullable));
+      column.SetMaxLength(operation.MaxLength);
+      column.SetDefaultValue(operation.DefaultValue);
+      column.SetDefaultSql(operation.DefaultValueSql);
+      column.SetComputedColumnSql(operation.ComputedColumnSql);
+      column.SetAnnotations(operation.GetAnnotations());
       this.ResolveStoreType(column, schema, table, columnName, ignoreModel);
       this.ApplyIdentityAnnotation(column);
       return column;
@@ -536,12 +536,12 @@ namespace Devart.Common.Entity.Migrations
     /// </summary>
     private void ApplyIdentityAnnotation(ColumnSpec column)
     {
-      if (column.m() != null && column.m().Any() && !string.IsNullOrEmpty(this.IdentityAnnotationName))
+      if (column.GetAnnotations() != null && column.GetAnnotations().Any() && !string.IsNullOrEmpty(this.IdentityAnnotationName))
       {
-        Microsoft.EntityFrameworkCore.Infrastructure.Annotation annotation = column.m().FirstOrDefault((Microsoft.EntityFrameworkCore.Infrastructure.Annotation candidate) => this.IsIdentityAnnotation(candidate));
+        Microsoft.EntityFrameworkCore.Infrastructure.Annotation annotation = column.GetAnnotations().FirstOrDefault((Microsoft.EntityFrameworkCore.Infrastructure.Annotation candidate) => this.IsIdentityAnnotation(candidate));
         if (annotation != null && annotation.Value != null && annotation.Value is bool && (bool) annotation.Value)
         {
-          column.b(true);
+          column.SetIsIdentity(true);
         }
       }
     }
@@ -570,7 +570,7 @@ namespace Devart.Common.Entity.Migrations
         }
         property = new Db2ScaffoldingCodeGenerator(column, defaultEntityType);
       }
-      if (string.IsNullOrEmpty(column.d()))
+      if (string.IsNullOrEmpty(column.GetDbType()))
       {
         RelationalTypeMapping mapping;
         if (property != null)
@@ -579,25 +579,25 @@ namespace Devart.Common.Entity.Migrations
         }
         else
         {
-          mapping = typeMapper.GetMapping(column.b());
+          mapping = typeMapper.GetMapping(column.GetClrType());
         }
-        column.b(mapping.StoreType);
+        column.SetDbType(mapping.StoreType);
       }
       else if (property != null)
       {
         RelationalTypeMapping propertyMapping = typeMapper.GetMapping(property);
         string mappedType = propertyMapping.StoreType.ToLowerInvariant();
-        string declaredType = column.d().ToLowerInvariant();
+        string declaredType = column.GetDbType().ToLowerInvariant();
         if (mappedType != declaredType && mappedType.StartsWith(declaredType))
         {
-          column.b(propertyMapping.StoreType);
+          column.SetDbType(propertyMapping.StoreType);
         }
       }
       // A property generated on add marks the column as generated even when no identity annotation
       // exists.
       if (property != null && property.ValueGenerated == Microsoft.EntityFrameworkCore.Metadata.ValueGenerated.OnAdd)
       {
-        column.b(true);
+        column.SetIsIdentity(true);
       }
     }
     
