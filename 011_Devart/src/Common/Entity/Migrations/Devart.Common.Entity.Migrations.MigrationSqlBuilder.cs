@@ -724,7 +724,7 @@ namespace Devart.Common.Entity.Migrations
     
     private string GetIndexName(IndexDefinition definition, bool forDrop)
     {
-      return this.BuildIndexName(definition.d(), definition.Table, definition.e(), forDrop);
+      return this.BuildIndexName(definition.GetName(), definition.Table, definition.GetIsEnabled(), forDrop);
     }
     
     /// <summary>
@@ -815,7 +815,7 @@ namespace Devart.Common.Entity.Migrations
     {
       PrimaryKeyDefinition definition = OperationDefinitionMapper.ToDropPrimaryKeyDefinition(operation);
       ThreeTextAction command = this.GetCommandFactory().NewDropPrimaryKey();
-      command.SetIsDefaultName(definition.e());
+      command.SetIsDefaultName(definition.GetIsEnabled());
       command.SetKeyName(this.GetPrimaryKeyName(definition));
       command.SetTable(this.QualifyTableName(operation.Table, command));
       // A second attempt with the operation schema is made only when the first produced an empty
@@ -833,8 +833,8 @@ namespace Devart.Common.Entity.Migrations
     /// </summary>
     private string GetPrimaryKeyName(PrimaryKeyDefinition definition)
     {
-      string name = definition.d();
-      if (definition.e() && ProviderRegistry.GetValueConverters().GetRemoveSchemaFromDefaultConstraintName() && definition.Table.Contains('.') && name.Contains(definition.Table))
+      string name = definition.GetName();
+      if (definition.GetIsEnabled() && ProviderRegistry.GetValueConverters().GetRemoveSchemaFromDefaultConstraintName() && definition.Table.Contains('.') && name.Contains(definition.Table))
       {
         name = this.RemoveSchemaPrefix(definition.Table, name);
       }
@@ -896,7 +896,7 @@ namespace Devart.Common.Entity.Migrations
     {
       ForeignKeyDefinition definition = OperationDefinitionMapper.ToDropForeignKeyDefinition(operation);
       ItemListAction command = this.GetCommandFactory().NewDropForeignKey();
-      command.SetIsDefaultName(definition.e());
+      command.SetIsDefaultName(definition.GetIsEnabled());
       command.SetTableName(this.QualifyTableName(definition.Table, command));
       command.SetName(this.GetForeignKeyName(definition));
       if (definition.Columns != null)
@@ -912,8 +912,8 @@ namespace Devart.Common.Entity.Migrations
     /// </summary>
     private string GetForeignKeyName(ForeignKeyDefinition definition)
     {
-      string name = definition.d();
-      if (definition.e() && ProviderRegistry.GetValueConverters().GetRemoveSchemaFromDefaultConstraintName())
+      string name = definition.GetName();
+      if (definition.GetIsEnabled() && ProviderRegistry.GetValueConverters().GetRemoveSchemaFromDefaultConstraintName())
       {
         if (definition.Table.Contains('.') && name.Contains(definition.Table))
         {

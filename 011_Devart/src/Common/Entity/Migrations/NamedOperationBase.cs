@@ -30,15 +30,15 @@ namespace Devart.Common.Entity.Migrations
 	
 
 		/// <summary>
-		/// Short names read by the migrations builder: d() the name, e() whether the name is the
+		/// Read by the migrations builder: GetName() the name, GetIsEnabled() whether the name is the
 		/// generated one.
 		/// </summary>
-		public string d()
+		public string GetName()
 		{
 			return this.Name;
 		}
 
-		public bool e()
+		public bool GetIsEnabled()
 		{
 			return this.IsEnabled;
 		}
