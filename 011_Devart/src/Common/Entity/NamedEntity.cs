@@ -20,14 +20,5 @@ namespace Devart.Common.Entity
     {
       this.name = value;
     }
-  
-
-    /// <summary>
-    /// Sets the name (the short name the builders use).
-    /// </summary>
-    public void h(string value)
-    {
-      this.SetName(value);
-    }
   }
 }

@@ -28,29 +28,16 @@ namespace Devart.Common.Entity
     private string table;
 
     /// <summary>
-    /// The table the key or foreign key belongs to (e sets it).
+    /// The table the key or foreign key belongs to (SetTable sets it).
     /// </summary>
     public string GetTable()
     {
       return this.table;
     }
 
-    public void e(string value)
+    public void SetTable(string value)
     {
       this.table = value;
-    }
-
-    /// <summary>
-    /// The key columns: b sets the list, i() gives it to add to.
-    /// </summary>
-    public void b(List<string> value)
-    {
-      this.SetItems(value);
-    }
-
-    public List<string> i()
-    {
-      return this.GetItems();
     }
   }
 }

@@ -82,7 +82,7 @@ namespace Devart.Common.Entity
     private string name;
 
     /// <summary>
-    /// The sequence name: h sets it, GetName reads it. Version is the start value, Depth the
+    /// The sequence name: SetName sets it, GetName reads it. Version is the start value, Depth the
     /// increment, IsDeleted the cycle flag, ParentId and ModifiedId the minimum and maximum.
     /// </summary>
     public string GetName()
@@ -90,7 +90,7 @@ namespace Devart.Common.Entity
       return this.name;
     }
 
-    public void h(string value)
+    public void SetName(string value)
     {
       this.name = value;
     }

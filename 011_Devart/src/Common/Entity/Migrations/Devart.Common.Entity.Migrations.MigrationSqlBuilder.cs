@@ -247,14 +247,14 @@ namespace Devart.Common.Entity.Migrations
         // The key name is set when the operation names the key.
         if (!string.IsNullOrEmpty(operation.PrimaryKey.Name))
         {
-          primaryKey.h(this.GetPrimaryKeyName(OperationDefinitionMapper.ToPrimaryKeyDefinition(operation.PrimaryKey)));
+          primaryKey.SetName(this.GetPrimaryKeyName(OperationDefinitionMapper.ToPrimaryKeyDefinition(operation.PrimaryKey)));
         }
         // The key refers to the table by its qualified name, which was already set on the table
         // two steps earlier.
-        primaryKey.e(table.GetName());
+        primaryKey.SetTable(table.GetName());
         foreach (var keyColumn in operation.PrimaryKey.Columns)
         {
-          primaryKey.i().Add(this.QuoteIdentifier(keyColumn));
+          primaryKey.GetItems().Add(this.QuoteIdentifier(keyColumn));
         }
         table.SetPrimaryKey(primaryKey);
       }
@@ -803,9 +803,9 @@ namespace Devart.Common.Entity.Migrations
     protected virtual ProviderObjectBase GenerateAddPrimaryKey(Microsoft.EntityFrameworkCore.Migrations.Operations.AddPrimaryKeyOperation operation)
     {
       BasicEntity primaryKey = this.GetTableBuilderFactory().NewPrimaryKey();
-      primaryKey.e(this.QualifyTableName(operation.Table, null));
-      primaryKey.h(this.GetPrimaryKeyName(OperationDefinitionMapper.ToPrimaryKeyDefinition(operation)));
-      primaryKey.b(operation.Columns.Select(QuoteKeyColumn).ToList());
+      primaryKey.SetTable(this.QualifyTableName(operation.Table, null));
+      primaryKey.SetName(this.GetPrimaryKeyName(OperationDefinitionMapper.ToPrimaryKeyDefinition(operation)));
+      primaryKey.SetItems(operation.Columns.Select(QuoteKeyColumn).ToList());
       AddPrimaryKeyCommand command = this.GetCommandFactory().NewAddPrimaryKey();
       command.SetPrimaryKey(primaryKey);
       return command;
@@ -846,11 +846,11 @@ namespace Devart.Common.Entity.Migrations
     {
       ForeignKeyDefinition definition = OperationDefinitionMapper.ToForeignKeyDefinition(operation);
       TableDefinition foreignKey = this.GetTableBuilderFactory().NewForeignKey();
-      foreignKey.e(this.NormalizeName(definition.Table));
-      foreignKey.h(this.GetForeignKeyName(definition));
+      foreignKey.SetTable(this.NormalizeName(definition.Table));
+      foreignKey.SetName(this.GetForeignKeyName(definition));
       if (definition.Columns != null)
       {
-        foreignKey.b(definition.Columns.Select(QuoteForeignKeyColumn).ToList());
+        foreignKey.SetItems(definition.Columns.Select(QuoteForeignKeyColumn).ToList());
       }
       if (this.GetOptions().KeepsPrincipalTableSchema())
       {
@@ -931,7 +931,7 @@ namespace Devart.Common.Entity.Migrations
     protected virtual ProviderObjectBase GenerateCreateSequence(Microsoft.EntityFrameworkCore.Migrations.Operations.CreateSequenceOperation operation)
     {
       VersionedRecord sequence = this.GetTableBuilderFactory().NewSequence();
-      sequence.h(this.ConcatName(operation.Schema, operation.Name));
+      sequence.SetName(this.ConcatName(operation.Schema, operation.Name));
       // Only the values set here travel to the command. Alter omits the start value and restart
       // sets only the start value, matching what each statement can change.
       sequence.SetVersion(operation.StartValue);
@@ -947,7 +947,7 @@ namespace Devart.Common.Entity.Migrations
     protected virtual ProviderObjectBase GenerateAlterSequence(Microsoft.EntityFrameworkCore.Migrations.Operations.AlterSequenceOperation operation)
     {
       VersionedRecord sequence = this.GetTableBuilderFactory().NewSequence();
-      sequence.h(this.ConcatName(operation.Schema, operation.Name));
+      sequence.SetName(this.ConcatName(operation.Schema, operation.Name));
       sequence.SetDepth(operation.IncrementBy);
       sequence.SetIsDeleted(operation.IsCyclic);
       sequence.SetParentId(operation.MinValue);
@@ -960,7 +960,7 @@ namespace Devart.Common.Entity.Migrations
     protected virtual ProviderObjectBase GenerateRestartSequence(Microsoft.EntityFrameworkCore.Migrations.Operations.RestartSequenceOperation operation)
     {
       VersionedRecord sequence = this.GetTableBuilderFactory().NewSequence();
-      sequence.h(this.ConcatName(operation.Schema, operation.Name));
+      sequence.SetName(this.ConcatName(operation.Schema, operation.Name));
       sequence.SetVersion(operation.StartValue);
       RestartSequenceCommand command = this.GetCommandFactory().NewRestartSequence();
       command.SetSequence(sequence);
