@@ -30,7 +30,7 @@ namespace Devart.Data.DB2.Vs.Tests
       List<string> types = toolbox.Items.Select(item => item.Key.TypeName).ToList();
       Assert.Contains("Devart.Data.DB2.DB2Connection", types);
       Assert.Contains("Devart.Data.DB2.DB2DataAdapter", types);
-      Assert.IsType<e>(toolbox.Items.Single(item => item.Key.TypeName == "Devart.Data.DataLink").Key);
+      Assert.IsType<DataLinkToolboxItem>(toolbox.Items.Single(item => item.Key.TypeName == "Devart.Data.DataLink").Key);
 
       Ui.OnOwnThread(() =>
       {

@@ -12,26 +12,26 @@ namespace Devart.Data.DB2.Addin
     /// Registers the DB2 provider in the IDE, with its toolbox components, migration wizard and
     /// licence dialog.
     /// </summary>
-    internal class DB2Addin : global::Devart.Common.Addin.d
+    internal class DB2Addin : global::Devart.Common.Addin.ProviderAddin
     {
         public DB2Addin() : base(null)
         {
         }
 
-        internal override global::Devart.Common.Addin.b GetProviderInfo()
+        internal override global::Devart.Common.Addin.AddinProviderInfo GetProviderInfo()
         {
-            global::Devart.Common.Addin.b info = new global::Devart.Common.Addin.b();
-            info.g = "DB2";
-            info.h = "DB2";
-            info.i = "4.1.10.0";
-            info.d = "DB2 Data";
-            info.a = DB2Utils.ProductName;
-            info.abg = "Software\\Devart\\dotConnect\\DB2";
-            info.c = "&DB2";
-            info.j = "dotConnect for DB2 Documentation";
+            global::Devart.Common.Addin.AddinProviderInfo info = new global::Devart.Common.Addin.AddinProviderInfo();
+            info.ProviderName = "DB2";
+            info.ConnectionPrefix = "DB2";
+            info.Version = "4.1.10.0";
+            info.ToolboxTab = "DB2 Data";
+            info.ProductName = DB2Utils.ProductName;
+            info.RegistryKey = "Software\\Devart\\dotConnect\\DB2";
+            info.MenuCaption = "&DB2";
+            info.DocumentationTitle = "dotConnect for DB2 Documentation";
             string product = DB2Utils.ProviderNamespace;
             // Assembly-qualified names of the components placed on the toolbox.
-            info.f = new string[] {
+            info.ComponentTypeNames = new string[] {
                 "Devart.Data.DB2.DB2Connection, " + product,
                 "Devart.Data.DB2.DB2Command, " + product,
                 "Devart.Data.DB2.DB2DataAdapter, " + product,
@@ -43,7 +43,7 @@ namespace Devart.Data.DB2.Addin
                 "Devart.Data.DB2.DB2Monitor," + product,
                 "Devart.Data.DB2.Web.DB2DataSource, Devart.Data.DB2.Web",
                 "Devart.Data.DataLink, Devart.Data"};
-            info.e = DB2Utils.ProductFeedbackPage;
+            info.FeedbackPage = DB2Utils.ProductFeedbackPage;
 
             return info;
         }
@@ -59,33 +59,33 @@ namespace Devart.Data.DB2.Addin
                 global::Devart.Common.Design.IIdeProject currentProject;
                 string currentLanguage;
                 global::Devart.Common.Design.VsIdeProject.GetCurrentProject(
-                    a(), out currentDesignerHost, out currentProject, out currentLanguage);
+                    GetApplication(), out currentDesignerHost, out currentProject, out currentLanguage);
                 if (currentProject == null)
                 {
                     MessageBox.Show("Unable to start wizard. No project selected."
-                        , GetProviderInfo().a, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                        , GetProviderInfo().ProductName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     return;
                 }
 
                 global::Devart.Data.DB2.Design.DB2MigrWizardLauncherService.ActivateMigrationWizard(
-                    a(), currentDesignerHost, currentProject, currentLanguage);
+                    GetApplication(), currentDesignerHost, currentProject, currentLanguage);
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message, GetProviderInfo().a, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show(ex.Message, GetProviderInfo().ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
         }
 
         protected override Form CreateConfigForm()
         {
-            return new a();
+            return new AddinConfigForm();
         }
 
         protected override ToolboxItem CreateToolboxItem(Type provider, Type component)
         {
             // DataLink gets its own toolbox item type. All other components use the default.
             if (component == typeof(global::Devart.Data.DataLink))
-                return new global::Devart.Common.Addin.e();
+                return new global::Devart.Common.Addin.DataLinkToolboxItem();
             return base.CreateToolboxItem(provider, component);
         }
 
@@ -101,7 +101,7 @@ namespace Devart.Data.DB2.Addin
 
         internal override void ShowLicenseDialog()
         {
-            global::Devart.Data.DB2.Design.DB2LicenseDialogLauncherService.ActivateLicenseDialog(a());
+            global::Devart.Data.DB2.Design.DB2LicenseDialogLauncherService.ActivateLicenseDialog(GetApplication());
         }
     }
 }

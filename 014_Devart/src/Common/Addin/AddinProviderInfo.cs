@@ -4,27 +4,27 @@
  */
 namespace Devart.Common.Addin
 {
-  internal class b
+  internal class AddinProviderInfo
   {
     /// <summary>Product name, used as the caption of the add-in's messages and dialogs.</summary>
-    public string a;
+    public string ProductName;
     /// <summary>Menu caption of the provider's commands.</summary>
-    public string c;
+    public string MenuCaption;
     /// <summary>Toolbox tab that the components go to.</summary>
-    public string d;
+    public string ToolboxTab;
     /// <summary>Feedback page of the product.</summary>
-    public string e;
+    public string FeedbackPage;
     /// <summary>Assembly-qualified names of the components placed on the toolbox.</summary>
-    public string[] f;
+    public string[] ComponentTypeNames;
     /// <summary>Provider name.</summary>
-    public string g;
+    public string ProviderName;
     /// <summary>Connection prefix of the provider's types.</summary>
-    public string h;
+    public string ConnectionPrefix;
     /// <summary>Product version.</summary>
-    public string i;
+    public string Version;
     /// <summary>Title of the documentation.</summary>
-    public string j;
+    public string DocumentationTitle;
     /// <summary>Registry key of the product's settings.</summary>
-    public string abg;
+    public string RegistryKey;
   }
 }

@@ -6,9 +6,9 @@ using System.Drawing.Design;
 
 namespace Devart.Common.Addin
 {
-  internal class e : ToolboxItem
+  internal class DataLinkToolboxItem : ToolboxItem
   {
-    public e()
+    public DataLinkToolboxItem()
       : base(typeof(global::Devart.Data.DataLink))
     {
     }

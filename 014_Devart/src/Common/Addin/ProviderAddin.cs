@@ -12,7 +12,7 @@ using System.Windows.Forms;
 
 namespace Devart.Common.Addin
 {
-  internal abstract class d : AddinBase
+  internal abstract class ProviderAddin : AddinBase
   {
     private EnvDTE._DTE application;
     private IServiceProvider serviceProvider;
@@ -21,12 +21,12 @@ namespace Devart.Common.Addin
     /// The application (EnvDTE's DTE) may be null here; it is then taken from the service
     /// provider that Initialize gets.
     /// </summary>
-    protected d(EnvDTE._DTE application)
+    protected ProviderAddin(EnvDTE._DTE application)
     {
       this.application = application;
     }
 
-    internal abstract b GetProviderInfo();
+    internal abstract AddinProviderInfo GetProviderInfo();
 
     internal abstract void ShowMigrationWizard();
 
@@ -46,7 +46,7 @@ namespace Devart.Common.Addin
     /// <summary>
     /// The application object (EnvDTE's DTE) that launchers get; null outside the IDE.
     /// </summary>
-    internal EnvDTE._DTE a()
+    internal EnvDTE._DTE GetApplication()
     {
       if (application == null && serviceProvider != null)
         application = serviceProvider.GetService(typeof(EnvDTE.DTE)) as EnvDTE._DTE;
@@ -79,7 +79,7 @@ namespace Devart.Common.Addin
       IToolboxService toolbox = serviceProvider == null ? null : serviceProvider.GetService(typeof(IToolboxService)) as IToolboxService;
       if (toolbox != null)
       {
-        string tab = GetProviderInfo().d;
+        string tab = GetProviderInfo().ToolboxTab;
         foreach (ToolboxItem item in GetToolboxItems())
           toolbox.AddToolboxItem(item, tab);
       }
@@ -91,10 +91,10 @@ namespace Devart.Common.Addin
     /// </summary>
     internal ToolboxItem[] GetToolboxItems()
     {
-      b info = GetProviderInfo();
+      AddinProviderInfo info = GetProviderInfo();
       List<ToolboxItem> items = new List<ToolboxItem>();
-      Type provider = info.f.Length > 0 ? Type.GetType(info.f[0], false) : null;
-      foreach (string typeName in info.f)
+      Type provider = info.ComponentTypeNames.Length > 0 ? Type.GetType(info.ComponentTypeNames[0], false) : null;
+      foreach (string typeName in info.ComponentTypeNames)
       {
         Type component = Type.GetType(typeName, false);
         if (component != null)
@@ -107,9 +107,9 @@ namespace Devart.Common.Addin
     {
       using (Form form = CreateConfigForm())
       {
-        b info = GetProviderInfo();
-        form.Text = info.a;
-        a configForm = form as a;
+        AddinProviderInfo info = GetProviderInfo();
+        form.Text = info.ProductName;
+        AddinConfigForm configForm = form as AddinConfigForm;
         if (configForm != null)
           configForm.Fill(info, GetToolboxItems());
         form.ShowDialog();

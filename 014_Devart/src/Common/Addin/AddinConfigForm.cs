@@ -9,20 +9,20 @@ using System.Windows.Forms;
 
 namespace Devart.Common.Addin
 {
-  internal class a : Form
+  internal class AddinConfigForm : Form
   {
     private Label lbVersion;
     private ListBox lbComponents;
     private Button btClose;
 
-    public a()
+    public AddinConfigForm()
     {
       InitializeComponent();
     }
 
-    internal void Fill(b info, ToolboxItem[] items)
+    internal void Fill(AddinProviderInfo info, ToolboxItem[] items)
     {
-      lbVersion.Text = info.a + " " + info.i + Environment.NewLine + info.abg;
+      lbVersion.Text = info.ProductName + " " + info.Version + Environment.NewLine + info.RegistryKey;
       lbComponents.Items.Clear();
       foreach (ToolboxItem item in items)
         lbComponents.Items.Add(item.DisplayName);
