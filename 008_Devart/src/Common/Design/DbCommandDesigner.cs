@@ -10,9 +10,6 @@ namespace Devart.Common.Design
   using System.Data.Common;
   using System.Collections.Generic;
   using Devart.Data;  
-  using H = System.Windows.Forms.DialogResult;
-  using O = System.EventArgs;
-  using R = System.ComponentModel.PropertyDescriptor;
 
   /// <summary>
   /// Designer for DbCommand components: adds verbs and smart-tag actions for editing text and
@@ -58,7 +55,7 @@ namespace Devart.Common.Design
 
       // DesignTimeVisible is mirrored into a DesignTimeVisibleAttribute keyed by TypeId, so the
       // host sees the component's current value instead of the class-level default.
-      R visibleProp = TypeDescriptor.GetProperties(base.Component.GetType()).Find("DesignTimeVisible", false);
+      PropertyDescriptor visibleProp = TypeDescriptor.GetProperties(base.Component.GetType()).Find("DesignTimeVisible", false);
       if (visibleProp != null)
       {
         DesignTimeVisibleAttribute visibleAttr = new DesignTimeVisibleAttribute((bool)visibleProp.GetValue(base.Component));
@@ -67,7 +64,7 @@ namespace Devart.Common.Design
     }
     protected abstract Form CreateCommandEditorForm();
     protected abstract IDbDataAdapter CreateAdapter();
-    protected internal virtual void OnCommandTypeChanged(CommandType A_0, CommandType A_1)
+    protected internal virtual void OnCommandTypeChanged(CommandType oldType, CommandType newType)
     {
     }
     public virtual void DescribeStoredProc(IDbCommand command)
@@ -85,7 +82,7 @@ namespace Devart.Common.Design
           ((ReferenceSerializer.ActiveSerializer == null) && ((ce.OldValue == null) || !ce.OldValue.Equals(ce.NewValue))))
         {
           IDbCommand command = (IDbCommand) ce.Component;
-          R property = TypeDescriptor.GetProperties(ce.Component).Find("ParameterCheck", true);
+          PropertyDescriptor property = TypeDescriptor.GetProperties(ce.Component).Find("ParameterCheck", true);
           // The prompt appears only when ParameterCheck exists and is false, and the command is a
           // stored procedure, already has parameters, or the new text holds a parameter prefix.
           if (((property != null) && !((bool) property.GetValue(ce.Component))) &&
@@ -112,31 +109,31 @@ namespace Devart.Common.Design
       }
     }
 
-    internal void ShowCommandTextEditor(object A_0, O A_1)
+    internal void ShowCommandTextEditor(object sender, EventArgs e)
     {
       using (CommandEditorForm dialog = (CommandEditorForm) this.CreateCommandEditorForm())
       {
         dialog.Component = (global::System.ComponentModel.Component)base.Component;
         dialog.SelectTextTab();
 
-        if (dialog.ShowDialog() == H.OK)
+        if (dialog.ShowDialog() == DialogResult.OK)
         {
           this.ComponentChanged();
         }
       }
     }
-    internal void ShowParametersEditor(object A_0, O A_1)
+    internal void ShowParametersEditor(object sender, EventArgs e)
     {
       using (CommandEditorForm dialog = (CommandEditorForm) this.CreateCommandEditorForm())
       {
         dialog.Component = (global::System.ComponentModel.Component)base.Component;
         dialog.SelectParametersTab();
 
-        if (dialog.ShowDialog() == H.OK)
+        if (dialog.ShowDialog() == DialogResult.OK)
           this.ComponentChanged();
       }
     }
-    internal void ExecuteCommand(object A_0, O A_1)
+    internal void ExecuteCommand(object sender, EventArgs e)
     {
       // The wait cursor stays on until the finally block, including when the connection is
       // missing.

@@ -26,11 +26,11 @@ namespace Devart.Common.Design
 
     #region Constructors
 
-    public ResultPreviewForm(IDbDataAdapter A_0, string A_1, object A_2)
+    public ResultPreviewForm(IDbDataAdapter adapter, string caption, object caller)
     {
-      this.caller = A_2;
-      this.adapter = A_0;
-      this.caption = A_1;
+      this.caller = caller;
+      this.adapter = adapter;
+      this.caption = caption;
       this.InitializeComponent();
 
       this.dataGrid.AllowUserToAddRows = false;
@@ -39,15 +39,15 @@ namespace Devart.Common.Design
     }
 
     /// <summary>
-    /// A_3 set to true reports "no result set" instead of the completion message when nothing can
+    /// showNoResultSetMessage set to true reports "no result set" instead of the completion message when nothing can
     /// be shown.
     /// </summary>
-    public ResultPreviewForm(IDbDataAdapter A_0, string A_1, object A_2,bool A_3)
+    public ResultPreviewForm(IDbDataAdapter adapter, string caption, object caller,bool showNoResultSetMessage)
     {
-      this.showNoResultSetMessage = A_3;
-      this.caller = A_2;
-      this.adapter = A_0;
-      this.caption = A_1;
+      this.showNoResultSetMessage = showNoResultSetMessage;
+      this.caller = caller;
+      this.adapter = adapter;
+      this.caption = caption;
       this.InitializeComponent();
 
       this.dataGrid.AllowUserToAddRows = false;
@@ -174,7 +174,7 @@ namespace Devart.Common.Design
 
       return true;
     }
-    private void comboBoxResultSet_SelectedIndexChanged(object A_0, System.EventArgs A_1)
+    private void comboBoxResultSet_SelectedIndexChanged(object sender, System.EventArgs e)
     {
       // Tables are looked up by the name shown in the combo box, so the check skips any name that
       // no longer resolves.
@@ -185,7 +185,7 @@ namespace Devart.Common.Design
     /// Left empty to swallow cell formatting errors, so the grid does not show its default error
     /// dialog for values it cannot display.
     /// </summary>
-    private void dataGrid_DataError(object A_0, DataGridViewDataErrorEventArgs A_1)
+    private void dataGrid_DataError(object sender, DataGridViewDataErrorEventArgs e)
     {
     }
     #endregion Methods
