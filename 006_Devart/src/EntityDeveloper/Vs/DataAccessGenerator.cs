@@ -13,8 +13,6 @@ namespace Devart.EntityDeveloper.Vs
 
 	using IServiceProvider = Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
 
-	using p = Devart.Shell.VsShellConstants;
-
 	/// <summary>
 	/// The CLSID is how the IDE finds this generator, so changing it unregisters the tool for
 	/// existing model files. ComVisible is needed for COM activation.

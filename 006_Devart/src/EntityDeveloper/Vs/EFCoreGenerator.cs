@@ -13,8 +13,6 @@ namespace Devart.EntityDeveloper.Vs
 
 	using IServiceProvider = Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
 
-	using p = Devart.Shell.VsShellConstants;
-
 	[Guid("82B39F28-D331-406B-A997-E6795B00E0FF"), ComVisible(true)]
 	internal class EFCoreGenerator : EntityDeveloperCodeGenerator
 	{

@@ -13,8 +13,6 @@ namespace Devart.EntityDeveloper.Vs
 
 	using IServiceProvider = Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
 
-	using p = Devart.Shell.VsShellConstants;
-
 	[Guid("7CB84071-17FA-4d57-B37C-E404864849D2"), ComVisible(true)]
 	internal class EntityGenerator : EntityDeveloperCodeGenerator
 	{

@@ -13,8 +13,6 @@ namespace Devart.EntityDeveloper.Vs
 
 	using IServiceProvider = Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
 
-	using p = Devart.Shell.VsShellConstants;
-
 	[Guid("8AECA7B8-1F52-43ad-92C1-94E060255388"), ComVisible(true)]
 	internal class HibernateGenerator : EntityDeveloperCodeGenerator
 	{

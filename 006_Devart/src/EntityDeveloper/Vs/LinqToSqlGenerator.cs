@@ -13,8 +13,6 @@ namespace Devart.EntityDeveloper.Vs
 
 	using IServiceProvider = Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
 
-	using p = Devart.Shell.VsShellConstants;
-
 	[Guid("B02161E9-1EE2-4d7c-8CF8-ACDE43708687"), ComVisible(true)]
 	internal class LinqToSqlGenerator : EntityDeveloperCodeGenerator
 	{
