@@ -52,7 +52,7 @@ namespace Devart.Data.DB2.Entity.Tests
     [Fact]
     public void ConventionsFollowTheForeignKeyIndexAndNameLengthSettings()
     {
-      ForeignKeyOptions foreignKeys = ProviderRegistry.GetFunctionRegistry().GetForeignKey();
+      ForeignKeyOptions foreignKeys = ProviderRegistry.GetDatabaseCreatorOptions().GetForeignKey();
       DB2EntityProviderCodeFirstConfig codeFirst = DB2EntityProviderConfig.Instance.CodeFirstOptions;
       try
       {

@@ -60,7 +60,7 @@ namespace Devart.Common.Entity {
       if (expression.Expressions().Count > 0) {
         for (int i = 0; i < expression.Expressions().Count; i++) {
           if (i > 0)
-            command.Append(ProviderRegistry.GetSqlGenerator().ArgumentSeparator());
+            command.Append(ProviderRegistry.GetSqlOperatorFormat().ArgumentSeparator());
           VisitExpression(expression.Expressions()[i], tree, command);
         }
       }
@@ -117,7 +117,7 @@ namespace Devart.Common.Entity {
       foreach (System.Linq.Expressions.Expression arg in expression.Expressions()) {
         command.Append(argumentSeparator);
         VisitExpression(arg, SqlGenerator, command);
-        argumentSeparator = ProviderRegistry.GetSqlGenerator().ArgumentSeparator();
+        argumentSeparator = ProviderRegistry.GetSqlOperatorFormat().ArgumentSeparator();
       }
       command.Append(@")");
       return command;
@@ -132,9 +132,9 @@ namespace Devart.Common.Entity {
       ParameterizedFunctionExpression paramExpression = expression as ParameterizedFunctionExpression;
       if (paramExpression != null) {
         if (!string.IsNullOrEmpty(paramExpression.GetTypeKind())) {
-          if (!ProviderRegistry.GetMappingSource().IgnoreSchema())
+          if (!ProviderRegistry.GetProviderOptions().IgnoreSchema())
           {
-            if (!ProviderRegistry.GetMappingSource().IgnoreSystemSchema() || !(paramExpression.GetTypeKind() == Db2ServerInfo.SystemSchema))
+            if (!ProviderRegistry.GetProviderOptions().IgnoreSystemSchema() || !(paramExpression.GetTypeKind() == Db2ServerInfo.SystemSchema))
             {
               commandBuilder.Append(SqlGenerator.GetMemberMapper.FormatName(paramExpression.GetTypeKind()));
               commandBuilder.Append(".");
@@ -241,11 +241,11 @@ namespace Devart.Common.Entity {
       else {
         if (!iSVarString) {
           commandBuilder.Append(@"'");
-          commandBuilder.Append(ProviderRegistry.GetSqlGenerator().StringPrefix());
+          commandBuilder.Append(ProviderRegistry.GetSqlOperatorFormat().StringPrefix());
         }
         VisitExpression(expression, generator, commandBuilder);
         if (!isNCharString) {
-          commandBuilder.Append(ProviderRegistry.GetSqlGenerator().StringPrefix());
+          commandBuilder.Append(ProviderRegistry.GetSqlOperatorFormat().StringPrefix());
           commandBuilder.Append(@"'");
         }
       }

@@ -13,14 +13,14 @@ namespace Devart.Common.Entity
     {
       // Seeding the properties from the current settings means attributes absent from the config
       // file keep their current values instead of reverting to type defaults.
-      EntityProviderSpatialConfigurationSection.CopyFromSettings(ProviderRegistry.GetExpressionFactory(), this);
+      EntityProviderSpatialConfigurationSection.CopyFromSettings(ProviderRegistry.GetSpatialSettings(), this);
     }
     
     protected override void PostDeserialize()
     {
       // Runs after the attributes are read and pushes the merged values back into the shared
       // settings.
-      EntityProviderSpatialConfigurationSection.CopyToSettings(this, ProviderRegistry.GetExpressionFactory());
+      EntityProviderSpatialConfigurationSection.CopyToSettings(this, ProviderRegistry.GetSpatialSettings());
     }
     
     private static void CopyToSettings(EntityProviderSpatialConfigurationSection section, SpatialSettings settings)
@@ -83,12 +83,12 @@ namespace Devart.Common.Entity
   {
     public EntityProviderCommonBatchUpdateConfigurationSection()
     {
-      EntityProviderCommonBatchUpdateConfigurationSection.CopyFromOptions(ProviderRegistry.GetTypeRegistry().a(), this);
+      EntityProviderCommonBatchUpdateConfigurationSection.CopyFromOptions(ProviderRegistry.GetInsertOptions().a(), this);
     }
     
     protected override void PostDeserialize()
     {
-      EntityProviderCommonBatchUpdateConfigurationSection.CopyToOptions(this, ProviderRegistry.GetTypeRegistry().a());
+      EntityProviderCommonBatchUpdateConfigurationSection.CopyToOptions(this, ProviderRegistry.GetInsertOptions().a());
     }
     
     private static void CopyToOptions(EntityProviderCommonBatchUpdateConfigurationSection section, QueryOptions2 options)

@@ -76,7 +76,7 @@ namespace Devart.Common.Entity
     /// </summary>
     protected override Index CreateIndex(IReadOnlyList<Property> properties, bool unique, InternalEntityTypeBuilder builder)
     {
-      if (ProviderRegistry.GetFunctionRegistry().GetForeignKey().GetIndexCreation())
+      if (ProviderRegistry.GetDatabaseCreatorOptions().GetForeignKey().GetIndexCreation())
         return base.CreateIndex(properties, unique, builder);
       return (Index) null;
     }

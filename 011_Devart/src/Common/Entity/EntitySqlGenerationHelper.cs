@@ -83,8 +83,8 @@ namespace Devart.Common.Entity
 		/// </summary>
 		internal static string WrittenSchema(string schema)
 		{
-			if (ProviderRegistry.GetMappingSource().IsSchemaIgnored()
-				|| (ProviderRegistry.GetMappingSource().IsDefaultSchemaIgnored() && schema == Db2ServerInfo.DefaultSchema))
+			if (ProviderRegistry.GetProviderOptions().IsSchemaIgnored()
+				|| (ProviderRegistry.GetProviderOptions().IsDefaultSchemaIgnored() && schema == Db2ServerInfo.DefaultSchema))
 				return null;
 			return schema;
 		}
@@ -93,7 +93,7 @@ namespace Devart.Common.Entity
 		{
             // With dot replacement on, "a.b" is emitted as "a_b" before quoting, so a dotted name
             // never reads as schema-qualified.
-            if (ProviderRegistry.GetMappingSource().IsDotReplacementEnabled() && identifier.Contains('.'))
+            if (ProviderRegistry.GetProviderOptions().IsDotReplacementEnabled() && identifier.Contains('.'))
 				identifier = identifier.Replace(".", "_");
 
 			// Quoting and keyword handling are left to the subclass's NameTransformer.

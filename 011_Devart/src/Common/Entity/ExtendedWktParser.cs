@@ -22,10 +22,10 @@ namespace Devart.Common.Entity
     {
       // With the flag on, the value is only checked for null or empty, never parsed, so a
       // malformed prefix is not rejected here.
-      if (ProviderRegistry.GetExpressionFactory().GetAlwaysUseGeographyDefaultSrid())
+      if (ProviderRegistry.GetSpatialSettings().GetAlwaysUseGeographyDefaultSrid())
       {
         ExtendedWktParser.EnsureNotEmpty(ewktValue);
-        return ProviderRegistry.GetExpressionFactory().GetGeographyDefaultSrid();
+        return ProviderRegistry.GetSpatialSettings().GetGeographyDefaultSrid();
       }
 
       int srid;
@@ -37,10 +37,10 @@ namespace Devart.Common.Entity
 
     public static int GetGeometrySrid(string ewktValue)
     {
-      if (ProviderRegistry.GetExpressionFactory().GetAlwaysUseGeometryDefaultSrid())
+      if (ProviderRegistry.GetSpatialSettings().GetAlwaysUseGeometryDefaultSrid())
       {
         ExtendedWktParser.EnsureNotEmpty(ewktValue);
-        return ProviderRegistry.GetExpressionFactory().GetGeometryDefaultSrid();
+        return ProviderRegistry.GetSpatialSettings().GetGeometryDefaultSrid();
       }
 
       int srid;
@@ -63,12 +63,12 @@ namespace Devart.Common.Entity
     {
       // The prefix is optional only when the always-use-default flag is on; then unprefixed text
       // gets the configured default SRID.
-      ExtendedWktParser.Parse(ewktValue, out srid, out wkt, true, ProviderRegistry.GetExpressionFactory().GetAlwaysUseGeographyDefaultSrid(), ProviderRegistry.GetExpressionFactory().GetGeographyDefaultSrid());
+      ExtendedWktParser.Parse(ewktValue, out srid, out wkt, true, ProviderRegistry.GetSpatialSettings().GetAlwaysUseGeographyDefaultSrid(), ProviderRegistry.GetSpatialSettings().GetGeographyDefaultSrid());
     }
 
     public static void ParseGeometry(string ewktValue, out int srid, out string wkt)
     {
-      ExtendedWktParser.Parse(ewktValue, out srid, out wkt, true, ProviderRegistry.GetExpressionFactory().GetAlwaysUseGeometryDefaultSrid(), ProviderRegistry.GetExpressionFactory().GetGeometryDefaultSrid());
+      ExtendedWktParser.Parse(ewktValue, out srid, out wkt, true, ProviderRegistry.GetSpatialSettings().GetAlwaysUseGeometryDefaultSrid(), ProviderRegistry.GetSpatialSettings().GetGeometryDefaultSrid());
     }
 
     private static void Parse(string ewktValue, out int srid, out string wkt, bool extractWkt, bool srid_optional,

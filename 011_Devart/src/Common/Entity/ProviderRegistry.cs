@@ -28,14 +28,14 @@ namespace Devart.Common.Entity
       ProviderRegistry.SetProviderOptions(new ProviderOptions());
       ProviderRegistry.SetValueConverters(new ValueConverterRegistry());
       ProviderRegistry.SetSpatialSettings(new SpatialSettings());
-      // This must run after SetProviderOptions. Otherwise GetMappingSource would return null and
+      // This must run after SetProviderOptions. Otherwise GetProviderOptions would return null and
       // this line would throw a NullReferenceException inside the type initializer, leaving the
       // registry unusable.
-      ProviderRegistry.GetMappingSource().SetSupportsParameters(Db2ServerInfo.GetSupportsParameters());
+      ProviderRegistry.GetProviderOptions().SetSupportsParameters(Db2ServerInfo.GetSupportsParameters());
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public static SqlOperatorFormat GetSqlGenerator()
+    public static SqlOperatorFormat GetSqlOperatorFormat()
     {
       return ProviderRegistry.operatorFormat;
     }
@@ -59,7 +59,7 @@ namespace Devart.Common.Entity
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public static InsertOptions GetTypeRegistry()
+    public static InsertOptions GetInsertOptions()
     {
       return ProviderRegistry.insertOptions;
     }
@@ -71,7 +71,7 @@ namespace Devart.Common.Entity
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public static DatabaseCreatorOptions GetFunctionRegistry()
+    public static DatabaseCreatorOptions GetDatabaseCreatorOptions()
     {
       return ProviderRegistry.databaseCreatorOptions;
     }
@@ -83,7 +83,7 @@ namespace Devart.Common.Entity
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public static ProviderOptions GetMappingSource()
+    public static ProviderOptions GetProviderOptions()
     {
       return ProviderRegistry.providerOptions;
     }
@@ -107,7 +107,7 @@ namespace Devart.Common.Entity
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public static SpatialSettings GetExpressionFactory()
+    public static SpatialSettings GetSpatialSettings()
     {
       return ProviderRegistry.spatialSettings;
     }

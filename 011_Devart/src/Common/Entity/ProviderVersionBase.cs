@@ -28,7 +28,7 @@ namespace Devart.Common.Entity
       // when legacy names are used.
       ApplyVersion(version);
 
-      if (ProviderRegistry.GetMappingSource().UseLegacyNames) {
+      if (ProviderRegistry.GetProviderOptions().UseLegacyNames) {
         return GetUnversionedName();
       }
       else {

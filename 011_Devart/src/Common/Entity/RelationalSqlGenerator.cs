@@ -299,7 +299,7 @@ namespace Devart.Common.Entity
       {
         Sql.Append("COALESCE(");
         VisitComplexCase(expression.Left);
-        Sql.Append(ProviderRegistry.GetSqlGenerator().GetPhysicalParametersDelimiter());
+        Sql.Append(ProviderRegistry.GetSqlOperatorFormat().GetPhysicalParametersDelimiter());
         VisitComplexCase(expression.Right);
         Sql.Append(")");
       }
@@ -728,7 +728,7 @@ namespace Devart.Common.Entity
           if (joinAction != null)
             joinAction(Sql);
           else
-            Sql.Append(ProviderRegistry.GetSqlGenerator().GetPhysicalParametersDelimiter());
+            Sql.Append(ProviderRegistry.GetSqlOperatorFormat().GetPhysicalParametersDelimiter());
         }
 
         // Unaliased subqueries among list items are parenthesised, for example in GROUP BY or IN

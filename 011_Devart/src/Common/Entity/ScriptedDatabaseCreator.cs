@@ -83,7 +83,7 @@ namespace Devart.Common.Entity
             string sequenceSchema = sequence.Schema;
             // A null schema makes GetFullName emit an unqualified name, so the sequence falls
             // under the connection's current schema.
-            if (ProviderRegistry.GetMappingSource().IgnoreSchemaName || (ProviderRegistry.GetMappingSource().UseDefaultSchemaName && sequenceSchema == Db2ServerInfo.DefaultSchemaName))
+            if (ProviderRegistry.GetProviderOptions().IgnoreSchemaName || (ProviderRegistry.GetProviderOptions().UseDefaultSchemaName && sequenceSchema == Db2ServerInfo.DefaultSchemaName))
                 sequenceSchema = null;
             separator.Name = GetFullName(sequenceSchema, sequence.Name);
 
@@ -166,10 +166,10 @@ namespace Devart.Common.Entity
             this.Commands.Clear();
             this.OnBeforeCollect();
             List<IEntityType> tablesSorted = GetEntityTypes2();
-            if ((ProviderRegistry.GetFunctionRegistry().DeleteOptions.DeleteBehaviour == DeleteDatabaseBehaviour.Schema)
-                || (ProviderRegistry.GetFunctionRegistry().DeleteOptions.DeleteBehaviour == DeleteDatabaseBehaviour.Database))
+            if ((ProviderRegistry.GetDatabaseCreatorOptions().DeleteOptions.DeleteBehaviour == DeleteDatabaseBehaviour.Schema)
+                || (ProviderRegistry.GetDatabaseCreatorOptions().DeleteOptions.DeleteBehaviour == DeleteDatabaseBehaviour.Database))
             {
-                if (ProviderRegistry.GetFunctionRegistry().DeleteOptions.DeleteBehaviour == DeleteDatabaseBehaviour.Database)
+                if (ProviderRegistry.GetDatabaseCreatorOptions().DeleteOptions.DeleteBehaviour == DeleteDatabaseBehaviour.Database)
                 {
                     // The database is requested before any schema is listed, so its commands come
                     // first in the script.
@@ -318,11 +318,11 @@ namespace Devart.Common.Entity
             this.OnBeforeCollect();
             List<IEntityType> tables = GetEntityTypes2();
             bool databaseIsEmpty = (tables.Count == 0);
-            if (ProviderRegistry.GetFunctionRegistry().DeleteOptions.DeleteBehaviour == DeleteDatabaseBehaviour.ModelObjectsOnly)
+            if (ProviderRegistry.GetDatabaseCreatorOptions().DeleteOptions.DeleteBehaviour == DeleteDatabaseBehaviour.ModelObjectsOnly)
             {
                 // Foreign keys go first so that the table drops after them are not blocked by
                 // constraints that still reference those tables.
-                if (ProviderRegistry.GetFunctionRegistry().IgnoreOptions.IsEnabled && Settings.CanDropForeignKeys && GetForeignKeys().Count > 0)
+                if (ProviderRegistry.GetDatabaseCreatorOptions().IgnoreOptions.IsEnabled && Settings.CanDropForeignKeys && GetForeignKeys().Count > 0)
                 {
                     DropForeignKeys();
                 }
@@ -335,7 +335,7 @@ namespace Devart.Common.Entity
                 GenerateSequenceToDdl();
                 AddTrailingCommands();
             }
-            else if (ProviderRegistry.GetFunctionRegistry().DeleteOptions.DeleteBehaviour == DeleteDatabaseBehaviour.Database)
+            else if (ProviderRegistry.GetDatabaseCreatorOptions().DeleteOptions.DeleteBehaviour == DeleteDatabaseBehaviour.Database)
             {
                 // The base implementation throws NotSupportedException, so this mode works only
                 // where a subclass overrides DropDatabase.
@@ -344,7 +344,7 @@ namespace Devart.Common.Entity
             else
             {
                 List<string> schemaCollection = BuildSchemasCollection(tables);
-                if (ProviderRegistry.GetFunctionRegistry().DeleteOptions.DeleteBehaviour == DeleteDatabaseBehaviour.Schema)
+                if (ProviderRegistry.GetDatabaseCreatorOptions().DeleteOptions.DeleteBehaviour == DeleteDatabaseBehaviour.Schema)
                 {
                     // Nothing is dropped in Schema mode when the model has no entity types.
                     if (!databaseIsEmpty)
@@ -359,7 +359,7 @@ namespace Devart.Common.Entity
                         AddTrailingCommands();
                     }
                 }
-                else if (ProviderRegistry.GetFunctionRegistry().DeleteOptions.DeleteBehaviour == DeleteDatabaseBehaviour.AllSchemaObjects)
+                else if (ProviderRegistry.GetDatabaseCreatorOptions().DeleteOptions.DeleteBehaviour == DeleteDatabaseBehaviour.AllSchemaObjects)
                 {
                     // Unlike Schema mode, this runs even for an empty model;
                     // BuildSchemasCollection then supplies the default schema as the only entry.
@@ -371,7 +371,7 @@ namespace Devart.Common.Entity
                 }
                 else
                 {
-                    throw GetUnexpectedDeleteDatabaseBehaviourValueException(ProviderRegistry.GetFunctionRegistry().DeleteOptions.DeleteBehaviour);
+                    throw GetUnexpectedDeleteDatabaseBehaviourValueException(ProviderRegistry.GetDatabaseCreatorOptions().DeleteOptions.DeleteBehaviour);
                 }
             }
             this.OnAfterCollect();
@@ -387,7 +387,7 @@ namespace Devart.Common.Entity
         {
             // Schema mode needs real schema names, but IgnoreSchemaName makes
             // BuildSchemasCollection return only the default schema.
-            if ((ProviderRegistry.GetMappingSource().IgnoreSchemaName) && (ProviderRegistry.GetFunctionRegistry().DeleteOptions.DeleteBehaviour == DeleteDatabaseBehaviour.Schema))
+            if ((ProviderRegistry.GetProviderOptions().IgnoreSchemaName) && (ProviderRegistry.GetDatabaseCreatorOptions().DeleteOptions.DeleteBehaviour == DeleteDatabaseBehaviour.Schema))
             {
                 throw new System.NotSupportedException("IgnoreSchemaName and DeleteDatabaseBehaviour.Schema cannot be used simultaneously.");
             }
@@ -484,10 +484,10 @@ namespace Devart.Common.Entity
 
         private void CorrectSchemaCollection(List<string> schemaSet, List<IEntityType> tablesSorted, string method)
         {
-            if ((ProviderRegistry.GetFunctionRegistry().DeleteOptions.DeleteBehaviour != DeleteDatabaseBehaviour.Database)
-                && (ProviderRegistry.GetFunctionRegistry().DeleteOptions.DeleteBehaviour != DeleteDatabaseBehaviour.Schema))
+            if ((ProviderRegistry.GetDatabaseCreatorOptions().DeleteOptions.DeleteBehaviour != DeleteDatabaseBehaviour.Database)
+                && (ProviderRegistry.GetDatabaseCreatorOptions().DeleteOptions.DeleteBehaviour != DeleteDatabaseBehaviour.Schema))
             {
-                throw GetUnexpectedDeleteDatabaseBehaviourValueException(ProviderRegistry.GetFunctionRegistry().DeleteOptions.DeleteBehaviour);
+                throw GetUnexpectedDeleteDatabaseBehaviourValueException(ProviderRegistry.GetDatabaseCreatorOptions().DeleteOptions.DeleteBehaviour);
             }
             // A model whose one table is the special table, in one schema, gets no schema commands
             // at all, so that schema is left as it is.
@@ -507,7 +507,7 @@ namespace Devart.Common.Entity
             if (!Db2ServerInfo.IsDefaultNaming())
                 return false;
             string tableName = GetTableName(entityType);
-            return ((tableName == Db2ServerInfo.LegacyTableName) || (ProviderRegistry.GetMappingSource().UseDefaultTableName && (tableName == Db2ServerInfo.DefaultTableName)));
+            return ((tableName == Db2ServerInfo.LegacyTableName) || (ProviderRegistry.GetProviderOptions().UseDefaultTableName && (tableName == Db2ServerInfo.DefaultTableName)));
         }
 
         private void ExcludeBuiltInSchemaNames(List<string> schemaSet)
@@ -707,7 +707,7 @@ namespace Devart.Common.Entity
         {
             // The legacy name is swapped for the default name only when both the mapping option
             // and default naming are active.
-            if (ProviderRegistry.GetMappingSource().UseDefaultTableName && Db2ServerInfo.IsDefaultNaming() && tableName == Db2ServerInfo.LegacyTableName)
+            if (ProviderRegistry.GetProviderOptions().UseDefaultTableName && Db2ServerInfo.IsDefaultNaming() && tableName == Db2ServerInfo.LegacyTableName)
             {
                 return Db2ServerInfo.DefaultTableName;
             }
@@ -840,7 +840,7 @@ namespace Devart.Common.Entity
 
             List<string> schemasCollection;
 
-            if (ProviderRegistry.GetMappingSource().IgnoreSchemaName)
+            if (ProviderRegistry.GetProviderOptions().IgnoreSchemaName)
             {
                 schemasCollection = new List<string>();
             }

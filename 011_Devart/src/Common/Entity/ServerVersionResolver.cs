@@ -34,7 +34,7 @@ namespace Devart.Common.Entity
         {
           // When the connection fails and the drop behaviour targets the whole database, 999.0 is
           // returned instead of the error.
-          if (ProviderRegistry.GetFunctionRegistry().DatabaseDropping.DeleteDatabaseBehaviour == DeleteDatabaseBehaviour.Database)
+          if (ProviderRegistry.GetDatabaseCreatorOptions().DatabaseDropping.DeleteDatabaseBehaviour == DeleteDatabaseBehaviour.Database)
           {
             return DefaultServerVersion();
           }

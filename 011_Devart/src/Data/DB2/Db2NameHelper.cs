@@ -21,7 +21,7 @@ namespace Devart.Data.DB2
     /// </summary>
     public static string FormatIdentifier(string keyword)
     {
-      if (ProviderRegistry.GetMappingSource().QuoteIdentifiers)
+      if (ProviderRegistry.GetProviderOptions().QuoteIdentifiers)
       {
         string normalizedKeyword = keyword.ToUpper(CultureInfo.InvariantCulture);
         string quotedKeyword = DB2Utils.QuoteIfNeed(normalizedKeyword);

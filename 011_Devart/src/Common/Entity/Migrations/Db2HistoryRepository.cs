@@ -130,7 +130,7 @@ namespace Devart.Common.Entity.Migrations
       {
         // While the mapping source is enabled, the default history table name is swapped for its
         // alternative.
-        if (ProviderRegistry.GetMappingSource().Enabled && base.TableName == Db2ServerInfo.TableIdc)
+        if (ProviderRegistry.GetProviderOptions().Enabled && base.TableName == Db2ServerInfo.TableIdc)
           return Db2ServerInfo.TableIdcPs;
         else
           return base.TableName;

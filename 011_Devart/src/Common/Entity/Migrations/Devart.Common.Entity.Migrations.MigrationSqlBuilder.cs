@@ -177,14 +177,14 @@ namespace Devart.Common.Entity.Migrations
         case OperationKind.AddForeignKeyOperation:
           // While the registry check is false, foreign key add and drop operations are skipped
           // entirely rather than emitted.
-          if (!ProviderRegistry.GetFunctionRegistry().GetForeignKey().GetEnabled())
+          if (!ProviderRegistry.GetDatabaseCreatorOptions().GetForeignKey().GetEnabled())
           {
             return;
           }
           command = this.GenerateAddForeignKey((Microsoft.EntityFrameworkCore.Migrations.Operations.AddForeignKeyOperation) operation);
           break;
         case OperationKind.DropForeignKeyOperation:
-          if (!ProviderRegistry.GetFunctionRegistry().GetForeignKey().GetEnabled())
+          if (!ProviderRegistry.GetDatabaseCreatorOptions().GetForeignKey().GetEnabled())
           {
             return;
           }
@@ -708,7 +708,7 @@ namespace Devart.Common.Entity.Migrations
       string indexName;
       // Depending on the registry, the old index name either stays bare or is prefixed with the
       // table schema. The new name is never prefixed.
-      if (ProviderRegistry.GetFunctionRegistry().GetIndexNames().GetWithoutSchema())
+      if (ProviderRegistry.GetDatabaseCreatorOptions().GetIndexNames().GetWithoutSchema())
       {
         indexName = operation.Name;
       }
@@ -1141,7 +1141,7 @@ namespace Devart.Common.Entity.Migrations
       string schema;
       string objectName;
       this.SplitName(name, out schema, out objectName);
-      if (mapDefaultName && ProviderRegistry.GetMappingSource().c() && Db2ServerInfo.b() && objectName == Db2ServerInfo.mt)
+      if (mapDefaultName && ProviderRegistry.GetProviderOptions().c() && Db2ServerInfo.b() && objectName == Db2ServerInfo.mt)
       {
         objectName = Db2ServerInfo.i;
       }

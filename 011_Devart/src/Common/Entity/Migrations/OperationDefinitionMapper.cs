@@ -17,7 +17,7 @@ namespace Devart.Common.Entity.Migrations
 			IndexDefinition eddmcreateindexoperation = new IndexDefinition();
 			// This flag decides whether index and unique-constraint names stay bare or get the
 			// schema prefix; the table name is qualified either way.
-			if (ProviderRegistry.GetFunctionRegistry().GetIndexNames().GetWithoutSchema())
+			if (ProviderRegistry.GetDatabaseCreatorOptions().GetIndexNames().GetWithoutSchema())
 			{
 				eddmcreateindexoperation.Name = operation.Name;
 			}
@@ -40,7 +40,7 @@ namespace Devart.Common.Entity.Migrations
 		public static IndexDefinition ToAddUniqueConstraintDefinition(this AddUniqueConstraintOperation operation)
 		{
 			IndexDefinition definition = new IndexDefinition();
-			if (ProviderRegistry.GetFunctionRegistry().GetIndexNames().GetWithoutSchema())
+			if (ProviderRegistry.GetDatabaseCreatorOptions().GetIndexNames().GetWithoutSchema())
 			{
 				definition.Name = operation.Name;
 			}
@@ -63,7 +63,7 @@ namespace Devart.Common.Entity.Migrations
 			// Drop definitions carry no columns, so only the name and the table are set.
 			return new IndexDefinition
 			{
-				Name = (!ProviderRegistry.GetFunctionRegistry().GetIndexNames().GetWithoutSchema()) ? (!string.IsNullOrEmpty(operation.Schema) ? (operation.Schema + "." + operation.Name) : operation.Name) : operation.Name,
+				Name = (!ProviderRegistry.GetDatabaseCreatorOptions().GetIndexNames().GetWithoutSchema()) ? (!string.IsNullOrEmpty(operation.Schema) ? (operation.Schema + "." + operation.Name) : operation.Name) : operation.Name,
 				Table = (!string.IsNullOrEmpty(operation.Schema)) ? $"{operation.Schema}.{operation.Table}" : operation.Table
 			};
 		}
@@ -72,7 +72,7 @@ namespace Devart.Common.Entity.Migrations
 		{
 			return new IndexDefinition
 			{
-				Name = (!ProviderRegistry.GetFunctionRegistry().GetIndexNames().GetWithoutSchema()) ? (!string.IsNullOrEmpty(operation.Schema) ? (operation.Schema + "." + operation.Name) : operation.Name) : operation.Name,
+				Name = (!ProviderRegistry.GetDatabaseCreatorOptions().GetIndexNames().GetWithoutSchema()) ? (!string.IsNullOrEmpty(operation.Schema) ? (operation.Schema + "." + operation.Name) : operation.Name) : operation.Name,
 				Table = (!string.IsNullOrEmpty(operation.Schema)) ? $"{operation.Schema}.{operation.Table}" : operation.Table
 			};
 		}

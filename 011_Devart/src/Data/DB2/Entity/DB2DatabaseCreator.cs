@@ -56,7 +56,7 @@ namespace Devart.Data.DB2.Entity
         internal bool SchemaExists()
         {
             //checking schemas
-            if (ProviderRegistry.GetFunctionRegistry().GetDeleteOptions().GetDeleteBehaviour() == DeleteDatabaseBehaviour.Schema)
+            if (ProviderRegistry.GetDatabaseCreatorOptions().GetDeleteOptions().GetDeleteBehaviour() == DeleteDatabaseBehaviour.Schema)
             {
                 List<IEntityType> types = this.GetEntityTypes2();
                 if (types.Count > 0)
@@ -92,7 +92,7 @@ namespace Devart.Data.DB2.Entity
             // An empty model means every table of the schemas is counted rather than a per-table
             // list.
             var allObjectsFromSchema = types.Count == 0;
-            if (allObjectsFromSchema && ProviderRegistry.GetFunctionRegistry().GetDeleteOptions().GetDeleteBehaviour() != DeleteDatabaseBehaviour.AllSchemaObjects)
+            if (allObjectsFromSchema && ProviderRegistry.GetDatabaseCreatorOptions().GetDeleteOptions().GetDeleteBehaviour() != DeleteDatabaseBehaviour.AllSchemaObjects)
                 return true; // no check of tables from nameless schema
             string sql = this.BuildTableListSql(types, allObjectsFromSchema);
             var res = this.ExecuteScalar2(sql);

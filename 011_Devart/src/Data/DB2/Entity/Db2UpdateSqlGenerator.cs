@@ -112,7 +112,7 @@ namespace Devart.Data.DB2.Entity
         commandText.Append(" WHERE ");
         string identifier = global::Devart.Data.DB2.Db2NameHelper.FormatIdentifier(keyColumnNames[0]);
         commandText.Append(identifier);
-        commandText.Append(ProviderRegistry.GetSqlGenerator().g());
+        commandText.Append(ProviderRegistry.GetSqlOperatorFormat().g());
         commandText.Append("IDENTITY_VAL_LOCAL()");
       }
       else
@@ -145,7 +145,7 @@ namespace Devart.Data.DB2.Entity
         commandText.Append(identifier);
         // An alias is added only when the formatted identifier differs from the quoted name, so
         // the result column keeps the name the property maps to.
-        if (ProviderRegistry.GetMappingSource().c())
+        if (ProviderRegistry.GetProviderOptions().c())
         {
           string alias = global::Devart.Data.DB2.Db2NameHelper.QuoteIdentifier(columnName);
           if (identifier != alias)
@@ -154,7 +154,7 @@ namespace Devart.Data.DB2.Entity
             commandText.Append(alias);
           }
         }
-        separator = ProviderRegistry.GetSqlGenerator().f();
+        separator = ProviderRegistry.GetSqlOperatorFormat().f();
       }
     }
 

@@ -34,20 +34,20 @@ namespace Devart.Data.DB2.Entity.Configuration
 
     public bool Enabled
     {
-      get { return ProviderRegistry.GetTypeRegistry().a().Buffered; }
-      set { ProviderRegistry.GetTypeRegistry().a().Buffered = value; }
+      get { return ProviderRegistry.GetInsertOptions().a().Buffered; }
+      set { ProviderRegistry.GetInsertOptions().a().Buffered = value; }
     }
 
     public int BatchSize
     {
-      get { return ProviderRegistry.GetTypeRegistry().a().CommandTimeout; }
-      set { ProviderRegistry.GetTypeRegistry().a().CommandTimeout = value; }
+      get { return ProviderRegistry.GetInsertOptions().a().CommandTimeout; }
+      set { ProviderRegistry.GetInsertOptions().a().CommandTimeout = value; }
     }
 
     public bool ConcurrencyCheck
     {
-      get { return ProviderRegistry.GetTypeRegistry().a().AllowRetry; }
-      set { ProviderRegistry.GetTypeRegistry().a().AllowRetry = value; }
+      get { return ProviderRegistry.GetInsertOptions().a().AllowRetry; }
+      set { ProviderRegistry.GetInsertOptions().a().AllowRetry = value; }
     }
   }
 }

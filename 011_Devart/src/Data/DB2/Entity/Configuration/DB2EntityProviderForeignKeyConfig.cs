@@ -36,11 +36,11 @@ namespace Devart.Data.DB2.Entity.Configuration
       // reads and writes the same setting.
       get
       {
-        return ProviderRegistry.GetFunctionRegistry().GetForeignKey().GetEnabled();
+        return ProviderRegistry.GetDatabaseCreatorOptions().GetForeignKey().GetEnabled();
       }
       set
       {
-        ProviderRegistry.GetFunctionRegistry().GetForeignKey().SetEnabled(value);
+        ProviderRegistry.GetDatabaseCreatorOptions().GetForeignKey().SetEnabled(value);
       }
     }
 
@@ -51,11 +51,11 @@ namespace Devart.Data.DB2.Entity.Configuration
     {
       get
       {
-        return ProviderRegistry.GetFunctionRegistry().GetForeignKey().GetIndexCreation();
+        return ProviderRegistry.GetDatabaseCreatorOptions().GetForeignKey().GetIndexCreation();
       }
       set
       {
-        ProviderRegistry.GetFunctionRegistry().GetForeignKey().SetIndexCreation(value);
+        ProviderRegistry.GetDatabaseCreatorOptions().GetForeignKey().SetIndexCreation(value);
       }
     }
 

@@ -24,11 +24,11 @@ namespace Devart.Data.DB2.Entity.Configuration
       // instance reads and writes the same setting.
       get
       {
-        return (DeleteDatabaseBehaviour) ProviderRegistry.GetFunctionRegistry().GetDeleteOptions().GetDeleteBehaviour();
+        return (DeleteDatabaseBehaviour) ProviderRegistry.GetDatabaseCreatorOptions().GetDeleteOptions().GetDeleteBehaviour();
       }
       set
       {
-        ProviderRegistry.GetFunctionRegistry().GetDeleteOptions().SetDeleteBehaviour((global::Devart.Common.Entity.DeleteDatabaseBehaviour) value);
+        ProviderRegistry.GetDatabaseCreatorOptions().GetDeleteOptions().SetDeleteBehaviour((global::Devart.Common.Entity.DeleteDatabaseBehaviour) value);
       }
     }
 

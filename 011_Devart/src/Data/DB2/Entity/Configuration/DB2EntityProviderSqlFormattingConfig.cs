@@ -14,14 +14,14 @@ namespace Devart.Data.DB2.Entity.Configuration
 
     public bool ExtraSpaces
     {
-      get { return ProviderRegistry.GetSqlGenerator().GetPrettyPrint(); }
-      set { ProviderRegistry.GetSqlGenerator().ApplyPrettyPrint(value); }
+      get { return ProviderRegistry.GetSqlOperatorFormat().GetPrettyPrint(); }
+      set { ProviderRegistry.GetSqlOperatorFormat().ApplyPrettyPrint(value); }
     }
 
     public bool MultilineStatements
     {
-      get { return ProviderRegistry.GetSqlGenerator().GetUseParentheses(); }
-      set { ProviderRegistry.GetSqlGenerator().SetUseParentheses(value); }
+      get { return ProviderRegistry.GetSqlOperatorFormat().GetUseParentheses(); }
+      set { ProviderRegistry.GetSqlOperatorFormat().SetUseParentheses(value); }
     }
 
     /// <summary>

@@ -14,14 +14,14 @@ namespace Devart.Data.DB2.Entity.Configuration
 
     public bool IgnoreSchemaName
     {
-      get { return ProviderRegistry.GetMappingSource().IgnoreSchemaName; }
-      set { ProviderRegistry.GetMappingSource().IgnoreSchemaName = value; }
+      get { return ProviderRegistry.GetProviderOptions().IgnoreSchemaName; }
+      set { ProviderRegistry.GetProviderOptions().IgnoreSchemaName = value; }
     }
 
     public bool IgnoreDboSchemaName
     {
-      get { return ProviderRegistry.GetMappingSource().UseDefaultSchemaName; }
-      set { ProviderRegistry.GetMappingSource().UseDefaultSchemaName = value; }
+      get { return ProviderRegistry.GetProviderOptions().UseDefaultSchemaName; }
+      set { ProviderRegistry.GetProviderOptions().UseDefaultSchemaName = value; }
     }
 
     /// <summary>
@@ -29,8 +29,8 @@ namespace Devart.Data.DB2.Entity.Configuration
     /// </summary>
     public bool DisableQuoting
     {
-      get { return ProviderRegistry.GetMappingSource().QuoteIdentifiers; }
-      set { ProviderRegistry.GetMappingSource().QuoteIdentifiers = value; }
+      get { return ProviderRegistry.GetProviderOptions().QuoteIdentifiers; }
+      set { ProviderRegistry.GetProviderOptions().QuoteIdentifiers = value; }
     }
   }
 }
