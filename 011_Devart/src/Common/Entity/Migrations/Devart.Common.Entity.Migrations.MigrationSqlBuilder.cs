@@ -357,7 +357,7 @@ namespace Devart.Common.Entity.Migrations
       AddColumnCommand command = this.GetCommandFactory().NewAddColumn();
       string tableName = !string.IsNullOrEmpty(operation.Schema) ? operation.Schema + "." + operation.Table : operation.Table;
       command.SetTable(this.QualifyTableName(tableName, null));
-      // The isNewColumn flag passed as true lets GetColumnType supply a type default literal for
+      // The isNewColumn flag passed as true lets GetDefaultExpression supply a type default literal for
       // added columns.
       command.SetColumn(this.CreateColumnDefinition(this.CreateAddColumnInfo(operation), false, false, true, false));
       return command;
@@ -400,7 +400,7 @@ namespace Devart.Common.Entity.Migrations
     
     /// <summary>
     /// Nullability defaults to true when the spec has no value. The store type must be resolved
-    /// before GetColumnType runs, because GetColumnType reads the definition's flags.
+    /// before GetDefaultExpression runs, because GetDefaultExpression reads the definition's flags.
     /// </summary>
     protected virtual ColumnDefinition CreateColumnDefinition(ColumnSpec column, bool isKey, bool isIdentity, bool isNewColumn, bool isAltered)
     {
@@ -410,7 +410,7 @@ namespace Devart.Common.Entity.Migrations
       definition.SetIsIdentity(column.GetIsIdentity());
       definition.SetComputedExpression(column.GetComputedColumnSql());
       definition.SetStoreType(this.GetColumnStoreType(column, isKey, isIdentity, column.GetDbType()));
-      definition.SetDefaultExpression(this.GetColumnType(definition, column, isKey, isNewColumn));
+      definition.SetDefaultExpression(this.GetDefaultExpression(definition, column, isKey, isNewColumn));
       definition.c(false);
       return definition;
     }
@@ -420,7 +420,7 @@ namespace Devart.Common.Entity.Migrations
     /// from GetDefaultValue(), then, only for new columns with none of the four definition flags
     /// set, a zero-like default for the type. Otherwise the result is null.
     /// </summary>
-    protected virtual string GetColumnType(ColumnDefinition definition, ColumnSpec column, bool isKey, bool isNewColumn)
+    protected virtual string GetDefaultExpression(ColumnDefinition definition, ColumnSpec column, bool isKey, bool isNewColumn)
     {
       if (column.GetDefaultSql() != null)
       {
