@@ -102,16 +102,11 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
-    /// The statement sink the action is written to; SetSink and BuildName attach it.
+    /// The statement sink the action is written to; SetSink attaches it.
     /// </summary>
     public EntityScriptBuilder Sink { get; private set; }
 
     public void SetSink(EntityScriptBuilder sink)
-    {
-      this.Sink = sink;
-    }
-
-    public void BuildName(EntityScriptBuilder sink)
     {
       this.Sink = sink;
     }

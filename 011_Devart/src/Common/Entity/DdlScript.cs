@@ -314,7 +314,7 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// Receives the actions of a script (ProviderObjectBase.SetSink/BuildName attach it); it carries the
+  /// Receives the actions of a script (ProviderObjectBase.SetSink attaches it); it carries the
   /// provider's DDL settings to the writer.
   /// </summary>
   internal class EntityScriptBuilder

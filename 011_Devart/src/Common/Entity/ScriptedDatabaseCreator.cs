@@ -148,7 +148,7 @@ namespace Devart.Common.Entity
 
         private ScriptWriter BuildCreateScript()
         {
-            // Naming must come after collection, because BuildName runs once per collected command
+            // Naming must come after collection, because SetSink runs once per collected command
             // and a command added later would keep no built name.
             List<ProviderObjectBase> scriptOps = this.CollectCreateCommands();
             this.BuildSchemaObjectsNames(scriptOps);
@@ -873,7 +873,7 @@ namespace Devart.Common.Entity
 
             foreach (ProviderObjectBase op in opList)
             {
-                op.BuildName(this.CommandSink);
+                op.SetSink(this.CommandSink);
             }
         }
 
