@@ -8,7 +8,7 @@ namespace Devart.Common.Entity
     private bool prettyPrint;
     private bool isEnabled;
     private bool useAliases;
-    private bool useParentheses;
+    private bool multilineStatements;
     private string comma;
     private string equal;
     private string notEqual;
@@ -76,18 +76,18 @@ namespace Devart.Common.Entity
       this.useAliases = value;
     }
 
-    public bool GetUseParentheses()
+    public bool GetMultilineStatements()
     {
-      return this.useParentheses;
+      return this.multilineStatements;
     }
 
-    public void SetUseParentheses(bool value)
+    public void SetMultilineStatements(bool value)
     {
-      this.useParentheses = value;
+      this.multilineStatements = value;
     }
 
     /// <summary>
-    /// True only when the format is enabled and aliases are on; parentheses and pretty printing do
+    /// True only when the format is enabled and aliases are on; multiline statements and pretty printing do
     /// not affect the result.
     /// </summary>
     internal bool IsFullyEnabled()
@@ -230,12 +230,12 @@ namespace Devart.Common.Entity
 
     /// <summary>
     /// The short names the SQL generators read: a() whether statements are laid out on lines
-    /// (UseParentheses), f() the argument comma, g() "=", i() ">", m() "+", n() "-", o() "*",
+    /// (MultilineStatements), f() the argument comma, g() "=", i() ">", m() "+", n() "-", o() "*",
     /// p() "/", q() the string concatenation operator.
     /// </summary>
     internal bool a()
     {
-      return this.GetUseParentheses();
+      return this.GetMultilineStatements();
     }
 
     internal string f()
@@ -314,7 +314,7 @@ namespace Devart.Common.Entity
       this.SetIsEnabled(value);
       this.ApplyPrettyPrint(value);
       this.SetUseAliases(value);
-      this.SetUseParentheses(value);
+      this.SetMultilineStatements(value);
     }
   }
 }

@@ -20,8 +20,8 @@ namespace Devart.Data.DB2.Entity.Configuration
 
     public bool MultilineStatements
     {
-      get { return ProviderRegistry.GetSqlOperatorFormat().GetUseParentheses(); }
-      set { ProviderRegistry.GetSqlOperatorFormat().SetUseParentheses(value); }
+      get { return ProviderRegistry.GetSqlOperatorFormat().GetMultilineStatements(); }
+      set { ProviderRegistry.GetSqlOperatorFormat().SetMultilineStatements(value); }
     }
 
     /// <summary>
