@@ -101,10 +101,10 @@ namespace Devart.Common.Entity
 					{
 						// The first column gets no separator; every later one is preceded by the
 						// generator's list separator, so three columns give two separators.
-						commandStringBuilder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+						commandStringBuilder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
 					}
 					SqlGenerationHelper.DelimitIdentifier(commandStringBuilder, column.ColumnName);
-					commandStringBuilder.Append(ProviderRegistry.GetSqlOperatorFormat().g());
+					commandStringBuilder.Append(ProviderRegistry.GetSqlOperatorFormat().GetEqual());
 					// Columns not bound to a parameter are written inline as SQL literals through
 					// the type mapping, so spatial values appear in the statement text.
 					if (!column.UseCurrentValueParameter)
@@ -249,7 +249,7 @@ namespace Devart.Common.Entity
 		{
 			// The same generator flag decides whether a separator is written at all and whether it
 			// is a line break or a single space.
-			if (ProviderRegistry.GetSqlOperatorFormat().a())
+			if (ProviderRegistry.GetSqlOperatorFormat().GetMultilineStatements())
 			{
 				commandStringBuilder.AppendLine();
 			}
@@ -261,7 +261,7 @@ namespace Devart.Common.Entity
 
 		protected void AppendSeparatorIfRequired(StringBuilder commandStringBuilder)
 		{
-			if (ProviderRegistry.GetSqlOperatorFormat().a())
+			if (ProviderRegistry.GetSqlOperatorFormat().GetMultilineStatements())
 			{
 				AppendSeparator(commandStringBuilder);
 			}

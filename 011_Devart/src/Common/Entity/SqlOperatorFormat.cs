@@ -228,56 +228,6 @@ namespace Devart.Common.Entity
       this.assign = value;
     }
 
-    /// <summary>
-    /// The short names the SQL generators read: a() whether statements are laid out on lines
-    /// (MultilineStatements), f() the argument comma, g() "=", i() ">", m() "+", n() "-", o() "*",
-    /// p() "/", q() the string concatenation operator.
-    /// </summary>
-    internal bool a()
-    {
-      return this.GetMultilineStatements();
-    }
-
-    internal string f()
-    {
-      return this.GetComma();
-    }
-
-    internal string g()
-    {
-      return this.GetEqual();
-    }
-
-    internal string i()
-    {
-      return this.GetGreater();
-    }
-
-    internal string m()
-    {
-      return this.GetPlus();
-    }
-
-    internal string n()
-    {
-      return this.GetMinus();
-    }
-
-    internal string o()
-    {
-      return this.GetMultiply();
-    }
-
-    internal string p()
-    {
-      return this.GetDivide();
-    }
-
-    internal string q()
-    {
-      return this.GetConcat();
-    }
-
     internal string ArgumentSeparator()
     {
       return this.GetComma();

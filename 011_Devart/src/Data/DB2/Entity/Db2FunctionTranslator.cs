@@ -143,7 +143,7 @@ namespace Devart.Data.DB2.Entity
       // applies.
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       EdmFunctionGenerator.VisitExpression(function.Expressions()[1], generator, builder);
       return builder;
     }
@@ -153,20 +153,20 @@ namespace Devart.Data.DB2.Entity
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
       builder.Append("SUBSTR(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       EdmFunctionGenerator.VisitExpression(function.Expressions()[1], generator, builder);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       // The length argument is wrapped in MIN together with an expression made from the string's
       // length and the start position. This caps how far the substring can reach. The source
       // string and the start position are each emitted twice.
       builder.Append("MIN(LENGTH(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
       builder.Append(")");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().n());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetMinus());
       EdmFunctionGenerator.VisitExpression(function.Expressions()[1], generator, builder);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().m());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetPlus());
       builder.Append("1");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       EdmFunctionGenerator.VisitExpression(function.Expressions()[2], generator, builder);
       builder.Append("))");
       return builder;
@@ -177,14 +177,14 @@ namespace Devart.Data.DB2.Entity
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
       builder.Append("LEFT(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       // MIN caps the requested count at the string's own length, so asking for more characters
       // than exist returns the whole string. For example, LEFT('abc', MIN(3, 10)) gives 'abc'. The
       // source expression is emitted twice.
       builder.Append("MIN(LENGTH(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
       builder.Append(")");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       EdmFunctionGenerator.VisitExpression(function.Expressions()[1], generator, builder);
       builder.Append("))");
       return builder;
@@ -195,12 +195,12 @@ namespace Devart.Data.DB2.Entity
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
       builder.Append("RIGHT(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       // Same cap as Left: the count never goes past LENGTH of the source, which is emitted twice.
       builder.Append("MIN(LENGTH(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
       builder.Append(")");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       EdmFunctionGenerator.VisitExpression(function.Expressions()[1], generator, builder);
       builder.Append("))");
       return builder;
@@ -212,7 +212,7 @@ namespace Devart.Data.DB2.Entity
       // BOTH strips blanks from both ends of the string.
       builder.Append("STRIP(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("BOTH)");
       return builder;
     }
@@ -234,7 +234,7 @@ namespace Devart.Data.DB2.Entity
       // The condition form gives a bare predicate for WHERE clauses and compares the LOCATE result
       // with 0. The value form above wraps it in CASE instead.
       AppendStartsWithLocate(builder, generator, function);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().i());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetGreater());
       builder.Append("0");
       return builder;
     }
@@ -247,7 +247,7 @@ namespace Devart.Data.DB2.Entity
     {
       builder.Append("LOCATE(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[1], generator, builder);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
       builder.Append(")");
     }
@@ -266,7 +266,7 @@ namespace Devart.Data.DB2.Entity
     {
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
       AppendContainsLocate(builder, generator, function);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().i());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetGreater());
       builder.Append("0");
       return builder;
     }
@@ -278,7 +278,7 @@ namespace Devart.Data.DB2.Entity
     {
       builder.Append("LOCATE(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[1], generator, builder);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
       builder.Append(")");
     }
@@ -311,17 +311,17 @@ namespace Devart.Data.DB2.Entity
     {
       builder.Append("RIGHT(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("MIN(LENGTH(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
       builder.Append(")");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("LENGTH(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[1], generator, builder);
       builder.Append(")))");
       // The suffix expression is written again on the right-hand side of the comparison, so it is
       // evaluated twice.
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().g());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetEqual());
       EdmFunctionGenerator.VisitExpression(function.Expressions()[1], generator, builder);
     }
 
@@ -341,7 +341,7 @@ namespace Devart.Data.DB2.Entity
     {
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
       builder.Append("(CURRENT TIMESTAMP");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().n());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetMinus());
       builder.Append("CURRENT TIMEZONE)");
       return builder;
     }
@@ -367,15 +367,15 @@ namespace Devart.Data.DB2.Entity
       // Compares the offset-aware value with the same wall-clock time stamped '-00:00', so the
       // difference comes from the offset alone. The argument is emitted twice and evaluated twice.
       builder.Append("TIMESTAMPDIFF(4");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("CHAR(TIMESTAMP_TZ(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
       builder.Append(")");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().n());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetMinus());
       builder.Append("TIMESTAMP_TZ(TIMESTAMP(TIMESTAMP_TZ(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
       builder.Append("))");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("'-00:00')))");
       return builder;
     }
@@ -400,13 +400,13 @@ namespace Devart.Data.DB2.Entity
       builder.Append("INT(TRUNCATE(DEC(MICROSECOND(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
       builder.Append(")");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("31");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("6)");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().p());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetDivide());
       builder.Append("1000");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("0))");
       return builder;
     }
@@ -431,43 +431,43 @@ namespace Devart.Data.DB2.Entity
       builder.Append("TIMESTAMP(RTRIM(CHAR(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
       builder.Append("))");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("'-'");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       // DIGITS gives a fixed-width, zero-padded string, and RIGHT(...,2) keeps the last two
       // digits. A value above 99 is cut to its last two digits, not rejected.
       builder.Append("RIGHT(DIGITS(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[1], generator, builder);
       builder.Append(")");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("2)");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("'-'");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("RIGHT(DIGITS(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[2], generator, builder);
       builder.Append(")");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("2)");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("' '");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("RIGHT(DIGITS(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[3], generator, builder);
       builder.Append(")");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("2)");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("':'");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("RIGHT(DIGITS(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[4], generator, builder);
       builder.Append(")");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("2)");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("':'");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       // The seconds part must come out as 'SS.ffffff'. Which SQL produces it depends on the
       // dialect and version, so all three branches below must give the same shape. For example,
       // 5.25 becomes '05.250000'.
@@ -480,7 +480,7 @@ namespace Devart.Data.DB2.Entity
         {
           builder.Append("VARCHAR_FORMAT(");
           EdmFunctionGenerator.VisitExpression(function.Expressions()[5], generator, builder);
-          builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+          builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
           builder.Append("'00.000000')");
         }
         else
@@ -490,11 +490,11 @@ namespace Devart.Data.DB2.Entity
           // not fit.
           builder.Append("CHAR(DEC(ROUND(");
           EdmFunctionGenerator.VisitExpression(function.Expressions()[5], generator, builder);
-          builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+          builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
           builder.Append("6)");
-          builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+          builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
           builder.Append("8");
-          builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+          builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
           builder.Append("6))");
         }
       }
@@ -502,7 +502,7 @@ namespace Devart.Data.DB2.Entity
       {
         builder.Append("VARCHAR_FORMAT(");
         EdmFunctionGenerator.VisitExpression(function.Expressions()[5], generator, builder);
-        builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+        builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
         builder.Append("'00.000000')");
       }
       else
@@ -513,20 +513,20 @@ namespace Devart.Data.DB2.Entity
         builder.Append("RIGHT(DIGITS(CAST(");
         EdmFunctionGenerator.VisitExpression(function.Expressions()[5], generator, builder);
         builder.Append(" AS INT))");
-        builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+        builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
         builder.Append("2)");
-        builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+        builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
         builder.Append("'.'");
-        builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+        builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
         builder.Append("RIGHT(DIGITS(DEC(ROUND(");
         EdmFunctionGenerator.VisitExpression(function.Expressions()[5], generator, builder);
-        builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+        builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
         builder.Append("6)");
-        builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+        builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
         builder.Append("31");
-        builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+        builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
         builder.Append("6))");
-        builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+        builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
         builder.Append("6)");
       }
       // Closes STRIP and TIMESTAMP. CreateTime needs one more parenthesis because it also wraps
@@ -545,44 +545,44 @@ namespace Devart.Data.DB2.Entity
       builder.Append("TIMESTAMP_TZ(TIMESTAMP(RTRIM(CHAR(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
       builder.Append("))");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("'-'");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("RIGHT(DIGITS(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[1], generator, builder);
       builder.Append(")");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("2)");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("'-'");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("RIGHT(DIGITS(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[2], generator, builder);
       builder.Append(")");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("2)");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("' '");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("RIGHT(DIGITS(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[3], generator, builder);
       builder.Append(")");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("2)");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("':'");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("RIGHT(DIGITS(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[4], generator, builder);
       builder.Append(")");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("2)");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("':'");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("STRIP(VARCHAR_FORMAT(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[5], generator, builder);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       // The date-time part is closed here, and the offset string becomes the second argument to
       // TIMESTAMP_TZ. The seventh argument is an offset in minutes.
       builder.Append("'00.000000'))), CASE WHEN ");
@@ -590,23 +590,23 @@ namespace Devart.Data.DB2.Entity
       // The sign is written separately. DIGITS drops the sign, so the hour and minute digits below
       // come from the magnitude.
       builder.Append(" < 0 THEN '-' ELSE '+' END");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       // The hours field is built from the offset and 60, then zero-padded to two digits. The
       // minutes field uses MOD(offset, 60).
       builder.Append("RIGHT(DIGITS(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[6], generator, builder);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().p());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetDivide());
       builder.Append("60)");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("2)");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("':'");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("RIGHT(DIGITS(MOD(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[6], generator, builder);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("60))");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("2))");
       return builder;
     }
@@ -621,23 +621,23 @@ namespace Devart.Data.DB2.Entity
       Db2VersionInfo version = (Db2VersionInfo)generator.GetStorage;
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
       builder.Append("TIME(TIMESTAMP('0001-01-01 '");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("RIGHT(DIGITS(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
       builder.Append(")");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("2)");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("':'");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("RIGHT(DIGITS(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[1], generator, builder);
       builder.Append(")");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("2)");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("':'");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
       builder.Append("STRIP(");
       // This branch selection is the same as in CreateDateTime. If one is changed, change the
       // other too, so both functions keep giving the same seconds format on each server.
@@ -647,18 +647,18 @@ namespace Devart.Data.DB2.Entity
         {
           builder.Append("VARCHAR_FORMAT(");
           EdmFunctionGenerator.VisitExpression(function.Expressions()[2], generator, builder);
-          builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+          builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
           builder.Append("'00.000000')");
         }
         else
         {
           builder.Append("CHAR(DEC(ROUND(");
           EdmFunctionGenerator.VisitExpression(function.Expressions()[2], generator, builder);
-          builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+          builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
           builder.Append("6)");
-          builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+          builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
           builder.Append("8");
-          builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+          builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
           builder.Append("6))");
         }
       }
@@ -666,7 +666,7 @@ namespace Devart.Data.DB2.Entity
       {
         builder.Append("VARCHAR_FORMAT(");
         EdmFunctionGenerator.VisitExpression(function.Expressions()[2], generator, builder);
-        builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+        builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
         builder.Append("'00.000000')");
       }
       else
@@ -674,20 +674,20 @@ namespace Devart.Data.DB2.Entity
         builder.Append("RIGHT(DIGITS(CAST(");
         EdmFunctionGenerator.VisitExpression(function.Expressions()[2], generator, builder);
         builder.Append(" AS INT))");
-        builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+        builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
         builder.Append("2)");
-        builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+        builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
         builder.Append("'.'");
-        builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+        builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
         builder.Append("RIGHT(DIGITS(DEC(ROUND(");
         EdmFunctionGenerator.VisitExpression(function.Expressions()[2], generator, builder);
-        builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+        builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
         builder.Append("6)");
-        builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+        builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
         builder.Append("31");
-        builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+        builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
         builder.Append("6))");
-        builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+        builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
         builder.Append("6)");
       }
       // Closes STRIP, TIMESTAMP and TIME.
@@ -709,7 +709,7 @@ namespace Devart.Data.DB2.Entity
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
       builder.Append("(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().m());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetPlus());
       EdmFunctionGenerator.VisitExpression(function.Expressions()[1], generator, builder);
       builder.Append(" ");
       builder.Append(unit);
@@ -755,10 +755,10 @@ namespace Devart.Data.DB2.Entity
     {
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().m());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetPlus());
       builder.Append("(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[1], generator, builder);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().o());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetMultiply());
       builder.Append("1000) MICROSECONDS");
       return builder;
     }
@@ -768,7 +768,7 @@ namespace Devart.Data.DB2.Entity
       // No parentheses are placed around the result, unlike AddInterval.
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().m());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetPlus());
       EdmFunctionGenerator.VisitExpression(function.Expressions()[1], generator, builder);
       builder.Append(" MICROSECONDS");
       return builder;
@@ -783,11 +783,11 @@ namespace Devart.Data.DB2.Entity
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
       builder.Append("TIMESTAMPDIFF(");
       builder.Append(interval);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       builder.Append("CHAR(TIMESTAMP(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[1], generator, builder);
       builder.Append(")");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().n());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetMinus());
       builder.Append("TIMESTAMP(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
       builder.Append(")))");
@@ -814,7 +814,7 @@ namespace Devart.Data.DB2.Entity
       builder.Append("(DAYS(TIMESTAMP(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[1], generator, builder);
       builder.Append("))");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().n());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetMinus());
       builder.Append("DAYS(TIMESTAMP(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
       builder.Append(")))");
@@ -841,7 +841,7 @@ namespace Devart.Data.DB2.Entity
       // Uses the same interval code as DiffMicroseconds and then applies a further step with 1000
       // to the whole TIMESTAMPDIFF result.
       IRelationalCommandBuilder builder = TimestampDiff(generator, function, "1");
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().p());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetDivide());
       builder.Append("1000");
       return builder;
     }
@@ -861,7 +861,7 @@ namespace Devart.Data.DB2.Entity
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
       builder.Append("ROUND(");
       EdmFunctionGenerator.VisitExpression(function.Expressions()[0], generator, builder);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().f());
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetComma());
       // Round with one argument rounds to 0 decimal places. A second argument, when given, is used
       // as the number of places.
       if (function.Expressions().Count == 1)
@@ -910,9 +910,9 @@ namespace Devart.Data.DB2.Entity
       builder.Append("CAST(HEX(GENERATE_UNIQUE())");
       for (int index = 1; index <= 3; ++index)
       {
-        builder.Append(ProviderRegistry.GetSqlOperatorFormat().q());
+        builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
         builder.Append("HEX(CHR(CAST(RAND()");
-        builder.Append(ProviderRegistry.GetSqlOperatorFormat().o());
+        builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetMultiply());
         builder.Append("255 AS SMALLINT)))");
       }
       builder.Append(" AS ");

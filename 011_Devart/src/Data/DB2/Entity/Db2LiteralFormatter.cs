@@ -56,7 +56,7 @@ namespace Devart.Data.DB2.Entity
 			for (i = 0; i < hex.Length || i == 0; i = checked(i + 16000))
 			{
 				builder.Append(separator);
-				separator = ProviderRegistry.GetSqlOperatorFormat().q();
+				separator = ProviderRegistry.GetSqlOperatorFormat().GetConcat();
 				int length = 16000;
 				if (checked(i + 16000) >= hex.Length)
 				{

@@ -112,7 +112,7 @@ namespace Devart.Data.DB2.Entity
         commandText.Append(" WHERE ");
         string identifier = global::Devart.Data.DB2.Db2NameHelper.FormatIdentifier(keyColumnNames[0]);
         commandText.Append(identifier);
-        commandText.Append(ProviderRegistry.GetSqlOperatorFormat().g());
+        commandText.Append(ProviderRegistry.GetSqlOperatorFormat().GetEqual());
         commandText.Append("IDENTITY_VAL_LOCAL()");
       }
       else
@@ -154,7 +154,7 @@ namespace Devart.Data.DB2.Entity
             commandText.Append(alias);
           }
         }
-        separator = ProviderRegistry.GetSqlOperatorFormat().f();
+        separator = ProviderRegistry.GetSqlOperatorFormat().GetComma();
       }
     }
 
