@@ -83,12 +83,12 @@ namespace Devart.Common.Entity
   {
     public EntityProviderCommonBatchUpdateConfigurationSection()
     {
-      EntityProviderCommonBatchUpdateConfigurationSection.CopyFromOptions(ProviderRegistry.GetInsertOptions().a(), this);
+      EntityProviderCommonBatchUpdateConfigurationSection.CopyFromOptions(ProviderRegistry.GetInsertOptions().GetExtraOptions(), this);
     }
     
     protected override void PostDeserialize()
     {
-      EntityProviderCommonBatchUpdateConfigurationSection.CopyToOptions(this, ProviderRegistry.GetInsertOptions().a());
+      EntityProviderCommonBatchUpdateConfigurationSection.CopyToOptions(this, ProviderRegistry.GetInsertOptions().GetExtraOptions());
     }
     
     private static void CopyToOptions(EntityProviderCommonBatchUpdateConfigurationSection section, QueryOptions2 options)

@@ -19,14 +19,6 @@ namespace Devart.Common.Entity
       this.SetInsertNullBehavior(InsertNullBehaviour.InsertNull);
     }
 
-    /// <summary>
-    /// The batch update settings (the same object as GetExtraOptions).
-    /// </summary>
-    internal QueryOptions2 a()
-    {
-      return this.extraOptions;
-    }
-
     public QueryOptions2 GetExtraOptions()
     {
       return this.extraOptions;

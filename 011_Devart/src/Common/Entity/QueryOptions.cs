@@ -153,29 +153,5 @@ namespace Devart.Common.Entity
     /// String equality compares its operands case-insensitively.
     /// </summary>
     public bool CaseInsensitiveComparison { get; set; }
-
-    /// <summary>
-    /// The short names the SQL rewriter reads: a() RemoveLikeEscape, b() CaseInsensitiveLike,
-    /// c() CaseInsensitiveComparison, e() InlineParameters.
-    /// </summary>
-    internal bool a()
-    {
-      return this.RemoveLikeEscape;
-    }
-
-    internal bool b()
-    {
-      return this.CaseInsensitiveLike;
-    }
-
-    internal bool c()
-    {
-      return this.CaseInsensitiveComparison;
-    }
-
-    internal bool e()
-    {
-      return this.InlineParameters;
-    }
   }
 }

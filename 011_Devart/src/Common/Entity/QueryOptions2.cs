@@ -84,25 +84,5 @@ namespace Devart.Common.Entity
         this.allowRetry = value;
       }
     }
-
-    /// <summary>
-    /// The batch settings under the names the batch factory reads: a() batching on (Buffered),
-    /// b() the batch size (CommandTimeout), d() whether affected row counts are checked
-    /// (AllowRetry).
-    /// </summary>
-    internal bool a()
-    {
-      return this.Buffered;
-    }
-
-    internal int b()
-    {
-      return this.CommandTimeout;
-    }
-
-    internal bool d()
-    {
-      return this.AllowRetry;
-    }
   }
 }

@@ -73,7 +73,7 @@ namespace Devart.Data.DB2.Entity {
 				DB2EntityParameter parameter = GetWrappedCommand().Parameters[i] as DB2EntityParameter;
 				// A parameter is inlined when the global query option is set or the parameter
 				// itself is marked replaceable.
-				if (parameter != null && (ProviderRegistry.GetQueryOptions().e() || parameter.IsReplaceable)) {
+				if (parameter != null && (ProviderRegistry.GetQueryOptions().InlineParameters || parameter.IsReplaceable)) {
 					// The provider names a parameter as the text holds it, prefix included ("@p0").
 					literals[parameter.ParameterName] = parameter.Value == null || parameter.Value is DBNull ? "NULL" :
 						CommandContext().FormatPrimitiveValue(parameter.Value, parameter.PrimitiveTypeKind, (int)parameter.DB2EntityDbType);

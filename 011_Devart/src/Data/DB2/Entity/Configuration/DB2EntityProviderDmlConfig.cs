@@ -34,20 +34,20 @@ namespace Devart.Data.DB2.Entity.Configuration
 
     public bool Enabled
     {
-      get { return ProviderRegistry.GetInsertOptions().a().Buffered; }
-      set { ProviderRegistry.GetInsertOptions().a().Buffered = value; }
+      get { return ProviderRegistry.GetInsertOptions().GetExtraOptions().Buffered; }
+      set { ProviderRegistry.GetInsertOptions().GetExtraOptions().Buffered = value; }
     }
 
     public int BatchSize
     {
-      get { return ProviderRegistry.GetInsertOptions().a().CommandTimeout; }
-      set { ProviderRegistry.GetInsertOptions().a().CommandTimeout = value; }
+      get { return ProviderRegistry.GetInsertOptions().GetExtraOptions().CommandTimeout; }
+      set { ProviderRegistry.GetInsertOptions().GetExtraOptions().CommandTimeout = value; }
     }
 
     public bool ConcurrencyCheck
     {
-      get { return ProviderRegistry.GetInsertOptions().a().AllowRetry; }
-      set { ProviderRegistry.GetInsertOptions().a().AllowRetry = value; }
+      get { return ProviderRegistry.GetInsertOptions().GetExtraOptions().AllowRetry; }
+      set { ProviderRegistry.GetInsertOptions().GetExtraOptions().AllowRetry = value; }
     }
   }
 }

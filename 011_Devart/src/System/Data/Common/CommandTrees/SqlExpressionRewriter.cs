@@ -1254,7 +1254,7 @@ namespace System.Data.Common.CommandTrees
     {
       if (this.TreeKind() != DbCommandTreeKind.Query)
         return;
-      if (!ProviderRegistry.GetQueryOptions().c())
+      if (!ProviderRegistry.GetQueryOptions().CaseInsensitiveComparison)
         return;
       if (!ExpressionExtensions.IsAnyKind((Expression) binary, new DbExpressionKind[] { DbExpressionKind.Equals, DbExpressionKind.NotEquals }))
         return;
@@ -1534,9 +1534,9 @@ namespace System.Data.Common.CommandTrees
       // Query options decide whether LIKE operands are case-folded and whether the escape clause
       // is dropped. Folding runs first, so the argument and pattern are wrapped before the escape
       // is set.
-      if (ProviderRegistry.GetQueryOptions().b())
+      if (ProviderRegistry.GetQueryOptions().CaseInsensitiveLike)
         like = this.RewriteCondition(like);
-      if (ProviderRegistry.GetQueryOptions().a())
+      if (ProviderRegistry.GetQueryOptions().RemoveLikeEscape)
         like.SetEscape((Expression) new NullExpression());
       return like;
     }
