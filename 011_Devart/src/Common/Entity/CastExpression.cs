@@ -45,7 +45,7 @@ namespace Devart.Common.Entity
 			IEntityExpressionVisitor cedVisitor = visitor as IEntityExpressionVisitor;
 			if (cedVisitor != null)
 			{
-				return cedVisitor.a(this);
+				return cedVisitor.Visit(this);
 			}
 
 			return base.Accept(visitor);

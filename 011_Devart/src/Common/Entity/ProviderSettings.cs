@@ -149,8 +149,8 @@ namespace Devart.Common.Entity
   /// </summary>
   internal interface IEntityExpressionVisitor
   {
-    Expression a(CastExpression cast);
-    Expression a(ValueExpression value);
+    Expression Visit(CastExpression cast);
+    Expression Visit(ValueExpression value);
     Expression Visit(FunctionExpression function);
     Expression Visit(LikeExpression like);
     Expression Visit(NullExpression nullExpression);

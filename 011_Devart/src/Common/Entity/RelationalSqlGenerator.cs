@@ -451,13 +451,13 @@ namespace Devart.Common.Entity
 
     protected override string FalseLiteral { get { return "0"; } }
 
-    Expression IEntityExpressionVisitor.a(CastExpression expression)
+    Expression IEntityExpressionVisitor.Visit(CastExpression expression)
     {
       this.AppendNode(this.Sql, expression.PrimitiveKind(), (IKindedValue) expression);
       return expression;
     }
 
-    Expression IEntityExpressionVisitor.a(ValueExpression constantExpr)
+    Expression IEntityExpressionVisitor.Visit(ValueExpression constantExpr)
     {
       ArgumentValidator.ThrowIfNull(constantExpr, "constantExpr");
       // A constant without a value cannot be typed, so it is rejected rather than written as NULL.

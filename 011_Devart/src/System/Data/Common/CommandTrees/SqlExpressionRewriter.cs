@@ -339,12 +339,12 @@ namespace System.Data.Common.CommandTrees
       return (Expression)propertyParameter;
     }
 
-    Expression IEntityExpressionVisitor.a(CastExpression cast)
+    Expression IEntityExpressionVisitor.Visit(CastExpression cast)
     {
       return (Expression)cast;
     }
 
-    Expression IEntityExpressionVisitor.a(ValueExpression value)
+    Expression IEntityExpressionVisitor.Visit(ValueExpression value)
     {
       return (Expression)value;
     }

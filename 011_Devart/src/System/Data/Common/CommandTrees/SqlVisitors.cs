@@ -381,12 +381,12 @@ namespace System.Data.Common.CommandTrees
       return e;
     }
 
-    Expression IEntityExpressionVisitor.a(CastExpression e)
+    Expression IEntityExpressionVisitor.Visit(CastExpression e)
     {
       return this.VisitWrapper(e);
     }
 
-    Expression IEntityExpressionVisitor.a(ValueExpression e)
+    Expression IEntityExpressionVisitor.Visit(ValueExpression e)
     {
       return this.MarkVisited(e);
     }
