@@ -117,7 +117,7 @@ namespace Devart.Data.DB2.Entity.Tests
     /// <summary>A DB2 for iSeries V5 server, which reads generated keys back by a second statement.</summary>
     private sealed class ISeriesV5Options : ProviderOptions2
     {
-      public ProviderVersionBase a() => new Db2ISeriesVersionManifest(new Version(5, 4));
+      public ProviderVersionBase GetServerVersion() => new Db2ISeriesVersionManifest(new Version(5, 4));
       public void Initialize(IDbContextOptions options) { }
       public void Validate(IDbContextOptions options) { }
     }

@@ -174,6 +174,6 @@ namespace Devart.Common.Entity
   /// </summary>
   internal interface ProviderOptions2 : Microsoft.EntityFrameworkCore.Infrastructure.ISingletonOptions
   {
-    ProviderVersionBase a();
+    ProviderVersionBase GetServerVersion();
   }
 }

@@ -52,7 +52,7 @@ namespace Devart.Common.Entity
       }
     }
 
-    ProviderVersionBase ProviderOptions2.a()
+    ProviderVersionBase ProviderOptions2.GetServerVersion()
     {
       return this.GetServerVersion();
     }

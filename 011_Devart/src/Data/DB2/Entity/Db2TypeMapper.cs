@@ -21,7 +21,7 @@ namespace Devart.Data.DB2.Entity
 		public DB2TypeMapper(
 			RelationalTypeMapperDependencies dependencies,
 			ProviderOptions2 builderDependencies)
-			: base(dependencies, builderDependencies.a())
+			: base(dependencies, builderDependencies.GetServerVersion())
 		{
 		}
 		/// <summary>
