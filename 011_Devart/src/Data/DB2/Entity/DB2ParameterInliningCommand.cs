@@ -91,13 +91,13 @@ namespace Devart.Data.DB2.Entity {
 			}
 			
 			if(GetWrappedCommand().Parameters.Count > 0) {
-				DB2ParameterBinder.Instance.ConvertToProviderValues(GetWrappedCommand().Parameters.Cast<DbParameter>(), qx);
+				DB2ParameterBinder.Instance.ConvertToProviderValues(GetWrappedCommand().Parameters.Cast<DbParameter>(), ServerVersion);
 			}
 		}
 		
 		private void UnbindParameters() {
 			if (GetWrappedCommand().Parameters.Count > 0) {
-				DB2ParameterBinder.Instance.ConvertFromProviderValues(GetWrappedCommand().Parameters.Cast<DbParameter>(), qx);
+				DB2ParameterBinder.Instance.ConvertFromProviderValues(GetWrappedCommand().Parameters.Cast<DbParameter>(), ServerVersion);
 			}
 		}
 		
@@ -166,7 +166,7 @@ namespace Devart.Data.DB2.Entity {
 		/// The server version the parameter values are converted for: that of the command's
 		/// literal formatter.
 		/// </summary>
-		private ProviderVersionBase qx {
+		private ProviderVersionBase ServerVersion {
 			get { return this.CommandContext().VersionInfo; }
 		}
 
