@@ -19,12 +19,8 @@ namespace Devart.Common.Entity
     /// EF Core's history table name, and the name it is mapped to: an ordinary DB2 identifier
     /// cannot begin with an underscore.
     /// </summary>
-    internal const string TableIdc = "__EFMigrationsHistory";
-    internal const string TableIdcPs = "EFMigrationsHistory";
-    internal const string LegacyTableName = TableIdc;
-    internal const string DefaultTableName = TableIdcPs;
-    internal const string mt = LegacyTableName;
-    internal const string i = DefaultTableName;
+    internal const string LegacyTableName = "__EFMigrationsHistory";
+    internal const string DefaultTableName = "EFMigrationsHistory";
 
     /// <summary>
     /// The schema that IgnoreDboSchemaName (ProviderOptions.UseDefaultSchemaName) leaves off names.
@@ -39,11 +35,6 @@ namespace Devart.Common.Entity
     internal static bool IsDefaultNaming()
     {
       return true;
-    }
-
-    internal static bool b()
-    {
-      return IsDefaultNaming();
     }
 
     /// <summary>
@@ -65,7 +56,7 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Whether the process has an application configuration file to read settings from.
     /// </summary>
-    internal static bool e()
+    internal static bool HasConfigurationFile()
     {
       string file = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
       return !string.IsNullOrEmpty(file) && File.Exists(file);
@@ -73,8 +64,7 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// Prefixes of generated names: a, PrimaryKeyPrefix "PK_"; b, ForeignKeyPrefix "FK_";
-  /// d, IndexPrefix "IX_".
+  /// Prefixes of generated names: PrimaryKeyPrefix "PK_", ForeignKeyPrefix "FK_", IndexPrefix "IX_".
   /// </summary>
   internal static class NamingConstants
   {
@@ -82,8 +72,5 @@ namespace Devart.Common.Entity
     internal const string ForeignKeyPrefix = "FK_";
     internal const string ForeignKeySuffix = "_FK";
     internal const string IndexPrefix = "IX_";
-    internal const string a = PrimaryKeyPrefix;
-    internal const string b = ForeignKeyPrefix;
-    internal const string d = IndexPrefix;
   }
 }

@@ -75,11 +75,6 @@ namespace Devart.Common.Entity
     /// </summary>
     public bool DotReplacementEnabled { get; set; }
 
-    public bool Enabled
-    {
-      get { return this.UseDefaultTableName; }
-    }
-
     public void SetSupportsParameters(bool value)
     {
       this.SupportsParameters = value;
@@ -108,14 +103,6 @@ namespace Devart.Common.Entity
     public bool IsDotReplacementEnabled()
     {
       return this.DotReplacementEnabled;
-    }
-
-    /// <summary>
-    /// Short name read by the migrations builder: c() UseDefaultTableName.
-    /// </summary>
-    internal bool c()
-    {
-      return this.UseDefaultTableName;
     }
   }
 }

@@ -128,10 +128,10 @@ namespace Devart.Common.Entity.Migrations
     {
       get
       {
-        // While the mapping source is enabled, the default history table name is swapped for its
+        // While UseDefaultTableName is on, the default history table name is swapped for its
         // alternative.
-        if (ProviderRegistry.GetProviderOptions().Enabled && base.TableName == Db2ServerInfo.TableIdc)
-          return Db2ServerInfo.TableIdcPs;
+        if (ProviderRegistry.GetProviderOptions().UseDefaultTableName && base.TableName == Db2ServerInfo.LegacyTableName)
+          return Db2ServerInfo.DefaultTableName;
         else
           return base.TableName;
       }

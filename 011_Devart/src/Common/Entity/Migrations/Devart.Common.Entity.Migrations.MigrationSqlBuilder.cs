@@ -741,7 +741,7 @@ namespace Devart.Common.Entity.Migrations
       {
         // Trimming applies to the name only. The schema is reattached unchanged, so the full
         // result can still exceed the limit.
-        string trimmed = this.ApplyTypeSize(NamingConstants.d, name, this.GetOptions().GetMaxIndexNameLength());
+        string trimmed = this.ApplyTypeSize(NamingConstants.IndexPrefix, name, this.GetOptions().GetMaxIndexNameLength());
         if (trimmed != name)
         {
           name = trimmed;
@@ -838,7 +838,7 @@ namespace Devart.Common.Entity.Migrations
       {
         name = this.RemoveSchemaPrefix(definition.Table, name);
       }
-      name = this.ApplyTypeSize(NamingConstants.a, name, this.GetOptions().GetMaxConstraintNameLength());
+      name = this.ApplyTypeSize(NamingConstants.PrimaryKeyPrefix, name, this.GetOptions().GetMaxConstraintNameLength());
       return this.QuoteIdentifier(name);
     }
     
@@ -924,7 +924,7 @@ namespace Devart.Common.Entity.Migrations
           name = this.RemoveSchemaPrefix(definition.PrincipalTable, name);
         }
       }
-      name = this.ApplyTypeSize(NamingConstants.b, name, this.GetOptions().GetMaxConstraintNameLength());
+      name = this.ApplyTypeSize(NamingConstants.ForeignKeyPrefix, name, this.GetOptions().GetMaxConstraintNameLength());
       return this.QuoteIdentifier(name);
     }
     
@@ -1141,9 +1141,9 @@ namespace Devart.Common.Entity.Migrations
       string schema;
       string objectName;
       this.SplitName(name, out schema, out objectName);
-      if (mapDefaultName && ProviderRegistry.GetProviderOptions().c() && Db2ServerInfo.b() && objectName == Db2ServerInfo.mt)
+      if (mapDefaultName && ProviderRegistry.GetProviderOptions().UseDefaultTableName && Db2ServerInfo.IsDefaultNaming() && objectName == Db2ServerInfo.LegacyTableName)
       {
-        objectName = Db2ServerInfo.i;
+        objectName = Db2ServerInfo.DefaultTableName;
       }
       string result = this.BuildQuotedName(schema, objectName, out quotedSchema);
       if (target != null)

@@ -145,7 +145,7 @@ namespace Devart.Data.DB2.Entity
         commandText.Append(identifier);
         // An alias is added only when the formatted identifier differs from the quoted name, so
         // the result column keeps the name the property maps to.
-        if (ProviderRegistry.GetProviderOptions().c())
+        if (ProviderRegistry.GetProviderOptions().UseDefaultTableName)
         {
           string alias = global::Devart.Data.DB2.Db2NameHelper.QuoteIdentifier(columnName);
           if (identifier != alias)

@@ -39,7 +39,7 @@ namespace Devart.Data.DB2.Entity.Configuration
       DB2EntityProviderConfig.instance = new DB2EntityProviderConfig();
       // Under the matching host condition the application configuration file is not consulted at
       // all.
-      if (global::Devart.Common.Entity.HostDetector.Current == global::Devart.Common.Entity.ConfigDefaults.DotNet && !global::Devart.Common.Entity.Db2ServerInfo.e())
+      if (global::Devart.Common.Entity.HostDetector.Current == global::Devart.Common.Entity.ConfigDefaults.DotNet && !global::Devart.Common.Entity.Db2ServerInfo.HasConfigurationFile())
         return;
       // Reading the section copies the values of its elements into the instance (each element's
       // PostDeserialize); attributes that the file leaves out keep the instance's values.
