@@ -91,21 +91,20 @@ namespace Devart.Common.Entity
       EntityProviderCommonBatchUpdateConfigurationSection.CopyToOptions(this, ProviderRegistry.GetInsertOptions().GetExtraOptions());
     }
     
-    private static void CopyToOptions(EntityProviderCommonBatchUpdateConfigurationSection section, QueryOptions2 options)
+    private static void CopyToOptions(EntityProviderCommonBatchUpdateConfigurationSection section, BatchUpdateOptions options)
     {
-      // The pairings here (AsynchronousBatch to TrackChanges, BatchSize to CommandTimeout, Enabled
-      // to Buffered) must be the exact inverse of CopyFromOptions, or a load followed by a save
-      // changes values.
-      options.TrackChanges = section.AsynchronousBatch;
-      options.CommandTimeout = section.BatchSize;
-      options.Buffered = section.Enabled;
+      // The pairings here (each attribute to the option of the same name) must be the exact
+      // inverse of CopyFromOptions, or a load followed by a save changes values.
+      options.AsynchronousBatch = section.AsynchronousBatch;
+      options.BatchSize = section.BatchSize;
+      options.Enabled = section.Enabled;
     }
     
-    private static void CopyFromOptions(QueryOptions2 options, EntityProviderCommonBatchUpdateConfigurationSection section)
+    private static void CopyFromOptions(BatchUpdateOptions options, EntityProviderCommonBatchUpdateConfigurationSection section)
     {
-      section.AsynchronousBatch = options.TrackChanges;
-      section.BatchSize = options.CommandTimeout;
-      section.Enabled = options.Buffered;
+      section.AsynchronousBatch = options.AsynchronousBatch;
+      section.BatchSize = options.BatchSize;
+      section.Enabled = options.Enabled;
     }
 
     [ConfigurationPropertyAttribute("Enabled")]

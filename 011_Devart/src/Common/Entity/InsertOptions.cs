@@ -2,7 +2,7 @@ namespace Devart.Common.Entity
 {
   internal class InsertOptions : InsertOptionsBase
   {
-    private QueryOptions2 extraOptions;
+    private BatchUpdateOptions extraOptions;
     private InsertNullBehaviour insertNullBehavior;
     private bool isEnabled;
     private bool skipNulls;
@@ -13,13 +13,13 @@ namespace Devart.Common.Entity
     /// </summary>
     public InsertOptions()
     {
-      this.SetExtraOptions(new QueryOptions2());
+      this.SetExtraOptions(new BatchUpdateOptions());
       this.SetIsEnabled(false);
       this.SetSkipNulls(true);
       this.SetInsertNullBehavior(InsertNullBehaviour.InsertNull);
     }
 
-    public QueryOptions2 GetExtraOptions()
+    public BatchUpdateOptions GetExtraOptions()
     {
       return this.extraOptions;
     }
@@ -27,7 +27,7 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Private, so the extra options object can be changed but never replaced or set to null.
     /// </summary>
-    private void SetExtraOptions(QueryOptions2 value)
+    private void SetExtraOptions(BatchUpdateOptions value)
     {
       this.extraOptions = value;
     }

@@ -52,11 +52,11 @@ namespace Devart.Common.Entity
       // which forces single commands.
       if (extension != null && extension.MaxBatchSize.HasValue)
         maxBatchSize = extension.MaxBatchSize.Value;
-      else if (ProviderRegistry.GetInsertOptions().GetExtraOptions().Buffered)
-        maxBatchSize = ProviderRegistry.GetInsertOptions().GetExtraOptions().CommandTimeout;
+      else if (ProviderRegistry.GetInsertOptions().GetExtraOptions().Enabled)
+        maxBatchSize = ProviderRegistry.GetInsertOptions().GetExtraOptions().BatchSize;
       // The row-count flag comes from the registry only and is passed on to batched commands
       // alone.
-      bool checkRowCount = ProviderRegistry.GetInsertOptions().GetExtraOptions().AllowRetry;
+      bool checkRowCount = ProviderRegistry.GetInsertOptions().GetExtraOptions().ConcurrencyCheck;
       return maxBatchSize > 1 ? this.CreateBatch(maxBatchSize, checkRowCount) : new SingularCommandBatch(this.commandBuilderFactory, this.sqlGenerationHelper, this.updateSqlGenerator, this.valueBufferFactoryFactory);
     }
   }

@@ -34,20 +34,20 @@ namespace Devart.Data.DB2.Entity.Configuration
 
     public bool Enabled
     {
-      get { return ProviderRegistry.GetInsertOptions().GetExtraOptions().Buffered; }
-      set { ProviderRegistry.GetInsertOptions().GetExtraOptions().Buffered = value; }
+      get { return ProviderRegistry.GetInsertOptions().GetExtraOptions().Enabled; }
+      set { ProviderRegistry.GetInsertOptions().GetExtraOptions().Enabled = value; }
     }
 
     public int BatchSize
     {
-      get { return ProviderRegistry.GetInsertOptions().GetExtraOptions().CommandTimeout; }
-      set { ProviderRegistry.GetInsertOptions().GetExtraOptions().CommandTimeout = value; }
+      get { return ProviderRegistry.GetInsertOptions().GetExtraOptions().BatchSize; }
+      set { ProviderRegistry.GetInsertOptions().GetExtraOptions().BatchSize = value; }
     }
 
     public bool ConcurrencyCheck
     {
-      get { return ProviderRegistry.GetInsertOptions().GetExtraOptions().AllowRetry; }
-      set { ProviderRegistry.GetInsertOptions().GetExtraOptions().AllowRetry = value; }
+      get { return ProviderRegistry.GetInsertOptions().GetExtraOptions().ConcurrencyCheck; }
+      set { ProviderRegistry.GetInsertOptions().GetExtraOptions().ConcurrencyCheck = value; }
     }
   }
 }
