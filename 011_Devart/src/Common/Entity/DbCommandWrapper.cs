@@ -77,17 +77,9 @@ namespace Devart.Common.Entity
 
 		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
 		{
-			try
-			{
-				commandUsed = true;
-				BeforeExecute();
-				return CreateDataReader(behavior);
-			}
-			catch
-			{
-				commandUsed = true;
-				throw;
-			}
+			commandUsed = true;
+			BeforeExecute();
+			return CreateDataReader(behavior);
 		}
 
 		public override object ExecuteScalar()
