@@ -29,7 +29,6 @@ namespace Devart.EntityDeveloper.Vs
 		private Microsoft.VisualStudio.Shell.Interop.IVsDocDataFileChangeControl ourDocDataFileChangeControlInterface;
 		private Microsoft.VisualStudio.Shell.Interop.IVsRunningDocumentTable rdt;
 		private Microsoft.VisualStudio.Shell.Interop.IVsFileChangeEx ourIVsFileChangeEx;
-		Microsoft.VisualStudio.Shell.Interop.IVsPersistDocData iVdoc;
 
 		#endregion Fields
 
@@ -81,7 +80,6 @@ namespace Devart.EntityDeveloper.Vs
 						Object o = Marshal.GetObjectForIUnknown(docData); 
 						if (o is IVsPersistDocData)
 						{
-							iVdoc= o as IVsPersistDocData;
 							suspendedDocs[fileName] = o;
 							if (o is Microsoft.VisualStudio.Shell.Interop.IVsDocDataFileChangeControl)
 							{
