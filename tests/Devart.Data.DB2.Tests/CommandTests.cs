@@ -49,6 +49,10 @@ namespace Devart.Data.DB2.Tests
         command.CommandText = "SELECT COUNT(*) FROM generate_series(1, 10) g WHERE g >= @low AND g < @high";
         command.ParameterCheck = true;
         Assert.Equal(2L, Convert.ToInt64(command.ExecuteScalar()));
+        // A marker after a tab in a line comment is still comment.
+        command.CommandText = "SELECT COUNT(*) FROM generate_series(1, 10) g -- was\t@top\nWHERE g >= @low AND g < @high";
+        Assert.Equal(2, command.Parameters.Count);
+        Assert.Equal(2L, Convert.ToInt64(command.ExecuteScalar()));
       }
     }
 

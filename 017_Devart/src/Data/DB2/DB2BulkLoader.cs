@@ -336,11 +336,14 @@ namespace Devart.Data.DB2
       if (useTransaction)
       {
         // A committed or rolled-back wrapper is detached, so the next write begins a new
-        // transaction. The bulk copy is dropped so that it is recreated for that transaction.
+        // transaction. The bulk copy is closed and dropped so that it is recreated for that
+        // transaction.
         if (loaderTransaction == null || loaderTransaction.IsDetached)
         {
           CommonUtils.NotNull(GetConnection());
           loaderTransaction = GetConnection().BeginDB2Transaction();
+          if (bulkCopy != null)
+            bulkCopy.Close();
           bulkCopy = null;
         }
       }

@@ -271,7 +271,7 @@ namespace Devart.Data.DB2
 
         switch (symbol)
         {
-          case '\t':
+          case '\r':
           case '\n':
             isComment1 = false;
             continue;

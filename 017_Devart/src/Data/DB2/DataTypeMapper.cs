@@ -232,7 +232,7 @@ namespace Devart.Data.DB2
         case "REAL":
           return DB2Type.Real;
         // FLOAT is kept as its own code rather than folded into Double; DB2TypeToDbType then maps
-        // it to Single.
+        // it to Double, as the server stores it.
         case "FLOAT":
           return DB2Type.Float;
         case "DOUBLE":
@@ -327,10 +327,10 @@ namespace Devart.Data.DB2
         case DB2Type.BigInt:
           return DbType.Int64;
         case DB2Type.Real:
-        case DB2Type.Float:
           return DbType.Single;
         // Real370 is widened to Double although Real maps to Single.
         case DB2Type.Real370:
+        case DB2Type.Float:
         case DB2Type.Double:
           return DbType.Double;
         case DB2Type.Decimal:

@@ -228,6 +228,9 @@ namespace Devart.Data.DB2
         sb.Remove(sb.Length - 1, 1);
       }
 
+      if (havingCondition != null && havingCondition.Length > 0)
+        sb.Append(" HAVING " + havingCondition);
+
       if (GetOrderBy().Count > 0)
       {
         sb.Append(" ORDER BY ");

@@ -169,10 +169,10 @@ namespace Devart.SSIS.DB2
 				dataType = DataType.DT_I8;
 				break;
 			case DB2Type.Double:
+			case DB2Type.Float:
 				dataType = DataType.DT_R8;
 				break;
 			case DB2Type.Real:
-			case DB2Type.Float:
 				dataType = DataType.DT_R4;
 				break;
 			case DB2Type.Decimal:
