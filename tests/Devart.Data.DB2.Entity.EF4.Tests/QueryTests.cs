@@ -71,13 +71,14 @@ namespace Devart.Data.DB2.Entity.Tests
         Assert.Equal(new[] { 2, 1 }, totals.Select(t => t.Count));
         Assert.Equal(new[] { 1200, 1500 }, totals.Select(t => t.Top));
 
-        var functions = emps.Where(e => e.Name.ToUpper() == "BOB").Select(e => new { Length = e.Name.Length, Capital = DB2Functions.Initcap(e.Name) });
+        var functions = emps.Where(e => e.Name.ToUpper() == "BOB").Select(e => new { Length = e.Name.Length, Capital = DB2Functions.Initcap(e.Name), Code = DB2Functions.Chr(e.DeptId + 64) });
         string functionSql = ((ObjectQuery)functions).ToTraceString();
         Assert.Contains("UPPER(", functionSql);
         Assert.Contains("INITCAP(", functionSql);
         var bob = functions.Single();
         Assert.Equal(3, bob.Length);
         Assert.Equal("Bob", bob.Capital);
+        Assert.Equal("A", bob.Code);
       }
     }
 
@@ -129,6 +130,9 @@ namespace Devart.Data.DB2.Entity.Tests
         // A timestamp literal keeps its fraction of a millisecond.
         Assert.Equal(new[] { "ann", "cid" }, context.CreateQuery<string>(
           "SELECT VALUE e.Name FROM TestEntities.Emps AS e WHERE e.Hired < DATETIME'2020-01-02 00:00:00.0005' ORDER BY e.Name").ToArray());
+        // A null Byte parameter stays NULL.
+        Assert.Equal(3, context.CreateQuery<string>("SELECT VALUE e.Name FROM TestEntities.Emps AS e WHERE @b IS NULL",
+          new ObjectParameter("b", typeof(byte))).Count());
       }
     }
 

@@ -141,11 +141,11 @@ namespace Devart.Common.Entity
       switch (batchCommand.GetKind()) {
         case ConflictResolution.Update:
           FlushPotentialBatch();
-          ProcessInsertCommand(batchCommand);
+          ProcessUpdateCommand(batchCommand);
           break;
         case ConflictResolution.Insert2:
           FlushPotentialBatch();
-          ProcessUpdateCommand(batchCommand);
+          ProcessInsertCommand(batchCommand);
           break;
         case ConflictResolution.Delete:
           if (pendingCommands.Count > 0 && pendingCommands[0].CommandText != batchCommand.CommandText) {

@@ -102,10 +102,10 @@ namespace Devart.Data.DB2.Entity
         // Typed expressions get the column alias X.
         if (exps.Expression is TypedExpression)
           result.Append(" AS X");
+        result.Append(" FROM SYSIBM.SYSDUMMY1");
 
         prefix = " UNION ALL ";
       }
-      result.Append(" FROM SYSIBM.SYSDUMMY1");
       return result;
     }
 

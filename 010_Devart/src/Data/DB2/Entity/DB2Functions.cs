@@ -138,11 +138,11 @@ namespace Devart.Data.DB2.Entity
     }
 
     /// <summary>
-    /// Declared as taking a string and returning an int; the mapping is by store name only, so
+    /// Takes a character code and returns its character; the mapping is by store name only, so
     /// these CLR types must agree with the store function's signature for the query to translate.
     /// </summary>
     [EdmFunction("Devart.Data.DB2", "CHR")]
-    public static int? Chr(string value)
+    public static string Chr(int? value)
     {
       throw GetException();
     }

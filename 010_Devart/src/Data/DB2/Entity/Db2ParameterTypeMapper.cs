@@ -205,8 +205,9 @@ namespace Devart.Data.DB2.Entity
                 {
                   case PrimitiveTypeKind.Byte:
                   case PrimitiveTypeKind.SByte:
-                    // Convert.ToInt16 turns a null value into 0.
-                    dbParameter.Value = Convert.ToInt16(dbParameter.Value);
+                    // A null or DBNull value is left as it is, so it is stored as NULL.
+                    if (dbParameter.Value != null && !(dbParameter.Value is DBNull))
+                      dbParameter.Value = Convert.ToInt16(dbParameter.Value);
                     break;
                 }
               }

@@ -71,18 +71,18 @@ namespace Devart.Data.DB2.Entity
 			if (e.Initializers.Count == 0)
 				throw new NotSupportedException("Unexpected empty collection.");
 			separator = "";
-			// Each initializer becomes its own SELECT, and the SELECTs are joined with UNION ALL.
-			// The FROM clause is appended only once, after the last one. For two values the output
-			// is " SELECT a AS X UNION ALL  SELECT b AS X FROM SYSIBM.SYSDUMMY1".
+			// Each initializer becomes its own SELECT from SYSIBM.SYSDUMMY1, and the SELECTs are
+			// joined with UNION ALL. For two values the output is
+			// " SELECT a AS X FROM SYSIBM.SYSDUMMY1 UNION ALL  SELECT b AS X FROM SYSIBM.SYSDUMMY1".
 			foreach (ColumnInitializer initializer in e.Initializers) {
 				result.Append(separator);
 				result.Append(" SELECT ");
 				result.Append(initializer.Expression.Accept<IStatementWriter>(this));
 				if (initializer.Expression is TypedExpression)
 					result.Append(" AS X");
+				result.Append(" FROM SYSIBM.SYSDUMMY1");
 				separator = " UNION ALL ";
 			}
-			result.Append(" FROM SYSIBM.SYSDUMMY1");
 			return result;
 		}
 
