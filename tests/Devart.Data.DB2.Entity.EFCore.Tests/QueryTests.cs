@@ -143,6 +143,27 @@ namespace Devart.Data.DB2.Entity.Tests
             Assert.False(reader.Read());
           }
         }
+
+        // An underscore of the searched text matches only itself; CHR takes a character code, and
+        // ASIN of a decimal reads as the double the server returns.
+        TestDb.Execute(db.Connection, "INSERT INTO " + items + " VALUES (5, 'b_x'), (6, 'bax')");
+        SelectExpression search = db.Get<ISelectExpressionFactory>().Create(null);
+        search.AddTable(t);
+        search.AddToProjection(methods.Translate(Expression.Call(typeof(DB2Functions).GetMethod("Chr", new[] { typeof(int?) }), Expression.Convert(Expression.Add(key, Expression.Constant(60)), typeof(int?))), item.Model));
+        Expression asin = methods.Translate(Expression.Call(typeof(DB2Functions).GetMethod("Asin", new[] { typeof(decimal?) }), Expression.Constant(0.5m, typeof(decimal?))), item.Model);
+        search.AddToProjection(asin);
+        search.AddToPredicate(methods.Translate(Expression.Call(name, typeof(string).GetMethod("Contains", new[] { typeof(string) }), Expression.Constant("b_")), item.Model));
+        using (DbCommand command = db.Get<IRelationalConnection>().DbConnection.CreateCommand())
+        {
+          command.CommandText = Sql(db, search);
+          using (DbDataReader reader = command.ExecuteReader())
+          {
+            Assert.True(reader.Read());
+            Assert.Equal("A", reader.GetString(0));
+            Assert.Equal(reader.GetFieldType(1), Nullable.GetUnderlyingType(asin.Type));
+            Assert.False(reader.Read());
+          }
+        }
       }
     }
   }

@@ -70,6 +70,12 @@ namespace Devart.Data.DB2.Entity.Tests
           uncommitted.Execute(connection);
         }
         Assert.Equal(1L, Convert.ToInt64(new DB2Command("SELECT COUNT(*) FROM " + table, db.Connection).ExecuteScalar()));
+        // A null Byte is stored as NULL.
+        string bytes = TestDb.CreateTable(db.Connection, "\"Id\" integer NOT NULL PRIMARY KEY, \"Name\" smallint");
+        ModificationCommandBatch nullByte = factory.Create();
+        Assert.True(nullByte.AddCommand(Command(bytes, EntityState.Added, id, entity.AddProperty("Small", typeof(byte?)), 1, null)));
+        nullByte.Execute(connection);
+        Assert.Equal(DBNull.Value, new DB2Command("SELECT \"Name\" FROM " + bytes, db.Connection).ExecuteScalar());
 
         ColumnModification generatedId = new ColumnModification(id, "Id", () => "p9", null, null, true, false, true, false, false);
         ColumnModification written = new ColumnModification(name, "Name", () => "p10", "x", null, false, true, false, false, false);

@@ -65,11 +65,11 @@ namespace Devart.Common.Entity
             string executingApp = GetEntryAssemblyName();
             if (executingApp == "ef")
             {
-              processType = ConfigDefaults.DotNetEntityFramework6;
+              processType = ConfigDefaults.DotNetEntityFramework;
             }
             else if (executingApp == "ef6")
             {
-              processType = ConfigDefaults.DotNetEntityFramework;
+              processType = ConfigDefaults.DotNetEntityFramework6;
             }
           }
           catch

@@ -621,8 +621,8 @@ namespace Devart.Common.Entity
             if (name.Length <= maxLength)
                 return name;
 
-            // string.GetHashCode is not guaranteed stable across processes or runtimes, so a
-            // hashed name can differ between runs for the same input.
+            // The hash is taken from the characters alone, so every process and runtime gives the
+            // same name for the same input.
             int hash = GetNameHash(name);
 
             if (hash >= 0)
@@ -879,7 +879,10 @@ namespace Devart.Common.Entity
 
         private static int GetNameHash(string name)
         {
-            return name.GetHashCode();
+            int hash = 0;
+            foreach (char c in name)
+                hash = unchecked(hash * 31 + c);
+            return hash;
         }
 
         protected EntityTypeMapper2 TypeMapper { get; private set; }

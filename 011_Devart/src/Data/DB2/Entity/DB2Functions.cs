@@ -55,12 +55,8 @@ public class DB2Functions
 	{
 		throw (new System.NotSupportedException("This function can only be invoked from LINQ to Entities."));
 	}
-	/// <summary>
-	/// This overload returns decimal? while the other Asin overloads return double?. Code that
-	/// stores the result must match the overload the argument type selects.
-	/// </summary>
 	[global::Devart.Common.Entity.ServerFunction("Devart.Data.DB2", "ASIN")]
-	public static decimal? Asin(decimal? value)
+	public static double? Asin(decimal? value)
 	{
 		throw (new System.NotSupportedException("This function can only be invoked from LINQ to Entities."));
 	}
@@ -110,7 +106,7 @@ public class DB2Functions
 		throw (new System.NotSupportedException("This function can only be invoked from LINQ to Entities."));
 	}
 	[global::Devart.Common.Entity.ServerFunction("Devart.Data.DB2", "CHR")]
-	public static int? Chr(string value)
+	public static string Chr(int? value)
 	{
 		throw (new System.NotSupportedException("This function can only be invoked from LINQ to Entities."));
 	}

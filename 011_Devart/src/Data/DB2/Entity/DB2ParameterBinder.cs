@@ -128,9 +128,9 @@ namespace Devart.Data.DB2.Entity {
              parameter.DB2Type = Data.DB2.DB2Type.Char;
              break;
            // Byte and SByte values bound against an integer column are widened to Int16 to match
-           // their SMALLINT binding.
+           // their SMALLINT binding; a null or DBNull value stays NULL.
            case Db2TypeCode.Integer:
-             if (parameter.PrimitiveTypeKind == PrimitiveTypeKind.Byte || parameter.PrimitiveTypeKind == PrimitiveTypeKind.SByte) {
+             if ((parameter.PrimitiveTypeKind == PrimitiveTypeKind.Byte || parameter.PrimitiveTypeKind == PrimitiveTypeKind.SByte) && parameter.Value != null && !(parameter.Value is DBNull)) {
                parameter.Value = Convert.ToInt16(parameter.Value);
              }
              break;

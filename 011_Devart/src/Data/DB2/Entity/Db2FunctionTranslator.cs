@@ -232,10 +232,10 @@ namespace Devart.Data.DB2.Entity
     {
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
       // The condition form gives a bare predicate for WHERE clauses and compares the LOCATE result
-      // with 0. The value form above wraps it in CASE instead.
+      // with 1. The value form above wraps it in CASE instead.
       AppendStartsWithLocate(builder, generator, function);
-      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetGreater());
-      builder.Append("0");
+      builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetEqual());
+      builder.Append("1");
       return builder;
     }
 

@@ -1480,13 +1480,24 @@ namespace System.Data.Common.CommandTrees
       Expression patternExpression = pattern;
       // A non-empty constant pattern is changed in place by adding the wildcards directly.
       // Example: "ab" becomes "ab%" for StartsWith. A null or empty constant, or a non-constant
-      // pattern, goes through Concat instead, so the wildcard is added in SQL.
+      // pattern, goes through Concat instead, so the wildcard is added in SQL. A percent sign,
+      // underscore or backslash of the constant itself is escaped with a backslash, so it matches
+      // only itself.
       if (ExpressionExtensions.IsKind(patternExpression, DbExpressionKind.Constant))
       {
         ValueExpression value = (ValueExpression) patternExpression;
         string str = value.Value as string;
         if (!string.IsNullOrEmpty(str))
         {
+          // The escaped text goes to a new constant, so the query's own constant is not escaped
+          // again when the SQL is generated once more.
+          if (str.IndexOfAny(new char[] { '%', '_', '\\' }) >= 0 && !ProviderRegistry.GetQueryOptions().RemoveLikeEscape)
+          {
+            str = str.Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_");
+            value = ValueExpression.Create((object) str, value.GetTypeKind(), value.GetSize(), value.GetClrType());
+            patternExpression = (Expression) value;
+            escape = (Expression) ValueExpression.Create((object) "\\", PrimitiveTypeKind.String, this.Context().DefaultLength(), typeof (string));
+          }
           switch (likeType)
           {
             case LikeType.StartsWith:
