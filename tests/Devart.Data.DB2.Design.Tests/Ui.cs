@@ -76,6 +76,28 @@ namespace Devart.Data.DB2.Design.Tests
     }
 
     /// <summary>
+    /// Waits for the licence notice that a new connection designer opens on a thread of its own
+    /// (up to 3 seconds: none opens while one is up) and closes it, and any other thread's window,
+    /// until none has been up for half a second. Mono's Windows Forms make the active window of
+    /// any thread the owner of a new dialog, so a notice left up beside the test's windows could
+    /// close them from its thread, which hung or crashed the run now and then.
+    /// </summary>
+    public static void CloseLicenceNotice()
+    {
+      System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+      long lastSeen = -1;
+      while (watch.ElapsedMilliseconds < 10000 && (lastSeen < 0 ? watch.ElapsedMilliseconds < 3000 : watch.ElapsedMilliseconds - lastSeen < 500)) {
+        if (Application.OpenForms.Cast<Form>().Any(f => f.InvokeRequired)) {
+          try { CloseOtherThreadsWindows(); }
+          catch (ObjectDisposedException) { }
+          catch (InvalidOperationException) { }
+          lastSeen = watch.ElapsedMilliseconds;
+        }
+        System.Threading.Thread.Sleep(50);
+      }
+    }
+
+    /// <summary>
     /// Answers the next message box of this thread with the button of that text.
     /// </summary>
     public static void Answer(string button)
@@ -138,6 +160,10 @@ namespace Devart.Data.DB2.Design.Tests
     public IDesignerHost Load()
     {
       BeginLoad(typeof(TestRoot));
+      ((IComponentChangeService)GetService(typeof(IComponentChangeService))).ComponentAdded += (sender, e) => {
+        if (e.Component is DB2Connection)
+          Ui.CloseLicenceNotice();
+      };
       return (IDesignerHost)GetService(typeof(IDesignerHost));
     }
 
