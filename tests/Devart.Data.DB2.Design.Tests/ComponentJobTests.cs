@@ -382,9 +382,8 @@ namespace Devart.Data.DB2.Design.Tests
       using (DB2Connection setup = TestDb.Open()) {
         string table = TestDb.CreateTable(setup, "id INTEGER NOT NULL PRIMARY KEY, name VARCHAR(20)");
         IDesignerHost host = surface.Load();
-        // The mapping grid needs the display to itself: the licence notice that earlier connection
-        // designers opened is closed, and this connection stays off the surface so none opens.
-        Ui.CloseOtherThreadsWindows();
+        // The mapping grid needs the display to itself: this connection stays off the surface, so no
+        // licence notice opens (the surface closed those of earlier connection designers).
         TestConnection connection = new TestConnection { ConnectionString = TestDb.ConnectionString };
         DB2DataTable dataTable = (DB2DataTable)host.CreateComponent(typeof(DB2DataTable), "db2DataTable1");
         dataTable.Connection = connection;

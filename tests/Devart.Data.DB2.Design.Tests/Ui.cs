@@ -78,9 +78,9 @@ namespace Devart.Data.DB2.Design.Tests
     /// <summary>
     /// Waits for the licence notice that a new connection designer opens on a thread of its own
     /// (up to 3 seconds: none opens while one is up) and closes it, and any other thread's window,
-    /// until none has been up for half a second. Mono's Windows Forms make the active window of
-    /// any thread the owner of a new dialog, so a notice left up beside the test's windows could
-    /// close them from its thread, which hung or crashed the run now and then.
+    /// until none has been up for half a second. Left up beside the test's windows, the notice
+    /// hung the run now and then (a dialog of the test was closed from the notice's thread) or
+    /// crashed the test host.
     /// </summary>
     public static void CloseLicenceNotice()
     {
