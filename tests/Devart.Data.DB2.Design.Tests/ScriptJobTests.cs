@@ -42,18 +42,21 @@ namespace Devart.Data.DB2.Design.Tests
         script.Connection = connection;
         string text = "INSERT INTO " + table + " VALUES (1);\nINSERT INTO " + table + " VALUES (2)";
         string executed = null, done = null;
+        System.Data.ConnectionState afterClicks = System.Data.ConnectionState.Open;
 
         Ui.Modal(() => Verb(host, script, "ScriptText...").Invoke(), form => {
           Ui.Find<Control>(form, "edSql").Text = text;
-          // Clicks on the toolbar's execute button, as the toolbar raises them: the first opens the
-          // connection, the second runs on the open one.
+          // Clicks on the toolbar's execute button, as the toolbar raises them: each opens the
+          // connection and closes it again.
           ToolBar toolBar = Ui.All(form).OfType<ToolBar>().Single();
           for (int i = 0; i < 2; i++)
             Ui.Modal(() => typeof(ToolBar).GetMethod("OnButtonClick", BindingFlags.NonPublic | BindingFlags.Instance)
               .Invoke(toolBar, new object[] { new ToolBarButtonClickEventArgs(toolBar.Buttons[0]) }), box => executed += MessageText(box));
+          afterClicks = connection.State;
           Ui.Click(form, "OK");
         });
         Assert.Equal("Script execution complete.Script execution complete.", executed);
+        Assert.Equal(System.Data.ConnectionState.Closed, afterClicks);
         Assert.Equal(text, script.ScriptText);
         using (DB2Command check = new DB2Command("SELECT COUNT(*) FROM " + table, setup))
           Assert.Equal(4L, System.Convert.ToInt64(check.ExecuteScalar()));

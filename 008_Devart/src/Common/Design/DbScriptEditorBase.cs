@@ -265,11 +265,19 @@ namespace Devart.Common.Design
             if ((ScriptEditor.Text == null) || (ScriptEditor.Text == ""))
               throw new InvalidOperationException("ScriptText property has not been initialized.");
             Script.ScriptText = ScriptEditor.Text;
-            // A closed connection is opened here and not closed afterwards, so it stays open once
-            // the dialog is done.
-            if (Script.Connection.State != System.Data.ConnectionState.Open)
+            // A closed connection is opened here and closed again afterwards, as the Execute verb does.
+            bool wasOpen = Script.Connection.State == System.Data.ConnectionState.Open;
+            if (!wasOpen)
               Script.Connection.Open();
-            Script.Execute();
+            try
+            {
+              Script.Execute();
+            }
+            finally
+            {
+              if (!wasOpen)
+                Script.Connection.Close();
+            }
             MessageBox.Show("Script execution complete.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
           }
           catch (Exception ex)
