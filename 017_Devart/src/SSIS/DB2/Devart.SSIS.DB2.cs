@@ -139,6 +139,8 @@ namespace Devart.SSIS.DB2
 				break;
 			case DB2Type.Char:
 			case DB2Type.VarChar:
+			case DB2Type.Graphic:
+			case DB2Type.VarGraphic:
 			{
 				// Text uses the same rule with a 4000 ceiling: a 100-character VARCHAR gives
 				// DT_WSTR length 100, while 5000 gives DT_NTEXT with length 0.
@@ -154,6 +156,7 @@ namespace Devart.SSIS.DB2
 				break;
 			}
 			case DB2Type.LongVarChar:
+			case DB2Type.LongVarGraphic:
 			case DB2Type.Clob:
 			case DB2Type.DbClob:
 			case DB2Type.Xml:
@@ -265,11 +268,9 @@ namespace Devart.SSIS.DB2
 			case DB2Type.TimeStampWithTimeZone:
 				dataType = DataType.DT_DBTIMESTAMPOFFSET;
 				break;
-			case DB2Type.Graphic:
-			case DB2Type.VarGraphic:
-			case DB2Type.LongVarGraphic:
 			case DB2Type.Datalink:
 			case DB2Type.RowId:
+				length = (int)row[SchemaTableColumn.ColumnSize];
 				dataType = DataType.DT_WSTR;
 				break;
 			default:
