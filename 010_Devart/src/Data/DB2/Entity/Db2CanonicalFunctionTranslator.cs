@@ -847,18 +847,18 @@ namespace Devart.Data.DB2.Entity
     {
       Db2VersionInfo versionInfo = (Db2VersionInfo) context.ServerInfo;
       SqlBuilder result = FunctionTranslatorBase.CreateSqlBuilder(context);
-      // The GUID is formed from GENERATE_UNIQUE's hex text plus three random bytes in hex, then
+      // The GUID is formed from GENERATE_UNIQUE's 13 bytes plus three random bytes, then
       // cast to a 16-byte binary type. BINARY(16) is used on servers that report sequences, and
       // CHAR(16) FOR BIT DATA on the others.
-      result.Append("CAST(HEX(GENERATE_UNIQUE())");
-      // Three iterations append three HEX(CHR(RAND() * 255)) pieces, so each random byte lies in
+      result.Append("CAST(GENERATE_UNIQUE()");
+      // Three iterations append three CHR(RAND() * 255) pieces, so each random byte lies in
       // 0..254.
       for (int index = 1; index <= 3; ++index)
       {
         result.Append(EntityProviderConfig.Syntax().ConcatOperator());
-        result.Append("HEX(CHR(CAST(RAND()");
+        result.Append("CHR(CAST(RAND()");
         result.Append(EntityProviderConfig.Syntax().MultiplyOperator());
-        result.Append("255 AS SMALLINT)))");
+        result.Append("255 AS SMALLINT))");
       }
       result.Append(" AS ");
       if (versionInfo.HasSequences)

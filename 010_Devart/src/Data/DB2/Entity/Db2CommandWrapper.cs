@@ -15,6 +15,8 @@ namespace Devart.Data.DB2.Entity
 	internal partial class Db2CommandWrapper : BatchCommand, ICloneable
 	{
     private Db2LiteralFormatter valueConverter;
+    private string originalCommandText;
+    private List<KeyValuePair<int, DbParameter>> replacedParameters;
 
 		#region Constructor
 
@@ -102,10 +104,12 @@ namespace Devart.Data.DB2.Entity
 
     /// <summary>
     /// This function finds and replaces constant parameters that are contained in CommandText.
-    /// Finded parameters are removed
+    /// Finded parameters are removed until ReplaceBackVariableReferences puts them and the text back
     /// </summary>
     private void ReplaceVariableReferences()
     {
+      originalCommandText = GetNativeCommand().CommandText;
+      replacedParameters = new List<KeyValuePair<int, DbParameter>>();
       // Walks backwards because matching parameters are removed from the collection inside the
       // loop.
       for (int i = GetNativeCommand().Parameters.Count - 1; i >= 0; i--)
@@ -120,8 +124,9 @@ namespace Devart.Data.DB2.Entity
 
             GetNativeCommand().CommandText = Regex.Replace(GetNativeCommand().CommandText, Regex.Escape(paramName) + @"(?!\w)", m => paramValue);
 
-            // Removed parameters are not restored, so a second execution runs with the literal
-            // text and fewer parameters.
+            // Removed parameters are restored after execution, so a second execution takes their
+            // current values.
+            replacedParameters.Add(new KeyValuePair<int, DbParameter>(i, parameter));
             GetNativeCommand().Parameters.Remove(parameter);
           }
       }
@@ -138,6 +143,13 @@ namespace Devart.Data.DB2.Entity
       if (GetNativeCommand().Parameters.Count > 0)
       {
         Db2ParameterTypeMapper.Instance.RestoreParameterValues(GetNativeCommand().Parameters.Cast<DbParameter>(), options);
+      }
+      if (replacedParameters != null)
+      {
+        GetNativeCommand().CommandText = originalCommandText;
+        for (int i = replacedParameters.Count - 1; i >= 0; i--)
+          GetNativeCommand().Parameters.Insert(replacedParameters[i].Key, replacedParameters[i].Value);
+        replacedParameters = null;
       }
     }
 

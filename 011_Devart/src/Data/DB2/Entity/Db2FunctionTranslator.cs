@@ -900,20 +900,20 @@ namespace Devart.Data.DB2.Entity
     }
 
     /// <summary>
-    /// Builds a value from HEX(GENERATE_UNIQUE()) plus three more hex pairs, each made from RAND()
+    /// Builds a value from GENERATE_UNIQUE()'s 13 bytes plus three more bytes, each made from RAND()
     /// and 255 through CHR, then casts the result to a 16-byte type.
     /// </summary>
     private static IRelationalCommandBuilder NewGuid(RelationalSqlGenerator generator, FunctionExpression function)
     {
       Db2VersionInfo version = (Db2VersionInfo) generator.GetStorage;
       IRelationalCommandBuilder builder = EdmFunctionGenerator.GetCommandBuilder(generator);
-      builder.Append("CAST(HEX(GENERATE_UNIQUE())");
+      builder.Append("CAST(GENERATE_UNIQUE()");
       for (int index = 1; index <= 3; ++index)
       {
         builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetConcat());
-        builder.Append("HEX(CHR(CAST(RAND()");
+        builder.Append("CHR(CAST(RAND()");
         builder.Append(ProviderRegistry.GetSqlOperatorFormat().GetMultiply());
-        builder.Append("255 AS SMALLINT)))");
+        builder.Append("255 AS SMALLINT))");
       }
       builder.Append(" AS ");
       // The cast target depends on SupportsIdentity: BINARY(16) when it is true, otherwise
