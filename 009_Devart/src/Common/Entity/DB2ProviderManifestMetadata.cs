@@ -24,7 +24,7 @@ namespace Devart.Common.Entity
     Kind11 = 11,
     Kind12 = 12,
     Kind13 = 13,
-    Kind14 = 14,
+    Except = 14,
     Kind15 = 15,
     Kind16 = 16,
     Function = 17,

@@ -6,10 +6,11 @@ namespace Devart.Common.Entity
   internal class EqualsExpression : BinaryExpression3
   {
     /// <summary>
-    /// The kind is always Equal; both operands are handled by BinaryExpression3.
+    /// The kind is always Except, the set difference that TranslateExcept takes; both operands are
+    /// handled by BinaryExpression3.
     /// </summary>
     public EqualsExpression(DbExpression left, DbExpression right)
-      : base(ExpressionKind2.Equal, left, right)
+      : base(ExpressionKind2.Except, left, right)
     {
     }
 

@@ -51,8 +51,8 @@ namespace Devart.Data.DB2.Entity
     /// </summary>
     internal enum Db2IdentityKind
     {
-        Kind1 = 1,
-        Kind2 = 2,
-        Kind3 = 3
+        a = 1,
+        b = 2,
+        c = 3
     }
 }

@@ -150,8 +150,8 @@ namespace Devart.Data.DB2.Entity
     {
       // The limit clause is refused for IBMDB2 servers below major version 9 and DB2 servers below
       // major version 6, before any SQL is built; TranslateSkip uses the same gate.
-      if ((GetConnection().GetServerType() == Db2IdentityKind.IBMDB2 && GetConnection().Version.Major < 9) ||
-        (GetConnection().GetServerType() == Db2IdentityKind.DB2 && GetConnection().Version.Major < 6))
+      if ((GetConnection().GetServerType() == Db2IdentityKind.c && GetConnection().Version.Major < 9) ||
+        (GetConnection().GetServerType() == Db2IdentityKind.b && GetConnection().Version.Major < 6))
       {
         throw new NotSupportedException("Limit/Top/Take expressions are not supported by the connected DB2 server.");
       }
@@ -177,8 +177,8 @@ namespace Devart.Data.DB2.Entity
 
     public override SqlFragment TranslateSkip(CaseExpression2 expression)
     {
-      if ((GetConnection().GetServerType() == Db2IdentityKind.IBMDB2 && GetConnection().Version.Major < 9) ||
-        (GetConnection().GetServerType() == Db2IdentityKind.DB2 && GetConnection().Version.Major < 6))
+      if ((GetConnection().GetServerType() == Db2IdentityKind.c && GetConnection().Version.Major < 9) ||
+        (GetConnection().GetServerType() == Db2IdentityKind.b && GetConnection().Version.Major < 6))
       {
         throw new NotSupportedException("Skip expression is not supported by the connected DB2 server.");
       }
@@ -298,7 +298,7 @@ namespace Devart.Data.DB2.Entity
     {
       // INTERSECT and EXCEPT need IBMDB2 version 9 or later; servers of the DB2 kind are not
       // checked here.
-      if ((GetConnection().GetServerType() == Db2IdentityKind.IBMDB2 && GetConnection().Version.Major < 9))
+      if ((GetConnection().GetServerType() == Db2IdentityKind.c && GetConnection().Version.Major < 9))
         throw new NotSupportedException("INTERSECT is not supported by the connected DB2 database.");
 
       return base.TranslateIntersect(expression);
@@ -306,7 +306,7 @@ namespace Devart.Data.DB2.Entity
 
     public override SqlFragment TranslateExcept(EqualsExpression expression)
     {
-      if ((GetConnection().GetServerType() == Db2IdentityKind.IBMDB2 && GetConnection().Version.Major < 9))
+      if ((GetConnection().GetServerType() == Db2IdentityKind.c && GetConnection().Version.Major < 9))
         throw new NotSupportedException("EXCEPT is not supported by the connected DB2 database.");
 
       return base.TranslateExcept(expression);
@@ -315,7 +315,7 @@ namespace Devart.Data.DB2.Entity
     public override SqlFragment TranslateCrossJoin(ListExpression expression)
     {
       // CROSS JOIN needs IBMDB2 version 10 or later.
-      if ((GetConnection().GetServerType() == Db2IdentityKind.IBMDB2 && GetConnection().Version.Major < 10))
+      if ((GetConnection().GetServerType() == Db2IdentityKind.c && GetConnection().Version.Major < 10))
         throw new NotSupportedException("CROSS JOIN is not supported by the connected DB2 database.");
 
       return base.TranslateCrossJoin(expression);
